@@ -1,0 +1,928 @@
+using System;
+
+namespace App.Drawing
+{
+    /// <summary>
+    /// A quad that draws a region of an image as a frame made of corners, edges and a centre.
+    /// </summary>
+    public class FrameNode : Quad, Elements.IClothAnchor
+    {
+        /// <summary>
+        /// A unique name of the game object type.
+        /// </summary>
+        public const string FrameTag = "frame";
+
+        /// <summary>
+        /// Attribute indices 9 to 12 belong to this class. The base class owns the indices below 9,
+        /// and GetAttributeCount returns 13 to cover both ranges.
+        /// </summary>
+        private const int ResourceNameAttribute = 9;
+        private const int ItemIndexAttribute = 10;
+        private const int MarginsAttribute = 11;
+        private const int FlippedAttribute = 12;
+
+        #region [Fields]
+
+        /// <summary>
+        /// The source image.
+        /// </summary>
+        protected Core2.Texture2 target;
+
+        /// <summary>
+        /// Name of the image resource.
+        /// </summary>
+        protected string resourceName;
+
+        /// <summary>
+        /// Index of the region within the image.
+        /// </summary>
+        protected uint itemIndex;
+
+        /// <summary>
+        /// Frame margins.
+        /// </summary>
+        protected Geometry.Alignment margins;
+
+        /// <summary>
+        /// Whether the edges are tiled instead of stretched.
+        /// </summary>
+        protected bool flipped;
+
+        /// <summary>
+        /// The frame quads in local space.
+        /// </summary>
+        protected Enumerators.ReusableList<Geometry2.Quad> RenderItems;
+
+        /// <summary>
+        /// The frame quads in world space.
+        /// </summary>
+        protected Enumerators.ReusableList<Geometry2.Quad> WireItems;
+
+        /// <summary>
+        /// Names of the frame's own attributes.
+        /// </summary>
+        private static readonly Data2.AttributeNameTable AttributeNames;
+
+        #endregion
+
+        #region [Constructors]
+
+        /// <summary>
+        /// Frame Class Constructor
+        /// </summary>
+        public FrameNode()
+        {
+            // The name starts empty rather than null, so the != test in the ResourceName setter
+            // and string.IsNullOrEmpty in IsDefaultAttribute both see a plain string.
+            this.resourceName = string.Empty;
+            this.margins = (Geometry.Alignment)Geometry.Defaults.inn;
+            this.RenderItems = new Enumerators.ReusableList<Geometry2.Quad>();
+            this.WireItems = new Enumerators.ReusableList<Geometry2.Quad>();
+        }
+
+        #endregion
+
+        #region [Properties]
+        /// <summary>
+        /// The name of the image resource with which a frame is being drawn.
+        /// </summary>
+        public string ResourceName
+        {
+            get
+            {
+                return this.resourceName;
+            }
+            set
+            {
+                // A value equal to the current one does not set a dirty flag, so nothing is
+                // rebuilt for it.
+                if (this.resourceName != value)
+                {
+                    this.resourceName = value;
+                    // Flag 1024 means "name changed". RebuildGeometry tests mask 1026, which
+                    // includes this bit, and then reloads the image through the resource manager.
+                    this.MarkDirty(1024u);
+                }
+            }
+        }
+        /// <summary>
+        /// The source image.
+        /// </summary>
+        public Core2.Texture2 Target
+        {
+            get
+            {
+                return this.target;
+            }
+            set
+            {
+                // The comparison is by reference, so a different instance of an equal image still
+                // counts as a change.
+                if (!object.ReferenceEquals(this.target, value))
+                {
+                    this.target = value;
+                    // Flag 512 means the region changed. Masks 2816 and 3009 both include it, so
+                    // the frame quads and then the world quads are rebuilt.
+                    this.MarkDirty(512u);
+                }
+            }
+        }
+        /// <summary>
+        /// The index of the region within the image.
+        /// </summary>
+        public uint ItemIndex
+        {
+            get
+            {
+                return this.itemIndex;
+            }
+            set
+            {
+                if (this.itemIndex != value)
+                {
+                    this.itemIndex = value;
+                    // A new region index changes the UVs and the margin sizes in the same way a
+                    // new image does, so it uses the same flag as Target.
+                    this.MarkDirty(512u);
+                }
+            }
+        }
+        /// <summary>
+        /// Frame margins.
+        /// </summary>
+        public Geometry.Alignment Margins
+        {
+            get
+            {
+                return this.margins;
+            }
+            set
+            {
+                if (this.margins != value)
+                {
+                    this.margins = value;
+                    // Flag 2048 covers the layout settings. Mask 2816 includes it, so the quads
+                    // are rebuilt with the new margins.
+                    this.MarkDirty(2048u);
+                }
+            }
+        }
+        /// <summary>
+        /// Whether the edges are tiled instead of stretched.
+        /// </summary>
+        public bool Flipped
+        {
+            get
+            {
+                return this.flipped;
+            }
+            set
+            {
+                if (this.flipped != value)
+                {
+                    this.flipped = value;
+                    // Tiling produces a different number of quads from stretching, so this flag
+                    // leads to a full rebuild of RenderItems.
+                    this.MarkDirty(2048u);
+                }
+            }
+        }
+        #endregion
+
+        #region [Methods]
+
+        public override string GetTypeName()
+        {
+            return db.StringTable.pae(45926);
+        }
+
+        public override void Dispose()
+        {
+            // Both lists are released before base.Dispose. Dropping the image reference stops a
+            // disposed node from keeping the texture alive.
+            this.RenderItems.Dispose();
+            this.WireItems.Dispose();
+            this.target = null;
+            base.Dispose();
+        }
+
+        public override void Expose()
+        {
+            base.Expose();
+            // Nine items is the stretched layout: four corners, four edges and one centre. In the
+            // tiled layout the lists can grow past this.
+            this.RenderItems.SetCapacity(9);
+            this.WireItems.SetCapacity(9);
+            // The properties are reset through their setters so the dirty flags are raised and the
+            // next state update rebuilds the geometry.
+            this.ResourceName = string.Empty;
+            this.ItemIndex = 0u;
+            this.Margins = Geometry.Alignment.ita;
+            this.Flipped = false;
+        }
+
+        public override Data2.ICopyable Copy(Data2.ICopyable source)
+        {
+            // A source that is not a FrameNode copies only the base state.
+            FrameNode other = source as FrameNode;
+            if (other != null)
+            {
+                // Target is copied before ResourceName. Setting the name marks it dirty, so on the
+                // next update the image is loaded again by that name.
+                this.Target = other.Target;
+                this.ResourceName = other.ResourceName;
+                this.ItemIndex = other.ItemIndex;
+                this.Margins = other.Margins;
+                this.Flipped = other.flipped;
+            }
+            // Geometry is not copied. The dirty flags raised by the setters make the copy rebuild
+            // its own quads.
+            return base.Copy(source);
+        }
+
+        public override Data2.ICopyable Clone()
+        {
+            return new FrameNode().Copy(this);
+        }
+
+        protected override void OnDraw(Core2.ShapeRenderer renderer)
+        {
+            // WireItems are drawn, not RenderItems, because WireItems already hold the world-space
+            // positions and the world tint.
+            renderer.SetFill(this.Layer);
+            renderer.SetStroke(Core2.DrawMode.None);
+            renderer.DrawList(this.WireItems);
+        }
+
+        protected override void OnDrawWire(Core2.ShapeRenderer renderer, Core2.Color2 color)
+        {
+            // The loop counts RenderItems while it reads WireItems. The two lists have the same
+            // count only after a rebuild under mask 3009 has trimmed WireItems to match.
+            int num = this.RenderItems.GetCount();
+            for (int i = 0; i < num; i++)
+            {
+                renderer.DrawQuadOutline(this.WireItems.GetAt(i).GetFirstPoints(), color);
+            }
+        }
+
+        protected override void OnStateUpdate()
+        {
+            base.OnStateUpdate();
+            // The base state update runs first, so the world matrix and tint are current when the
+            // world quads are derived from them.
+            this.RebuildGeometry();
+        }
+
+        public override int GetAttributeIndex(string name)
+        {
+            // The name table holds the four names of this class in the order of indices 9 to 12,
+            // so a table position plus 9 gives the attribute index.
+            int num = FrameNode.AttributeNames.kqr(name);
+            if (num >= 0)
+            {
+                return num + 9;
+            }
+            // This second name is accepted as an alias that maps to the margins attribute.
+            if (name == db.StringTable.pae(45940))
+            {
+                return 11;
+            }
+            return base.GetAttributeIndex(name);
+        }
+
+        public override string GetAttributeName(int index)
+        {
+            // Only indices 9 to 12 are looked up in this class's table. Any other index goes to
+            // the base class.
+            if (index >= 9 && index < 13)
+            {
+                return FrameNode.AttributeNames.kqq(index - 9);
+            }
+            return base.GetAttributeName(index);
+        }
+
+        public override int GetAttributeCount()
+        {
+            return 13;
+        }
+
+        public override bool SetAttribute(int index, Serialization.AttributeReader reader)
+        {
+            switch (index)
+            {
+                case ResourceNameAttribute:
+                    // Reading through the setters raises the dirty flags, so a node that has just
+                    // been loaded rebuilds its image and geometry.
+                    this.ResourceName = Serialization.ReaderExtensions.ReadString(reader);
+                    return true;
+                case ItemIndexAttribute:
+                    this.ItemIndex = Serialization.ReaderExtensions.ReadUInt32(reader);
+                    return true;
+                case MarginsAttribute:
+                    this.Margins = Geometry.Alignment.itx(reader);
+                    return true;
+                case FlippedAttribute:
+                    this.Flipped = Serialization.ReaderExtensions.ReadBool(reader);
+                    return true;
+                default:
+                    return base.SetAttribute(index, reader);
+            }
+        }
+
+        public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
+        {
+            switch (index)
+            {
+                case ResourceNameAttribute:
+                    writer.Write(this.resourceName);
+                    return true;
+                case ItemIndexAttribute:
+                    writer.Write(this.itemIndex);
+                    return true;
+                case MarginsAttribute:
+                    Geometry.Alignment.itw(writer, this.margins);
+                    return true;
+                case FlippedAttribute:
+                    writer.Write(this.flipped);
+                    return true;
+                default:
+                    return base.GetAttribute(index, writer);
+            }
+        }
+
+        public override bool IsDefaultAttribute(int index)
+        {
+            switch (index)
+            {
+                case ResourceNameAttribute:
+                    // Both null and empty count as default, so no name is written for a frame that
+                    // has no image.
+                    return string.IsNullOrEmpty(this.resourceName);
+                case ItemIndexAttribute:
+                    return this.itemIndex == 0u;
+                case MarginsAttribute:
+                    return this.margins.itp();
+                case FlippedAttribute:
+                    return !this.flipped;
+                default:
+                    return base.IsDefaultAttribute(index);
+            }
+        }
+
+        protected override void OnResourceRename(Resources.ResourceKind kind, string newName, string oldName)
+        {
+            base.OnResourceRename(kind, newName, oldName);
+            // Only image renames are relevant, and only one that matches the current name exactly.
+            // The setter then marks the node for reloading.
+            if (kind != Resources.ResourceKind.Image)
+            {
+                return;
+            }
+            if (this.resourceName != oldName)
+            {
+                return;
+            }
+            this.ResourceName = newName;
+        }
+
+        /// <summary>
+        /// Returns the size of the shape.
+        /// </summary>
+        public Geometry.Size2 GetOutline()
+        {
+            // This returns only the size. Any offset of the shape is lost.
+            return this.Shape.ijb().ily();
+        }
+
+        /// <summary>
+        /// Sets the shape to the given size.
+        /// </summary>
+        public void SetOutline(Geometry.Size2 size)
+        {
+            this.SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+        }
+
+        /// <summary>
+        /// Returns the size of the first image region, or the size of the shape when there is no image.
+        /// </summary>
+        public Geometry.Size2 GetNaturalSize()
+        {
+            // UpdateState runs first so that a pending name change has already loaded the image
+            // before its size is read.
+            this.UpdateState();
+            if (this.target == null)
+            {
+                return this.Shape.ijb().ily();
+            }
+            // This always uses region 0, not ItemIndex.
+            return (Geometry.Size2)this.target.izd(0u).ijy();
+        }
+
+        /// <summary>
+        /// Rebuilds the frame quads when the state has changed.
+        /// </summary>
+        protected void RebuildGeometry()
+        {
+            // Mask 1026 includes bit 1024, the name change. When there is no resource manager the
+            // old image is kept.
+            if (this.IsDirty(1026u))
+            {
+                Resources.ResourceManager manager = Resources.ResourceManager.Instance;
+                if (manager != null)
+                {
+                    this.Target = manager.LoadImage(this.resourceName);
+                }
+            }
+            // Mask 2816 covers 512 and 2048 plus bit 256. The list is cleared first, so an image
+            // that fails to load leaves the frame with no quads.
+            if (this.IsDirty(2816u))
+            {
+                this.RenderItems.Clear();
+                if (this.target != null)
+                {
+                    // If the edges are stretched and all margins are default, the frame is a
+                    // single quad that maps the whole region onto the shape.
+                    if (!this.Flipped && this.margins.itp())
+                    {
+                        Geometry2.Quad quad = this.RenderItems.AddNew();
+                        quad.SetFirstPoints(this.Shape);
+                        quad.SetStyle(this.Tint);
+                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.izc(this.itemIndex) : Geometry.Bounds.iln);
+                    }
+                    else if (!this.Flipped)
+                    {
+                        Geometry.Bounds region = this.target.izc(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds uv = region;
+                        // These are the unit edge directions from corner 0 to 1, 1 to 2, 2 to 3
+                        // and 3 to 0. A shape with a zero-length edge divides by zero here.
+                        Geometry.Vector22 dir01 = this.Shape.iig() - this.Shape.iie();
+                        dir01 /= dir01.ise();
+                        Geometry.Vector22 dir12 = this.Shape.iii() - this.Shape.iig();
+                        dir12 /= dir12.ise();
+                        Geometry.Vector22 dir23 = this.Shape.iik() - this.Shape.iii();
+                        dir23 /= dir23.ise();
+                        Geometry.Vector22 dir30 = this.Shape.iie() - this.Shape.iik();
+                        dir30 /= dir30.ise();
+                        // The margins are fractions of the region's size in pixels. For example,
+                        // 0.25 of a region 64 pixels wide gives a 16-unit left inset.
+                        float leftMargin = this.margins.itb() * rect.ikf();
+                        float rightMargin = this.margins.itf() * rect.ikf();
+                        float topMargin = this.margins.itd() * rect.ikh();
+                        float bottomMargin = this.margins.ith() * rect.ikh();
+                        // Each line is a shape edge moved inward by its margin along the two
+                        // adjacent edges. Where these lines cross, they give the inner quad's
+                        // corners.
+                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.iie() - dir30 * topMargin, this.Shape.iig() + dir12 * topMargin);
+                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.iig() - dir01 * rightMargin, this.Shape.iii() + dir23 * rightMargin);
+                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.iii() - dir12 * bottomMargin, this.Shape.iik() + dir30 * bottomMargin);
+                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.iik() - dir23 * leftMargin, this.Shape.iie() + dir01 * leftMargin);
+                        Geometry.Quad inner = Geometry.Quad.iid;
+                        // The inner corners are the crossings of the inset lines. They are shared
+                        // by the corner, edge and centre quads, so the pieces meet without gaps.
+                        leftLine.ipd(out inner.ihz, topLine);
+                        rightLine.ipd(out inner.iia, topLine);
+                        leftLine.ipd(out inner.iic, bottomLine);
+                        rightLine.ipd(out inner.iib, bottomLine);
+                        // Items 0 to 3 are the corners, in the order top-left, top-right,
+                        // bottom-right, bottom-left. The edge quads and the centre quad read their
+                        // vertices by these indices, so this order must be kept.
+                        Geometry2.Quad quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(this.Shape.iie());
+                        quad.GetVertex1().hos(leftLine.ioo);
+                        quad.GetVertex2().hos(inner.ihz);
+                        quad.GetVertex3().hos(topLine.ion);
+                        // The corner UV runs from the region's corner inward by a margin fraction
+                        // of the region's size. For example, margin 0.1 on a region 0.5 wide gives
+                        // 0.05.
+                        uv.ilk = (uv.ill = region.ilk);
+                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
+                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(rightLine.ion);
+                        quad.GetVertex1().hos(this.Shape.iig());
+                        quad.GetVertex2().hos(topLine.ioo);
+                        quad.GetVertex3().hos(inner.iia);
+                        uv.ill = (uv.ilk = region.ilu());
+                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
+                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(inner.iib);
+                        quad.GetVertex1().hos(bottomLine.ion);
+                        quad.GetVertex2().hos(this.Shape.iii());
+                        quad.GetVertex3().hos(rightLine.ioo);
+                        uv.ill = (uv.ilk = region.ill);
+                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
+                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(bottomLine.ioo);
+                        quad.GetVertex1().hos(inner.iic);
+                        quad.GetVertex2().hos(leftLine.ion);
+                        quad.GetVertex3().hos(this.Shape.iik());
+                        uv.ill = (uv.ilk = region.ils());
+                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
+                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        // An edge quad copies its positions and UVs from the corner vertices next
+                        // to it, so it stretches the strip of texture between the two corners.
+                        quad.SetVertex0(this.RenderItems.GetAt(0).GetVertex1());
+                        quad.SetVertex1(this.RenderItems.GetAt(1).GetVertex0());
+                        quad.SetVertex2(this.RenderItems.GetAt(1).GetVertex3());
+                        quad.SetVertex3(this.RenderItems.GetAt(0).GetVertex2());
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.SetVertex0(this.RenderItems.GetAt(0).GetVertex3());
+                        quad.SetVertex1(this.RenderItems.GetAt(0).GetVertex2());
+                        quad.SetVertex2(this.RenderItems.GetAt(3).GetVertex1());
+                        quad.SetVertex3(this.RenderItems.GetAt(3).GetVertex0());
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.SetVertex0(this.RenderItems.GetAt(1).GetVertex3());
+                        quad.SetVertex1(this.RenderItems.GetAt(1).GetVertex2());
+                        quad.SetVertex2(this.RenderItems.GetAt(2).GetVertex1());
+                        quad.SetVertex3(this.RenderItems.GetAt(2).GetVertex0());
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.SetVertex0(this.RenderItems.GetAt(3).GetVertex1());
+                        quad.SetVertex1(this.RenderItems.GetAt(2).GetVertex0());
+                        quad.SetVertex2(this.RenderItems.GetAt(2).GetVertex3());
+                        quad.SetVertex3(this.RenderItems.GetAt(3).GetVertex2());
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        // The centre quad spans the four inner corners of the corner quads.
+                        quad.SetVertex0(this.RenderItems.GetAt(0).GetVertex2());
+                        quad.SetVertex1(this.RenderItems.GetAt(1).GetVertex3());
+                        quad.SetVertex2(this.RenderItems.GetAt(2).GetVertex0());
+                        quad.SetVertex3(this.RenderItems.GetAt(3).GetVertex1());
+                    }
+                    else
+                    {
+                        Geometry.Bounds region = this.target.izc(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds uv = region;
+                        // Here the directions are normalised by a library call, not by dividing by
+                        // their own length.
+                        Geometry.Vector22 dir01 = Geometry.Vector22.isp(this.Shape.iig() - this.Shape.iie());
+                        Geometry.Vector22 dir12 = Geometry.Vector22.isp(this.Shape.iii() - this.Shape.iig());
+                        Geometry.Vector22 dir23 = Geometry.Vector22.isp(this.Shape.iik() - this.Shape.iii());
+                        Geometry.Vector22 dir30 = Geometry.Vector22.isp(this.Shape.iie() - this.Shape.iik());
+                        float leftMargin = this.margins.itb() * rect.ikf();
+                        float rightMargin = this.margins.itf() * rect.ikf();
+                        float topMargin = this.margins.itd() * rect.ikh();
+                        float bottomMargin = this.margins.ith() * rect.ikh();
+                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.iie() - dir30 * topMargin, this.Shape.iig() + dir12 * topMargin);
+                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.iig() - dir01 * rightMargin, this.Shape.iii() + dir23 * rightMargin);
+                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.iii() - dir12 * bottomMargin, this.Shape.iik() + dir30 * bottomMargin);
+                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.iik() - dir23 * leftMargin, this.Shape.iie() + dir01 * leftMargin);
+                        Geometry.Quad inner = Geometry.Quad.iid;
+                        leftLine.ipd(out inner.ihz, topLine);
+                        rightLine.ipd(out inner.iia, topLine);
+                        leftLine.ipd(out inner.iic, bottomLine);
+                        rightLine.ipd(out inner.iib, bottomLine);
+                        // These are the inner quad's edge directions. On a non-rectangular shape
+                        // the inner side of each tile row advances along these, not along the
+                        // outer edge.
+                        Geometry.Vector22 innerDir01 = Geometry.Vector22.isp(inner.iig() - inner.iie());
+                        Geometry.Vector22 innerDir12 = Geometry.Vector22.isp(inner.iii() - inner.iig());
+                        Geometry.Vector22 innerDir23 = Geometry.Vector22.isp(inner.iik() - inner.iii());
+                        Geometry.Vector22 innerDir30 = Geometry.Vector22.isp(inner.iie() - inner.iik());
+                        Geometry2.Quad quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(this.Shape.iie());
+                        quad.GetVertex1().hos(leftLine.ioo);
+                        quad.GetVertex2().hos(inner.ihz);
+                        quad.GetVertex3().hos(topLine.ion);
+                        uv.ilk = (uv.ill = region.ilk);
+                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
+                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(rightLine.ion);
+                        quad.GetVertex1().hos(this.Shape.iig());
+                        quad.GetVertex2().hos(topLine.ioo);
+                        quad.GetVertex3().hos(inner.iia);
+                        uv.ill = (uv.ilk = region.ilu());
+                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
+                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(inner.iib);
+                        quad.GetVertex1().hos(bottomLine.ion);
+                        quad.GetVertex2().hos(this.Shape.iii());
+                        quad.GetVertex3().hos(rightLine.ioo);
+                        uv.ill = (uv.ilk = region.ill);
+                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
+                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.GetVertex0().hos(bottomLine.ioo);
+                        quad.GetVertex1().hos(inner.iic);
+                        quad.GetVertex2().hos(leftLine.ion);
+                        quad.GetVertex3().hos(this.Shape.iik());
+                        uv.ill = (uv.ilk = region.ils());
+                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
+                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.SetSecondPointsFromRect(uv);
+
+                        // span is the length of one tile in world units, equal to the region's
+                        // middle width in pixels. For example, width 64 with margins 16 and 16
+                        // gives a span of 32.
+                        float span = rect.ikf() - leftMargin - rightMargin;
+                        // tileSize is the width of the middle strip in UV units, so one full tile
+                        // shows the whole strip once.
+                        float tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
+                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex0().hor()).ise();
+                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        float longest = Math.Max(lengthA, lengthB);
+                        // The step of each tile is scaled by span divided by the longer side. The
+                        // outer and inner rows then each take the same number of steps and reach
+                        // their ends together.
+                        float ratio = span / longest;
+                        Geometry.Vector22 pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex1();
+                        Geometry.Vector22 pointB = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
+                        Geometry.Vector22 uv0 = this.RenderItems.GetAt(0).GetVertex1().hot();
+                        Geometry.Vector22 uv3 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        Geometry.Vector22 uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
+                        Geometry.Vector22 uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
+                        // Only whole tiles are placed here. For example, a length of 100 with a
+                        // span of 32 gives 3 tiles, and the 4 units left over are handled below. A
+                        // span of zero or less makes this count meaningless.
+                        int count = (int)(longest / span);
+                        for (int i = 0; i < count; i++)
+                        {
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex3().hos(pointB);
+                            pointA += dir01 * lengthA * ratio;
+                            pointB += innerDir01 * lengthB * ratio;
+                            quad.GetVertex1().hos(pointA);
+                            quad.GetVertex2().hos(pointB);
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+                        // This reads as a squared length. Its inverse square root is taken below,
+                        // and the partial tile's UV is cut down in proportion to the gap that
+                        // remains.
+                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().hor() - pointA).isg();
+                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().hor() - pointB).isg();
+                        longest = Math.Max(lengthA, lengthB);
+                        // If the gap is nearly zero, no sliver quad is added, so no tile of zero
+                        // width is produced.
+                        if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
+                        {
+                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            tileSize = longest * tileSize / span;
+                            uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
+                            uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex0());
+                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3());
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+
+                        // tileSize is reset because the partial-tile branch above may have shrunk
+                        // it.
+                        tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - this.RenderItems.GetAt(3).GetVertex2().hor()).ise();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(3).GetVertex1().hor()).ise();
+                        longest = Math.Max(lengthA, lengthB);
+                        ratio = span / longest;
+                        pointA = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1();
+                        pointB = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex2();
+                        uv0 = this.RenderItems.GetAt(3).GetVertex1().hot();
+                        uv3 = this.RenderItems.GetAt(3).GetVertex2().hot();
+                        uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
+                        uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
+                        count = (int)(longest / span);
+                        for (int i = 0; i < count; i++)
+                        {
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex3().hos(pointB);
+                            // The bottom edge is tiled from the bottom-left corner toward the
+                            // bottom-right, so the points move back along the 2 to 3 directions.
+                            pointA -= innerDir23 * lengthB * ratio;
+                            pointB -= dir23 * lengthA * ratio;
+                            quad.GetVertex1().hos(pointA);
+                            quad.GetVertex2().hos(pointB);
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - pointB).isg();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        longest = Math.Max(lengthA, lengthB);
+                        if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
+                        {
+                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            tileSize = longest * tileSize / span;
+                            uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
+                            uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex3());
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+
+                        // The vertical edges use the region's middle height in the same way as the
+                        // horizontal edges use its middle width. The tiles advance in V, not U.
+                        span = rect.ikh() - topMargin - bottomMargin;
+                        tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - this.RenderItems.GetAt(0).GetVertex3().hor()).ise();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - this.RenderItems.GetAt(0).GetVertex2().hor()).ise();
+                        longest = Math.Max(lengthA, lengthB);
+                        ratio = span / longest;
+                        pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex3();
+                        Geometry.Vector22 pointC = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
+                        uv0 = this.RenderItems.GetAt(0).GetVertex3().hot();
+                        uv1 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
+                        uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
+                        count = (int)(longest / span);
+                        for (int i = 0; i < count; i++)
+                        {
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex1().hos(pointC);
+                            pointA -= dir30 * lengthA * ratio;
+                            pointC -= innerDir30 * lengthB * ratio;
+                            quad.GetVertex3().hos(pointA);
+                            quad.GetVertex2().hos(pointC);
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - pointA).isg();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - pointC).isg();
+                        longest = Math.Max(lengthA, lengthB);
+                        if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
+                        {
+                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            tileSize = longest * tileSize / span;
+                            uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
+                            uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex0());
+                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1());
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+
+                        tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex2().hor()).ise();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        longest = Math.Max(lengthA, lengthB);
+                        ratio = span / longest;
+                        pointA = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3();
+                        pointC = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex2();
+                        uv0 = this.RenderItems.GetAt(1).GetVertex3().hot();
+                        uv1 = this.RenderItems.GetAt(1).GetVertex2().hot();
+                        uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
+                        uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
+                        count = (int)(longest / span);
+                        for (int i = 0; i < count; i++)
+                        {
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex1().hos(pointC);
+                            pointA += innerDir12 * lengthB * ratio;
+                            pointC += dir12 * lengthA * ratio;
+                            quad.GetVertex3().hos(pointA);
+                            quad.GetVertex2().hos(pointC);
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - pointC).isg();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        longest = Math.Max(lengthA, lengthB);
+                        if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
+                        {
+                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            tileSize = longest * tileSize / span;
+                            uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
+                            uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
+                            quad = this.RenderItems.AddNew();
+                            quad.SetContext((Core2.Element)this.target);
+                            quad.SetStyle(this.Tint);
+                            quad.GetVertex0().hos(pointA);
+                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex1());
+                            quad.GetVertex0().hou(uv0);
+                            quad.GetVertex3().hou(uv3);
+                            quad.GetVertex1().hou(uv1);
+                            quad.GetVertex2().hou(uv2);
+                        }
+                        // The centre is added last and, even when tiling, stays one stretched quad
+                        // over the inner corners.
+                        quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
+                        quad.SetStyle(this.Tint);
+                        quad.SetVertex0(this.RenderItems.GetAt(0).GetVertex2());
+                        quad.SetVertex1(this.RenderItems.GetAt(1).GetVertex3());
+                        quad.SetVertex2(this.RenderItems.GetAt(2).GetVertex0());
+                        quad.SetVertex3(this.RenderItems.GetAt(3).GetVertex1());
+                    }
+                }
+            }
+            // Mask 3009 includes the world-transform bits as well as the geometry bits. Trimming
+            // first makes WireItems match RenderItems one to one before each quad is transformed.
+            if (this.IsDirty(3009u))
+            {
+                int num17 = this.RenderItems.GetCount();
+                this.WireItems.TrimTo(num17);
+                for (int m = 0; m < num17; m++)
+                {
+                    Geometry2.Quad.Transform(this.WireItems.GetAt(m), (Geometry.Matrix2)this.WorldMatrix, this.RenderItems.GetAt(m));
+                }
+            }
+            // This updates the world tint on every world quad. It runs after the transform pass so
+            // that newly added items are included.
+            if (this.IsDirty(3013u))
+            {
+                foreach (Geometry2.Quad item in this.WireItems)
+                {
+                    item.SetStyle(this.GetWorldTint());
+                }
+            }
+        }
+
+        #endregion
+
+        #region [Initializations]
+
+        static FrameNode()
+        {
+            // The order of these names defines attribute indices 9 to 12, so it must match the
+            // constants at the top of the class.
+            FrameNode.AttributeNames = new Data2.AttributeNameTable(new string[]
+            {
+                db.StringTable.pae(45960),
+                db.StringTable.pae(45974),
+                db.StringTable.pae(46000),
+                db.StringTable.pae(46016)
+            });
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,372 @@
+using System;
+using db;
+using Geometry;
+using Components;
+using Serialization;
+using Data2;
+using Core2;
+using Effects2;
+
+namespace App.Drawing
+{
+    /// <summary>
+    /// 多边形粒子发射器
+    /// </summary>
+    public class PolygonEmitter : ParticleEmitter, ICornerPoints
+    {
+        public const string PolygonKind = "polygon_emitter";
+
+        /// <summary>
+        /// 多边形
+        /// </summary>
+        protected PointList Polygon;
+        // 0 : all over the poly area
+        // 1 : all over the poly perimeter
+        // 2 : all over the poly perimeter, reversed direction
+        // 3 : all over the poly perimeter, random direction
+        protected EmitterMode Mode;
+        /// <summary>
+        /// 世界坐标系下的多边形
+        /// </summary>
+        protected PointList WorldPolygon;
+
+        private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]
+        {
+            StringTable.pae(37252),
+            StringTable.pae(37266)
+        });
+
+
+        //------------------------------------------------------------
+        //构造函数
+        //------------------------------------------------------------
+
+        public PolygonEmitter()
+        {
+            Polygon = new PointList();
+            WorldPolygon = new PointList();
+        }
+
+        //------------------------------------------------------------
+        //Property
+        //------------------------------------------------------------
+        /// <summary>
+        /// 多边形
+        /// </summary>
+        public PointList GetPolygon()
+        {
+            return Polygon;
+        }
+
+        public void SetPolygon(PointList value)
+        {
+            // This is a reference check only. Passing the same list skips the copy; a different
+            // list is always copied in and marked dirty.
+            if (Polygon != value)
+            {
+                Polygon.CopyFrom(value);
+                MarkDirty(512u);
+            }
+        }
+
+        public EmitterMode GetMode()
+        {
+            return Mode;
+        }
+
+        public void SetMode(EmitterMode value)
+        {
+            Mode = value;
+        }
+
+        public PointList GetWorldPolygon()
+        {
+            return WorldPolygon;
+        }
+
+        //------------------------------------------------------------
+        //基本方法
+        //------------------------------------------------------------
+
+        #region "XmlSerialize"
+
+        /// <summary>
+        /// 序列化时的Type名称
+        /// </summary>
+        public override string GetTypeName()
+        {
+            return StringTable.pae(37218);
+        }
+
+        /// <summary>
+        /// 析构函数
+        /// </summary>
+        public override void Dispose()
+        {
+            base.Dispose();
+            Polygon.Clear();
+        }
+
+        /// <summary>
+        /// 序列化
+        /// </summary>
+        public override void Expose()
+        {
+            base.Expose();
+
+           // The default is a 32 by 32 square centred on the origin, but IsDefaultAttribute only
+           // treats an empty polygon as default, so this square is always serialized.
+           Polygon.Resize(4);
+           Polygon.igg(0, new Vector22( -16f, -16f ));
+           Polygon.igg(1, new Vector22( 16f, -16f ));
+           Polygon.igg(2, new Vector22( 16f, 16f ));
+           Polygon.igg(3, new Vector22( -16f, 16f ));
+           SetMode(EmitterMode.INSIDE);
+        }
+        
+        /// <summary>
+        ///拷贝数据
+        /// </summary>
+        public override ICopyable Copy(ICopyable src)
+        {
+            PolygonEmitter rawObj = src as PolygonEmitter;
+            if (rawObj != null)
+            {
+                Polygon.CopyFrom(rawObj.GetPolygon());
+                SetMode(rawObj.Mode);
+            }
+            return base.Copy(src);
+        }
+
+        //copy from this
+        public override ICopyable Clone()
+        {
+            return (new PolygonEmitter()).Copy(this);
+        }
+
+        #endregion
+
+        #region "AttributeIndexer"
+
+        /// <summary>
+        /// 属性索引
+        /// </summary>
+        public override int GetAttributeIndex(string attribName)
+        {
+            int fieldIdx = AttributeNames.kqr(attribName);
+            if (fieldIdx >= 0)
+            {
+                // Attribute indices 13 and 14 follow the base's 13; the range in GetAttributeName
+                // and the count of 15 must stay in step with this.
+                return fieldIdx + 13;
+            }
+            return base.GetAttributeIndex(attribName);
+        }
+
+        /// <summary>
+        /// 属性名称
+        /// </summary>
+        public override string GetAttributeName(int attribIndex)
+        {
+            if (attribIndex >= 13 && attribIndex < 15)
+            {
+                return AttributeNames.kqq(attribIndex - 13);
+            }
+            return base.GetAttributeName(attribIndex);
+        }
+
+        /// <summary>
+        /// 属性数量
+        /// </summary>
+        public override int GetAttributeCount()
+        {
+            return 15;
+        }
+
+        /// <summary>
+        /// 设置属性值
+        /// </summary>
+        public override bool SetAttribute(int attribIndex, AttributeReader reader)
+        {
+            switch ((EmitterAttribute2)attribIndex)
+            {
+                case EmitterAttribute2.Polygon: PointList.ReadInto(reader, Polygon); return true;
+                // The mode is read as a raw int and not checked; a value outside EmitterMode makes
+                // ComputeEmission return false.
+                case EmitterAttribute2.Mode: Mode = (EmitterMode)ReaderExtensions.ReadInt32(reader); return true;
+            }
+            return base.SetAttribute(attribIndex, reader);
+        }
+
+        /// <summary>
+        ///取属性值
+        /// </summary>
+        public override bool GetAttribute(int attribIndex, AttributeWriter writer)
+        {
+            switch ((EmitterAttribute2)attribIndex)
+            {
+                case EmitterAttribute2.Polygon: PointList.WriteTo(writer, Polygon); return true;
+                case EmitterAttribute2.Mode: writer.Write((int)Mode); return true;
+            }
+            return base.GetAttribute(attribIndex, writer);
+        }
+
+        /// <summary>
+        /// 属性是否为默认值
+        /// </summary>
+        public override bool IsDefaultAttribute(int attribIndex)
+        {
+            switch ((EmitterAttribute2)attribIndex)
+            {
+                case EmitterAttribute2.Polygon: return Polygon.Count() == 0;
+                case EmitterAttribute2.Mode: return Mode == EmitterMode.INSIDE;
+            }
+            return base.IsDefaultAttribute(attribIndex);
+        }
+        #endregion
+
+        /// <summary>
+        /// 多边形
+        /// </summary>
+        Vector22 ICornerPoints.GetElementAt(int index)
+        {
+            return Polygon.igf(index);
+        }
+
+        /// <summary>
+        /// 多边形
+        /// </summary>
+        void ICornerPoints.SetElementAt(int index, Vector22 control)
+        {
+            if (Polygon.igf(index) != control)
+            {
+                Polygon.igg(index, control);
+                MarkDirty(256u);
+            }
+        }
+
+        /// <summary>
+        /// 多边形
+        /// </summary>
+        int ICornerPoints.GetCount()
+        {
+            return Polygon.Count();
+        }
+
+        protected override void OnStateUpdate()
+        {
+            base.OnStateUpdate();
+            UpdateWorldPolygon();
+        }
+
+        /// <summary>
+        /// 计算世界坐标系下的多边形
+        /// </summary>
+        protected void UpdateWorldPolygon()
+        {
+            // The world polygon and its bounds are rebuilt only when one of the dirty bits in the
+            // mask is set. The bits passed to MarkDirty by the setters must be inside that mask
+            // for changes to show.
+            if (IsDirty(705u))
+            {
+                PointList.TransformInto(WorldPolygon, WorldMatrix, Polygon);
+                Bounds = WorldPolygon.Bounds();
+            }
+        }
+
+        protected override void OnDrawWire(ShapeRenderer wireFrame, Color2 color)
+        {
+            wireFrame.DrawPolygon(WorldPolygon, color);
+        }
+
+        public override bool ComputeEmission(ref Vector22 l, ref Vector22 v)
+        {
+            // Empty bounds mean there is no area to emit into, so no particle is made.
+            if (Bounds.iml())
+            {
+                return false;
+            }
+            switch (Mode)
+            {
+            //EMMISION_INSIDE
+            case EmitterMode.INSIDE:
+                    // Rejection sampling: random points are drawn in the bounding box until one
+                    // falls inside the polygon. A polygon with no inner area never ends this loop.
+                    do
+                    {
+                        l.irt = EasingMath.idv(Bounds.ilk.irt, Bounds.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
+                        l.iru = EasingMath.idv(Bounds.ilk.iru, Bounds.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+                    } while (!WorldPolygon.Contains(l));
+                    base.ComputeVelocity(ref v);
+                    return true;
+            //EMMISION_PERIMETER
+            case EmitterMode.PERIMETER:
+                    // A random edge is picked, from vertex i to the next vertex with wrap-around,
+                    // and the point is placed along that edge. An empty polygon is not guarded
+                    // against here.
+                    int pointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    Vector22 point0 = WorldPolygon.igf(pointIndex);
+                    Vector22 point1 = WorldPolygon.igf((pointIndex + 1) % WorldPolygon.Count());
+                    Vector22.isk(out l, ref point0, ref point1, RandomUtil.NextFloatBetween(0f, 1f));
+                    CorrectSpeed(point0, point1, ref v);
+                    break;
+
+            //EMMISION_PERIMETER2
+            case EmitterMode.PERIMETER2:
+                    int iPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    Vector22 iPoint0 = WorldPolygon.igf(iPointIndex);
+                    Vector22 iPoint1 = WorldPolygon.igf((iPointIndex + 1) % WorldPolygon.Count());
+                    Vector22.isk(out l, ref iPoint0, ref iPoint1, RandomUtil.NextFloatBetween(0f, 1f));
+                    // Passing the end points in reverse order flips the emission direction along
+                    // the edge.
+                    CorrectSpeed(iPoint1, iPoint0, ref v);
+                    break;
+
+            //EMMISION_CORNERS
+            case EmitterMode.CORNERS:
+                    int cPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    Vector22 cPoint0 = WorldPolygon.igf(cPointIndex);
+                    Vector22 cPoint1 = WorldPolygon.igf((cPointIndex + 1) % WorldPolygon.Count());
+                    Vector22.isk(out l, ref cPoint0, ref cPoint1, RandomUtil.NextFloatBetween(0f, 1f));
+                    // Each particle picks one of the two edge directions at random.
+                    if (RandomUtil.NextIntBetween(0, 1) == 0)
+                    {
+                        CorrectSpeed(cPoint0, cPoint1, ref v);
+                    }
+                    else
+                    {
+                        CorrectSpeed(cPoint1, cPoint0, ref v);
+                    }
+                    break;
+
+            default:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 修正速度向量
+        /// </summary>
+        private void CorrectSpeed(Vector22 vPoint0, Vector22 vPoint1, ref Vector22 v)
+        {
+            // Converts the edge direction into an angle in 0 to 2π. Acos alone gives 0 to π, so a
+            // positive y mirrors the angle; the angle is then negated when it is turned back into
+            // a vector. AngleSpread shifts the angle, and a random spread from the radius range is
+            // added.
+            v = Vector22.isp(Vector22.isr(vPoint1 - vPoint0));
+
+            float dot = (float)Math.Acos(v.irt);
+            if (v.iru > 0f)
+            {
+                dot = 6.2831855f - dot;
+            }
+
+            float rnd = RandomUtil.NextFloatSpread(MinRadius, MaxRadius);
+            dot = RandomUtil.NextFloatSpread(dot + AngleSpread, rnd * 0.5f);
+
+            v.irt = MathUtil.Cos(-dot);
+            v.iru = MathUtil.Sin(-dot);
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using Animation;
+using Data2;
+using Geometry;
+using Serialization;
+using System.Runtime.CompilerServices;
+namespace App.Drawing {
+    /// <summary>
+    /// Keyframe and element base that adds a four-corner Size. Its attribute sits at index 12,
+    /// after PivotRotation's 12 slots.
+    /// </summary>
+    public class SizedElement : PivotRotation, ICornerPoints {
+        protected Geometry.Quad Size;
+        private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]{db.StringTable.pae(8794)});
+        public SizedElement() {
+            Size = Geometry.Quad.iid;
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public Geometry.Quad GetSize() {
+            return Size;
+        }
+        [System.Runtime.CompilerServices.SpecialName]
+        public void SetSize(Geometry.Quad value) {
+            Size = value;
+        }
+        public override void Expose() {
+            base.Expose();
+            // Expose resets the size to 32 by 32 through iiq. The Geometry.Quad.iid value set in
+            // the constructor applies only until then.
+            Size.iiq(32, 32);
+        }
+        public override ICopyable Copy(ICopyable source) {
+            SizedElement other = source as SizedElement;
+            if (other != null) {
+                this.SetSize(other.GetSize());
+            }
+            return base.Copy(source);
+        }
+        public override ICopyable Clone() {
+            return new SizedElement().Copy(this);
+        }
+        public override bool Lerp(Keyframe left, Keyframe right, float t) {
+            SizedElement start = left as SizedElement;
+            SizedElement end = right as SizedElement;
+            if (start != null && end != null) {
+                // Interpolated in place into this.Size, with no null check on the neighbours'
+                // sizes.
+                Geometry.Quad.ije(out this.Size, ref start.Size, ref end.Size, t);
+            }
+            return base.Lerp(left, right, t);
+        }
+        public override int GetAttributeIndex(string name) {
+            int num = SizedElement.AttributeNames.kqr(name);
+            if (num >= 0) {
+                return num + 12;
+            }
+            return base.GetAttributeIndex(name);
+        }
+        public override string GetAttributeName(int index) {
+            if (index < 12) {
+                return base.GetAttributeName(index);
+            }
+            if (index < 13) {
+                return SizedElement.AttributeNames.kqq(index - 12);
+            }
+            return base.GetAttributeName(index);
+        }
+        public override int GetAttributeCount() {
+            return 13;
+        }
+        public override bool SetAttribute(int index, AttributeReader reader) {
+            if (index != 12) {
+                return base.SetAttribute(index, reader);
+            }
+            this.SetSize(Geometry.Quad.iji(reader));
+            return true;
+        }
+        public override bool GetAttribute(int index, AttributeWriter writer) {
+            if (index != 12) {
+                return base.GetAttribute(index, writer);
+            }
+            Geometry.Quad.ijh(writer, Size);
+            return true;
+        }
+        public override bool IsDefaultAttribute(int index) {
+            if (index != 12) {
+                return base.IsDefaultAttribute(index);
+            }
+            // Size is never reported as default, so it is always written out.
+            return false;
+        }
+        /// <summary>
+        /// The four corners map straight onto Size.
+        /// </summary>
+        Vector22 ICornerPoints.GetElementAt(int index) {
+            return Size.iim(index);
+        }
+        void ICornerPoints.SetElementAt(int index, Vector22 value) {
+            Size.iin(index, value);
+        }
+        int ICornerPoints.GetCount() {
+            return 4;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using App.Drawing;
+using Execution;
+using Localization;
+namespace App.Lookup
+{
+    /// <summary>
+    /// Pushes the tint red of each entity argument, one float per argument; zero arguments fails.
+    /// </summary>
+    public class EntityGetColorRCommand : Function
+    {
+        public const string EntityGetColorRName = "EntityGetColorR";
+        public EntityGetColorRCommand()
+        {
+            Bootstrap.Bootstrap.EnsureInitialized();
+            this.AddArgument(StringTable.GetString(14202), ValueType.Object);
+            this.ReturnTypes.Add(ValueType.Float);
+            base.Variadic = true;
+        }
+        public override string GetName()
+        {
+            return StringTable.GetString(14224);
+        }
+        protected override bool OnExecute(ScriptContext argumentList)
+        {
+            int count = argumentList.GetArgumentCount();
+            if (count > 0)
+            {
+                for (int i = 0; i < count; ++i)
+                {
+                    SceneObject entity = argumentList.GetArgument(i).GetAsObject() as SceneObject;
+                    // A non-entity argument fails the call after results for earlier arguments are
+                    // already pushed.
+                    if (entity == null)
+                    {
+                        return false;
+                    }
+                    argumentList.PushResult().SetValue(entity.GetTint().GetR());
+                }
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using App.Drawing;
+using Execution;
+using Localization;
+namespace App.Lookup
+{
+    /// <summary>
+    /// Pushes the origin Y of each argument, which must be a SchematicElement, not just a
+    /// SceneObject.
+    /// </summary>
+    public class EntityGetPositionYCommand : Function
+    {
+        public const string EntityGetPositionYName = "EntityGetPositionY";
+        public EntityGetPositionYCommand()
+        {
+            Bootstrap.Bootstrap.EnsureInitialized();
+            this.AddArgument(StringTable.GetString(14320), ValueType.Object);
+            this.ReturnTypes.Add(ValueType.Float);
+            base.Variadic = true;
+        }
+        public override string GetName()
+        {
+            return StringTable.GetString(14342);
+        }
+        protected override bool OnExecute(ScriptContext argumentList)
+        {
+            int count = argumentList.GetArgumentCount();
+            if (count > 0)
+            {
+                for (int i = 0; i < count; ++i)
+                {
+                    SchematicElement element = argumentList.GetArgument(i).GetAsObject() as SchematicElement;
+                    // Fails on the first argument of another type, after the earlier results are
+                    // pushed.
+                    if (element == null)
+                    {
+                        return false;
+                    }
+                    argumentList.PushResult().SetValue(element.GetOrigin().Y);
+                }
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using App.Drawing;
+using Core2;
+using Execution;
+using Localization;
+namespace App.Lookup
+{
+    /// <summary>
+    /// Sets only the green of an entity's tint, clamped to 0..1, and keeps the other channels.
+    /// </summary>
+    public class EntitySetColorGCommand : Function
+    {
+        public const string EntitySetColorGName = "EntitySetColorG";
+        public EntitySetColorGCommand()
+        {
+            Bootstrap.Bootstrap.EnsureInitialized();
+            this.AddArgument(StringTable.GetString(13812), ValueType.Object);
+            this.AddArgument(StringTable.GetString(13834), ValueType.Float);
+        }
+        public override string GetName()
+        {
+            return StringTable.GetString(13854);
+        }
+        protected override bool OnExecute(ScriptContext argumentList)
+        {
+            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            if (entity == null)
+            {
+                return false;
+            }
+            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f);
+            Color2 color = entity.GetTint();
+            color.SetG(value);
+            entity.SetTint(color);
+            // The children are refreshed before the state update, the same order as the full
+            // colour set.
+            entity.ForEachChild();
+            entity.UpdateState();
+            return true;
+        }
+    }
+}

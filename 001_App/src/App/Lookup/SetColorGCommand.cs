@@ -1,0 +1,53 @@
+using App.Drawing;
+using Core2;
+using Execution;
+using Localization;
+namespace App.Lookup
+{
+    /// <summary>
+    /// Sets the green of each named descendant of the found entity to one value clamped to 0..1.
+    /// </summary>
+    public class SetColorGCommand : Function
+    {
+        public const string SetColorGName = "SetColorG";
+        public SetColorGCommand()
+        {
+            Bootstrap.Bootstrap.EnsureInitialized();
+            this.AddArgument(StringTable.GetString(15302), ValueType.Float);
+            this.AddArgument(StringTable.GetString(15322), ValueType.String);
+            base.Variadic = true;
+        }
+        public override string GetName()
+        {
+            return StringTable.GetString(15352);
+        }
+        protected override bool OnExecute(ScriptContext argumentList)
+        {
+            SceneObject entity = SceneHelper.FindEntity(argumentList);
+            if (entity == null)
+            {
+                return false;
+            }
+            Color2 color = Color2.White;
+            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(0).GetAsFloat(), 1f), 0f);
+            int count = argumentList.GetArgumentCount();
+            SceneObject child = null;
+            // Names start at index 2, so argument 1 is never used as a name; names with no match
+            // are skipped.
+            for (int i = 2; i < count; ++i)
+            {
+                child = entity.FindDescendantByName<SceneObject>(argumentList.GetArgument(i).ToString());
+                if (child != null)
+                {
+                    // The child's own tint is read first, so its R, B and A stay as they were.
+                    color = child.GetTint();
+                    color.SetG(value);
+                    child.SetTint(color);
+                    child.ForEachChild();
+                    child.UpdateState();
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+namespace CellGrid
+{
+	/// <summary>
+	/// Integer offsets for a hex grid, kept in step whenever either side or height changes.
+	/// </summary>
+	public class HexLayout
+	{
+		[System.Runtime.CompilerServices.SpecialName]
+		public int Side2() {
+			return Side;
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetSide(int a) {
+			Side = a;
+			// Height is side times sqrt(3)/2 rounded, e.g. side 20 gives 17.
+			Height = (int)(Side * 0.8660254037844386 + 0.5);
+			HalfOffset.ipv(Side >> 1);
+			HalfOffset.ipx(Height);
+			// DoubleOffset width is side plus twice the half offset, e.g. side 20 gives 40.
+			DoubleOffset.ipv(Side + (HalfOffset.ipu() << 1));
+			DoubleOffset.ipx(Height << 1);
+			MidOffset.ipv(Side + HalfOffset.ipu());
+			MidOffset.ipx(DoubleOffset.ipw());
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public int Height2() {
+			return Height;
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetHeight(int a) {
+			Height = a;
+			// Side is height times 2/sqrt(3) rounded, so the two setters are close inverses;
+			// height 17 gives side 20.
+			Side = (int)(Height * 1.1547005383792515 + 0.5);
+			HalfOffset.ipv(Side >> 1);
+			HalfOffset.ipx(Height2());
+			DoubleOffset.ipv(Side + (HalfOffset.ipu() << 1));
+			DoubleOffset.ipx(Height2() << 1);
+			MidOffset.ipv(Side + HalfOffset.ipu());
+			MidOffset.ipx(DoubleOffset.ipw());
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public Geometry.Size HalfOffset2() {
+			return HalfOffset;
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public Geometry.Size DoubleOffset2() {
+			return DoubleOffset;
+		}
+		[System.Runtime.CompilerServices.SpecialName]
+		public Geometry.Size MidOffset2() {
+			return MidOffset;
+		}
+
+		public HexLayout() {
+			HalfOffset = Geometry.Size.ips;
+			DoubleOffset = Geometry.Size.ips;
+			MidOffset = Geometry.Size.ips;
+		}
+
+		protected int Side;
+		protected int Height;
+		protected Geometry.Size HalfOffset;
+		protected Geometry.Size DoubleOffset;
+		protected Geometry.Size MidOffset;
+	}
+}

@@ -1,0 +1,340 @@
+namespace Effects2
+{
+	using Components;
+
+	/// <summary>
+	/// Polygon emitter. Points holds the outline in local space, and Border is the same outline
+	/// moved into world space. Spawning and drawing use Border, so they lag behind Points until
+	/// UpdateGeometry runs.
+	/// </summary>
+	public class PolygonEmitter : Effects2.ParticleEmitter, Geometry.ICornerPoints
+	{
+		public const string PolygonEmitterName = "polygon_emitter";
+
+		protected Geometry.PointList Points;
+
+		protected Effects2.EmitterMode EmitMode;
+
+		protected Geometry.PointList Border;
+
+		private static readonly Data2.AttributeNameTable AttributeNames;
+
+		static PolygonEmitter()
+		{
+			AttributeNames = new Data2.AttributeNameTable(new string[]
+			{
+				db.StringTable.pae(32852),
+				db.StringTable.pae(32866),
+			});
+		}
+
+		public PolygonEmitter()
+		{
+			Points = new Geometry.PointList();
+			Border = new Geometry.PointList();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public Geometry.PointList GetPoints()
+		{
+			return Points;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetPoints(Geometry.PointList a)
+		{
+			// This copies the contents into the owned list instead of keeping the caller's list.
+			// It sets no dirty flag, so Border and Shape keep the old outline until a flagged
+			// update.
+			Points.CopyFrom(a);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public Effects2.EmitterMode GetEmitMode()
+		{
+			return EmitMode;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetEmitMode(Effects2.EmitterMode a)
+		{
+			EmitMode = a;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public Geometry.PointList GetBorder()
+		{
+			return Border;
+		}
+
+		public override string GetTypeName()
+		{
+			return db.StringTable.pae(32818);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			// Both lists are emptied so a disposed emitter holds no points.
+			Points.Clear();
+			Border.Clear();
+		}
+
+		public override void Expose()
+		{
+			base.Expose();
+			// The default is a 32×32 square centred on the origin, wound in order from the
+			// lower-left corner.
+			Points.Resize(4);
+			Points.igg(0, new Geometry.Vector22(-16f, -16f));
+			Points.igg(1, new Geometry.Vector22(16f, -16f));
+			Points.igg(2, new Geometry.Vector22(16f, 16f));
+			Points.igg(3, new Geometry.Vector22(-16f, 16f));
+			EmitMode = Effects2.EmitterMode.Default;
+		}
+
+		public override Data2.ICopyable Copy(Data2.ICopyable a)
+		{
+			Effects2.PolygonEmitter other = a as Effects2.PolygonEmitter;
+			if (other != null)
+			{
+				Points.CopyFrom(other.GetPoints());
+				EmitMode = other.EmitMode;
+			}
+			return base.Copy(a);
+		}
+
+		public override Data2.ICopyable Clone()
+		{
+			return new Effects2.PolygonEmitter().Copy(this);
+		}
+
+		public override Geometry.Vector22[] GetOutlinePoints()
+		{
+			return Points.ToArray();
+		}
+
+		public override bool ContainsOutline(Geometry.Vector22[] a)
+		{
+			// This sets no dirty flag. Compare ICornerPoints.SetElementAt, which marks the emitter
+			// dirty.
+			Points.CopyFrom(a);
+			return true;
+		}
+
+		protected override void OnStateUpdate()
+		{
+			base.OnStateUpdate();
+			UpdateGeometry();
+		}
+
+		protected override void OnDrawWire(Core2.ShapeRenderer a, Core2.Color2 b)
+		{
+			a.DrawPolygon(Border, b);
+		}
+
+		public override bool ComputeSpawn(ref Geometry.Vector22 a, ref Geometry.Vector22 b)
+		{
+			switch (EmitMode)
+			{
+			case Effects2.EmitterMode.Default:
+			{
+				// Rejection sampling: random points in the bounding box are retried until one
+				// lands inside Border. If Border is empty or has no area, no point can pass and
+				// the loop never ends. Thin polygons need many tries.
+				do
+				{
+					a.irt = Components.EasingMath.idv(Shape.ilk.irt, Shape.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
+					a.iru = Components.EasingMath.idv(Shape.ilk.iru, Shape.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+				}
+				while (!Border.Contains(a));
+				base.ComputeEmitVelocity(ref b);
+				return true;
+			}
+			case Effects2.EmitterMode.Inward:
+			{
+				// Any edge is chosen with equal chance, whatever its length, so short edges get
+				// proportionally more particles. The modulo closes the loop from the last corner
+				// back to the first.
+				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				Geometry.Vector22 start = Border.igf(index);
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				SetEdgeDirection(start, end, ref b);
+				break;
+			}
+			case Effects2.EmitterMode.Outward:
+			{
+				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				Geometry.Vector22 start = Border.igf(index);
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				// Passing end then start reverses the edge direction used by Inward.
+				SetEdgeDirection(end, start, ref b);
+				break;
+			}
+			case Effects2.EmitterMode.Both:
+			{
+				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				Geometry.Vector22 start = Border.igf(index);
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				if (RandomUtil.NextIntBetween(0, 1) == 0)
+				{
+					SetEdgeDirection(start, end, ref b);
+				}
+				else
+				{
+					SetEdgeDirection(end, start, ref b);
+				}
+				break;
+			}
+			default:
+			{
+				return false;
+			}
+			}
+			return true;
+		}
+
+		public override int GetAttributeIndex(string a)
+		{
+			int index = Effects2.PolygonEmitter.AttributeNames.kqr(a);
+			if (index >= 0)
+			{
+				return index + 9;
+			}
+			else
+			{
+				return base.GetAttributeIndex(a);
+			}
+		}
+
+		public override string GetAttributeName(int a)
+		{
+			if (a >= 9 && a < 11)
+			{
+				return Effects2.PolygonEmitter.AttributeNames.kqq(a - 9);
+			}
+			return base.GetAttributeName(a);
+		}
+
+		public override int GetAttributeCount()
+		{
+			return 11;
+		}
+
+		public override bool SetAttribute(int a, Serialization.AttributeReader b)
+		{
+			Effects2.PolygonEmitterAttribute attribute = (Effects2.PolygonEmitterAttribute)a;
+			switch (attribute)
+			{
+			case Effects2.PolygonEmitterAttribute.Points:
+			{
+				Geometry.PointList.ReadInto(b, Points);
+				return true;
+			}
+			case Effects2.PolygonEmitterAttribute.EmitMode:
+			{
+				EmitMode = (Effects2.EmitterMode)Serialization.ReaderExtensions.ReadInt32(b);
+				return true;
+			}
+			default:
+			{
+				return base.SetAttribute(a, b);
+			}
+			}
+		}
+
+		public override bool GetAttribute(int a, Serialization.AttributeWriter b)
+		{
+			Effects2.PolygonEmitterAttribute attribute = (Effects2.PolygonEmitterAttribute)a;
+			switch (attribute)
+			{
+			case Effects2.PolygonEmitterAttribute.Points:
+			{
+				Geometry.PointList.WriteTo(b, Points);
+				return true;
+			}
+			case Effects2.PolygonEmitterAttribute.EmitMode:
+			{
+				b.Write((int)EmitMode);
+				return true;
+			}
+			default:
+			{
+				return base.GetAttribute(a, b);
+			}
+			}
+		}
+
+		public override bool IsDefaultAttribute(int a)
+		{
+			Effects2.PolygonEmitterAttribute attribute = (Effects2.PolygonEmitterAttribute)a;
+			switch (attribute)
+			{
+			case Effects2.PolygonEmitterAttribute.Points:
+			{
+				// Any non-empty outline counts as non-default, including the four-point square
+				// that Expose sets.
+				return Points.Count() == 0;
+			}
+			case Effects2.PolygonEmitterAttribute.EmitMode:
+			{
+				return EmitMode == Effects2.EmitterMode.Default;
+			}
+			default:
+			{
+				return base.IsDefaultAttribute(a);
+			}
+			}
+		}
+
+		Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int a)
+		{
+			return Points.igf(a);
+		}
+
+		void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
+		{
+			if (Points.igf(a) != b)
+			{
+				Points.igg(a, b);
+				// Flag 128 makes the next UpdateGeometry rebuild Border and Shape.
+				MarkDirty(128u);
+			}
+		}
+
+		int Geometry.ICornerPoints.GetCount()
+		{
+			return Points.Count();
+		}
+
+		protected void UpdateGeometry()
+		{
+			if (IsDirty(177u))
+			{
+				Geometry.PointList.TransformInto(Border, WorldMatrix, Points);
+				// Shape is replaced by the bounds of the world-space outline, which the
+				// Default-mode sampler uses.
+				Shape = Border.Bounds();
+			}
+		}
+
+		private void SetEdgeDirection(Geometry.Vector22 a, Geometry.Vector22 b, ref Geometry.Vector22 g)
+		{
+			// The edge vector is passed through isr and then isp. The result is read back as a
+			// unit vector by the Acos below, so its x must stay within -1..1.
+			g = Geometry.Vector22.isp(Geometry.Vector22.isr(b - a));
+			float angle = (float)System.Math.Acos((double)g.irt);
+			if (g.iru > 0f)
+			{
+				angle = 6.2831855f - angle;
+			}
+			float rotation = RandomUtil.NextFloatSpread(RotationMin, RotationMax);
+			angle = RandomUtil.NextFloatSpread(angle + SpreadMin, rotation * 0.5f);
+			g.irt = Components.MathUtil.Cos(-angle);
+			g.iru = Components.MathUtil.Sin(-angle);
+		}
+	}
+}

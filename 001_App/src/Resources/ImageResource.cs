@@ -1,0 +1,331 @@
+namespace Resources
+{
+
+using UnityEngine;
+
+/// <summary>
+/// Image entry in the catalogue; it keeps its size, format and source name even while no texture is
+/// loaded, and pushes changes onto the loaded texture.
+/// </summary>
+public class ImageResource : Resource
+{
+	public const string ImageTypeKey = "image";
+	public const string ImageDefaultName = "IMAGE_DEFAULT";
+
+	protected Core2.Texture2 LoadedImage;
+
+	protected uint Width;
+
+	protected uint Height;
+
+	protected Core2.aky Format;
+
+	protected string SourceName;
+
+	private static readonly Data2.AttributeNameTable AttributeNames;
+
+	/// <summary>
+	/// Attribute names for indices 3 to 6, in this order; GetAttributeIndex and GetAttributeName
+	/// both rely on that order.
+	/// </summary>
+	static ImageResource()
+	{
+		ImageResource.AttributeNames = new Data2.AttributeNameTable(new string[]
+		{
+			db.StringTable.pae(44548),
+			db.StringTable.pae(44570),
+			db.StringTable.pae(44582),
+			db.StringTable.pae(44594)
+		});
+	}
+
+	/// <summary>
+	/// A new image is 1 by 1 with an empty source name, the same values IsDefaultAttribute treats
+	/// as defaults.
+	/// </summary>
+	public ImageResource() : base()
+	{
+		this.Width = 1u;
+		this.Height = 1u;
+		this.SourceName = string.Empty;
+		this.resourceType = ResourceKind.Image;
+	}
+
+	public Core2.aky Format2()
+	{
+		return this.Format;
+	}
+
+	/// <summary>
+	/// The format is stored always, but reaches the loaded texture only when iyx() holds.
+	/// </summary>
+	public void Format2(Core2.aky format)
+	{
+		this.Format = format;
+		if (this.LoadedImage != null)
+		{
+			if (this.LoadedImage.iyx())
+			{
+				this.LoadedImage.iyn().cvs(this.Format);
+			}
+		}
+	}
+
+	public Core2.Texture2 LoadedImage2()
+	{
+		return this.LoadedImage;
+	}
+
+	public void LoadedImage2(Core2.Texture2 image)
+	{
+		this.LoadedImage = image;
+	}
+
+	public uint Width2()
+	{
+		return this.Width;
+	}
+
+	/// <summary>
+	/// The loaded texture is resized at once; with nothing loaded, the width is only used at the
+	/// next Load.
+	/// </summary>
+	public void Width2(uint width)
+	{
+		this.Width = width;
+		if (this.LoadedImage != null)
+		{
+			this.LoadedImage.iys(width);
+		}
+	}
+
+	public uint Height2()
+	{
+		return this.Height;
+	}
+
+	public void Height2(uint height)
+	{
+		this.Height = height;
+		if (this.LoadedImage != null)
+		{
+			this.LoadedImage.iyq(height);
+		}
+	}
+
+	public int FrameCount()
+	{
+		if (this.LoadedImage != null)
+		{
+			return this.LoadedImage.iyt();
+		}
+		return 0;
+	}
+
+	public int LayerCount()
+	{
+		if (this.LoadedImage != null)
+		{
+			return this.LoadedImage.iyu();
+		}
+		return 0;
+	}
+
+	public string SourceName2()
+	{
+		return this.SourceName;
+	}
+
+	public void SourceName2(string sourceName)
+	{
+		this.SourceName = sourceName;
+	}
+
+	/// <summary>
+	/// Loading twice does nothing more; the element is read from the path kept in group, not from
+	/// the key.
+	/// </summary>
+	public override bool Load()
+	{
+		if (this.IsLoaded())
+		{
+			return true;
+		}
+		Core2.Element element = Core2.ResourceManager2.Instance.Load(this.group);
+		if (element == null)
+		{
+			return false;
+		}
+		// The format goes onto the element before the texture is built from it, and the texture is
+		// tagged with the resource key.
+		element.cvs(this.Format);
+		Core2.Texture2 texture = new Core2.Texture2(element, Geometry.Bounds.iln, this.Height, this.Width, false);
+		texture.iym(this.key);
+		this.LoadedImage = texture;
+		return true;
+	}
+
+	public override bool IsLoaded()
+	{
+		return !(this.LoadedImage == null);
+	}
+
+	/// <summary>
+	/// Always succeeds, even when nothing was loaded.
+	/// </summary>
+	public override bool Unload()
+	{
+		if (this.LoadedImage != null)
+		{
+			this.LoadedImage.Dispose();
+			this.LoadedImage = null;
+		}
+		return true;
+	}
+
+	public override object GetAsset()
+	{
+		return this.LoadedImage;
+	}
+
+	public override string GetTypeName()
+	{
+		return "Image";
+	}
+
+	/// <summary>
+	/// The setters are used so that a loaded texture on this copy follows the copied values.
+	/// </summary>
+	public override Data2.ICopyable Copy(Data2.ICopyable source)
+	{
+		ImageResource imageResource = source as ImageResource;
+		if (imageResource != null) {
+			this.Format2(imageResource.Format);
+			this.Height2(imageResource.Height);
+			this.Width2(imageResource.Width);
+			this.SourceName2(imageResource.SourceName);
+		}
+		return base.Copy(source);
+	}
+
+	public override Data2.ICopyable Clone()
+	{
+		return new ImageResource().Copy(this);
+	}
+
+	/// <summary>
+	/// Own names map to 3 and up; for example the second name in the table gives 4. "specific" is
+	/// fixed at 6.
+	/// </summary>
+	public override int GetAttributeIndex(string name)
+	{
+		int num1 = ImageResource.AttributeNames.kqr(name);
+		if (num1 >= 0)
+		{
+			return num1 + 3;
+		}
+		if (name == "specific")
+		{
+			return 6;
+		}
+		return base.GetAttributeIndex(name);
+	}
+
+	public override string GetAttributeName(int index)
+	{
+		if (index >= 3 && 7 > index)
+		{
+			return ImageResource.AttributeNames.kqq(index - 3);
+		}
+		return base.GetAttributeName(index);
+	}
+
+	public override int GetAttributeCount()
+	{
+		return 7;
+	}
+
+	public override bool SetAttribute(int index, Serialization.AttributeReader reader)
+	{
+		switch ((ImageAttribute)(index))
+		{
+		case ImageAttribute.Format:
+		{
+			this.Format2((Core2.aky)Serialization.ReaderExtensions.ReadUInt16(reader));
+			return true;
+		}
+		case ImageAttribute.Height:
+		{
+			this.Height2(Serialization.ReaderExtensions.ReadUInt32(reader));
+			return true;
+		}
+		case ImageAttribute.Width:
+		{
+			this.Width2(Serialization.ReaderExtensions.ReadUInt32(reader));
+			return true;
+		}
+		case ImageAttribute.SourceName:
+		{
+			this.SourceName2(Serialization.ReaderExtensions.ReadString(reader));
+			return true;
+		}
+		}
+		return base.SetAttribute(index, reader);
+	}
+
+	public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
+	{
+		switch ((ImageAttribute)(index))
+		{
+		case ImageAttribute.Format:
+		{
+			writer.Write((ushort)(this.Format));
+			return true;
+		}
+		case ImageAttribute.Height:
+		{
+			writer.Write(this.Height);
+			return true;
+		}
+		case ImageAttribute.Width:
+		{
+			writer.Write(this.Width);
+			return true;
+		}
+		case ImageAttribute.SourceName:
+		{
+			writer.Write(this.SourceName);
+			return true;
+		}
+		}
+		return base.GetAttribute(index, writer);
+	}
+
+	/// <summary>
+	/// Defaults match the constructor: default format, 1 by 1, and an empty or null source name.
+	/// </summary>
+	public override bool IsDefaultAttribute(int index)
+	{
+		switch ((ImageAttribute)(index))
+		{
+		case ImageAttribute.Format:
+		{
+			return this.Format == default(Core2.aky);
+		}
+		case ImageAttribute.Height:
+		{
+			return this.Height == 1u;
+		}
+		case ImageAttribute.Width:
+		{
+			return this.Width == 1u;
+		}
+		case ImageAttribute.SourceName:
+		{
+			return string.IsNullOrEmpty(this.SourceName);
+		}
+		}
+		return base.IsDefaultAttribute(index);
+	}
+}
+}

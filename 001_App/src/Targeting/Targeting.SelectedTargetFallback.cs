@@ -1,0 +1,24 @@
+using Assets;
+namespace Targeting {
+	/// <summary>
+	/// Same selection rule as SelectedTargetFilter: a selected player first, then the base choice.
+	/// </summary>
+	public class SelectedTargetFallback : HintPanel {
+		public SelectedTargetFallback() {
+		}
+		
+		public override AudioPlayer PickTarget(Sound sound)
+		{
+			// Null or invalid sounds get no player.
+			if (sound == null || !sound.IsValid) {
+                return null;
+            }
+            foreach (AudioPlayer current in sound) {
+                if (this.SelectedPlayers.Contains(current)) {
+                    return current;
+                }
+            }
+            return base.PickTarget(sound);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using Assets;
+namespace Targeting {
+	/// <summary>
+	/// Plays a sound on a selected player when one is in the sound's list, otherwise defers to the
+	/// base choice.
+	/// </summary>
+	public class SelectedTargetFilter : HintPanel {
+		public SelectedTargetFilter() {
+		}
+		
+		public override AudioPlayer PickTarget(Sound sound)
+		{
+			// Null or invalid sounds get no player.
+			if (sound == null || !sound.IsValid) {
+                return null;
+            }
+            foreach (AudioPlayer current in sound) {
+                if (this.SelectedPlayers.Contains(current)) {
+                    return current;
+                }
+            }
+            return base.PickTarget(sound);
+		}
+	}
+}
