@@ -4,7 +4,7 @@ using App.Logic;
 using Data2;
 using Model;
 using Serialization;
-using Strings;
+using db;
 
 namespace Calls
 {

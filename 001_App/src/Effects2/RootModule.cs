@@ -2,7 +2,7 @@ using Data2;
 using Elements;
 using Geometry;
 using Serialization;
-using Strings;
+using db;
 
 namespace Effects2
 {

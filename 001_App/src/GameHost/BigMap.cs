@@ -34,7 +34,7 @@ namespace GameHost
 	using Services;
 	using Sessions;
 	using Singletons;
-	using Strings;
+	using db;
 	using Targeting;
 	using Tracking;
 	using VariableCommands;
@@ -455,7 +455,7 @@ namespace MapPoints
 	using Data2;
 	using Serialization;
 	using Serialization2;
-	using Strings;
+	using db;
 
 	/// <summary>
 	/// Map points keyed by id. The map id is the only attribute stored for the map itself.
@@ -749,7 +749,7 @@ namespace Game.Maps
 	using System;
 	using Data2;
 	using Serialization;
-	using Strings;
+	using db;
 
 	/// <summary>
 	/// Link to a map point by target id. uint.MaxValue means no target.
@@ -871,7 +871,7 @@ namespace Game.Saves
 	using Data2;
 	using Serialization;
 	using Serialization2;
-	using Strings;
+	using db;
 
 	/// <summary>
 	/// Save data holding an amount and a language code. Attributes beyond these two are handled by

@@ -168,7 +168,7 @@ namespace Geometry2
         }
         public override string ToString()
         {
-            return string.Format(Localization.StringTable.Get(42210), StartCorner.X, StartCorner.Y, GetWidth(), GetHeight(), StartCorner.U, StartCorner.V, GetFloatWidth(), GetFloatHeight());
+            return string.Format(db.StringTable.Get(42210), StartCorner.X, StartCorner.Y, GetWidth(), GetHeight(), StartCorner.U, StartCorner.V, GetFloatWidth(), GetFloatHeight());
         }
         public override bool Equals(object a)
         {

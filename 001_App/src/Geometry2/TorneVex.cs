@@ -1037,6 +1037,7 @@ namespace Core2
 }
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Opens and closes screens behind a transition curtain, a second window whose tag points at
     /// the page it covers. Every curtain that is in progress is listed in OpenForms until its

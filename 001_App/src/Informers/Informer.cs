@@ -500,6 +500,7 @@ namespace Informers
 
 namespace App.Windows
 {
+	using Geometry = global::Geometry;
 	public class InformerLayer : AnchoredWidget
 	{
 		private const int StateKeyAttribute = 14;

@@ -4,7 +4,7 @@ namespace Items
 	using Containers;
 	using Data2;
 	using Serialization;
-	using Strings;
+	using db;
 
 	/// <summary>
 	/// Ordered list of journal entries shown two per page, with the current spread stored as the

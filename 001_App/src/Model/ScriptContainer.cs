@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Containers;
 using Data2;
 using Execution;
-using Strings;
+using db;
 
 namespace Model
 {

@@ -2,7 +2,7 @@ using System;
 using Data2;
 using Core2;
 using Serialization;
-using Strings;
+using db;
 
 namespace Resources
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Containers;
 using Data2;
 using Serialization;
-using Strings;
+using db;
 
 namespace Resources
 {

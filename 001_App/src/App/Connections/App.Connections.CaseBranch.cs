@@ -1,6 +1,7 @@
 using System;
 namespace App.Connections
 {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// One link inside a LinkGroup. When the Target property changes, the change is added to the
 	/// Source property, scaled by Weight.

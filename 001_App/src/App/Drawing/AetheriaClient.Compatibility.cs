@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
     /// <summary>
     /// Progress bar drawn as an empty and a filled textured quad, split at the current value.
     /// </summary>

@@ -4,6 +4,7 @@ using Geometry;
 using Serialization;
 using System.Runtime.CompilerServices;
 namespace App.Drawing {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Keyframe for MovieElement tracks, carrying the PlayMode at index 13 on top of SizedElement's
     /// 0 to 12.

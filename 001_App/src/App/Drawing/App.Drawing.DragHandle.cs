@@ -1,5 +1,7 @@
 namespace App.Drawing
 {
+	using Geometry = global::Geometry;
+	using Input = global::Input;
 	/// <summary>
 	/// Image handle that the user can drag. Press, release and drag can each run a named script and
 	/// notify an optional StateHandler.

@@ -1,6 +1,7 @@
 using System;
 namespace App.Drawing
 {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// Particle emitter that spawns along a horizontal segment of LineLength centred on the
 	/// element's origin, then moved into world space.

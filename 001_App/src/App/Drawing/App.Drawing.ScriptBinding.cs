@@ -1,5 +1,6 @@
 namespace App.Drawing
 {
+	using Animation = global::Animation;
 	/// <summary>
 	/// Keyframe that carries the name of a script to run when playback reaches it.
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace App.Drawing
 {
+	using Animation = global::Animation;
 	/// <summary>
 	/// Logic node whose keyframes are ScriptBindings; during playback, reaching a key runs the
 	/// script that key names.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace App.Drawing
 {
+    using Animation = global::Animation;
     /// <summary>
     /// Quad that draws a snapshot of the scene tree rendered at one fifth of screen size. The
     /// snapshot is rebuilt whenever the hosting sequence pauses.

@@ -4,7 +4,7 @@ using Execution;
 using Links;
 using Model;
 using Serialization;
-using Strings;
+using db;
 
 namespace App.Drawing
 {

@@ -10,6 +10,7 @@ using System;
 using System.Runtime.CompilerServices;
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Conductor class.
     /// </summary>

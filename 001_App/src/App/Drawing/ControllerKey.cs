@@ -4,7 +4,7 @@ namespace App.Drawing
 	using Components;
 	using Serialization;
 	using Data2;
-	using Animation;
+	using global::Animation;
 
 	/// <summary>Resource object tween item frame.</summary>
 	internal class ControllerKey : EasedKeyframe

@@ -3,7 +3,7 @@ namespace App.Drawing
 	using Components;
 	using Serialization;
 	using Data2;
-	using Animation;
+	using global::Animation;
 
 	public class ControllerTrack : SceneObject
 	{

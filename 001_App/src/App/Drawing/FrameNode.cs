@@ -2,6 +2,7 @@ using System;
 
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// A quad that draws a region of an image as a frame made of corners, edges and a centre.
     /// </summary>

@@ -1,5 +1,7 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
     /// <summary>
     /// Implements image widgets, used to display texture pictures.
     /// </summary>

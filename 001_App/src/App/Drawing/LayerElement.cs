@@ -8,6 +8,7 @@ using Resources;
 using Serialization;
 using System.Runtime.CompilerServices;
 namespace App.Drawing {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Quad drawing two images with per-image frame indices. Attributes 9 to 11 are the draw mode,
     /// the primary name and the secondary name. Frames come from OffsetElement keyframes.

@@ -4,6 +4,7 @@ using Geometry;
 using Serialization;
 using System.Runtime.CompilerServices;
 namespace App.Drawing {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Keyframe holding a variable-length point matrix at index 12. ICornerPoints exposes its
     /// points, and the count comes from ihe.

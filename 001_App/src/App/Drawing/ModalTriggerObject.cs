@@ -2,7 +2,7 @@ using System;
 using Animation;
 using Data2;
 using Serialization;
-using Strings;
+using db;
 
 namespace App.Drawing
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 
 namespace App.Drawing
 {
+    using Animation = global::Animation;
     /// <summary>
     /// Keyframe holding origin, target, pivot and an angle in radians. Lerp blends all four
     /// linearly between two rotation keyframes.

@@ -2,6 +2,7 @@ using System;
 
 namespace App.Drawing
 {
+    using Animation = global::Animation;
     /// <summary>
     /// Plain rectangle element. Shape is kept in local space, and TransformedShape is the
     /// world-space copy used for drawing and hit tests.

@@ -1,9 +1,12 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
+    using Input = global::Input;
     using System;
     using System.Collections.Generic;
     using Components;
-    using Geometry;
+    using global::Geometry;
 
     public class SceneObject : Elements.SceneNode
     {

@@ -1,5 +1,8 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
+    using Input = global::Input;
     /// <summary>
     /// Image widget that runs named script handlers on its events.
     /// </summary>

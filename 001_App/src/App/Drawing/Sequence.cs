@@ -6,7 +6,7 @@ namespace App.Drawing
     using Model;
     using Links;
     using Serialization;
-    using Geometry;
+    using global::Geometry;
     using Containers;
     using Data2;
     using Components;
@@ -14,7 +14,7 @@ namespace App.Drawing
     using Signals;
     using Execution;
     using Elements;
-    using Input;
+    using global::Input;
 
     /// <summary>
     /// Element that drives a root view, keeps an ordered list of items, tracks the item under the

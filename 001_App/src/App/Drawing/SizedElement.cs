@@ -4,6 +4,7 @@ using Geometry;
 using Serialization;
 using System.Runtime.CompilerServices;
 namespace App.Drawing {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Keyframe and element base that adds a four-corner Size. Its attribute sits at index 12,
     /// after PivotRotation's 12 slots.

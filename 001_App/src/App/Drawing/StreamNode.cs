@@ -1,12 +1,12 @@
 namespace App.Drawing
 {
-	using Animation;
+	using global::Animation;
 	using Bootstrap;
 	using Core2;
 	using Data2;
 	using db;
 	using Elements;
-	using Geometry;
+	using global::Geometry;
 	using Geometry2;
 	using Resources;
 	using Serialization;

@@ -1,10 +1,10 @@
 namespace App.Drawing
 {
-	using Animation;
+	using global::Animation;
 	using Bootstrap;
 	using Data2;
 	using db;
-	using Geometry;
+	using global::Geometry;
 	using Serialization;
 
 	/// <summary>

@@ -3,6 +3,7 @@ using System.Xml;
 
 namespace App.Drawing
 {
+    using Animation = global::Animation;
     /// <summary>
     /// Grid-deformed textured mesh. Each cell of the transformed grid gets three quads: a base
     /// layer tiled from HorizontalTile, a blend layer tiled from VerticalTile, and a corner-quad

@@ -1,10 +1,11 @@
 namespace App.Drawing
 {
-	using Animation;
+	using Geometry = global::Geometry;
+	using global::Animation;
 	using Core2;
 	using Data2;
 	using Elements;
-	using Geometry;
+	using global::Geometry;
 	using Resources;
 	using Serialization;
 	

@@ -1,6 +1,6 @@
 namespace App.Drawing
 {
-	using Animation;
+	using global::Animation;
 	using Bootstrap;
 	using Data2;
 	using db;

@@ -4,7 +4,7 @@ namespace App.Drawing
 	using App.FileSystem;
 	using Serialization;
 	using Data2;
-	using Animation;
+	using global::Animation;
 
 	/// <summary>
 	/// Image element whose item index follows facing: 0 when front-facing, 1 otherwise.

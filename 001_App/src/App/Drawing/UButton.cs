@@ -1,5 +1,8 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
+    using Input = global::Input;
     /// <summary>
     /// Implement button widget to support all UI callbacks.
     /// </summary>
@@ -398,6 +401,9 @@ namespace App.Drawing
 }
 namespace App.Cases
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
+    using Input = global::Input;
     public class CaseList : Containers.TypedItemCollection<ConditionCase>, Data2.IChildNode
     {
         public const string CasesTypeName = "cases";
@@ -440,6 +446,9 @@ namespace App.Cases
 }
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
+    using Input = global::Input;
     public class TweenTransform : PivotRotation
     {
         protected Effects2.BlendMode AnchorMode;

@@ -1,5 +1,6 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
     /// <summary>   
     /// 音效表演
     /// </summary>

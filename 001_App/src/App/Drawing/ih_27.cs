@@ -1,5 +1,7 @@
 namespace App.Drawing
 { 
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
     /// <summary>
     /// 区域图元
     /// </summary>

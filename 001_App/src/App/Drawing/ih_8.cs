@@ -1,5 +1,7 @@
 namespace App.Drawing
 {
+    using Geometry = global::Geometry;
+    using Animation = global::Animation;
     /// <summary>
     /// Keyframe that adds a packed tint value and a shadow bounds to its base; owns attribute
     /// indices 13 and 14, so the base must end below 13.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Strings;
+using db;
 
 namespace App.FileSystem
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Strings;
+using db;
 
 namespace App.Logging2
 {

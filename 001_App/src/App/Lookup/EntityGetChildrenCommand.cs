@@ -1,7 +1,7 @@
 using App.Drawing;
 using App.Logging2;
 using Execution;
-using Localization;
+using db;
 namespace App.Lookup
 {
     /// <summary>

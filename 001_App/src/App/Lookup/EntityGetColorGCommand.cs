@@ -1,6 +1,6 @@
 using App.Drawing;
 using Execution;
-using Localization;
+using db;
 namespace App.Lookup
 {
     /// <summary>

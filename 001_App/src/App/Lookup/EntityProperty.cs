@@ -1,5 +1,6 @@
 namespace App.Lookup
 {
+    using Geometry = global::Geometry;
     #region SetScaleX实现
 
     //! set the horizontal scale of the UI

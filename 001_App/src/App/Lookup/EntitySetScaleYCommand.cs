@@ -1,7 +1,7 @@
 using App.Drawing;
 using Execution;
 using Geometry;
-using Localization;
+using db;
 namespace App.Lookup
 {
     /// <summary>

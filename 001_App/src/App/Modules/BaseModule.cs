@@ -1,5 +1,6 @@
 namespace App.Modules
 {
+	using Input = global::Input;
 public class BaseModule : ModuleBase
 {
     /// <summary>

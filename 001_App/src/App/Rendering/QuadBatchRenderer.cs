@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 
 namespace App.Rendering {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// Batches vertices until the primitive kind, textures, blend state or draw mode changes, then
 	/// flushes them in one GL.Begin/End pass.
@@ -382,7 +383,7 @@ namespace App.Rendering {
 				for( int j=0;j<14;j++ ) {
 					// Shaders that fail to load leave a null slot. Flush then skips drawing for
 					// that state but still drops the vertices.
-					Shader sh=Resources.Load( ShaderNames[i][j] ) as Shader;
+					Shader sh=UnityEngine.Resources.Load( ShaderNames[i][j] ) as Shader;
 
 					if( sh!=null ) {
 						Material mat=new Material( sh );

@@ -1,4 +1,5 @@
 namespace App.Rendering {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// One batched vertex: position, colour, then texture coordinates (U0, V0) and mask coordinates
 	/// (U1, V1). Overloads that omit coordinates set them to zero.

@@ -26,7 +26,7 @@ namespace App.Rendering {
 			// Bundled resources are tried first. Files on disk are the fallback.
 			string fn0=App.FileSystem.PathUtil.GetPathWithoutExtension( fn );
 
-			Texture2D tex=Resources.Load( fn0,typeof(Texture2D) ) as Texture2D;
+			Texture2D tex=UnityEngine.Resources.Load( fn0,typeof(Texture2D) ) as Texture2D;
 
 			Core2.Interpolator ret=null;
 

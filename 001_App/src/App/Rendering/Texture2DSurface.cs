@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 
 namespace App.Rendering {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// Wraps a Texture2D for pixel reads and writes. Y is flipped because Unity's texture rows
 	/// start at the bottom.
@@ -101,11 +102,11 @@ namespace App.Rendering {
 					UnityEngine.Object.Destroy( Texture );
 				}
 				else {
-					Resources.UnloadAsset( Texture );
+					UnityEngine.Resources.UnloadAsset( Texture );
 				}
 				Texture=null;
 
-				Resources.UnloadUnusedAssets( );
+				UnityEngine.Resources.UnloadUnusedAssets( );
 			}
 		}
 

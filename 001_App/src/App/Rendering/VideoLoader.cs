@@ -12,7 +12,7 @@ namespace App.Rendering {
 			// lookup.
 			string fn0=App.FileSystem.PathUtil.GetPathWithoutExtension( fn );
 
-			MovieTexture movieRaw=Resources.Load( fn0,typeof(MovieTexture) ) as MovieTexture;
+			MovieTexture movieRaw=UnityEngine.Resources.Load( fn0,typeof(MovieTexture) ) as MovieTexture;
 
 			// A missing resource returns null without logging; only a wrapper that reports itself
 			// invalid is logged.

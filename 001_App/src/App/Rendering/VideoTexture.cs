@@ -144,10 +144,10 @@ namespace App.Rendering {
 			// Unloads the asset and then sweeps unused assets. Movie is cleared first, so a second
 			// dispose skips this block.
 			if( Movie!=null ) {
-				Resources.UnloadAsset( Movie );
+				UnityEngine.Resources.UnloadAsset( Movie );
 				Movie=null;
 
-				Resources.UnloadUnusedAssets( );
+				UnityEngine.Resources.UnloadUnusedAssets( );
 			}
 
 			base.DisposeRaw( );

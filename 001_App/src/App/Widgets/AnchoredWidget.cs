@@ -1,4 +1,5 @@
 namespace App.Widgets {
+    using Geometry = global::Geometry;
     /// <summary>
     /// A widget that positions and stretches itself inside its parent's local bounds, reduced by
     /// its own margin, whenever its layout is marked dirty.

@@ -2,6 +2,7 @@ using System;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Drop-down picker form that sits beside an anchor widget, shows a list with an optional
     /// scroll bar, and closes its own window once an item is selected.

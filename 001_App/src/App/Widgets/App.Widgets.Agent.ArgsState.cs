@@ -2,6 +2,8 @@ using System;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>
     /// A form that the user can drag; each drag update moves it by how far the pointer has
     /// travelled since the drag began.

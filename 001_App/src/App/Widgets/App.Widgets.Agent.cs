@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>
     /// Single manager for every open window. The list runs from back (First) to front (Last), so
     /// hit testing and index lookups go from Last to First, and drawing goes from First to Last.

@@ -1,5 +1,6 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     using System;
     using Components;
     using Containers;
@@ -8,7 +9,7 @@ namespace App.Widgets
     using Data;
     using Data2;
     using Enumerators;
-    using Geometry;
+    using global::Geometry;
     using Geometry2;
     using Hierarchy;
     using Resources;

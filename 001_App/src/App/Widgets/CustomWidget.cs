@@ -1,5 +1,6 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// 自定义窗口控件
     /// </summary>

@@ -1,6 +1,6 @@
 namespace App.Widgets
 {
-    using Geometry;
+    using global::Geometry;
     using Serialization;
     using Effects2;
     using Enumerators;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
 
     /// <summary>
     /// Lays out child widgets in rows (LeftToRightThenTopToBottom) or columns

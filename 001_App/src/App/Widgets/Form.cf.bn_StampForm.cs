@@ -1,5 +1,6 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// 印章表单。将下一个页面模块绘制到纹理上，并以淡入淡出的方式覆盖在屏幕上。
     /// </summary>

@@ -1,4 +1,5 @@
 namespace App.Widgets {
+    using Geometry = global::Geometry;
     /// <summary>
     /// A top-level panel: it anchors itself against the page rectangle rather than a parent widget,
     /// and it connects the events of its descendant controls to tooltips, click assets and page

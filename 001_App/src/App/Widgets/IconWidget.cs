@@ -1,5 +1,6 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Icon窗口控件
     /// anchor尺寸默认为图片的尺寸，并不影响贴图原始尺寸

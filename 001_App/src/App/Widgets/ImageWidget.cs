@@ -1,5 +1,6 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// 位图窗口控件
     /// anchor尺寸默认为图片的尺寸

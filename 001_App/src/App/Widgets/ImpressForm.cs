@@ -7,6 +7,7 @@ using Serialization;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// Form that draws a captured picture of another page instead of the page itself, so the
     /// picture can be moved while the real page stays hidden.

@@ -9,6 +9,7 @@ using db;
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
     /// <summary>
     /// List box whose children are ListItem widgets. Every style setter raises dirty bit 0x8000
     /// (32768), and on the next state update RefreshItemStyles pushes font, image, alignment,

@@ -3,6 +3,8 @@ using db;
 
 namespace App.Widgets
 {
+	using Geometry = global::Geometry;
+	using Input = global::Input;
 	// 视窗插件
 	public class PageModule : Elements.Element, Execution.IScriptable
 	{

@@ -3,6 +3,7 @@ using db;
 
 namespace App.Widgets
 {
+	using Geometry = global::Geometry;
 	// 滑槽插件
 	public class ProgressBar : AnchoredWidget
 	{

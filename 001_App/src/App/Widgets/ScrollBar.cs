@@ -2,6 +2,8 @@ using System;
 
 namespace App.Widgets
 {
+	using Geometry = global::Geometry;
+	using Input = global::Input;
 	/// <summary>
 	/// The scrollbar control.
 	/// </summary>

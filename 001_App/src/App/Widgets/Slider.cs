@@ -2,6 +2,7 @@ using System;
 
 namespace App.Widgets
 {
+	using Geometry = global::Geometry;
 	/// <summary>
 	/// The slider.
 	/// </summary>

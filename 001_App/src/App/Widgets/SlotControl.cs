@@ -7,7 +7,7 @@ using Input;
 using Presentation;
 using Resources;
 using Serialization;
-using Strings;
+using db;
 
 namespace App.Widgets
 {

@@ -2,7 +2,7 @@ namespace App.Widgets
 {
     using System;
     using Data2;
-    using Geometry;
+    using global::Geometry;
     using Serialization;
 
     // 客户端提示栏控件

@@ -1,5 +1,7 @@
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>animation control</summary>
     public class AnimationTrack : ImageWidget
     {
@@ -261,6 +263,8 @@ namespace App.Widgets
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>button event arguments</summary>
     public class DragArgs
     {
@@ -285,6 +289,8 @@ namespace App.Widgets
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>button.when the mouse enters the button, the texture is switched to the mouse over state; when the mouse leaves, the texture is switched back to the default state; when the mouse clicks, the texture switches to the mouse pressed state.</summary>
     public class ButtonControl : StaticFrame, ITextOwner
     {
@@ -816,6 +822,8 @@ namespace App.Widgets
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>check box</summary>
     public class CheckBox : IconWidget, ITextOwner
     {
@@ -1491,6 +1499,8 @@ namespace App.Widgets
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>label event parameter</summary>
     public class LabelData : Components.IResettable
     {
@@ -1548,6 +1558,8 @@ namespace App.Widgets
 
 namespace App.Widgets
 {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>slot: index + target</summary>
     public class SlotState
     {

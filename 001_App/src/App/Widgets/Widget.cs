@@ -1,4 +1,6 @@
 namespace App.Widgets {
+    using Geometry = global::Geometry;
+    using Input = global::Input;
     /// <summary>
     /// Base screen element: holds a placement rectangle in parent space and derives absolute and
     /// content bounds, effective enabled and world visibility from the parent chain during the
