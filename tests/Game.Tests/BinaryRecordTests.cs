@@ -1,0 +1,47 @@
+using System.IO;
+using App.FileSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The binary scene format: a signed header, then length-prefixed entries that a reader can skip.
+	public class BinaryRecordTests
+	{
+		[Fact]
+		public void EntriesRoundTripAndAPartlyReadEntryIsSkipped()
+		{
+			var stream = new MemoryStream();
+			var writer = new BinaryRecordWriter(stream);
+			Assert.True(writer.WriteHeader());
+			writer.IncrementEntryType();
+			writer.BeginEntry("first");
+			writer.WriteValue(300U);
+			writer.WriteValue(-2);
+			writer.EndEntry();
+			writer.BeginEntry("second");
+			writer.WriteValue((short)7);
+			writer.EndEntry();
+
+			stream.Position = 0;
+			var reader = new BinaryRecordReader(stream);
+			Assert.True(reader.IsHeaderValid());
+			Assert.True(reader.ReadEntryHeader());
+			Assert.Equal("first", reader.GetEntryName());
+			Assert.Equal(0, reader.GetEntryType());
+			Assert.Equal(300U, reader.ReadUInt());
+			// The rest of "first" is left unread: the next header is found by the stored length.
+			Assert.True(reader.ReadEntryHeader());
+			Assert.Equal("second", reader.GetEntryName());
+			Assert.Equal((short)7, reader.ReadShort());
+			Assert.True(reader.IsEndOfStream());
+			Assert.False(reader.ReadEntryHeader());
+		}
+
+		[Fact]
+		public void AWrongSignatureIsRefused()
+		{
+			var reader = new BinaryRecordReader(new MemoryStream(new byte[] { (byte)'N', (byte)'T', (byte)'r', (byte)'x' }));
+			Assert.False(reader.IsHeaderValid());
+		}
+	}
+}
