@@ -101,6 +101,15 @@ namespace Animation
 		}
 
 		/// <summary>
+		/// 构造。新帧为空帧，插值方式为线性。
+		/// </summary>
+		public Keyframe() : base(KeyAttributeName)
+		{
+			FrameNumber = NoFrame;
+			Expose();
+		}
+
+		/// <summary>
 		/// 获取所属帧序列。
 		/// </summary>
 		public AnimationTrack GetParentTrack()

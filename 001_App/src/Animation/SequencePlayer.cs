@@ -4,6 +4,10 @@ namespace Animation
 	using Bootstrap;
 	using Components;
 	using System;
+	using TimePoint = Components.Distance;
+	using PlaybackClock = Components.Tween;
+	using ClockHandler = Components.TweenEventHandler;
+	using StateFlags = Bits.BitSet;
 
 	/// <summary>
 	/// ヒエラルキーアニメーションの実行クラス。
@@ -95,30 +99,27 @@ namespace Animation
 		/// <summary>
 		/// 再生するアニメーション。
 		/// </summary>
-		public AnimationTrack Track
+		public AnimationTrack Track()
 		{
-			get
-			{
-				return track;
-			}
+			return track;
+		}
 
-			set
+		public void Track(AnimationTrack value)
+		{
+			// Reassigning the same track keeps currentKey, so the blended state is not thrown
+			// away.
+			if (!object.ReferenceEquals(track, value))
 			{
-				// Reassigning the same track keeps currentKey, so the blended state is not thrown
-				// away.
-				if (!object.ReferenceEquals(track, value))
+				track = value;
+
+				if (currentKey != null)
 				{
-					track = value;
-
-					if (currentKey != null)
-					{
-						currentKey.Dispose();
-					}
-
-					// A new track needs a result keyframe of its own kind; the old one is disposed
-					// first so it is not leaked. Assigning null throws here.
-					currentKey = track.Allocate(string.Empty) as Keyframe;
+					currentKey.Dispose();
 				}
+
+				// A new track needs a result keyframe of its own kind; the old one is disposed
+				// first so it is not leaked. Assigning null throws here.
+				currentKey = track.Allocate(string.Empty) as Keyframe;
 			}
 		}
 
@@ -309,28 +310,21 @@ namespace Animation
 		{
 			get
 			{
-				return playFlags.HasBit(0);
+				return playFlags.GetBit(0);
 			}
 		}
 
-		public bool IsReversed
+		public bool IsReversed()
 		{
-			get
-			{
-				// This reads bit 1, which is the paused flag; reverse playback uses bit 2.
-				return playFlags.HasBit(1);
-			}
+			return playFlags.GetBit(2);
 		}
 
 		/// <summary>
 		/// 現在の状態の取得。
 		/// </summary>
-		public Keyframe CurrentKey
+		public Keyframe CurrentKey()
 		{
-			get
-			{
-				return currentKey;
-			}
+			return currentKey;
 		}
 
 		/// <summary>
@@ -398,7 +392,7 @@ namespace Animation
 		public void Advance(float deltaFrame)
 		{
 			// Time only advances while playing and not paused.
-			if (playFlags.HasBit(0) && !playFlags.HasBit(1))
+			if (playFlags.GetBit(0) && !playFlags.GetBit(1))
 			{
 				clock.Update(deltaFrame);
 			}
@@ -451,12 +445,12 @@ namespace Animation
 			// Constant easing is skipped on step so a held value is not blended partway through.
 			if (playFlags.GetBit(2))
 			{
-				if (toKey.GetEasing() != EasingType.Constant)
+				if (toKey.GetEasing() != EaseKind.Step)
 				{
 					Keyframe.BlendKeyframes(currentKey, toKey, fromKey, Math.Max(1f - ratio, 0f), toKey.GetEasing(), toKey.GetFirstParameter(), toKey.GetSecondParameter(), toKey.GetThirdParameter(), toKey.GetFourthParameter());
 				}
 			}
-			else if (fromKey.GetEasing() != EasingType.Constant)
+			else if (fromKey.GetEasing() != EaseKind.Step)
 			{
 				Keyframe.BlendKeyframes(currentKey, fromKey, toKey, Math.Min(ratio, 1f), fromKey.GetEasing(), fromKey.GetFirstParameter(), fromKey.GetSecondParameter(), fromKey.GetThirdParameter(), fromKey.GetFourthParameter());
 			}

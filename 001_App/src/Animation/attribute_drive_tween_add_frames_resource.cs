@@ -32,6 +32,10 @@ namespace Animation
 		});
 		#endregion
 
+		public AnimationTrack() : this(AnimationName)
+		{
+		}
+
 		/// <summary>Constructor.</summary>
 		public AnimationTrack(string name) : base(name)
 		{
@@ -207,7 +211,7 @@ namespace Animation
 				Distance d= ReaderExtensions.ReadParsableRecord(input);
 				// Values under 10 are taken as seconds, larger ones as milliseconds. Example: 40
 				// becomes 0.04, while 5 stays 5.
-				if (d < 10)
+				if (d < (Distance)10)
 				{
 					SetFrameDuration(d);
 				}

@@ -11,6 +11,7 @@ namespace Attributes
     public class BoolValue : NamedItem
     {
 		public const string BoolTypeName = "bool";
+		public const string TYPENAME = BoolTypeName;
 
 		public bool GetBoolValue()
         {

@@ -11,6 +11,7 @@ namespace Attributes
     public class FloatValue : NamedItem
     {
 		public const string FloatTypeName = "float";
+		public const string TYPENAME = FloatTypeName;
 
 		public float GetFloatValue()
         {

@@ -11,6 +11,7 @@ namespace Attributes
     public class IntValue : NamedItem
     {
         public const string IntTypeName = "int";
+        public const string TYPENAME = IntTypeName;
 
 		public int GetIntValue()
         {

@@ -5,7 +5,7 @@ using Serialization;
 namespace Attributes
 {
 	/// <summary>
-	/// Item with a string key; while in a KeyedContainer, changing the key also moves it inside
+	/// Item with a string key; while in an ItemContainer, changing the key also moves it inside
 	/// that container.
 	/// </summary>
 	public class NamedItem : TypedObject, ICopyable, IKeyed<string>, IAttributed, IChildNode, IDisposable
@@ -16,12 +16,12 @@ namespace Attributes
 			this.KeyValue = string.Empty;
 		}
 
-		public KeyedContainer GetContainer()
+		public ItemContainer GetContainer()
 		{
 			return this.Container;
 		}
 
-		public void SetContainer(KeyedContainer value)
+		public void SetContainer(ItemContainer value)
 		{
 			this.Container = value;
 		}
@@ -34,7 +34,7 @@ namespace Attributes
 			}
 			set
 			{
-				this.Container = (value as KeyedContainer);
+				this.Container = (value as ItemContainer);
 			}
 		}
 
@@ -51,12 +51,12 @@ namespace Attributes
 				{
 					// The key is left unchanged if the container reports a conflict for the new
 					// value.
-					if (!this.Container.cua(value))
+					if (!this.Container.HasItem(value))
 					{
-						KeyedContainer container = this.Container;
+						ItemContainer container = this.Container;
 						// The entry under the old key is removed before the key changes, then the
 						// item is added back under the new key.
-						container.ctz(this.KeyValue);
+						container.RemoveItem(this.KeyValue);
 						this.KeyValue = value;
 						container.Add(this);
 					}
@@ -244,7 +244,7 @@ namespace Attributes
 
 		public const string ItemKeyName = "item";
 
-		protected KeyedContainer Container;
+		protected ItemContainer Container;
 
 		protected string KeyValue;
 

@@ -11,6 +11,7 @@ namespace Attributes
     public class StringValue : NamedItem
     {
 		public const string StringTypeName = "string";
+		public const string TYPENAME = StringTypeName;
 
 		public string GetStringValue()
         {

@@ -115,7 +115,7 @@ namespace Inventory3
         public void SetQuantity(uint a)
         { this.quantity= a; }
 
-        public string __n8527cfebe4356b1d4346b48d()
+        public string GetTypeName()
         {
             return db.StringTable.pae(59618);
         }

@@ -29,11 +29,11 @@ namespace Components
 		/// <summary>
 		/// 更新委托
 		/// </summary>
-		protected gc updateHandler;
+		protected TimerStepHandler updateHandler;
 		/// <summary>
 		/// 步进委托
 		/// </summary>
-		protected gc stepHandler;
+		protected TimerStepHandler stepHandler;
 		
 		/// <summary>
 		/// 构造
@@ -78,7 +78,7 @@ namespace Components
 		/// <summary>
 		/// 更新事件
 		/// </summary>
-		public event gc Updated
+		public event TimerStepHandler Updated
 		{
 			add
 			{
@@ -94,7 +94,7 @@ namespace Components
 		/// <summary>
 		/// 步进事件
 		/// </summary>
-		public event gc Stepped
+		public event TimerStepHandler Stepped
 		{
 			add
 			{

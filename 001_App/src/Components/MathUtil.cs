@@ -29,7 +29,7 @@ namespace Components
 
 		static MathUtil()
 		{
-			bq.InitHelper.pbr();
+			bq.Bootstrap.pbr();
 			// Two extra entries let index 511 read entry 512 when it interpolates.
 			MathUtil.SinTable = new float[TableSize + 2];
 			MathUtil.CosTable = new float[TableSize + 2];

@@ -7,7 +7,7 @@ namespace Components
 	/// </summary>
 	public class TypeCompatibility
 	{
-		protected gi checker;
+		protected ITypeCompatibilityChecker checker;
 		
 		public static readonly TypeCompatibility instance;
 		
@@ -16,7 +16,7 @@ namespace Components
 			return;
 		}
 
-		public void SetChecker( gi a )
+		public void SetChecker( ITypeCompatibilityChecker a )
 		{
 			checker = a;
 		}
@@ -28,7 +28,7 @@ namespace Components
 				return false;
 			}
 			// Without a checker set, no two types are considered compatible.
-			return checker.__nb98949796a8bd4198e0e22d9( a, b );
+			return checker.IsCompatible( a, b );
 		}
 
 		static TypeCompatibility()

@@ -132,6 +132,14 @@ namespace Containers
             return true;
         }
 
+        /// <summary>
+        /// The index of the key attribute of the held items, read from the first item; 0 when empty.
+        /// </summary>
+        public virtual int GetKeyIndex()
+        {
+            return Items.Count > 0 ? Items[0].KeyIndex : 0;
+        }
+
         System.Type IKeyedCollection.GetKeyType()
         {
             return typeof(TKey);

@@ -125,6 +125,13 @@ namespace Containers
             return true;
         }
 
+        int IKeyedCollection.GetKeyIndex()
+        {
+            foreach (TItem item in this.Entries.Values)
+                return item.KeyIndex;
+            return 0;
+        }
+
         Type IKeyedCollection.GetKeyType()
         {
             return typeof(TKey);
@@ -193,6 +200,11 @@ namespace Containers
         {
             return this.Entries.TryGetValue(theKey, out item);
         }
+
+        public bool eyq(TItem theItem) { return AddItem(theItem); }
+        public bool eyr(TKey theKey) { return RemoveKey(theKey); }
+        public bool eys(TKey theKey) { return ContainsKey(theKey); }
+        public bool eyt(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
     }
 
     public class EntryCollection<TKey, TItem> : KeyedStore<TKey, TItem>, IAttributed, IContainer, IKeyedCollection, IEnumerable, IDisposable where TKey: IComparable<TKey> where TItem: class, IKeyed<TKey>, new()

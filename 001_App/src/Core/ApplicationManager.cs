@@ -3,6 +3,7 @@ using App.Modules;
 using Components;
 using Core2;
 using Elements;
+using Element = Elements.Element;
 
 namespace Core
 {
@@ -24,7 +25,7 @@ namespace Core
         /// <summary>
         /// The main module.
         /// </summary>
-        protected GameModule module;
+        protected IPlatformService module;
 
         /// <summary>
         /// The main renderer.
@@ -135,7 +136,7 @@ namespace Core
         /// <value>
         /// The main module.
         /// </value>
-        public GameModule Module
+        public IPlatformService Module
         {
             get { return module; }
         }
@@ -297,12 +298,12 @@ namespace Core
         /// <returns>
         /// The module kind.
         /// </returns>
-        public ModuleKind GetModuleKind()
+        public PlatformType GetModuleKind()
         {
             if (module == null)
-                return default(ModuleKind);
+                return default(PlatformType);
 
-            return module.GetKind();
+            return module.GetPlatformType();
         }
 
         /// <summary>
@@ -317,7 +318,7 @@ namespace Core
             if (module == null)
                 return string.Empty;
 
-            return module.GetName();
+            return module.GetLanguageCode();
         }
 
         /// <summary>
@@ -379,7 +380,7 @@ namespace Core
         /// </summary>
         /// 
         /// <param name="theModule">The module.</param>
-        public void SetModule(GameModule theModule)
+        public void SetModule(IPlatformService theModule)
         {
             module = theModule;
         }
@@ -500,7 +501,7 @@ namespace Core
         {
             bool hasModule = !(module == null);
             if (hasModule)
-                module.Unload();
+                module.Quit();
             return hasModule;
         }
 

@@ -39,7 +39,7 @@ namespace Core2
         public override void Dispose()
         {
             base.Dispose();
-            foreach (TileSheet current in cxq)
+            foreach (TileSheet current in Items)
             {
                 current.Dispose();
             }
@@ -127,11 +127,11 @@ namespace Core2
         public TileSheet GetChild(int index)
         {
             // An index past the end returns null instead of throwing.
-            if (index >= cxq.Count)
+            if (index >= Items.Count)
             {
                 return null;
             }
-            return cxq[index];
+            return Items[index];
         }
 
         public bool LoadCursor(string path)
@@ -141,7 +141,7 @@ namespace Core2
             // file load.
             bool result = FormatRegistry.Load(path + StringTable.pae(41940), this);
             string directory = PathUtil.GetDirectory(path);
-            foreach (TileSheet current in cxq)
+            foreach (TileSheet current in Items)
             {
                 current.LoadImage(directory);
             }

@@ -183,6 +183,8 @@ namespace Core2
     public class Tile : TypedObject, IKeyed<string>
     {
 	    public const string TileTypeTag = "item";
+	    // The tag also names the id when it is used as an attribute name.
+	    protected const string PARAMETER_TYPE = TileTypeTag;
         protected string Id;
         protected Geometry.Bounds Region;
         protected string Caption;

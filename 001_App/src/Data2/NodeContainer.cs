@@ -125,8 +125,8 @@ namespace Data2
             }
         }
 
-        public abstract ICopyable Allocate(string themTypeName);
-        public abstract string[] GetItemTypeNames();
+        public virtual ICopyable Allocate(string themTypeName) { return null; }
+        public virtual string[] GetItemTypeNames() { return new string[0]; }
         public abstract System.Collections.IEnumerator GetEnumerator();
     }
 }

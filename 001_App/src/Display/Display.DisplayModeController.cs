@@ -1,5 +1,6 @@
 using UnityEngine;
-using ej;
+using Viewport2;
+using Geometry4;
 namespace Display {
 	/// <summary>
 	/// Reads and sets the screen mode through Unity's Screen API.
@@ -39,7 +40,7 @@ namespace Display {
 			// Starts from the last listed mode, which is treated as native.
 			Resolution chosen = resolutions[resolutions.Length - 1];
 			float nativeAspect = (float) chosen.width / (float) chosen.height;
-			float requestedAspect = (float) size.Width / (float) size.Height;
+			float requestedAspect = (float) size.X / (float) size.Y;
 			Resolution smallest;
 			int i;
 			float aspectDifference;
@@ -50,9 +51,9 @@ namespace Display {
 				default:
 				return;
 				case ControlScheme.Windowed:
-					if (Screen.width != size.Width || Screen.height != size.Height || Screen.fullScreen)
+					if (Screen.width != size.X || Screen.height != size.Y || Screen.fullScreen)
 					{
-						Screen.SetResolution(size.Width, size.Height, false);
+						Screen.SetResolution(size.X, size.Y, false);
 					}
 					break;
 				case ControlScheme.FullScreen:
@@ -66,7 +67,7 @@ namespace Display {
 							for (i = resolutions.Length - 2; i >= 0; i--)
 							{
 								chosen = resolutions[i];
-								if (chosen.width >= size.Width && chosen.height >= size.Height)
+								if (chosen.width >= size.X && chosen.height >= size.Y)
 								{
 									aspectDifference = System.Math.Abs(requestedAspect - (float) chosen.width / (float) chosen.height);
 									// Keeps the lowest-height mode that still covers the request
@@ -90,7 +91,7 @@ namespace Display {
 					{
 						for (count = resolutions.Length, index = 0; index < count; index++)
 						{
-							if (resolutions[index].width == size.Width && resolutions[index].height == size.Height)
+							if (resolutions[index].width == size.X && resolutions[index].height == size.Y)
 							{
 								break;
 							}

@@ -94,7 +94,7 @@ namespace Enumerators
 
 		public string ToString(IFormatProvider theFormat)
 		{
-			return Separators.hzx<TItem>(this, CultureInfo.InvariantCulture);
+			return Separators.ToText<TItem>(this, CultureInfo.InvariantCulture);
 		}
 
 		public bool TryParse(string theString, IFormatProvider theProvider)
@@ -345,7 +345,7 @@ namespace Enumerators
 
 		public static bool ParseText(string theString, IFormatProvider theProvider, ResizableArray<TItem> theArray)
 		{
-			return Separators.hzz<TItem>(theString, theArray);
+			return Separators.ParseList<TItem>(theString, theArray);
 		}
 
 		public static bool SerializeItems(AttributeWriter theSerializer, ResizableArray<TItem> theArray)

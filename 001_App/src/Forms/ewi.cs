@@ -613,7 +613,7 @@ namespace Forms
 
             // Subscribe before the values are read, so changes to the display settings while the
             // dialog is open refresh the controls.
-            ej.DisplayViewport.Instance.Changed+= new ej.ahf(OnSettingsChanged);
+            Viewport2.DisplayViewport.Instance.Changed+= new Viewport2.ahf(OnSettingsChanged);
 
             this.PopulateLanguages();
             this.RefreshValues();
@@ -625,7 +625,7 @@ namespace Forms
 
             // Undo the subscription from OnAttached; without it the singleton would keep this form
             // alive and call it after it closes.
-            ej.DisplayViewport.Instance.Changed-= new ej.ahf(OnSettingsChanged);
+            Viewport2.DisplayViewport.Instance.Changed-= new Viewport2.ahf(OnSettingsChanged);
         }
 
         protected override void OnUpdate(float a)
@@ -686,11 +686,11 @@ namespace Forms
                     {
                         var key_A= a.GetKey();
                         if (key_A == db.StringTable.pae(58386))
-                        { ej.DisplayViewport.Instance.SetQuality((ej.ControlScheme)(a.IsChecked() ? 1 : 0)); }
+                        { Viewport2.DisplayViewport.Instance.SetQuality((Viewport2.ControlScheme)(a.IsChecked() ? 1 : 0)); }
                         else if (key_A == db.StringTable.pae(58426))
-                        { ej.DisplayViewport.Instance.SetFullscreen(a.IsChecked()); }
+                        { Viewport2.DisplayViewport.Instance.SetFullscreen(a.IsChecked()); }
                         else if (key_A == db.StringTable.pae(58476))
-                        { ej.DisplayViewport.Instance.SetKeepAspect(a.IsChecked()); }
+                        { Viewport2.DisplayViewport.Instance.SetKeepAspect(a.IsChecked()); }
                         else if (key_A == db.StringTable.pae(58528))
                         { App.Animation.AnimationPlayer.Instance.SetState((App.Animation.LanguageCode)(a.IsChecked() ? 1 : 0)); }
 
@@ -786,12 +786,12 @@ namespace Forms
             return base.IsDefaultAttribute(a);
         }
 
-        protected void OnSettingsChanged(ej.DisplayViewport a, ej.ahe b)
+        protected void OnSettingsChanged(Viewport2.DisplayViewport a, Viewport2.ahe b)
         {
             switch (b)
             {
                 // Only one kind of viewport change triggers a reread of the values.
-                case ej.ahe.hwg:
+                case Viewport2.ahe.hwg:
                     { this.RefreshValues(); break; }
             }
         }
@@ -868,13 +868,13 @@ namespace Forms
             // Each toggle is read back from the same getter its setter uses in OnChildTimeline, so
             // the two stay in step; the field names do not follow that pairing.
             if (this.FullscreenToggle != null)
-            { this.FullscreenToggle.SetChecked(ej.DisplayViewport.Instance.GetQuality() == ej.ControlScheme.hjz); }
+            { this.FullscreenToggle.SetChecked(Viewport2.DisplayViewport.Instance.GetQuality() == Viewport2.ControlScheme.hjz); }
 
             if (this.SubtitlesToggle != null)
-            { this.SubtitlesToggle.SetChecked(ej.DisplayViewport.Instance.GetKeepAspect()); }
+            { this.SubtitlesToggle.SetChecked(Viewport2.DisplayViewport.Instance.GetKeepAspect()); }
 
             if (this.VSyncToggle != null)
-            { this.VSyncToggle.SetChecked(ej.DisplayViewport.Instance.GetFullscreen()); }
+            { this.VSyncToggle.SetChecked(Viewport2.DisplayViewport.Instance.GetFullscreen()); }
 
             if (this.LargeTextToggle != null)
             { this.LargeTextToggle.SetChecked(App.Animation.AnimationPlayer.Instance.GetState() == (App.Animation.LanguageCode) 1); }

@@ -726,6 +726,28 @@ namespace Geometry
 
 		public static readonly Quad Empty;
 
+		// Other names the callers use for the corners, in the order top-left, top-right,
+		// bottom-right, bottom-left.
+		public static Quad Zero => Empty;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ihz => ref corner0;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iia => ref corner1;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iib => ref corner2;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iic => ref corner3;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 TopLeft => ref corner0;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 TopRight => ref corner1;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 BottomRight => ref corner2;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 BottomLeft => ref corner3;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point0 => ref corner0;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point1 => ref corner1;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point2 => ref corner2;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point3 => ref corner3;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P0 => ref corner0;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P1 => ref corner1;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P2 => ref corner2;
+		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P3 => ref corner3;
+		public Vector22 GetCorner(int index) => GetCornerAt(index);
+		public void SetCorner(int index, Vector22 value) => SetCornerAt(index, value);
+
 		static Quad()
 		{
 			// Zero size with a centring offset of 0 >> 1 = 0, so all four corners sit at the

@@ -1,5 +1,6 @@
 namespace Geometry2
 {
+    using TexturedPoint = PositionState;
 
     public class ClipRegion :
         Components.IResettable

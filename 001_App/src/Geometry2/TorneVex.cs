@@ -133,19 +133,19 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public void SetFromPointQuad(Geometry.Quad quad)
         {
-            TopLeft.set_Position(quad.TopLeft);
-            TopRight.set_Position(quad.TopRight);
-            BottomLeft.set_Position(quad.BottomLeft);
-            BottomRight.set_Position(quad.BottomRight);
+            TopLeft.Position = quad.TopLeft;
+            TopRight.Position = quad.TopRight;
+            BottomLeft.Position = quad.BottomLeft;
+            BottomRight.Position = quad.BottomRight;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public void SetFromQuadAccess(Geometry.Bounds bounds)
         {
-            TopLeft.set_Position(bounds.TopLeft);
-            TopRight.set_Position(bounds.GetTopRight());
-            BottomLeft.set_Position(bounds.BottomLeft);
-            BottomRight.set_Position(bounds.GetBottomRight());
+            TopLeft.Position = bounds.GetTopLeft();
+            TopRight.Position = bounds.GetTopRight();
+            BottomLeft.Position = bounds.GetBottomLeft();
+            BottomRight.Position = bounds.GetBottomRight();
         }
 
         /// <summary>
@@ -154,25 +154,25 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public Geometry.Quad GetCornerOffsets()
         {
-            return new Geometry.Quad(TopLeft.get_Size(), TopRight.get_Size(), BottomLeft.get_Size(), BottomRight.get_Size());
+            return new Geometry.Quad(TopLeft.Size, TopRight.Size, BottomLeft.Size, BottomRight.Size);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyCornerOffsets(Geometry.Quad quad)
         {
-            TopLeft.set_Size(quad.TopLeft);
-            TopRight.set_Size(quad.TopRight);
-            BottomLeft.set_Size(quad.BottomLeft);
-            BottomRight.set_Size(quad.BottomRight);
+            TopLeft.Size = quad.TopLeft;
+            TopRight.Size = quad.TopRight;
+            BottomLeft.Size = quad.BottomLeft;
+            BottomRight.Size = quad.BottomRight;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyQuadAccessOffsets(Geometry.Bounds bounds)
         {
-            TopLeft.set_Size(bounds.TopLeft);
-            TopRight.set_Size(bounds.GetTopRight());
-            BottomLeft.set_Size(bounds.BottomLeft);
-            BottomRight.set_Size(bounds.GetBottomRight());
+            TopLeft.Size = bounds.GetTopLeft();
+            TopRight.Size = bounds.GetTopRight();
+            BottomLeft.Size = bounds.GetBottomLeft();
+            BottomRight.Size = bounds.GetBottomRight();
         }
 
         /// <summary>
@@ -181,25 +181,25 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public Geometry.Quad GetCornerScales()
         {
-            return new Geometry.Quad(TopLeft.get_Origin(), TopRight.get_Origin(), BottomLeft.get_Origin(), BottomRight.get_Origin());
+            return new Geometry.Quad(TopLeft.Origin, TopRight.Origin, BottomLeft.Origin, BottomRight.Origin);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyCornerScales(Geometry.Quad quad)
         {
-            TopLeft.set_Origin(quad.TopLeft);
-            TopRight.set_Origin(quad.TopRight);
-            BottomLeft.set_Origin(quad.BottomLeft);
-            BottomRight.set_Origin(quad.BottomRight);
+            TopLeft.Origin = quad.TopLeft;
+            TopRight.Origin = quad.TopRight;
+            BottomLeft.Origin = quad.BottomLeft;
+            BottomRight.Origin = quad.BottomRight;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyQuadAccessScales(Geometry.Bounds bounds)
         {
-            TopLeft.set_Origin(bounds.TopLeft);
-            TopRight.set_Origin(bounds.GetTopRight());
-            BottomLeft.set_Origin(bounds.BottomLeft);
-            BottomRight.set_Origin(bounds.GetBottomRight());
+            TopLeft.Origin = bounds.GetTopLeft();
+            TopRight.Origin = bounds.GetTopRight();
+            BottomLeft.Origin = bounds.GetBottomLeft();
+            BottomRight.Origin = bounds.GetBottomRight();
         }
 
         [System.Runtime.CompilerServices.SpecialName]

@@ -12,6 +12,8 @@ namespace Grids
 	using Geometry;
 	using Enumerators;
 	using Serialization;
+	using GridVertex = Grids.Vertex;
+	using GridQuad = Grids.Quad;
 
     /// <summary>
     /// Background Grid
@@ -722,7 +724,7 @@ namespace Grids
 		    lhs.Resize(right.rows, right.columns);
 		    for (int vertexCount = lhs.cells.Length, i = 0; i < vertexCount; ++i)
 		    {
-                Vector22.Transform(out lhs.cells[i].Position, rhs, ref right.cells[i].Position);
+                Vector22.Transform(out lhs.cells[i].Location, rhs, ref right.cells[i].Location);
             }
 		    return lhs;
 	    }
@@ -762,15 +764,15 @@ namespace Grids
 		    {
 			    for (int m = 0; m < c && i + 2 < wordLen; ++m, i += 3)
 			    {
-				    if (false == float.TryParse(words[i], NumberStyles.Float, provider, out v.Position.X))
+				    if (false == float.TryParse(words[i], NumberStyles.Float, provider, out v.Location.X))
 				    {
 					    return false;
 				    }
-				    if (false == float.TryParse(words[i + 1], NumberStyles.Float, provider, out v.Position.Y))
+				    if (false == float.TryParse(words[i + 1], NumberStyles.Float, provider, out v.Location.Y))
 				    {
 					    return false;
 				    }
-				    if (false == Color2.TryParse(words[i + 2], provider, out v.Color))
+				    if (false == Color2.TryParse(words[i + 2], provider, out v.Tint))
 				    {
 					    return false;
 				    }
@@ -803,8 +805,8 @@ namespace Grids
 		    {
 			    for (int m = 0; m < c && i + 2 < wordLen; ++m, i += 3)
 			    {
-                    v.Position.X = float.Parse(words[i], NumberStyles.Float, provider);
-					v.Position.Y = float.Parse(words[i + 1], NumberStyles.Float, provider);
+                    v.Location.X = float.Parse(words[i], NumberStyles.Float, provider);
+					v.Location.Y = float.Parse(words[i + 1], NumberStyles.Float, provider);
 					v.Color = Color2.Parse(words[i + 2], provider);
 					result.SetCell(n, m, v);
 			    }

@@ -13,6 +13,8 @@ namespace Grids
 	public struct Vertex : ITextParsable, IPersistable
 	{
 		public static readonly Vertex Default;
+		/// <summary>Stands for a missing point, as the corner of an empty Grid.</summary>
+		public static readonly Vertex PositiveInfinity = new Vertex { Location = new Vector22( float.PositiveInfinity, float.PositiveInfinity ), Tint = Color2.White };
 		public Vector22 Location;
 		public Color2 Tint;
 		public void SetPositionColor( Vector22 position, Color2 color )
@@ -118,6 +120,8 @@ namespace Grids
 			result.Tint = Color2.ParseHex( array[num++], provider );
 			return result;
 		}
+		public static bool Write( AttributeWriter writer, Vertex vertex ) => WriteVertex( writer, vertex );
+		public static bool Read( AttributeReader reader, out Vertex vertex ) => ReadVertex( reader, out vertex );
 		public static bool WriteVertex( AttributeWriter writer, Vertex vertex )
 		{
 			return Vector22.Write( writer, vertex.Location ) && writer.Write( vertex.Tint );

@@ -461,7 +461,7 @@ namespace Hierarchy
 			}
 			else
 			{
-				if (spec.TryGetValue(text, ref text3))
+				if (spec.TryTranslate(text, ref text3))
 				{
 					result= ExpandTokens(text3, ignores, spec, ref argIndex, args);
 				}

@@ -11,7 +11,7 @@ namespace Links
     /// <summary>
     /// 链接列表
     /// </summary>
-    public class ChildList<TEntity, TLink> : NodeContainer, IEnumerable<TLink>, IIndexedNodes, IChildNode
+    public class ChildList<TEntity, TLink> : NodeContainer, IEnumerable<TLink>, IIndexedNodes, IChildNode, Document
         where TEntity : SceneObject
         where TLink : EntityLink<TEntity>, new()
     {
@@ -22,7 +22,7 @@ namespace Links
 
         /// <summary>
         /// Each change made through Add, Remove or Clear passes this tag to the owning entity's
-        /// MarkInvalidate. Clone carries the same tag over to the copy.
+        /// MarkDirty. Clone carries the same tag over to the copy.
         /// </summary>
         public ChildList(uint flag)
         {
@@ -409,7 +409,7 @@ namespace Links
             SceneObject entity = this.FindOwnerEntity();
             if (entity != null)
             {
-                entity.MarkInvalidate(this.OwnerTag);
+                entity.MarkDirty(this.OwnerTag);
             }
         }
         #endregion

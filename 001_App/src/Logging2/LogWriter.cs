@@ -8,7 +8,7 @@ namespace Logging2
 	/// <summary>
 	/// The file stream trace.
 	/// </summary>
-	public class LogWriter : ILogSink, System.IDisposable
+	public class LogWriter : ILogWriter, System.IDisposable
 	{
         /// <summary>
         /// the file name.

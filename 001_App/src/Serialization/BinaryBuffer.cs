@@ -16,7 +16,7 @@ namespace Serialization
     /// capacity beyond Length is spare room for appends.
     /// </summary>
     [DefaultMember("Item")]
-    public class BinaryBuffer : BufferBase, IBufferIO, IEnumerable, IEnumerable<byte>
+    public class BinaryBuffer : AttributeWriter, AttributeReader, IEnumerable, IEnumerable<byte>
     {
         protected byte[] Bytes;
         protected int Length;
@@ -537,7 +537,7 @@ namespace Serialization
                 value = default(Distance);
                 return false;
             }
-            value = Distance.FromInt(num);
+            value = Distance.FromRaw(num);
             return true;
         }
 
@@ -707,7 +707,7 @@ namespace Serialization
 
         public bool Write(Distance value)
         {
-            this.Write(value.ToInt());
+            this.Write(value.GetRawValue());
             return true;
         }
     }

@@ -17,21 +17,21 @@ namespace Serialization
         /// Returns whatever the reader put into the out value, even when Read reports failure. For
         /// DelimitedRecord that is false, 0, '\0', an empty string or a default.
         /// </summary>
-        public static bool ReadBool(AttributeReader reader)
+        public static bool ReadBool(this AttributeReader reader)
         {
             Boolean value;
             reader.Read(out value);
             return value;
         }
 
-        public static byte ReadByte(AttributeReader reader)
+        public static byte ReadByte(this AttributeReader reader)
         {
             Byte value;
             reader.Read(out value);
             return value;
         }
 
-        public static SByte ReadSByte(AttributeReader reader)
+        public static SByte ReadSByte(this AttributeReader reader)
         {
             SByte value;
             reader.Read(out value);
@@ -80,28 +80,28 @@ namespace Serialization
             return value;
         }
 
-        public static Char ReadChar(AttributeReader reader)
+        public static Char ReadChar(this AttributeReader reader)
         {
             Char value;
             reader.Read(out value);
             return value;
         }
 
-        public static Single ReadSingle(AttributeReader reader)
+        public static Single ReadSingle(this AttributeReader reader)
         {
             Single value;
             reader.Read(out value);
             return value;
         }
 
-        public static Double ReadDouble(AttributeReader reader)
+        public static Double ReadDouble(this AttributeReader reader)
         {
             Double value;
             reader.Read(out value);
             return value;
         }
 
-        public static String ReadString(AttributeReader reader)
+        public static String ReadString(this AttributeReader reader)
         {
             String value;
             reader.Read(out value);
@@ -113,7 +113,7 @@ namespace Serialization
         /// separator is appended only once the builder holds text, so leading empty items add
         /// nothing and ["", "a", "b"] with ',' gives "a,b".
         /// </summary>
-        public static String ReadJoined(AttributeReader reader, Char separator)
+        public static String ReadJoined(this AttributeReader reader, Char separator)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             String s;
@@ -126,7 +126,7 @@ namespace Serialization
             return builder.ToString();
         }
 
-        public static DateTime ReadDateTime(AttributeReader reader)
+        public static DateTime ReadDateTime(this AttributeReader reader)
         {
             DateTime value;
             reader.Read(out value);
@@ -140,7 +140,7 @@ namespace Serialization
             return value;
         }
 
-        public static Distance ReadParsableRecord(AttributeReader reader)
+        public static Distance ReadParsableRecord(this AttributeReader reader)
         {
             Distance value;
             reader.Read(out value);
@@ -152,7 +152,7 @@ namespace Serialization
         /// null for a non-null collection, because TItem was just matched to that type. Any other
         /// item type, Distance included, throws.
         /// </summary>
-        public static Boolean ReadAkvCollection<TItem>(AttributeReader reader, ICollection<TItem> theCollection)
+        public static Boolean ReadAkvCollection<TItem>(this AttributeReader reader, ICollection<TItem> theCollection)
         {
             var itemType = typeof(TItem);
             if (itemType == typeof(bool))
@@ -207,7 +207,7 @@ namespace Serialization
         /// Otherwise the collection is cleared first, so it ends up holding only what was read.
         /// Reading stops at the first item that is missing or fails to parse.
         /// </summary>
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<bool> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<bool> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -218,7 +218,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<byte> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<byte> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -229,7 +229,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<sbyte> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<sbyte> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -240,7 +240,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<short> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<short> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -251,7 +251,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<ushort> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<ushort> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -262,7 +262,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<int> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<int> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -273,7 +273,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<uint> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<uint> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -284,7 +284,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<long> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<long> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -295,7 +295,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<ulong> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<ulong> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -306,7 +306,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<char> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<char> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -317,7 +317,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<float> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<float> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -328,7 +328,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<double> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<double> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -339,7 +339,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<string> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<string> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -350,7 +350,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<DateTime> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<DateTime> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -361,7 +361,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(AttributeReader reader, ICollection<Color2> theCollection)
+        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<Color2> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -850,7 +850,7 @@ namespace Serialization
                 return false;
             }
             else
-                return Distance.bup(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
+                return Distance.TryParseDecimal(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
         }
 
         //And here follows all write functions, for primitive values.
@@ -1116,7 +1116,7 @@ namespace Serialization
         /// Dispatches to a typed overload for bool, string, byte, int and float. Any other item
         /// type must be a collection of IPersistable items, or the call throws.
         /// </summary>
-        public static Boolean WriteBoolCollection<TItem>(AttributeWriter writer, ICollection<TItem> theCollection)
+        public static Boolean WriteBoolCollection<TItem>(this AttributeWriter writer, ICollection<TItem> theCollection)
         {
             var itemType = typeof(TItem);
             if (itemType == typeof(bool))
@@ -1144,7 +1144,7 @@ namespace Serialization
         /// Returns false if either argument is null. Each element becomes one Write call, in
         /// enumeration order.
         /// </summary>
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<bool> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<bool> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1153,7 +1153,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<char> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<char> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1162,7 +1162,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<string> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<string> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1171,7 +1171,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<byte> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<byte> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1180,7 +1180,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<int> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<int> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1189,7 +1189,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<float> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<float> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1202,7 +1202,7 @@ namespace Serialization
         /// Each item serializes itself into the same writer, so the items' outputs follow one
         /// another in enumeration order.
         /// </summary>
-        public static Boolean WriteBoolCollection(AttributeWriter writer, ICollection<IPersistable> theCollection)
+        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<IPersistable> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1238,23 +1238,21 @@ namespace Links
 
         protected Document owner;
 
-        public string TargetName
+        public string TargetName()
         {
-            get
+            return targetName;
+        }
+
+        // The owner is invalidated only when the name actually changes. Setting the same value
+        // does nothing.
+        public void TargetName(string value)
+        {
+            if (this.targetName != value)
             {
-                return targetName;
-            }
-            // The owner is invalidated only when the name actually changes. Setting the same value
-            // does nothing.
-            set
-            {
-                if (this.targetName != value)
+                this.targetName = value;
+                if (owner != null)
                 {
-                    this.targetName = value;
-                    if (owner != null)
-                    {
-                        owner.Invalidate();
-                    }
+                    owner.Invalidate();
                 }
             }
         }
@@ -1282,6 +1280,10 @@ namespace Links
 
         public const string ElementName = "link";
 
+        public EntityLink() : base(ElementName)
+        {
+        }
+
         public override string ToString()
         {
             return string.Format("href {0}", targetName);
@@ -1297,7 +1299,7 @@ namespace Links
         }
 
         /// <summary>
-        /// TargetName is set through its property, so the owner is invalidated when the name
+        /// TargetName is set through TargetName(string), so the owner is invalidated when the name
         /// changes. The linked entity is shared, not cloned.
         /// </summary>
         public override Data2.ICopyable Copy(Data2.ICopyable source)
@@ -1305,7 +1307,7 @@ namespace Links
             EntityLink<TEntity> other = source as EntityLink<TEntity>;
             if (other != null)
             {
-                TargetName = other.targetName;
+                TargetName(other.targetName);
                 this.linkedEntity = other.linkedEntity;
             }
             return base.Copy(source);

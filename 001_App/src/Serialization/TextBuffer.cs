@@ -17,7 +17,7 @@ namespace Serialization
     /// One forward ReadIndex consumes the fields.
     /// </summary>
     [DefaultMember("Item")]
-    public class TextBuffer : BufferBase, IBufferIO, IEnumerable, IEnumerable<DataValue>
+    public class TextBuffer : AttributeWriter, AttributeReader, IEnumerable, IEnumerable<DataValue>
     {
         /// <summary>
         /// Every slot up to capacity holds an allocated DataValue, created by EnsureFieldCapacity.
@@ -544,7 +544,7 @@ namespace Serialization
                 value = default(Distance);
                 return false;
             }
-            return Distance.FromString(p0.ToString(), CultureInfo.InvariantCulture, out value);
+            return Distance.TryParseDecimal(p0.ToString(), CultureInfo.InvariantCulture, out value);
         }
 
         public bool Write(bool value)

@@ -25,7 +25,7 @@ namespace Serialization2
 		{
 			this.handlers = new Dictionary<string, SerializerBase>();
 			this.defaultPath = StringTable.Get(47152);
-			this.Register(new BinarySerializer());
+			this.Register(new BinarySerializer(BinarySerializer.FileExtension));
 			this.Register(new TextTreeFormat(TextTreeFormat.FileExtension));
 		}
 		public string DefaultPath

@@ -12,6 +12,7 @@ namespace VariableTree
     public class VariableCollection : KeyedList<string, IKeyed<string>>, IChildNode
     {
         public const string VariablesName = "variables";
+        public VariableCollection() : base(VariablesName) { }
         /// <summary>
         /// Flat name-to-variable index over the whole tree, so variable names must be unique across
         /// all folders, not just within one.

@@ -12,6 +12,7 @@ namespace VariableTree
     public class VariableFolder : KeyedList<string, IKeyed<string>>, IKeyed<string>, IChildNode, ICopyable, System.IDisposable, IAttributed
     {
         public const string FolderName = "folder";
+        public VariableFolder() : base(FolderName) { }
         protected KeyedList<string, IKeyed<string>> parentCollection;
         protected string name;
         protected VariableCollection container;

@@ -1,5 +1,6 @@
 using Geometry;
 using Data2;
+using Geometry4;
 
 namespace Viewport2
 {
@@ -9,7 +10,7 @@ namespace Viewport2
     /// </summary>
     public class DisplayViewport
     {
-        public ViewportModule Module
+        public Display.IDisplayModule Module
         {
             get
             {
@@ -17,7 +18,7 @@ namespace Viewport2
             }
         }
 
-        protected ViewportModule ActiveModule;
+        protected Display.IDisplayModule ActiveModule;
 
         protected Size CurrentSize;
 
@@ -25,15 +26,15 @@ namespace Viewport2
 
 		protected Size FullscreenSize = new Size(1280, 720);
 
-        protected ScreenSize ScaleMode = ScreenSize.eqw;
+        protected ScreenSize ScaleMode = ScreenSize.Zero;
 
-        protected ViewportQuality Quality;
+        protected ControlScheme Quality;
 
         protected bool KeepAspect;
 
         protected bool Fullscreen;
 
-        protected Rect2 Canvas = Rect2.ijm;
+        protected Rect2 Canvas = Rect2.Empty;
 
         protected float ScaleX = 1;
 
@@ -102,12 +103,12 @@ namespace Viewport2
             }
         }
 
-		public ViewportQuality GetQuality()
+		public ControlScheme GetQuality()
         {
             return Quality;
         }
 
-		public void SetQuality(ViewportQuality value)
+		public void SetQuality(ControlScheme value)
         {
             if (Quality != value)
             {
@@ -184,7 +185,7 @@ namespace Viewport2
         /// <summary>
         /// Sets the module.
         /// </summary>
-		public void SetModule(ViewportModule module)
+		public void SetModule(Display.IDisplayModule module)
         {
             ActiveModule = module;
         }
@@ -200,14 +201,14 @@ namespace Viewport2
             {
                 // A quality or scale mode set locally since the last refresh is kept; the module's
                 // value is taken only when nothing changed here.
-                if (!IsDirty(4) && Quality != ActiveModule.__na65417dfc071a15dd399670e())
+                if (!IsDirty(4) && Quality != ActiveModule.GetFullScreenMode())
                 {
-                    SetQuality(ActiveModule.__na65417dfc071a15dd399670e());
+                    SetQuality(ActiveModule.GetFullScreenMode());
                 }
 
-                if (!IsDirty(2) && ScaleMode != ActiveModule.__n60253081f3c30da9f97c39cb())
+                if (!IsDirty(2) && ScaleMode != ActiveModule.GetScreenSize())
                 {
-                    SetScaleMode(ActiveModule.__n60253081f3c30da9f97c39cb());
+                    SetScaleMode(ActiveModule.GetScreenSize());
                 }
             }
 
@@ -225,11 +226,11 @@ namespace Viewport2
 
                 if (this.ActiveModule != null)
                 {
-                    this.ActiveModule.__nc75bda0af7ecfcbf0c202197((ScreenSize)this.CurrentSize, this.Quality, this.KeepAspect, this.Fullscreen);
+                    this.ActiveModule.ApplyResolution((ScreenSize)this.CurrentSize, this.Quality, this.KeepAspect, this.Fullscreen);
 
                     // The module is given the new settings first, and only then is its scale mode
                     // read back, since that reading may depend on what was just applied.
-                    this.SetScaleMode(this.ActiveModule.__n60253081f3c30da9f97c39cb());
+                    this.SetScaleMode(this.ActiveModule.GetScreenSize());
                 }
             }
 
@@ -274,46 +275,46 @@ namespace Viewport2
         {
             if (KeepAspect)
             {
-                Size fitted = Size.ips;
+                Size fitted = Size.Zero;
 
                 // When the design ratio is at least the window ratio, height matches the design;
                 // otherwise width does. For example, a 1280x720 design in an 800x600 window: 1.78
                 // is at least 1.33, so height is 720 and width is 800*720/600 = 960, centred at x
                 // = 160.
-                float screenRatio = (float)(GetScaleMode().equ / (float)GetScaleMode().eqv);
-                float sizeRatio = (float)(CurrentSize.ipq / (float)CurrentSize.ipr);
+                float screenRatio = (float)(GetScaleMode().X / (float)GetScaleMode().Y);
+                float sizeRatio = (float)(CurrentSize.X / (float)CurrentSize.Y);
 
                 if (screenRatio >= sizeRatio)
                 {
-                    fitted.ipr = GetScaleMode().eqv;
-                    fitted.ipq = CurrentSize.ipq * GetScaleMode().eqv / CurrentSize.ipr;
+                    fitted.Y = GetScaleMode().Y;
+                    fitted.X = CurrentSize.X * GetScaleMode().Y / CurrentSize.Y;
                 }
                 else
                 {
-                    fitted.ipq = GetScaleMode().equ;
-                    fitted.ipr = CurrentSize.ipr * GetScaleMode().equ / CurrentSize.ipq;
+                    fitted.X = GetScaleMode().X;
+                    fitted.Y = CurrentSize.Y * GetScaleMode().X / CurrentSize.X;
                 }
 
-                Canvas.iko((GetScaleMode().equ - fitted.ipq) / 2, (GetScaleMode().eqv - fitted.ipr) / 2, fitted.ipq, fitted.ipr);
+                Canvas.Assign((GetScaleMode().X - fitted.X) / 2, (GetScaleMode().Y - fitted.Y) / 2, fitted.X, fitted.Y);
             }
             else
             {
-                Canvas.iko(Point.iqw, (Size)GetScaleMode());
+                Canvas.Assign(Point.Zero, (Size)GetScaleMode());
             }
 
             // Scale maps canvas units to window pixels; a zero-width or zero-height canvas would
             // divide by zero.
-            ScaleX = (float)(CurrentSize.ipq) / (float)(Canvas.ikf());
-            ScaleY = (float)(CurrentSize.ipr) / (float)(Canvas.ikh());
+            ScaleX = (float)(CurrentSize.X) / (float)(Canvas.GetWidth());
+            ScaleY = (float)(CurrentSize.Y) / (float)(Canvas.GetHeight());
         }
 
 		public Point ToCanvasPoint(Point point)
         {
-            Point result = Point.iqw;
+            Point result = Point.Zero;
 
             // The canvas origin is subtracted first and the result truncated toward zero.
-            result.iqu = (int)((point.iqu - this.Canvas.ijk.iqu) * this.ScaleX);
-            result.iqv = (int)((point.iqv - this.Canvas.ijk.iqv) * this.ScaleY);
+            result.X = (int)((point.X - this.Canvas.Min.X) * this.ScaleX);
+            result.Y = (int)((point.Y - this.Canvas.Min.Y) * this.ScaleY);
 
             return result;
         }

@@ -19,7 +19,7 @@ namespace App.Animation
 
 		protected CursorAsset animationSet;
 
-		protected AnimationClip currentFrame;
+		protected TileSheet currentFrame;
 
 		protected Point position;
 
@@ -55,7 +55,7 @@ namespace App.Animation
 			this.isPlaying = false;
 			this.frameTimer.Tick +=  new FaderHandler(this.OnTimerTick);
 			// Follows the position from ModuleHost so the frame is drawn relative to it.
-			ModuleHost.Instance.StateChanged +=  new PositionChangedHandler(this.OnPositionChanged);
+			ModuleHost.Instance.StateChanged +=  new StateChangedHandler(this.OnPositionChanged);
 		}
 
 		public bool GetIsPlaying()
@@ -143,23 +143,23 @@ namespace App.Animation
 				if (this.animationSet != null)
 				{
 					// The clip index is the state's numeric value.
-					this.currentFrame = this.animationSet.GetClip((int)this.state);
+					this.currentFrame = this.animationSet.GetChild((int)this.state);
 				}
 				if (this.currentFrame != null)
 				{
-					this.frameLayout.SetViewport(this.currentFrame.GetTexture());
-					this.frameLayout.SetCorners(this.currentFrame.GetFrameRect(this.frameIndex));
-					this.frameLayout.SetBox(this.currentFrame.GetFrameBox(this.frameIndex));
+					this.frameLayout.SetViewport(this.currentFrame.GetImage());
+					this.frameLayout.SetCorners(this.currentFrame.GetCellBounds(this.frameIndex));
+					this.frameLayout.SetBox(this.currentFrame.GetCellRegion(this.frameIndex));
 					this.frameLayout.SetBlendMode(Color2.White);
-					this.frameLayout.SetStartCorner(this.position - this.currentFrame.GetOrigin());
+					this.frameLayout.SetStartCorner(this.position - this.currentFrame.GetAnchor());
 					// A frame rate of 0 means a still frame, so the timer is not restarted.
-					if (!this.currentFrame.GetFrameRate().Equals(0f))
+					if (!this.currentFrame.GetSpacing().Equals(0f))
 					{
 						this.frameTimer.Restart();
 						this.frameTimer.SetLooping(true);
 						// One loop lasts all cells over the frame rate; for example 4 columns by 2
 						// rows at 8 fps gives 1 second.
-						this.frameTimer.SetDuration((float)(this.currentFrame.GetColumns() * this.currentFrame.GetRows()) / this.currentFrame.GetFrameRate());
+						this.frameTimer.SetDuration((float)(this.currentFrame.GetColumns() * this.currentFrame.GetRows()) / this.currentFrame.GetSpacing());
 					}
 				}
 			}
@@ -167,7 +167,7 @@ namespace App.Animation
 
 		protected void OnTimerTick(Fader timer)
 		{
-			if (this.currentFrame != null && this.currentFrame.IsAnimated())
+			if (this.currentFrame != null && this.currentFrame.GetColumns() * this.currentFrame.GetRows() > 1)
 			{
 				// Scaling by 0.9999 keeps progress 1.0 from giving a frame one past the last; for
 				// example 8 cells at full progress gives frame 7.
@@ -175,7 +175,7 @@ namespace App.Animation
 				if (frame != this.frameIndex)
 				{
 					this.frameIndex = frame;
-					this.frameLayout.SetBox(this.currentFrame.GetFrameBox(this.frameIndex));
+					this.frameLayout.SetBox(this.currentFrame.GetCellRegion(this.frameIndex));
 				}
 			}
 		}
@@ -185,7 +185,7 @@ namespace App.Animation
 			this.position = value;
 			if (this.currentFrame != null)
 			{
-				this.frameLayout.SetStartCorner(this.position - this.currentFrame.GetOrigin());
+				this.frameLayout.SetStartCorner(this.position - this.currentFrame.GetAnchor());
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace App.Animation
 				return true;
 			}
 			this.currentKey = key;
-			CursorAsset asset = ResourceManager.Instance.LoadMesh(this.currentKey);
+			CursorAsset asset = Resources.ResourceManager.Instance.LoadMesh(this.currentKey);
 			if (asset == null)
 			{
 				// A missing asset clears the clip and layout so nothing stale is drawn.
@@ -208,7 +208,7 @@ namespace App.Animation
 			}
 			this.frameIndex = 0u;
 			this.animationSet = asset;
-			this.currentFrame = this.animationSet.GetClip((int)this.state);
+			this.currentFrame = this.animationSet.GetChild((int)this.state);
 			this.isDirty = true;
 			return true;
 		}

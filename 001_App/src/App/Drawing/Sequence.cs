@@ -288,7 +288,7 @@ namespace App.Drawing
 
         public override RenderHandle GetRenderHandle()
         {
-            return k.NodeFactory.Instance;
+            return Registry.NodeFactory.Instance;
         }
 
         protected override void OnStateUpdate()

@@ -211,6 +211,8 @@ namespace Json.Model {
     /// </summary>
     public class JsonNode : TypedObject, IChildNode {
         public const string NodeTag = "node";
+        public const string AttributeName_Name = "name";
+        public const string AttributeName_Value = "value";
 
         protected ICopyable ParentNode;
 
@@ -285,7 +287,7 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 1
              && attributeIndex < 2) {
-                return attributeSet[attributeIndex - 1];
+                return attributeSet.GetName(attributeIndex - 1);
             }
             return string.Empty;
         }
@@ -295,7 +297,7 @@ namespace Json.Model {
         /// GetAttributeName. Unknown names give -1.
         /// </summary>
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 1;
             }
@@ -654,13 +656,13 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 2
              && attributeIndex < 4) {
-                return attributeSet[attributeIndex - 2];
+                return attributeSet.GetName(attributeIndex - 2);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 2;
             }
@@ -773,13 +775,13 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 2
              && attributeIndex < 4) {
-                return attributeSet[attributeIndex - 2];
+                return attributeSet.GetName(attributeIndex - 2);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 2;
             }
@@ -933,13 +935,13 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 2
              && attributeIndex < 4) {
-                return attributeSet[attributeIndex - 2];
+                return attributeSet.GetName(attributeIndex - 2);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 2;
             }
@@ -1049,13 +1051,13 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 2
              && attributeIndex < 4) {
-                return attributeSet[attributeIndex - 2];
+                return attributeSet.GetName(attributeIndex - 2);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 2;
             }
@@ -1129,6 +1131,7 @@ namespace Json.Model {
     /// </summary>
     public class JsonProperty : EntityGroup, ICopyable, IKeyed<string>, IAttributed, IChildNode, System.IDisposable {
         public const string AttributeTag = "attr";
+        public const string AttributeName_Key = "key";
 
         protected JsonObject Owner;
         protected string Name = null;
@@ -1137,6 +1140,13 @@ namespace Json.Model {
         static private readonly AttributeNameTable attributeSet = new AttributeNameTable(new string[] {
             AttributeName_Key
         });
+
+        public JsonProperty() : base(AttributeTag) {}
+
+        public JsonProperty(string name, JsonNode content) : base(AttributeTag) {
+            this.Name = name;
+            SetContent(content);
+        }
 
         public JsonObject GetOwner() {
             return Owner;
@@ -1290,13 +1300,13 @@ namespace Json.Model {
         public override string GetAttributeName(int attributeIndex) {
             if (attributeIndex >= 1
              && attributeIndex < 2) {
-                return attributeSet[attributeIndex - 1];
+                return attributeSet.GetName(attributeIndex - 1);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName) {
-            int index = attributeSet[attributeName];
+            int index = attributeSet.IndexOf(attributeName);
             if (index >= 0) {
                 return index + 1;
             }

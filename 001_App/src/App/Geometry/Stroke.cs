@@ -30,6 +30,12 @@ namespace App.Geometry
 		{
 		}
 
+		public Stroke(Point vertex, Color2 color, Vector22 endPoint)
+			: base((Vector22)vertex, color)
+		{
+			this.EndPoint = endPoint;
+		}
+
 		public Vector22 GetEndPoint()
 		{
 			return this.EndPoint;

@@ -106,11 +106,11 @@ namespace App.Geometry
 				return false;
 			}
 			int num = 0;
-			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.irt))
+			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.iru))
+			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.Y))
 			{
 				return false;
 			}

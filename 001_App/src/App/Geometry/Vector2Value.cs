@@ -110,11 +110,11 @@ namespace App.Geometry
 			int num = 0;
 			// Parsing writes straight into Coordinates, so if the second number fails, the first
 			// has already changed.
-			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.irt))
+			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.iru))
+			if (!float.TryParse(array[num++], NumberStyles.Float, b, out Coordinates.Y))
 			{
 				return false;
 			}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Input;
 using Geometry;
-using ej;
+using Viewport2;
 using db;
 namespace App.Input {
 	/// <summary>

@@ -48,6 +48,23 @@ namespace App.Modules
         /// <param name="timeStep"></param>
         public virtual void FixedUpdate(float timeStep)
         {
+            Preview(timeStep);
+        }
+
+        /// <summary>
+        /// Called once per frame after every module's Update.
+        /// </summary>
+        /// <param name="timeDelta"></param>
+        public virtual void LateUpdate(float timeDelta)
+        {
+        }
+
+        /// <summary>
+        /// The fixed-step work of a module; the base FixedUpdate runs it.
+        /// </summary>
+        /// <param name="timeStep"></param>
+        public virtual void Preview(float timeStep)
+        {
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using Core;
 using Core2;
 using Display;
 using Display2;
-using ej;
+using Viewport2;
 using Input;
 using Platform;
 using db;

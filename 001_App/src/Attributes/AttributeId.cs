@@ -1,0 +1,10 @@
+namespace Attributes
+{
+	/// <summary>
+	/// Attribute indexes of NamedItem.
+	/// </summary>
+	public enum AttributeId
+	{
+		Key = 0,
+	}
+}

@@ -1,0 +1,23 @@
+namespace Components
+{
+	public partial class Switch
+	{
+		/// <summary>
+		/// Where a switch stands: at rest off or on, or fading between them.
+		/// </summary>
+		public enum TimelineState
+		{
+			Off = 0,
+			TurningOn = 1,
+			On = 2,
+			TurningOff = 3,
+
+			// Names that callers use for the rest states: a slide that ends on moved out, a
+			// curtain that ends shown.
+			Left = Off,
+			Right = On,
+			value_invisible = Off,
+			value_visible = On,
+		}
+	}
+}

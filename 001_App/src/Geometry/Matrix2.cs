@@ -1,0 +1,28 @@
+namespace Geometry
+{
+    /// <summary>
+    /// Read-only view of a 3x3 matrix stored row by row; M13 and M23 hold the translation.
+    /// Matrix3x3 implements it, and Matrix3x3.Identity is handed out through it.
+    /// </summary>
+    public interface Matrix2
+    {
+        float M11 { get; }
+        float M12 { get; }
+        float M13 { get; }
+        float M21 { get; }
+        float M22 { get; }
+        float M23 { get; }
+        float M31 { get; }
+        float M32 { get; }
+        float M33 { get; }
+
+        float GetM11() => M11;
+        float GetM12() => M12;
+        float GetM13() => M13;
+        float GetM21() => M21;
+        float GetM22() => M22;
+        float GetM23() => M23;
+        float GetOffsetX() => M13;
+        float GetOffsetY() => M23;
+    }
+}

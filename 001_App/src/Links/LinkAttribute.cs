@@ -1,0 +1,10 @@
+namespace Links
+{
+	/// <summary>
+	/// Attribute indexes of EntityLink.
+	/// </summary>
+	public enum LinkAttribute
+	{
+		Href = 0,
+	}
+}
