@@ -6,13 +6,20 @@ namespace Animation
 	public delegate void HostEventHandler(SequencePlayer sender);
 
 	/// <summary>
-	/// What a track does when playback reaches one of its ends. Stored as its number.
+	/// What a track does when playback reaches one of its ends. Stored as its number. The other
+	/// names tell which key a player stands on when it reaches the end: a loop goes back to the
+	/// first key, a single run stays on the last.
 	/// </summary>
 	public enum TrackMode
 	{
-		Once = 0,
-		Loop = 1,
+		Loop = 0,
+		Once = 1,
 		PingPong = 2,
+
+		First = Loop,
+		ClampToStart = Loop,
+		Last = Once,
+		ClampToEnd = Once,
 	}
 
 	/// <summary>

@@ -275,12 +275,9 @@ namespace Animation
 		/// <summary>
 		/// 現在の再生位置。
 		/// </summary>
-		public TimePoint Position
+		public TimePoint Position()
 		{
-			get
-			{
-				return position;
-			}
+			return position;
 		}
 
 		public uint Frame
@@ -325,6 +322,17 @@ namespace Animation
 		public Keyframe CurrentKey()
 		{
 			return currentKey;
+		}
+
+		// Other names that callers use for the current key and the position.
+		public Keyframe GetCursor()
+		{
+			return currentKey;
+		}
+
+		public TimePoint kju()
+		{
+			return position;
 		}
 
 		/// <summary>

@@ -115,6 +115,10 @@ namespace Animation
 	 {
 			frameDuration= Distance.One / rate;
 		}
+		public void SetFps(Distance rate)
+		{
+			SetFrameRate(rate);
+		}
 		public Distance GetDuration()
 		{
 			if (Count == 0)

@@ -26,7 +26,7 @@ namespace Core2
         static ShapeRenderer()
         {
             // Unit circle with 36 points, scaled and moved per call instead of tessellated again.
-            CircleTemplate = new Geometry.Circle(Geometry.Vector22.Zero, 1f).Tessellate(36);
+            CircleTemplate = new Geometry.Circle(Geometry.Vector22.Zero, 1f).ToPolygon(36);
             // Shared static buffer for the transformed outline; concurrent circle or ellipse
             // drawing on several renderers would overwrite it.
             CircleOutline = new Geometry.PointList(36);
@@ -242,7 +242,7 @@ namespace Core2
         {
             // The modulo closes the polygon by joining the last point to the first; an empty list
             // draws nothing.
-            for (int g = a.Count(), o = 0; o < g; o++)
+            for (int g = a.Count, o = 0; o < g; o++)
             {
                 DrawSegment(a.GetPoint(o), a.GetPoint((o + 1) % g), b);
             }
@@ -270,9 +270,9 @@ namespace Core2
         public void DrawPath(Geometry.Matrix a, Color2 b)
         {
             // Open path: n points give n-1 segments, and one or zero points draw nothing.
-            for (int g = a.Count() - 1, o = 0; o < g; o++)
+            for (int g = a.GetCount() - 1, o = 0; o < g; o++)
             {
-                DrawSegment(a.GetPoint(o), a.GetPoint(o + 1), b);
+                DrawSegment(a.GetItemAt(o), a.GetItemAt(o + 1), b);
             }
         }
         public void DrawText(Geometry.Bounds a, string b, FontAsset g, Color2 o, Alignment r, VerticalAlignment x, bool y)

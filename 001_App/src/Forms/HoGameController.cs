@@ -389,7 +389,7 @@ namespace Forms
         /// Hint request. Returns false when nothing can be pointed at. effectTime is 0 when the
         /// hint goes straight to an outro target, and 1 otherwise.
         /// </summary>
-        public override bool __nacde1b35d25ef425185d28f6(out int effectTime)
+        public override bool TryUseHint(out int effectTime)
         {
             effectTime = 1;
 

@@ -341,7 +341,7 @@ public class MaskGameLevel : MainGameScreen
     }
 
     /// <returns>是否找到提示目标</returns>
-    public override bool __nacde1b35d25ef425185d28f6(out int hintLevel)
+    public override bool TryUseHint(out int hintLevel)
     {
         // hintLevel is 0 for a direct key item or trigger, and 1 for a target found through
         // FindTarget.

@@ -258,7 +258,7 @@ namespace Forms
         /// Returns false only when there is no next task. If a task exists it returns true, even
         /// when no anchor was found. pageIndx receives the mode chosen during the search.
         /// </summary>
-        public override bool TryShowHint(out int pageIndx)
+        public override bool TryUseHint(out int pageIndx)
         {   pageIndx = 0;
             TaskEntry theTask = DefaultTaskTracker.Instance.GetNextTask();
             if (theTask == null)

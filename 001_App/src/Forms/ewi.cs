@@ -821,7 +821,7 @@ namespace Forms
                 // type, the dropdown stays empty.
                 if (Game.Configuration.GameConfig.Default.cub(db.StringTable.pae(58732), out value_A))
                 {
-                    var hash_A= value_A as Attributes.ka;
+                    var hash_A= value_A as Attributes.ItemContainer;
                     if (hash_A != null)
                     {
                         foreach (Attributes.NamedItem language_A in hash_A)

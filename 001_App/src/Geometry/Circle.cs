@@ -107,7 +107,7 @@ namespace Geometry
 
                 nThis.X = Radius * (float)Math.Cos(num2);
                 nThis.Y = Radius * (float)Math.Sin(num2);
-                result.SetAt(i, nThis);
+                result[i] = nThis;
             }
             return result;
         }

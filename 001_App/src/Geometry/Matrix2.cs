@@ -24,5 +24,8 @@ namespace Geometry
         float GetM23() => M23;
         float GetOffsetX() => M13;
         float GetOffsetY() => M23;
+
+        // Writes the inverse into the given matrix; false when there is none.
+        bool TryInvert(Matrix3x3 inverse);
     }
 }

@@ -470,6 +470,13 @@ namespace Geometry
             return GetSegment(edgeId % Size);
         }
 
+        // Other names the callers use for the indexer and GetSegment.
+        public Vector22 GetPoint(int vertexId) => this[vertexId];
+        public void SetPoint(int vertexId, Vector22 vertex) => this[vertexId] = vertex;
+        public Vector22 igf(int vertexId) => this[vertexId];
+        public void igg(int vertexId, Vector22 vertex) => this[vertexId] = vertex;
+        public LineSegment GetEdge(int edgeId) => GetSegment(edgeId);
+
         public static bool operator ==(PointList a, PointList b)
         {
             int num;

@@ -208,7 +208,7 @@ namespace Geometry
             Vector22 nearest = Vector22.Zero;
             float minDistance = float.MaxValue;
             bool found = false;
-            for (int i = 0; i < points.Size(); i++)
+            for (int i = 0; i < points.Size; i++)
             {
                 LineSegment edge = points.GetSegment(i);
                 Vector22 hit = nearest;

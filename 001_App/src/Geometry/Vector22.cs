@@ -25,6 +25,7 @@ namespace Geometry {
         [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float v => ref Y;
         public void isc(float dx, float dy) => Translate(dx, dy);
         public void isc(Vector22 offset) => Translate(offset);
+        public void isb(float x, float y) => Set(x, y);
         public float ise() => Length();
         public float isg() => LengthSquared();
         public float SqrMagnitude() => LengthSquared();

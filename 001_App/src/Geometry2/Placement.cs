@@ -276,8 +276,8 @@ namespace Geometry2
 		{
 			// Only the position goes through the matrix; size and origin are copied unchanged, so
 			// rotation or scale does not affect them.
-			a.PositionX = b.__n6d240beede3a1e189c0240a6() * g.PositionX + b.__n670d9eab2e86055946b7663e() * g.PositionY + b.__ncb4f16d6f5c70a851e55806e();
-			a.PositionY = b.__n4f2865770a588253b4234793() * g.PositionX + b.__nb838d6dc83fc42e144cb2d22() * g.PositionY + b.__n3b6db961e003fe46b2091d5a();
+			a.PositionX = b.GetM11() * g.PositionX + b.GetM12() * g.PositionY + b.GetM13();
+			a.PositionY = b.GetM21() * g.PositionX + b.GetM22() * g.PositionY + b.GetM23();
 			a.SizeX = g.SizeX;
 			a.SizeY = g.SizeY;
 			a.OriginX = g.OriginX;

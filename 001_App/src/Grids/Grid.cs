@@ -445,7 +445,7 @@ namespace Grids
 	    /// Spreads the positions of all points evenly across a quad.
 	    /// </summary>
 	    /// <param name="bb">The quad to spread the points across.</param>
-	    public void InterpolateCells(Quad bb)
+	    public void InterpolateCells(Geometry.Quad bb)
 	    {
 		    if (this.rows == 0 || this.columns == 0) return;
 

@@ -332,6 +332,13 @@ namespace Grids
 			return result;
 		}
 		/// <summary>
+		/// Accepts either winding, as Geometry.Quad.Contains does.
+		/// </summary>
+		public bool Contains( Vector22 point )
+		{
+			return ContainsPointCcw( point ) || ContainsPointCw( point );
+		}
+		/// <summary>
 		/// For each edge in vertex order, the cross product of the edge and the vector to the point
 		/// must not be negative. Zero, a point on the edge line, counts as inside. Example: square
 		/// (0,0),(1,0),(1,1),(0,1) and point (0.5,0.5) give 0.5*1 - 0.5*0 = 0.5 on the first edge,

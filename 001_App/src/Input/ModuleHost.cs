@@ -15,7 +15,7 @@ public class ModuleHost
     protected             InputComponentBase                                   HostModule;
     
     protected             StateChangedHandler                                  StateChangedDelegate;
-    protected             ObjectEnteredHandler                                 ObjectEnteredDelegate;
+    protected             StateHandler                                 ObjectEnteredDelegate;
     protected             ObjectExitedHandler                                  ObjectExitedDelegate;
     protected             ObjectMovedHandler                                   ObjectMovedDelegate;
     protected             UpdatedHandler                                       UpdatedDelegate;
@@ -61,16 +61,16 @@ public class ModuleHost
             StateChangedDelegate = (StateChangedHandler)System.Delegate.Remove(StateChangedDelegate, value);
         }
     }
-    public                event                            ObjectEnteredHandler     ObjectEntered
+    public                event                            StateHandler     ObjectEntered
     {
         add
         {
-            ObjectEnteredDelegate = (ObjectEnteredHandler)System.Delegate.Remove(ObjectEnteredDelegate, value);
-            ObjectEnteredDelegate = (ObjectEnteredHandler)System.Delegate.Combine(ObjectEnteredDelegate, value);
+            ObjectEnteredDelegate = (StateHandler)System.Delegate.Remove(ObjectEnteredDelegate, value);
+            ObjectEnteredDelegate = (StateHandler)System.Delegate.Combine(ObjectEnteredDelegate, value);
         }
         remove
         {
-            ObjectEnteredDelegate = (ObjectEnteredHandler)System.Delegate.Remove(ObjectEnteredDelegate, value);
+            ObjectEnteredDelegate = (StateHandler)System.Delegate.Remove(ObjectEnteredDelegate, value);
         }
     }
     public                event                            ObjectExitedHandler      ObjectExited
@@ -215,7 +215,7 @@ public class ModuleHost
         HostModule = a;
         if(HostModule != null)
         {
-            HostModule.AttachHost(this);
+            HostModule.SetTarget(this);
         }
     }
     
@@ -225,12 +225,12 @@ public class ModuleHost
     /// </summary>
     public                 bool                                                 TryHandleMessage(string a, KeyboardKind b)
     {
-        return (HostModule != null && HostModule.HandleMessage(a, b));
+        return (HostModule != null && HostModule.ShouldOpenKeyboard(a, b));
     }
     
     public                 bool                                                 IsModuleActive()
     {
-        return (HostModule != null && HostModule.IsActive());
+        return (HostModule != null && HostModule.IsCaptureActive());
     }
     
     public                 void                                                 RaiseStarted()

@@ -1262,18 +1262,16 @@ namespace Links
         /// <summary>
         /// The target or <c>default(TEntity)</c>.
         /// </summary>
-        public TEntity LinkedEntity
+        public TEntity LinkedEntity()
         {
-            get
-            {
-                return linkedEntity;
-            }
-            // Setting this does not update TargetName. MatchesTarget then compares the entity's
-            // key with the stored name.
-            set
-            {
-                this.linkedEntity = value;
-            }
+            return linkedEntity;
+        }
+
+        // Setting this does not update TargetName. MatchesTarget then compares the entity's
+        // key with the stored name.
+        public void LinkedEntity(TEntity value)
+        {
+            this.linkedEntity = value;
         }
 
         protected TEntity linkedEntity;

@@ -539,7 +539,7 @@ namespace Serialization3
 				if (!theSignature.GetAttribute(i, v))
 					continue;
                 // An attribute whose value holds no entries is not written.
-                if (v.Count() != 0)
+                if (v.Count != 0)
                     writer.WriteAttributeString(theSignature.GetAttributeName(i), v.ToString());
 			}
 			var holder = theSignature as AttributeHolder2;

@@ -7,7 +7,7 @@ namespace Surveys
 	/// <summary>
 	/// アンケートデータ
 	/// </summary>
-	public class SurveyElement : ka
+	public class SurveyElement : ItemContainer
 	{
 		/// <summary>
 		/// XML要素名

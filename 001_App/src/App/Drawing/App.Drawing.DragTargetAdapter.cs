@@ -28,7 +28,7 @@ namespace App.Drawing
 			return this.Owner;
 		}
 
-		public string GetTargetType()
+		public string GetTypeName()
 		{
 			return db.StringTable.pae(36272);
 		}

@@ -187,7 +187,7 @@ namespace App.Drawing
         {
             // A drop is marked ready only while the target is enabled, the page kind matches, and
             // a case exists for the dragged owner.
-            if (WorldEnabled && kEventArg.GetCurrentPage().__n8527cfebe4356b1d4346b48d() == StringTable.pae(37634))
+            if (WorldEnabled && kEventArg.GetCurrentPage().GetTypeName() == StringTable.pae(37634))
             {
                 DragTargetAdapter dragged = kEventArg.GetCurrentPage() as DragTargetAdapter;
                 if (dragged != null)
@@ -208,7 +208,7 @@ namespace App.Drawing
         /// </summary>
         public virtual void OnDragDropped(ViewState kEventArg)
         {
-            if (WorldEnabled && kEventArg.GetCurrentPage().__n8527cfebe4356b1d4346b48d() == StringTable.pae(37650))
+            if (WorldEnabled && kEventArg.GetCurrentPage().GetTypeName() == StringTable.pae(37650))
             {
                 DragTargetAdapter dragged = kEventArg.GetCurrentPage() as DragTargetAdapter;
                 if (dragged != null)

@@ -143,17 +143,17 @@ namespace App.Drawing
             if (Triggered != null)
             {
                 // Resuming the host player also fires the trigger, not only touching the portal.
-                Triggered.Invoke(this, TriggerReason.Default);
+                Triggered.Invoke(this, PortalEvent.Default);
             }
         }
 
         public override void OnEngaged(PointerEvent touchInfo, Vector22 absPos)
         {
             base.OnEngaged(touchInfo, absPos);
-            // A touch fires the trigger only while Director.kki() is false.
-            if (!Director.kki() && Triggered != null)
+            // A touch fires the trigger only while the player is not running in reverse.
+            if (!Director.IsReversed() && Triggered != null)
             {
-                Triggered.Invoke(this, TriggerReason.Default);
+                Triggered.Invoke(this, PortalEvent.Default);
             }
         }
 

@@ -525,6 +525,8 @@ namespace App.Drawing
             return this.player;
         }
 
+        protected Animation.SequencePlayer Director { get { return this.player; } }
+
         public Core2.Color2 GetTint()
         {
             return this.Tint;

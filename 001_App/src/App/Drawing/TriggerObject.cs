@@ -313,13 +313,13 @@ namespace App.Drawing
         {
             // The handler fires before the script, and the current Director frame is passed as the
             // script's only argument.
-            TriggerHandler?.Invoke(this, TriggerPhase.Changed);
+            TriggerHandler?.Invoke(this, TriggerEvent.Changed);
             ScriptModule2.RunScript(this, ActionScript, new object[] {Director.Frame});
         }
 
         protected virtual void NotifyArrived()
         {
-            TriggerHandler?.Invoke(this, TriggerPhase.Arrived);
+            TriggerHandler?.Invoke(this, TriggerEvent.Arrived);
             InvokeOnRoot(_StaticTriggerAction);
             ScriptModule2.RunScript(this, ArrivalScript, new object[] {Director.Frame});
         }

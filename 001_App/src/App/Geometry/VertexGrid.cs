@@ -367,7 +367,7 @@ namespace App.Geometry
 			if (row >= this.LastRowIndex() || column >= this.LastColumnIndex())
 				return false;
 			// The corners are passed in the order top-left, top-right, bottom-right, bottom-left.
-			outrect.Set((Vector22)(Vector2Value)vertices[row * columns + column], (Vector22)(Vector2Value)vertices[row * columns + column + 1], (Vector22)(Vector2Value)vertices[(row + 1) * columns + column + 1], (Vector22)(Vector2Value)vertices[(row + 1) * columns + column]);
+			outrect.Assign((Vector22)(Vector2Value)vertices[row * columns + column], (Vector22)(Vector2Value)vertices[row * columns + column + 1], (Vector22)(Vector2Value)vertices[(row + 1) * columns + column + 1], (Vector22)(Vector2Value)vertices[(row + 1) * columns + column]);
 			return true;
 		}
 

@@ -23,6 +23,12 @@ namespace App.Logic {
         #region Fields
         protected ArithmeticOp operation;
         protected ArgumentList operands;
+
+        public ArithmeticExpression() : base(KindName)
+        {
+            this.operands = new ArgumentList();
+            this.Add(this.operands);
+        }
         /// <summary>
         /// Attribute index 0 belongs to the base, so the operator name sits at index 1.
         /// </summary>

@@ -20,6 +20,12 @@ namespace App.Logic {
         
         #region Fields
         protected ArgumentList elements;
+
+        public ArrayExpression() : base(KindName)
+        {
+            this.elements = new ArgumentList();
+            this.Add(this.elements);
+        }
         /// <summary>
         /// The elements attribute is index 1; the base owns index 0.
         /// </summary>

@@ -23,6 +23,12 @@ namespace App.Logic{
         #region Fields
         protected ValueKind castKind;
         protected ArgumentList operands;
+
+        public CastExpression() : base(KindName)
+        {
+            this.operands = new ArgumentList();
+            this.Add(this.operands);
+        }
         /// <summary>
         /// The cast type name maps to attribute index 1, after the base index 0.
         /// </summary>

@@ -17,6 +17,12 @@ namespace App.Logic
         public const string CommandName = "compare";
         protected CompareMode Comparison;
         protected ArgumentList Operands;
+
+        public CompareCondition() : base(CommandName)
+        {
+            this.Operands = new ArgumentList();
+            this.Add(this.Operands);
+        }
         private static readonly AttributeNameTable AttributeNames;
 
         [SpecialName]

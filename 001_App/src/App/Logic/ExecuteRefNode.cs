@@ -13,6 +13,12 @@ namespace App.Logic
 
         protected Model.ArgumentList executeTargets;
 
+        public ExecuteRefNode() : base(ExecuteRefName)
+        {
+            this.executeTargets = new Model.ArgumentList();
+            this.Add(this.executeTargets);
+        }
+
         private static readonly Data2.AttributeNameTable attributeNames;
 
         [System.Runtime.CompilerServices.SpecialName]

@@ -14,6 +14,12 @@ namespace App.Logic
 
 		protected ArgumentList Inputs;
 
+		public LogicNode() : base(Logic)
+		{
+			this.Inputs = new ArgumentList();
+			this.Add(this.Inputs);
+		}
+
 		private static readonly AttributeNameTable AttributeNames;
 
 		public NodeMode GetMode()

@@ -5,7 +5,7 @@ namespace Game.Configuration
     /// <summary>
     /// General settings section with a shared default instance.
     /// </summary>
-    public class GameConfig : Attributes.ConfigSection
+    public class GameConfig : Attributes.ItemContainer
     {
         public const string ConfigName = "config";//TAG
 

@@ -136,7 +136,7 @@ namespace Game.Switches
                 return;
             }
 
-            if (sender.GetCurrentPage().GetTag() == "c")
+            if (sender.GetCurrentPage().GetTypeName() == "c")
             {
                 var item = sender.GetCurrentPage() as ItemStack;
                 if (item == null)
@@ -160,7 +160,7 @@ namespace Game.Switches
                 return;
             }
 
-            if (sender.GetCurrentPage().GetTag() == "c")
+            if (sender.GetCurrentPage().GetTypeName() == "c")
             {
                 var item = sender.GetCurrentPage() as ItemStack;
                 if (item == null)

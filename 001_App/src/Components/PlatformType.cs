@@ -1,0 +1,18 @@
+namespace Components
+{
+	/// <summary>
+	/// The platform the game runs on. Any stands for every platform where a setting applies to
+	/// all of them.
+	/// </summary>
+	public enum PlatformType
+	{
+		Unknown = 0,
+		Windows = 1,
+		MacOS = 2,
+		Linux = 3,
+		IOS = 4,
+		Android = 5,
+		Web = 6,
+		Any = 7,
+	}
+}
