@@ -14,6 +14,9 @@ namespace Calls {
         /// Serialization kind tag for break statements.
         /// </summary>
         public const string KindName2 = "break";
+        public BreakStatement() : base(KindName2) {
+        }
+
         /// <summary>
         /// The level name sits at index 1, shadowing the statement label table.
         /// </summary>

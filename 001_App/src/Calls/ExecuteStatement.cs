@@ -24,6 +24,12 @@ namespace Calls{
         #region Fields
         protected string procedureName;
         protected ArgumentList arguments;
+
+        public ExecuteStatement() : base(KindName3) {
+            this.arguments = new ArgumentList();
+            this.Add(this.arguments);
+        }
+
         /// <summary>
         /// The procedure name is attribute index 1.
         /// </summary>

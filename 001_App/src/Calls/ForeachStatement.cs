@@ -24,6 +24,14 @@ namespace Calls {
         protected string variableName;
         protected ArgumentList items;
         protected Block source;
+
+        public ForeachStatement() : base(KindName4) {
+            this.items = new ArgumentList();
+            this.source = new Block();
+            this.Add(this.items);
+            this.Add(this.source);
+        }
+
         /// <summary>
         /// The variable name is attribute index 1.
         /// </summary>

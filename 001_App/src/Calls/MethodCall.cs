@@ -21,6 +21,12 @@ namespace Calls
 
         protected ArgumentList ArgumentsValue;
 
+        public MethodCall() : base(InvokeTag)
+        {
+            this.ArgumentsValue = new ArgumentList();
+            this.Add(this.ArgumentsValue);
+        }
+
         private static readonly AttributeNameTable sm_AttributeNames;
 
         public string Target

@@ -15,6 +15,9 @@ namespace Calls{
         
         #region Fields
         protected ICopyable parentNode;
+
+        public ReferencesNode() : base(KindName) {
+        }
         #endregion
         
         #region Properties

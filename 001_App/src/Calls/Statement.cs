@@ -14,6 +14,14 @@ namespace Calls
         protected Model.ArgumentList ChildNodes = (null);
 
         protected Model.Block BodyBlock = (null);
+
+        public ForStatement() : base(Keyword)
+        {
+            this.ChildNodes = new Model.ArgumentList();
+            this.Add(this.ChildNodes);
+            this.BodyBlock = new Model.Block();
+            this.Add(this.BodyBlock);
+        }
         /* field list of the Statement */
         private static readonly Data2.AttributeNameTable AttributeNames = (new Data2.AttributeNameTable(new string[] { db.StringTable.pae(19518), db.StringTable.pae(19538) }));
 
@@ -443,6 +451,14 @@ namespace Calls
         protected Model.ArgumentList ConditionNodes = (null);
 
         protected Model.Block BodyBlock = (null);
+
+        public WhileStatement() : base(Keyword)
+        {
+            this.ConditionNodes = new Model.ArgumentList();
+            this.Add(this.ConditionNodes);
+            this.BodyBlock = new Model.Block();
+            this.Add(this.BodyBlock);
+        }
         /* field list of the Statement */
         private static readonly Data2.AttributeNameTable AttributeNames = (new Data2.AttributeNameTable(new string[] { db.StringTable.pae(19658) }));
 
@@ -564,6 +580,10 @@ namespace Model
     {
         public const string Keyword = "block";
         protected Data2.ICopyable ParentNode = (null);
+
+        public Block() : this(Keyword)
+        {
+        }
 
         public Block(string a) : base(a)
         {
@@ -737,6 +757,10 @@ namespace Calls
         public const string Keyword2 = "case";
         /* ids */
         protected Components.DataValue ValueCell = (new Components.DataValue(0));
+
+        public CaseNode() : base(Keyword2)
+        {
+        }
         /* field list of the Condition */
         private static readonly Data2.AttributeNameTable AttributeNames = (new Data2.AttributeNameTable(new string[] { db.StringTable.pae(20260) }));
 
@@ -886,6 +910,10 @@ namespace Calls
         public const string Keyword = "cases";
         protected Data2.ICopyable ParentNode = (null);
 
+        public CaseList() : base(Keyword)
+        {
+        }
+
 
 
 
@@ -928,6 +956,16 @@ namespace Calls
         protected CaseList CaseContainer = (null);
 
         protected Model.Block DefaultBody = (null);
+
+        public SwitchStatement() : base(Keyword)
+        {
+            this.ChildNodes = new Model.ArgumentList();
+            this.Add(this.ChildNodes);
+            this.CaseContainer = new CaseList();
+            this.Add(this.CaseContainer);
+            this.DefaultBody = new Model.Block(DefaultKeyword);
+            this.Add(this.DefaultBody);
+        }
         /* field list of the Statement */
         private static readonly Data2.AttributeNameTable AttributeNames = (new Data2.AttributeNameTable(new string[] { db.StringTable.pae(20392) }));
 

@@ -28,6 +28,9 @@ namespace Calls {
 
         #region Construction
 
+        public StatementNode(): this(KindName){
+        }
+
         public StatementNode(string theKnownType): base(theKnownType){
         } 
         #endregion

@@ -383,7 +383,7 @@ break;
 		/// </summary>
 		public bool RunFunctionStatement(ScriptContext context, Calls.MethodCall call)
 		{
-			Function function = FindFunction(call.Target(), call.MethodName());
+			Function function = FindFunction(call.Target, call.MethodName);
 
 			if (function == null)
 			{
@@ -394,7 +394,7 @@ break;
 			// The scope keeps the argument results from leaking into the caller's result list.
 			context.BeginScope();
 
-			bool result = RunAll(context, call.Arguments());
+			bool result = RunAll(context, call.Arguments);
 
 			if (result)
 			{
@@ -1458,6 +1458,12 @@ namespace App.Logic
 		protected string MethodName;
 		protected Model.ArgumentList Arguments;
 
+		public InvokeNode() : base(InvokeName)
+		{
+			Arguments = new Model.ArgumentList();
+			Add(Arguments);
+		}
+
 		private readonly static Data2.AttributeNameTable AttributeNames;
 
 		public string GetTargetName()
@@ -1659,6 +1665,11 @@ namespace App.Logic
 		public const string ConstKeyword = "const";
 
 		protected Components.DataValue Value;
+
+		public ConstantNode() : base(ConstKeyword)
+		{
+			Value = new Components.DataValue();
+		}
 
 		private readonly static Data2.AttributeNameTable AttributeNames;
 

@@ -109,6 +109,15 @@ namespace Geometry2
 				Tint = value;
 			}
 		}
+
+		// Other names the renderers read: the position, and the texture coordinates that Size
+		// (primary texture) and Origin (secondary texture) carry for each corner of a CornerQuad.
+		public float X => PositionX;
+		public float Y => PositionY;
+		public float U0 => SizeX;
+		public float V0 => SizeY;
+		public float U1 => OriginX;
+		public float V1 => OriginY;
 		
 		/// <summary>
 		/// 判断对象是否相同

@@ -347,7 +347,7 @@ namespace Geometry2
         public string ToFormattedString(System.IFormatProvider format)
         {
             return string.Format(format, db.StringTable.Get(24370),
-                TopLeft.ToFormattedString(format), TopRight.ToFormattedString(format), BottomLeft.ToFormattedString(format), BottomRight.ToFormattedString(format));
+                TopLeft.ToString(format), TopRight.ToString(format), BottomLeft.ToString(format), BottomRight.ToString(format));
         }
 
         public void Translate(Geometry.Vector22 offset)

@@ -31,6 +31,9 @@ namespace Model
         protected KeyedList<string, IKeyed<string>> owner;
         protected string key;
         protected ScriptContainer module;
+
+        public FolderNode() : base(KindName){
+        }
         /// <summary>
         /// One attribute only, at index 0, so the folder's indices start at zero, unlike the
         /// expression nodes that shift theirs by one.

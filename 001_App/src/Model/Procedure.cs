@@ -34,6 +34,16 @@ namespace Model
         protected Block Code;
         private static readonly AttributeNameTable AttributeIndexer = new AttributeNameTable(new string[] { "name" });
 
+        public Procedure() : base(ProcedureName)
+        {
+            Parameters = new VariableCollection(ParametersName);
+            VariableList = new VariableCollection();
+            Code = new Block();
+            Add(Parameters);
+            Add(VariableList);
+            Add(Code);
+        }
+
         Data2.ICopyable IChildNode.Parent
         {
             get { return Container; }

@@ -18,6 +18,11 @@ namespace Model
         protected Dictionary<string, Procedure> ScriptMapValue;
         protected ICopyable OwnerElementValue;
 
+        public ScriptContainer() : base(ScriptTag)
+        {
+            ScriptMapValue = new Dictionary<string, Procedure>();
+        }
+
 
         #region Parent
 
@@ -281,6 +286,10 @@ namespace Model
             return aProcedure;
         }
 
+        public Procedure FindProcedure(string theLocalName) { return FindScript(theLocalName); }
+        public Procedure GetProcedure(string theLocalName) { return FindScript(theLocalName); }
+        public Procedure gks(string theLocalName) { return FindScript(theLocalName); }
+
         public bool HasScript(string theLocalName)
         {
             return ScriptMapValue.ContainsKey(theLocalName);
@@ -304,6 +313,10 @@ namespace Model
 
             return StandardEvaluator.Instance.CallMethod(theHostObject, aProcedure, theArgs);
         }
+
+        public bool gku(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
+        public bool Raise(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
+        public bool Call(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
 
         /// <summary>
         /// The key is overwritten, so a later procedure with the same key replaces the earlier one

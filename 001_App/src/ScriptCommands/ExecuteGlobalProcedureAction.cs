@@ -49,7 +49,7 @@ namespace ScriptCommands
 				context.PushValue(context.GetValueAt(index + i));
 			}
 			// EndScope runs after the call. An exception from the call would skip it.
-			bool result = context.GetHost().frh(context, procedure);
+			bool result = context.GetHost().CallMethod(context, procedure);
 			context.EndScope();
 			return result;
 		}

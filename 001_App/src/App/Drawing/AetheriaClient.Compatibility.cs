@@ -506,7 +506,7 @@ namespace App.Drawing
         /// label keeps pointing at the renamed image.
         /// </summary>
         protected override void OnResourceRename(Resources.ResourceKind kind, string newName, string oldName)
-        { base.OnResourceRename(kind, newName, oldName); if (kind != Resources.ResourceKind.kbC) return; if (text == oldName) SetText(newName); }
+        { base.OnResourceRename(kind, newName, oldName); if (kind != Resources.ResourceKind.Image) return; if (text == oldName) SetText(newName); }
 
         Geometry.Size2 Elements.IClothAnchor.__neb27a691a7b90b4f820052ca() => Shape.ijb().ily();
         void Elements.IClothAnchor.__nfabab01d2314a20b61e9161c(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));

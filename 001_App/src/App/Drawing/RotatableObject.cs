@@ -300,9 +300,8 @@ namespace App.Drawing
         /// </summary>
         public override string GetAttributeName(int attribIndex)
         {
-            // Only five names exist, so indices 16 to 20 are used and the count is 21. The name
-            // table must have exactly five entries.
-            if (attribIndex >= 16 && attribIndex < 21)
+            // The six names take indices 16 to 21; the first has no field of its own here.
+            if (attribIndex >= 16 && attribIndex < 22)
             {
                 return AttributeNames.kqq(attribIndex - 16);
             }
@@ -314,7 +313,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeCount()
         {
-            return 21;
+            return 22;
         }
 
         /// <summary>

@@ -934,7 +934,7 @@ namespace App.Drawing
             {
                 // Only font resources matter here; a rename of the current key reloads the font
                 // under the new name.
-                case Resources.ResourceKind.hbp:
+                case Resources.ResourceKind.Font:
                     if (ResourceKey == b)
                     {
                         SetResourceKey(g);

@@ -3,6 +3,7 @@ using Data2;
 using db;
 using Model;
 using Serialization;
+using NodeMode = App.Logic.LogicMode;
 
 namespace App.Logic
 {

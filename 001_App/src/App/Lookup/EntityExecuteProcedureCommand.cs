@@ -64,7 +64,7 @@ namespace App.Lookup
             // restored before EndScope.
             object previous = argumentList.GetFrameObject();
             argumentList.SetFrameObject(entity);
-            bool result = argumentList.GetHost().ExecuteProcedure(argumentList, procedure);
+            bool result = argumentList.GetHost().CallMethod(argumentList, procedure);
             argumentList.SetFrameObject(previous);
             argumentList.EndScope();
             return result;

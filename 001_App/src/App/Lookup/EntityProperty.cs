@@ -819,7 +819,7 @@ namespace App.Lookup
 
             runtime.SetFrameObject(entity);
 
-            bool success = runtime.GetHost().Execute(runtime, proc);
+            bool success = runtime.GetHost().CallMethod(runtime, proc);
 
             runtime.SetFrameObject(oldCaller);
 

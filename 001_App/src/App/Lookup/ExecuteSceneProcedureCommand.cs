@@ -59,7 +59,7 @@ namespace App.Lookup
             // object is put back before the scope closes, and that order must hold.
             object previous = argumentList.GetFrameObject();
             argumentList.SetFrameObject(scene);
-            bool result = argumentList.GetHost().ExecuteProcedure(argumentList, procedure);
+            bool result = argumentList.GetHost().CallMethod(argumentList, procedure);
             argumentList.SetFrameObject(previous);
             argumentList.EndScope();
             return result;

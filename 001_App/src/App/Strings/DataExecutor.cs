@@ -371,6 +371,11 @@ namespace App.Logic
 
         private static readonly Data2.AttributeNameTable attributeNames;
 
+        public ExpressionNode()
+            : this(ExpressionName)
+        {
+        }
+
         public ExpressionNode(string parentFileName)
             : base(parentFileName)
         {

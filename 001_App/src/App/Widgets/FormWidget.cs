@@ -119,11 +119,11 @@ namespace App.Widgets {
             }
             CheckBox checkBox = (child as CheckBox);
             if ((checkBox != null)) {
-                checkBox.Toggled += new CheckBoxHandler(this.OnChildTimeline);
+                checkBox.Toggled += new CheckBoxToggleHandler(this.OnChildTimeline);
             }
             Slider slider = (child as Slider);
             if ((slider != null)) {
-                slider.OnValueChanged(((SliderChangedHandler)(System.Delegate.Combine(slider.OnValueChanged(), new SliderChangedHandler(this.OnChildEnter)))));
+                slider.OnValueChanged = ((SliderChangedHandler)(System.Delegate.Combine(slider.OnValueChanged, new SliderChangedHandler(this.OnChildEnter))));
             }
             ScrollBar scrollBar = (child as ScrollBar);
             if ((scrollBar != null)) {

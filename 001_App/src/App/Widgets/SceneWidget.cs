@@ -256,13 +256,13 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Expose();
         // Sequence events are mapped to this widget's events; LoadScene subscribes the same
         // handlers again after each Reset.
-        SceneRuntime.Cleared2+=new SequenceEventHandler(RaiseStarted);
-        SceneRuntime.Loaded2+=new SequenceEventHandler(HandleSceneLoaded);
-        SceneRuntime.Changed2+=new SequenceEventHandler(RaiseStopped);
-        SceneRuntime.Removed2+=new SequenceEventHandler(RaiseFinished);
-        SceneRuntime.Paused2+=new SequenceHandler(ShowSceneMessage);
-        SceneRuntime.ItemReplaced2+=new SequenceSwitchHandler(HandleElementSwitched);
-        SceneRuntime.ItemAttached2+=new SequenceItemHandler(HandleElementAdded);
+        SceneRuntime.Cleared2+=new ChangedHandler(RaiseStarted);
+        SceneRuntime.Loaded2+=new ChangedHandler(HandleSceneLoaded);
+        SceneRuntime.Changed2+=new ChangedHandler(RaiseStopped);
+        SceneRuntime.Removed2+=new ChangedHandler(RaiseFinished);
+        SceneRuntime.Paused2+=new StartedHandler(ShowSceneMessage);
+        SceneRuntime.ItemReplaced2+=new ItemReplacedHandler(HandleElementSwitched);
+        SceneRuntime.ItemAttached2+=new ItemAttachedHandler(HandleElementAdded);
     }
     
     /// <summary>
@@ -565,8 +565,8 @@ public class SceneWidget : AnchoredWidget
     /// </summary>
     protected virtual      void                                                 HandleElementAdded(Sequence a, SceneObject b)
     {
-        b.Attached+=new SceneObjectLinkHandler(HandleElementEnter);
-        b.Detached+=new SceneObjectLinkHandler(HandleElementExit);
+        b.Attached+=new ObjectChangeHandler(HandleElementEnter);
+        b.Detached+=new ObjectChangeHandler(HandleElementExit);
         if(ElementAddedDelegate != null)
         {
             ElementAddedDelegate(this, b);
@@ -656,13 +656,13 @@ public class SceneWidget : AnchoredWidget
             return (false);
         }
         SceneRuntime.Reset();
-        SceneRuntime.Cleared2+=new SequenceEventHandler(RaiseStarted);
-        SceneRuntime.Loaded2+=new SequenceEventHandler(HandleSceneLoaded);
-        SceneRuntime.Changed2+=new SequenceEventHandler(RaiseStopped);
-        SceneRuntime.Removed2+=new SequenceEventHandler(RaiseFinished);
-        SceneRuntime.Paused2+=new SequenceHandler(ShowSceneMessage);
-        SceneRuntime.ItemReplaced2+=new SequenceSwitchHandler(HandleElementSwitched);
-        SceneRuntime.ItemAttached2+=new SequenceItemHandler(HandleElementAdded);
+        SceneRuntime.Cleared2+=new ChangedHandler(RaiseStarted);
+        SceneRuntime.Loaded2+=new ChangedHandler(HandleSceneLoaded);
+        SceneRuntime.Changed2+=new ChangedHandler(RaiseStopped);
+        SceneRuntime.Removed2+=new ChangedHandler(RaiseFinished);
+        SceneRuntime.Paused2+=new StartedHandler(ShowSceneMessage);
+        SceneRuntime.ItemReplaced2+=new ItemReplacedHandler(HandleElementSwitched);
+        SceneRuntime.ItemAttached2+=new ItemAttachedHandler(HandleElementAdded);
         if(!SceneRuntime.Load(a))
         {
             return (false);

@@ -1,0 +1,49 @@
+namespace App.Drawing
+{
+	// Attribute indices of the scene classes: each class numbers its name table from its own
+	// offset (see its GetAttributeIndex), in the order of the table.
+
+	/// <summary>SceneObject's own slots that subclasses test again in IsDefaultAttribute.</summary>
+	public enum AttributeKind { Locked = 4, Selectable = 5, FixRotate = 4, FixScale = 5 }
+
+	public enum EasedAttribute { Interpolation = 6, Enabled }
+	public enum MotionAttribute { Kind = 8, Scale, Opacity, Offset }
+	public enum RotationAttribute { start = 8, dst, script, angle }
+	public enum ScriptAttribute { Script = 8 }
+	public enum AudioAttribute { SoundName = 9, Looping, StopOnEnd, StopOnDispose, Volume }
+	public enum CounterAttribute { ConditionAttributeIndex = 9, LevelAttributeIndex, TrueAttributeIndex, FalseAttributeIndex, MarkAttributeIndex }
+	public enum ConditionAttribute { TrueScript = 9, FalseScript }
+	public enum StreamAttribute { Target = 9, Source, Filter }
+	public enum BlurAttribute { samples = 9 }
+	public enum ClothAttribute { Texture = 9 }
+	public enum LinkAttribute { Entries = 9 }
+	public enum ElementAttribute { Transform = 9 }
+	public enum AttributeId4 { TextureName = 9, Scale }
+	public enum EmitterAttribute { Texture = 9, Count, InheritVelocity, Origin, Length, Mode }
+	public enum PolylineAttribute { Points = 10 }
+	public enum TextureAttribute { path = 10 }
+	public enum PolygonAttributeId { Polygon = 10 }
+	public enum ConductorAttribute { Texture = 11, Width, Segments }
+	public enum SensorAttributeId { BindScript = 11, Enter, Exit, BeginContact, EndContact, Contact }
+	public enum CircleEmitterAttribute { Radius = 13, Shape }
+	public enum EmitterAttribute2 { Polygon = 13, Mode }
+	public enum LabelAttributeId { Label = 13 }
+	public enum SoundAttribute { Magnification = 14 }
+	public enum MovableAttribute { Bounds = 16, SnapToFrame, SnapRadius, Smoothing, GrabCallback, ReleaseCallback }
+	public enum RotatableAttribute { SnapEnabled = 17, SnapAngle, Smoothing, GrabCallback, ReleaseCallback }
+	public enum DragAttribute { Source = 16, Target, Offset, PressScript, ReleaseScript, DragScript }
+	public enum TriggerAttributeId { Enabled = 17, Action, Arrival }
+	public enum PortalAttribute { SceneName = 17, SpawnPointName }
+	public enum DragSwitchAttribute { HandlerArray = 17 }
+	public enum ModalTriggerAttributeId { Modal = 20 }
+	public enum SequenceAttribute { OnShowAttributeIndex = 1, OnHideAttributeIndex, OnPushBackAttributeIndex, OnPullingAttributeIndex }
+
+	/// <summary>Command of an AudioTrack keyframe (MotionKeyframe), stored as its int value.</summary>
+	public enum CommandKind { None, Load, Reload, Play, Stop, Pause, Pitch, FadeOut, Speed, Volume, Delay, Prepare }
+
+	/// <summary>Movie keyframe (AnchorElement) play mode, stored as its int value.</summary>
+	public enum PlayMode { None, Play, Stop, Pause, Advance }
+
+	/// <summary>Command of a ControllerKey, stored as its int value.</summary>
+	public enum ControllerCommand { None, GotoAndPlay, GotoAndStop, Stop, SetLocked, SetEnabled, SetVisible, SetSelectable, SyncPlay }
+}
