@@ -83,6 +83,22 @@ namespace Assets
             bus = theBus;
         }
 
+        // The names AssetManager uses for this group's members.
+        public void SetOwner(AssetManager theBus) { SetBus(theBus); }
+        public void Invalidate(uint theFlags) { MarkDirty(theFlags); }
+        public void Advance(float deltaTime) { UpdateAll(deltaTime); }
+        public void Flush() { FlushChanges(); }
+        public void Release() { ReleaseAll(); }
+        public void Prepare() { StopAll(); }
+        public void Activate() { ResumeAll(); }
+        public void Deactivate() { PauseAll(); }
+        public void SetSpeed(float value) { SetVolume(value); }
+        public float GetProgress() { return GetVolume(); }
+        public AudioPlayer GetAsset(string path) { return Play(path); }
+        public AudioPlayer GetAsset(string path, bool loops) { return PlayWithVolumeAndPan(path, loops); }
+        public AudioPlayer GetAsset(string path, bool loops, float vol, float pan) { return PlayWithVolumeAndPan(path, loops, vol, pan); }
+        public AudioPlayer GetAsset(Sound theSound, bool loops, float vol, float pan) { return PlayWithVolumeAndPan(theSound, loops, vol, pan); }
+
         public void ReleaseAll()
         {
             // All loops over voices run backwards because Release, Stop or a finished fade can

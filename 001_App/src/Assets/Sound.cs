@@ -103,7 +103,7 @@ namespace Assets
             {
                 players.Add(player);
                 // The subscription lets a disposed player remove itself from the list.
-                player.PlayerEvent += new PlayerStateHandler(OnPlayerEvent);
+                player.StateChanged += new PlayerStateHandler(OnPlayerEvent);
             }
             return player;
         }
@@ -140,7 +140,7 @@ namespace Assets
             // Disposed and removes that player from the list.
             for (int i = (count - 1); i >= 0; --i)
             {
-                players[i].Dispose();
+                players[i].Release();
             }
             // Clearing drops any player that did not remove itself.
             players.Clear();
@@ -159,7 +159,7 @@ namespace Assets
                     {
                         // A new delegate with the same target and method compares equal, so this
                         // removes the earlier subscription.
-                        player.PlayerEvent -= new PlayerStateHandler(OnPlayerEvent);
+                        player.StateChanged -= new PlayerStateHandler(OnPlayerEvent);
                         players.Remove(player);
                         break;
                     }

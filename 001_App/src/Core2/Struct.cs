@@ -2,22 +2,22 @@ namespace Core2
 {
 	/// <summary>
 	/// Base for indexed payload holders. The public Get and Set members forward to the abstract
-	/// Read and Write members. IsValid means the payload is non-null unless a subclass overrides
-	/// it.
+	/// Width, Height, GetHandle and SetHandle. IsValid means the payload is non-null unless a
+	/// subclass overrides it.
 	/// </summary>
 	public abstract class Element
 	{
 		protected Holder owner;
-		public abstract int ReadFirstIndex();
-		public abstract int ReadLastIndex();
-		public abstract object ReadPayload();
-		public abstract void WritePayload(object value);
+		public abstract int Width();
+		public abstract int Height();
+		public abstract object GetHandle();
+		public abstract void SetHandle(object value);
 		public abstract void Dispose();
 		public virtual bool IsValid
 		{
 			get
 			{
-				return ReadPayload() != null;
+				return GetHandle() != null;
 			}
 		}
 		public Holder GetOwner()
@@ -30,20 +30,27 @@ namespace Core2
 		}
 		public int GetFirstIndex()
 		{
-			return ReadFirstIndex();
+			return Width();
 		}
 		public int GetLastIndex()
 		{
-			return ReadLastIndex();
+			return Height();
 		}
 		public object GetPayload()
 		{
-			return ReadPayload();
+			return GetHandle();
 		}
 		public void SetPayload(object value)
 		{
-			WritePayload(value);
+			SetHandle(value);
 		}
+		// Other names the callers use for the members above.
+		public int GetWidth() => Width();
+		public int GetHeight() => Height();
+		public int cvt() => Width();
+		public int cvu() => Height();
+		public object GetRaw() => GetHandle();
+		public void cvs(Holder value) => SetOwner(value);
 	}
 	public abstract class MovieClip:Element
 	{
@@ -61,11 +68,11 @@ namespace Core2
 				return false;
 			}
 		}
-		public virtual bool CanStart()
+		public virtual bool IsLooping()
 		{
 			return false;
 		}
-		public virtual bool ShouldStopOnDispose()
+		public virtual bool IsActive()
 		{
 			return false;
 		}
@@ -77,7 +84,7 @@ namespace Core2
 		{
 			return false;
 		}
-		public virtual float GetDuration()
+		public virtual float Duration()
 		{
 			return 0f;
 		}
@@ -108,7 +115,7 @@ namespace Core2
 			{
 				return;
 			}
-			if (ShouldStopOnDispose())
+			if (IsActive())
 			{
 				Stop();
 			}
@@ -130,10 +137,10 @@ namespace Core2
 			}
 			if (!IsPlaying())
 			{
-				OnStop();
+				StopPlayback();
 			}
 		}
-		protected virtual bool OnStart(bool value)
+		protected virtual bool StartPlayback(bool value)
 		{
 			isActive = true;
 			if (handler != null)
@@ -142,7 +149,7 @@ namespace Core2
 			}
 			return true;
 		}
-		protected virtual bool OnStop()
+		protected virtual bool StopPlayback()
 		{
 			isActive = false;
 			if (handler != null)
@@ -151,7 +158,7 @@ namespace Core2
 			}
 			return true;
 		}
-		protected virtual bool OnPause()
+		protected virtual bool PausePlayback()
 		{
 			if (handler != null)
 			{
@@ -159,7 +166,7 @@ namespace Core2
 			}
 			return true;
 		}
-		protected virtual bool OnResume()
+		protected virtual bool ResumePlayback()
 		{
 			if (handler != null)
 			{
@@ -182,7 +189,7 @@ namespace Core2
 			{
 				return false;
 			}
-			return OnStart(false);
+			return StartPlayback(false);
 		}
 		public bool Start(bool value)
 		{
@@ -190,7 +197,7 @@ namespace Core2
 			{
 				return false;
 			}
-			return OnStart(value);
+			return StartPlayback(value);
 		}
 		public bool Stop()
 		{
@@ -198,7 +205,7 @@ namespace Core2
 			{
 				return false;
 			}
-			return OnStop();
+			return StopPlayback();
 		}
 		/// <summary>
 		/// Pause and Resume check only IsPaused, not whether the clip is playing.
@@ -209,7 +216,7 @@ namespace Core2
 			{
 				return false;
 			}
-			return OnPause();
+			return PausePlayback();
 		}
 		public bool Resume()
 		{
@@ -217,7 +224,7 @@ namespace Core2
 			{
 				return false;
 			}
-			return OnResume();
+			return ResumePlayback();
 		}
 	}
 	

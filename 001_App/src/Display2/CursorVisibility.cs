@@ -7,7 +7,7 @@ namespace Display2
 	/// </summary>
 	public class CursorVisibility : App.Animation.CursorBase
 	{
-		public bool CursorVisible
+		public override bool CursorVisible
 		{
 			get {
 				return Screen.showCursor;

@@ -1339,12 +1339,12 @@ namespace Effects2
             {
                 // Each channel is reused as a multiplier in Integrate: red scales size, green
                 // scales orientation speed, blue scales momentum and alpha scales the spin force.
-                this.bias = tint.Red();
-                this.multiplier = tint.Green();
-                this.factor = tint.Blue();
-                this.gain = tint.Alpha();
-                this.intensity = tint.ColorMode();
-                this.seed = tint.Index();
+                this.bias = tint.Red;
+                this.multiplier = tint.Green;
+                this.factor = tint.Blue;
+                this.gain = tint.Alpha;
+                this.intensity = tint.ColorMode;
+                this.seed = tint.Index;
             }
             return true;
         }
@@ -1415,7 +1415,7 @@ namespace Effects2
             bool flag6 = this.track != null;
             if ( flag6 )
             {
-                this.bones.SetStyle( this.intensity * this.source.__n98300e098cd83c9d37c76cff() );
+                this.bones.SetStyle( this.intensity * this.source.GetWorldTint() );
                 this.bones.SetContext( this.track );
                 this.bones.SetSecondPointsFromRect( this.track.izc( this.seed ) );
             }

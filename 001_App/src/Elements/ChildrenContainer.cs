@@ -289,6 +289,16 @@ namespace Elements
 
 		public const string ChildrenKey = "children";
 
+		public ChildrenContainer() : base(ChildrenKey)
+		{
+		}
+
+		// Other names the callers use for the list's ends and for Contains.
+		public LinkedListNode<SceneNode> GetLast() => this.GetLastNode();
+		public LinkedListNode<SceneNode> cqm() => this.GetLastNode();
+		public LinkedListNode<SceneNode> cql() => this.GetFirstNode();
+		public bool cqp(SceneNode theItem) => this.Contains(theItem);
+
 		protected SceneNode OwnerNode;
 	}
 }

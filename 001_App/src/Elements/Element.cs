@@ -32,6 +32,12 @@ namespace Elements
         /// </summary>
         protected object tag;
 
+        public const string DefaultTypeName = "element";
+
+        public Element() : this(DefaultTypeName)
+        {
+        }
+
         /// <summary>
         /// Create Element
         /// </summary>
@@ -165,6 +171,19 @@ namespace Elements
 
         protected virtual void OnFlushed()
         {
+        }
+
+        /// <summary>
+        /// The factory that allocates this element's content by type name.
+        /// </summary>
+        public virtual Components2.RenderHandle GetRenderHandle()
+        {
+            return Registry.NodeFactory.Instance;
+        }
+
+        public virtual Components2.RenderHandle __n356e0e7bbe58dcee242169c5()
+        {
+            return this.GetRenderHandle();
         }
 
         /// <summary>

@@ -22,6 +22,10 @@ namespace Elements
 		protected Core2.Color2 placement;
 		private static readonly Data2.AttributeNameTable attributeNames;
 
+		public SceneNode() : this(DefaultName)
+		{
+		}
+
 		public SceneNode(string typeName) : base(typeName)
 		{
 			this.children2 = new ChildrenContainer();

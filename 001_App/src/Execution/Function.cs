@@ -12,6 +12,19 @@ namespace Execution
     public class Function : IEnumerable<TypedName>
     {
         public const string KindName = "Function";
+
+        // Argument names shared by the commands, shown in the signature and in error reports.
+        protected const string kFuncParamObject = "object";
+        protected const string kFuncParamKey = "key";
+        protected const string kFuncParamValue = "value";
+        protected const string kFuncParamName = "name";
+        protected const string kFuncParamTypeName = "type";
+        protected const string kFuncParamNode = "node";
+        protected const string kFuncParamPosition = "position";
+        protected const string kFuncParamSize = "size";
+        protected const string kFuncParamX = "x";
+        protected const string kFuncParamY = "y";
+        protected const string kFuncParamFps = "fps";
         protected List<TypedName> Arguments;
         protected List<ValueType> ReturnTypes;
         protected bool Variadic;

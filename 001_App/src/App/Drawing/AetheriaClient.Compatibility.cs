@@ -7,6 +7,7 @@ namespace App.Drawing
 {
     using Geometry = global::Geometry;
     using Animation = global::Animation;
+    using SliderOrientation = App.Widgets.SliderOrientation;
     /// <summary>
     /// Progress bar drawn as an empty and a filled textured quad, split at the current value.
     /// </summary>
@@ -18,7 +19,7 @@ namespace App.Drawing
         protected Core2.Texture2 texture;
         protected uint fromIndex;
         protected uint toIndex;
-        protected ns mode;
+        protected SliderOrientation mode;
         protected float value;
         protected float leadRatio;
         protected float tailRatio;
@@ -45,8 +46,8 @@ namespace App.Drawing
         public void SetFromIndex(uint index) { if (!fromIndex.Equals(index)) { fromIndex = index; MarkDirty(512); } }
         public uint GetToIndex() => toIndex;
         public void SetToIndex(uint index) { if (!toIndex.Equals(index)) { toIndex = index; MarkDirty(512); } }
-        public ns GetMode() => mode;
-        public void SetMode(ns newMode) { if (mode != newMode) { mode = newMode; MarkDirty(2048); } }
+        public SliderOrientation GetMode() => mode;
+        public void SetMode(SliderOrientation newMode) { if (mode != newMode) { mode = newMode; MarkDirty(2048); } }
         public float GetValue() => value;
         public void AssignValue(float newValue) => SetValue(newValue);
         public float GetLeadRatio() => leadRatio;
@@ -64,7 +65,7 @@ namespace App.Drawing
         /// Resets each field straight to its default without the setters, so no dirty bits are
         /// raised here.
         /// </summary>
-        public override void Expose() { base.Expose(); resourceName = string.Empty; mode = ns.hZl; value = 0; leadRatio = 0; tailRatio = 0; fromIndex = 0; toIndex = 1; }
+        public override void Expose() { base.Expose(); resourceName = string.Empty; mode = SliderOrientation.LeftToRight; value = 0; leadRatio = 0; tailRatio = 0; fromIndex = 0; toIndex = 1; }
 
         public override Data2.ICopyable Copy(Data2.ICopyable source)
         {
@@ -108,31 +109,31 @@ namespace App.Drawing
 
         public override bool SetAttribute(int index, Serialization.AttributeReader reader)
         {
-            switch ((nu)index)
+            switch ((ProgressBarAttribute)index)
             {
                 // Each read goes through its setter, so clamping and dirty marking apply to loaded
                 // values too.
-                case nu.hZd: SetResourceName(Serialization.ReaderExtensions.ReadString(reader)); return true;
-                case nu.hZf: SetFromIndex(Serialization.ReaderExtensions.ReadUInt32(reader)); return true;
-                case nu.hZe: SetToIndex(Serialization.ReaderExtensions.ReadUInt32(reader)); return true;
-                case nu.hZg: SetMode((ns)Serialization.ReaderExtensions.ReadInt32(reader)); return true;
-                case nu.hZh: AssignValue(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
-                case nu.hZi: SetLeadRatio(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
-                case nu.hZj: SetTailRatio(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
+                case ProgressBarAttribute.ResourceName: SetResourceName(Serialization.ReaderExtensions.ReadString(reader)); return true;
+                case ProgressBarAttribute.FromIndex: SetFromIndex(Serialization.ReaderExtensions.ReadUInt32(reader)); return true;
+                case ProgressBarAttribute.ToIndex: SetToIndex(Serialization.ReaderExtensions.ReadUInt32(reader)); return true;
+                case ProgressBarAttribute.Mode: SetMode((SliderOrientation)Serialization.ReaderExtensions.ReadInt32(reader)); return true;
+                case ProgressBarAttribute.Value: AssignValue(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
+                case ProgressBarAttribute.LeadRatio: SetLeadRatio(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
+                case ProgressBarAttribute.TailRatio: SetTailRatio(Serialization.ReaderExtensions.ReadSingle(reader)); return true;
                 default: return base.SetAttribute(index, reader);
             }
         }
         public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
         {
-            switch ((nu)index)
+            switch ((ProgressBarAttribute)index)
             {
-                case nu.hZd: writer.Write(resourceName); return true;
-                case nu.hZf: writer.Write(fromIndex); return true;
-                case nu.hZe: writer.Write(toIndex); return true;
-                case nu.hZg: writer.Write((int)mode); return true;
-                case nu.hZh: writer.Write(value); return true;
-                case nu.hZi: writer.Write(leadRatio); return true;
-                case nu.hZj: writer.Write(tailRatio); return true;
+                case ProgressBarAttribute.ResourceName: writer.Write(resourceName); return true;
+                case ProgressBarAttribute.FromIndex: writer.Write(fromIndex); return true;
+                case ProgressBarAttribute.ToIndex: writer.Write(toIndex); return true;
+                case ProgressBarAttribute.Mode: writer.Write((int)mode); return true;
+                case ProgressBarAttribute.Value: writer.Write(value); return true;
+                case ProgressBarAttribute.LeadRatio: writer.Write(leadRatio); return true;
+                case ProgressBarAttribute.TailRatio: writer.Write(tailRatio); return true;
                 default: return base.GetAttribute(index, writer);
             }
         }
@@ -142,15 +143,15 @@ namespace App.Drawing
         /// </summary>
         public override bool IsDefaultAttribute(int index)
         {
-            switch ((nu)index)
+            switch ((ProgressBarAttribute)index)
             {
-                case nu.hZd: return resourceName == string.Empty;
-                case nu.hZf: return fromIndex == 0;
-                case nu.hZe: return toIndex == 1;
-                case nu.hZg: return mode == ns.hZl;
-                case nu.hZh: return value.Equals(0);
-                case nu.hZi: return leadRatio.Equals(0);
-                case nu.hZj: return tailRatio.Equals(0);
+                case ProgressBarAttribute.ResourceName: return resourceName == string.Empty;
+                case ProgressBarAttribute.FromIndex: return fromIndex == 0;
+                case ProgressBarAttribute.ToIndex: return toIndex == 1;
+                case ProgressBarAttribute.Mode: return mode == SliderOrientation.LeftToRight;
+                case ProgressBarAttribute.Value: return value.Equals(0);
+                case ProgressBarAttribute.LeadRatio: return leadRatio.Equals(0);
+                case ProgressBarAttribute.TailRatio: return tailRatio.Equals(0);
                 default: return base.IsDefaultAttribute(index);
             }
         }
@@ -210,7 +211,7 @@ namespace App.Drawing
 
                     switch (mode)
                     {
-                        case ns.hZl:
+                        case SliderOrientation.LeftToRight:
                             {
                                 Geometry.Vector22 first = Geometry.Vector22.isk(Shape.ihz, Shape.iia, t);
                                 Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iic, Shape.iib, t);
@@ -253,7 +254,7 @@ namespace App.Drawing
                                 }
                             }
                             break;
-                        case ns.hZo:
+                        case SliderOrientation.TopToBottom:
                             {
                                 // In this mode the split runs along the other pair of edges, so
                                 // the two quads are stacked instead of side by side.
@@ -296,7 +297,7 @@ namespace App.Drawing
                                 }
                             }
                             break;
-                        case ns.hZB:
+                        case SliderOrientation.RightToLeft:
                             {
                                 // Endpoints are swapped compared with the first mode, so t is
                                 // measured from the opposite side.
@@ -337,7 +338,7 @@ namespace App.Drawing
                                 }
                             }
                             break;
-                        case ns.hZn:
+                        case SliderOrientation.BottomToTop:
                             {
                                 // Both endpoints and the edge pair are swapped, giving the fourth
                                 // direction.
@@ -494,11 +495,11 @@ namespace App.Drawing
         /// </summary>
         public override string GetAttributeName(int index) => (index >= 9 && index < 10) ? attributeNames.kqq(index - 9) : base.GetAttributeName(index);
         public override bool SetAttribute(int index, Serialization.AttributeReader reader)
-        { if ((nx)index == nx.hYW) { SetText(Serialization.ReaderExtensions.ReadString(reader)); return true; } return base.SetAttribute(index, reader); }
+        { if ((TextLabelAttribute)index == TextLabelAttribute.Text) { SetText(Serialization.ReaderExtensions.ReadString(reader)); return true; } return base.SetAttribute(index, reader); }
         public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
-        { if ((nx)index == nx.hYW) { writer.Write(text); return true; } return base.GetAttribute(index, writer); }
+        { if ((TextLabelAttribute)index == TextLabelAttribute.Text) { writer.Write(text); return true; } return base.GetAttribute(index, writer); }
         public override bool IsDefaultAttribute(int index)
-        { if ((nx)index == nx.hYW) return string.IsNullOrEmpty(text); return base.IsDefaultAttribute(index); }
+        { if ((TextLabelAttribute)index == TextLabelAttribute.Text) return string.IsNullOrEmpty(text); return base.IsDefaultAttribute(index); }
         public override int GetAttributeCount() => 10;
 
         /// <summary>
@@ -627,7 +628,7 @@ namespace Registry
         /// The constructor is protected; the shared instance is made once by the static
         /// constructor.
         /// </summary>
-        protected NodeFactory() { Bootstrap.Bootstrap.pbr(); AddModule(new agr()); }
+        protected NodeFactory() { Bootstrap.Bootstrap.pbr(); AddModule(new Providers.NodeProvider()); }
 
         public override App.Drawing.SceneObject Allocate(string name)
         {

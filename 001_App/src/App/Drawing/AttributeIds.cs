@@ -20,6 +20,8 @@ namespace App.Drawing
 	public enum ElementAttribute { Transform = 9 }
 	public enum AttributeId4 { TextureName = 9, Scale }
 	public enum EmitterAttribute { Texture = 9, Count, InheritVelocity, Origin, Length, Mode }
+	public enum TextLabelAttribute { Text = 9 }
+	public enum ProgressBarAttribute { ResourceName = 10, FromIndex, ToIndex, Mode, Value, LeadRatio, TailRatio }
 	public enum PolylineAttribute { Points = 10 }
 	public enum TextureAttribute { path = 10 }
 	public enum PolygonAttributeId { Polygon = 10 }

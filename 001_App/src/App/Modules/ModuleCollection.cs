@@ -82,6 +82,15 @@ namespace App.Modules
 			}
 		}
 
+		public void FixedUpdateModules(float timeStep)
+		{
+			List<ModuleBase>.Enumerator enumerator = this.modules.GetEnumerator();
+			while (enumerator.MoveNext())
+			{
+				enumerator.Current.FixedUpdate(timeStep);
+			}
+		}
+
 		public void LateUpdateModules(float deltaTime)
 		{
 			List<ModuleBase>.Enumerator enumerator = this.modules.GetEnumerator();

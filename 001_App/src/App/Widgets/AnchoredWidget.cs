@@ -1,5 +1,6 @@
 namespace App.Widgets {
     using Geometry = global::Geometry;
+    using App.Widgets.Anchoring;
     /// <summary>
     /// A widget that positions and stretches itself inside its parent's local bounds, reduced by
     /// its own margin, whenever its layout is marked dirty.

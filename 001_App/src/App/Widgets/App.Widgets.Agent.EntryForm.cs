@@ -51,6 +51,8 @@ namespace App.Widgets
             return FormatArgs;
         }
 
+        public Hierarchy.FormatSpec GetValueTable() => GetFormatArgs();
+
         public void SetFormatArgs(Hierarchy.FormatSpec formatArgs)
         {
             FormatArgs = formatArgs;

@@ -77,8 +77,8 @@ namespace App.Widgets
             {
                 // Keeps the opened window on the owner's text so ShowHint can close it later.
                 aOwner.GetLocalizedText().Module = (PageModule)theForm.Module;
-                theForm.SetOwner(aOwner);
-                theForm.SetContent(aOwner.GetHintContent());
+                theForm.SetModule(aOwner);
+                theForm.SetAnchor(aOwner.GetTextBounds());
             }
         }
     }

@@ -1,5 +1,6 @@
 namespace App.Widgets {
     using Geometry = global::Geometry;
+    using App.Widgets.Anchoring;
     /// <summary>
     /// A top-level panel: it anchors itself against the page rectangle rather than a parent widget,
     /// and it connects the events of its descendant controls to tooltips, click assets and page

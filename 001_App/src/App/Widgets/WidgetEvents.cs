@@ -67,7 +67,7 @@ namespace App.Widgets
         Enter = HoverEntered, Leave = HoverExited, Discard = Dropped,
     }
 
-    public delegate void MarkerHandler(SlotControl sender, MarkerEventKind kind, Geometry2.ViewState view);
+    public delegate void MarkerHandler(SlotControl sender, MarkerEventKind kind, Presentation.ViewState view);
 
     /// <summary>
     /// List box events: the item pointer events relayed from ListItem, and the selection change.

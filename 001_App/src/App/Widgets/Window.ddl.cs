@@ -72,7 +72,7 @@ namespace App.Widgets
 		}
 		/// <summary>
 		/// The base class uses indexes 0 to 15, and Exclusive is index 16, which gives 17 in all.
-		/// ToolTipForm2 builds on this by starting at 17.
+		/// DialogForm builds on this by starting at 17.
 		/// </summary>
 		public override int GetAttributeIndex(string name)
 		{
@@ -141,7 +141,7 @@ namespace App.Widgets
 	/// <summary>
 	/// A popup placed around anchorRect according to alignment and kept within the page rectangle.
 	/// </summary>
-	public class ToolTipForm2:ToolForm
+	public class DialogForm:ToolForm
 	{
 		public const string ToolTipFormName="ToolTipForm";
 
@@ -209,7 +209,7 @@ namespace App.Widgets
 		}
 		public override ICopyable Copy(ICopyable other)
 		{
-			ToolTipForm2 rhs = other as ToolTipForm2;
+			DialogForm rhs = other as DialogForm;
 			if (rhs!=null)
 			{
 				// Only the alignment is copied. The anchor and the attached module are not.
@@ -219,7 +219,7 @@ namespace App.Widgets
 		}
 		public override ICopyable Clone()
 		{
-			return new ToolTipForm2().Copy(this);
+			return new DialogForm().Copy(this);
 		}
 		/// <summary>
 		/// Attaching and closing both clear the Module of the previously attached widget and drop

@@ -402,7 +402,7 @@ namespace App.Windows
 		/// </summary>
 		public static CoreDialogForm Show(DialogManager theCore, DialogRecord theDialog)
 		{
-			PageModule module = SlideFormManager.Instance.ShowForm<CoreDialogForm>(StringTable.pae(74238), SlideFormManager.hz.Fade, false, theModule =>
+			PageModule module = SlideFormManager.Instance.ShowForm<CoreDialogForm>(StringTable.pae(74238), SlideFormManager.SlidePosition.Fade, false, theModule =>
 			{
 				CoreDialogForm form = (CoreDialogForm)theModule.Form;
 				form.SetCore(theCore);
@@ -418,7 +418,7 @@ namespace App.Windows
 
 		public static void HideDialog()
 		{
-			SlideFormManager.Instance.ShowOrSlide(StringTable.pae(74262), SlideFormManager.hz.Fade);
+			SlideFormManager.Instance.ShowOrSlide(StringTable.pae(74262), SlideFormManager.SlidePosition.Fade);
 		}
 	}
 

@@ -1,0 +1,7 @@
+namespace App.Rendering
+{
+	/// <summary>
+	/// The GL primitive that the vertices of the current batch form.
+	/// </summary>
+	public enum PrimitiveKind { Quads, Triangles, Lines }
+}
