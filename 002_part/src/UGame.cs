@@ -39,6 +39,9 @@ namespace UGame
 
 		public static void ApplicationFocus(bool focused)
 		{
+			// The animated cursor plays only while the window has the focus; without it the
+			// cursor's owner shows the system cursor again.
+			App.Animation.AnimationPlayer.Instance.SetIsPlaying(focused);
 		}
 
 		public static bool ApplicationConfirmQuit()

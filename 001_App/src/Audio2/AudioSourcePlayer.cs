@@ -33,42 +33,38 @@ namespace Audio2
 			}
 		}
 		/// <summary>
-		/// A paused player still counts as playing; IsPlayingRaw reports only the source's real
+		/// A paused player still counts as playing; NeedsStopBeforeRelease reports only the source's real
 		/// state.
 		/// </summary>
-		public override bool IsPlaying {
-			get {
-				return this.IsValid && (this.audioSource.isPlaying || this.paused);
-			}
-		}
-		public override bool IsPlayingRaw {
-			get {
-				return this.IsValid && this.audioSource.isPlaying;
-			}
-		}
-		public override bool IsPaused {
-			get {
-				return this.paused;
-			}
-		}
-		public override bool IsLooping {
-			get {
-				return this.IsValid && this.audioSource.loop;
-			}
-		}
-		protected override bool PlayRaw(bool loop)
+		public override bool IsPlaying()
 		{
-			Prepare();
+			return this.IsValid && (this.audioSource.isPlaying || this.paused);
+		}
+		public override bool NeedsStopBeforeRelease()
+		{
+			return this.IsValid && this.audioSource.isPlaying;
+		}
+		public override bool IsPaused()
+		{
+			return this.paused;
+		}
+		public override bool IsLooping()
+		{
+			return this.IsValid && this.audioSource.loop;
+		}
+		protected override bool OnStarted(bool loop)
+		{
+			ApplyPendingChanges();
 			this.audioSource.loop = loop;
 			this.audioSource.Play();
-			return base.PlayRaw(loop);
+			return base.OnStarted(loop);
 		}
-		protected override bool StopRaw()
+		protected override bool OnStopped()
 		{
 			this.audioSource.Stop();
-			return base.StopRaw();
+			return base.OnStopped();
 		}
-		protected override bool PauseRaw()
+		protected override bool OnPaused()
 		{
 			this.paused = true;
 			// The paused flag is set even when the source was not playing, so a later Resume will
@@ -76,16 +72,16 @@ namespace Audio2
 			if (this.audioSource.isPlaying) {
 				this.audioSource.Pause();
 			}
-			return base.PauseRaw();
+			return base.OnPaused();
 		}
-		protected override bool ResumeRaw()
+		protected override bool OnResumed()
 		{
 			this.paused = false;
-			Prepare();
+			ApplyPendingChanges();
 			if (!this.audioSource.isPlaying) {
 				this.audioSource.Play();
 			}
-			return base.ResumeRaw();
+			return base.OnResumed();
 		}
 		/// <summary>
 		/// The object goes back to the pool rather than being destroyed; sourceObject is then null,
@@ -100,26 +96,26 @@ namespace Audio2
 				Resources.UnloadUnusedAssets();
 			}
 		}
-		protected override void SetVolumeRaw(float volume)
+		protected override void ApplyVolume(float volume)
 		{
 			if (this.IsValid) {
 				this.audioSource.volume = volume;
 			}
 		}
-		protected override float GetVolumeRaw()
+		protected override float GetVolumeScale()
 		{
 			if (this.IsValid) {
 				return this.audioSource.volume;
 			}
 			return 1f;
 		}
-		protected override void SetPanRaw(float pan)
+		protected override void ApplyPan(float pan)
 		{
 			if (this.IsValid) {
 				this.audioSource.pan = pan;
 			}
 		}
-		protected override float GetPanRaw()
+		protected override float GetPanOffset()
 		{
 			if (this.IsValid) {
 				return this.audioSource.pan;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using App.Drawing;
 using Data2;
 using Geometry;
+using db;
 using Serialization;
 
 namespace Beams

@@ -6,6 +6,7 @@ using Elements;
 using Geometry;
 using Input;
 using Links;
+using db;
 using Serialization;
 
 namespace Beams

@@ -3,6 +3,7 @@ using Core2;
 using Data2;
 using Geometry;
 using Input;
+using db;
 using Serialization;
 
 namespace Beams

@@ -5,7 +5,7 @@ using System;
 using App.Drawing;
 using Data2;
 using db;
-using ec;
+using Ranges;
 using Enumerators;
 using Geometry;
 using Input;

@@ -1,3 +1,5 @@
+using Alignment = Core2.Alignment;
+using ResourceManager = Resources.ResourceManager;
 #region Using Directives
 
 using System;

@@ -8,6 +8,7 @@ using db;
 using Serialization;
 using Maze.Views;
 using Data2;
+using CellPhase = Beams.NeuronKind;
 
 namespace Beams {
 
@@ -221,14 +222,14 @@ namespace Beams {
 					case Direction.Input0:
 						a.Flipped = a.Kind == CellPhase.Both || a.Kind == CellPhase.Phase1;
 						if (!a.GetValue().Equals(1f)) {
-							a.SetMode((ns)2);
+							a.SetMode((App.Widgets.SliderOrientation)2);
 							a.ApplyLayout();
 						}
 						break;
 					case Direction.Input1:
 						a.Flipped = a.Kind == CellPhase.Both || a.Kind == CellPhase.Phase0;
 						if (!a.GetValue().Equals(1f)) {
-							a.SetMode((ns)0);
+							a.SetMode((App.Widgets.SliderOrientation)0);
 							a.ApplyLayout();
 						}
 						break;
@@ -238,13 +239,13 @@ namespace Beams {
 			switch ((Direction)(short)b) {
 				case Direction.Input0:
 					if (!a.GetValue().Equals(0f)) {
-						a.SetMode((ns)2);
+						a.SetMode((App.Widgets.SliderOrientation)2);
 						a.ApplyFlow();
 					}
 					break;
 				case Direction.Input1:
 					if (!a.GetValue().Equals(0f)) {
-						a.SetMode((ns)0);
+						a.SetMode((App.Widgets.SliderOrientation)0);
 						a.ApplyFlow();
 					}
 					break;

@@ -1,3 +1,5 @@
+using Element = Core2.Element;
+using ResourceManager = Resources.ResourceManager;
 using System;
 using App.Drawing;
 using Geometry;

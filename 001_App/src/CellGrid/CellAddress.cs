@@ -1,3 +1,9 @@
+using CellRow = CellGrid.ElementKind;
+using CellColumn = System.UInt16;
+using CellLayer = System.UInt16;
+using CellMark = System.UInt16;
+using CellBonus = System.UInt16;
+
 namespace CellGrid
 {
     /// <summary>

@@ -28,14 +28,15 @@ namespace CellGrid {
 		public int Size() { return layout.Height2(); }
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetSize(int size) { layout.SetHeight(size); }
+		public override void SetHalfSize(int halfSize) { SetSize(halfSize); }
 
-		public Geometry.Size ScreenSize() { return layout.DoubleOffset2(); }
+		public override Geometry.Size ScreenSize() { return layout.DoubleOffset2(); }
 		/// <summary>
 		/// Divides the pixel into a coarse block of MidOffset2, then compares the remainder against
 		/// the diagonal hex edges to pick the block's cell or the one up or left. The remainder is
 		/// written back into the passed pixel, so the caller's value is changed.
 		/// </summary>
-		public Geometry.Point PixelToCell(Geometry.Point pixel) {
+		public override Geometry.Point PixelToCell(Geometry.Point pixel) {
 			Geometry.Point cell = new Geometry.Point();
 			cell.SetX(pixel.GetX()/layout.MidOffset2().Width());
 			cell.SetY(pixel.GetY()/layout.MidOffset2().Height());
@@ -70,7 +71,7 @@ namespace CellGrid {
 			}
 			return cell;
 		}
-		public Geometry.Point CellToPixel(Geometry.Point cell) {
+		public override Geometry.Point CellToPixel(Geometry.Point cell) {
 			Geometry.Point pixel = new Geometry.Point();
 			pixel.SetX(layout.DoubleOffset2().Width()>>1) /* Half the cell width. */;
 			pixel.SetX(pixel.GetX()+cell.GetX()*layout.MidOffset2().Width());
@@ -83,7 +84,7 @@ namespace CellGrid {
 		/// Both directions are tested from the "from" cell's parity, so swapping the arguments can
 		/// give a different answer.
 		/// </summary>
-		public bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
+		public override bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
 			Geometry.Point delta = to-from;
 			if((from.X&1)!=0) {
 				return (delta.X>=-1 && delta.X<=1 && delta.Y>=0 && delta.Y<=1) ||
@@ -93,18 +94,18 @@ namespace CellGrid {
 					(delta.X==0 && delta.Y==1);
 			}
 		}
-		public System.Int32 DirectionCount() { return 6; }
+		public override System.Int32 DirectionCount() { return 6; }
 		/// <summary>
 		/// The parity is read again on every step because each move can change the column parity. A
 		/// count of zero or less returns the cell unchanged.
 		/// </summary>
-		public Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
+		public override Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
 			for(System.Int32 i=0;i<count;i++) {
 				cell+=neighbourOffsets[cell.X&1][(System.Int32)heading];
 			}
 			return cell;
 		}
-		public Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
+		public override Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
 		/// <summary>
 		/// Eight-slot tables are indexed by Heading. Slots 2 and 6 move two columns while keeping
 		/// parity, and DirectionCount reports only the six hex directions.

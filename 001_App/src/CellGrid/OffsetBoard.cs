@@ -27,9 +27,9 @@ namespace CellGrid {
         public int HalfSize() { return metrics.HalfUnit(); }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void SetHalfSize(int halfSize) { metrics.SetHalfUnit(halfSize); }
+        public override void SetHalfSize(int halfSize) { metrics.SetHalfUnit(halfSize); }
 
-        public Geometry.Size ScreenSize() {
+        public override Geometry.Size ScreenSize() {
             return metrics.DoubledSize();
         }
 
@@ -37,7 +37,7 @@ namespace CellGrid {
         /// Same two-stage hit test as HexBoard, using MixedSize blocks and BaseSize edges. It also
         /// overwrites the caller's pixel with the in-block remainder.
         /// </summary>
-        public Geometry.Point PixelToCell(Geometry.Point pixel) {
+        public override Geometry.Point PixelToCell(Geometry.Point pixel) {
             Geometry.Point cell = new Geometry.Point();
             cell.SetX(pixel.GetX() / metrics.MixedSize().Width());
             cell.SetY(pixel.GetY() / metrics.MixedSize().Height());
@@ -74,7 +74,7 @@ namespace CellGrid {
             }
             return cell;
         }
-        public Geometry.Point CellToPixel(Geometry.Point cell) {
+        public override Geometry.Point CellToPixel(Geometry.Point cell) {
             Geometry.Point pixel = new Geometry.Point();
             pixel.SetX((metrics.DoubledSize().Width() >> 1)/* The center. */);
             pixel.SetX(pixel.GetX() + cell.GetX() * metrics.MixedSize().Width());
@@ -87,7 +87,7 @@ namespace CellGrid {
         /// Same-row cells within one column are neighbours, and so is the cell itself (delta 0).
         /// The diagonal rule depends on the parity of "from", so the test is not symmetric.
         /// </summary>
-        public bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
+        public override bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
             Geometry.Point delta = to - from;
             if(delta.X >= -1 && delta.X <= 1 && delta.Y == 0) {
                 return true;
@@ -98,17 +98,17 @@ namespace CellGrid {
                 return (delta.X == -1 && delta.Y == -1) || (delta.X == 1 && delta.Y == -1);
             }
         }
-        public System.Int32 DirectionCount() { return 4; }
+        public override System.Int32 DirectionCount() { return 4; }
         /// <summary>
         /// Parity is taken from the current cell at each step, since diagonal moves alternate it.
         /// </summary>
-        public Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
+        public override Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
             for(System.Int32 i = 0; i < count; i++) {
                 cell += neighbourOffsets[cell.X & 1][(System.Int32)heading];
             }
             return cell;
         }
-        public Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
+        public override Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
         protected void BuildTables() {
             neighbourOffsets[0] = new Geometry.Point[8];
             neighbourOffsets[0][0] = new Geometry.Point(0, -1);

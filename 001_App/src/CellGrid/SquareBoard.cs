@@ -29,9 +29,9 @@ namespace CellGrid {
         public int HalfSize() { return scale.Half(); }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void SetHalfSize(int halfSize) { scale.SetHalf(halfSize); }
+        public override void SetHalfSize(int halfSize) { scale.SetHalf(halfSize); }
 
-        public Geometry.Size ScreenSize() {
+        public override Geometry.Size ScreenSize() {
             return scale.ToGridSize();
         }
 
@@ -39,14 +39,14 @@ namespace CellGrid {
         /// Integer division truncates toward zero, so negative pixels within one cell of the origin
         /// map to cell 0 instead of -1.
         /// </summary>
-        public Geometry.Point PixelToCell(Geometry.Point pixel) {
+        public override Geometry.Point PixelToCell(Geometry.Point pixel) {
             Geometry.Point cell = new Geometry.Point();
             cell.SetX(pixel.GetX() / scale.ToGridSize().Width());
             cell.SetY(pixel.GetY() / scale.ToGridSize().Height());
             return cell;
         }
 
-        public Geometry.Point CellToPixel(Geometry.Point cell) {
+        public override Geometry.Point CellToPixel(Geometry.Point cell) {
             Geometry.Point pixel = new Geometry.Point();
             // Cell centres lie half a cell in from the top-left of each square, e.g. half size 16
             // gives cell (2, 1) at (80, 48).
@@ -61,7 +61,7 @@ namespace CellGrid {
         /// Only the four edge neighbours count; diagonals return false even though Step's table
         /// holds them.
         /// </summary>
-        public bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
+        public override bool AreNeighbours(Geometry.Point from, Geometry.Point to) {
             Geometry.Point delta = to - from;
             if(Math.Abs(delta.X) == 1) { return delta.Y == 0;  }
             return Math.Abs(delta.Y) == 1 && delta.X == 0;
@@ -71,15 +71,15 @@ namespace CellGrid {
         /// The eight-slot table includes diagonals, but only the four listed in directionIndices
         /// count as directions.
         /// </summary>
-        public System.Int32 DirectionCount() { return 4; }
+        public override System.Int32 DirectionCount() { return 4; }
 
-        public Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
+        public override Geometry.Point Step(Geometry.Point cell, Heading heading, System.Int32 count) {
             for(System.Int32 i = 0; i < count; i++) {
                 cell += neighbourOffsets[(System.Int32)heading];
             }
             return cell;
         }
-        public Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
+        public override Heading GetDirection(System.Int32 index) { return (Heading)directionIndices[index]; }
         protected void BuildTables() {
             neighbourOffsets[0] = new Geometry.Point(0, -1);
             neighbourOffsets[1] = new Geometry.Point(1, -1);

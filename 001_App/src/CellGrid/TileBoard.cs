@@ -202,7 +202,7 @@ namespace CellGrid
 			if (selected != null) {
 				selected.SetFlagTwo(false);
 				selected.SetFlagFour(false);
-				__neba14a96e8447511450d4887(selected);
+				OnCellSkipped(selected);
 				if (Mover.__nac191e16586ecb20e195957e(selected.Location, clicked.Location)
 					&& TrySwapTiles(selected, clicked, true)) {
 					return;
@@ -305,12 +305,12 @@ namespace CellGrid
 			}
 		}
 
-		protected override void __neba14a96e8447511450d4887(Cell cell) {
+		protected override void OnCellSkipped(Cell cell) {
 			if (cell != null && ScanTileChains(cell, int.MinValue)) {
 				FlushChains();
 			}
 
-			base.__neba14a96e8447511450d4887(cell);
+			base.OnCellSkipped(cell);
 		}
 
 		public override void OnPieceEntered(BoardElement element) {
@@ -327,9 +327,9 @@ namespace CellGrid
 			base.OnBusyStarted();
 		}
 
-		protected override void __na2befbe135b396788fba1016() {
+		protected override void OnBusyEnded() {
 			ActivePair.Reset();
-			base.__na2befbe135b396788fba1016();
+			base.OnBusyEnded();
 		}
 
 		public override bool IsIdle() {

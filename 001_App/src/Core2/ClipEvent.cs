@@ -13,9 +13,10 @@ namespace Core2
     public delegate void ClipHandler(MovieClip clip, ClipEvent clipEvent);
 
     /// <summary>
-    /// Owner of an Element (Element.GetOwner/SetOwner); the element only keeps the reference.
+    /// The pixel format that an image resource records, as a ushort, and hands to its element
+    /// (Element.GetOwner/SetOwner); the element only keeps the value.
     /// </summary>
-    public interface Holder
+    public enum Holder : ushort
     {
     }
 }

@@ -126,7 +126,7 @@ namespace Core2
 			DisposeRaw();
 		}
 		/// <summary>
-		/// When an active clip is no longer playing, OnStop fires once. OnStop clears isActive, so
+		/// When an active clip is no longer playing, StopPlayback fires once. It clears isActive, so
 		/// later updates return early.
 		/// </summary>
 		public virtual void Update(float deltaTime)
@@ -181,7 +181,7 @@ namespace Core2
 		}
 		/// <summary>
 		/// Refuses clips that are invalid or already playing. The parameterless overload passes
-		/// false to OnStart.
+		/// false to StartPlayback.
 		/// </summary>
 		public bool Start()
 		{
@@ -226,6 +226,17 @@ namespace Core2
 			}
 			return ResumePlayback();
 		}
+		// Other names the callers use for the members above.
+		public void cwb(object value) => SetUserData(value);
+		public ClipHandler cwc() => GetHandler();
+		public void cwd(ClipHandler value) => SetHandler(value);
+		public bool cwe() => Start();
+		public bool cwe(bool value) => Start(value);
+		public bool cwf() => Stop();
+		public bool cwg() => Pause();
+		public bool cwh() => Resume();
+		public bool __n03be85e4ad5583afe16d8a75() => IsPlaying();
+		public float __n2a1e411e1f0ebeae3415399d() => Duration();
 	}
 	
 }

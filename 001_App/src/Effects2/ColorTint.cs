@@ -249,10 +249,10 @@ namespace Effects2
                     AlphaValue = theValue.ReadSingle();
                     return true;
                 case ColorAttribute.ColorMode:
-                    ColorModeValue = theValue.ReadAkvValue();
+                    ColorModeValue = ReaderExtensions.ReadAkvValue(theValue);
                     return true;
                 case ColorAttribute.Index:
-                    IndexValue = theValue.ReadUInt32();
+                    IndexValue = ReaderExtensions.ReadUInt32(theValue);
                     return true;
             }
 

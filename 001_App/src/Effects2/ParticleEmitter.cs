@@ -129,7 +129,7 @@ namespace Effects2
 			{
 				ResourceName = name;
 
-				Material = ResourceManager.Instance.LoadImage(ResourceName);
+				Material = Resources.ResourceManager.Instance.LoadImage(ResourceName);
 
 				MarkDirty(64u);
 			}

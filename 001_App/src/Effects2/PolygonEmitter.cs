@@ -156,18 +156,18 @@ namespace Effects2
 				// Any edge is chosen with equal chance, whatever its length, so short edges get
 				// proportionally more particles. The modulo closes the loop from the last corner
 				// back to the first.
-				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
 				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
 				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				SetEdgeDirection(start, end, ref b);
 				break;
 			}
 			case Effects2.EmitterMode.Outward:
 			{
-				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
 				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
 				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				// Passing end then start reverses the edge direction used by Inward.
 				SetEdgeDirection(end, start, ref b);
@@ -175,9 +175,9 @@ namespace Effects2
 			}
 			case Effects2.EmitterMode.Both:
 			{
-				int index = RandomUtil.NextIntBetween(0, Border.Count() - 1);
+				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
 				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count());
+				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
 				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				if (RandomUtil.NextIntBetween(0, 1) == 0)
 				{
@@ -277,7 +277,7 @@ namespace Effects2
 			{
 				// Any non-empty outline counts as non-default, including the four-point square
 				// that Expose sets.
-				return Points.Count() == 0;
+				return Points.Count == 0;
 			}
 			case Effects2.PolygonEmitterAttribute.EmitMode:
 			{
@@ -307,7 +307,7 @@ namespace Effects2
 
 		int Geometry.ICornerPoints.GetCount()
 		{
-			return Points.Count();
+			return Points.Count;
 		}
 
 		protected void UpdateGeometry()

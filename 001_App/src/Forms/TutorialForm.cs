@@ -704,19 +704,19 @@ namespace Forms
 	{
 		public const string SplashScreenFormName = "SplashScreen";
 		
-		protected SplashCompletedHandler Completed;
+		protected SplashEventHandler Completed;
 		
 		private static readonly AttributeNameTable s_AttributeNames = new AttributeNameTable(new string[]
 		{
 			StringTable.Get(56732)
 		});
 		
-		public SplashCompletedHandler GetCompleted()
+		public SplashEventHandler GetCompleted()
 		{
 			return Completed;
 		}
 		
-		public void SetCompleted(SplashCompletedHandler theHandler)
+		public void SetCompleted(SplashEventHandler theHandler)
 		{
 			Completed = theHandler;
 		}
@@ -769,7 +769,7 @@ namespace Forms
 		{
 			base.OnDragStarted(theEvent, thePosition);
 			if (Completed != null)
-				Completed(this, SplashResult.Finished);
+				Completed(this, SplashEvent.Finished);
 		}
 		
 		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
@@ -816,7 +816,7 @@ namespace Forms
 		protected void OnSplashTimeout(SceneObject theObject)
 		{
 			if (theObject == Scene.GetRootObject() && Completed != null)
-				Completed(this, SplashResult.Finished);
+				Completed(this, SplashEvent.Finished);
 		}
 	}
 	

@@ -613,7 +613,7 @@ namespace Forms
 
             // Subscribe before the values are read, so changes to the display settings while the
             // dialog is open refresh the controls.
-            Viewport2.DisplayViewport.Instance.Changed+= new Viewport2.ahf(OnSettingsChanged);
+            Viewport2.DisplayViewport.Instance.Changed+= new Viewport2.ViewportChangedHandler(OnSettingsChanged);
 
             this.PopulateLanguages();
             this.RefreshValues();
@@ -625,7 +625,7 @@ namespace Forms
 
             // Undo the subscription from OnAttached; without it the singleton would keep this form
             // alive and call it after it closes.
-            Viewport2.DisplayViewport.Instance.Changed-= new Viewport2.ahf(OnSettingsChanged);
+            Viewport2.DisplayViewport.Instance.Changed-= new Viewport2.ViewportChangedHandler(OnSettingsChanged);
         }
 
         protected override void OnUpdate(float a)
@@ -786,12 +786,12 @@ namespace Forms
             return base.IsDefaultAttribute(a);
         }
 
-        protected void OnSettingsChanged(Viewport2.DisplayViewport a, Viewport2.ahe b)
+        protected void OnSettingsChanged(Viewport2.DisplayViewport a, Viewport2.ViewportChange b)
         {
             switch (b)
             {
                 // Only one kind of viewport change triggers a reread of the values.
-                case Viewport2.ahe.hwg:
+                case Viewport2.ViewportChange.Quality:
                     { this.RefreshValues(); break; }
             }
         }

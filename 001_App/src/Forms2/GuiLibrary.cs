@@ -7,6 +7,13 @@ namespace Forms2
     {
         protected const string GuiKey = "Gui";
 
+        public GuiLibrary() : base(GuiKey)
+        {
+            TryRegister(new OpenFormFunction());
+            TryRegister(new CloseFormFunction());
+            TryRegister(new CloseFormExFunction());
+        }
+
         /// <summary>
         /// A Widget frame object resolves to its Root, and a PageModule resolves to its Form. Any
         /// other frame object yields null.

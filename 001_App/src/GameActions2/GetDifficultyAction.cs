@@ -28,7 +28,7 @@ namespace GameActions2
 			Profile profile = SaveManager.Instance.GetCurrentProfile();
 			if (profile != null)
 			{
-				context.PushResult().SetInt((int)profile.Difficulty2());
+				context.PushResult().SetInt((int)profile.Difficulty2);
 			}
 			else
 			{

@@ -31,7 +31,7 @@ namespace GameActions2
 			{
 				return false;
 			}
-			SlotState state = slot.RemoveItem(objectiveId, uiInvListId);
+			Inventory.SlotState state = slot.RemoveItem(objectiveId, uiInvListId);
 			if (state == null)
 			{
 				return false;

@@ -28,7 +28,7 @@ namespace GameActions2
 			{
 				return false;
 			}
-			if ((int)profile.Difficulty2() == 0)
+			if ((int)profile.Difficulty2 == 0)
 			{
 				DefaultGuidanceController.Instance.Start(context.GetArgument(0).ToString());
 			}

@@ -1,3 +1,6 @@
+using AnimationTrack = Animation.AnimationTrack;
+using Alignment = Core2.Alignment;
+using ResourceManager = Resources.ResourceManager;
 using System.Collections.Generic;
 using Animation;
 using App.Drawing;

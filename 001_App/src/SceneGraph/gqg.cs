@@ -275,6 +275,19 @@ namespace SceneGraph
     {
 
         protected const string NodesKey = "Nodes";
+
+        public NodeLibrary() : base(NodesKey)
+        {
+            TryRegister(new CloneFunction());
+            TryRegister(new SetParentFunction());
+            TryRegister(new GetNameFunction());
+            TryRegister(new GetChildrenFunction());
+            TryRegister(new FindNodeFunction());
+            TryRegister(new GetParentFunction());
+            TryRegister(new GetModuleFunction());
+            TryRegister(new UpdateStateFunction());
+        }
+
         /// <summary>
         /// A SceneNode frame object resolves to its module's Root, and is null if it has no module.
         /// An Element resolves to its own Root, and anything else yields null.

@@ -41,7 +41,7 @@ namespace App.FileSystem {
             if (Writer == null) { return false; }
             if (Depth > 0) { Writer.Write('\n'); }
             WriteIndent();
-            Writer.Write("<");
+            Writer.Write('{');
             ++Depth;
             // Each object saves the enclosing counters on the stack and starts fresh at -1, so
             // separators inside a nested object do not depend on the parent's member count.
@@ -55,9 +55,9 @@ namespace App.FileSystem {
         public bool EndObject() {
             if (Writer == null) { return false; }
             --Depth;
-            Writer.Write("</");
+            Writer.Write('\n');
             WriteIndent();
-            Writer.Write(">");
+            Writer.Write('}');
             // This pop pairs with the push in BeginObject. An EndObject without a matching
             // BeginObject throws InvalidOperationException on an empty stack.
             TextPosition theDepth = Scopes.Pop();
@@ -72,13 +72,13 @@ namespace App.FileSystem {
             if (Writer == null) { return false; }
             // A counter of -1 means nothing has been written yet in this scope, so the separator
             // goes only before the second and later members. For example, counts -1, 0, 1 write
-            // "", " ", " " before members one to three.
-            if (MemberCount >= 0) { Writer.Write(' '); }
+            // "", ",", "," before members one to three.
+            if (MemberCount >= 0) { Writer.Write(','); }
             ++MemberCount;
-            Writer.Write("e=\"");
+            Writer.Write('\n');
             WriteIndent();
             Write2(member);
-            Writer.Write("\"");
+            Writer.Write(':');
             return true;
         }
 
@@ -111,7 +111,7 @@ namespace App.FileSystem {
         public bool BeginArray() {
             if (Writer == null) { return false; }
             ++Depth;
-            Writer.Write(" ");
+            Writer.Write('[');
             // Only the value counter is reset here, and nothing is pushed. A nested array
             // therefore leaves its parent array's element counter at whatever the inner array
             // reached.
@@ -121,9 +121,9 @@ namespace App.FileSystem {
 
         public bool BeginElement() {
             if (Writer == null) { return false; }
-            // This uses the same -1 rule as members: the first element gets no leading space, and
+            // This uses the same -1 rule as members: the first element gets no leading comma, and
             // every later element gets one.
-            if (ValueCount >= 0) { Writer.Write(' '); }
+            if (ValueCount >= 0) { Writer.Write(','); }
             ++ValueCount;
             return true;
         }
@@ -131,9 +131,9 @@ namespace App.FileSystem {
         public bool EndArray() {
             if (Writer == null) { return false; }
             --Depth;
-            Writer.Write(">");
+            Writer.Write('\n');
             WriteIndent();
-            Writer.Write("</");
+            Writer.Write(']');
             return true;
         }
 

@@ -107,7 +107,7 @@ namespace App.Rendering {
 			DestroyMaterials( );
 		}
 
-		public override void OnSourceEvent( Viewport2.DisplayViewport screen,Viewport2.DisplayChannel channel )
+		public override void OnSourceEvent( Viewport2.DisplayViewport screen,Viewport2.ViewportChange channel )
 		{
 		}
 
@@ -163,7 +163,7 @@ namespace App.Rendering {
 			base.OnStrokeChanged( mask );
 		}
 
-		protected override void OnDrawLine( Geometry.Vector22 p,Geometry.Vector22 v,Core2.Color2 color )
+		protected override void OnDrawSegment( Geometry.Vector22 p,Geometry.Vector22 v,Core2.Color2 color )
 		{
 			// Untextured lines cannot share a batch with textured or quad vertices, so any
 			// mismatch forces a flush.
@@ -560,7 +560,7 @@ namespace App.Rendering {
 		{
 			if( RenderTexture.active==null ) {
 				// Top and bottom are swapped so y grows downward, in pixel units.
-				GL.LoadPixelMatrix( 0.0f,(float)Source.GetCurrentSize( ).Width,(float)Source.GetCurrentSize( ).Height,0.0f );
+				GL.LoadPixelMatrix( 0.0f,(float)Source.GetCurrentSize( ).Width( ),(float)Source.GetCurrentSize( ).Height( ),0.0f );
 				GL.Viewport( Conversions.TypeConverters.ToUnityRect( (Geometry.Bounds)Source.GetCanvas( ) ) );
 			}
 			else {

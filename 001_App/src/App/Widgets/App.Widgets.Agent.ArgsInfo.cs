@@ -7,7 +7,7 @@ namespace App.Widgets
     /// Drop-down picker form that sits beside an anchor widget, shows a list with an optional
     /// scroll bar, and closes its own window once an item is selected.
     /// </summary>
-    public class PickerForm : WidgetBase
+    public class PickerForm : FormWidget
     {
         public const string PickerFormName = "ListForm";
         protected Widget ParentWidget;

@@ -6,7 +6,8 @@ using Display;
 using Forms;
 using App.Widgets;
 using Sessions;
-using StringData;
+using Viewport2;
+using db;
 
 namespace Game.Saves
 {
@@ -357,24 +358,24 @@ namespace Game.Saves
         /// </summary>
         /// <param name="caller"></param>
         /// <param name="e"></param>
-        protected void HandleEngineEvent(DisplayViewport caller, ViewportSetting e)
+        protected void HandleEngineEvent(DisplayViewport caller, ViewportChange e)
         {
-            ViewportSetting aEventId = e;
+            ViewportChange aEventId = e;
             switch (aEventId)
             {
-                case ViewportSetting.Quality:
+                case ViewportChange.Quality:
                     if (currentProfile != null)
                     {
                         currentProfile.ControlScheme2 = caller.GetQuality();
                     }
                     break;
-                case ViewportSetting.KeepAspect:
+                case ViewportChange.KeepAspect:
                     if (currentProfile != null)
                     {
                         currentProfile.AutoAim2 = caller.GetKeepAspect();
                     }
                     break;
-                case ViewportSetting.Fullscreen:
+                case ViewportChange.Fullscreen:
                     if (currentProfile != null)
                     {
                         currentProfile.Vibration2 = caller.GetFullscreen();

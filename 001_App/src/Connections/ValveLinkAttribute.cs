@@ -1,0 +1,4 @@
+namespace Connections
+{
+	public enum ValveLinkAttribute { Active = 1 }
+}

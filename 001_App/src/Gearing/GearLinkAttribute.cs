@@ -1,0 +1,4 @@
+namespace Gearing
+{
+	public enum GearLinkAttribute { ratio = 1 }
+}

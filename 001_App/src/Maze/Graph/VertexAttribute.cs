@@ -1,0 +1,4 @@
+namespace Maze.Graph
+{
+	public enum VertexAttribute { Position, IsActive, Connections }
+}

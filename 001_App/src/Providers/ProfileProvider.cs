@@ -1,0 +1,78 @@
+using App.Widgets;
+using App.Windows;
+using Forms;
+using db;
+
+namespace Providers
+{
+	/// <summary>
+	/// The form classes of the widget, window and screen layers, each under the name its window is
+	/// opened by (the window name before any '?'). ProfileCatalog asks it for the form class of a
+	/// window; a name it does not hold gets a plain FormWidget there.
+	/// </summary>
+	public class ProfileProvider : Components2.Registry<FormWidget>
+	{
+		public ProfileProvider()
+			: base("forms")
+		{
+			// App/Widgets
+			RegisterType<CurtainForm>(CurtainForm.CurtainFormName);
+			RegisterType<CurtainForm>("mhhz0");
+			RegisterType<CurtainForm>(StringTable.Get(24468));
+			RegisterType<CurtainForm>(StringTable.Get(24490));
+			RegisterType<ImpressForm>(ImpressForm.ImpressFormName);
+			RegisterType<StampForm>(StampForm.StampFormName);
+			RegisterType<ShadowForm>(ShadowForm.ShadowFormName);
+			RegisterType<CurtainScene>(CurtainScene.CurtainSceneName);
+			RegisterType<SceneForm>(SceneForm.SceneFormName);
+			RegisterType<PickerForm>(PickerForm.PickerFormName);
+			RegisterType<MoveWindow>(MoveWindow.MoveFormName);
+			RegisterType<ToolForm>(ToolForm.ToolFormName);
+			RegisterType<DialogForm>(DialogForm.ToolTipFormName);
+			RegisterType<DialogForm>("MessageBox");
+			RegisterType<DialogForm>(StringTable.pae(66294));
+			RegisterType<ToolTipForm>(ToolTipForm.TypeName);
+			RegisterType<ToolTipBar>(ToolTipBar.ToolTipBarName);
+			// App/Windows
+			RegisterType<CoreDialogForm>(CoreDialogForm.FormTypeName2);
+			RegisterType<CoreDialogForm>(StringTable.pae(74238));
+			RegisterType<YesNoDialogForm>(YesNoDialogForm.DialogName);
+			RegisterType<YesNoDialogForm>("frm_yesno");
+			RegisterType<YesNoDialogForm>(StringTable.pae(57646));
+			RegisterType<MessageDialog>(MessageDialog.ElementName);
+			RegisterType<MessageDialog>(StringTable.pae(57774));
+			RegisterType<InfoDialog>(InfoDialog.ElementName);
+			RegisterType<InfoDialog>(StringTable.pae(73480));
+			RegisterType<HelpPanel>(HelpPanel.ElementName);
+			RegisterType<HelpPanel>(StringTable.pae(73604));
+			RegisterType<SkipPanel>(SkipPanel.ElementName);
+			RegisterType<SkipPanel>(StringTable.pae(73804));
+			// Forms
+			RegisterType<MainGameScreen>(MainGameScreen.MainGameName);
+			RegisterType<HoGameController>(HoGameController.HoGameName);
+			RegisterType<MaskGameLevel>(MaskGameLevel.GameName);
+			RegisterType<QuestScreen>(QuestScreen.QuestGameName);
+			RegisterType<MainMenuScreen>(MainMenuScreen.MainMenuName);
+			RegisterType<MapScreen>(MapScreen.MapFormName);
+			RegisterType<ObjectiveDialog>(ObjectiveDialog.DialogName);
+			RegisterType<GameMenuForm>(GameMenuForm.GameMenuFormName);
+			RegisterType<DifficultyPanel>(DifficultyPanel.DifficultyForm);
+			RegisterType<TutorialForm>(TutorialForm.TutorialFormName);
+			RegisterType<TutorialForm>(StringTable.Get(56558));
+			RegisterType<SceneFormBase>(SceneFormBase.SceneFormName2);
+			RegisterType<SplashScreenForm>(SplashScreenForm.SplashScreenFormName);
+			RegisterType<LoadingForm>(LoadingForm.LoadingFormName);
+			RegisterType<CreditsForm>(CreditsForm.CreditsFormName);
+			RegisterType<ProfileForm>(ProfileForm.ProfileFormName);
+			RegisterType<ProfileForm>("frm_newplayer");
+			RegisterType<ProfileForm>(StringTable.pae(57578));
+			RegisterType<ProfilesForm>(StringTable.pae(57384));
+			RegisterType<OptionsDialog>(OptionsDialog.OptionsDialogName);
+			RegisterType<JournalForm>(JournalForm.JournalFormName);
+			RegisterType<HoCompleteForm>(HoCompleteForm.HoCompleteFormName);
+			RegisterType<HoCompleteForm>(StringTable.pae(55160));
+			RegisterType<HoCompleteForm>(StringTable.pae(60312));
+			RegisterType<CutSceneForm>(StringTable.pae(57872));
+		}
+	}
+}
