@@ -602,11 +602,11 @@ namespace Beams
                             SweepState reflected;
                             if (ray.TryReflect(out reflected, (EdgeRef)next.GetWireShape().GetEdge(edgeIndex)))
                             {
-                                Points.Add((Matrix2)transform * reflected.Origin);
+                                Points.Add((Matrix2)transform * reflected.Start);
                                 if (next.GetEnabled3())
                                 {
                                     // Bounce on, slightly off the block.
-                                    ray = reflected; ray.Origin += ray.Direction * 1e-3f;
+                                    ray = reflected; ray.Start += ray.End * 1e-3f;
                                 }
                                 else
                                 {
@@ -651,16 +651,16 @@ namespace Beams
                         SweepState endRay;
                         // Only a beam that was not absorbed or capped is extended to the field
                         // border.
-                        if (!finished && ray.TryIntersect(out end, out edge, field.GetWireframe()))
+                        if (!finished && ray.TryIntersectNearest(out end, out edge, field.GetWireframe()))
                         {
                             Points.Add((Matrix2)transform * end);
 
                             // The reflected ray at the border is kept in the local variable only
                             // and adds no further points.
-                            if (ray.TryReflect(out endRay, (EdgeRef)field.GetWireframe().GetBorderEdge(edge)))
+                            if (ray.TryReflect(out endRay, (EdgeRef)field.GetWireframe().GetEdge(edge)))
                             {
                                 ray = endRay;
-                                ray.Origin += ray.Direction * 1e-3f;
+                                ray.Start += ray.End * 1e-3f;
                             }
                         }
                         ForEachChild();
@@ -683,9 +683,9 @@ namespace Beams
             {
                 Vector22 w;
                 int bf;
-                if (x.TryIntersect(out w, out bf, block.GetWireShape()))
+                if (x.TryIntersectNearest(out w, out bf, block.GetWireShape()))
                 {
-                    float fg = Vector22.Distance(w, x.Origin);
+                    float fg = Vector22.Distance(w, x.Start);
                     // Strict comparison keeps the first block found when two hits are at the same
                     // distance.
                     if (distance > fg)

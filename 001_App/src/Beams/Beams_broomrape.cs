@@ -582,7 +582,7 @@ namespace Beams
             base.Expose();
 
             // Anchors start hidden and disabled until the belt enables them.
-            VisibleFlag.Base = false;
+            SelfVisibleFlag.Base = false;
             WorldEnabled = false;
         }
 
@@ -700,7 +700,7 @@ namespace Beams
                     AttributeKind e = (AttributeKind)index;
                     // Visible is defaulted to false here, so its default check is overridden to
                     // match.
-                    if (e == AttributeKind.Visible) { return !VisibleFlag.Base; }
+                    if (e == AttributeKind.Visible) { return !SelfVisibleFlag.Base; }
                     return base.IsDefaultAttribute(index);
             }
         }

@@ -1,5 +1,3 @@
-using Element = Core2.Element;
-using ResourceManager = Resources.ResourceManager;
 namespace Beams
 {
 	using db;
@@ -16,6 +14,8 @@ namespace Beams
 	using Input;
 	using Execution;
 	using Model;
+	using Element = Core2.Element;
+	using ResourceManager = Resources.ResourceManager;
 	
 	/// <summary>
 	/// A grid of touchable cells drawn with one textured quad per cell. Cells holds local vertices,
@@ -474,7 +474,7 @@ namespace Beams
 							for (int j = 0; j < 4; j++)
 							{
 								Vector2Tagged node = WorkingCells.GetCellCorner(i, num4, j);
-								model.hnq(j).hos(node.Coordinates);
+								model[j].SetPosition(node.Coordinates);
 							}
 							num4++;
 							num3 = num3 + 1;
@@ -504,7 +504,7 @@ namespace Beams
 						for (int n = 0; n < 4; n++)
 						{
 							Vector2Tagged node2 = Cells.GetCellCorner(m, num8, n);
-							model2.hnq(n).hoq = node2.Style * WorldTint;
+							model2[n].Style = node2.Style * WorldTint;
 						}
 						num8++;
 						num7 = num7 + 1;

@@ -230,7 +230,7 @@ namespace Beams
             // The three unit points and the renderer's origin and axes define the affine map from
             // widget space into texture space.
             Vector22[] source = new Vector22[] { AxisVectors.Origin, AxisVectors.UnitX, AxisVectors.UnitY };
-            Vector22[] target = new Vector22[] { Renderer.GetOrigin().ToVector(), Renderer.GetAxisX().ToVector(), Renderer.GetAxisY().ToVector() };
+            Vector22[] target = new Vector22[] { Renderer.GetVertex0().AsPoint(), Renderer.GetVertex1().AsPoint(), Renderer.GetVertex3().AsPoint() };
             bool result = false;
             // If the map cannot be solved the point is rejected.
             if (AffineSolver.ComputeAffine(matrix, source, target))

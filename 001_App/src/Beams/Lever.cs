@@ -220,7 +220,7 @@ namespace Beams
 			// solving fails.
 			Matrix3x3 m = AffineSolver.RentMatrix();
 			Vector22[] axes = new Vector22[] { AxisVectors.Origin, AxisVectors.UnitX, AxisVectors.UnitY };
-			Vector22[] edges = new Vector22[] { Renderer.GetOrigin().ToVector22(), Renderer.GetAxisX().ToVector22(), Renderer.GetAxisY().ToVector22() };
+			Vector22[] edges = new Vector22[] { Renderer.GetVertex0().AsPoint(), Renderer.GetVertex1().AsPoint(), Renderer.GetVertex3().AsPoint() };
 			
 			bool hit = false;
 			// Solves the affine map from the renderer's origin and axes onto the unit frame,

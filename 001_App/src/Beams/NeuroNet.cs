@@ -182,7 +182,7 @@ namespace Beams {
 					// The output slot's style picks one side of the link, and e is the other side:
 					// style 0 gives 1, style 1 gives 0.
 					int e = ((short)slot.GetStyle() + (int)1) % 2;
-					Neuron f = c.nhj(e);
+					Neuron f = c.GetNeuron(e);
 					// Get corresponding slot of the linked neuron (other side).
 					if (f != null) {
 						// Each link gets its signal applied once per wave even when several

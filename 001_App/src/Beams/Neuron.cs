@@ -75,7 +75,7 @@ namespace Beams {
 		public override void Expose() {
 			Add(Cells);
 			base.Expose();
-			div.Base = false;
+			SelfVisibleFlag.Base = false;
 			Label2 = string.Empty;
 			WorldEnabled = false;
 			WaveIndex = 0;
@@ -189,7 +189,7 @@ namespace Beams {
 				default: {
 					AttributeKind type1 = (AttributeKind)a;
 					if (type1 == AttributeKind.Base) {
-						return !div.Base;
+						return !SelfVisibleFlag.Base;
 					}
 					return base.IsDefaultAttribute(a);
 				}
@@ -221,7 +221,7 @@ namespace Beams {
 					foreach (NeuronLinkView aslot in Cells) {
 						aslot.Resolve(ithis);
 						if (aslot.LinkedEntity() != null) {
-							(aslot.LinkedEntity()).nhk((short)aslot.GetStyle(), this);
+							(aslot.LinkedEntity()).SetNeuron((short)aslot.GetStyle(), this);
 						}
 					}
 				}

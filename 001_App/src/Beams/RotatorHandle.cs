@@ -93,8 +93,8 @@ namespace Beams {
 			}
 		}
 
-		protected override void __ncba583ad3f737829e77173df(SequencePlayer a) {
-			base.__ncba583ad3f737829e77173df(a);
+		protected override void OnHostSynced(SequencePlayer a) {
+			base.OnHostSynced(a);
 			if (Cells.Count != 0) {
 				AdvanceRotation();
 			}

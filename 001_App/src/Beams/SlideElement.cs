@@ -23,7 +23,7 @@ namespace Beams
 		/// <summary>
 		/// 所属转盘通讯组件
 		/// </summary>
-		protected bgw Behavior;
+		protected Slide Behavior;
 		/// <summary>
 		/// Paused takes priority over every other state in ComputeStateCode, so a paused element
 		/// reports 2 even when detached or disabled.
@@ -109,12 +109,12 @@ namespace Beams
 		/// </summary>
 		public AnimationTrack GetBinding2()
 		{
-			return Connector.Track;
+			return Connector.Track();
 		}
 
 		public void SetBinding(AnimationTrack value)
 		{
-			Connector.Track=value;
+			Connector.Track(value);
 		}
 
 		public SlideCell GetActiveCell()
@@ -400,7 +400,7 @@ namespace Beams
 		protected void OnBindingChanged(SequencePlayer player)
 		{
 			// Only StyleState keys carry an offset; other key types leave the tint unchanged.
-			StyleState state=Connector.CurrentKey as StyleState;
+			StyleState state=Connector.CurrentKey() as StyleState;
 			if(state!=null)
 			{
 				SetTint(state.GetValue());
@@ -538,7 +538,7 @@ namespace Beams
 			// child.
 			Add(Connections);
 			base.Expose();
-			div.Base=false;
+			SelfVisibleFlag.Base=false;
 			// Cells start hidden and disabled; the Visible default in IsDefaultAttribute follows
 			// this.
 			WorldEnabled=false;
@@ -650,7 +650,7 @@ namespace Beams
 				{
 				case AttributeKind.Visible:
 				{
-					return !div.Base;
+					return !SelfVisibleFlag.Base;
 				}
 				default:
 				{
@@ -890,7 +890,7 @@ namespace Beams
 			// loop stops.
 			foreach(NeuronList link in cell.GetConnections())
 			{
-				SlideCell target=link.LinkedEntity;
+				SlideCell target=link.LinkedEntity();
 				if(target!=null&&target.HasNoElementName())
 				{
 					element.SetBinding(link.GetTemplate());
@@ -934,7 +934,7 @@ namespace Beams
 					cell.GetElement().SetEnabledOverride(false);
 					foreach(NeuronList link in cell.GetConnections())
 					{
-						SlideCell target=link.LinkedEntity;
+						SlideCell target=link.LinkedEntity();
 						if(target!=null&&target.HasNoElementName())
 						{
 							cell.GetElement().SetEnabledOverride(true);

@@ -364,7 +364,7 @@ namespace Beams
                 return false;
             Geometry.Matrix3x3 matrix = Geometry.AffineSolver.RentMatrix();
             Geometry.Vector22[] source = new Geometry.Vector22[] { AxisVectors.Origin, AxisVectors.UnitY, AxisVectors.UnitX };
-            Geometry.Vector22[] target = new Geometry.Vector22[] { Renderer.GetTopLeft().GetPosition(), Renderer.GetBottomLeft().GetPosition(), Renderer.GetTopRight().GetPosition() };
+            Geometry.Vector22[] target = new Geometry.Vector22[] { Renderer.GetVertex0().AsPoint(), Renderer.GetVertex3().AsPoint(), Renderer.GetVertex1().AsPoint() };
             // Stays false if the affine solve fails.
             bool result = false;
             if (Geometry.AffineSolver.ComputeAffine(matrix, source, target))
@@ -576,6 +576,14 @@ namespace GameActions
     public class SceneLookup : Execution.FunctionLibrary
     {
         protected const string SceneTypeKey = "GameKit.Scene";
+
+        public SceneLookup() : base(SceneTypeKey)
+        {
+            TryRegister(new BeltRestartCommand());
+            TryRegister(new PuzzleRestartCommand());
+            TryRegister(new VertexGetEnableCommand());
+            TryRegister(new VertexSetEnableCommand());
+        }
         /// <summary>
         /// Always resolves to the root scene. A scene frame object uses its Root, a sequence uses
         /// GetRoot, and any other frame object gives null.
@@ -1329,6 +1337,12 @@ namespace VariableModel
         public const string VariablesKey = "variables";
         protected bool modified;
         public static readonly VariableTable Empty;
+        public VariableTable() : base(VariablesKey) { }
+        protected System.Collections.Generic.Dictionary<string, VariableLeaf> Map { get { return Entries; } }
+        public bool TryGet(string name, out VariableLeaf var) { return TryGetItem(name, out var); }
+        public bool TryAdd(VariableLeaf var) { return AddItem(var); }
+        public bool Contains(string name) { return ContainsKey(name); }
+        public bool Remove(string name) { return RemoveKey(name); }
         public override Data2.ICopyable Clone()
         {
             return new VariableTable().Copy(this);

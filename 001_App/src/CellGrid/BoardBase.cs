@@ -21,5 +21,6 @@ namespace CellGrid
 		public int __n492a4ea1351e69c5bc5d8c77() { return DirectionCount(); }
 		public Geometry.Point __n7b473886e43e3067c49a2989(Geometry.Point cell, Heading heading, int count) { return Step(cell, heading, count); }
 		public Heading __n98d4cdb36c60b9f01f71f40c(int index) { return GetDirection(index); }
+		public Geometry.Point __nc1d3f604b9654e2b8a71525e(Geometry.Point cell) { return CellToPixel(cell); }
 	}
 }

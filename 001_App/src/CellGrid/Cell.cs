@@ -240,6 +240,7 @@ namespace CellGrid {
             }
             return base.Copy(other);
         }
+        public Cell() : base(db.StringTable.Get(80994)) { }
         public override Data2.ICopyable Clone() { return new Cell().Copy(this); }
         public override Data2.ICopyable Get(System.String name) {
             // Reading this name creates the visual on demand, so a lookup can change the cell.
@@ -393,7 +394,7 @@ namespace CellGrid {
                 Core2.Texture2 image = Board().GetSkin4Image();
                 if(image != null) {
                     Geometry.Rect2 frame = image.GetFrameBounds(0);
-                    oneBounds = new Geometry.Quad(frame.Min(), frame.Max());
+                    oneBounds = new Geometry.Quad(frame.Min, frame.Max);
                     oneSprite.SetContext(image);
                     // The first layer's counter is a frame index used directly. The other two
                     // layers use count - 1 because 0 means the layer is empty.
@@ -408,7 +409,7 @@ namespace CellGrid {
                     Core2.Texture2 image = Board().GetSkin6Image();
                     if(image != null) {
                         Geometry.Rect2 frame = image.GetFrameBounds(0);
-                        twoBounds = new Geometry.Quad(frame.Min(), frame.Max());
+                        twoBounds = new Geometry.Quad(frame.Min, frame.Max);
                         twoSprite.SetContext(image);
                         twoSprite.SetSecondPointsFromRect(image.GetFrameRect(stockTwo - 1));
                     }
@@ -422,7 +423,7 @@ namespace CellGrid {
                     Core2.Texture2 image = Board().GetSkin5Image();
                     if(image != null) {
                         Geometry.Rect2 frame = image.GetFrameBounds(0);
-                        threeBounds = new Geometry.Quad(frame.Min(), frame.Max());
+                        threeBounds = new Geometry.Quad(frame.Min, frame.Max);
                         threeSprite.SetContext(image);
                         threeSprite.SetSecondPointsFromRect(image.GetFrameRect(stockThree - 1));
                     }
@@ -432,7 +433,7 @@ namespace CellGrid {
                 Core2.Texture2 image = Board().GetSkin7Image();
                 if(image != null) {
                     Geometry.Rect2 frame = image.GetFrameBounds(1);
-                    overlayBounds = new Geometry.Quad(frame.Min(), frame.Max());
+                    overlayBounds = new Geometry.Quad(frame.Min, frame.Max);
                     overlaySprite.SetContext(image);
                     overlaySprite.SetSecondPointsFromRect(image.GetFrameRect(1));
                 }

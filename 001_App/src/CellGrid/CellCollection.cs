@@ -43,6 +43,12 @@ namespace CellGrid
             return base.Copy(arg);
         }
 
+        public CellCollection() : base(CellsName) { }
+
+        public Cell krp(int row, int column) { return this[row, column]; }
+
+        public Cell krp(int index) { return ItemAt(index); }
+
         public override ICopyable Clone()
         {
             return new CellCollection().Copy(this);

@@ -674,6 +674,8 @@ namespace CellGrid
             return base.Copy(a);
         }
 
+        public FieldGrid() : base(FieldTag) { }
+
         public override ICopyable Clone()
         {
             return new FieldGrid().Copy(this);

@@ -141,7 +141,7 @@ namespace CellGrid
 			}
 
 			if ((DirtyFlags & 128u) != 0u) {
-				Texture2 texture = Skin8.dhk();
+				Texture2 texture = Skin8.GetLoadedAsset();
 				if (texture != null) {
 					Rect2 bounds = texture.izd(0u);
 					BaseTransform = new Geometry.Quad(bounds.ikf(), bounds.ikh());

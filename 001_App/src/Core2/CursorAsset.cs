@@ -14,6 +14,10 @@ namespace Core2
     public class CursorAsset : Containers.TypedItemCollection<TileSheet>
     {
         public const string ElementName = "cursor";
+
+        public CursorAsset() : base(ElementName)
+        {
+        }
         public const uint InvalidIndex = 4294967295u;
         protected string CursorName;
         static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]

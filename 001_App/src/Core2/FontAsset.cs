@@ -19,6 +19,10 @@ namespace Core2
     {
         public const string ElementName = "font";
 
+        public FontAsset() : base(ElementName)
+        {
+        }
+
         protected string NameText;
 
         protected int SizeValue;

@@ -16,6 +16,10 @@ namespace Core2
     {
         public const string KeyTypeName = "char";
 
+        public Glyph() : base(KeyTypeName)
+        {
+        }
+
         protected char KeyValue;
 
         protected Bounds Bounds;

@@ -19,6 +19,10 @@ namespace Core2
     {
         public const string AtlasTypeTag = "atlas";
 
+        public TextureAtlas() : base(AtlasTypeTag)
+        {
+        }
+
         protected string Source;
         protected Element Image;
 

@@ -19,6 +19,11 @@ namespace DialogData {
         protected string DisplayName;
         
         private static readonly AttributeNameTable AttributeNames;
+
+        public Dialog() : base(DialogTag) {
+            this.KeyValue = string.Empty;
+            this.DisplayName = string.Empty;
+        }
         
         string IKeyed<string>.Key {
             get {
@@ -59,9 +64,9 @@ namespace DialogData {
         public void SetKeyValue(string key) {
             if ((this.KeyValue != key)) {
                 if ((this.Owner != null)) {
-                    if ((false == this.Owner.ContainsEntry(key))) {
+                    if ((false == this.Owner.ContainsKey(key))) {
                         DialogCollection owner = this.Owner;
-                        owner.RemoveEntry(this.KeyValue);
+                        owner.Remove(this);
                         this.KeyValue = key;
                         owner.AddEntry(this);
                         return;

@@ -9,6 +9,9 @@ namespace DialogData {
     public class DialogCollection : EntryCollection<string, Dialog>, IChildNode {
         
         public const string CollectionName = "dialogs";
+
+        public DialogCollection() : base(CollectionName) {
+        }
         
         protected ICopyable ParentNode;
         

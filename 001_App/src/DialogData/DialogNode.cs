@@ -66,9 +66,9 @@ namespace DialogData {
         public void SetKeyValue(string key) {
             if ((this.KeyValue != key)) {
                 if ((this.Owner != null)) {
-                    if ((false == this.Owner.ContainsEntry(key))) {
+                    if ((false == this.Owner.ContainsKey(key))) {
                         Dialog owner = this.Owner;
-                        owner.RemoveEntry(this.KeyValue);
+                        owner.Remove(this);
                         this.KeyValue = key;
                         owner.AddEntry(this);
                         return;

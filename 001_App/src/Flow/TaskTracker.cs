@@ -29,11 +29,11 @@ namespace Flow
 		/// <summary>
 		/// タスク更新イベント
 		/// </summary>
-		protected bbv changedHandlers;
+		protected TaskChangedHandler changedHandlers;
 		/// <summary>
 		/// タスク更新イベント
 		/// </summary>
-		public event bbv Changed { add { unchecked { this.changedHandlers -= value; this.changedHandlers += value; } } remove { unchecked { this.changedHandlers -= value; } } }
+		public event TaskChangedHandler Changed { add { unchecked { this.changedHandlers -= value; this.changedHandlers += value; } } remove { unchecked { this.changedHandlers -= value; } } }
 
 		//------
 		// プロパティ
@@ -131,7 +131,7 @@ namespace Flow
 				this.progress.SetCurrentIndex(i);
 				if (this.changedHandlers != null)
 				{
-					this.changedHandlers(this, bbu.first);
+					this.changedHandlers(this, TaskState.Idle);
 				}
 			}
 		}

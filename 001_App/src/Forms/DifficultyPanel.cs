@@ -101,9 +101,9 @@ namespace Forms
 			ApplyDifficulty();
 		}
 		
-		protected override void OnButtonClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
+		protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
 		{
-			base.OnButtonClicked(a, b, g);
+			base.OnChildClicked(a, b, g);
 			ButtonEventKind kind = b;
 			if (kind != ButtonEventKind.Clicked)
 			{

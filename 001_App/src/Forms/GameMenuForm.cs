@@ -66,9 +66,9 @@ namespace Forms
             base.OnStateUpdate();
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g)
+        protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
         {
-            base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+            base.OnChildClicked(a, b, g);
 
             switch (b)
             {

@@ -7,6 +7,7 @@ namespace Forms
     using App.FileSystem;
     using App.Widgets;
     using App.Windows;
+    using CommandKind = App.Windows.CommandKind;
     using Assets;
     using Beams;
     using Camera.Motion;
@@ -247,9 +248,9 @@ namespace Forms
             a.SetEnabledOverride(false);
         }
 
-        protected override void __n364afbe4c0a3194083c5e725(Vector22 a)
+        protected override void OnDropCancelled(Vector22 a)
         {
-            base.__n364afbe4c0a3194083c5e725(a);
+            base.OnDropCancelled(a);
             AssetManager.Instance.GetAsset(StringTable.pae(59784), StringTable.pae(59794));
             if (ProgressBar != null)
             {

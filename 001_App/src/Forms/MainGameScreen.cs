@@ -4,6 +4,7 @@ using System.Globalization;
 using Input;
 using App.Drawing;
 using App.Windows;
+using CommandKind = App.Windows.CommandKind;
 using App.FileSystem;
 using Items;
 using Components;
@@ -271,11 +272,11 @@ namespace Forms
 			Session.Instance.SessionFailed -= OnMapToggled;
 		}
 		
-		protected override void HandleChildStateChange(Widget a, ChildStateKind b, ShapeState g)
+		protected override void HandleChildStateChange(Widget a, PointerEventKind b, ShapeState g)
 		{
 			base.HandleChildStateChange(a, b, g);
-			ChildStateKind kind = b;
-			if (kind != ChildStateKind.Pressed)
+			PointerEventKind kind = b;
+			if (kind != PointerEventKind.Down)
 			{
 				return;
 			}
@@ -291,9 +292,9 @@ namespace Forms
 			}
 		}
 		
-		protected override void OnButtonClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
+		protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
 		{
-			base.OnButtonClicked(a, b, g);
+			base.OnChildClicked(a, b, g);
 			if (b == ButtonEventKind.Clicked)
 			{
 				string text;

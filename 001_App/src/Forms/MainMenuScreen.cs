@@ -121,9 +121,9 @@ namespace Forms
 
         }
 
-        protected override void OnButtonEvent(App.Widgets.ButtonControl evn, App.Widgets.ButtonEventKind evn_state, App.Widgets.DragArgs com)
+        protected override void OnChildClicked(App.Widgets.ButtonControl evn, App.Widgets.ButtonEventKind evn_state, App.Widgets.DragArgs com)
         {
-            base.OnButtonEvent(evn, evn_state, com);
+            base.OnChildClicked(evn, evn_state, com);
             // Only clicks act here. Every other button event goes to the base class only.
             if ( evn_state != App.Widgets.ButtonEventKind.Click)
             {   return;

@@ -6,6 +6,7 @@ using App.Drawing;
 using App.FileSystem;
 using App.Widgets;
 using App.Windows;
+using CommandKind = App.Windows.CommandKind;
 using Assets;
 using Beams;
 using Camera.Motion;
@@ -158,9 +159,9 @@ public class MaskGameLevel : MainGameScreen
     /// <param name="button">按钮</param>
     /// <param name="kind">事件类型</param>
     /// <param name="args">事件参数</param>
-    protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl button, ButtonEventKind kind, DragArgs args)
+    protected override void OnChildClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
     {
-        base.__n755a5ccaa7c6c7a602d93776(button, kind, args);
+        base.OnChildClicked(button, kind, args);
         if (kind == ButtonEventKind.Clicked)
         {
             string exhausted;
@@ -207,9 +208,9 @@ public class MaskGameLevel : MainGameScreen
 
     /// <summary>逻辑组件运行 (框架)</summary>
     /// <param name="deltaTime">场景时钟</param>
-    protected override void __n364afbe4c0a3194083c5e725(Vector22 deltaTime)
+    protected override void OnDropCancelled(Vector22 deltaTime)
     {
-        base.__n364afbe4c0a3194083c5e725(deltaTime);
+        base.OnDropCancelled(deltaTime);
         AssetManager.Instance.GetAsset(StringTable.pae(54704), StringTable.pae(54714));
         if (LoadingProgress != null)
         {

@@ -119,8 +119,8 @@ namespace Forms {
     // kind:激活状态；
     // args:激活信息。
     //
-    protected override void __n755a5ccaa7c6c7a602d93776(App.Widgets.ButtonControl button, App.Widgets.ButtonEventKind kind, App.Widgets.DragArgs args) {
-      base.__n755a5ccaa7c6c7a602d93776(button, kind, args);
+    protected override void OnChildClicked(App.Widgets.ButtonControl button, App.Widgets.ButtonEventKind kind, App.Widgets.DragArgs args) {
+      base.OnChildClicked(button, kind, args);
       if (kind != App.Widgets.ButtonEventKind.msi)
         return;
       string key = button.GetKey();

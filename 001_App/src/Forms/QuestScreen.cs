@@ -6,6 +6,7 @@ using App.Drawing;
 using App.FileSystem;
 using App.Widgets;
 using App.Windows;
+using CommandKind = App.Windows.CommandKind;
 using Assets;
 using Camera.Motion;
 using Data2;
@@ -105,9 +106,9 @@ namespace Forms
         {   return PathUtil.CombineNormalized("forms", "quest");
         }
 
-        protected override void HandleChildStateChange(Widget comPop, WidgetStateKind theState, ShapeState theShape)
+        protected override void HandleChildStateChange(Widget comPop, PointerEventKind theState, ShapeState theShape)
         {   base.HandleChildStateChange(comPop, theState, theShape);
-            if (theState != WidgetStateKind.Closed)
+            if (theState != PointerEventKind.Click)
             {   return;
             }
             // When the sub-scene view closes with no current scene left, it is hidden.
@@ -116,8 +117,8 @@ namespace Forms
             }
         }
 
-        protected override void OnButtonEvent(ButtonControl evn, ButtonEventKind evn_state, DragArgs com)
-        {   base.OnButtonEvent(evn, evn_state, com);
+        protected override void OnChildClicked(ButtonControl evn, ButtonEventKind evn_state, DragArgs com)
+        {   base.OnChildClicked(evn, evn_state, com);
             if ( evn_state != ButtonEventKind.Click)
             {   return;
             }

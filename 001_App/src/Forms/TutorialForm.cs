@@ -248,9 +248,9 @@ namespace Forms
 			base.OnStateUpdate();
 		}
 		
-		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
+		protected override void OnChildClicked(ButtonControl control, ButtonEventKind kind, DragArgs args)
 		{
-			base.OnButtonEvent(control, kind, args);
+			base.OnChildClicked(control, kind, args);
 			if (kind != ButtonEventKind.Clicked)
 				return;
 			// A click on the skip button sets Skipped before closing, so whoever reads Skip after
@@ -772,9 +772,9 @@ namespace Forms
 				Completed(this, SplashEvent.Finished);
 		}
 		
-		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
+		protected override void OnChildClicked(ButtonControl control, ButtonEventKind kind, DragArgs args)
 		{
-			base.OnButtonEvent(control, kind, args);
+			base.OnChildClicked(control, kind, args);
 		}
 		
 		public override string GetAttributeName(int theAttributeIndex)
@@ -879,9 +879,9 @@ namespace Forms
 				task.Finished += OnLoadFinished;
 		}
 		
-		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
+		protected override void OnChildClicked(ButtonControl control, ButtonEventKind kind, DragArgs args)
 		{
-			base.OnButtonEvent(control, kind, args);
+			base.OnChildClicked(control, kind, args);
 		}
 		
 		public override string GetAttributeName(int theAttributeIndex)
@@ -958,9 +958,9 @@ namespace Forms
 		/// <summary>
 		/// The extra-info button opens the intro form. Other buttons fall to the base only.
 		/// </summary>
-		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
+		protected override void OnChildClicked(ButtonControl control, ButtonEventKind kind, DragArgs args)
 		{
-			base.OnButtonEvent(control, kind, args);
+			base.OnChildClicked(control, kind, args);
 			if (kind != ButtonEventKind.Clicked)
 				return;
 			if (control.GetKey() == "ExtraInfoButton")
@@ -1162,9 +1162,9 @@ namespace Forms
 			base.OnStateUpdate();
 		}
 		
-		protected override void OnButtonEvent(ButtonControl control, ButtonEventKind kind, DragArgs args)
+		protected override void OnChildClicked(ButtonControl control, ButtonEventKind kind, DragArgs args)
 		{
-			base.OnButtonEvent(control, kind, args);
+			base.OnChildClicked(control, kind, args);
 			if (kind != ButtonEventKind.Clicked)
 				return;
 			string name = control.GetKey();

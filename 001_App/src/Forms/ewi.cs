@@ -97,9 +97,9 @@ namespace Forms
             base.OnStateUpdate();
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g) 
+        protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g) 
         {
-            base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+            base.OnChildClicked(a, b, g);
 
             // Only one button event kind is acted on; every other kind has already gone to the
             // base handler and stops here.
@@ -638,9 +638,9 @@ namespace Forms
             base.OnStateUpdate();
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g)
+        protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
         {
-            base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+            base.OnChildClicked(a, b, g);
 
             switch (b)
             {
@@ -955,9 +955,9 @@ namespace Forms
             base.WireChildEvents(a);
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g)
+        protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
         {
-            base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+            base.OnChildClicked(a, b, g);
 
             if (b != ButtonEventKind.jhp)
             { return; }
@@ -1210,9 +1210,9 @@ namespace Forms
             { DescriptionField = b as App.Drawing.ImageWidget; }
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g) 
+        protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g) 
         {
-            base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+            base.OnChildClicked(a, b, g);
         }
 
         /// <summary>

@@ -37,6 +37,7 @@ namespace GameHost
 	using db;
 	using Targeting;
 	using Tracking;
+	using TypedText;
 	using VariableCommands;
 	using Viewport2;
 
@@ -120,6 +121,13 @@ namespace GameHost
 			TextureCatalog.Instance.AddModule(new TextureProvider());
 			ProfileCatalog.Instance.AddModule(new ProfileProvider());
 			NodeFactory.Instance.AddModule(new NodeProvider());
+			// The typed cheat codes; OnFeatureTyped acts on them.
+			TypedTextWatcher.Instance.AddTrigger(HeaterFeature);
+			TypedTextWatcher.Instance.AddTrigger(HelpFeature);
+			TypedTextWatcher.Instance.AddTrigger(CompleteFeature);
+			TypedTextWatcher.Instance.AddTrigger(WholeMapFeature);
+			TypedTextWatcher.Instance.AddTrigger(AutoPlayFeature);
+			TypedTextWatcher.Instance.SetHandler(OnFeatureTyped);
 			// The start and stop handlers are only hooked when the application is not paused.
 			if (!ApplicationManager.Instance.IsPaused())
 			{
@@ -190,7 +198,7 @@ namespace GameHost
 			manager.Version = config.GetString(StringTable.Get(60978), StringTable.Get(60996));
 			LogSinkRegistry.WriteFormatToDefault(StringTable.Get(61006), new object[] { config.GetString(StringTable.Get(61034), StringTable.Get(61052)) });
 			ViewRegistry.Instance.IsKnownName(StringTable.Get(61070));
-			ResourceManager.Instance.DeleteResourceFile(StringTable.Get(61114));
+			Resources.ResourceManager.Instance.DeleteResourceFile(StringTable.Get(61114));
 			ItemTable.Default.IsValidItemName(StringTable.Get(61166));
 			Singleton.Instance.ScopeContains(StringTable.Get(61210));
 			DefaultTaskTracker.Instance.HasTag(StringTable.Get(61262));
@@ -198,30 +206,30 @@ namespace GameHost
 			DefaultState.Instance.ContainsDialog(StringTable.Get(61358));
 			SharedObjectiveTracker.Instance.IsLocationTracked(StringTable.Get(61406));
 			GlobalProcedures.Instance.EvaluateCondition(StringTable.Get(61446));
-			ResourceManager.Instance.LoadGroup(StringTable.Get(61494));
+			Resources.ResourceManager.Instance.LoadGroup(StringTable.Get(61494));
 			ResourcePool.Instance.LoadDirectory(StringTable.Get(61506));
 			TooltipController.Instance.SetTargetText(config.GetString(StringTable.Get(61528), StringTable.Get(61552)));
 			TooltipController.Instance.SetDefaultText(config.GetString(StringTable.Get(61586), StringTable.Get(61610)));
 			// Each bundle's level is set only if the bundle exists. Missing bundles are skipped.
-			HintPanel panel = AssetManager.Instance.GetBundle(StringTable.Get(61644));
+			Assets.HintPanel panel = AssetManager.Instance.GetBundle(StringTable.Get(61644));
 			if (panel != null)
 			{
-				panel.SetLevel(config.GetFloat(StringTable.Get(61654), 0.7f));
+				panel.SetVolume(config.GetFloat(StringTable.Get(61654), 0.7f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61694));
 			if (panel != null)
 			{
-				panel.SetLevel(config.GetFloat(StringTable.Get(61708), 0.2f));
+				panel.SetVolume(config.GetFloat(StringTable.Get(61708), 0.2f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61748));
 			if (panel != null)
 			{
-				panel.SetLevel(config.GetFloat(StringTable.Get(61762), 0.7f));
+				panel.SetVolume(config.GetFloat(StringTable.Get(61762), 0.7f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61802));
 			if (panel != null)
 			{
-				panel.SetLevel(config.GetFloat(StringTable.Get(61820), 0.7f));
+				panel.SetVolume(config.GetFloat(StringTable.Get(61820), 0.7f));
 			}
 			SaveManager saves = SaveManager.Instance;
 			// Profiles are loaded before ResolveLanguage because it reads the language from the
@@ -284,6 +292,31 @@ namespace GameHost
 				return;
 			}
 			WindowManager.Instance.SetCurrentSize(viewport.GetCurrentSize());
+		}
+
+		/// <summary>
+		/// The heater code makes the module active, which the autoplay checks before it goes on; the
+		/// other codes work only while the module is active.
+		/// </summary>
+		protected void OnFeatureTyped(TypedTextWatcher sender, TriggerEvent kind, object[] args)
+		{
+			string feature = (string)args[0];
+			if (feature == HeaterFeature)
+			{
+				WriteActive(true);
+			}
+			else if (!IsActive)
+			{
+				return;
+			}
+			else if (feature == WholeMapFeature)
+			{
+				SharedObjectiveTracker.Instance.MarkAllComplete();
+			}
+			else if (feature == AutoPlayFeature)
+			{
+				CameraDirector.Instance.BeginPlayback();
+			}
 		}
 
 		protected void IgnoreEvent(PointerEvent e)
@@ -409,20 +442,20 @@ namespace GameHost
 			NamedItem item = null;
 			if (GameConfig.Default.TryGetProperty(StringTable.Get(62802), out item))
 			{
-				NamedItemList languages = item as NamedItemList;
-				// Comparisons pass false to Contains. If the configured property is not a list,
-				// the first choice stands unchecked.
-				if (languages != null && !languages.Contains(language, false))
+				ItemContainer languages = item as ItemContainer;
+				// Keys are matched exactly, so the lowercased candidates need lowercase keys. If the
+				// configured property is not a list, the first choice stands unchecked.
+				if (languages != null && !languages.HasItem(language))
 				{
-					if (languages.Contains(saved, false))
+					if (languages.HasItem(saved))
 					{
 						language = saved;
 					}
-					else if (languages.Contains(configured, false))
+					else if (languages.HasItem(configured))
 					{
 						language = configured;
 					}
-					else if (languages.Contains(moduleLanguage, false))
+					else if (languages.HasItem(moduleLanguage))
 					{
 						language = moduleLanguage;
 					}
@@ -466,6 +499,10 @@ namespace MapPoints
 
 		protected uint MapId;
 		private static readonly AttributeNameTable attributeNames;
+
+		public PointMap() : base(MapName)
+		{
+		}
 
 		#region 📌 PointMap static constructor
 		static PointMap()
@@ -561,7 +598,7 @@ namespace MapPoints
 				return point;
 			}
 			point = new MapPoint(id);
-			if (Insert(point))
+			if (AddItem(point))
 			{
 				return point;
 			}
@@ -649,7 +686,7 @@ namespace MapPoints
 						PointMap map = Map;
 						map.RemoveKey(PointId);
 						PointId = value;
-						map.Insert(this);
+						map.AddItem(this);
 						return;
 					}
 				}
@@ -1053,7 +1090,7 @@ namespace Game.Saves
 					Profile list = SlotList;
 					list.Remove(this);
 					Index = value;
-					list.Insert(this);
+					list.AddItem(this);
 					return;
 				}
 			}

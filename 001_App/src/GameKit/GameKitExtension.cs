@@ -27,9 +27,9 @@ namespace GameKit
 			base.RegisterHandlers (modules);
 			StandardEvaluator.Instance.AddModule (new SceneLookup ());
 			StandardEvaluator.Instance.AddModule (new DialogFunctions ());
-			NodeFactory.Instance.AddModule (new aq.GameKitNodeTypes ());
-			TextureCatalog.Instance.AddModule (new dg.GameKitTextures ());
-			ProfileCatalog.Instance.AddModule (new dg.GameKitProfiles ());
+			NodeFactory.Instance.AddModule (new GameKitNodeTypes ());
+			TextureCatalog.Instance.AddModule (new GameKitTextures ());
+			ProfileCatalog.Instance.AddModule (new GameKitProfiles ());
 		}
 		public override void ReleaseResources ()
 		{

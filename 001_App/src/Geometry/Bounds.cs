@@ -25,6 +25,8 @@ namespace Geometry
         public static Bounds iln => Unit;
         public static Bounds Full => Unit;
         public static Bounds Identity => Unit;
+        public Vector22 ilo() => GetMin();
+        public Vector22 ilq() => GetMax();
         public Vector22 ils() => GetTopRight();
         public Vector22 TopRight() => GetTopRight();
         public Vector22 ilu() => GetBottomLeft();

@@ -139,7 +139,7 @@ namespace Guidance
 			WindowManager manager = WindowManager.Instance;
 			// The scene changed handler is only removed again in Stop, so each successful Start
 			// must be matched by a Stop.
-			manager.SetChangedHandler((alv)global::System.Delegate.Combine(manager.GetChangedHandler(), new alv(this.OnSceneChanged)));
+			manager.SetChangedHandler((WindowChangedHandler)global::System.Delegate.Combine(manager.GetChangedHandler(), new WindowChangedHandler(this.OnSceneChanged)));
 			return true;
 		}
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Guidance
 			this.currentStep = null;
 			//シーンの変化時の処理を解除する
 			WindowManager manager = WindowManager.Instance;
-			manager.SetChangedHandler((alv)global::System.Delegate.Remove(manager.GetChangedHandler(), new alv(this.OnSceneChanged)));
+			manager.SetChangedHandler((WindowChangedHandler)global::System.Delegate.Remove(manager.GetChangedHandler(), new WindowChangedHandler(this.OnSceneChanged)));
 			return true;
 		}
 
@@ -430,12 +430,12 @@ namespace Guidance
 		/// </summary>
 		/// <param name="a">管理オブジェクト</param>
 		/// <param name="b">状態</param>
-		protected void OnSceneChanged(WindowManager a, alu b)
+		protected void OnSceneChanged(WindowManager a, WindowEvent b)
 		{
 			switch (b)
 			{
-				case alu.EntryScene:
-				case alu.EntryScene2:
+				case WindowEvent.Opened:
+				case WindowEvent.Closed:
 					// Does nothing while a form is already showing; otherwise Advance is put off
 					// to a later call instead of being run inside the window manager's event.
 					if (null == this.activeForm)

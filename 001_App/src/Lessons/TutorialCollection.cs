@@ -14,6 +14,10 @@ namespace Lessons
 		/// </summary>
 		public const string TutorialsKind = "tutorials";
 
+		public TutorialCollection() : base(TutorialsKind)
+		{
+		}
+
 		//-------------
 		// 生成と破棄
 		//-------------
@@ -52,7 +56,7 @@ namespace Lessons
 			Lesson lesson;
 			// An existing tutorial is returned as it is, so the same key never gets a second
 			// entry.
-			if (this.eyo.TryGetValue(a, out lesson))
+			if (this.Entries.TryGetValue(a, out lesson))
 			{
 				return lesson;
 			}

@@ -15,6 +15,10 @@ namespace Lessons2
 		/// </summary>
 		public const string LessonKind = "lesson";
 
+		public Lesson() : base(LessonKind)
+		{
+		}
+
 		//--------
 		// 属性
 		//--------

@@ -12,6 +12,9 @@ namespace Lessons2 {
     public class Tutorial : TypedItemCollection<Lesson>, ICopyable, IKeyed<string>, IAttributed, IChildNode, IDisposable {
         
         public const string TutorialTag = "tutorial";
+
+        public Tutorial() : base(TutorialTag) {
+        }
         
         protected TutorialCollection Collection;
         

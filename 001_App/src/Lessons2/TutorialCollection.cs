@@ -11,6 +11,9 @@ namespace Lessons2 {
     public class TutorialCollection : NamedItemCollection<string, Tutorial> {
         
         public const string CollectionName = "tutorials";
+
+        public TutorialCollection() : base(CollectionName) {
+        }
         
         public static readonly TutorialCollection Default;
         

@@ -23,6 +23,10 @@ namespace Progress
 		/// </summary>
 		protected int currentIndex;
 
+		public TaskCollection() : base(TasksKind)
+		{
+		}
+
 		//------
 		// プロパティ
 		//------
@@ -78,7 +82,7 @@ namespace Progress
 		public bool TryGetTask(string a, out TaskProgress b)
 		{
 			// Looks up by key only; it never adds an entry.
-			return this.eyo.TryGetValue(a, out b);
+			return this.Entries.TryGetValue(a, out b);
 		}
 		/// <summary>
 		/// タスクを取得する
@@ -89,7 +93,7 @@ namespace Progress
 		{
 			TaskProgress task;
 			// An existing task is returned as it is, so the same key never gets a second entry.
-			if (this.eyo.TryGetValue(a, out task))
+			if (this.Entries.TryGetValue(a, out task))
 			{
 				return task;
 			}
@@ -106,7 +110,7 @@ namespace Progress
 		public bool RemoveTask(string a)
 		{
 			// The current index is left unchanged after a removal.
-			return this.eyo.Remove(a);
+			return this.Entries.Remove(a);
 		}
 		/// <summary>
 		/// ファイルから読み込む

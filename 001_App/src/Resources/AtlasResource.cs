@@ -27,12 +27,9 @@ namespace Resources
             resourceType = ResourceKind.Atlas;
         }
 
-        public TextureAtlas Atlas
+        public TextureAtlas Atlas()
         {
-            get
-            {
-                return AtlasValue;
-            }
+            return AtlasValue;
         }
 
         public string TagsText

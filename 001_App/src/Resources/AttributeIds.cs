@@ -7,4 +7,6 @@ namespace Resources
 	public enum SoundAttribute { Volume = 3, Pan, Streaming }
 	public enum MovieAttribute { ExtendFrame = 3 }
 	public enum AtlasAttribute { Atlas = 3 }
+	public enum FontAttribute { Asset = 3 }
+	public enum CursorAttribute { Asset = 3 }
 }

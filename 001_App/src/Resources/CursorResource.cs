@@ -43,14 +43,14 @@ namespace Resources
 			CursorAsset asset = new CursorAsset();
 			// A failed load disposes the partial asset and leaves the resource unloaded, so Load
 			// can be tried again.
-			if (!asset.LoadFrom(this.group))
+			if (!asset.LoadCursor(this.group))
 			{
 				asset.Dispose();
 				return false;
 			}
 			this.cursorAsset = asset;
 			// The asset gets the resource key as its name.
-			this.cursorAsset.SetName(this.key);
+			this.cursorAsset.Cursor(this.key);
 			return true;
 		}
 

@@ -43,13 +43,13 @@ namespace Resources
 			FontAsset asset = new FontAsset();
 			// A failed load disposes the partial asset and leaves the resource unloaded, so Load
 			// can be tried again.
-			if (!asset.LoadFrom(this.group))
+			if (!asset.LoadImage(this.group))
 			{
 				asset.Dispose();
 				return false;
 			}
 			this.fontAsset = asset;
-			asset.SetName(this.key);
+			asset.Name3(this.key);
 			return true;
 		}
 

@@ -18,7 +18,7 @@ public class ImageResource : Resource
 
 	protected uint Height;
 
-	protected Core2.aky Format;
+	protected Core2.Holder Format;
 
 	protected string SourceName;
 
@@ -51,7 +51,7 @@ public class ImageResource : Resource
 		this.resourceType = ResourceKind.Image;
 	}
 
-	public Core2.aky Format2()
+	public Core2.Holder Format2()
 	{
 		return this.Format;
 	}
@@ -59,7 +59,7 @@ public class ImageResource : Resource
 	/// <summary>
 	/// The format is stored always, but reaches the loaded texture only when iyx() holds.
 	/// </summary>
-	public void Format2(Core2.aky format)
+	public void Format2(Core2.Holder format)
 	{
 		this.Format = format;
 		if (this.LoadedImage != null)
@@ -251,7 +251,7 @@ public class ImageResource : Resource
 		{
 		case ImageAttribute.Format:
 		{
-			this.Format2((Core2.aky)Serialization.ReaderExtensions.ReadUInt16(reader));
+			this.Format2((Core2.Holder)Serialization.ReaderExtensions.ReadUInt16(reader));
 			return true;
 		}
 		case ImageAttribute.Height:
@@ -310,7 +310,7 @@ public class ImageResource : Resource
 		{
 		case ImageAttribute.Format:
 		{
-			return this.Format == default(Core2.aky);
+			return this.Format == default(Core2.Holder);
 		}
 		case ImageAttribute.Height:
 		{

@@ -21,6 +21,12 @@ namespace Resources
         protected Dictionary<string, string> AttributeStore;
         private static readonly AttributeNameTable sm_AttributeNames;
 
+        public ResourceGroup()
+            : base(ResourcesTag)
+        {
+            AttributeStore = new Dictionary<string, string>();
+        }
+
         #region Parent
 
         ICopyable IChildNode.Parent
@@ -47,7 +53,7 @@ namespace Resources
             }
             set
             {
-                ItemKey = value;
+                ItemKey(value);
             }
         }
 
@@ -61,16 +67,16 @@ namespace Resources
 
         #endregion
 
-        public string ItemKey
+        public string ItemKey()
         {
-            get
-            {
-                return KeyValue;
-            }
-            // With a parent, the group is renamed only when the new key is free and valid. It is
-            // then removed under the old key and added again under the new one so the manager's
-            // index stays correct. A rejected key is silently ignored.
-            set
+            return KeyValue;
+        }
+
+        // With a parent, the group is renamed only when the new key is free and valid. It is
+        // then removed under the old key and added again under the new one so the manager's
+        // index stays correct. A rejected key is silently ignored.
+        public void ItemKey(string value)
+        {
             {
                 if (KeyValue != value)
                 {

@@ -24,6 +24,11 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 
 	public static readonly ResourceManager Instance;
 
+	public ResourceManager() : base(ManifestKey)
+	{
+		this.ResourcesByName = new Dictionary<string, Resource>();
+	}
+
 	static ResourceManager()
 	{
 		ResourceManager.Instance = new ResourceManager();

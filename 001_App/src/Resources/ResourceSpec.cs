@@ -30,68 +30,54 @@ namespace Resources
             IsEnabledValue = false;
         }
 
-        public string[] Names
+        public string[] Names()
         {
-            get
-            {
-                return NamesValue;
-            }
+            return NamesValue;
         }
 
-        public string[] Aliases
+        public string[] Aliases()
         {
-            get
-            {
-                return AliasesValue;
-            }
+            return AliasesValue;
         }
 
-        public ResourceGroup Group
+        public ResourceGroup Group()
         {
-            get
-            {
-                return GroupValue;
-            }
-            set
-            {
-                GroupValue = value;
-            }
+            return GroupValue;
         }
 
-        public int LoadedCount
+        public void Group(ResourceGroup value)
         {
-            get
-            {
-                return LoadedCountValue;
-            }
-            set
-            {
-                LoadedCountValue = value;
-            }
+            GroupValue = value;
         }
 
-        public int TotalCount
+        public int LoadedCount()
         {
-            get
-            {
-                return TotalCountValue;
-            }
-            set
-            {
-                TotalCountValue = value;
-            }
+            return LoadedCountValue;
         }
 
-        public bool IsEnabled
+        public void LoadedCount(int value)
         {
-            get
-            {
-                return IsEnabledValue;
-            }
-            set
-            {
-                IsEnabledValue = value;
-            }
+            LoadedCountValue = value;
+        }
+
+        public int TotalCount()
+        {
+            return TotalCountValue;
+        }
+
+        public void TotalCount(int value)
+        {
+            TotalCountValue = value;
+        }
+
+        public bool IsEnabled()
+        {
+            return IsEnabledValue;
+        }
+
+        public void IsEnabled(bool value)
+        {
+            IsEnabledValue = value;
         }
     }
 }

@@ -72,6 +72,10 @@ namespace Sessions
 
 		private static readonly AttributeNameTable attributeNames;
 
+		public Session() : base(SessionFolderName)
+		{
+		}
+
 		#endregion
 
 		#region properties

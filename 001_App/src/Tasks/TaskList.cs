@@ -23,6 +23,10 @@ namespace Tasks
 		/// </summary>
 		public static readonly TaskList Instance = new TaskList();
 
+		public TaskList() : base(ListKind)
+		{
+		}
+
 		//------
 		// 生成と破棄
 		//------

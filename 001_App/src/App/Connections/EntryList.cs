@@ -14,6 +14,10 @@ namespace App.Connections
         /// </summary>
         public const string ConstraintsKey = "constrains";
 
+        public EntryList() : base(ConstraintsKey)
+        {
+        }
+
         #region 域 - ParentItem
         /// <summary>
         /// Set through IChildNode.Parent. FindOwnerEntity walks up from here.
@@ -62,7 +66,7 @@ namespace App.Connections
             LinkGroup linkGroup = this.FindOwnerEntity();
             if (linkGroup != null)
             {
-                this.FindOwnerEntity().MarkInvalidate(128u);
+                this.FindOwnerEntity().MarkDirty(128u);
             }
             return base.Add(child);
         }
@@ -80,7 +84,7 @@ namespace App.Connections
             LinkGroup linkGroup = this.FindOwnerEntity();
             if (linkGroup != null)
             {
-                this.FindOwnerEntity().MarkInvalidate(128u);
+                this.FindOwnerEntity().MarkDirty(128u);
             }
             return base.Remove(child);
         }

@@ -11,6 +11,10 @@ namespace App.DialogTree
     public class DialogCollection : NamedItemCollection<string, DialogRecord>, IChildNode
     {
         public const string ElementName = "dialogs";
+
+        public DialogCollection() : base(ElementName)
+        {
+        }
         
         protected ICopyable ParentRef;
         

@@ -30,6 +30,21 @@ namespace App.DialogTree {
         protected string Sound;
         
         private static readonly AttributeNameTable AttributeNames;
+
+        /// <summary>
+        /// The script and the node list are the record's two children.
+        /// </summary>
+        public DialogRecord() : base(DialogTag) {
+            this.KeyValue = string.Empty;
+            this.Description = string.Empty;
+            this.Speaker = string.Empty;
+            this.Portrait = string.Empty;
+            this.Sound = string.Empty;
+            this.Script = new ScriptContainer();
+            this.NodeList = new NodeCollection();
+            this.Add(this.Script);
+            this.Add(this.NodeList);
+        }
         
         string IKeyed<string>.Key {
             get {

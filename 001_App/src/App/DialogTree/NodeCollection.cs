@@ -13,6 +13,10 @@ namespace App.DialogTree
     public class NodeCollection : NamedItemCollection<string, DialogNode>, IChildNode
     {
         public const string ElementName = "nodes";
+
+        public NodeCollection() : base(ElementName)
+        {
+        }
         
         protected ICopyable ParentRef;
         

@@ -23,6 +23,17 @@ namespace App.DialogTree
 
         private static readonly AttributeNameTable AttributeNames;
 
+        /// <summary>
+        /// Steps start enabled and not required, which IsDefaultAttribute treats as the defaults.
+        /// </summary>
+        public DialogNode() : base(ElementName)
+        {
+            NodeKey = string.Empty;
+            IsEnabled = true;
+            Tooltip = string.Empty;
+            Command = string.Empty;
+        }
+
         string IKeyed<string>.Key
         {
             get

@@ -199,12 +199,12 @@ namespace App.Drawing
             {
                 Image.Dispose();
             }
-            global::Geometry.Size size = Module.GetScreenSize();
+            global::Geometry.Size size = Module.GetDisplayMode();
             // Integer division. For example, a 1920 by 1080 screen gives a 384 by 216 surface. The
             // 0.2 scale below matches this one fifth.
-            size.Width = size.Width / 5;
-            size.Height = size.Height / 5;
-            Core2.ContextBase surface = Core2.ResourceManager2.Instance.LoadAt(size.Width, size.Height);
+            size.X = size.X / 5;
+            size.Y = size.Y / 5;
+            Core2.ContextBase surface = Core2.ResourceManager2.Instance.LoadAt(size.X, size.Y);
             if (surface == null || !surface.IsValid)
             {
                 return false;

@@ -5,6 +5,8 @@ using Serialization;
 using db;
 using Data2;
 using Resources;
+using ResourceManager = Resources.ResourceManager;
+using Element = Core2.Element;
 using Enumerators;
 using Core2;
 using Elements;
@@ -200,7 +202,7 @@ namespace App.Drawing
 			// Loop bounds are last-index values, so each (row, column) cell is drawn once.
 			int num = Solved.LastRowIndex();
 			int num2 = Solved.LastColumnIndex();
-			Quad quad = Quad.iid;
+			global::Geometry.Quad quad = global::Geometry.Quad.iid;
 			for (int i = 0; i < num; i++)
 			{
 				for (int j = 0; j < num2; j++)
@@ -320,7 +322,7 @@ namespace App.Drawing
 
 		void IClothAnchor.__nfabab01d2314a20b61e9161c(Size2 a)
 		{
-			Points.FillFromQuad(new Quad(a.iqj(), a.iql()));
+			Points.FillFromQuad(new global::Geometry.Quad(a.iqj(), a.iql()));
 			MarkDirty(256u);
 		}
 

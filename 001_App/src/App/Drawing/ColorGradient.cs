@@ -45,20 +45,20 @@ namespace App.Drawing
             return Mode;
         }
 
-		public void AddQuad(Quad quad)
+		public void AddQuad(global::Geometry.Quad quad)
         {
             Stops.FillFromQuad(quad);
         }
 
-		public Quad GetQuad()
+		public global::Geometry.Quad GetQuad()
         {
             // The four corners are read in the order first, top right, last, bottom left; an empty
             // grid yields the default quad instead.
             if (Stops.VertexCount() > 0)
             {
-                return new Quad((Vector22)Stops.FirstVertex(), (Vector22)Stops.TopRightVertex(), (Vector22)Stops.LastVertex(), (Vector22)Stops.BottomLeftVertex());
+                return new global::Geometry.Quad((Vector22)Stops.FirstVertex(), (Vector22)Stops.TopRightVertex(), (Vector22)Stops.LastVertex(), (Vector22)Stops.BottomLeftVertex());
             }
-            return Quad.iid;
+            return global::Geometry.Quad.iid;
         }
 
 		public override void Dispose()
@@ -123,7 +123,7 @@ namespace App.Drawing
                 }
 
                 // The mode is blended even when the grids could not be interpolated.
-                Mode = EasingMath.idv(startGradient.Mode, endGradient.Mode, t);
+                Mode = EasingMath.Lerp(startGradient.Mode, endGradient.Mode, t);
             }
 
             return base.Lerp(start, end, t);
@@ -151,8 +151,8 @@ namespace App.Drawing
                         {
 							Vector2Value vertex = Stops.GetVertex(row, column);
 
-							asi cell = grid.GetCell(row, column);
-							vertex.Coordinates = cell.kqc();
+							Grids.Vertex cell = grid.GetCell(row, column);
+							vertex.Coordinates = cell.Position;
                         }
                     }
                 }

@@ -240,15 +240,15 @@ namespace App.Drawing
                     FrameCondition aCondition = ConditionsValue.GetAt(anIndex);
                     if (!aCondition.MatchesTarget())
                     {
-                        if (aCondition.LinkedEntity != null)
+                        if (aCondition.LinkedEntity() != null)
                         {
-                            aCondition.LinkedEntity.HostStarted -= new ChangeHandler(OnConditionChanged);
+                            aCondition.LinkedEntity().HostStarted -= new ChangeHandler(OnConditionChanged);
                         }
                         // With no root, the link is cleared rather than kept.
-                        aCondition.LinkedEntity = aRoot != null ? aRoot.FindDescendantByName<SceneObject>(aCondition.TargetName) : null;
-                        if (aCondition.LinkedEntity != null)
+                        aCondition.LinkedEntity(aRoot != null ? aRoot.FindDescendantByName<SceneObject>(aCondition.TargetName()) : null);
+                        if (aCondition.LinkedEntity() != null)
                         {
-                            aCondition.LinkedEntity.HostStarted += new ChangeHandler(OnConditionChanged);
+                            aCondition.LinkedEntity().HostStarted += new ChangeHandler(OnConditionChanged);
                         }
                     }
                 }

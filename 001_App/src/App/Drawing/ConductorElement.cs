@@ -5,6 +5,7 @@ using Enumerators;
 using Geometry;
 using Geometry2;
 using Resources;
+using ResourceManager = Resources.ResourceManager;
 using Serialization;
 using System;
 using System.Runtime.CompilerServices;

@@ -410,7 +410,7 @@ namespace App.Drawing
         /// <returns>Default size.</returns>
         public Geometry.Size2 CreateSelection()
         {
-            return ServiceLocator.ijb().ily();
+            return Shape.ijb().ily();
         }
         /// <summary>
         /// Set the shape of the image to the given size.
@@ -431,7 +431,7 @@ namespace App.Drawing
             UpdateState();
             if (ImageTexture == null)
             {
-                return ServiceLocator.ijb().ily();
+                return Shape.ijb().ily();
             }
             // The size of item 0 of the texture is taken as its natural size.
             return (Geometry.Size2)ImageTexture.izd(0u).ijy();

@@ -5,6 +5,7 @@ using Elements;
 using Geometry;
 using Geometry2;
 using Resources;
+using ResourceManager = Resources.ResourceManager;
 using Serialization;
 using System.Runtime.CompilerServices;
 namespace App.Drawing {

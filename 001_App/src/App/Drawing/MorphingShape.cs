@@ -60,7 +60,7 @@ namespace App.Drawing
                 // Points are blended one by one only when both poses have the same count.
                 // Otherwise the pose snaps to a before t reaches 1 and to b at t of 1 or more. For
                 // example, with 4 and 5 points at t 0.5, a is used.
-                if (a.GetMorphShape().Count() == b.GetMorphShape().Count())
+                if (a.GetMorphShape().Count == b.GetMorphShape().Count)
                 {
                     PointList.Interpolate(MorphShape, a.GetMorphShape(), b.GetMorphShape(), t);
                 }
@@ -122,7 +122,7 @@ namespace App.Drawing
             {
                 case 12:
                     // An empty point list counts as default and is not written.
-                    return MorphShape.Count() == 0;
+                    return MorphShape.Count == 0;
             }
             return base.IsDefaultAttribute(index);
         }
@@ -141,7 +141,7 @@ namespace App.Drawing
 
         int ICornerPoints.GetCount()
         {
-            return MorphShape.Count();
+            return MorphShape.Count;
         }
     }
 }

@@ -50,10 +50,9 @@ namespace App.Drawing {
             OffsetElement start = left as OffsetElement;
             OffsetElement end = right as OffsetElement;
             if (start != null && end != null) {
-                // The values pass through idv's float result before landing in the uint setters.
                 // For example, 0 to 10 at t = 0.5 gives 5.
-                this.SetOffsetX(EasingMath.idv(start.OffsetX, end.OffsetX, t));
-                this.SetOffsetY(EasingMath.idv(start.OffsetY, end.OffsetY, t));
+                this.SetOffsetX(EasingMath.Lerp(start.OffsetX, end.OffsetX, t));
+                this.SetOffsetY(EasingMath.Lerp(start.OffsetY, end.OffsetY, t));
             }
             return base.Lerp(left, right, t);
         }

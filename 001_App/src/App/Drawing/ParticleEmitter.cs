@@ -8,6 +8,7 @@ using db;
 using Effects2;
 using Data2;
 using Resources;
+using ResourceManager = Resources.ResourceManager;
 using Animation;
 using Core2;
 using Pools;

@@ -346,8 +346,8 @@ namespace App.Drawing
                         for (int n = 0; n < Grid.ColumnCount(); ++n)
                         {
                             App.Geometry.Vector2Value p = Grid.GetVertex(i, n);
-                            Grids.GridCell cell = source.GetCell(i, n);
-                            p.Coordinates = cell.GetVector();
+                            Grids.Vertex cell = source.GetCell(i, n);
+                            p.Coordinates = cell.Position;
                         }
                     }
                 }

@@ -218,7 +218,7 @@ namespace App.Drawing
         {
             switch ((EmitterAttribute2)attribIndex)
             {
-                case EmitterAttribute2.Polygon: return Polygon.Count() == 0;
+                case EmitterAttribute2.Polygon: return Polygon.Count == 0;
                 case EmitterAttribute2.Mode: return Mode == EmitterMode.INSIDE;
             }
             return base.IsDefaultAttribute(attribIndex);
@@ -250,7 +250,7 @@ namespace App.Drawing
         /// </summary>
         int ICornerPoints.GetCount()
         {
-            return Polygon.Count();
+            return Polygon.Count;
         }
 
         protected override void OnStateUpdate()
@@ -304,18 +304,18 @@ namespace App.Drawing
                     // A random edge is picked, from vertex i to the next vertex with wrap-around,
                     // and the point is placed along that edge. An empty polygon is not guarded
                     // against here.
-                    int pointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    int pointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
                     Vector22 point0 = WorldPolygon.igf(pointIndex);
-                    Vector22 point1 = WorldPolygon.igf((pointIndex + 1) % WorldPolygon.Count());
+                    Vector22 point1 = WorldPolygon.igf((pointIndex + 1) % WorldPolygon.Count);
                     Vector22.isk(out l, ref point0, ref point1, RandomUtil.NextFloatBetween(0f, 1f));
                     CorrectSpeed(point0, point1, ref v);
                     break;
 
             //EMMISION_PERIMETER2
             case EmitterMode.PERIMETER2:
-                    int iPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    int iPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
                     Vector22 iPoint0 = WorldPolygon.igf(iPointIndex);
-                    Vector22 iPoint1 = WorldPolygon.igf((iPointIndex + 1) % WorldPolygon.Count());
+                    Vector22 iPoint1 = WorldPolygon.igf((iPointIndex + 1) % WorldPolygon.Count);
                     Vector22.isk(out l, ref iPoint0, ref iPoint1, RandomUtil.NextFloatBetween(0f, 1f));
                     // Passing the end points in reverse order flips the emission direction along
                     // the edge.
@@ -324,9 +324,9 @@ namespace App.Drawing
 
             //EMMISION_CORNERS
             case EmitterMode.CORNERS:
-                    int cPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count() - 1);
+                    int cPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
                     Vector22 cPoint0 = WorldPolygon.igf(cPointIndex);
-                    Vector22 cPoint1 = WorldPolygon.igf((cPointIndex + 1) % WorldPolygon.Count());
+                    Vector22 cPoint1 = WorldPolygon.igf((cPointIndex + 1) % WorldPolygon.Count);
                     Vector22.isk(out l, ref cPoint0, ref cPoint1, RandomUtil.NextFloatBetween(0f, 1f));
                     // Each particle picks one of the two edge directions at random.
                     if (RandomUtil.NextIntBetween(0, 1) == 0)

@@ -228,7 +228,7 @@ namespace App.Drawing
 
         int ICornerPoints.GetCount()
         {
-            return Shape.Count();
+            return Shape.Count;
         }
 
         /// <summary>

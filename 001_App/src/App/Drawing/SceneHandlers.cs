@@ -15,9 +15,15 @@ namespace App.Drawing
 	public delegate void TriggerHandler(Portal sender, PortalEvent reason);
 	public delegate void TriggerCallback(TriggerObject sender, TriggerEvent phase);
 	public delegate void DragStateHandler(DragHandle sender, DragState state);
+	public delegate void ButtonHandler(ButtonWidget sender, ButtonEvent kind);
 
 	public enum PortalEvent { Default }
 	public enum TriggerEvent { Changed, Arrived }
+
+	/// <summary>
+	/// ButtonWidget raises Hold on every update while held and Click on release; forms close on jco.
+	/// </summary>
+	public enum ButtonEvent { Click, Hold, jco = Click }
 
 	/// <summary>
 	/// RaiseDrag reports a finished drop as Dragged; the forms read it as Dropped.

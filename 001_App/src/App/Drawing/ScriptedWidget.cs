@@ -6,7 +6,7 @@ namespace App.Drawing
     /// <summary>
     /// Image widget that runs named script handlers on its events.
     /// </summary>
-    public class ScriptedWidget : ImageWidget, App.Widgets.adm, Execution.IScriptable
+    public class ScriptedWidget : ImageWidget, IBoundsProvider, Execution.IScriptable
     {
         /// <summary>
         /// Type name of the scripted widget
@@ -58,7 +58,7 @@ namespace App.Drawing
             ReleaseHandlerName = string.Empty;
             DragHandlerName = string.Empty;
         }
-        Geometry.Rect2 App.Widgets.adm.__n1245dc36bee7517b83112570()
+        Geometry.Rect2 IBoundsProvider.GetBounds()
         {
             // Explicit interface member that exposes the widget bounds as a Rect2.
             return (Geometry.Rect2)Bounds;
@@ -66,6 +66,7 @@ namespace App.Drawing
         /// <summary>
         /// Container running the scripts
         /// </summary>
+        protected Model.ScriptContainer Scripting => ScriptHost;
         public Model.ScriptContainer ScriptModule
         {
             get

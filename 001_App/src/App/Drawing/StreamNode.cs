@@ -9,6 +9,8 @@ namespace App.Drawing
 	using global::Geometry;
 	using Geometry2;
 	using Resources;
+	using ResourceManager = Resources.ResourceManager;
+	using Element = Core2.Element;
 	using Serialization;
 
 	/// <summary>
@@ -408,7 +410,7 @@ namespace App.Drawing
 
 		Size2 IClothAnchor.GetDefaultSize()
 		{
-			return ServiceLocator.GetInstance().GetScreenSize();
+			return Module.GetDisplayMode();
 		}
 
 		/// <summary>
@@ -426,7 +428,7 @@ namespace App.Drawing
 		{
 			if (source == null)
 			{
-				return ServiceLocator.GetInstance().GetScreenSize();
+				return Module.GetDisplayMode();
 			}
 
 			// The texture size comes from mip level 0; with no source it falls back to the screen

@@ -2,6 +2,7 @@ namespace App.Drawing
 {
     using System;
 
+    using Components;
     using Containers;
     using Links;
     using Serialization;
@@ -360,10 +361,10 @@ namespace App.Drawing
                 case CompareMode.NotEqual:
                     d1 = z1 != this.Threshold;
                     break;
-                case CompareMode.GreaterEqual:
+                case CompareMode.GreaterOrEqual:
                     d1 = z1 >= this.Threshold;
                     break;
-                case CompareMode.LessEqual:
+                case CompareMode.LessOrEqual:
                     d1 = z1 <= this.Threshold;
                     break;
                 case CompareMode.Greater:

@@ -7,6 +7,7 @@ namespace App.Drawing
 	using Elements;
 	using global::Geometry;
 	using Resources;
+	using ResourceManager = Resources.ResourceManager;
 	using Serialization;
 	
 	/// <summary>

@@ -4,7 +4,7 @@ namespace App.Drawing
 	using Bootstrap;
 	using Data2;
 	using db;
-	using ec;
+	using Ranges;
 	using Serialization;
 
 	public class TransformNode : SizedElement

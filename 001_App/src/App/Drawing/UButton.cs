@@ -27,7 +27,7 @@ namespace App.Drawing
         /// <summary>
         /// Callback function event
         /// </summary>
-        protected adi ClickHandler;
+        protected ButtonHandler ClickHandler;
 
         /// <summary>
         /// Attribute names of the button's member variables
@@ -77,12 +77,12 @@ namespace App.Drawing
             this.CaptionValue = value;
         }
         /// Callback function event
-        public adi GetClick()
+        public ButtonHandler GetClick()
         {
             return this.ClickHandler;
         }
         /// Sets the callback function event
-        public void SetClick(adi value)
+        public void SetClick(ButtonHandler value)
         {
             this.ClickHandler = value;
         }
@@ -154,7 +154,7 @@ namespace App.Drawing
             // once per frame while the button is held.
             if (this.PressState == 2u && this.ClickHandler != null)
             {
-                this.ClickHandler(this, adh.Hold);
+                this.ClickHandler(this, ButtonEvent.Hold);
             }
         }
         /// <summary>
@@ -357,7 +357,7 @@ namespace App.Drawing
             //事件广播
             if (this.ClickHandler != null)
             {
-                this.ClickHandler(this, adh.Click);
+                this.ClickHandler(this, ButtonEvent.Click);
             }
         }
         /// <summary>
@@ -408,6 +408,9 @@ namespace App.Cases
     {
         public const string CasesTypeName = "cases";
         private Data2.ICopyable parent;
+        public CaseList() : base(CasesTypeName)
+        {
+        }
         Data2.ICopyable Data2.IChildNode.Parent
         {
             get

@@ -116,7 +116,7 @@ namespace App.Drawing
             {
                 // Both ends must be StyledElement; with a mixed pair the tint and shadow keep
                 // their current values and only the base interpolates.
-                SetTint(Components.EasingMath.idv(o.Tint, r.Tint, g));
+                SetTint(Components.EasingMath.Lerp(o.Tint, r.Tint, g));
                 Geometry.Bounds.ine(out Shadow, ref o.Shadow, ref r.Shadow, g); 
             }
             return base.Lerp(a, b, g);

@@ -64,7 +64,7 @@ namespace App.Lookup
                             entity2.SetSelectableOverride(true);
                             entity2.SetSelfVisible(true);
                             entity2.ApplyLayout();
-                            entity2.Refresh(false);
+                            entity2.UpdateState(false);
                         }
                     }
                 }
@@ -210,7 +210,7 @@ namespace App.Lookup
                     array[i] = stack.GetArgument(i + 1);
                 }
                 textElement.FormatText(array);
-                textElement.Refresh(false);
+                textElement.UpdateState(false);
             }
             return true;
         }

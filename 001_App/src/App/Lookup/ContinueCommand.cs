@@ -36,7 +36,7 @@ namespace App.Lookup
                 {
                     break;
                 }
-                entity.dng(entity.GetPlayback().Frame);
+                entity.ApplyLayout(entity.GetPlayback().Frame);
             }
             return true;
         }

@@ -41,9 +41,9 @@ namespace App.Lookup
             // Pausing first keeps Play from acting on an animation that is still running.
             if (entity.IsPlay)
             {
-                entity.Pause();
+                entity.ApplyPosition();
             }
-            entity.Play(frame);
+            entity.ApplyLayout(frame);
             return true;
         }
     }

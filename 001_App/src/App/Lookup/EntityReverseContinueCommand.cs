@@ -33,7 +33,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    entity.ReversePlay(entity.GetPlayback().Frame);
+                    entity.ApplyFlow(entity.GetPlayback().Frame);
                 }
                 return true;
             }

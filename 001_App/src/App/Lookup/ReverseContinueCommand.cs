@@ -37,7 +37,7 @@ namespace App.Lookup
                 child = entity.FindDescendantByName<SceneObject>(argumentList.GetArgument(i).ToString());
                 if (child != null)
                 {
-                    child.ReversePlay(child.GetPlayback().Frame);
+                    child.ApplyFlow(child.GetPlayback().Frame);
                 }
             }
             return true;

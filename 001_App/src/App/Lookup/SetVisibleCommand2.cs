@@ -58,7 +58,7 @@ namespace App.Lookup
                 if (entity2 != null)
                 {
                     entity2.SetSelfVisible(flag);
-                    entity2.Refresh(false);
+                    entity2.UpdateState(false);
                 }
             }
             return true;
@@ -295,7 +295,7 @@ namespace App.Lookup
                 {
                     // MoveChildren receives the clamped frame, and then the child is redrawn.
                     entity2.MoveChildren(num);
-                    entity2.Refresh(false);
+                    entity2.UpdateState(false);
                 }
             }
             return true;
@@ -355,7 +355,7 @@ namespace App.Lookup
                 {
                     // Sets the enabled override and redraws the child. Missing names are skipped.
                     entity2.SetEnabledOverride(flag);
-                    entity2.Refresh(false);
+                    entity2.UpdateState(false);
                 }
             }
             return true;
@@ -478,7 +478,7 @@ namespace App.Lookup
                             entity2.ApplyPosition();
                             entity2.SetSelectableOverride(false);
                             entity2.SetSelfVisible(false);
-                            entity2.Refresh(false);
+                            entity2.UpdateState(false);
                         }
                     }
                 }
@@ -547,7 +547,7 @@ namespace App.Lookup
                     entity.SetSelectableOverride(true);
                     entity.SetSelfVisible(true);
                     entity.ApplyLayout();
-                    entity.Refresh(false);
+                    entity.UpdateState(false);
                 }
             }
             return true;
@@ -607,7 +607,7 @@ namespace App.Lookup
                 entity.ApplyPosition();
                 entity.SetSelectableOverride(false);
                 entity.SetSelfVisible(false);
-                entity.Refresh(false);
+                entity.UpdateState(false);
             }
             return true;
         }

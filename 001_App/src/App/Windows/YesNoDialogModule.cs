@@ -121,9 +121,9 @@ namespace App.Windows
 		/// Yes and No record the answer before closing, so a caller reading GetAnswer after the
 		/// close sees the choice. Other buttons are ignored.
 		/// </summary>
-		protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl a, ButtonEventKind b, DragArgs g)
+		protected override void OnChildClicked(ButtonControl a, ButtonEventKind b, DragArgs g)
 		{
-			base.__n755a5ccaa7c6c7a602d93776(a, b, g);
+			base.OnChildClicked(a, b, g);
 
 			if (b != ButtonEventKind.Click)
 			{

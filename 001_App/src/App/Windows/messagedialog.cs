@@ -83,10 +83,10 @@ namespace App.Windows
             #endregion
         }
 
-        protected override void __n755a5ccaa7c6c7a602d93776(ButtonControl button, ButtonEventKind kind, DragArgs args)
+        protected override void OnChildClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
         {
             ButtonEventKind type;
-            base.__n755a5ccaa7c6c7a602d93776(button, kind, args);
+            base.OnChildClicked(button, kind, args);
             #region
             type = kind;
             if (type == ButtonEventKind.Click)

@@ -232,7 +232,7 @@ namespace Camera.Motion {
             Bounds bounds = outline.Bounds();
             Vector22 target = bounds.Center();
             // Fewer than three points or empty bounds keep the center as the target.
-            bool sampleInside = outline.Count() >= 3 && !bounds.IsEmpty();
+            bool sampleInside = outline.Count >= 3 && !bounds.IsEmpty();
             if (sampleInside) {
                 // Retries random points in the bounds until the object accepts one; this only ends
                 // once a point is accepted.
@@ -255,12 +255,12 @@ namespace Camera.Motion {
             if (corners == null) {
                 return null;
             }
-            int cornerCount = corners.CornerCount();
+            int cornerCount = corners.GetCount();
             PointList points = new PointList();
             if (cornerCount != 0) {
                 points.Resize(cornerCount);
                 for (int i = 0; i < cornerCount; i++) {
-                    points.SetPoint(i, corners.GetCorner(i));
+                    points.SetPoint(i, corners.GetElementAt(i));
                 }
             } else {
                 points.CopyFrom(sceneObject.GetBounds());

@@ -9,6 +9,10 @@ namespace Game.Cases
     {
         public const string CasesElementName = "cases";//TAG
 
+        public CaseList() : base(CasesElementName)
+        {
+        }
+
         private ICopyable parent;
 
         ICopyable IChildNode.Parent

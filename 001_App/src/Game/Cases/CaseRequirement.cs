@@ -1,7 +1,7 @@
 using Data2;
 using Serialization;
 using Game.Items;
-using StringData;
+using db;
 
 namespace Game.Cases
 {
@@ -65,7 +65,7 @@ namespace Game.Cases
             // Falls back to the numeric id when the item is not in the default table.
             string iName = this.itemId.ToString();
             ItemEntry owner = null;
-            if (ItemTable.Default.TryGetValue(this.itemId, out owner))
+            if (ItemTable.Default.TryGetItem(this.itemId, out owner))
             {
                 iName = owner.GetLocalizedTitle();
             }

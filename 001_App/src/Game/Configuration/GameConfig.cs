@@ -11,6 +11,10 @@ namespace Game.Configuration
 
         public static readonly GameConfig Default = new GameConfig();      
 
+        public GameConfig() : base(ConfigName)
+        {
+        }
+
         /// <summary>
         /// Despite its name this loads the section from the location; the result tells whether
         /// loading succeeded.

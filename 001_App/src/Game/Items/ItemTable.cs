@@ -14,6 +14,10 @@ namespace Game.Items
         protected bool isDirty;
         public static readonly ItemTable Default = new ItemTable();
 
+        public ItemTable() : base(ItemsElementName)
+        {
+        }
+
         public override ICopyable Clone()
         {
             return new ItemTable().Copy(this);

@@ -25,6 +25,18 @@ namespace Game.Maps
 		protected String description;
 		protected SearchState searchState;
 		protected int distance;
+
+		/// <summary>
+		/// A new point has no key, which HasKey reports, and empty names.
+		/// </summary>
+		public MapPoint() : base(PointName)
+		{
+			key = NoKey;
+			name = String.Empty;
+			sceneName = String.Empty;
+			location = String.Empty;
+			description = String.Empty;
+		}
 		#endregion
 		#region Properties
 		#region Handling of 0-Fields

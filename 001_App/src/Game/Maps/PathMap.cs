@@ -19,6 +19,10 @@ namespace Game.Maps
 		/// </summary>
 		public static readonly PathMap Default = new PathMap();
 
+		public PathMap() : base(ElementName)
+		{
+		}
+
 		public override ICopyable Clone()
 		{
 			return new PathMap().Copy(this);

@@ -64,6 +64,10 @@ namespace Game.Saves
 
 		private static readonly AttributeNameTable attributeNames;
 
+		public Profile() : base(ProfileFolderName)
+		{
+		}
+
 		#endregion
 
 		#region properties
@@ -230,6 +234,8 @@ namespace Game.Saves
 					return 0.2f;
 			}
 		}
+
+		public float mak() { return GetDamageScale(); }
 
 		public override string ToString()
 		{
@@ -461,7 +467,7 @@ namespace Game.Saves
 		/// </summary>
 		public SaveSlot FindEntry(string displayText)
 		{
-			foreach (var
+			foreach (SaveSlot
 					slot in this)
 			{
 				if (slot.ReadDisplayText() == displayText)
@@ -480,7 +486,7 @@ namespace Game.Saves
 		{
 			SaveSlot
 				latest = null;
-			foreach (var
+			foreach (SaveSlot
 					slot in this)
 			{
 				if (latest == null || slot.ReadSavedAt() > latest.ReadSavedAt())
@@ -515,7 +521,7 @@ namespace Game.Saves
 			{
 				FileSystemHelper.CreateDirectory(this.FolderPath);
 			}
-			foreach (var
+			foreach (SaveSlot
 					slot in this)
 			{
 				if (FileSystemHelper.DirectoryExists(slot.ReadDescription()) == false)
@@ -563,7 +569,7 @@ namespace Game.Saves
 		{
 			SaveSlot
 				slot = null;
-			if (this.TryGetValue(index, out slot) == false)
+			if (this.TryGetItem(index, out slot) == false)
 			{
 				return false;
 			}
@@ -604,16 +610,16 @@ namespace Game.Saves
 			var
 				panel = AssetManager.Instance.GetBundle(StringTable.Get(68362));
 			if (panel != null)
-				panel.SetValue(this.SoundVolume);
+				panel.SetVolume(this.SoundVolume);
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68372));
 			if (panel != null)
-				panel.SetValue(this.MusicVolume);
+				panel.SetVolume(this.MusicVolume);
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68386));
 			if (panel != null)
-				panel.SetValue(this.EffectsVolume);
+				panel.SetVolume(this.EffectsVolume);
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68400));
 			if (panel != null)
-				panel.SetValue(this.AmbientVolume);
+				panel.SetVolume(this.AmbientVolume);
 			Viewport2.DisplayViewport.Instance.SetQuality(this.ControlScheme2);
 			Viewport2.DisplayViewport.Instance.SetKeepAspect(this.AutoAim2);
 			Viewport2.DisplayViewport.Instance.SetFullscreen(this.Vibration2);
@@ -629,16 +635,16 @@ namespace Game.Saves
 			var
 				panel = AssetManager.Instance.GetBundle(StringTable.Get(68418));
 			if (panel != null)
-				this.SoundVolume = panel.GetValue();
+				this.SoundVolume = panel.GetVolume();
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68428));
 			if (panel != null)
-				this.MusicVolume = panel.GetValue();
+				this.MusicVolume = panel.GetVolume();
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68442));
 			if (panel != null)
-				this.EffectsVolume = panel.GetValue();
+				this.EffectsVolume = panel.GetVolume();
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(68456));
 			if (panel != null)
-				this.AmbientVolume = panel.GetValue();
+				this.AmbientVolume = panel.GetVolume();
 			this.ControlScheme2 = Viewport2.DisplayViewport.Instance.GetQuality();
 			this.AutoAim2 = Viewport2.DisplayViewport.Instance.GetKeepAspect();
 			this.Vibration2 = Viewport2.DisplayViewport.Instance.GetFullscreen();

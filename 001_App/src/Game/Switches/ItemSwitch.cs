@@ -5,7 +5,7 @@ using Game.Cases;
 using App.Drawing;
 using Serialization;
 using Inventory3;
-using StringData;
+using db;
 
 namespace Game.Switches
 {
@@ -112,7 +112,7 @@ namespace Game.Switches
             {
                 case ItemSwitchAttribute.Last:
                     // Defaultness of the own attribute is judged by the sensor's value.
-                    return (string.IsNullOrEmpty(SensorData.GetValue()));
+                    return (string.IsNullOrEmpty(SensorData.GetKey()));
                 default:
                     return base.IsDefaultAttribute(aIndex);
             }

@@ -50,11 +50,11 @@ namespace Game.Switches
         /// <summary>
         /// 選択時イベント
         /// </summary>
-        protected bbm activatedHandlers;
+        protected ItemActivatedHandler activatedHandlers;
         /// <summary>
         /// 選択時イベント
         /// </summary>
-        public event bbm Activated { add { unchecked { this.activatedHandlers -= value; this.activatedHandlers += value; } } remove { unchecked { this.activatedHandlers -= value; } } }
+        public event ItemActivatedHandler Activated { add { unchecked { this.activatedHandlers -= value; this.activatedHandlers += value; } } remove { unchecked { this.activatedHandlers -= value; } } }
 
         //------
         // 静的
@@ -386,9 +386,9 @@ namespace Game.Switches
 				AxisVectors.iia
 			};
             Vector22[] targetPoints = new Vector22[3];
-            targetPoints[0] = AxisSource.hni().hot();
-            targetPoints[1] = AxisSource.hno().hot();
-            targetPoints[2] = AxisSource.hnk().hot();
+            targetPoints[0] = Renderer.hni().hot();
+            targetPoints[1] = Renderer.hno().hot();
+            targetPoints[2] = Renderer.hnk().hot();
             bool result;
             // If no affine map can be computed from the three point pairs, the point is rejected.
             if (!AffineSolver.ComputeAffine(matrix, sourcePoints, targetPoints))

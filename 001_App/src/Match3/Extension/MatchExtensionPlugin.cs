@@ -12,7 +12,7 @@ namespace Match3.Extension {
          // The base registration runs first, so anything the base class sets up exists before
          // these modules are added.
          base.RegisterHandlers(modules);
-         Registry.NodeFactory.Instance.AddModule(new aj.BoardNodeFactory());
+         Registry.NodeFactory.Instance.AddModule(new BoardNodeFactory());
          Execution.StandardEvaluator.Instance.AddModule(new Match3.Plates.SceneResolver());
          Execution.StandardEvaluator.Instance.AddModule(new Match3.ElementActions.ElementActionLibrary());
       }

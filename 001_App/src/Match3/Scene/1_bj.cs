@@ -1360,6 +1360,13 @@ namespace Match3.Plates
 	{
 		protected const string SceneTypeName = "Match3.Scene";
 
+		public SceneResolver() : base(SceneTypeName)
+		{
+			TryRegister(new GetFieldAction());
+			TryRegister(new GetBurntPlateCountAction());
+			TryRegister(new GetMaxPlateCountAction());
+		}
+
 		public static App.Drawing.SceneObject ResolveScene(Execution.ScriptContext a)
 		{
 			App.Drawing.SceneObject scene = a.GetFrameObject() as App.Drawing.SceneObject;

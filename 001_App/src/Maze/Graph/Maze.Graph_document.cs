@@ -42,6 +42,14 @@ namespace Maze.Graph
             // have equal counts.
             return Count.GetHashCode();
         }
+        public Polyline() : base(TypeId) { }
+
+        public Vertex GetAt(int index) { return GetItemAt(index); }
+
+        public Vertex kqv(int index) { return GetItemAt(index); }
+
+        public int kqz(Vertex vertex) { return IndexOfItem(vertex); }
+
         /// <summary>
         /// Clone this path.
         /// </summary>

@@ -1,0 +1,23 @@
+namespace Lessons2
+{
+	/// <summary>
+	/// Tutorial's attributes, indexes 0 and 1.
+	/// </summary>
+	public enum TutorialAttribute
+	{
+		Key,
+		Content,
+	}
+
+	/// <summary>
+	/// ItemSettings' attributes, indexes 0 to 4.
+	/// </summary>
+	public enum ItemAttribute2
+	{
+		Title,
+		Summary,
+		SceneLabel,
+		Hint,
+		Kind,
+	}
+}
