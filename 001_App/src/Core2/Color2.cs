@@ -51,6 +51,7 @@ namespace Core2
         public float GetB() => BlueFraction();
         public float GetA() => AlphaFraction();
         public float ivd() => AlphaFraction();
+        public void ive(float value) => AlphaFraction(value);
         public float GetAlpha() => AlphaFraction();
         public float Magnitude() => AlphaFraction();
         public void SetR(float value) => RedFraction(value);

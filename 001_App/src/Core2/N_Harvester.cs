@@ -177,6 +177,13 @@ namespace Core2
             Image = ResourceManager2.Instance.Load(Source);
             return Image != null && Image.IsValid;
         }
+
+        // Other names the resources use: the resource key is kept as Path, and unloading by tags
+        // releases the tagged tiles first and then asks whether any tile is still in use.
+        public void SetKey(string key) => SetPath(key);
+        public Texture2 ezi(string id) => GetTile(id);
+        public bool MatchesTags(params string[] theTags) => RemoveTags(theTags);
+        public int ReferenceCount => ActiveCount;
     }
 
     /// <summary>

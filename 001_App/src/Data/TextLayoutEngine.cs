@@ -1,4 +1,6 @@
 using System;
+using ResourceManager = Resources.ResourceManager;
+using Quad = Geometry2.Quad;
 using System.Collections.Generic;
 using System.Globalization;
 using Core2;

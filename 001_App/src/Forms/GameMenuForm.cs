@@ -1,6 +1,7 @@
 using System;
 
 using App.Widgets;
+using awp = Forms.GameMenuAttribute;
 
 namespace Forms
 {

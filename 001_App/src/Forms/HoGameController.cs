@@ -1,6 +1,7 @@
 namespace Forms
 {
     using System;
+    using ResourceManager = Resources.ResourceManager;
     using System.Collections.Generic;
     using App.Cases;
     using App.Drawing;

@@ -1,4 +1,5 @@
 using System;
+using SlotState = Inventory.SlotState;
 using System.Collections.Generic;
 using System.Globalization;
 using Input;

@@ -1,4 +1,6 @@
 using System;
+using Alignment = Core2.Alignment;
+using ResourceManager = Resources.ResourceManager;
 using System.Collections.Generic;
 using App.Drawing;
 using App.Widgets;

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 
 using App.Widgets;
+using awj = Forms.ProfilesFormAttribute;
+using awl = Forms.CutSceneAttribute;
+using awn = Forms.OptionsAttribute;
+using awt = Forms.JournalFormAttribute;
 
 namespace Forms
 {

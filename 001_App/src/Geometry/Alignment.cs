@@ -25,6 +25,7 @@ namespace Geometry {
         public float itf() => GetWidth();
         public float ith() => GetHeight();
         public bool itp() => IsEmpty();
+        public bool IsZero() => IsEmpty();
         public static bool itw(Serialization.AttributeWriter writer, Alignment alignment) => Write(writer, alignment);
         public static Alignment itx(Serialization.AttributeReader reader) => Read(reader);
 

@@ -27,7 +27,9 @@ namespace Presentation
         // True while a drag is over the target.
         bool AcceptsDrop() => IsMouseHover();
         bool IsMouseHover() => IsPressed();
-        bool IsPressed() => AcceptsDrop();
+        bool IsPressed() => __n91e0ef282949a069aa8431e9();
+        bool __n91e0ef282949a069aa8431e9() => AcceptsDrop();
+        bool IsDragOver() => AcceptsDrop();
     }
 
     /// <summary>

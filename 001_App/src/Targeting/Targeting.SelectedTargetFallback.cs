@@ -7,18 +7,18 @@ namespace Targeting {
 		public SelectedTargetFallback() {
 		}
 		
-		public override AudioPlayer PickTarget(Sound sound)
+		public override AudioPlayer Play(Sound sound)
 		{
 			// Null or invalid sounds get no player.
 			if (sound == null || !sound.IsValid) {
                 return null;
             }
             foreach (AudioPlayer current in sound) {
-                if (this.SelectedPlayers.Contains(current)) {
+                if (this.voices.Contains(current)) {
                     return current;
                 }
             }
-            return base.PickTarget(sound);
+            return base.Play(sound);
 		}
 	}
 }

@@ -168,14 +168,14 @@ namespace App.Drawing
         #endregion
 
 
-        public virtual void __n56095aadacdb6c0c7d15abac(ViewState kEventArg)
+        public virtual void OnDragEnter(ViewState kEventArg)
         {
             // Sets Held, which the drop target reports through its interface to show a drag is in
             // progress.
             Held = true;
         }
 
-        public virtual void __n63e9958b071dbbe55815b142(ViewState kEventArg)
+        public virtual void OnDragLeave(ViewState kEventArg)
         {
             Held = false;
         }
@@ -192,9 +192,9 @@ namespace App.Drawing
                 DragTargetAdapter dragged = kEventArg.GetCurrentPage() as DragTargetAdapter;
                 if (dragged != null)
                 {
-                    // Lookup by key comes first, with guf() as the fallback. A case matching the
+                    // Lookup by key comes first, with the target name as the fallback. A case matching the
                     // key wins over one matching the other value.
-                    ConditionCase kSwitchCase = CaseTable.FindCase(dragged.GetOwner().GetKey()) ?? CaseTable.FindCase(dragged.GetOwner().guf());
+                    ConditionCase kSwitchCase = CaseTable.FindCase(dragged.GetOwner().GetKey()) ?? CaseTable.FindCase(dragged.GetOwner().GetTargetName());
                     if (kSwitchCase != null)
                     {
                         kEventArg.SetIsReady(true);
@@ -213,18 +213,22 @@ namespace App.Drawing
                 DragTargetAdapter dragged = kEventArg.GetCurrentPage() as DragTargetAdapter;
                 if (dragged != null)
                 {
-                    ConditionCase kSwitchCase = CaseTable.FindCase(dragged.GetOwner().GetKey()) ?? CaseTable.FindCase(dragged.GetOwner().guf());
+                    ConditionCase kSwitchCase = CaseTable.FindCase(dragged.GetOwner().GetKey()) ?? CaseTable.FindCase(dragged.GetOwner().GetTargetName());
                     if (kSwitchCase != null)
                     {
                         // The callback receives the dragged owner's key as its only argument, even
                         // when the case matched through the fallback.
-                        EventDispatcher.gku(this, kSwitchCase.GetCallbackName(), new object[] { dragged.GetOwner().GetKey() });
+                        ScriptModule.gku(this, kSwitchCase.GetCallbackName(), new object[] { dragged.GetOwner().GetKey() });
                     }
                 }
             }
         }
 
-        bool DropTarget.__n91e0ef282949a069aa8431e9()
+        void DropTarget.OnDragOver(ViewState kEventArg) => OnDragRequested(kEventArg);
+
+        void DropTarget.OnDrop(ViewState kEventArg) => OnDragDropped(kEventArg);
+
+        bool DropTarget.AcceptsDrop()
         {
             return Held;
         }

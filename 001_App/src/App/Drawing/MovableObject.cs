@@ -421,9 +421,9 @@ namespace App.Drawing
 
             Vector22[] vecTmpA = new Vector22[]
             {
-                AxisVectors.ihz,
-                AxisVectors.iic,
-                AxisVectors.iia
+                Beams.AxisVectors.Origin,
+                Beams.AxisVectors.UnitY,
+                Beams.AxisVectors.UnitX
             };
             Vector22[] vecTmpB = new Vector22[]
             {

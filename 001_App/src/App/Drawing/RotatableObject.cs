@@ -384,9 +384,9 @@ namespace App.Drawing
             //得到逆矩阵
             Vector22[] vecTmpA = new Vector22[]
             {
-                AxisVectors.ihz,
-                AxisVectors.iic,
-                AxisVectors.iia
+                Beams.AxisVectors.Origin,
+                Beams.AxisVectors.UnitY,
+                Beams.AxisVectors.UnitX
             };
             Vector22[] vecTmpB = new Vector22[]
             {

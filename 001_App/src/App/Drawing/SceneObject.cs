@@ -527,6 +527,11 @@ namespace App.Drawing
 
         protected Animation.SequencePlayer Director { get { return this.player; } }
 
+        // The controller commands of ControllerTrack: play from a frame, stop, and show a frame.
+        public void GotoAndPlay(uint frame) => this.ApplyLayout(frame);
+        public void Stop() => this.ApplyPosition();
+        public void GotoAndStop(uint frame) => this.MoveChildren(frame);
+
         public Core2.Color2 GetTint()
         {
             return this.Tint;

@@ -8,6 +8,7 @@ using Serialization;
 using Execution;
 using Model;
 using Input;
+using AnimationTrack = Animation.AnimationTrack;
 
 namespace App.Drawing
 {

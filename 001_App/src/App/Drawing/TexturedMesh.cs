@@ -358,7 +358,7 @@ namespace App.Drawing
         {
             UpdateState();
             if (Texture != null)
-                return (global::Geometry.Size2)Texture.GetFrame(0).GetExtent();
+                return (global::Geometry.Size2)Texture.GetFrame(0).GetSize();
             return PointGrid.GetBorderPolyline().GetSize();
         }
 

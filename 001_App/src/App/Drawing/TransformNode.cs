@@ -10,7 +10,7 @@ namespace App.Drawing
 	public class TransformNode : SizedElement
 	{
 		/// <summary>
-		/// The value that TransformNode keyframes interpolate; ExpandArray runs each time the
+		/// The value that TransformNode keyframes interpolate; Normalize runs each time the
 		/// property is set.
 		/// </summary>
 		protected IndexPair transform;
@@ -33,7 +33,7 @@ namespace App.Drawing
 			set
 			{
 				transform = value;
-				transform.ExpandArray();
+				transform.Normalize();
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace App.Drawing
 		{
 			base.Expose();
 
-			transform = IndexPair.Zero;
+			transform = IndexPair.Empty;
 		}
 
 		public override ICopyable Copy(ICopyable a)
@@ -89,7 +89,7 @@ namespace App.Drawing
 
 			if (holder != null)
 			{
-				// Copied through the property so ExpandArray also runs on the copy.
+				// Copied through the property so Normalize also runs on the copy.
 				Transform = holder.Transform;
 			}
 
@@ -110,7 +110,7 @@ namespace App.Drawing
 
 			if (holder1 != null && holder2 != null)
 			{
-				Transform = IndexPair.Lerp(holder1.Transform, holder2.Transform, ratio);
+				Transform = IndexPair.Interpolate(holder1.Transform, holder2.Transform, ratio);
 			}
 
 			return base.Lerp(a, b, ratio);
@@ -148,9 +148,9 @@ namespace App.Drawing
 		{
 			if (index == 13)
 			{
-				// The field is set directly, so ExpandArray does not run for values read from
+				// The field is set directly, so Normalize does not run for values read from
 				// serialized data.
-				transform = IndexPair.Read(reader);
+				transform = IndexPair.ReadRange(reader);
 				return true;
 			}
 
@@ -161,7 +161,7 @@ namespace App.Drawing
 		{
 			if (index == 13)
 			{
-				IndexPair.Write(writer, transform);
+				IndexPair.WriteRange(writer, transform);
 				return true;
 			}
 
@@ -172,7 +172,7 @@ namespace App.Drawing
 		{
 			if (index == 13)
 			{
-				return transform == IndexPair.Zero;
+				return transform == IndexPair.Empty;
 			}
 
 			return base.IsDefaultAttribute(index);

@@ -1,7 +1,12 @@
 namespace App.Widgets
 {
     using Geometry = global::Geometry;
+    using lb = FrameAttribute;
+    using anh = FrameImageAttribute;
+    using kr = ViewCollectionAttribute;
+    using kx = ViewItemAttribute;
     using System;
+    using ResourceManager = Resources.ResourceManager;
     using Components;
     using Containers;
     using Core;

@@ -1,4 +1,5 @@
 using System;
+using Alignment = Core2.Alignment;
 using System.Collections.Generic;
 using Core2;
 using Data2;

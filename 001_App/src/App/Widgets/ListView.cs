@@ -1,4 +1,5 @@
 using Elements;
+using Alignment = Core2.Alignment;
 using App.Widgets;
 using Core2;
 using Components;

@@ -1,4 +1,5 @@
 using Elements;
+using ResourceManager = Resources.ResourceManager;
 using App.Drawing;
 using App.Animation;
 using Input;

@@ -1,4 +1,5 @@
 using System;
+using ResourceManager = Resources.ResourceManager;
 using Core2;
 using Data2;
 using Geometry;

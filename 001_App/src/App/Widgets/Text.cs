@@ -1,4 +1,5 @@
 using System;
+using ResourceManager = Resources.ResourceManager;
 using System.Collections.Generic;
 using Core2;
 using Data;

@@ -1,4 +1,6 @@
 using System;
+using Alignment = Core2.Alignment;
+using ResourceManager = Resources.ResourceManager;
 using Core2;
 using Data;
 using Data2;

@@ -1,6 +1,7 @@
 namespace App.Widgets
 {
     using System;
+    using kn = ToolTipBarAttribute;
     using Data2;
     using global::Geometry;
     using Serialization;

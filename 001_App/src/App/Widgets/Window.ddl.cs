@@ -1,4 +1,5 @@
 using Core2;
+using Alignment = Core2.Alignment;
 using Data2;
 using Geometry;
 using Input;

@@ -1,4 +1,5 @@
 using System;
+using AnimationTrack = Animation.AnimationTrack;
 using System.Collections.Generic;
 using Animation;
 using App.Widgets;
