@@ -13,7 +13,14 @@ namespace UGame
 			ModuleCollection modules = ModuleCollection.Instance;
 			// Paths, logging and file systems come first; every later module reads them.
 			modules.AddModule(new Startup.AppStartup());
+			// Display, input, renderer and loaders.
+			modules.AddModule(new Game.Startup.GameBootstrap());
 			modules.AddModule(new Plugins.ExtraContentModule());
+			modules.AddModule(new GameKit.GameKitExtension());
+			modules.AddModule(new Match3.Extension.MatchExtensionPlugin());
+			// Last: it hooks the manager's Started event and loads the game's data once every
+			// registry above is filled.
+			modules.AddModule(new GameHost.GameSetup());
 			global::Core.ApplicationManager.Instance.Start();
 		}
 
@@ -35,6 +42,15 @@ namespace UGame
 
 		public static void ApplicationPause(bool paused)
 		{
+			// The asset manager's voice groups pause and resume their sounds.
+			if (paused)
+			{
+				Assets.AssetManager.Instance.DeactivateAll();
+			}
+			else
+			{
+				Assets.AssetManager.Instance.ActivateAll();
+			}
 		}
 
 		public static void ApplicationFocus(bool focused)

@@ -2,6 +2,9 @@ using System.IO;
 using App.FileSystem;
 using Xunit;
 
+// The game's registries and managers are process-wide singletons, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
 	// The binary scene format: a signed header, then length-prefixed entries that a reader can skip.

@@ -83,7 +83,7 @@ namespace Assets
             bus = theBus;
         }
 
-        // The names AssetManager uses for this group's members.
+        // The names AssetManager, AudioTrack and the main menu use for this group's members.
         public void SetOwner(AssetManager theBus) { SetBus(theBus); }
         public void Invalidate(uint theFlags) { MarkDirty(theFlags); }
         public void Advance(float deltaTime) { UpdateAll(deltaTime); }
@@ -93,6 +93,9 @@ namespace Assets
         public void Activate() { ResumeAll(); }
         public void Deactivate() { PauseAll(); }
         public void SetSpeed(float value) { SetVolume(value); }
+        public AudioPlayer CreatePlayer(Sound theSound) { return Play(theSound); }
+        public void StartAfterDelay(float fadeTime) { FadeOutAll(fadeTime); }
+        public void ShowFor(float fadeTime) { FadeOutAll(fadeTime); }
         public float GetProgress() { return GetVolume(); }
         public AudioPlayer GetAsset(string path) { return Play(path); }
         public AudioPlayer GetAsset(string path, bool loops) { return PlayWithVolumeAndPan(path, loops); }
@@ -349,6 +352,7 @@ namespace Assets
         protected bool volumeDirty;
         protected bool panDirty;
         protected bool isActive;
+        protected bool looping;
 
         public AudioPlayer(Sound theSound)
         {
@@ -367,6 +371,12 @@ namespace Assets
         }
 
         public virtual bool IsLooping() { return false; }
+        // The names AudioTrack uses: the level goes to the fade level (as PlayWithVolumeAndPan
+        // does), Play starts with the looping set last, and PlayWithPitch fades in.
+        public void SetSpeed(float value) { SetFadeLevel(value); }
+        public void SetLooping(bool value) { looping = value; }
+        public bool Play() { return Start(looping); }
+        public bool PlayWithPitch(bool loops, float fadeTime) { return FadeIn(loops, fadeTime); }
         public virtual bool NeedsStopBeforeRelease() { return false; }
         public virtual bool IsPlaying() { return false; }
         public virtual bool IsPaused() { return false; }

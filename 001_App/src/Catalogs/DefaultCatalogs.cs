@@ -33,6 +33,7 @@ namespace Catalogs
 			RegisterType<FillPanel>(FillPanel.FillKey);
 			RegisterType<EffectGroup>("emitter");
 			RegisterType<ProgressBar>("Slider");
+			RegisterType<ValueTween>(ValueTween.Key);
 			RegisterType<Slider>(db.StringTable.pae(44324));
 			RegisterType<ScrollBar>(db.StringTable.pae(44078));
 			RegisterType<SceneWidget>(db.StringTable.Get(40322));

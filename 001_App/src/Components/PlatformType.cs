@@ -14,5 +14,8 @@ namespace Components
 		Android = 5,
 		Web = 6,
 		Any = 7,
+
+		// The names ValueKindConverter reads and writes, in the same order; unknown text is Any.
+		Frozen = Windows, Value = MacOS, Weak = Linux, Strong = IOS, Max = Android, Zero = Web, Dev = Any,
 	}
 }

@@ -7,53 +7,53 @@ namespace Components
 		/// <summary>
 		/// Matching ignores case; any text not recognized maps to Dev, and null throws.
 		/// </summary>
-		public static ValueKind ParseKind(string value)
+		public static PlatformType ParseKind(string value)
 		{
 			if (value.Equals(db.LocalizedStrings.pae(5074), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Frozen;
+				return PlatformType.Frozen;
 			}
 			if (value.Equals(db.LocalizedStrings.pae(5082), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Value;
+				return PlatformType.Value;
 			}
 			if (value.Equals(db.LocalizedStrings.pae(5092), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Weak;
+				return PlatformType.Weak;
 			}
 			if (value.Equals(db.LocalizedStrings.pae(5106), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Strong;
+				return PlatformType.Strong;
 			}
 			if (value.Equals(db.LocalizedStrings.pae(5116), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Max;
+				return PlatformType.Max;
 			}
 			if (value.Equals(db.LocalizedStrings.pae(5134), StringComparison.InvariantCultureIgnoreCase))
 			{
-				return ValueKind.Zero;
+				return PlatformType.Zero;
 			}
-			return ValueKind.Dev;
+			return PlatformType.Dev;
 		}
 
 		/// <summary>
 		/// Kinds not listed, Dev among them, share the default text.
 		/// </summary>
-		public static string FormatKind(ValueKind caching)
+		public static string FormatKind(PlatformType caching)
 		{
 			switch (caching)
 			{
-			case ValueKind.Frozen:
+			case PlatformType.Frozen:
 				return db.LocalizedStrings.pae(5144);
-			case ValueKind.Value:
+			case PlatformType.Value:
 				return db.LocalizedStrings.pae(5152);
-			case ValueKind.Weak:
+			case PlatformType.Weak:
 				return db.LocalizedStrings.pae(5162);
-			case ValueKind.Strong:
+			case PlatformType.Strong:
 				return db.LocalizedStrings.pae(5176);
-			case ValueKind.Max:
+			case PlatformType.Max:
 				return db.LocalizedStrings.pae(5186);
-			case ValueKind.Zero:
+			case PlatformType.Zero:
 				return db.LocalizedStrings.pae(5204);
 			default:
 				return db.LocalizedStrings.pae(5214);

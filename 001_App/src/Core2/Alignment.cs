@@ -19,7 +19,10 @@ namespace Core2
         None = Left,
         iup = Left,
         his = Left,
-        izm = Left
+        izm = Left,
+        // FlowLayout keeps its fill order in the same field.
+        LeftToRightThenTopToBottom = Left,
+        TopToBottomThenLeftToRight = Center
     }
 
     /// <summary>

@@ -59,6 +59,20 @@ namespace Enumerators
 			this.Resize(theCount);
 		}
 
+		/// <summary>
+		/// Reserves theCapacity slots, each holding theValue, with Count still 0; the indexer reads
+		/// those slots until items are appended over them.
+		/// </summary>
+		public ResizableArray(int theCapacity, TItem theValue)
+		{
+			bq.Bootstrap.pbr();
+			this.EnsureCapacity(theCapacity);
+			for (int i = 0; i < theCapacity; i++)
+			{
+				this.items[i] = theValue;
+			}
+		}
+
 		public int GetCapacity()
 		{
 			if (this.items == null)

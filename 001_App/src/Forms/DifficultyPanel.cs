@@ -96,7 +96,7 @@ namespace Forms
 			// confirming stores nothing.
 			if (SaveManager.Instance.GetCurrentProfile() != null)
 			{
-				CurrentDifficulty = SaveManager.Instance.GetCurrentProfile().Difficulty2();
+				CurrentDifficulty = SaveManager.Instance.GetCurrentProfile().Difficulty2;
 			}
 			ApplyDifficulty();
 		}
@@ -122,7 +122,7 @@ namespace Forms
 				UpdateDifficulty();
 				if (SaveManager.Instance.GetCurrentProfile() != null)
 				{
-					SaveManager.Instance.GetCurrentProfile().Difficulty2(CurrentDifficulty);
+					SaveManager.Instance.GetCurrentProfile().Difficulty2 = CurrentDifficulty;
 				}
 				// The game scene is refreshed only if it is open; otherwise the new difficulty is
 				// picked up whenever it next reads the profile.

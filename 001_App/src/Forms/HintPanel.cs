@@ -324,7 +324,7 @@ namespace Forms {
       if (key != db.StringTable.pae(55772) && key != db.StringTable.pae(55796) && key != db.StringTable.pae(55824))
         return;
       if (HintRequestedHandlers != null)
-        HintRequestedHandlers(this, HintEventKind.mtq);
+        HintRequestedHandlers(this, HintEventKind.Requested);
     }
 
     //
@@ -352,7 +352,7 @@ namespace Forms {
       if (HiddenButton != null)
         HiddenButton.Visible = false;
       if (HintRequestedHandlers != null)
-        HintRequestedHandlers(this, HintEventKind.mtp);
+        HintRequestedHandlers(this, HintEventKind.Claimed);
     }
 
     //
@@ -364,7 +364,7 @@ namespace Forms {
       UpdateHintProgress();
       // The countdown's current value is also applied as the session time scale, so game time
       // stays slowed for as long as the cooldown runs.
-      Sessions.Session.Instance.TimeScale2(fader.idn());
+      Sessions.Session.Instance.TimeScale2 = fader.idn();
     }
 
     //
@@ -403,7 +403,7 @@ namespace Forms {
       Countdown.idq();
       // Stopping the countdown by hand does not raise its end callback here, so the time scale is
       // set back to 1 directly.
-      Sessions.Session.Instance.TimeScale2(1f);
+      Sessions.Session.Instance.TimeScale2 = 1f;
     }
 
     //
@@ -469,7 +469,7 @@ namespace Forms {
 
       attributeName = string.Format(db.StringTable.pae(55950), index);
       if (PulseAnimation != null && ObjectiveSource.TryGetUserAttribute(attributeName, out value))
-        PulseAnimation.ImagePath(value);
+        PulseAnimation.ImagePath = value;
     }
   }
 }

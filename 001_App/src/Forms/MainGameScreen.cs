@@ -172,6 +172,27 @@ namespace Forms
 		protected virtual void OnSubSceneRefreshed(SceneWidget a, string b)
 		{
 		}
+
+		/// <summary>
+		/// The user attributes each sub-scene element held when its sub-scene last stopped, by key.
+		/// </summary>
+		protected readonly Dictionary<string, Elements.Element> SlotAttributes = new Dictionary<string, Elements.Element>();
+
+		protected void WriteSlotAttributes(SceneObject element)
+		{
+			Elements.Element saved = new Elements.Element();
+			AttributeCopier.CopyUserAttributes(element, saved);
+			SlotAttributes[element.GetKey()] = saved;
+		}
+
+		protected void ReadSlotAttributes(SceneObject element)
+		{
+			Elements.Element saved;
+			if (SlotAttributes.TryGetValue(element.GetKey(), out saved))
+			{
+				AttributeCopier.CopyUserAttributes(saved, element);
+			}
+		}
 		
 		protected virtual void OnShown()
 		{
@@ -246,14 +267,14 @@ namespace Forms
 			base.OnAttached();
 			if (SceneView != null)
 			{
-				SceneView.ShowHintCountdown(Session.Instance.TimeScale2());
+				SceneView.ShowHintCountdown(Session.Instance.TimeScale2);
 				SceneView.UpdateState(16384u, false);
 			}
 			if (ObjectiveBar != null)
 			{
 				// The banner is shown on attach only if the session flag is still set, so a
 				// pending objective survives leaving and returning to this screen.
-				ObjectiveBar.Visible = Session.Instance.HasError2();
+				ObjectiveBar.Visible = Session.Instance.HasError2;
 				if (ObjectiveBar.Visible)
 				{
 					ObjectiveBar.Play(true);
@@ -268,7 +289,7 @@ namespace Forms
 		public override void OpenModuleDocs()
 		{
 			base.OpenModuleDocs();
-			Session.Instance.HasError2(false);
+			Session.Instance.HasError2 = false;
 			JournalBook.Default.PageChanged -= OnSceneEvent;
 			Session.Instance.SessionFailed -= OnMapToggled;
 		}
@@ -314,7 +335,7 @@ namespace Forms
 					{
 						// Opening this form counts as reading the objective, so the flag is
 						// cleared and the banner stopped.
-						Session.Instance.HasError2(false);
+						Session.Instance.HasError2 = false;
 						if (ObjectiveBar != null)
 						{
 							ObjectiveBar.Visible = false;
@@ -623,8 +644,8 @@ namespace Forms
 			{
 				// A copy saved under the current profile is preferred over the shared one, and
 				// only used if the file actually exists.
-				string text3 = PathUtil.CombineNormalized(profile.SlotPath(), text2);
-				if (FileOperations.FileExists(PathUtil.ReplaceExtension(text3, FormatRegistry.Instance.DefaultPath())))
+				string text3 = PathUtil.CombineNormalized(profile.SlotPath, text2);
+				if (FileOperations.FileExists(PathUtil.ReplaceExtension(text3, FormatRegistry.Instance.DefaultPath)))
 				{
 					text2 = text3;
 				}
@@ -652,7 +673,7 @@ namespace Forms
 				return false;
 			}
 			string text = a;
-			string text2 = PathUtil.CombineNormalized(profile.SlotPath(), GetSubsceneFolder());
+			string text2 = PathUtil.CombineNormalized(profile.SlotPath, GetSubsceneFolder());
 			if (!FileSystemHelper.DirectoryExists(text2))
 			{
 				// The profile's sub-scene folder is created on demand so a save written later has
@@ -690,7 +711,7 @@ namespace Forms
 		{
 			if (TargetSelector != null)
 			{
-				TargetSelector.SetShown(a);
+				TargetSelector.Visible = a;
 			}
 		}
 		
@@ -774,7 +795,7 @@ namespace Forms
 					Point target;
 					// A stored offset relative to the panel sets where the effect spawns; if it is
 					// missing or does not parse, the panel centre is used.
-					if (a.TryGetUserAttribute(StringTable.Get(54198), out text) && Point.TryParse(text, CultureInfo.InvariantCulture, out offset))
+					if (a.TryGetUserAttribute(StringTable.Get(54198), out text) && Point.TryParse4(text, CultureInfo.InvariantCulture, out offset))
 					{
 						target = offset + a.AbsolutePosition();
 					}
@@ -805,16 +826,16 @@ namespace Forms
 			{
 			default:
 				return;
-			case StateKind.Primary:
+			case StateKind.Requested:
 				a.ShowPrimary();
 				return;
-			case StateKind.Secondary:
+			case StateKind.BookOpening:
 				AssetManager.Instance.GetAsset(StringTable.Get(54252), StringTable.Get(54262));
 				return;
-			case StateKind.Tertiary:
+			case StateKind.Discovering:
 				AssetManager.Instance.GetAsset(StringTable.Get(54304), StringTable.Get(54314));
 				return;
-			case StateKind.Details:
+			case StateKind.BookOpened:
 			{
 				PageModule page = FormManager.Instance.OpenForm(StringTable.Get(54358));
 				if (page != null)
@@ -826,9 +847,9 @@ namespace Forms
 			}
 		}
 		
-		protected void OnMapToggled(Session session, SessionEventKind b)
+		protected void OnMapToggled(Session session, SessionEventArgs b)
 		{
-			if (b == SessionEventKind.Started && ObjectiveBar != null)
+			if (b == SessionEventArgs.Failed && ObjectiveBar != null)
 			{
 				ObjectiveBar.Visible = true;
 				ShowObjective();
@@ -838,7 +859,7 @@ namespace Forms
 		protected void OnSceneEvent(JournalBook a, JournalEventKind b)
 		{
 			JournalEventKind kind = b;
-			if (kind != JournalEventKind.PageAdded)
+			if (kind != JournalEventKind.EntryAdded)
 			{
 				return;
 			}
@@ -912,7 +933,7 @@ namespace Forms
 			a.Completed -= OnPopupClosed;
 			ObjectiveBar.Stop();
 			ObjectiveBar.Visible = false;
-			Session.Instance.HasError2(false);
+			Session.Instance.HasError2 = false;
 		}
 		
 		public void SetStage(int a)

@@ -198,10 +198,10 @@ namespace Forms
                     // hint button refresh against the new profile.
                     theIdentity = playerMap.CreateProfile(comPop.PlayerName);
                     playerMap.GetSettings().Language = Hierarchy.LocalizationCatalog.Instance.Language;
-                    theIdentity.Difficulty2 (comPop.GetSelectedOption ());
+                    theIdentity.Difficulty2 = comPop.GetSelectedOption ();
                     theIdentity.ReadSettings ();
                     theIdentity.SaveToFile ();
-                    playerMap.ActivateProfileAt(theIdentity.SortOrder2());
+                    playerMap.ActivateProfileAt(theIdentity.SortOrder2);
                     SendCurrentQuestName();
                     UpdateHintButton();
                 }
@@ -233,7 +233,7 @@ namespace Forms
             string pname = string.Empty;
             Game.Saves.SaveManager local = Game.Saves.SaveManager.Instance;
             if (local.GetCurrentProfile() != null)
-            {   pname = local.GetCurrentProfile().Name();
+            {   pname = local.GetCurrentProfile().Name;
             }
             HeaderView.SetFormattedText (new object[] { pname });
         }
@@ -248,7 +248,7 @@ namespace Forms
             // in every other case it is hidden and stopped.
             Services.Singleton.Instance.CollectMatching(theValue, IsHintVariable);
             int theCount = theValue.AsInt();
-            if ( theCount > Sessions.Session.Instance.Retries2() && ActionButtonView != null && ActionButtonView.Visible)
+            if ( theCount > Sessions.Session.Instance.Retries2 && ActionButtonView != null && ActionButtonView.Visible)
             {   HintButtonView.Visible = true;
                 HintButtonView.Play(true);
                 return;
@@ -265,7 +265,7 @@ namespace Forms
         {   App.Windows.YesNoDialogForm theDialog = src.Form as App.Windows.YesNoDialogForm;
             // The current profile is saved before the exit request. Any answer other than Yes
             // leaves the game running.
-            if ( theDialog != null && theDialog.GetAnswer() == App.Windows.DialogAnswer.Yes)
+            if ( theDialog != null && theDialog.GetAnswer() == App.Windows.YesNoDialogResult.Yes)
             {   Game.Saves.SaveManager.Instance.SaveCurrentProfile();
                 Core.ApplicationManager.Instance.TryExit();
             }

@@ -86,7 +86,7 @@ namespace Forms {
       // With no profile the overlay stays enabled; otherwise it follows the session's saving
       // state.
       if (profile != null)
-        showOverlay = Sessions.Session.Instance.IsSaving2();
+        showOverlay = Sessions.Session.Instance.IsSaving2;
       Tracking.SharedObjectiveTracker tracker = Tracking.SharedObjectiveTracker.Instance;
       uint activeId = tracker.GetActiveId();
       Game.Maps.MapPoint active = null;
@@ -107,7 +107,7 @@ namespace Forms {
               // objective's own marker is disabled.
               marker.Visible = tracker.IsCompleted(point.GetKey());
               marker.cgg(point.GetKey() != active.GetKey());
-              marker.GetCaption().jgl(point.GetDescription());
+              marker.GetCaption().SetKey(point.GetDescription());
               // The map point is stored as the tag so that a click can load its scene.
               marker.SetTag(point);
               markers[point] = marker;
@@ -119,7 +119,7 @@ namespace Forms {
       if (task != null && Overlay != null)
         if (showOverlay) {
           List<Game.Maps.MapPoint> path = null;
-          path = Tracking.SharedObjectiveTracker.Instance.FindObjectives(Sessions.Session.Instance.SceneType2(), Sessions.Session.Instance.SceneName, db.StringTable.pae(56056), task.SceneName);
+          path = Tracking.SharedObjectiveTracker.Instance.FindObjectives(Sessions.Session.Instance.SceneType2, Sessions.Session.Instance.SceneName, db.StringTable.pae(56056), task.SceneName);
           if (path != null && path.Count > 0)
             foreach (Game.Maps.MapPoint step in path) {
               App.Widgets.SlotControl marker;

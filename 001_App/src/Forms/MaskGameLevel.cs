@@ -269,10 +269,10 @@ public class MaskGameLevel : MainGameScreen
                 exhausted3.SetTag(exhausted);
             }
         }
-        HintPanel exhausted4 = AssetManager.Instance.GetBundle(StringTable.pae(54844));
+        var exhausted4 = AssetManager.Instance.GetBundle(StringTable.pae(54844));
         if (exhausted4 != null)
         {
-            exhausted4.brm(StringTable.pae(54854));
+            exhausted4.Play(StringTable.pae(54854));
         }
     }
 
@@ -442,10 +442,10 @@ public class MaskGameLevel : MainGameScreen
         // The cover is disabled first. A second tap, or a name trigger, on the same cover then no
         // longer fires through HandleScenePointer.
         mask.SetEnabledOverride(false);
-        HintPanel exhausted = AssetManager.Instance.GetBundle(StringTable.pae(55004));
+        var exhausted = AssetManager.Instance.GetBundle(StringTable.pae(55004));
         if (exhausted != null)
         {
-            exhausted.brm(StringTable.pae(55014));
+            exhausted.Play(StringTable.pae(55014));
         }
         // A cover with no pool icon only plays the sound. This happens when it was never assigned
         // a slot, or when it was already unlinked.
@@ -604,13 +604,13 @@ public class MaskGameLevel : MainGameScreen
         CollisionMask theWorkTable = icon.GetTag() as CollisionMask;
         if (theWorkTable != null)
         {
-            icon.ImagePath(theWorkTable.GetOnEnterName());
+            icon.ImagePath = theWorkTable.GetOnEnterName();
             return;
         }
         // An icon without a cover has both its path and its source reset, so it shows no stale
         // image.
-        icon.ImagePath(string.Empty);
-        icon.ImageSource(null);
+        icon.ImagePath = string.Empty;
+        icon.ImageSource = null;
     }
 
     /// <summary>剩余掩盖实体总数</summary>

@@ -93,7 +93,7 @@ namespace Forms {
       // Each time the dialog opens, it shows the current session message, replacing any earlier
       // text.
       if (TextLabel != null)
-        TextLabel.SetTextFormat(Sessions.Session.Instance.ErrorMessage2());
+        TextLabel.SetTextFormat(Sessions.Session.Instance.ErrorMessage2);
     }
 
     //

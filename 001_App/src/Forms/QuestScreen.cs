@@ -310,7 +310,7 @@ namespace Forms
             {   HelpPanel.Display (theTask.GetContent()
                     , GameConfig.Default.GetFloat ("edit_info_tips", 3f));
             }
-            Session.Instance.IsSaving2(true);
+            Session.Instance.IsSaving2 = true;
             // The camera moves only when an anchor exists and the director is playing. With
             // several anchors it replaces the queue with anchor 1, then appends the target.
             if (theHintAnchors.Count > 0 && CameraDirector.Instance.IsPlay == true)
@@ -349,10 +349,10 @@ namespace Forms
         public bool TryHandleDropByName (string caseVal)
         {   ScriptObject theFormButton = null;
             if (SubSceneView.Visible == true)
-            {   theFormButton = SubSceneView.FindObject (caseVal) as ScriptObject;
+            {   theFormButton = SubSceneView.FindElement (caseVal) as ScriptObject;
             }
             else
-            {   theFormButton = Scene.FindObject (caseVal) as ScriptObject;
+            {   theFormButton = Scene.FindElement (caseVal) as ScriptObject;
             }
             if (theFormButton == null)
             {   return false;
@@ -591,7 +591,7 @@ namespace Forms
             ItemEntry theEntry = null;
             if (ItemTable.Default.TryGetValue(theState.GetItemId(), out theEntry) && theState.GetAmount() > 0u)
             {   theItemSlot.SetAssetName(theEntry.GetName());
-                theItemSlot.GetCaption().SetImage(theEntry.GetIcon());
+                theItemSlot.Icon = Resources.ResourceManager.Instance.LoadImage(theEntry.GetIcon());
                 string theText = string.Empty;
                 // A stackable item shows "amount/quantity", for example "2/5". Other items show
                 // the amount only when it is above 1.

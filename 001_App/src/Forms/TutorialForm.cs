@@ -457,8 +457,8 @@ namespace Forms
 			Point arrowSize = Point.Zero;
 			if (TargetSprite != null)
 			{
-				arrowSize.X = TargetSprite.GetSize();
-				arrowSize.Y = TargetSprite.GetSize();
+				arrowSize.X = TargetSprite.CellWidth();
+				arrowSize.Y = TargetSprite.CellHeight();
 			}
 			Alignment horizontal = Alignment.Right;
 			VerticalAlignment vertical = VerticalAlignment.Top;
@@ -651,7 +651,7 @@ namespace Forms
 			return new SceneFormBase().Copy(this);
 		}
 		
-		protected override void HandleItemChanged(Portal thePortal, PortalEventArgs theArgs)
+		protected override void HandleItemChanged(Portal thePortal, PortalEvent theArgs)
 		{
 			Session.Instance.LoadScene(thePortal.GetSpawnPointName(), thePortal.SceneName);
 		}
@@ -1227,11 +1227,11 @@ namespace Forms
 			base.OnChildEnter(theSlider, kind);
 		}
 		
-		protected override void HandleChildStateChange(Widget theControl, TextBoxEvent theKey, ShapeState theState)
+		protected override void HandleChildStateChange(Widget theControl, PointerEventKind theKey, ShapeState theState)
 		{
 			base.HandleChildStateChange(theControl, theKey, theState);
 			// Clears the prefilled name on the first key-down only.
-			if (theKey == TextBoxEvent.KeyDown && theControl == PlayerNameControl && FirstEdit)
+			if (theKey == PointerEventKind.Down && theControl == PlayerNameControl && FirstEdit)
 			{
 				FirstEdit = false;
 				PlayerNameControl.Text = string.Empty;

@@ -66,7 +66,7 @@ namespace Forms
                 // Only subscribe when the child really is a ListBox; a different widget type under
                 // this key leaves ProfileList null and unsubscribed.
                 if (ProfileList != null)
-                { ProfileList.SelectionChanged+= new anp(this.OnSelectionChanged); }
+                { ProfileList.SelectionChanged+= new ListSelectHandler(this.OnSelectionChanged); }
             }
             else if (key_A == db.StringTable.pae(57438))
             { Summary= a as ButtonControl; }
@@ -222,10 +222,10 @@ namespace Forms
             {
                 // Adding an item can return null, and such a profile is skipped, with no tag and
                 // no selection.
-                item_A= this.ProfileList.jqi(profile_A.Name());
+                item_A= this.ProfileList.AddItem(profile_A.Name);
                 if (item_A != null)
                 {
-                    item_A.SetTag(profile_A.SortOrder2());
+                    item_A.SetTag(profile_A.SortOrder2);
 
                     // Compared by reference, so only the very object returned as the current
                     // profile gets selected.
@@ -283,11 +283,11 @@ namespace Forms
         /// <summary>
         /// Only one selection event kind changes which buttons are enabled; the others are ignored.
         /// </summary>
-        protected void OnSelectionChanged(ListBox a, ano b, ListItem g)
+        protected void OnSelectionChanged(ListBox a, ListEventKind b, ListItem g)
         {
             switch (b)
             {
-                case ano.hsu:
+                case ListEventKind.Selected:
                     { UpdateButtonStates(); break; }
             }
         }
@@ -330,10 +330,10 @@ namespace Forms
                     // The new profile takes the difficulty chosen in the dialog and reads the
                     // current settings before it is made active.
                     var savegame_A= database_A.CreateProfile(form_A.PlayerName);
-                    savegame_A.Difficulty2(form_A.GetSelectedOption());
+                    savegame_A.Difficulty2 = form_A.GetSelectedOption();
                     savegame_A.ReadSettings();
 
-                    database_A.ActivateProfileAt(savegame_A.SortOrder2());
+                    database_A.ActivateProfileAt(savegame_A.SortOrder2);
 
                     this.RefreshProfileList();
                     this.UpdateButtonStates();
@@ -346,7 +346,7 @@ namespace Forms
                 {
                     // Only a positive answer deletes; any other answer closes the dialog and
                     // leaves the profiles as they are.
-                    if (form_A.GetAnswer() == bdx.hss)
+                    if (form_A.GetAnswer() == YesNoDialogResult.Yes)
                     {
                         // Deletion is by name, taken from the tag set when the dialog was opened,
                         // not from the current list selection.
@@ -398,7 +398,7 @@ namespace Forms
             base.OnChildTimeline(a, b);
         }
 
-        protected override void HandleItemChanged(App.Drawing.Portal a, App.Drawing.afa b) 
+        protected override void HandleItemChanged(App.Drawing.Portal a, App.Drawing.PortalEvent b) 
         {
             // The portal supplies both the spawn point and the scene; both come from its own data,
             // not from this form.
@@ -713,25 +713,25 @@ namespace Forms
                 // bundle, and a missing bundle is skipped.
                 case PropertyEventKind.jmh:
                     {
-                        HintPanel o= null;
+                        Assets.HintPanel o= null;
 
                         var key_A= a.GetKey();
                         if (key_A == db.StringTable.pae(58568))
                         { o= AssetManager.Instance.GetBundle(db.StringTable.pae(58676));
                           if (o != null)
-                          { o.bre(a.GetValue()); } }
+                          { o.SetVolume(a.GetValue()); } }
                         else if (key_A == db.StringTable.pae(58594))
                         { o= AssetManager.Instance.GetBundle(db.StringTable.pae(58686));
                           if (o != null)
-                          { o.bre(a.GetValue()); } }
+                          { o.SetVolume(a.GetValue()); } }
                         else if (key_A == db.StringTable.pae(58620))
                         { o= AssetManager.Instance.GetBundle(db.StringTable.pae(58700));
                           if (o != null)
-                          { o.bre(a.GetValue()); } }
+                          { o.SetVolume(a.GetValue()); } }
                         else if (key_A == db.StringTable.pae(58646))
                         { o= AssetManager.Instance.GetBundle(db.StringTable.pae(58714));
                           if (o != null)
-                          { o.bre(a.GetValue()); } }
+                          { o.SetVolume(a.GetValue()); } }
 
                         break;
                     }
@@ -808,7 +808,7 @@ namespace Forms
                     {
                         // A selection applies the language at once and redraws all windows; it is
                         // saved only when the dialog's confirm button is pressed.
-                        LocalizationCatalog.Instance.Language= a.GetSelectedItem().jkj();
+                        LocalizationCatalog.Instance.Language= a.GetSelectedItem().GetKey();
                         WindowManager.Instance.InvalidateAll(2);
 
                         break;
@@ -845,28 +845,28 @@ namespace Forms
             {
                 var label_A= AssetManager.Instance.GetBundle(db.StringTable.pae(58754));
                 if (label_A != null)
-                { this.MusicVolumeSlider.AssignValue(label_A.brd()); }
+                { this.MusicVolumeSlider.AssignValue(label_A.GetVolume()); }
             }
 
             if (this.AudioVolumeSlider != null)
             {
                 var label_A= AssetManager.Instance.GetBundle(db.StringTable.pae(58764));
                 if (label_A != null)
-                { this.AudioVolumeSlider.AssignValue(label_A.brd()); }
+                { this.AudioVolumeSlider.AssignValue(label_A.GetVolume()); }
             }
 
             if (this.EffectsVolumeSlider != null)
             {
                 var label_A= AssetManager.Instance.GetBundle(db.StringTable.pae(58778));
                 if (label_A != null)
-                { this.EffectsVolumeSlider.AssignValue(label_A.brd()); }
+                { this.EffectsVolumeSlider.AssignValue(label_A.GetVolume()); }
             }
 
             if (this.VoiceVolumeSlider != null)
             {
                 var label_A= AssetManager.Instance.GetBundle(db.StringTable.pae(58792));
                 if (label_A != null)
-                { this.VoiceVolumeSlider.AssignValue(label_A.brd()); }
+                { this.VoiceVolumeSlider.AssignValue(label_A.GetVolume()); }
             }
 
             // Each toggle is read back from the same getter its setter uses in OnChildTimeline, so
@@ -1223,13 +1223,13 @@ namespace Forms
         /// Only one button, and only one mode value, closes the form; every other change is
         /// ignored.
         /// </summary>
-        protected override void HandleModeChanged(ButtonWidget a, adh b)
+        protected override void HandleModeChanged(ButtonWidget a, ButtonEvent b)
         {
             if (a.GetKey() == db.StringTable.pae(59598))
             {
                 switch (b)
                 {
-                    case adh.jco:
+                    case ButtonEvent.jco:
                         {
                             FormManager.Instance.CloseForm((PageModule) this.Module); break;
                         }

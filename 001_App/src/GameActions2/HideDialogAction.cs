@@ -15,11 +15,11 @@ namespace GameActions2
 		}
 
 		/// <summary>
-		/// Passes the "dt_dialog" form id to ShowOrSlide with the bis_scenes layer.
+		/// Closes the dialog window through the dialog manager.
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{
-			SlideFormManager.Instance.ShowOrSlide("dt_dialog", SlideFormManager.hz.bis_scenes);
+			Singletons.DefaultState.Instance.ExitDialog();
 			return true;
 		}
 

@@ -24,24 +24,7 @@ namespace GameActions2
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{
-			DialogRecord dialog = DefaultState.Instance.GetModels().Find(context.GetArgument(0).ToString());
-			if (dialog == null)
-			{
-				return false;
-			}
-			string nodeName = DefaultState.Instance.GetDialogTitle(dialog.GetKeyValue());
-			if (!dialog.Nodes.ContainsKey(nodeName))
-			{
-				return false;
-			}
-			// The form is set up in the callback, with the core set before the dialog.
-			SlideFormManager.Instance.ShowForm<DialogForm>(StringTable.pae(66294), SlideFormManager.hz.bis_scenes, false, module =>
-			{
-				DialogForm form = (DialogForm)module.Form;
-				form.SetCore(DefaultState.Instance);
-				form.SetDialog(dialog);
-			});
-			return true;
+			return DefaultState.Instance.RunDialog(context.GetArgument(0).ToString());
 		}
 
 		public const string ActionName = "ShowDialog";

@@ -25,7 +25,6 @@ namespace GameHost
 	using Guidance;
 	using Hierarchy;
 	using Input;
-	using Nodes;
 	using Presentation;
 	using Providers;
 	using Registry;

@@ -35,6 +35,13 @@ namespace Geometry
 			corner3.Y = this.corner2.Y;
 		}
 
+		/// <summary>
+		/// The box from corner a to corner b, in the same corner order as Quad(Rect2).
+		/// </summary>
+		public Quad(Point a, Point b) : this(new Rect2(a, b))
+		{
+		}
+
 		public Quad(Vector22 a, Vector22 b, Vector22 c, Vector22 d)
 		{
 			corner0 = a;

@@ -23,7 +23,7 @@ namespace Geometry
         [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Point ijl => ref Max;
         public Point upperLeft => Min;
         public Point lowerRight => Max;
-        public Point Position => Min;
+        public Point Position { get => Min; set => SetTopLeft(value); }
         public Point Location => Min;
         public Point TopLeft => Min;
         public Point BottomRight => Max;

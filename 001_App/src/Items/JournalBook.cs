@@ -19,6 +19,10 @@ namespace Items
 		public static JournalBook Default;
 		private static readonly AttributeNameTable attributeNames;
 
+		public JournalBook() : base(JournalName)
+		{
+		}
+
 		#region 📌 JournalBook static constructor
 		static JournalBook()
 		{

@@ -62,11 +62,9 @@ public class AppStartup : ModuleBase
 	/// <param name="theManager">The module manager.</param>
 	public override void RegisterHandlers(ModuleCollection theManager)
 	{
-		// The data path is taken from the persistent data folder and the persistent path from the
-		// data folder; the two Unity values are crossed here, and the roots set below follow
-		// whatever these calls store.
-		ApplicationManager.Instance.SetDataPath(UnityEngine.Application.persistentDataPath);
-		ApplicationManager.Instance.SetPersistentPath(UnityEngine.Application.dataPath);
+		// The roots set below follow whatever these calls store.
+		ApplicationManager.Instance.SetDataPath(UnityEngine.Application.dataPath);
+		ApplicationManager.Instance.SetPersistentPath(UnityEngine.Application.persistentDataPath);
 		AnimationPlayer.Instance.SetIsPlaying(true);
 
 		// log writer

@@ -3,8 +3,11 @@ namespace App.Drawing
 	// Attribute indices of the scene classes: each class numbers its name table from its own
 	// offset (see its GetAttributeIndex), in the order of the table.
 
-	/// <summary>SceneObject's own slots that subclasses test again in IsDefaultAttribute.</summary>
-	public enum AttributeKind { Locked = 4, Selectable = 5, FixRotate = 4, FixScale = 5 }
+	/// <summary>
+	/// The SceneNode and SceneObject slots that subclasses test again in IsDefaultAttribute; Base
+	/// is the name the neurons use for Visible.
+	/// </summary>
+	public enum AttributeKind { Visible = 1, Base = Visible, Locked = 4, Selectable = 5, FixRotate = 4, FixScale = 5 }
 
 	public enum EasedAttribute { Interpolation = 6, Enabled }
 	public enum MotionAttribute { Kind = 8, Scale, Opacity, Offset }

@@ -546,7 +546,7 @@ namespace App.Drawing
 			}
 		}
 
-		void IEmitterHost.__n4761fe07aeb27a86885d65f5(Projectile a, EmitterEvent b)
+		void IEmitterHost.HandleParticleEvent(Projectile a, EmitterEvent b)
 		{
 			switch (b)
 			{

@@ -1299,7 +1299,7 @@ namespace App.Drawing
         {
             // Draws a 0x20 by 0x20 quad outline through the world matrix. Because GetWorldPosition
             // returns the parent's matrix, the outline sits in the parent's space.
-            renderer.DrawQuadOutline(this.GetWorldPosition() * new Quad(0x20, 0x20), color);
+            renderer.DrawQuadOutline(this.GetWorldPosition() * new global::Geometry.Quad(0x20, 0x20), color);
         }
 
         /// <summary>

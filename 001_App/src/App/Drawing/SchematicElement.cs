@@ -249,7 +249,7 @@ namespace App.Drawing
         }
         protected override void OnDrawWire(ShapeRenderer paint, Color2 color)
         {
-            paint.DrawQuadOutline(GetWorldPosition() * new Quad(32, 32), color);
+            paint.DrawQuadOutline(GetWorldPosition() * new global::Geometry.Quad(32, 32), color);
         }
         protected override void OnStateUpdate()
         {

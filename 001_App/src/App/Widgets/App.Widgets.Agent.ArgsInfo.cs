@@ -101,9 +101,9 @@ namespace App.Widgets
             return new PickerForm().Copy(this);
         }
 
-        public override void OnAttach()
+        public override void OnAttached()
         {
-            base.OnAttach();
+            base.OnAttached();
             PageModule module = Module as PageModule;
             if (ItemList != null && module != null)
             {
@@ -116,19 +116,19 @@ namespace App.Widgets
                 // Ties the list to the scroll bar by the bar's key and hides the bar when it has
                 // only one value, which is why both parts must exist at this point.
                 ItemList.SetPrimarySourceName(Scroller.GetKey());
-                Scroller.HideOnSingleValue(true);
+                Scroller.HideOnSingleValue = true;
             }
         }
 
-        public override void OnDetach()
+        public override void OnDetached()
         {
-            base.OnDetach();
+            base.OnDetached();
             // Drops the anchor on detach, so a window that is attached again does no placement
             // until SetParentWidget is called.
             ParentWidget = null;
         }
 
-        protected override void OnChildAdded(Widget child)
+        public override void OnChildAdded(Elements.SceneNode child)
         {
             base.OnChildAdded(child);
             // Child parts are picked up by key as the layout is loaded; a child with a matching
@@ -166,7 +166,7 @@ namespace App.Widgets
             {
                 return ItemList.GetPreferredSize();
             }
-            return Defaults.GetSize();
+            return base.GetPreferredSize();
         }
 
         public override int GetAttributeIndex(
@@ -349,7 +349,7 @@ namespace App.Widgets
                 }
                 if (Scroller != null)
                 {
-                    Scroller.SetLeft(Width() - Scroller.Width());
+                    Scroller.SetX(Width() - Scroller.Width());
                     Scroller.SetHeight(Height());
                 }
             }
@@ -366,7 +366,7 @@ namespace App.Widgets
             }
             // Finds the item by its text and sets its key, which is read back as the selected
             // index.
-            ListItem item = ItemList.GetTextItem(text, false);
+            ListItem item = ItemList.FindItem(text);
             item.SetKey(value);
             MarkDirty(32768u);
         }

@@ -865,7 +865,7 @@ namespace App.Widgets
                 FocusedWindow = module;
                 if (FocusedWindow != null)
                 {
-                    FocusedWindow.OnFocusGained();
+                    FocusedWindow.OnFocusEnter();
                 }
             }
             return true;

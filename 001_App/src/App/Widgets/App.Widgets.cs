@@ -6,6 +6,7 @@ namespace App.Widgets
     using kr = ViewCollectionAttribute;
     using kx = ViewItemAttribute;
     using System;
+    using jx = Components.PlatformType;
     using ResourceManager = Resources.ResourceManager;
     using Components;
     using Containers;
@@ -30,6 +31,11 @@ namespace App.Widgets
         protected string Alias;
 
         private static readonly string[] TypeAttributeSignature;
+
+        public ViewCollection()
+            : this(ViewName)
+        {
+        }
 
         public ViewCollection(string typeName)
             : base(typeName)
@@ -392,6 +398,13 @@ namespace App.Widgets
         protected EntryCollection<string, ViewCollection> ViewsByKey;
         public static readonly ViewRegistry Instance;
 
+        public ViewRegistry()
+            : base(ViewsName)
+        {
+            ViewsByName = new EntryCollection<string, ViewCollection>(ViewCollection.ViewName);
+            Add(ViewsByName);
+        }
+
         public ViewCollection GetView(string id)
         {
             ViewCollection spriteview = null;
@@ -589,7 +602,7 @@ namespace App.Widgets
             RefreshItems();
         }
 
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
             // The state is updated first so a changed Source is loaded before the image size is
             // read; the size comes from frame 0.
@@ -902,10 +915,10 @@ namespace App.Widgets
             return new StaticFrame().Copy(this);
         }
 
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
-            Size aT = base.__n87ceffb378d522c09723e168();
-            Size bT = Content.__n87ceffb378d522c09723e168();
+            Size aT = base.GetPreferredSize();
+            Size bT = Content.GetPreferredSize();
             // The preferred size takes the larger width and the larger height of the image and the
             // text, taken separately. Example: image 40x10 and text 30x20 give 40x20.
             aT.ipq = Math.Max(bT.ipq, aT.ipq);

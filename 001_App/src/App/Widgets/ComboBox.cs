@@ -20,7 +20,7 @@ namespace App.Widgets
         public const string ComboKey = "combobox";
 
         protected string targetName = string.Empty;
-        protected Alignment horizontalAlign = Alignment.H_UNDEFINED;
+        protected Alignment horizontalAlign = Core2.Alignment.H_UNDEFINED;
         protected List<LabelData> items = new List<LabelData>();
         /// <summary>
         /// Items come from this pool and go back to it on removal or clear, so a LabelData held by
@@ -108,7 +108,7 @@ namespace App.Widgets
             clickable = false;
             targetName = string.Empty;
             selectedIndex = -1;
-            horizontalAlign = Alignment.H_UNDEFINED;
+            horizontalAlign = Core2.Alignment.H_UNDEFINED;
         }
 
         public override ICopyable Copy(ICopyable from)
@@ -200,9 +200,9 @@ namespace App.Widgets
             win.UpdateState();
         }
 
-        public override void __nef8813cf0ae64b55515febea(float delta)
+        public override void OnOpacityChanged(float delta)
         {
-            base.__nef8813cf0ae64b55515febea(delta);
+            base.OnOpacityChanged(delta);
 
             if (!hovered || !effectiveEnabled)
                 return;
@@ -302,7 +302,7 @@ namespace App.Widgets
                     return targetName == string.Empty;
 
                 case ComboAttribute.ItemHeight:
-                    return horizontalAlign == Alignment.H_UNDEFINED;
+                    return horizontalAlign == Core2.Alignment.H_UNDEFINED;
 
                 default:
                     return base.IsDefaultAttribute(attIdx);

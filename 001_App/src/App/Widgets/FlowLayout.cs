@@ -4,6 +4,7 @@ using System.Collections.Generic;
 namespace App.Widgets
 {
     using Geometry = global::Geometry;
+    using Alignment = Core2.Alignment;
 
     /// <summary>
     /// Lays out child widgets in rows (LeftToRightThenTopToBottom) or columns
@@ -316,7 +317,7 @@ namespace App.Widgets
             //总区域
             mBindingAnchors = Geometry.Rect2.ijm;
             Geometry.Rect2 chilrenBox = Geometry.Rect2.ijm;
-            Geometry.Rect2 insetsArea = LocalBounds - Margin2;
+            Geometry.Rect2 insetsArea = LocalBounds() - Margin2;
             // Maps each direction index to the corner where the next item on the same line starts.
             // For example, index 0 maps to corner 1, which is the opposite corner along the main
             // axis.
@@ -344,7 +345,7 @@ namespace App.Widgets
                                     // -50 for right-anchored directions.
                                     int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
                                     if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X + offset); });
+                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
                                 }
                                 // The next row starts from the corner that sits across the
                                 // finished row, one vertical spacing further on.
@@ -358,9 +359,9 @@ namespace App.Widgets
                         // The child is positioned at the line corner, less its margin on that
                         // side. For right or bottom anchoring it is then shifted back by its own
                         // size.
-                        child.cfs(chilrenBox.ikm(constraints[(int)flowDirection]) - child.Margin.ioi((int)flowDirection));
-                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X - child.Bounds.ikf());
-                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y - child.Bounds.ikh());
+                        child.cfs(chilrenBox.ikm(constraints[(int)flowDirection]) - child.Margin().GetCorner((int)flowDirection));
+                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Bounds().ikf());
+                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Bounds().ikh());
 
                         rowWidgets.Add(child);
                         // chilrenBox grows to enclose the placed child, and its extent is what the
@@ -378,7 +379,7 @@ namespace App.Widgets
                     {
                         int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X + offset); });
+                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
                     }
                     rowWidgets.Clear();
                     // Centers the whole block on the cross axis using the union of all margin
@@ -389,7 +390,7 @@ namespace App.Widgets
                         // moves by 50, or by -50 for bottom-anchored directions.
                         int fcoffset = (insetsArea.ikh() - mBindingAnchors.ikh()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
-                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cga(theWidget.Y + fcoffset); });
+                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + fcoffset); });
                     }
                     break;
                 // This mirrors the row case with the axes swapped: columns fill downward and wrap
@@ -410,7 +411,7 @@ namespace App.Widgets
                                 {
                                     int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
                                     if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y + offset); });
+                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
                                 }
                                 chilrenBox.ijk = chilrenBox.ikm(constraints[(int)flowDirection]);
                                 chilrenBox.ijk.iqu += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft ? spacing.ipq : -spacing.ipq;
@@ -420,9 +421,9 @@ namespace App.Widgets
                         }
                         // Here the column corner uses 3 - direction, and the wrap path uses the
                         // constraints table. This is the reverse of the row case.
-                        child.cfs(chilrenBox.ikm(3 - (int)flowDirection) - child.Margin.ioi((int)flowDirection));
-                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X - child.Width);
-                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y - child.Height);
+                        child.cfs(chilrenBox.ikm(3 - (int)flowDirection) - child.Margin().GetCorner((int)flowDirection));
+                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Width());
+                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Height());
 
                         rowWidgets.Add(child);
                         chilrenBox.ikt(child.GetMarginBounds());
@@ -438,14 +439,14 @@ namespace App.Widgets
                     {
                         int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y + offset); });
+                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
                     }
                     rowWidgets.Clear();
                     if (centerLastLine)
                     {
                         int fcoffset = (insetsArea.ikf() - mBindingAnchors.ikf()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
-                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cfy(theWidget.X + fcoffset); });
+                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + fcoffset); });
                     }
                     break;
             }

@@ -90,6 +90,10 @@ namespace App.Widgets {
         
         public virtual void OnDetached() {
         }
+
+        // Runs on entering, after OnAttached has wired the children, so views found there can be filled.
+        public virtual void OnShown() {
+        }
         
         public virtual void OpenModuleDocs() {
             Elements.Element element = this.Module;

@@ -15,5 +15,7 @@ namespace App.Widgets
         LocalizedText GetLocalizedText() => GetCaption();
 
         LocalizedText GetWidget() => GetCaption();
+
+        LocalizedText GetLabel() => GetCaption();
     }
 }

@@ -168,7 +168,7 @@ namespace App.Widgets
                     Geometry.Rect2 orgLayout = imageSource.izd(frameIndex);
                     layoutState.SetCorners(new Geometry.Rect2(Geometry.Point.iqw, orgLayout.ijy()));
                     Geometry.Point pos = Geometry.Point.iqw;
-                    Geometry.Rect2 parentLayout = LocalBounds;
+                    Geometry.Rect2 parentLayout = LocalBounds();
                     switch (horizontalPlacement)
                     {
                         case Core2.Alignment.Left:
@@ -224,8 +224,8 @@ namespace App.Widgets
             if (IsDirty(53121u))
             {
                 drawState.CopyFrom(layoutState);
-                drawState.Offset(AbsolutePosition);
-                drawState.ClipTo(ContentBounds);
+                drawState.Offset(AbsolutePosition());
+                drawState.ClipTo(ContentBounds());
             }
 
             //更新渲染顺序

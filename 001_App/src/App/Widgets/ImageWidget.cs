@@ -209,7 +209,7 @@ namespace App.Widgets
             //更新背景组件几何信息
             if (IsDirty(256u))
             {
-                layoutState.SetCorners(LocalBounds);
+                layoutState.SetCorners(LocalBounds());
             }
 
             //更新背景组件RenderSet
@@ -232,8 +232,8 @@ namespace App.Widgets
                 drawState.CopyFrom(layoutState);
                 // layoutState stays in local coordinates; only drawState is moved to screen space
                 // and clipped.
-                drawState.Offset(AbsolutePosition);
-                drawState.ClipTo(ContentBounds);
+                drawState.Offset(AbsolutePosition());
+                drawState.ClipTo(ContentBounds());
             }
 
             //更新渲染顺序

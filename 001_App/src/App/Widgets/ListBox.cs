@@ -532,7 +532,7 @@ namespace App.Widgets
             AddChild(item);
             // The size is measured after AddChild, with the item already in the list. The fit
             // flags then resize the item to that measured size.
-            var size = item.__n87ceffb378d522c09723e168();
+            var size = item.GetPreferredSize();
             if (fitWidth) item.cgc(size.ipu());
             if (fitHeight) item.cge(size.ipw());
             // Without update, the new item's layout waits for the list's next state update.
@@ -570,7 +570,7 @@ namespace App.Widgets
             created.SetAlignment(layout);
             item = created;
             AddChild(item);
-            var size = item.__n87ceffb378d522c09723e168();
+            var size = item.GetPreferredSize();
             if (fitWidth) item.cgc(size.ipu());
             if (fitHeight) item.cge(size.ipw());
             if (update) UpdateState();

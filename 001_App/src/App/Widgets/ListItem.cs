@@ -49,7 +49,7 @@ namespace App.Widgets
             base.Expose();
 
             clickable = false;
-            SetHorizontalAlign(Alignment.H_CENTER);
+            SetHorizontalAlign(Core2.Alignment.H_CENTER);
             SetVerticalAlign(VerticalAlignment.CENTER);
             state = ListItemState.NORMAL;
 

@@ -103,7 +103,7 @@ public class ListView : FlowLayout
         base.Expose();
         solid = true;
         clickable = false;
-        HorizontalAlign(Alignment.Center);
+        HorizontalAlign = Alignment.Center;
         Selectable2 = true;
     }
     
@@ -155,9 +155,9 @@ public class ListView : FlowLayout
         }
     }
     
-    public    override     void                                                 OnTick(float a)
+    protected override     void                                                 OnUpdate(float a)
     {
-        base.OnTick(a);
+        base.OnUpdate(a);
     }
 
     /// <summary>
@@ -248,7 +248,7 @@ public class ListView : FlowLayout
                     switch((FlowLayoutAttribute)a)
                     {
                     case FlowLayoutAttribute.HorizontalAlign:
-                        return ((Alignment)HorizontalAlign()==Alignment.Center);
+                        return (HorizontalAlign==Alignment.Center);
                     }
                     break;
                 }
@@ -433,14 +433,14 @@ public class ListView : FlowLayout
             {
                 if(SelectedItem != null)
                 {
-                    SelectedItem.Selected(false);
+                    SelectedItem.Selected = false;
                 }
                 // The old item is told it is deselected before the new one is told it is selected,
                 // and the event fires last, so handlers see the final state.
                 SelectedItem = a;
                 if(SelectedItem != null)
                 {
-                    SelectedItem.Selected(true);
+                    SelectedItem.Selected = true;
                     // Scrolls the list so the newly selected item is brought into view.
                     NudgeToFit(a);
                 }
@@ -491,7 +491,7 @@ public class ListView : FlowLayout
         }
         ForEachChild<Widget>((Widget theWidget)=>
         {
-            theWidget.SetSize(a);
+            theWidget.SetExtent(a);
         }
         );
     }

@@ -80,9 +80,9 @@ namespace App.Widgets
             MarkDirty(8192u);
         }
 
-        public override void OnChildMetricsChanged(float a)
+        public override void OnOpacityChanged(float a)
         {
-            base.OnChildMetricsChanged(a);
+            base.OnOpacityChanged(a);
         }
 
         public override int GetAttributeIndex(string a)

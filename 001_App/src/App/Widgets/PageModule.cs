@@ -683,7 +683,7 @@ namespace App.Widgets
 			if (PressedWidget != null)
 			{
 				// 传递事件
-				PressedWidget.__nef8813cf0ae64b55515febea(a);
+				PressedWidget.OnOpacityChanged(a);
 			}
 		}
 
@@ -909,6 +909,7 @@ namespace App.Widgets
 			{
 				// 加载完毕
 				form.OnAttached();
+				form.OnShown();
 			}
 
 			// 检测回调
@@ -1049,7 +1050,7 @@ namespace App.Widgets
 				if (PressedWidget != null)
 				{
 					// 传递事件
-					PressedWidget.__n56da920acbac477c9c89a900();
+					PressedWidget.OnMouseEntered();
 				}
 			}
 		}

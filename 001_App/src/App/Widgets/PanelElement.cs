@@ -21,6 +21,8 @@ namespace App.Widgets
 		/// </summary>
 		protected c.Rect2 ChildBounds;
 
+		protected ref c.Rect2 mBindingAnchors => ref ChildBounds;
+
 		/// <summary>
 		/// Полоса прокрутки по вертикали
 		/// </summary>
@@ -250,9 +252,9 @@ namespace App.Widgets
 		/// <summary>
 		/// Обработать действие колеса мыши
 		/// </summary>
-		public override void __nef8813cf0ae64b55515febea(float a)
+		public override void OnOpacityChanged(float a)
 		{
-			base.__nef8813cf0ae64b55515febea(a);
+			base.OnOpacityChanged(a);
 			// One wheel unit moves the content 100 units vertically, the same scale given to the
 			// scroll bars through WheelScale(100).
 			MoveBy(new c.Point(0, (int)(a * 100f)));
@@ -413,7 +415,7 @@ namespace App.Widgets
 		/// <summary>
 		/// Получить размер содержимого
 		/// </summary>
-		public override c.Size __n87ceffb378d522c09723e168()
+		public override c.Size GetPreferredSize()
 		{
 			UpdateState();
 			if (ChildBounds.ikl())
@@ -448,7 +450,7 @@ namespace App.Widgets
 					// The stored name is set to the key of the bar actually found.
 					PrimarySourceName = PrimarySource.GetKey();
 					PrimarySource.ValueChanged += new SourceHandler(OnSourceChanged);
-					PrimarySource.WheelScale(100);
+					PrimarySource.WheelScale = 100;
 				}
 			}
 			if (IsDirty(32768u))
@@ -462,7 +464,7 @@ namespace App.Widgets
 				{
 					SecondarySourceName = SecondarySource.GetKey();
 					SecondarySource.ValueChanged += new SourceHandler(OnSourceChanged);
-					SecondarySource.WheelScale(100);
+					SecondarySource.WheelScale = 100;
 				}
 			}
 		}
@@ -478,13 +480,13 @@ namespace App.Widgets
 			}
 			// The value check stops an update loop between the bar and the offset. Vertical bar
 			// values are the negated offset, so 30 on the bar gives offset -30.
-			if (object.ReferenceEquals(a, PrimarySource) && offset.iqv != a.Value())
+			if (object.ReferenceEquals(a, PrimarySource) && offset.iqv != a.Value)
 			{
-				cfw(new c.Point(offset.iqu, -a.Value()));
+				cfw(new c.Point(offset.iqu, -a.Value));
 			}
-			if (object.ReferenceEquals(a, SecondarySource) && offset.iqu != a.Value())
+			if (object.ReferenceEquals(a, SecondarySource) && offset.iqu != a.Value)
 			{
-				cfw(new c.Point(-a.Value(), offset.iqv));
+				cfw(new c.Point(-a.Value, offset.iqv));
 			}
 		}
 

@@ -268,7 +268,7 @@ namespace App.Widgets
 		}
 
 		// 绘制矩形
-		public override Geometry.Size __n87ceffb378d522c09723e168()
+		public override Geometry.Size GetPreferredSize()
 		{
 			// 检测对齐
 			UpdateState();
@@ -281,7 +281,7 @@ namespace App.Widgets
 			}
 
 			// 返回默认
-			return base.__n87ceffb378d522c09723e168();
+			return base.GetPreferredSize();
 		}
 
 		// 绘制插件

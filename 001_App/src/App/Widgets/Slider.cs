@@ -217,10 +217,10 @@ namespace App.Widgets
 		/// Called when the mouse wheel is turned.
 		/// </summary>
 		/// <param name="a">The delta.</param>
-		public override void __nef8813cf0ae64b55515febea(float a)
+		public override void OnOpacityChanged(float a)
 		{
 			// Forward the call.
-			base.__nef8813cf0ae64b55515febea(a);
+			base.OnOpacityChanged(a);
 
 			// Check the state.
 			if (this.effectiveEnabled == false)
@@ -410,7 +410,7 @@ namespace App.Widgets
 		/// <summary>
 		/// Updates the thumb position.
 		/// </summary>
-		public override void __neec4af250e2be269c7a47984()
+		public override void ComputeFillPosition()
 		{
 			// Switch the orientation.
 			switch (this.FillDirection)

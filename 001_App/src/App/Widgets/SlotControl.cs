@@ -62,6 +62,9 @@ namespace App.Widgets
 			}
 		}
 
+		// The tooltip is the caption's text, looked up by key.
+		public void SetTooltip(string key) => this.GetCaption().SetKey(key);
+
 		public Texture2 Icon
 		{
 			get
@@ -152,7 +155,7 @@ namespace App.Widgets
 			this.assetName = string.Empty;
 			this.isHighlighted = false;
 			this.isVisible = true;
-			this.SetHorizontalAlign(Alignment.Center);
+			this.SetHorizontalAlign(Core2.Alignment.Center);
 			this.SetVerticalAlign(VerticalAlignment.Center);
 		}
 
@@ -257,7 +260,7 @@ namespace App.Widgets
 			switch (frameAttribute)
 			{
 			case FrameAttribute.HorizontalAlign:
-				return this.GetHorizontalAlign() == Alignment.Center;
+				return this.GetHorizontalAlign() == Core2.Alignment.Center;
 			case FrameAttribute.VerticalAlign:
 				return this.GetVerticalAlign() == VerticalAlignment.Center;
 			default:
@@ -348,7 +351,7 @@ namespace App.Widgets
 			// With no icon, or an invalid one, the box is empty.
 			if (this.icon == null || !this.icon.IsValid())
 			{
-				return Bounds.Empty;
+				return global::Geometry.Bounds.Empty;
 			}
 			Bounds bounds = this.icon.GetFrameBox(frameState);
 			if (bounds.IsEmpty())

@@ -284,7 +284,7 @@ namespace App.Widgets
 
         public override ICopyable Clone() { return new TextBlock().Copy(this); }
 
-        public override Size __n87ceffb378d522c09723e168() { return __n87ceffb378d522c09723e168(Width()); }
+        public override Size GetPreferredSize() { return GetPreferredSize(Width()); }
 
         protected override void OnStateUpdate()
         {
@@ -396,7 +396,7 @@ namespace App.Widgets
         /// Padding is taken off the available width and added back to the result. For example, a
         /// width of 200 with a padding iny of 10 measures at 190 and adds 10 back to the size.
         /// </summary>
-        public virtual Size __n87ceffb378d522c09723e168(int width)
+        public virtual Size GetPreferredSize(int width)
         {
             UpdateState();
             var m = TextLayoutEngine.MeasureText(displayText, font, maxLines, width - padding.iny(), wrap);
@@ -608,7 +608,7 @@ namespace App.Widgets
             return TextLayoutEngine.MeasureRichText(renderedText, font, maxLines, width, wrap);
         }
 
-        public override Size __n87ceffb378d522c09723e168(int width)
+        public override Size GetPreferredSize(int width)
         {
             UpdateState();
             var m = TextLayoutEngine.MeasureRichText(renderedText, font, maxLines, width - padding.iny(), wrap);

@@ -274,7 +274,7 @@ namespace App.Widgets
             return new TextBox().Copy(this);
         }
 
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
             UpdateState();
 
@@ -329,9 +329,9 @@ namespace App.Widgets
             }
         }
 
-        public override void __n56da920acbac477c9c89a900()
+        public override void OnMouseEntered()
         {
-            base.__n56da920acbac477c9c89a900();
+            base.OnMouseEntered();
 
             // Message and stop handlers are hooked only when the host takes the request;
             // OnLostFocus removes both.
@@ -558,7 +558,7 @@ namespace App.Widgets
                 cursorShape.SetCorners(new Rect2(caretOffset, 0, 1, layoutCache.ikh()));
                 cursorShape.SetBlendMode(Color2.iuq);
                 cursorShape.SetViewport(null);
-                cursorShape.SetBox(Bounds.ilm);
+                cursorShape.SetBox(global::Geometry.Bounds.ilm);
             }
 
             if (IsDirty(36737u))

@@ -67,9 +67,9 @@ namespace App.Widgets
             return new ToolTipBar().Copy(this);
         }
 
-        protected override void OnAttached(Widget module)
+        protected override void WireChildEvents(Widget module)
         {
-            base.OnAttached(module);
+            base.WireChildEvents(module);
             // Only the first attached RichTextBlock is kept; later ones are ignored while Content
             // is set.
             if (null == Content && module is RichTextBlock)
@@ -78,9 +78,9 @@ namespace App.Widgets
             }
         }
 
-        public override void Initialize()
+        public override void OnAttached()
         {
-            base.Initialize();
+            base.OnAttached();
         }
 
         protected override void OnStateUpdate()
@@ -91,7 +91,7 @@ namespace App.Widgets
             UpdateState4();
         }
 
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
             if (Content != null)
             {
@@ -102,9 +102,9 @@ namespace App.Widgets
             return placement2.ijy();
         }
 
-        public override bool ProcessFlags(Point point)
+        public override bool CanHitAt(Point point)
         {
-            return base.ProcessFlags(point);
+            return base.CanHitAt(point);
         }
 
         public override int GetAttributeIndex(string key)
@@ -179,17 +179,17 @@ namespace App.Widgets
             Elements.Element element = Module;
             // Mask 36737 includes bit 32768, which the Text setter raises, so a set Text always
             // reaches this check on the next state update.
-            if (IsDirty(36737u) && element != null && cww != null)
+            if (IsDirty(36737u) && element != null && Source != null)
             {
                 cfs(Point.iqw);
                 cgc(element.GetDisplayMode().ipu());
                 // The text is copied only when it differs, so the resize and the preorder extent
                 // pass below run only on a real change, not on every dirty update.
-                if (Content != null && Content.Text != cww.__n3abb3e980c5e52ab9c02d08f().Text)
+                if (Content != null && Content.Text != Source.GetLabel().Text)
                 {
-                    Content.Text = cww.__n3abb3e980c5e52ab9c02d08f().Text;
+                    Content.Text = Source.GetLabel().Text;
                     Content.UpdateState();
-                    cge(Content.__n87ceffb378d522c09723e168(Width()).ipw());
+                    cge(Content.GetPreferredSize(Width()).ipw());
                     cgc(element.GetDisplayMode().ipu());
                     // After the resize, every node in the subtree, preorder, gets the bar's new
                     // extent, so children match the re-measured text.

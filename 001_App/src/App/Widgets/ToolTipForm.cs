@@ -63,18 +63,18 @@ namespace App.Widgets
         /// <summary>
         /// Only the first RichTextBlock attached becomes the content; later ones are ignored.
         /// </summary>
-        protected override void OnAttached(Widget child)
+        protected override void WireChildEvents(Widget child)
         {
-            base.OnAttached(child);
+            base.WireChildEvents(child);
             if (TipContent == null && child is RichTextBlock)
             {
                 TipContent = child as RichTextBlock;
             }
         }
 
-        public override void OnAfterLoad()
+        public override void OnAttached()
         {
-            base.OnAfterLoad();
+            base.OnAttached();
             // After loading, the form's width replaces the value and is then used as the wrap
             // width for the text.
             DelayMs = Width();
@@ -89,7 +89,7 @@ namespace App.Widgets
             base.OnStateUpdate();
         }
 
-        public override Size CalculateSize()
+        public override Size GetPreferredSize()
         {
             if (TipContent != null)
             {
@@ -163,7 +163,7 @@ namespace App.Widgets
             {
                 TipContent.Text = Source.GetLabel().Text;
                 TipContent.UpdateState();
-                SetExtent(TipContent.CalculateSize(DelayMs));
+                SetExtent(TipContent.GetPreferredSize(DelayMs));
                 // Every widget in the tree, including the form, is given the new local bounds.
                 this.ForEachNodePreorder<Widget>(ApplyLocalBounds);
             }

@@ -65,7 +65,7 @@ namespace App.Widgets
             // leave it alone.
             if (g != frameIndex)
             {
-                FrameIndex(g);
+                FrameIndex = g;
             }
         }
 
@@ -139,7 +139,7 @@ namespace App.Widgets
                 // Frame count times clock progress picks the frame; the 0.9999 factor keeps a
                 // progress of exactly 1 on the last frame instead of one past it. With 4x4 frames:
                 // 16 * 1.0 * 0.9999 = 15.998, truncated to 15.
-                FrameIndex((uint)((float)(imageSource.GetRows() * imageSource.GetColumns()) * a.GetProgress() * 0.9999f));
+                FrameIndex = (uint)((float)(imageSource.GetRows() * imageSource.GetColumns()) * a.GetProgress() * 0.9999f);
             }
         }
 
@@ -237,7 +237,7 @@ namespace App.Widgets
             }
 
             // Playback always restarts from the first frame, whatever the current progress is.
-            FrameIndex(0u);
+            FrameIndex = 0u;
             Clock.SetLooping(a);
             // Clock length in seconds is frame count over frequency. 16 frames at 60 gives 0.267 s
             // per pass. The frequency is checked for 0 above, so this never divides by zero.
@@ -1473,7 +1473,7 @@ namespace App.Widgets
             if (IsDirty(131072u))
             {
                 VisualState = GetVisualState();
-                FrameIndex(GetFrameForState(VisualState));
+                FrameIndex = GetFrameForState(VisualState);
             }
         }
 

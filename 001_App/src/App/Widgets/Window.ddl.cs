@@ -132,7 +132,7 @@ namespace App.Widgets
 		{
 			if (exclusive)
 			{
-				if (!GetScreenRect().ContainsHalfOpen(position))
+				if (!AbsoluteBounds().ContainsHalfOpen(position))
 				{
 					FormManager.Instance.CloseForm((PageModule)Module);
 				}
@@ -147,6 +147,7 @@ namespace App.Widgets
 		public const string ToolTipFormName="ToolTipForm";
 
 		protected ITextOwner attachedModule;
+		protected ITextOwner Source => attachedModule;
 		protected Rect2 anchorRect = Rect2.Empty;
 		/// <summary>
 		/// -1 means no alignment. It falls through to left placement and is what IsDefaultAttribute
@@ -168,6 +169,7 @@ namespace App.Widgets
 				SetDirty(0x4000u);
 			}
 		}
+		protected void SetDirty(uint flags) => MarkDirty(flags);
 		public ITextOwner GetModule()
 		{
 			return this.attachedModule;
@@ -254,13 +256,13 @@ namespace App.Widgets
 		/// Text is looked up in the attached widget's value table. Returns false when there is no
 		/// module or no table.
 		/// </summary>
-		public override bool GetLocalizedText(string key, ref string message)
+		public override bool TryTranslate(string key, ref string message)
 		{
 			if (this.attachedModule == null || this.attachedModule.GetWidget().GetValueTable() == null)
 			{
 				return false;
 			}
-			return this.attachedModule.GetWidget().GetValueTable().GetLocalizedText(key, ref message);
+			return this.attachedModule.GetWidget().GetValueTable().TryTranslate(key, ref message);
 		}
 		/// <summary>
 		/// Align is index 17, after ToolForm's 0 to 16, for a count of 18.
@@ -325,7 +327,7 @@ namespace App.Widgets
 		{
 			if (IsDirty(20353u))
 			{
-				Rect2 rect = new Rect2(anchorRect.Min, GetSize());
+				Rect2 rect = new Rect2(anchorRect.Min, Extent());
 				rect.SetTop(rect.GetTop() - rect.GetHeight());
 				switch (this.alignment)
 				{
@@ -386,7 +388,7 @@ namespace App.Widgets
 					}
 				}
 				// bounds changes only while the tested dirty bits are set.
-				bounds = rect;
+				placement2 = rect;
 			}
 		}
 	}

@@ -301,7 +301,7 @@ namespace App.Windows
 					if (DetailLabel != null)
 					{
 						DetailLabel.SetTextFormat(CurrentNodes.GetTooltip());
-						DetailLabel.cge(DetailLabel.__n87ceffb378d522c09723e168().ipw());
+						DetailLabel.cge(DetailLabel.GetPreferredSize().ipw());
 					}
 
 					if (ItemTemplate != null && ListBox != null)
@@ -325,7 +325,7 @@ namespace App.Windows
 									// Content is measured against the list width less its
 									// horizontal margin; the button grows to fit but never shrinks
 									// below its own height.
-									Size size = item.GetContentObject().__n87ceffb378d522c09723e168(ListBox.Width() - ListBox.GetMargin().iny());
+									Size size = item.GetContentObject().GetPreferredSize(ListBox.Width() - ListBox.GetMargin().iny());
 									item.cgc(size.ipu());
 									if (item.Height() < size.ipw())
 									{
@@ -348,7 +348,7 @@ namespace App.Windows
 							bool.TryParse(value, out isAutoHide);
 						}
 
-						ListBox.cge(isOptionAdded || !isAutoHide ? ListBox.__n87ceffb378d522c09723e168().ipw() : 0);
+						ListBox.cge(isOptionAdded || !isAutoHide ? ListBox.GetPreferredSize().ipw() : 0);
 					}
 				}
 			}
@@ -365,7 +365,7 @@ namespace App.Windows
 					Int32.TryParse(textHeight, NumberStyles.Any, CultureInfo.InvariantCulture, out adjust);
 				}
 
-				CountBox.cge(CountBox.__n87ceffb378d522c09723e168().ipw());
+				CountBox.cge(CountBox.GetPreferredSize().ipw());
 
 				if (InfoPanel != null)
 				{

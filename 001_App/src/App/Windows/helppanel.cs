@@ -95,11 +95,11 @@ namespace App.Windows
             #endregion
         }
         
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
             if (null != Content)
-                return Content.__n87ceffb378d522c09723e168();
-            return base.__n87ceffb378d522c09723e168();
+                return Content.GetPreferredSize();
+            return base.GetPreferredSize();
         }
         
         public override string GetAttributeName(int index)
@@ -155,7 +155,7 @@ namespace App.Windows
             // Runs only after SetTextAndFade has raised flag 16384 and a text block exists.
             if (IsDirty(16384u) && null != Content)
             {
-                Content.cge(Content.__n87ceffb378d522c09723e168().ipw());
+                Content.cge(Content.GetPreferredSize().ipw());
                 // The panel takes the text's height and then passes its own height to every child,
                 // so all children match the text.
                 cge(Content.Height());

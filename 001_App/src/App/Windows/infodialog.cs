@@ -86,11 +86,11 @@ namespace App.Windows
         /// <summary>
         /// The popup reports its text block's size whenever one is present.
         /// </summary>
-        public override Size __n87ceffb378d522c09723e168()
+        public override Size GetPreferredSize()
         {
             if (null != Content)
-                return Content.__n87ceffb378d522c09723e168();
-            return base.__n87ceffb378d522c09723e168();
+                return Content.GetPreferredSize();
+            return base.GetPreferredSize();
         }
 
         protected override void OnChildClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
@@ -172,11 +172,11 @@ namespace App.Windows
             {
                 if (null != Content)
                 {
-                    Content.cge(Content.__n87ceffb378d522c09723e168().ipw());
+                    Content.cge(Content.GetPreferredSize().ipw());
                 }
                 if (null != Layout)
                 {
-                    Layout.cge(Layout.__n87ceffb378d522c09723e168().ipw());
+                    Layout.cge(Layout.GetPreferredSize().ipw());
                     // The header height follows the layout's, so it is set only after the layout
                     // has been resized.
                     if (null != Header)

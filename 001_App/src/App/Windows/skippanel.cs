@@ -7,6 +7,7 @@ using Serialization2;
 using Data2;
 using db;
 using App.Drawing;
+using ProgressBar = App.Widgets.ProgressBar;
 
 namespace App.Windows
 {

@@ -381,9 +381,9 @@ namespace Game.Switches
             Matrix3x3 matrix = AffineSolver.RentMatrix();
             Vector22[] sourcePoints = new Vector22[]
 			{
-				AxisVectors.ihz,
-				AxisVectors.iic,
-				AxisVectors.iia
+				Beams.AxisVectors.Origin,
+				Beams.AxisVectors.UnitY,
+				Beams.AxisVectors.UnitX
 			};
             Vector22[] targetPoints = new Vector22[3];
             targetPoints[0] = Renderer.hni().hot();

@@ -1228,8 +1228,8 @@ namespace Match3.ElementActions
 				return false;
 			}
 			Core2.Texture2 s = field.GetSkinByFacing(target.GetKind());
-			// GetSkinByFacing's result is not checked for null before GetImage is called.
-			a.PushResult().Set(s.GetImage(target.GetLayerIndex()));
+			// GetSkinByFacing's result is not checked for null before Slice is called.
+			a.PushResult().Set(s.Slice(target.GetLayerIndex()));
 			return true;
 		}
 

@@ -1,0 +1,225 @@
+using System;
+using System.IO;
+using App.DialogTree;
+using App.FileSystem;
+using App.Modules;
+using Dialogue;
+using Flow;
+using Game.Saves;
+using Guidance;
+using Sessions;
+using Singletons;
+using Storage;
+using Tracking;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The game state that the script actions change, through the shared instances the actions
+	// use. Saves go to a temporary folder standing in for the persistent one: paths without a
+	// scheme resolve to the program's default scheme, which gets a folder file system there.
+	public class GameStateTests
+	{
+		static readonly string Root = Path.Combine(Path.GetTempPath(), "gamestate-" + Guid.NewGuid().ToString("N"));
+
+		static GameStateTests()
+		{
+			Directory.CreateDirectory(Root);
+			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new FileSystem2(), Root));
+			new Plugins.ExtraContentModule().RegisterHandlers(ModuleCollection.Instance);
+		}
+
+		[Fact]
+		public void ProfilesAreCreatedSelectedAndDeletedOnDisk()
+		{
+			SaveManager saves = SaveManager.Instance;
+			Profile anna = saves.CreateProfile("Anna");
+			Assert.NotNull(anna);
+			Assert.True(Directory.Exists(Path.Combine(Root, anna.FolderPath2)));
+			Assert.True(Directory.Exists(Path.Combine(Root, anna.SlotPath)));
+			Assert.Null(saves.CreateProfile("Anna"));
+			Profile ben = saves.CreateProfile("Ben");
+			Assert.NotEqual(anna.SortOrder2, ben.SortOrder2);
+			Assert.Same(ben, saves.FindProfileByIndex(ben.SortOrder2));
+
+			Assert.True(saves.ActivateProfileNamed("Ben"));
+			Assert.Same(ben, saves.GetCurrentProfile());
+			Assert.False(saves.ActivateProfileNamed("Ben"));
+			Assert.False(saves.ActivateProfileNamed("Nobody"));
+
+			// Deleting the active profile removes its folder and activates the first one left.
+			Assert.True(saves.DeleteProfile("Ben"));
+			Assert.False(Directory.Exists(Path.Combine(Root, ben.FolderPath2)));
+			Assert.Same(anna, saves.GetCurrentProfile());
+			Assert.False(saves.DeleteProfile("Ben"));
+			Assert.True(saves.DeleteProfile("Anna"));
+			Assert.Null(saves.GetCurrentProfile());
+		}
+
+		[Fact]
+		public void SavingToASlotAndLoadingTheLastSlot()
+		{
+			SaveManager saves = SaveManager.Instance;
+			Assert.False(saves.SaveProfileAs("none"));
+			Assert.False(saves.ResetCurrentLevel());
+			Profile carl = saves.CreateProfile("Carl");
+			Assert.True(saves.ActivateProfile(carl));
+
+			Assert.True(saves.SaveProfileAs("checkpoint"));
+			SaveSlot slot = carl.FindEntry("checkpoint");
+			Assert.NotNull(slot);
+			Assert.Same(slot, carl.GetMostRecentEntry());
+			Assert.True(Directory.Exists(Path.Combine(Root, slot.ReadDescription())));
+			// Saving again under the same text reuses the slot.
+			Assert.True(saves.SaveProfileAs("checkpoint"));
+			Assert.Equal(2, carl.Count);
+			Assert.True(saves.ResetCurrentLevel());
+			Assert.False(carl.RestoreSlot(99));
+			Assert.True(saves.DeleteProfile("Carl"));
+		}
+
+		[Fact]
+		public void CompletingATaskAndSettingTheActiveTask()
+		{
+			TaskTracker tracker = DefaultTaskTracker.Instance;
+			foreach (string key in new[] { "a", "b", "c" })
+			{
+				var entry = new Tasks.TaskEntry();
+				entry.SetKey(key);
+				tracker.GetTaskList().Add(entry);
+			}
+			int changes = 0;
+			TaskChangedHandler onChanged = (sender, state) => changes++;
+			tracker.Changed += onChanged;
+			try
+			{
+				Assert.False(tracker.CompleteTask("zzz"));
+				Assert.True(tracker.CompleteTask("b"));
+				Assert.Equal("a", tracker.GetNextTask().GetKey());
+				Assert.Equal(0, changes);
+				// Completing "a" moves past the already completed "b".
+				Assert.True(tracker.CompleteTask("a"));
+				Assert.Equal("c", tracker.GetNextTask().GetKey());
+				Assert.Equal(1, changes);
+
+				// Making "b" active drops its progress and everything after it.
+				Assert.False(tracker.JumpToTask("zzz"));
+				Assert.True(tracker.JumpToTask("b"));
+				Assert.False(tracker.IsTaskCompleted("b"));
+				Assert.True(tracker.IsTaskCompleted("a"));
+				Assert.Equal("b", tracker.GetNextTask().GetKey());
+			}
+			finally
+			{
+				tracker.Changed -= onChanged;
+				tracker.Reset();
+			}
+		}
+
+		[Fact]
+		public void MarkingAndUnmarkingAMapPoint()
+		{
+			ObjectiveTracker tracker = SharedObjectiveTracker.Instance;
+			var point = new Game.Maps.MapPoint();
+			point.SetKey(5u);
+			point.SetName("hall");
+			point.SceneName = "house";
+			tracker.GetObjectives().Add(point);
+			try
+			{
+				Assert.False(tracker.CompleteAndRemoveObjective("cellar", "house"));
+				Assert.True(tracker.CompleteAndRemoveObjective("hall", "house"));
+				Assert.True(tracker.IsCompleted(5u));
+				Assert.Equal(5u, tracker.GetActiveId());
+				Assert.True(tracker.MarkIncomplete("hall", "house"));
+				Assert.False(tracker.IsCompleted(5u));
+				Assert.False(tracker.ResetObjective(6u));
+			}
+			finally
+			{
+				tracker.DisposeAll();
+			}
+		}
+
+		[Fact]
+		public void EnablingADialogNodeAndChoosingIt()
+		{
+			DialogManager dialogs = DefaultState.Instance;
+			var record = new DialogRecord();
+			record.SetKeyValue("d1");
+			record.SetSpeaker("guide");
+			foreach (string key in new[] { "n1", "n2" })
+			{
+				var node = new App.DialogTree.DialogNode();
+				node.SetKey(key);
+				record.Nodes.Add(node);
+			}
+			dialogs.GetModels().Add(record);
+			try
+			{
+				Assert.True(dialogs.IsNodeEnabled("d1", "n2"));
+				dialogs.SetNodeEnabled("d1", "n2", false);
+				Assert.False(dialogs.IsNodeEnabled("d1", "n2"));
+				Assert.True(dialogs.IsNodeEnabled("d1", "n1"));
+				Assert.False(dialogs.IsNodeEnabled("d1", "n9"));
+				Assert.Equal("guide", dialogs.GetDialogTitle("d1"));
+
+				Assert.False(dialogs.SetDialogTitle("d1", "n9"));
+				Assert.True(dialogs.SetDialogTitle("d1", "n2"));
+				Assert.Equal("n2", dialogs.GetDialogTitle("d1"));
+				Assert.False(dialogs.SetDialogTitle("d9", "n1"));
+			}
+			finally
+			{
+				dialogs.DisposeAll();
+			}
+		}
+
+		[Fact]
+		public void StartingCheckingAndStoppingATutorial()
+		{
+			GuidanceController guidance = DefaultGuidanceController.Instance;
+			var tutorial = new Lessons2.Tutorial();
+			tutorial.SetKeyValue("intro");
+			tutorial.Add(new Lessons2.Lesson());
+			guidance.GetLessons().Add(tutorial);
+			try
+			{
+				Assert.False(guidance.Start("nope"));
+				Assert.True(guidance.Start("intro"));
+				// A check for another tutorial or step is refused; the step itself has no targets.
+				Assert.False(guidance.Advance("other", 0));
+				Assert.False(guidance.Advance("intro", 1));
+				Assert.False(guidance.Advance("intro", 0));
+				Assert.True(guidance.Stop());
+				Assert.False(guidance.Stop());
+				// A stopped tutorial does not start again.
+				Assert.False(guidance.Start("intro"));
+			}
+			finally
+			{
+				guidance.Reset();
+			}
+		}
+
+		[Fact]
+		public void SettingTheObjective()
+		{
+			Session session = Session.Instance;
+			int raised = 0;
+			SessionFailedHandler onSet = (sender, e) => { Assert.Equal("find the key", sender.ErrorMessage2); raised++; };
+			session.SessionFailed += onSet;
+			session.SessionFailed += onSet;
+			try
+			{
+				session.SetError("find the key");
+				Assert.True(session.HasError2);
+				Assert.Equal(1, raised);
+			}
+			finally
+			{
+				session.SessionFailed -= onSet;
+			}
+		}
+	}
+}

@@ -1,0 +1,274 @@
+using System.Collections.Generic;
+using App.Logic;
+using Calls;
+using Components;
+using Execution;
+using Model;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The script engine: procedures built as the Calls/App.Logic node trees that the serializers
+	// load, run by StandardEvaluator with the libraries it registers.
+	public class ScriptTests
+	{
+		// The evaluator dispatches on string-table ids of its own. In the shipped game they decode
+		// to the same words as the nodes' own type names; under the stand-in table they differ, so
+		// these first-commit nodes get the evaluator's id here.
+		class Const : ConstantNode { public override string GetTypeName() { return db.StringTable.Get(27104); } }
+		class Invoke : InvokeNode { public override string GetTypeName() { return db.StringTable.Get(27212); } }
+		class Compare : CompareCondition { public override string GetTypeName() { return db.StringTable.Get(27266); } }
+		class Arith : ArithmeticExpression { public override string GetTypeName() { return db.StringTable.Get(27298); } }
+		class ArrayLit : ArrayExpression { public override string GetTypeName() { return db.StringTable.Get(27198); } }
+		class While : WhileStatement { public override string GetTypeName() { return db.StringTable.Get(27032); } }
+		class Break : BreakStatement { public override string GetTypeName() { return db.StringTable.Get(27074); } }
+		class Method : MethodCall { public override string GetTypeName() { return db.StringTable.Get(26954); } }
+
+		static ExpressionNode C(object value)
+		{
+			var node = new Const();
+			node.GetValue().SetFromObject(value);
+			return node;
+		}
+
+		static ExpressionNode R(string name)
+		{
+			var node = new App.Logic.ReferenceNode();
+			node.SetName(name);
+			return node;
+		}
+
+		static T With<T>(T node, ArgumentList list, ExpressionNode[] items) where T : ExpressionNode
+		{
+			foreach (var item in items)
+			{
+				list.Add(item);
+			}
+			return node;
+		}
+
+		static ExpressionNode Call(string library, string function, params ExpressionNode[] args)
+		{
+			var node = new Invoke();
+			node.SetTargetName(library);
+			node.SetMethodName(function);
+			return With(node, node.GetArguments(), args);
+		}
+
+		static StatementNode Do(string library, string function, params ExpressionNode[] args)
+		{
+			var node = new Method();
+			node.Target = library;
+			node.MethodName = function;
+			foreach (var a in args) node.Arguments.Add(a);
+			return node;
+		}
+
+		static ExpressionNode CallProc(string name, params ExpressionNode[] args)
+		{
+			var node = new CallNode();
+			node.SetFunctionName(name);
+			return With(node, node.GetArguments(), args);
+		}
+
+		static ExpressionNode Cmp(CompareMode mode, ExpressionNode left, ExpressionNode right)
+		{
+			var node = new Compare();
+			node.SetComparison(mode);
+			return With(node, node.GetOperands(), new[] { left, right });
+		}
+
+		static ExpressionNode Op(ArithmeticOp op, params ExpressionNode[] operands)
+		{
+			var node = new Arith();
+			node.SetOperation(op);
+			return With(node, node.GetOperands(), operands);
+		}
+
+		static StatementNode Set(string name, ExpressionNode value)
+		{
+			var node = new AssignmentStatement();
+			node.GetTarget().Add(value);
+			var target = new Calls.ReferenceNode();
+			target.SetName(name);
+			node.GetValues().Add(target);
+			return node;
+		}
+
+		static StatementNode Ret(params ExpressionNode[] values)
+		{
+			var node = new ReturnStatement();
+			foreach (var value in values)
+			{
+				node.GetValue().Add(value);
+			}
+			return node;
+		}
+
+		static StatementNode If(ExpressionNode condition, StatementNode[] then, params StatementNode[] otherwise)
+		{
+			var node = new IfStatement();
+			node.GetCondition().Add(condition);
+			foreach (var s in then) node.GetThenBranch().Add(s);
+			foreach (var s in otherwise) node.GetElseBranch().Add(s);
+			return node;
+		}
+
+		static StatementNode Loop(ExpressionNode condition, params StatementNode[] body)
+		{
+			var node = new While();
+			node.Conditions().Add(condition);
+			foreach (var s in body) node.Body().Add(s);
+			return node;
+		}
+
+		static Procedure Proc(ScriptContainer module, string name, string[] parameters, string[] locals, params StatementNode[] body)
+		{
+			var procedure = new Procedure();
+			procedure.SetKey(name);
+			foreach (var p in parameters) procedure.GetParameters().Add(new VariableNode(p, ValueType.Dynamic));
+			foreach (var l in locals) procedure.Variables.Add(new VariableNode(l, ValueType.Int));
+			foreach (var s in body) procedure.GetCode().Add(s);
+			module.Add(procedure);
+			return procedure;
+		}
+
+		// Runs a procedure the way a CallStatement does and returns copies of its results, or null
+		// when the run fails.
+		static List<DataValue> Run(Procedure procedure, params object[] args)
+		{
+			var context = new ScriptContext();
+			context.Attach(StandardEvaluator.Instance);
+			context.BeginScope();
+			context.PushValues(args);
+			bool ok = StandardEvaluator.Instance.CallMethod(context, procedure);
+			var results = new List<DataValue>();
+			for (int i = 0; i < context.GetResultArgumentCount(); i++)
+			{
+				var copy = new DataValue();
+				copy.CopyFrom(context.GetResult(i));
+				results.Add(copy);
+			}
+			return ok ? results : null;
+		}
+
+		static List<DataValue> RunCall(string library, string function, params object[] args)
+		{
+			var module = new ScriptContainer();
+			var constants = new List<ExpressionNode>();
+			foreach (var a in args) constants.Add(a is ExpressionNode ? (ExpressionNode)a : C(a));
+			return Run(Proc(module, "main", new string[0], new string[0], Ret(Call(library, function, constants.ToArray()))));
+		}
+
+		[Fact]
+		public void ProcedureWithVariablesIfLoopAndCallOfAnotherProcedure()
+		{
+			var module = new ScriptContainer();
+			Proc(module, "double", new[] { "x" }, new string[0], Ret(Op(ArithmeticOp.Multiply, R("x"), C(2))));
+			// while (i < n) { i = i + 1; if (i < 3) total = total + double(i) else break } return total, i
+			var main = Proc(module, "main", new[] { "n" }, new[] { "i", "total" },
+				Loop(Cmp(CompareMode.Less, R("i"), R("n")),
+					Set("i", Op(ArithmeticOp.Add, R("i"), C(1))),
+					If(Cmp(CompareMode.Less, R("i"), C(3)),
+						new[] { Set("total", Op(ArithmeticOp.Add, R("total"), CallProc("double", R("i")))) },
+						new Break())),
+				Ret(R("total"), R("i")));
+
+			var results = Run(main, 10);
+			Assert.NotNull(results);
+			Assert.Equal(2, results.Count);
+			Assert.Equal(6, results[0].AsInt());
+			Assert.Equal(3, results[1].AsInt());
+			// The module runs it by name, with a host object, as the scene scripts do.
+			Assert.True(module.RunScript(new object(), "main", 4));
+		}
+
+		[Fact]
+		public void EngineRejectsUnknownNamesWrongArgumentsAndStopsAtBreakOutsideALoop()
+		{
+			var module = new ScriptContainer();
+			var host = new object();
+			Proc(module, "unknownFunction", new string[0], new string[0], Ret(Call("Math", "NoSuchFunction", C(1f))));
+			Proc(module, "unknownLibrary", new string[0], new string[0], Ret(Call("NoSuchLibrary", "Cos", C(1f))));
+			Proc(module, "unknownProcedure", new string[0], new string[0], Ret(CallProc("noSuchProcedure")));
+			Proc(module, "tooFewArguments", new string[0], new string[0], Ret(Call("Math", "Cos")));
+			Proc(module, "wrongType", new string[0], new string[0], Ret(Call("Math", "Cos", C("abc"))));
+			Proc(module, "oneParameter", new[] { "x" }, new string[0], Ret(R("x")));
+			Proc(module, "unknownVariable", new string[0], new string[0], Set("nothing", C(1)));
+			foreach (var name in new[] { "unknownFunction", "unknownLibrary", "unknownProcedure", "tooFewArguments", "wrongType", "unknownVariable" })
+			{
+				Assert.False(module.RunScript(host, name), name);
+			}
+			Assert.False(module.RunScript(host, "oneParameter"));
+			Assert.True(module.RunScript(host, "oneParameter", 1));
+
+			// A break outside a loop ends the block: the return after it never runs.
+			var stops = Proc(module, "breakOutside", new string[0], new[] { "a" }, Set("a", C(1)), new Break(), Ret(R("a")));
+			var results = Run(stops);
+			Assert.NotNull(results);
+			Assert.Empty(results);
+		}
+
+		[Fact]
+		public void MathAndNumberCommands()
+		{
+			Assert.Equal(1f, RunCall("Math", "Cos", 0f)[0].AsFloat());
+			Assert.Equal(0f, RunCall("Math", "Sin", 0f)[0].AsFloat());
+			Assert.Equal(1f, RunCall("Math", "Log", (float)System.Math.E)[0].AsFloat(), 5);
+			Assert.Equal(9, RunCall("Log", new App.Logging.MaxIntCommand().GetName(), 3, 9, 4)[0].AsInt());
+			Assert.Equal(1.5f, RunCall("Log", new App.Logging.MinFloatCommand().GetName(), 2f, 1.5f)[0].AsFloat());
+			Assert.Equal(7, RunCall("Log", new App.Logging.SumIntCommand().GetName(), 3, 4)[0].AsInt());
+			Assert.Equal(5, RunCall("Log", new App.Logging.AbsIntNode().GetName(), -5)[0].AsInt());
+		}
+
+		[Fact]
+		public void StringCommands()
+		{
+			var parts = RunCall("String", new App.Strings.SplitCommand().GetName(), "a,b;c", ",;");
+			Assert.Equal(new[] { "a", "b", "c" }, parts.ConvertAll(v => v.ToString()).ToArray());
+			Assert.Equal("1-x", RunCall("String", new App.Strings.FormatCommand().GetName(), "{0}-{1}", 1, "x")[0].ToString());
+			Assert.Equal("12", RunCall("String", new App.Strings.SumCommand().GetName(), 1, 2)[0].ToString());
+		}
+
+		[Fact]
+		public void ArrayCommandsWorkOnAnArrayLiteral()
+		{
+			var module = new ScriptContainer();
+			var literal = new ArrayLit();
+			literal.GetElements().Add(C(10));
+			literal.GetElements().Add(C(20));
+			// a = [10, 20]; Add(a, 30); Insert(a, 0, 5); RemoveAt(a, 1); Set(a, 0, 7); return Length(a), At(a, 0), At(a, 2)
+			var main = Proc(module, "main", new string[0], new string[0]);
+			main.Variables.Add(new VariableNode("a", ValueType.Object));
+			foreach (var s in new[] {
+				Set("a", literal),
+				Do("Array", "Add", R("a"), C(30)),
+				Do("Array", "Insert", R("a"), C(0), C(5)),
+				Do("Array", "RemoveAt", R("a"), C(1)),
+				Do("Array", "Set", R("a"), C(0), C(7)),
+				Ret(Call("Array", "Length", R("a")), Call("Array", "At", R("a"), C(0)), Call("Array", "At", R("a"), C(2))) })
+			{
+				main.GetCode().Add(s);
+			}
+			var results = Run(main);
+			Assert.Equal(new[] { 3, 7, 30 }, results.ConvertAll(v => v.AsInt()).ToArray());
+		}
+
+		[Fact]
+		public void AttributeAndNodeCommandsOnASceneNode()
+		{
+			var node = new Elements.SceneNode();
+			node.SetKey("door");
+			var module = new ScriptContainer();
+			var main = Proc(module, "main", new[] { "node" }, new string[0],
+				Do("Attribute", "SetInt", R("node"), C("count"), C(4)),
+				Ret(Call("Attribute", "GetInt", R("node"), C("count")), Call("Nodes", "GetName", R("node"))));
+			var results = Run(main, node);
+			Assert.Equal(4, results[0].AsInt());
+			Assert.Equal("door", results[1].ToString());
+			string stored;
+			Assert.True(node.TryGetUserAttribute("count", out stored));
+			Assert.Equal("4", stored);
+		}
+	}
+}

@@ -1,0 +1,138 @@
+using System.Collections;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Components;
+using Data2;
+using Serialization;
+using Serialization2;
+using VariableTree;
+using Xunit;
+
+namespace Game.Tests
+{
+	// A variable tree (root collection, variables and a folder of variables) goes through the
+	// program's serializers and must come back with the same nodes and the same attribute values.
+	public class SerializationTests
+	{
+		static VariableCollection BuildTree()
+		{
+			var root = new VariableCollection();
+			root.Add(MakeVariable("speed", new DataValue(42)));
+			root.Add(MakeVariable("title", new DataValue("hello world")));
+			var folder = new VariableFolder();
+			folder.SetName("audio");
+			folder.Add(MakeVariable("muted", new DataValue(true)));
+			folder.Add(MakeVariable("volume", new DataValue(0.5f)));
+			root.Add(folder);
+			return root;
+		}
+
+		static Variable MakeVariable(string name, DataValue value)
+		{
+			var variable = new Variable();
+			variable.SetName(name);
+			variable.SetData(value);
+			return variable;
+		}
+
+		// Same type names, same attributes written the same way, same children in the same order.
+		static void AssertSameTree(ICopyable expected, ICopyable actual)
+		{
+			Assert.Equal(expected.GetTypeName(), actual.GetTypeName());
+			Assert.Equal(expected.GetAttributeCount(), actual.GetAttributeCount());
+			for (int i = 0; i < expected.GetAttributeCount(); i++)
+			{
+				Assert.Equal(expected.IsDefaultAttribute(i), actual.IsDefaultAttribute(i));
+				var a = new DelimitedRecord();
+				var b = new DelimitedRecord();
+				Assert.Equal(expected.GetAttribute(i, a), actual.GetAttribute(i, b));
+				Assert.Equal(a.ToString(), b.ToString());
+			}
+			var expectedList = expected as IContainer;
+			var actualList = actual as IContainer;
+			Assert.Equal(expectedList == null, actualList == null);
+			if (expectedList == null)
+				return;
+			Assert.Equal(expectedList.Count, actualList.Count);
+			IEnumerator e = expectedList.GetEnumerator();
+			IEnumerator f = actualList.GetEnumerator();
+			while (e.MoveNext() && f.MoveNext())
+				AssertSameTree((ICopyable)e.Current, (ICopyable)f.Current);
+		}
+
+		static byte[] Save(string format, ICopyable root)
+		{
+			var stream = new MemoryStream();
+			Assert.True(FormatRegistry.Save(stream, format, root));
+			return stream.ToArray();
+		}
+
+		[Fact]
+		public void BinaryRoundTripKeepsEveryNodeAndAttribute()
+		{
+			VariableCollection original = BuildTree();
+			byte[] data = Save(BinarySerializer.FileExtension, original);
+
+			var loaded = new VariableCollection();
+			Assert.True(FormatRegistry.Load(new MemoryStream(data), BinarySerializer.FileExtension, loaded));
+			AssertSameTree(original, loaded);
+			// The root indexes variables at any depth, including those read inside the folder.
+			Assert.Equal(42, loaded.FindVariable("speed").GetData().GetInt());
+			Assert.NotNull(loaded.FindVariable("volume"));
+		}
+
+		[Fact]
+		public void TextTreeRoundTripKeepsEveryNodeAndAttribute()
+		{
+			VariableCollection original = BuildTree();
+			string text = Encoding.UTF8.GetString(Save(TextTreeFormat.FileExtension, original));
+			Assert.Contains("hello world", text);
+			// The stand-in StringTable gives every string id its own text, so the type-name key the
+			// writer uses (id 47132) differs from the keys the reader looks up (46988 to allocate a
+			// child, 47028 to match a node); in the product all three are the same word.
+			text = Regex.Replace(text, "\"47132\"\\s*:\\s*(\"[^\"]*\")", "\"46988\":$1,\"47028\":$1");
+
+			var loaded = new VariableCollection();
+			Assert.True(FormatRegistry.Load(new MemoryStream(Encoding.UTF8.GetBytes(text)), TextTreeFormat.FileExtension, loaded));
+			AssertSameTree(original, loaded);
+		}
+
+		[Fact]
+		public void TheRegistryPicksTheSerializerByExtension()
+		{
+			FormatRegistry registry = FormatRegistry.Instance;
+			Assert.IsType<BinarySerializer>(registry.GetHandlerForPath("scenes/level.bytes"));
+			Assert.IsType<TextTreeFormat>(registry.GetHandlerForPath("scenes/level.json"));
+			Assert.Null(registry.GetHandlerForPath("scenes/level.xyz"));
+			// A path without an extension uses the default format name, and gets it appended.
+			Assert.Equal(registry.DefaultPath, registry.ResolvePath("scenes/level"));
+			Assert.Equal("scenes/level.json", registry.ResolveFullPath("scenes/level.json"));
+			// Names are unique: a second serializer under a taken name is refused.
+			Assert.False(registry.Register(new BinarySerializer(BinarySerializer.FileExtension)));
+			Assert.False(registry.Register(null));
+		}
+
+		[Fact]
+		public void BadInputIsRefusedOrSkipped()
+		{
+			var serializer = new BinarySerializer(BinarySerializer.FileExtension);
+			var target = new VariableCollection();
+			Assert.False(serializer.Load(null, null, target, null, null));
+			Assert.False(serializer.Load(new MemoryStream(new byte[] { 1, 2, 3, 4 }), null, target, null, null));
+			Assert.False(new TextTreeFormat(TextTreeFormat.FileExtension).Load(new MemoryStream(), null, null, null, null));
+
+			// An entry whose type name differs from the target's is not read into it.
+			var other = new VariableCollection();
+			Assert.True(FormatRegistry.Load(new MemoryStream(Save(BinarySerializer.FileExtension, MakeVariable("x", new DataValue(1)))), BinarySerializer.FileExtension, other));
+			Assert.Equal(0, other.Count);
+
+			// A node that the filter refuses is dropped.
+			var filtered = new VariableCollection();
+			ElementFilter noTitle = (parent, child) => !(child is Variable && ((Variable)child).GetName() == "title");
+			Assert.True(FormatRegistry.Load(new MemoryStream(Save(BinarySerializer.FileExtension, BuildTree())), BinarySerializer.FileExtension, null, filtered, noTitle, null));
+			Assert.Equal(2, filtered.Count);
+			Assert.Null(filtered.FindVariable("title"));
+		}
+	}
+}
