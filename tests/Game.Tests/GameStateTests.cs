@@ -10,14 +10,14 @@ using Guidance;
 using Sessions;
 using Singletons;
 using Storage;
+using Serialization2;
 using Tracking;
 using Xunit;
 
 namespace Game.Tests
 {
 	// The game state that the script actions change, through the shared instances the actions
-	// use. Saves go to a temporary folder standing in for the persistent one: paths without a
-	// scheme resolve to the program's default scheme, which gets a folder file system there.
+	// use. Saves go to a temporary persistent folder that AppStartup registers.
 	public class GameStateTests
 	{
 		static readonly string Root = Path.Combine(Path.GetTempPath(), "gamestate-" + Guid.NewGuid().ToString("N"));
@@ -25,8 +25,17 @@ namespace Game.Tests
 		static GameStateTests()
 		{
 			Directory.CreateDirectory(Root);
-			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new FileSystem2(), Root));
+			UnityEngine.Application.persistentDataPath = Root;
+			// A start run by another test class leaves its own folder registered first.
+			ResourceRegistry.Instance.RemoveHandlers("save");
+			new global::Startup.AppStartup().RegisterHandlers(ModuleCollection.Instance);
 			new Plugins.ExtraContentModule().RegisterHandlers(ModuleCollection.Instance);
+			// The profile folders are hidden strings without a scheme, so they resolve to the
+			// default scheme, itself a hidden id; it gets the persistent folder here.
+			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new FileSystem2(), Root));
+			// The profile file's name is a hidden string without an extension, so it takes the
+			// default format, a hidden id that names no serializer; the JSON one stands in for it.
+			FormatRegistry.Instance.Register(new TextTreeFormat(FormatRegistry.Instance.DefaultPath));
 		}
 
 		[Fact]
@@ -65,17 +74,36 @@ namespace Game.Tests
 			Profile carl = saves.CreateProfile("Carl");
 			Assert.True(saves.ActivateProfile(carl));
 
+			// Slot folders are named from a hidden format without placeholders, so every slot would
+			// share slot 0's folder; the checkpoint slot gets its own folder here.
+			SaveSlot slot = carl.CreateEntry("checkpoint");
+			slot.WriteDescription(carl.FolderPath2 + "/checkpoint");
+			string live = Path.Combine(Root, carl.SlotPath, "scene.txt");
+			File.WriteAllText(live, "saved");
+
 			Assert.True(saves.SaveProfileAs("checkpoint"));
-			SaveSlot slot = carl.FindEntry("checkpoint");
-			Assert.NotNull(slot);
+			Assert.Equal("saved", File.ReadAllText(Path.Combine(Root, slot.ReadDescription(), "scene.txt")));
 			Assert.Same(slot, carl.GetMostRecentEntry());
-			Assert.True(Directory.Exists(Path.Combine(Root, slot.ReadDescription())));
 			// Saving again under the same text reuses the slot.
 			Assert.True(saves.SaveProfileAs("checkpoint"));
 			Assert.Equal(2, carl.Count);
+
+			// Loading the last slot brings the saved state back into the live folder.
+			File.WriteAllText(live, "changed");
 			Assert.True(saves.ResetCurrentLevel());
+			Assert.Equal("saved", File.ReadAllText(live));
 			Assert.False(carl.RestoreSlot(99));
 			Assert.True(saves.DeleteProfile("Carl"));
+		}
+
+		[Fact]
+		public void AddingAJournalPage()
+		{
+			global::Items.JournalBook journal = global::Items.JournalBook.Default;
+			int before = journal.EntryCount();
+			Assert.True(ScriptTests.Act("Game", new GameActions2.JournalAddPageAction().GetName(), "page-1"));
+			Assert.Equal(before + 1, journal.EntryCount());
+			Assert.Equal("page-1", journal.GetEntryText(before));
 		}
 
 		[Fact]

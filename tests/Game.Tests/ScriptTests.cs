@@ -24,6 +24,13 @@ namespace Game.Tests
 		class Break : BreakStatement { public override string GetTypeName() { return db.StringTable.Get(27074); } }
 		class Method : MethodCall { public override string GetTypeName() { return db.StringTable.Get(26954); } }
 
+		// The two libraries that GameSetup adds to the evaluator.
+		static ScriptTests()
+		{
+			StandardEvaluator.Instance.AddModule(new VariableCommands.VariableCommandSet());
+			StandardEvaluator.Instance.AddModule(new GameActions2.GameActionSet());
+		}
+
 		static ExpressionNode C(object value)
 		{
 			var node = new Const();
@@ -152,12 +159,26 @@ namespace Game.Tests
 			return ok ? results : null;
 		}
 
-		static List<DataValue> RunCall(string library, string function, params object[] args)
+		internal static List<DataValue> RunCall(string library, string function, params object[] args)
 		{
 			var module = new ScriptContainer();
 			var constants = new List<ExpressionNode>();
 			foreach (var a in args) constants.Add(a is ExpressionNode ? (ExpressionNode)a : C(a));
 			return Run(Proc(module, "main", new string[0], new string[0], Ret(Call(library, function, constants.ToArray()))));
+		}
+
+		// Runs one library command as a statement of a procedure, its arguments passed as the
+		// procedure's parameters; false when the call fails.
+		internal static bool Act(string library, string function, params object[] args)
+		{
+			var names = new string[args.Length];
+			var refs = new ExpressionNode[args.Length];
+			for (int i = 0; i < args.Length; i++)
+			{
+				names[i] = "p" + i;
+				refs[i] = R(names[i]);
+			}
+			return Run(Proc(new ScriptContainer(), "main", names, new string[0], Do(library, function, refs)), args) != null;
 		}
 
 		[Fact]

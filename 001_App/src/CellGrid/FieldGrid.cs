@@ -674,7 +674,23 @@ namespace CellGrid
             return base.Copy(a);
         }
 
-        public FieldGrid() : base(FieldTag) { }
+        public FieldGrid() : base(FieldTag)
+        {
+            Cells = new CellCollection();
+            Listeners = new TypedAnimationTrack<CellStyle>();
+            SecondaryListeners = new TypedAnimationTrack<CellStyle>();
+            CurrentMap = new Matrix3x3(true);
+            NextMap = new Matrix3x3(true);
+            Skin0 = new AutoAsset<Texture2>(); Skin1 = new AutoAsset<Texture2>(); Skin2 = new AutoAsset<Texture2>();
+            Skin3 = new AutoAsset<Texture2>(); Skin4 = new AutoAsset<Texture2>(); Skin5 = new AutoAsset<Texture2>();
+            Skin6 = new AutoAsset<Texture2>(); Skin7 = new AutoAsset<Texture2>(); Skin8 = new AutoAsset<Texture2>();
+            ClearSound = new AutoAsset<Sound>(); LandSound = new AutoAsset<Sound>(); MergeSound = new AutoAsset<Sound>();
+            ScoreSound = new AutoAsset<Sound>(); GameOverSound = new AutoAsset<Sound>();
+            PendingCells = new List<Cell>();
+            DropQueue = new Queue<CellAddress>();
+            Overlays = new List<Animation2>();
+            PiecePool = new ObjectPool<BoardElement>();
+        }
 
         public override ICopyable Clone()
         {

@@ -65,15 +65,17 @@ namespace Effects2
 
 		protected Vector22 EmitOffset;
 
-		protected LinkedList<Projectile> ActiveParticles;
+		protected LinkedList<Projectile> ActiveParticles = new LinkedList<Projectile>();
 
-		protected Fader EmitTimer;
+		protected Fader EmitTimer = new Fader();
 
 		protected Texture2 Material;
 
 		protected string ResourceName;
 
-		protected AnimationTrack ParticleSlots;
+		// The particle track is created once, before the base constructor's Expose adds it. SetParticleSlots
+		// copies into it and never replaces it.
+		protected AnimationTrack ParticleSlots = new TypedAnimationTrack<ColorTint>(db.StringTable.Get(32600));
 
 		protected NotifyHandler StateChangedHandler;
 
@@ -243,15 +245,7 @@ namespace Effects2
 
 			EmitOffset = Vector22.Zero;
 
-			ActiveParticles = new LinkedList<Projectile>();
-
-			EmitTimer = new Fader();
-
 			ResourceName = string.Empty;
-
-			// The particle track is created once here. SetParticleSlots copies into it and never
-			// replaces it.
-			ParticleSlots = new TypedAnimationTrack<ColorTint>(db.StringTable.Get(32600));
 		}
 
 		/// <summary>

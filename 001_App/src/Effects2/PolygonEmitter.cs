@@ -11,11 +11,11 @@ namespace Effects2
 	{
 		public const string PolygonEmitterName = "polygon_emitter";
 
-		protected Geometry.PointList Points;
+		protected Geometry.PointList Points = new Geometry.PointList();
 
 		protected Effects2.EmitterMode EmitMode;
 
-		protected Geometry.PointList Border;
+		protected Geometry.PointList Border = new Geometry.PointList();
 
 		private static readonly Data2.AttributeNameTable AttributeNames;
 
@@ -30,8 +30,6 @@ namespace Effects2
 
 		public PolygonEmitter()
 		{
-			Points = new Geometry.PointList();
-			Border = new Geometry.PointList();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]

@@ -41,7 +41,7 @@ namespace Forms {
     //
     // 冷却时间计算器。
     //
-    protected Components.Fader Countdown;
+    protected Components.Fader Countdown = new Components.Fader();
     //
     // 提示事件。
     //
@@ -61,7 +61,6 @@ namespace Forms {
     // 构造。
     //
     public HintPanel() {
-      Countdown = new Components.Fader();
     }
 
     //
@@ -70,7 +69,6 @@ namespace Forms {
     // name:名称。
     //
     public HintPanel(string name) : base(name) {
-      Countdown = new Components.Fader();
     }
 
     //

@@ -57,9 +57,9 @@ namespace Forms
 		
 		protected AnimationTrack ObjectiveBar;
 		
-		protected Fader PopupController;
+		protected Fader PopupController = new Fader();
 		
-		protected Switch DragController;
+		protected Switch DragController = new Switch();
 		
 		protected Vector22 MinPosition;
 		
@@ -74,8 +74,6 @@ namespace Forms
 		public MainGameScreen()
 		{
 			CurrentSubsceneName = string.Empty;
-			PopupController = new Fader();
-			DragController = new Switch();
 			MinPosition = Vector22.Zero;
 			MaxPosition = Vector22.Zero;
 		}

@@ -515,7 +515,7 @@ namespace App.Windows
 		public const string InformerKey = "informer";
 		protected LinkedList<InformerNode> ActiveNodes;
 		protected LinkedList<InformerNode> IdleNodes;
-		protected AnimationTrack Styles;
+		protected AnimationTrack Styles = new TypedAnimationTrack<InformerNodeStyle> ();
 		protected string StateKey;
 		protected bool StateDirty;
 		protected string FontName;
@@ -535,7 +535,6 @@ namespace App.Windows
 		{
 			ActiveNodes = new LinkedList<InformerNode> ();
 			IdleNodes = new LinkedList<InformerNode> ();
-			Styles = new TypedAnimationTrack<InformerNodeStyle> ();
 			StateKey = string.Empty;
 			FontName = string.Empty;
 			Alignment = Alignment.None;

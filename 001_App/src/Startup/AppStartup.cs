@@ -77,7 +77,7 @@ public class AppStartup : ModuleBase
 		persistentFileSystem.SetRootPath(ApplicationManager.Instance.GetPersistentPath());
 		// Both sub-directory systems wrap the same disk file system and differ only in root, so
 		// each registered name resolves against its own folder.
-		ResourceRegistry.Instance.RegisterHandler("IoController_Bundle", persistentFileSystem);
+		ResourceRegistry.Instance.RegisterHandler("save", persistentFileSystem);
 		dataFileSystem.SetRootPath(ApplicationManager.Instance.GetDataPath());
 		ResourceRegistry.Instance.RegisterHandler("IoController_OldBundle", dataFileSystem);
 	}

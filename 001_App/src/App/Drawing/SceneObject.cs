@@ -56,6 +56,13 @@ namespace App.Drawing
             attributeNames = new Data2.AttributeNameTable(new string[] { db.StringTable.pae(7898), db.StringTable.pae(7916), db.StringTable.pae(7932), db.StringTable.pae(7946), db.StringTable.pae(7964), db.StringTable.pae(7986) });
         }
 
+        public SceneObject()
+        {
+            this.player = new Animation.SequencePlayer();
+            this.ChildSet = this.CreateState();
+            this.Expose();
+        }
+
         public override Data2.ICopyable AllocateChild(string typeName)
         {
             return Registry.NodeFactory.Instance.Allocate(typeName);

@@ -19,8 +19,8 @@ namespace App.Drawing
         protected float Angle;
         protected ChangeHandler Moved;
         protected ChangeHandler Resized;
-        protected Matrix3x3 LocalMatrix;
-        protected Matrix3x3 WorldMatrix;
+        protected Matrix3x3 LocalMatrix = new Matrix3x3(true);
+        protected Matrix3x3 WorldMatrix = new Matrix3x3(true);
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]
         {
             db.StringTable.pae(8394)
@@ -30,8 +30,6 @@ namespace App.Drawing
             Origin = Vector22.irv;
             Shift = Vector22.irv;
             Scale = Vector22.irw;
-            LocalMatrix = new Matrix3x3(true);
-            WorldMatrix = new Matrix3x3(true);
         }
         [SpecialName]
         public override Matrix2 GetWorldPosition()

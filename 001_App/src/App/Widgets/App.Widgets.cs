@@ -744,13 +744,12 @@ namespace App.Widgets
     {
         public const string StaticName = "static";
 
-        protected RichTextBlock Content;
+        protected RichTextBlock Content = new RichTextBlock();
 
         private static readonly AttributeNameTable TypeAttributeSignature;
 
         public StaticFrame()
         {
-            Content = new RichTextBlock();
         }
 
         public FontAsset GetFont()

@@ -14,7 +14,7 @@ namespace App.Widgets
         /// <summary>
         /// 控制淡入淡出的开关。
         /// </summary>
-        protected Components.Switch StampFader;
+        protected Components.Switch StampFader = new Components.Switch();
 
         protected float StampScale;
 
@@ -43,7 +43,6 @@ namespace App.Widgets
 
         public StampForm()
         {
-            this.StampFader = new Components.Switch();
             this.StampScale = 1.0f;
             this.StampBlendMode = Geometry.Rect2.Empty;
             this.StampSprite = new Geometry2.ClipRegion();

@@ -13,7 +13,7 @@ namespace App.Widgets
         /// <summary>
         /// 投影淡化处理器。
         /// </summary>
-        protected Components.Fader ShadowEffect;
+        protected Components.Fader ShadowEffect = new Components.Fader();
 
         protected float ShadowOpacity;
 
@@ -29,7 +29,6 @@ namespace App.Widgets
 
         public ShadowForm()
         {
-            this.ShadowEffect = new Components.Fader();
             this.ShadowOpacity = 1.0f;
             this.ShadowColor = Core2.Color2.Black;
         }

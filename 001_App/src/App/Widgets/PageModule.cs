@@ -42,7 +42,7 @@ namespace App.Widgets
 
 		protected FormEventHandler ActivatedHandler;
 		protected string Description;
-		protected Model.ScriptContainer ScriptEngine;
+		protected Model.ScriptContainer ScriptEngine = new Model.ScriptContainer();
 		protected Geometry.Point Location;
 		protected string FormName;
 		protected WindowManager Scene;

@@ -27,7 +27,7 @@ public class SceneWidget : AnchoredWidget
     
     protected             string                                               ScenePath;
     protected             bool                                                 PlayOnLoad;
-    protected             Sequence                                             SceneRuntime;
+    protected             Sequence                                             SceneRuntime = new Sequence();
     protected             string                                               MusicName;
     protected             float                                                MusicVolume;
     protected             bool                                                 ApplyMusic;
@@ -45,7 +45,6 @@ public class SceneWidget : AnchoredWidget
     public SceneWidget()
     {
         ScenePath = string.Empty;
-        SceneRuntime = new Sequence();
         MusicName = string.Empty;
         MusicVolume = 0.5f;
         ApplyMusic = true;

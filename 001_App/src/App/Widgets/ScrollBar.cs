@@ -57,17 +57,17 @@ namespace App.Widgets
 		/// <summary>
 		/// The thumb.
 		/// </summary>
-		protected ButtonControl ThumbButton;
+		protected ButtonControl ThumbButton = new ButtonControl();
 
 		/// <summary>
 		/// The button that increases the value.
 		/// </summary>
-		protected ButtonControl IncreaseButton;
+		protected ButtonControl IncreaseButton = new ButtonControl();
 
 		/// <summary>
 		/// The button that decreases the value.
 		/// </summary>
-		protected ButtonControl DecreaseButton;
+		protected ButtonControl DecreaseButton = new ButtonControl();
 
 		/// <summary>
 		/// The value changed event.
@@ -164,14 +164,6 @@ namespace App.Widgets
 			// Set the other attributes.
 			this.DragOffset = Geometry.Point.iqw;
 
-			// Create the scrollbar thumb.
-			this.ThumbButton = new ButtonControl();
-
-			// Create the increase button.
-			this.IncreaseButton = new ButtonControl();
-
-			// Create the decrease button.
-			this.DecreaseButton = new ButtonControl();
 			// Default range is 0 to 100 with a step of one, so the value moves in whole numbers
 			// within that range until SetRange changes it.
 			this.MaximumValue = 100;

@@ -21,7 +21,7 @@ namespace App.Widgets
 		/// <summary>
 		/// The thumb.
 		/// </summary>
-		protected ButtonControl Thumb;
+		protected ButtonControl Thumb = new ButtonControl();
 
 		/// <summary>
 		/// The value changed handler.
@@ -57,9 +57,6 @@ namespace App.Widgets
 
 			// Initialize the attributes.
 			this.DragOrigin = Geometry.Point.iqw;
-
-			// Create the thumb.
-			this.Thumb = new ButtonControl();
 		}
 
 		/// <summary>

@@ -9,12 +9,11 @@ namespace App.Widgets
         /// <summary>sampling frequency</summary>
         protected float Speed;
         protected ViewClosedHandler FinishHandler;
-        protected Components.Fader Clock;
+        protected Components.Fader Clock = new Components.Fader();
 
         public AnimationTrack()
         {
             Speed = 60f;
-            Clock = new Components.Fader();
         }
 
         /// <summary>
@@ -302,7 +301,7 @@ namespace App.Widgets
 
         /// <summary>the current visual state</summary>
         protected uint state;
-        protected LocalizedText Caption;
+        protected LocalizedText Caption = new LocalizedText();
         /// <summary>press offset</summary>
         protected Geometry.Point Offset2;
         protected bool Pressed;
@@ -310,16 +309,13 @@ namespace App.Widgets
         /// <summary>hit test by image opacity</summary>
         protected bool HitTestEnabled;
         /// <summary>state colors</summary>
-        protected Enumerators.ResizableArray<Core2.Color2> ImageStates;
-        protected DragArgs DragArgs;
+        protected Enumerators.ResizableArray<Core2.Color2> ImageStates = new Enumerators.ResizableArray<Core2.Color2>();
+        protected DragArgs DragArgs = new DragArgs();
         protected ButtonEventHandler ClickHandler;
 
         public ButtonControl()
         {
-            Caption = new LocalizedText();
             Offset2 = Geometry.Point.Zero;
-            ImageStates = new Enumerators.ResizableArray<Core2.Color2>();
-            DragArgs = new DragArgs();
         }
 
         /// <summary>forced pressed state</summary>
@@ -837,13 +833,11 @@ namespace App.Widgets
         protected CheckBoxToggleHandler ToggleHandler;
         /// <summary>whether it is selected</summary>
         protected bool Checked;
-        protected LocalizedText Caption;
-        protected RichTextBlock Label;
+        protected LocalizedText Caption = new LocalizedText();
+        protected RichTextBlock Label = new RichTextBlock();
 
         public CheckBox()
         {
-            Caption = new LocalizedText();
-            Label = new RichTextBlock();
         }
 
         /// <summary>the font</summary>

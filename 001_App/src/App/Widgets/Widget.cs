@@ -52,6 +52,11 @@ namespace App.Widgets {
         
         private static System.Action<PageModule> redrawRequest;
 
+        public Widget() {
+            this.eventArgs = new ShapeState();
+            this.Expose();
+        }
+
         public override bool Visible {
             get {
                 return this.visible;

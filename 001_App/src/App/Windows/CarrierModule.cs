@@ -34,7 +34,9 @@ namespace App.Windows
 		protected LinkedList<EffectPlayer> ActiveItems;
 		protected Stack<EffectPlayer> ItemPool;
 		protected LinkedList<Animation2> Overlays;
-		protected NamedValueSlot[] Slots;
+		// The array holds one slot per name in the table; entries stay null until Expose fills
+		// them, so the slot accessors need Expose first.
+		protected NamedValueSlot[] Slots = new NamedValueSlot[SlotAttributeNames.kqp()];
 		protected CarrierItemHandler ItemChanged;
 		private static readonly AttributeNameTable SlotAttributeNames = new AttributeNameTable(new string[]
 		{
@@ -50,9 +52,6 @@ namespace App.Windows
 			ActiveItems = new LinkedList<EffectPlayer>();
 			ItemPool = new Stack<EffectPlayer>();
 			Overlays = new LinkedList<Animation2>();
-			// The array holds one slot per name in the table; entries stay null until Expose fills
-			// them, so the slot accessors need Expose first.
-			Slots = new NamedValueSlot[SlotAttributeNames.kqp()];
 		}
 
 		public string GetSlot0Name()

@@ -19,15 +19,12 @@ namespace App.Windows
 
         protected RichTextBlock Content;
         
-        protected Fader Fader;
+        protected Fader Fader = new Fader();
         
         private static readonly AttributeNameTable AttributeNames;
 
         public HelpPanel()
         {
-            #region
-            Fader = new Fader();
-            #endregion
         }
         
         public override string GetFormSubtype()

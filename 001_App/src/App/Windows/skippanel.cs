@@ -29,15 +29,12 @@ namespace App.Windows
         protected ScriptNode Actor;
         protected Frame Anchor;
 
-        protected Fader Fader;
+        protected Fader Fader = new Fader();
         
         private static readonly AttributeNameTable AttributeNames;
 
         public SkipPanel()
         {
-            #region
-            Fader = new Fader();
-            #endregion
         }
         
         public override string GetFormSubtype()

@@ -182,7 +182,7 @@ namespace Game.Saves
         /// <returns></returns>
         protected bool LoadSettings()
         {
-            return (settings.TryLoadText(PathUtil.CombineNormalized(ProfileFolder, DataFileName)));
+            return (settings.TryLoadText(PathUtil.CombineNormalized(SavePrefix + ProfileFolder, DataFileName)));
         }
         /// <summary>
         /// Save Profile
@@ -195,7 +195,7 @@ namespace Game.Saves
             settings.WriteAmount(currentProfile != null ? currentProfile.SortOrder2 : -1);
             settings.Language = LocalizationCatalog.Instance.Language;
 
-            return (settings.TrySaveText(PathUtil.CombineNormalized(ProfileFolder, DataFileName)));
+            return (settings.TrySaveText(PathUtil.CombineNormalized(SavePrefix + ProfileFolder, DataFileName)));
         }
         /// <summary>
         /// GetProfileId
