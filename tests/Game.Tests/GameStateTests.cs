@@ -97,6 +97,49 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AddingRemovingAndTakingInventoryItems()
+		{
+			Inventory.InventoryContainer inventory = Inventory.InventoryContainer.Default;
+			// Actions whose GetName() is a hidden string register under that id.
+			string add = new GameActions2.AddInventoryItemAction().GetName();
+			string remove = new GameActions2.RemoveInventoryItemAction().GetName();
+			try
+			{
+				// pack, item, amount: a second grant of the same item stacks on its slot.
+				Assert.True(ScriptTests.Act("Game", add, 0, 7, 2));
+				Assert.True(ScriptTests.Act("Game", add, 0, 7, 1));
+				Assert.True(ScriptTests.Act("Game", add, 0, 8, 1));
+				Inventory.SlotState seven = inventory.GetReservedItem(0, 7);
+				Assert.Equal(3u, seven.GetAmount());
+				Assert.Equal(2, inventory.GetSlot(0).CountOccupied());
+				Assert.False(ScriptTests.Act("Game", add, 9, 7, 1));
+
+				Assert.True(ScriptTests.Act("Game", remove, 0, 7, 1));
+				Assert.Equal(2u, seven.GetAmount());
+				// Removing the rest empties the slot, which no longer holds the item.
+				Assert.True(ScriptTests.Act("Game", remove, 0, 7, 2));
+				Assert.Null(inventory.GetReservedItem(0, 7));
+				Assert.False(ScriptTests.Act("Game", remove, 0, 7, 1));
+				Assert.False(ScriptTests.Act("Game", remove, 9, 8, 1));
+
+				// Taking a scene item needs the quest screen open: without it the action fails.
+				Assert.False(ScriptTests.Act("Game", new GameActions2.TakeItemAction().GetName(), "key"));
+				// QuestScreen.TryEnterGame also needs the slot widgets of the screen's layout, so its
+				// take rule is tested on the inventory: one item into pack 0, stacking on the item's
+				// slot, else into the first empty slot (here the one emptied above).
+				Inventory.InventorySlot pack = inventory.GetSlot(0);
+				Assert.Same(inventory.GetReservedItem(0, 8), pack.AddItem(8, 1));
+				Assert.Same(seven, pack.AddItem(9, 1));
+				Assert.Equal(2u, inventory.GetReservedItem(0, 8).GetAmount());
+				Assert.Equal(1u, seven.GetAmount());
+			}
+			finally
+			{
+				inventory.Reconstruct();
+			}
+		}
+
+		[Fact]
 		public void AddingAJournalPage()
 		{
 			global::Items.JournalBook journal = global::Items.JournalBook.Default;

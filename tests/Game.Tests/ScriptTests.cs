@@ -291,5 +291,83 @@ namespace Game.Tests
 			Assert.True(node.TryGetUserAttribute("count", out stored));
 			Assert.Equal("4", stored);
 		}
+
+		[Fact]
+		public void SceneEntityCommandMovesASceneObject()
+		{
+			var element = new App.Drawing.SchematicElement();
+			// The entity commands register under their hidden names (GetName()).
+			Assert.True(Act("Scene", new App.Lookup.EntitySetPositionXCommand().GetName(), element, 5f));
+			Assert.Equal(5f, element.GetOrigin().X);
+			Assert.Equal(5f, RunCall("Scene", new App.Lookup.EntityGetPositionXCommand().GetName(), element)[0].AsFloat());
+			// An object that is no scene element makes the command fail.
+			Assert.False(Act("Scene", new App.Lookup.EntitySetPositionXCommand().GetName(), new object(), 5f));
+		}
+
+		[Fact]
+		public void GuiCommandsOpenAndCloseAForm()
+		{
+			var page = RunCall("Gui", "OpenForm", "frm_script")[0].AsObject() as App.Widgets.PageModule;
+			Assert.NotNull(page);
+			Assert.Same(page, App.Widgets.WindowManager.Instance.FindWindow("frm_script"));
+			Assert.True(RunCall("Gui", "CloseForm", "frm_script")[0].AsBool());
+			Assert.Null(App.Widgets.WindowManager.Instance.FindWindow("frm_script"));
+			Assert.False(RunCall("Gui", "CloseForm", "frm_script")[0].AsBool());
+		}
+
+		[Fact]
+		public void VariableCommandsSetIncreaseAndReadAGlobalVariable()
+		{
+			// A game variable is declared, with its kind, in the global scope that GameSetup loads.
+			var declared = new VariableTree.Variable();
+			declared.SetName("score");
+			declared.SetDataKind(Components.ValueKind.Int);
+			Services.Singleton.Instance.GetScopeStore().Add(declared);
+			Assert.True(Act("Variable", "SetValue", "score", 3));
+			Assert.True(Act("Variable", "IncValue", "score", 2));
+			Assert.Equal(5, RunCall("Variable", "GetValue", "score")[0].AsInt());
+			Assert.True(Act("Variable", "DecValue", "score", 1));
+			Assert.Equal(4, RunCall("Variable", "GetValue", "score")[0].AsInt());
+			// An undeclared variable has no kind to take a value: setting it is ignored.
+			Assert.True(Act("Variable", "SetValue", "undeclared", 3));
+			Assert.Equal(0, RunCall("Variable", "GetValue", "undeclared")[0].AsInt());
+		}
+
+		[Fact]
+		public void AudioCommandPlaysASoundResourceOnABundle()
+		{
+			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "script-audio-" + System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(root);
+			System.IO.File.WriteAllBytes(System.IO.Path.Combine(root, "beep.wav"), new byte[64]);
+			string resources = UnityEngine.Resources.Root;
+			UnityEngine.Resources.Root = root;
+			try
+			{
+				// The loader that GameBootstrap sets, and a bundle that GameSetup adds for sounds.
+				Assets.AssetManager.Instance.SetResolver(new Audio2.AudioClipLoader());
+				string bundle = db.StringTable.Get(60798);
+				Assets.AssetManager.Instance.AddBundle(bundle, new Targeting.SelectedTargetFallback());
+				var sound = Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("beep", "script", "beep.wav");
+
+				Assert.True(Act("Audio", "PlaySound", bundle, "beep", 1f, 0f));
+				Assert.Equal(1, sound.LoadedSound2().GetPlayerCount());
+				// An unknown bundle plays nothing, and the command still succeeds.
+				Assert.True(Act("Audio", "PlaySound", "nobundle", "beep", 1f, 0f));
+				Assert.Equal(1, sound.LoadedSound2().GetPlayerCount());
+			}
+			finally
+			{
+				UnityEngine.Resources.Root = resources;
+			}
+		}
+
+		[Fact]
+		public void GameActionSetsTheObjectiveAndFailsWithoutItsScreen()
+		{
+			Assert.True(Act("Game", new GameActions2.SetObjectiveAction().GetName(), "find the key"));
+			Assert.Equal("find the key", Sessions.Session.Instance.ErrorMessage2);
+			// With no main game screen open the HUD action fails, and the failure is reported.
+			Assert.False(Act("Game", new GameActions2.SetHudVisibilityAction().GetName(), true));
+		}
 	}
 }

@@ -20,10 +20,10 @@ namespace Beams
   public class NeuronLink : ProgressBar
   {
     public const string LinkTag = "neuronet.link";
-    protected NeuronKind KindValue;
-    protected bool FlippedValue;
+    protected NeuronKind KindValue = NeuronKind.Neutral;
+    protected bool FlippedValue = true;
     protected int Index;
-    protected Neuron[] Neurons;
+    protected Neuron[] Neurons = new Neuron[2];
     private static readonly AttributeNameTable AttributeNames;
 
     public Neuron GetNeuron(int a)
@@ -242,9 +242,6 @@ namespace Beams
     public NeuronLink()
     {
       bq.Bootstrap.pbr();
-      this.KindValue = NeuronKind.Neutral;
-      this.FlippedValue = true;
-      this.Neurons = new Neuron[2];
     }
 
     static NeuronLink()

@@ -27,16 +27,16 @@ namespace Beams
 		///////////////////////////////////////////////////////////////////////////
 		public const string ElementTypeKey = "puzzle.element";
 		///////////////////////////////////////////////////////////////////////////
-		protected string			assetName;
+		protected string			assetName = string.Empty;
 		protected Texture2			image = null;
 		protected Geometry.Quad		sourceQuad;
 		protected Vector22			position;
 		protected bool				isHidden;
-		protected Matrix3x3			transform;
+		protected Matrix3x3			transform = new Matrix3x3();
 		protected Vector22			dragOffset;
 		protected bool				isDragging;
 		protected uint				currentFrame;
-		protected Geometry2.Quad	sprite;
+		protected Geometry2.Quad	sprite = new Geometry2.Quad();
 		private static readonly AttributeNameTable attributeNames = new AttributeNameTable(new string[] {
 			StringTable.Get(77350),
 			StringTable.Get(77364),
@@ -46,12 +46,9 @@ namespace Beams
 		///////////////////////////////////////////////////////////////////////////
 		public			PuzzleElement()
 		{
-			assetName			= string.Empty;
-			transform			= new Matrix3x3();
 			// The maximum value means no frame has been recorded yet, so the first seek during
 			// play always applies a position.
 			currentFrame		= uint.MaxValue;
-			sprite				= new Geometry2.Quad();
 		}
 		[SpecialName]
 		public string GetAssetName()

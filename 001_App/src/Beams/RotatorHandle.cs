@@ -16,10 +16,10 @@ namespace Beams {
 
 		public const string RotatorHandleTypeKey = "rotator.handle";
 
-		protected ChildList<RotatorCell, EntityLink<RotatorCell>> Cells;
+		protected ChildList<RotatorCell, EntityLink<RotatorCell>> Cells = new ChildList<RotatorCell, EntityLink<RotatorCell>>(256u);
 		//!< table of cells
 
-		protected bool IsForward;
+		protected bool IsForward = true;
 		//!< rotator direction
 
 		#region ScriptClassAttributes
@@ -28,8 +28,6 @@ namespace Beams {
 
 		#region PropertyAttributes (EXP5)
 		public RotatorHandle() {
-			Cells = new ChildList<RotatorCell, EntityLink<RotatorCell>>(256u);
-			IsForward = true;
 		}
 
 		public ChildList<RotatorCell, EntityLink<RotatorCell>> GetCells() {

@@ -23,13 +23,13 @@ namespace Beams
 	{
 		public const string ValveName = "valve";
 		
-		protected ScriptContainer ScriptModuleObject;
-		protected ChildList<Valve, ValveLink> Links;
+		protected ScriptContainer ScriptModuleObject = new ScriptContainer();
+		protected ChildList<Valve, ValveLink> Links = new ChildList<Valve, ValveLink>(128u);
 		protected bool Powered;
 		protected bool Open;
-		protected string OpenAction;
-		protected string CloseAction;
-		protected List<Valve> visited;
+		protected string OpenAction = string.Empty;
+		protected string CloseAction = string.Empty;
+		protected List<Valve> visited = new List<Valve>();
 		/// <summary>
 		/// Valve's own attributes take indices 9 to 11, directly after the 9 inherited ones, so
 		/// GetAttributeCount must stay in step with this table.
@@ -38,11 +38,6 @@ namespace Beams
 		
 		public Valve()
 		{
-			ScriptModuleObject = new ScriptContainer();
-			Links = new ChildList<Valve, ValveLink>(128u);
-			OpenAction = string.Empty;
-			CloseAction = string.Empty;
-			visited = new List<Valve>();
 		}
 		
 		public ScriptContainer ScriptModule

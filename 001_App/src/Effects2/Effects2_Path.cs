@@ -785,7 +785,7 @@ namespace Effects2
     public class Animation2 : Elements.Element
     {
         public const string BodyName = "body";
-        protected Vector22 orientation; protected float scale; protected Matrix3x3 pose; protected int playCount; protected int pauseDepth; protected ActionCallback stateChanged; private static readonly AttributeNameTable attributeNames;
+        protected Vector22 orientation; protected float scale; protected Matrix3x3 pose = new Matrix3x3( true ); protected int playCount; protected int pauseDepth; protected ActionCallback stateChanged; private static readonly AttributeNameTable attributeNames;
         [System.Runtime.CompilerServices.SpecialName ]
         public Vector22 GetOrientation()
         {

@@ -282,7 +282,7 @@ namespace Execution
                     builder.Append("[");
                     builder.Append(i);
                     builder.Append("]");
-                    builder.Append(frame.Value().ToString());
+                    builder.Append(frame.Value());
                     builder.Append(":");
                     builder.Append(frame.Scope().ToString());
                     if (i != 0)

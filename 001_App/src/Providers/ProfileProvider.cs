@@ -17,7 +17,9 @@ namespace Providers
 		{
 			// App/Widgets
 			RegisterType<CurtainForm>(CurtainForm.CurtainFormName);
-			RegisterType<CurtainForm>("mhhz0");
+			// FormLauncher's curtain: it waits for Opened and Paused, which only a curtain that
+			// runs its own transition raises (a plain CurtainForm stops at MiddleComplete).
+			RegisterType<ShadowForm>("mhhz0");
 			RegisterType<CurtainForm>(StringTable.Get(24468));
 			RegisterType<CurtainForm>(StringTable.Get(24490));
 			RegisterType<ImpressForm>(ImpressForm.ImpressFormName);

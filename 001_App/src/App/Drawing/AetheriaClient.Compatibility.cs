@@ -414,17 +414,17 @@ namespace App.Drawing
         public const string ShiftTag = "sft";
 
         protected Core2.Texture2 font;
-        protected string text;
+        protected string text = string.Empty;
         protected uint startIndex;
         protected uint endIndex;
         protected float blendAmount;
-        protected Geometry2.Quad leftPart;
-        protected Geometry2.CornerQuad middlePart;
-        protected Geometry2.Quad rightPart;
+        protected Geometry2.Quad leftPart = new Geometry2.Quad();
+        protected Geometry2.CornerQuad middlePart = new Geometry2.CornerQuad();
+        protected Geometry2.Quad rightPart = new Geometry2.Quad();
 
         private static readonly Data2.AttributeNameTable attributeNames;
 
-        public TextLabel() { Bootstrap.Bootstrap.pbr(); text = string.Empty; leftPart = new Geometry2.Quad(); middlePart = new Geometry2.CornerQuad(); rightPart = new Geometry2.Quad(); }
+        public TextLabel() { Bootstrap.Bootstrap.pbr(); }
 
         public string GetText() => text;
         /// <summary>

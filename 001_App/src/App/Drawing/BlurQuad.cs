@@ -14,11 +14,10 @@ namespace App.Drawing
 
         protected Core2.Element Image;
 
-        protected Geometry2.Quad BlurEffect;
+        protected Geometry2.Quad BlurEffect = new Geometry2.Quad();
 
         public BlurQuad()
         {
-            BlurEffect = new Geometry2.Quad();
         }
 
         public Core2.Element GetImage()

@@ -22,21 +22,17 @@ namespace App.Drawing
 	{
 		public const string ClothKey = "cloth";
 
-		protected VertexGrid<Vector2Value> Points;
-		protected VertexGrid<Vector2Value> Solved;
+		protected VertexGrid<Vector2Value> Points = new VertexGrid<Vector2Value>();
+		protected VertexGrid<Vector2Value> Solved = new VertexGrid<Vector2Value>();
 		protected Texture2 Texture;
-		protected string TextureName;
+		protected string TextureName = string.Empty;
 		protected uint Region;
-		protected ReusableList<Geometry2.Quad> Vertices;
+		protected ReusableList<Geometry2.Quad> Vertices = new ReusableList<Geometry2.Quad>();
 
 		private static readonly AttributeNameTable attributeNames;
 
 		public ClothSimulation()
 		{
-			Points = new VertexGrid<Vector2Value>();
-			Solved = new VertexGrid<Vector2Value>();
-			TextureName = string.Empty;
-			Vertices = new ReusableList<Geometry2.Quad>();
 		}
 
 		[SpecialName]

@@ -32,7 +32,7 @@ namespace App.Drawing
         /// <summary>
         /// Name of the image resource.
         /// </summary>
-        protected string resourceName;
+        protected string resourceName = string.Empty;
 
         /// <summary>
         /// Index of the region within the image.
@@ -42,7 +42,7 @@ namespace App.Drawing
         /// <summary>
         /// Frame margins.
         /// </summary>
-        protected Geometry.Alignment margins;
+        protected Geometry.Alignment margins = (Geometry.Alignment)Geometry.Defaults.inn;
 
         /// <summary>
         /// Whether the edges are tiled instead of stretched.
@@ -52,12 +52,12 @@ namespace App.Drawing
         /// <summary>
         /// The frame quads in local space.
         /// </summary>
-        protected Enumerators.ReusableList<Geometry2.Quad> RenderItems;
+        protected Enumerators.ReusableList<Geometry2.Quad> RenderItems = new Enumerators.ReusableList<Geometry2.Quad>();
 
         /// <summary>
         /// The frame quads in world space.
         /// </summary>
-        protected Enumerators.ReusableList<Geometry2.Quad> WireItems;
+        protected Enumerators.ReusableList<Geometry2.Quad> WireItems = new Enumerators.ReusableList<Geometry2.Quad>();
 
         /// <summary>
         /// Names of the frame's own attributes.
@@ -75,10 +75,6 @@ namespace App.Drawing
         {
             // The name starts empty rather than null, so the != test in the ResourceName setter
             // and string.IsNullOrEmpty in IsDefaultAttribute both see a plain string.
-            this.resourceName = string.Empty;
-            this.margins = (Geometry.Alignment)Geometry.Defaults.inn;
-            this.RenderItems = new Enumerators.ReusableList<Geometry2.Quad>();
-            this.WireItems = new Enumerators.ReusableList<Geometry2.Quad>();
         }
 
         #endregion

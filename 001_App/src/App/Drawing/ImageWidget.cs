@@ -22,7 +22,7 @@ namespace App.Drawing
         /// <summary>
         /// Name of the image texture
         /// </summary>
-        protected string CaptionText;
+        protected string CaptionText = string.Empty;
         /// <summary>
         /// Index of the item in the texture
         /// </summary>
@@ -30,11 +30,11 @@ namespace App.Drawing
         /// <summary>
         /// Area of the texture used when no item index is set
         /// </summary>
-        protected Geometry.Bounds AlignmentMode;
+        protected Geometry.Bounds AlignmentMode = Geometry.Bounds.ilm;
         /// <summary>
         /// Geometry used to render the image
         /// </summary>
-        protected Geometry2.Quad Renderer;
+        protected Geometry2.Quad Renderer = new Geometry2.Quad();
         /// <summary>
         /// Attribute names of the image's member variables
         /// </summary>
@@ -45,9 +45,6 @@ namespace App.Drawing
         public ImageWidget()
         {
             // An empty name means no texture is loaded until a name is set.
-            CaptionText = string.Empty;
-            AlignmentMode = Geometry.Bounds.ilm;
-            Renderer = new Geometry2.Quad();
         }
         /// <summary>
         /// Texture associated with current image

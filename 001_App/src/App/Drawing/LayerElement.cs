@@ -18,17 +18,14 @@ namespace App.Drawing {
         public const string TypeKey = "layer";
         protected DrawMode Texture;
         protected Texture2 PrimaryAnimation;
-        protected string PrimaryName;
+        protected string PrimaryName = string.Empty;
         protected uint PrimaryFrame;
         protected Texture2 SecondaryAnimation;
-        protected string SecondaryName;
+        protected string SecondaryName = string.Empty;
         protected uint SecondaryFrame;
-        protected CornerQuad Renderer;
+        protected CornerQuad Renderer = new CornerQuad();
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]{db.StringTable.pae(8838), db.StringTable.pae(8862), db.StringTable.pae(8878)});
         public LayerElement() {
-            PrimaryName = string.Empty;
-            SecondaryName = string.Empty;
-            Renderer = new CornerQuad();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public DrawMode GetTexture() {

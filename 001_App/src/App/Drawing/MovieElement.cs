@@ -17,14 +17,12 @@ namespace App.Drawing {
     public class MovieElement : Quad, IClothAnchor {
         public const string TypeKey = "movie";
         protected MovieClip Clip;
-        protected string MovieName;
+        protected string MovieName = string.Empty;
         protected bool IsLooping;
         protected bool IsHeld;
-        protected Geometry2.Quad Renderer;
+        protected Geometry2.Quad Renderer = new Geometry2.Quad();
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]{db.StringTable.pae(8746), db.StringTable.pae(8760), db.StringTable.pae(8772)});
         public MovieElement() {
-            MovieName = string.Empty;
-            Renderer = new Geometry2.Quad();
         }
         [System.Runtime.CompilerServices.SpecialName]
         public string GetMovieName() {

@@ -41,20 +41,16 @@ namespace App.Drawing
 		protected bool InheritVelocity;
 		protected Vector22 Origin2;
 
-		protected LinkedList<Projectile> particles;
-		protected Fader Timer;
+		protected LinkedList<Projectile> particles = new LinkedList<Projectile>();
+		protected Fader Timer = new Fader();
 		protected Texture2 Texture;
-		protected string TextureName;
-		protected AnimationTrack Properties;
+		protected string TextureName = string.Empty;
+		protected AnimationTrack Properties = new TypedAnimationTrack<ColorTint>(StringTable.pae(34722));
 
 		private static readonly AttributeNameTable attributeNames;
 
 		public ParticleEmitter()
 		{
-			particles = new LinkedList<Projectile>();
-			Timer = new Fader();
-			TextureName = string.Empty;
-			Properties = new TypedAnimationTrack<ColorTint>(StringTable.pae(34722));
 		}
 
 		[SpecialName]

@@ -18,21 +18,19 @@ namespace App.Drawing
         public const string PolygonKind = "polygon";
 
         // member
-        protected PointList Shape;
+        protected PointList Shape = new PointList();
 
         /// <summary>
         /// Derived from Shape through WorldMatrix in UpdateWireShape, so it is only valid after a
         /// state update has run.
         /// </summary>
-        protected PointList WireShape;
+        protected PointList WireShape = new PointList();
 
         private static readonly AttributeNameTable attribute_object = new AttributeNameTable(new string[] { "polygon" });
 
         // member function
         public PolygonObject()
         {
-            Shape = new PointList();
-            WireShape = new PointList();
         }
 
         public PointList GetShape()

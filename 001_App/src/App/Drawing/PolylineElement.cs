@@ -12,16 +12,14 @@ namespace App.Drawing
     public class PolylineElement : SchematicElement, ICornerPoints
     {
         public const string KindName = "polyline";
-        protected Matrix Points;
-        protected Matrix RenderPoints;
+        protected Matrix Points = new Matrix();
+        protected Matrix RenderPoints = new Matrix();
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]
         {
             db.StringTable.pae(8434)
         });
         public PolylineElement()
         {
-            Points = new Matrix();
-            RenderPoints = new Matrix();
         }
         /// <summary>
         /// Gets the line path.

@@ -15,31 +15,31 @@ namespace App.Drawing
         /// <summary>
         /// Container running the scripts
         /// </summary>
-        protected Model.ScriptContainer ScriptHost;
+        protected Model.ScriptContainer ScriptHost = new Model.ScriptContainer();
         /// <summary>
         /// Localized text binding
         /// </summary>
-        protected App.Widgets.LocalizedText Binding;
+        protected App.Widgets.LocalizedText Binding = new App.Widgets.LocalizedText();
         /// <summary>
         /// Handler run when the widget is attached
         /// </summary>
-        protected string ShowHandlerName;
+        protected string ShowHandlerName = string.Empty;
         /// <summary>
         /// Handler run when the widget is detached
         /// </summary>
-        protected string HideHandlerName;
+        protected string HideHandlerName = string.Empty;
         /// <summary>
         /// Handler run when the pointer presses the widget
         /// </summary>
-        protected string PressHandlerName;
+        protected string PressHandlerName = string.Empty;
         /// <summary>
         /// Handler run when the pointer releases the widget
         /// </summary>
-        protected string ReleaseHandlerName;
+        protected string ReleaseHandlerName = string.Empty;
         /// <summary>
         /// Handler run when the pointer moves over the pressed widget
         /// </summary>
-        protected string DragHandlerName;
+        protected string DragHandlerName = string.Empty;
         /// <summary>
         /// Attribute names of the widget's member variables
         /// </summary>
@@ -50,13 +50,6 @@ namespace App.Drawing
         public ScriptedWidget()
         {
             // The container is created here but added to the widget only in Expose.
-            ScriptHost = new Model.ScriptContainer();
-            Binding = new App.Widgets.LocalizedText();
-            ShowHandlerName = string.Empty;
-            HideHandlerName = string.Empty;
-            PressHandlerName = string.Empty;
-            ReleaseHandlerName = string.Empty;
-            DragHandlerName = string.Empty;
         }
         Geometry.Rect2 IBoundsProvider.GetBounds()
         {

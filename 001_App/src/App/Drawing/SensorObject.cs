@@ -22,15 +22,15 @@ namespace App.Drawing
         public const string SensorKind = "sensor";
 
         // member
-        protected ScriptContainer ScriptModule2;
+        protected ScriptContainer ScriptModule2 = new ScriptContainer();
 
-        protected LocalizedText SensorData;
+        protected LocalizedText SensorData = new LocalizedText();
 
-        protected string EnterScript;
-        protected string ExitScript;
-        protected string BeginContactScript;
-        protected string EndContactScript;
-        protected string ContactScript;
+        protected string EnterScript = string.Empty;
+        protected string ExitScript = string.Empty;
+        protected string BeginContactScript = string.Empty;
+        protected string EndContactScript = string.Empty;
+        protected string ContactScript = string.Empty;
 
         /// <summary>
         /// These names take indices 11 to 16, in order: bind, enter, exit, begin contact, end
@@ -49,13 +49,6 @@ namespace App.Drawing
         // member function
         public SensorObject()
         {
-            ScriptModule2 = new ScriptContainer();
-            SensorData = new LocalizedText();
-            EnterScript = string.Empty;
-            ExitScript = string.Empty;
-            BeginContactScript = string.Empty;
-            EndContactScript = string.Empty;
-            ContactScript = string.Empty;
         }
 
         Rect2 IBoundsProvider.GetBounds()

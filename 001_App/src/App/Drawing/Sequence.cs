@@ -24,17 +24,17 @@ namespace App.Drawing
     {
         public const string BodyName = "body";
 
-        protected ScriptContainer Host;
+        protected ScriptContainer Host = new ScriptContainer();
 
         protected Vector22 interpolationMode;
 
         protected float Speed;
-        protected Matrix3x3 Animator;
+        protected Matrix3x3 Animator = new Matrix3x3(true);
 
         protected SceneObject Current;
         protected SceneObject Previous;
         protected SceneObject Pending;
-        protected LinkedList<SceneObject> Items;
+        protected LinkedList<SceneObject> Items = new LinkedList<SceneObject>();
 
         // view state
         protected int ActiveCount;

@@ -31,7 +31,7 @@ namespace App.Drawing
 		/// <summary>
 		/// ソースのリソース名。
 		/// </summary>
-		protected string sourcePath;
+		protected string sourcePath = string.Empty;
 
 		/// <summary>
 		/// ターゲットのテクスチャ。
@@ -41,19 +41,19 @@ namespace App.Drawing
 		/// <summary>
 		/// ターゲットのリソース名。
 		/// </summary>
-		protected string targetPath;
+		protected string targetPath = string.Empty;
 
 		/// <summary>
 		/// Offset applied to the texture mapping; keyframes animate it through StyleNode.Style.
 		/// </summary>
-		protected Vector22 blend;
+		protected Vector22 blend = default(Vector22);
 
 		/// <summary>
 		/// Scale for the texture mapping; Expose sets it to one.
 		/// </summary>
-		protected Size2 filter;
+		protected Size2 filter = default(Size2);
 
-		protected CornerQuad renderer;
+		protected CornerQuad renderer = new CornerQuad();
 
 		/// <summary>
 		/// 属性リスト。
@@ -67,11 +67,6 @@ namespace App.Drawing
 		{
 			Bootstrap.Ensure();
 
-			sourcePath = string.Empty;
-			targetPath = string.Empty;
-			blend = default(Vector22);
-			filter = default(Size2);
-			renderer = new CornerQuad();
 		}
 
 		/// <summary>

@@ -13,25 +13,19 @@ namespace App.Drawing
     {
         public const string TypeTag = "gsft";
 
-        protected App.Geometry.VertexGrid<App.Geometry.Vector2Value> PointGrid;
-        protected App.Geometry.VertexGrid<App.Geometry.Vector2Value> CellGrid;
+        protected App.Geometry.VertexGrid<App.Geometry.Vector2Value> PointGrid = new App.Geometry.VertexGrid<App.Geometry.Vector2Value>();
+        protected App.Geometry.VertexGrid<App.Geometry.Vector2Value> CellGrid = new App.Geometry.VertexGrid<App.Geometry.Vector2Value>();
         protected Core2.Texture2 Texture;
-        protected string TexturePath;
+        protected string TexturePath = String.Empty;
         protected uint HorizontalTile;
         protected uint VerticalTile;
         protected float Blend;
-        protected Enumerators.ReusableList<Geometry2.Quad> BaseLayer;
-        protected Enumerators.ReusableList<Geometry2.CornerQuad> MainLayer;
-        protected Enumerators.ReusableList<Geometry2.Quad> BlendLayer;
+        protected Enumerators.ReusableList<Geometry2.Quad> BaseLayer = new Enumerators.ReusableList<Geometry2.Quad>();
+        protected Enumerators.ReusableList<Geometry2.CornerQuad> MainLayer = new Enumerators.ReusableList<Geometry2.CornerQuad>();
+        protected Enumerators.ReusableList<Geometry2.Quad> BlendLayer = new Enumerators.ReusableList<Geometry2.Quad>();
 
         public TexturedMesh()
         {
-            PointGrid = new App.Geometry.VertexGrid<App.Geometry.Vector2Value>();
-            CellGrid = new App.Geometry.VertexGrid<App.Geometry.Vector2Value>();
-            TexturePath = String.Empty;
-            BaseLayer = new Enumerators.ReusableList<Geometry2.Quad>();
-            MainLayer = new Enumerators.ReusableList<Geometry2.CornerQuad>();
-            BlendLayer = new Enumerators.ReusableList<Geometry2.Quad>();
         }
 
         public App.Geometry.VertexGrid<App.Geometry.Vector2Value> GetPoints()

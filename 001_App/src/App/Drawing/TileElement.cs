@@ -22,10 +22,10 @@ namespace App.Drawing
 		public const string TileTypeName = "tile";
 
 		protected Texture2 texture;
-		protected string textureName;
-		protected Vector22 origin;
-		protected Size2 scale;
-		protected Geometry2.Quad renderer;
+		protected string textureName = string.Empty;
+		protected Vector22 origin = new Vector22();
+		protected Size2 scale = new Size2();
+		protected Geometry2.Quad renderer = new Geometry2.Quad();
 
 		/// <summary>
 		/// The order of these names fixes the attribute indices: the first maps to 9 and the second
@@ -35,10 +35,6 @@ namespace App.Drawing
 
 		public TileElement()
 		{
-			textureName = string.Empty;
-			origin = new Vector22(); 
-			scale = new Size2();
-			renderer = new Geometry2.Quad();
 		}
 
 		/// <summary>

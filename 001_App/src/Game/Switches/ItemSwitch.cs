@@ -17,7 +17,7 @@ namespace Game.Switches
     {
         public const string ItemSwitchName = "item_switch";
         
-        protected CaseList cases;
+        protected CaseList cases = new CaseList();
         protected bool isDragOver;
         private static readonly AttributeNameTable attributeNames = new AttributeNameTable(new string[] {
             StringTable.GetString(67256)
@@ -25,7 +25,6 @@ namespace Game.Switches
 
         public ItemSwitch()
         {
-            cases = new CaseList();
         }
 
         public CaseList GetCases()

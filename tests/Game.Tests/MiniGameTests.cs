@@ -1,0 +1,94 @@
+using System;
+using App.Drawing;
+using App.Modules;
+using Beams;
+using Geometry;
+using Registry;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The mini-games as their registries create them: GameKit's and Match3's modules add their
+	// node providers to NodeFactory, and every node here is allocated by its type name.
+	public class MiniGameTests
+	{
+		static MiniGameTests()
+		{
+			new GameKit.GameKitExtension().RegisterHandlers(ModuleCollection.Instance);
+			new Match3.Extension.MatchExtensionPlugin().RegisterHandlers(ModuleCollection.Instance);
+		}
+
+		static T Make<T>(string key) where T : SceneObject, new()
+		{
+			T node = (T)NodeFactory.Instance.Allocate(new T().GetTypeName());
+			Assert.NotNull(node);
+			node.SetKey(key);
+			return node;
+		}
+
+		static Gear MakeGear(string key, float radius, float x, float y)
+		{
+			Gear gear = Make<Gear>(key);
+			gear.SetRadius(radius);
+			gear.SetOrigin(new Vector22(x, y));
+			return gear;
+		}
+
+		[Fact]
+		public void GearsMeshOnAPivotAndTurnByTheirRatio()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			GearBox box = Make<GearBox>("box");
+			Gear driver = MakeGear("driver", 16, 0, 0);
+			driver.SetIsDriver(true);
+			Gear big = MakeGear("big", 32, 200, 0), loose = MakeGear("loose", 16, 100, 100);
+			loose.SetHomePosition(new Vector22(100, 100));
+			GearBinding pivot = Make<GearBinding>("pivot");
+			pivot.SetOrigin(new Vector22(48, 0));
+			box.AddChild(driver); box.AddChild(pivot); box.AddChild(big); box.AddChild(loose);
+			root.AddChild(box);
+
+			// Dropped near the free pivot, the big gear seats on it and meshes with the driver.
+			box.AddGear(big);
+			big.SetOrigin(new Vector22(45, 3));
+			box.SnapGear(big);
+			Assert.Equal(new Vector22(48, 0), big.GetOrigin());
+			Assert.Equal("big", pivot.GetAxis());
+			// Dropped where no pivot is free, a gear goes home unmeshed.
+			box.AddGear(loose);
+			loose.SetOrigin(new Vector22(60, 60));
+			box.SnapGear(loose);
+			Assert.Equal(new Vector22(100, 100), loose.GetOrigin());
+			root.UpdateState();
+
+			driver.SetAngle(0.2f);
+			root.UpdateState();
+			Assert.Equal(-0.1f, big.GetAngle(), 4);
+			Assert.Equal(0f, loose.GetAngle());
+		}
+
+		// Every scene object the two game modules register is made under its own type name, and
+		// joins a parent and updates: the board scene builds its match-3 field on the way.
+		[Fact]
+		public void EveryRegisteredGameNodeIsMadeByNameAndJoinsTheScene()
+		{
+			Assert.True(NodeFactory.Instance.TryGetModule("GameKit.Nodes", out var kit));
+			Assert.True(NodeFactory.Instance.TryGetModule("Match3.Nodes", out var match3));
+			int count = 0;
+			foreach (var module in new[] { kit, match3 })
+				foreach (Components2.IAllocator allocator in (System.Collections.IEnumerable)module)
+				{
+					SceneObject node = NodeFactory.Instance.Allocate(allocator.TypeName);
+					Assert.Equal(allocator.TypeName, node.GetTypeName());
+					SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+					Assert.True(root.AddChild(node));
+					Assert.Same(root, node.GetParent());
+					root.UpdateState();
+					count++;
+				}
+			Assert.Equal(31, count);
+			var board = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
+			Assert.IsType<CellGrid.TileBoard>(board.GetBoard());
+		}
+	}
+}
