@@ -90,5 +90,41 @@ namespace Game.Tests
 			var board = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
 			Assert.IsType<CellGrid.TileBoard>(board.GetBoard());
 		}
+
+		// Press-in-order belt: only the anchor the last press enabled can be pressed next; pressing
+		// the last one presses every anchor.
+		[Fact]
+		public void BeltAnchorsArePressedOnlyInTheirOrder()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			ConveyorBelt belt = Make<ConveyorBelt>("belt");
+			belt.SetStartAnchorName("a");
+			var anchors = new ConveyorAnchor[3];
+			for (int i = 0; i < 3; i++)
+			{
+				anchors[i] = Make<ConveyorAnchor>("abc".Substring(i, 1));
+				if (i < 2)
+				{
+					var link = new Links.EntityLink<ConveyorAnchor>();
+					link.TargetName("abc".Substring(i + 1, 1));
+					anchors[i].GetChildren2().Add(link);
+				}
+				belt.AddChild(anchors[i]);
+			}
+			root.AddChild(belt);
+			root.UpdateState();
+			Assert.True(anchors[0].GetEnabledOverride());
+			Assert.False(anchors[2].GetEnabledOverride());
+
+			anchors[2].OnDisengaged(default, Vector22.Zero);	// out of order: refused
+			Assert.False(anchors[2].GetPressed());
+			foreach (ConveyorAnchor anchor in anchors)
+			{
+				anchor.OnDisengaged(default, Vector22.Zero);
+				root.UpdateState();
+				Assert.True(anchor.GetPressed(), anchor.GetKey());
+			}
+			Assert.Equal("c", belt.GetAnchorName());
+		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Beams
     {
         public const string TypeId = "beam.block";
 
-        protected Model.ScriptContainer scriptContainer;
+        protected Model.ScriptContainer scriptContainer = new Model.ScriptContainer();
         protected string enterFunction;
         protected string exitFunction;
         protected bool enabled;
@@ -25,7 +25,6 @@ namespace Beams
         {
             Bootstrap.Bootstrap.Initialize();
 
-            scriptContainer = new Model.ScriptContainer();
             enterFunction = string.Empty;
             exitFunction = string.Empty;
             enabled = true;

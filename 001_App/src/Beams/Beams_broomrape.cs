@@ -18,7 +18,7 @@ namespace Beams
     {
         public const string TypeId = "belt";
 
-        protected Model.ScriptContainer scriptContainer;
+        protected Model.ScriptContainer scriptContainer = new Model.ScriptContainer();
         protected List<ConveyorAnchor> anchors;
         protected ConveyorAnchor activeAnchor;
         protected string anchorName;
@@ -35,7 +35,6 @@ namespace Beams
         {
             Bootstrap.Bootstrap.Initialize();
 
-            scriptContainer = new Model.ScriptContainer();
             anchors = new List<ConveyorAnchor>();
             anchorName = string.Empty;
             startAnchorName = string.Empty;
@@ -541,7 +540,9 @@ namespace Beams
     {
         public const string TypeId = "belt.anchor";
 
-        protected ChildList<ConveyorAnchor, EntityLink<ConveyorAnchor>> children3;
+        // The dirty bit passed here is the one UpdateParentLink checks before refreshing the
+        // links.
+        protected ChildList<ConveyorAnchor, EntityLink<ConveyorAnchor>> children3 = new ChildList<ConveyorAnchor, EntityLink<ConveyorAnchor>>(1 << 11);
         protected int order;
         private static readonly AttributeNameTable attributeNames;
         
@@ -731,9 +732,6 @@ namespace Beams
         {
             Bootstrap.Bootstrap.Initialize();
 
-            // The dirty bit passed here is the one UpdateParentLink checks before refreshing the
-            // links.
-            children3 = new ChildList<ConveyorAnchor, EntityLink<ConveyorAnchor>>(1 << 11);
             order = int.MaxValue;
         }
         #endregion

@@ -16,7 +16,7 @@ namespace Beams
     {
         public const string TypeId = "mask";
 
-        protected Model.ScriptContainer scriptContainer;
+        protected Model.ScriptContainer scriptContainer = new Model.ScriptContainer();
         protected string onEnterName;
         protected string onExitName;
         protected string onHitName;
@@ -265,7 +265,6 @@ namespace Beams
         {
             Bootstrap.Bootstrap.Initialize();
 
-            scriptContainer = new Model.ScriptContainer();
             onEnterName = string.Empty;
             onExitName = string.Empty;
             onHitName = string.Empty;

@@ -29,11 +29,11 @@ namespace Beams
   {
     public const string MazeTag = "maze";
 
-    protected ScriptContainer Scripts;
+    protected ScriptContainer Scripts = new ScriptContainer();
     /// <summary>
     /// Local-space points that are edited and saved; Links holds the same points in world space.
     /// </summary>
-    protected Polyline Vertices;
+    protected Polyline Vertices = new Polyline();
     protected Polyline Links;
     protected float Speed;
 
@@ -320,10 +320,8 @@ namespace Beams
 
     public MazeNetwork()
     {
-      // Runs before any field is set up, in both the instance and the static constructor.
+      // Runs before the remaining fields are set up, in both the instance and the static constructor.
       bq.Bootstrap.pbr();
-      this.Scripts = new ScriptContainer();
-      this.Vertices = new Polyline();
       this.Links = new Polyline();
       this.Speed = 50f;
       this.FirstHandlerName = string.Empty;

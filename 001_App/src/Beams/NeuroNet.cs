@@ -20,7 +20,7 @@ namespace Beams {
 
 		public const string NeuronetClassName = "neuronet";
 
-		protected ScriptContainer ScriptHost;
+		protected ScriptContainer ScriptHost = new ScriptContainer();
 		//!< script component
 
 		#region ScriptClassAttributes
@@ -28,7 +28,6 @@ namespace Beams {
 		#endregion
 
 		public NeuroNet() {
-			ScriptHost = new ScriptContainer();
 		}
 
         #region PropertyAttributes (EXP5)

@@ -20,7 +20,7 @@ namespace Beams {
 		protected string Label2;
 		//!< name of the script function run when the enabled state changes
 
-		protected ChildList<NeuronLink, NeuronLinkView> Cells;
+		protected ChildList<NeuronLink, NeuronLinkView> Cells = new ChildList<NeuronLink, NeuronLinkView>(2048u);
 		//!< output slots
 
 		protected int WaveIndex;
@@ -35,7 +35,6 @@ namespace Beams {
 
 		public Neuron() {
 			Label2 = string.Empty;
-			Cells = new ChildList<NeuronLink, NeuronLinkView>(2048u);
 		}
 
 		#region PropertyAttributes (EXP5)

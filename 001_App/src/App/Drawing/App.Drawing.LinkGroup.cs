@@ -9,14 +9,13 @@ namespace App.Drawing
 	{
 		public const string LinkTag = "link";
 
-		protected App.Connections.EntryList Entries;
+		protected App.Connections.EntryList Entries = new App.Connections.EntryList();
 
 		private static readonly Data2.AttributeNameTable AttributeNames;
 
 		public LinkGroup()
 			: base()
 		{
-			this.Entries = new App.Connections.EntryList();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]

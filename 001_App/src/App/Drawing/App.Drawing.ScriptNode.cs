@@ -9,12 +9,11 @@ namespace App.Drawing
 	{
 		public const string LogicTag = "logic";
 
-		protected Model.ScriptContainer Script;
+		protected Model.ScriptContainer Script = new Model.ScriptContainer();
 
 		public ScriptNode()
 			: base()
 		{
-			this.Script = new Model.ScriptContainer();
 		}
 
 		public Model.ScriptContainer ScriptModule

@@ -16,17 +16,15 @@ namespace App.Drawing
     {
         public const string CheckTag = "check";
 
-        protected ScriptContainer ScriptModuleValue;
-        protected ChildList<SceneObject, FrameCondition> ConditionsValue;
+        protected ScriptContainer ScriptModuleValue = new ScriptContainer();
+        protected ChildList<SceneObject, FrameCondition> ConditionsValue = new ChildList<SceneObject, FrameCondition>(128u);
         protected string TrueScriptValue;
         protected string FalseScriptValue;
         private static readonly AttributeNameTable sm_AttributeNames;
 
         public ConditionCheck()
         {
-            ScriptModuleValue = new ScriptContainer();
             // 128u is the dirty flag EvaluateCheck tests before re-linking targets.
-            ConditionsValue = new ChildList<SceneObject, FrameCondition>(128u);
             TrueScriptValue = string.Empty;
             FalseScriptValue = string.Empty;
         }

@@ -18,7 +18,7 @@ namespace App.Drawing
         /// <summary>
         /// 响应事件集
         /// </summary>
-        protected CaseList CaseTable;
+        protected CaseList CaseTable = new CaseList();
 
         /// <summary>
         /// 是否正在拖拽
@@ -36,7 +36,6 @@ namespace App.Drawing
 
         public DragSwitch()
         {
-            CaseTable = new CaseList();
         }
 
         /// <summary>

@@ -19,9 +19,10 @@ namespace App.Drawing
         {
             Origin = global::Geometry.Vector22.Zero;
             Target = global::Geometry.Vector22.Zero;
-            // Pivot defaults to Vector22.Center, not zero. IsDefaultAttribute compares against the
+            // Pivot carries the element's scale (SchematicElement.ApplyState), so it defaults to
+            // Vector22.One, as the element's own scale does. IsDefaultAttribute compares against the
             // same value.
-            Pivot = global::Geometry.Vector22.Center;
+            Pivot = global::Geometry.Vector22.One;
         }
 
         public global::Geometry.Vector22 GetOrigin()
@@ -82,7 +83,7 @@ namespace App.Drawing
             base.Expose();
             Origin = global::Geometry.Vector22.Zero;
             Target = global::Geometry.Vector22.Zero;
-            Pivot = global::Geometry.Vector22.Center;
+            Pivot = global::Geometry.Vector22.One;
             Angle = 0f;
         }
 
@@ -180,7 +181,7 @@ namespace App.Drawing
             {
                 case RotationAttribute.start: return Origin == global::Geometry.Vector22.Zero;
                 case RotationAttribute.dst: return Target == global::Geometry.Vector22.Zero;
-                case RotationAttribute.script: return Pivot == global::Geometry.Vector22.Center;
+                case RotationAttribute.script: return Pivot == global::Geometry.Vector22.One;
                 case RotationAttribute.angle: return Angle.Equals(0f);
                 default: return base.IsDefaultAttribute(index);
             }

@@ -20,8 +20,8 @@ namespace App.Drawing
     {
         public const string SummatorKey = "summator";
 
-        protected ChildList<SceneObject, Pin> Slots;
-        protected Model.ScriptContainer moduleRuntime;
+        protected ChildList<SceneObject, Pin> Slots = new ChildList<SceneObject, Pin>(1024u);
+        protected Model.ScriptContainer moduleRuntime = new Model.ScriptContainer();
 
         protected CompareMode Mode;
         protected int Threshold;
@@ -34,8 +34,6 @@ namespace App.Drawing
         {
             // Slots and the script container are created here but only become attributes of the
             // node once Expose adds them.
-            Slots = new ChildList<SceneObject, Pin>(1024u);
-            moduleRuntime = new Model.ScriptContainer();
             
             ValueOutput = string.Empty;
             TrueOutput = string.Empty;

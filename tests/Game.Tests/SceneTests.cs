@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Text;
+using Animation;
+using App.Drawing;
+using Geometry;
+using Serialization2;
+using Xunit;
+using S = db.StringTable;
+
+namespace Game.Tests
+{
+	// A scene is a Sequence whose root holds scene objects that the loader creates by type name
+	// through Registry.NodeFactory; positions live in each object's animation keys.
+	public class SceneTests
+	{
+		// The stand-in StringTable gives every string id its own text, so the type-name keys the
+		// reader looks up (46988 to allocate a list item, 47008 to find a named child, 47028 to
+		// match a node) differ; in the product they are one word. Each object carries all three.
+		static string Node(string type, string body, string allocated = null)
+		{
+			return "{\"46988\":\"" + (allocated ?? type) + "\",\"47008\":\"" + type + "\",\"47028\":\"" + type + "\"," + body + "}";
+		}
+
+		// A key holds its frame (8190), the position (8570) and, for a quad, its corners (8794).
+		// A track allocates keys under id 45806, while a key names its type "key" (the same word in
+		// the product).
+		static string Key(string body)
+		{
+			return Node(Keyframe.KeyAttributeName, body, S.Get(45806));
+		}
+
+		static string Track(params string[] keys)
+		{
+			return Node("animation", "\"47088\":[" + string.Join(",", keys) + "]");
+		}
+
+		static string SceneText()
+		{
+			string knob = Node(new TextLabel().GetTypeName(), "\"" + S.Get(1382) + "\":\"knob\",\"47110\":[" +
+				Track(Key("\"" + S.Get(8190) + "\":0,\"" + S.Get(8570) + "\":\"1;2\"")) + "]");
+			string door = Node(new App.Drawing.Quad().GetTypeName(), "\"" + S.Get(1382) + "\":\"door\",\"" + S.Get(7916) + "\":false,\"hint\":\"open me\",\"47110\":[" +
+				Track(Key("\"" + S.Get(8190) + "\":0,\"" + S.Get(8570) + "\":\"10;20\",\"" + S.Get(8794) + "\":\"0;0;30;0;30;40;0;40\""),
+					Key("\"" + S.Get(8190) + "\":10,\"" + S.Get(8570) + "\":\"110;20\",\"" + S.Get(8794) + "\":\"0;0;30;0;30;40;0;40\"")) + "," +
+				Node("children", "\"47088\":[" + knob + "]") + "]");
+			string root = Node(new RootElement().GetTypeName(), "\"47110\":[" + Node("children", "\"47088\":[" + door + "]") + "]");
+			return Node(new Sequence().GetTypeName(), "\"47110\":[" + root + "]");
+		}
+
+		// Element.Load's call, on a stream instead of a mounted path: the scene's own filters, whose
+		// after-filter applies each loaded object's first key.
+		static Sequence Load(string format, byte[] data)
+		{
+			var scene = new Sequence();
+			Assert.True(FormatRegistry.Load(new MemoryStream(data), format, null, scene, scene.CanLoadNode, scene.AcceptAnyNode));
+			return scene;
+		}
+
+		static Sequence LoadText()
+		{
+			return Load(TextTreeFormat.FileExtension, Encoding.UTF8.GetBytes(SceneText()));
+		}
+
+		// Scene objects are locked (not hit-testable) by default; the door is unlocked (7916).
+		// Returns the door and the knob after checking the tree, the keys and the user attribute.
+		static Tuple<App.Drawing.Quad, TextLabel> AssertDoorScene(Sequence scene)
+		{
+			Assert.Equal(1, scene.GetRoot().GetChildCount());
+			var door = Assert.IsType<App.Drawing.Quad>(scene.GetRoot().GetFirstChildNode().Value);
+			Assert.Equal("door", door.GetKey());
+			Assert.False(door.GetLocked());
+			Assert.True(door.TryGetUserAttribute("hint", out string hint));
+			Assert.Equal("open me", hint);
+			Assert.Equal(1, door.GetChildCount());
+			var knob = Assert.IsType<TextLabel>(door.GetFirstChildNode().Value);
+			Assert.Equal("knob", knob.GetKey());
+			Assert.Same(door, knob.GetParent());
+			return Tuple.Create(door, knob);
+		}
+
+		[Fact]
+		public void SceneTextLoadsIntoNodesMadeByTheFactory()
+		{
+			var nodes = AssertDoorScene(LoadText());
+			// The scene's after-filter applied each object's first key.
+			Assert.Equal(new Vector22(10, 20), nodes.Item1.GetOrigin());
+			Assert.Equal(new Vector22(30, 40), nodes.Item1.GetShape().GetCorner(2));
+			Assert.Equal(new Vector22(1, 2), nodes.Item2.GetOrigin());
+		}
+
+		[Fact]
+		public void BinarySceneWrittenByTheProgramLoadsBack()
+		{
+			Sequence text = LoadText();
+			var stream = new MemoryStream();
+			Assert.True(FormatRegistry.Save(stream, BinarySerializer.FileExtension, null, text, text.CanSaveNode));
+			// The keys (and so the positions) do not come back under the stand-in: a binary entry's
+			// one name must both allocate a key (id 45806) and match its type name ("key").
+			AssertDoorScene(Load(BinarySerializer.FileExtension, stream.ToArray()));
+		}
+
+		[Fact]
+		public void PointerHitsTheObjectInsideItsBoundsOnly()
+		{
+			Sequence scene = LoadText();
+			SceneObject door = (SceneObject)scene.GetRoot().GetFirstChildNode().Value;
+			// The door's 30 x 40 quad is moved to (10, 20), so it covers x 10..40 and y 20..60.
+			scene.BeginAt(Input.PointerEvent.Mouse0, new Point(25, 50));
+			Assert.Same(door, scene.GetCurrent());
+			scene.BeginAt(Input.PointerEvent.Mouse0, new Point(45, 50));
+			Assert.Null(scene.GetCurrent());
+			scene.BeginAt(Input.PointerEvent.Mouse0, new Point(5, 25));
+			Assert.Null(scene.GetCurrent());
+		}
+
+		[Fact]
+		public void PlayingTheTrackInterpolatesBetweenKeys()
+		{
+			Sequence scene = LoadText();
+			var door = (App.Drawing.Quad)scene.GetRoot().GetFirstChildNode().Value;
+			door.GotoAndStop(5);
+			Assert.Equal(new Vector22(60, 20), door.GetOrigin());
+		}
+	}
+}
