@@ -126,5 +126,73 @@ namespace Game.Tests
 			}
 			Assert.Equal("c", belt.GetAnchorName());
 		}
+
+		// A tile's drag data as the drop targets read it. SwapTrigger.OnDragEnter accepts only a
+		// drag whose type name is StringTable.Get(77914), while FrameEvent names itself "image":
+		// with hidden strings standing as ids, this stand-in answers to the id the reader uses.
+		class TileDrag : FrameEvent, Presentation.IDragTarget
+		{
+			public TileDrag(string name, uint offset) : base(name, 0, offset) { }
+			public new string GetTypeName() { return db.StringTable.Get(77914); }
+		}
+
+		// Swap tiles: a tile dragged onto a slot of its own target frame swaps images with it; a
+		// slot of another frame refuses the drop.
+		[Fact]
+		public void SwapTilesSwapOnlyOnTheirTargetSlot()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			var tiles = new SwapTrigger[3];
+			for (int i = 0; i < 3; i++)
+			{
+				tiles[i] = Make<SwapTrigger>("t" + i);
+				tiles[i].SetText("img" + i);
+				tiles[i].SetTargetFrame(i < 2 ? 1u : 2u);
+				root.AddChild(tiles[i]);
+			}
+			root.UpdateState();
+			var drag = new Presentation.ViewState();
+			drag.SetCurrentPage(new TileDrag("img0", 1));
+			drag.SetNavigator(tiles[0]);
+
+			((Presentation.DropTarget)tiles[2]).OnDragEnter(drag);
+			Assert.False(drag.GetIsReady());
+			((Presentation.DropTarget)tiles[1]).OnDragEnter(drag);
+			Assert.True(drag.GetIsReady());
+			((Presentation.DropTarget)tiles[1]).OnDrop(drag);
+			Assert.Equal("img0", tiles[1].GetText());
+			Assert.Equal("img1", tiles[0].GetText());
+		}
+			// Touch/wipe grid: a press and a drag clear the corners they pass; once every corner of a
+		// cell is wiped the cell no longer takes the pointer. A disabled grid ignores the touch.
+		[Fact]
+		public void WipeGridClearsTheCornersThePointerPasses()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			CellGrid2 grid = Make<CellGrid2>("grid");
+			var cells = new App.Geometry.VertexGrid<App.Geometry.Vector2Tagged>(2, 2);
+			cells.FillFromQuad(new Geometry.Quad(100, 100));
+			grid.SetCells(cells);
+			root.AddChild(grid);
+			root.UpdateState();
+			Assert.True(grid.AcceptsPoint(Vector22.Zero));
+
+			grid.SetEnabledOverride(false);
+			root.UpdateState();
+			grid.OnEngaged(default, new Vector22(-50, -50));
+			Assert.NotEqual(0, grid.GetCells().GetVertex(0, 0).Style.ium);
+
+			grid.SetEnabledOverride(true);
+			root.UpdateState();
+			grid.OnEngaged(default, new Vector22(-50, -50));
+			grid.OnRedirected(new Vector22(50, -50));
+			grid.OnRedirected(new Vector22(-50, 50));
+			root.UpdateState();
+			Assert.True(grid.AcceptsPoint(Vector22.Zero));
+			grid.OnRedirected(new Vector22(50, 50));
+			grid.OnDisengaged(default, new Vector22(50, 50));
+			root.UpdateState();
+			Assert.False(grid.AcceptsPoint(Vector22.Zero));
+		}
 	}
 }

@@ -134,5 +134,24 @@ namespace Game.Tests
 			Assert.Equal(2, filtered.Count);
 			Assert.Null(filtered.FindVariable("title"));
 		}
+
+		[Fact]
+		public void TheResourceRegistryResolvesASchemeToItsFileSystem()
+		{
+			// AppStartup registers the persistent folder under the scheme "save".
+			string root = Path.Combine(Path.GetTempPath(), "registry-" + Path.GetRandomFileName());
+			Directory.CreateDirectory(root);
+			UnityEngine.Application.persistentDataPath = root;
+			App.FileSystem.ResourceRegistry.Instance.RemoveHandlers("save");
+			new global::Startup.AppStartup().RegisterHandlers(App.Modules.ModuleCollection.Instance);
+
+			Assert.Equal("save", App.FileSystem.ResourceRegistry.Instance.GetScheme("save://a/b"));
+			Assert.True(App.FileSystem.FileSystemHelper.CreateDirectory("save://a/b"));
+			Assert.True(Directory.Exists(Path.Combine(root, "a", "b")));
+			Assert.True(App.FileSystem.FileSystemHelper.DirectoryExists("save://a/b"));
+			// A scheme that nothing registers has no file system.
+			Assert.Null(App.FileSystem.ResourceRegistry.Instance.FindHandlersForUri("nowhere://a"));
+			Assert.False(App.FileSystem.FileSystemHelper.CreateDirectory("nowhere://a"));
+		}
 	}
 }

@@ -25,12 +25,12 @@ namespace Beams
 	{
 		public const string DirtyName = "dirty";
 		
-		protected VertexGrid<Vector2Tagged> Cells;
+		protected VertexGrid<Vector2Tagged> Cells = new VertexGrid<Vector2Tagged>();
 		protected VertexGrid<Vector2Tagged> WorkingCells;
 		protected Texture2 Material;
-		protected string MaterialName;
+		protected string MaterialName = string.Empty;
 		protected uint Frame;
-		protected ScriptContainer ScriptModuleObject;
+		protected ScriptContainer ScriptModuleObject = new ScriptContainer();
 		protected string OnPressAction;
 		protected string OnReleaseAction;
 		protected bool Pressed;
@@ -42,10 +42,7 @@ namespace Beams
 		
 		public CellGrid2()
 		{
-			Cells = new VertexGrid<Vector2Tagged>();
 			WorkingCells = new VertexGrid<Vector2Tagged>();
-			MaterialName = string.Empty;
-			ScriptModuleObject = new ScriptContainer();
 			OnPressAction = string.Empty;
 			OnReleaseAction = string.Empty;
 			CellVisuals = new ReusableList<Geometry2.Quad>();

@@ -63,7 +63,7 @@ namespace Beams
         /// </summary>
         public const string SwapKey = "swap";
         //! Construction
-        protected Model.ScriptContainer scriptModule;
+        protected Model.ScriptContainer scriptModule = new Model.ScriptContainer();
         protected uint targetFrame;
         protected bool enabled;
         protected string startScript;
@@ -82,7 +82,6 @@ namespace Beams
         /// </summary>
         public SwapTrigger()
         {
-            scriptModule = new Model.ScriptContainer();
             enabled = true;
             startScript = string.Empty;
             stopScript = string.Empty;

@@ -15,15 +15,6 @@ namespace Components
 		Object = 5,
 		Array = 6,
 
-		// Kinds that ValueKindConverter reads and writes by name.
-		Frozen = 7,
-		Value = 8,
-		Weak = 9,
-		Strong = 10,
-		Max = 11,
-		Zero = 12,
-		Dev = 13,
-
 		// Other names for the same kinds.
 		None = Null,
 		Nil = Null,
