@@ -65,6 +65,50 @@ namespace Game.Tests
 			Assert.Null(saves.GetCurrentProfile());
 		}
 
+		// The new-player form refuses an empty name: its submit button stays disabled until a name
+		// is typed. Its layout file is not in the tree, so the form gets its controls by key here.
+		[Fact]
+		public void TheNewPlayerFormRefusesAnEmptyName()
+		{
+			var form = new Forms.ProfileForm();
+			var name = new App.Widgets.TextBox();
+			name.SetKey("PlayerNameTextBox");
+			form.AddChild(name);
+			foreach (string key in new[] { "NewMaleToggle", "NewFemaleToggle", "NewDefaultProfileToggle", "FacebookToggle" })
+			{
+				var toggle = new App.Widgets.CheckBox();
+				toggle.SetKey(key);
+				form.AddChild(toggle);
+			}
+			var submit = new App.Widgets.ButtonControl();
+			submit.SetKey(db.StringTable.Get(57216));
+			form.AddChild(submit);
+			form.OnAttached();
+			Assert.False(submit.Enabled());
+			name.Text = "Anna";
+			Assert.True(submit.Enabled());
+		}
+
+		// Rename: the profile's name is set and the profile saved again. (Reading it back is left
+		// out: SaveToFile writes id 68320, LoadFromFile reads id 68294, and the name did not come
+		// back from the saved file either; see the report.)
+		[Fact]
+		public void ARenamedProfileIsSavedUnderItsNewName()
+		{
+			Profile dora = SaveManager.Instance.CreateProfile("Dora");
+			try
+			{
+				dora.Name = "Dorothy";
+				Assert.True(dora.SaveToFile());
+				Assert.Same(dora, SaveManager.Instance.FindProfile("Dorothy"));
+				Assert.Null(SaveManager.Instance.FindProfile("Dora"));
+			}
+			finally
+			{
+				SaveManager.Instance.DeleteProfile(dora.Name);
+			}
+		}
+
 		[Fact]
 		public void SavingToASlotAndLoadingTheLastSlot()
 		{

@@ -163,7 +163,8 @@ namespace Game.Tests
 			Assert.Equal("img0", tiles[1].GetText());
 			Assert.Equal("img1", tiles[0].GetText());
 		}
-			// Touch/wipe grid: a press and a drag clear the corners they pass; once every corner of a
+
+		// Touch/wipe grid: a press and a drag clear the corners they pass; once every corner of a
 		// cell is wiped the cell no longer takes the pointer. A disabled grid ignores the touch.
 		[Fact]
 		public void WipeGridClearsTheCornersThePointerPasses()
@@ -193,6 +194,144 @@ namespace Game.Tests
 			grid.OnDisengaged(default, new Vector22(50, 50));
 			root.UpdateState();
 			Assert.False(grid.AcceptsPoint(Vector22.Zero));
+		}
+
+		// Rotator: a handle's turn (its player's start and stop events) shifts the elements one
+		// cell along its linked cells; the buttons are off while it turns. Each cell shows its
+		// element solved once it holds its target element.
+		[Fact]
+		public void RotatorTurnShiftsElementsIntoTheirTargetCells()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			Rotator rotator = Make<Rotator>("rotator");
+			var button = new ButtonWidget();
+			RotatorHandle handle = Make<RotatorHandle>("handle");
+			var cells = new RotatorCell[2];
+			var elements = new RotatorElement[2];
+			for (int i = 0; i < 2; i++)
+			{
+				elements[i] = Make<RotatorElement>("e" + i);
+				elements[i].SetElementIndex(i);
+				cells[i] = Make<RotatorCell>("c" + i);
+				cells[i].SetTargetIndex(i);
+				cells[i].SetElementName("e" + (1 - i));
+				var link = new Links.EntityLink<RotatorCell>();
+				link.TargetName("c" + i);
+				handle.GetCells().Add(link);
+				rotator.AddChild(cells[i]);
+				rotator.AddChild(elements[i]);
+			}
+			rotator.AddChild(handle);
+			rotator.AddChild(button);
+			root.AddChild(rotator);
+			root.UpdateState();
+			Assert.Same(elements[1], cells[0].GetElement());
+			Assert.Equal(0u, elements[0].GetItemIndex());
+
+			handle.GetPlayback().OnStart();
+			root.UpdateState();
+			Assert.False(button.IsWorldEnabled());
+			handle.GetPlayback().OnStop();
+			root.UpdateState();
+			Assert.True(button.IsWorldEnabled());
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.Same(elements[i], cells[i].GetElement());
+				Assert.Equal(1u, elements[i].GetItemIndex());
+			}
+		}
+
+		// Slider: a pressed piece slides along its cell's link (the link's track) into the free
+		// cell; in the cell of its own order it is solved. A piece with no free neighbour is off.
+		[Fact]
+		public void SliderPieceSlidesIntoItsTargetCell()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			Slide slide = Make<Slide>("slide");
+			var cells = new SlideCell[3];
+			for (int i = 0; i < 3; i++)
+			{
+				cells[i] = Make<SlideCell>("c" + i);
+				cells[i].SetIndex(i);
+				slide.AddChild(cells[i]);
+			}
+			SlideElement piece = Make<SlideElement>("p"), stuck = Make<SlideElement>("s");
+			piece.SetOrder(1);
+			stuck.SetOrder(2);
+			cells[0].SetElementName("p");
+			cells[2].SetElementName("s");
+			slide.AddChild(piece);
+			slide.AddChild(stuck);
+			foreach (var (from, to) in new[] { (0, 1), (2, 0) })
+			{
+				var link = new Appearance.NeuronList();
+				link.TargetName("c" + to);
+				link.GetTemplate().AddKeyAtFrame(0);
+				link.GetTemplate().AddKeyAtFrame(2);
+				link.GetTemplate().SetWrapMode(Animation.TrackMode.Once);
+				cells[from].GetConnections().Add(link);
+			}
+			root.AddChild(slide);
+			root.UpdateState();
+			Assert.False(stuck.IsWorldEnabled());
+			Assert.True(piece.IsWorldEnabled());
+			Assert.False(piece.GetIsPaused());
+
+			stuck.OnAttached(null);
+			stuck.OnDisengaged(default, Vector22.Zero);
+			piece.OnAttached(null);
+			piece.OnDisengaged(default, Vector22.Zero);
+			for (int i = 0; i < 10; i++)
+			{
+				root.UpdateTree(0.1f);
+				root.UpdateState();
+			}
+			Assert.Same(cells[2], stuck.GetActiveCell());
+			Assert.Same(cells[1], piece.GetActiveCell());
+			Assert.Equal("p", cells[1].GetElementName());
+			Assert.True(piece.GetIsPaused());
+		}
+
+		// Match-3: two taps on neighbouring tiles swap them (taps on tiles apart swap nothing); a swap
+		// that makes a line of three clears it and the board refills and settles, and a swap that
+		// makes none is swapped back.
+		[Fact]
+		public void Match3SwapClearsALineOrIsUndone()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			var scene = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
+			CellGrid.FieldGrid board = scene.GetBoard();
+			board.GetCells().Resize(2, 4);
+			board.RefreshCellMap();
+			ushort[] colours = { 0, 1, 0, 0, 2, 3, 2, 3 };
+			for (int c = 0; c < 8; c++)
+			{
+				CellGrid.Cell cell = board.GetCells().krp(c);
+				cell.SetEnabled(true);
+				board.AssignPiece(cell).SetLayerIndex(colours[c]);
+			}
+			root.AddChild(scene);
+			Action<int> tap = c => scene.OnEngaged(default, (Vector22)board.GetMover().CellToPixel(board.GetCells().krp(c).Location));
+			Action settle = () => { for (int f = 0; f < 120; f++) { root.UpdateTree(1 / 30f); root.UpdateState(); } };
+
+			CellGrid.BoardElement kept = board.GetCells().krp(4).Visual();
+			tap(4); tap(6);		// not neighbours: no swap
+			Assert.Same(kept, board.GetCells().krp(4).Visual());
+			tap(4); tap(5);		// 2,3 -> 3,2: no line
+			Assert.Same(kept, board.GetCells().krp(5).Visual());
+			settle();
+			Assert.Same(kept, board.GetCells().krp(4).Visual());
+
+			CellGrid.BoardElement moved = board.GetCells().krp(1).Visual();
+			tap(0); tap(1);		// 0,1,0,0 -> 1,0,0,0: a line of three
+			settle();
+			Assert.Same(moved, board.GetCells().krp(0).Visual());
+			// The line went and new pieces fell into its cells; the board is idle again.
+			Assert.True(board.IsBusy());
+			for (int c = 0; c < 8; c++)
+				Assert.False(board.GetCells().krp(c).Visual().IsHighlighted());
+			Assert.False(board.GetCells().krp(1).Visual().GetLayerIndex() == board.GetCells().krp(2).Visual().GetLayerIndex()
+				&& board.GetCells().krp(2).Visual().GetLayerIndex() == board.GetCells().krp(3).Visual().GetLayerIndex());
 		}
 	}
 }

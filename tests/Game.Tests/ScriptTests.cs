@@ -29,6 +29,10 @@ namespace Game.Tests
 		{
 			StandardEvaluator.Instance.AddModule(new VariableCommands.VariableCommandSet());
 			StandardEvaluator.Instance.AddModule(new GameActions2.GameActionSet());
+			// The mini-games' libraries, added by their modules as the game loads them.
+			new GameKit.GameKitExtension().RegisterHandlers(App.Modules.ModuleCollection.Instance);
+			new Match3.Extension.MatchExtensionPlugin().RegisterHandlers(App.Modules.ModuleCollection.Instance);
+			Catalogs.ProfileCatalog.Instance.AddModule(new Providers.ProfileProvider());
 		}
 
 		static ExpressionNode C(object value)
@@ -240,6 +244,27 @@ namespace Game.Tests
 			Assert.Equal(1.5f, RunCall("Log", new App.Logging.MinFloatCommand().GetName(), 2f, 1.5f)[0].AsFloat());
 			Assert.Equal(7, RunCall("Log", new App.Logging.SumIntCommand().GetName(), 3, 4)[0].AsInt());
 			Assert.Equal(5, RunCall("Log", new App.Logging.AbsIntNode().GetName(), -5)[0].AsInt());
+
+			// The context commands set and read the running procedure's host object.
+			var node = new Elements.SceneNode();
+			var main = Proc(new ScriptContainer(), "main", new[] { "node" }, new string[0],
+				Do("Log", new App.Logging.SetContextNode().GetName(), R("node")),
+				Ret(Call("Log", new App.Logging.GetContextNode().GetName())));
+			Assert.Same(node, Run(main, node)[0].AsObject());
+			// The view size is the display's current size, width first.
+			Viewport2.DisplayViewport.Instance.SetWindowSize(new Geometry.Size(640, 480));
+			Viewport2.DisplayViewport.Instance.Refresh();
+			var size = Viewport2.DisplayViewport.Instance.GetCurrentSize();
+			Assert.Equal(new[] { (float)size.Width(), (float)size.Height() }, RunCall("Log", "GetViewSize").ConvertAll(v => v.AsFloat()).ToArray());
+			// The editor flag is the application's paused state.
+			Assert.False(RunCall("Log", "IsAppEditor")[0].AsBool());
+			Core.ApplicationManager.Instance.SetPaused(true);
+			try { Assert.True(RunCall("Log", "IsAppEditor")[0].AsBool()); }
+			finally { Core.ApplicationManager.Instance.SetPaused(false); }
+			// One answer per argument; an object that takes no drop answers false.
+			var slot = new App.Widgets.SlotControl();
+			((Presentation.DropTarget)slot).OnDragEnter(new Presentation.ViewState());
+			Assert.Equal(new[] { true, false }, RunCall("Log", "IsDragOver", slot, new object()).ConvertAll(v => v.AsBool()).ToArray());
 		}
 
 		[Fact]
@@ -359,6 +384,92 @@ namespace Game.Tests
 			{
 				UnityEngine.Resources.Root = resources;
 			}
+		}
+
+		[Fact]
+		public void ExecuteGlobalProcedureRunsItWithTheArgumentsAfterItsName()
+		{
+			Proc(ScriptCommands.GlobalProcedures.Instance, "twice", new[] { "x" }, new string[0], Ret(Op(ArithmeticOp.Multiply, R("x"), C(2))));
+			Assert.Equal(42, RunCall("Game", "ExecuteGlobalProcedure", "twice", 21)[0].AsInt());
+		}
+
+		// GameKit's scene commands look up their belt or puzzle by name under the root of the
+		// script's host; the maze commands take the maze and a vertex index.
+		[Fact]
+		public void GameKitSceneCommandsRestartABeltAndAPuzzleAndSwitchAMazeVertex()
+		{
+			var root = new App.Drawing.SceneObject();
+			var belt = new Beams.ConveyorBelt();
+			belt.SetKey("belt");
+			belt.SetStartAnchorName("a");
+			var anchor = new Beams.ConveyorAnchor();
+			anchor.SetKey("a");
+			belt.AddChild(anchor);
+			var puzzle = new Beams.PuzzleBoard();
+			puzzle.SetKey("puzzle");
+			var maze = new Beams.MazeNetwork();
+			var vertex = new Maze.Graph.Vertex();
+			vertex.SetIsActive(true);
+			maze.GetVertices().Add(vertex);
+			root.AddChild(belt);
+			root.AddChild(puzzle);
+			root.AddChild(maze);
+			root.UpdateState();
+			anchor.OnDisengaged(default, Geometry.Vector22.Zero);
+			Assert.True(anchor.GetPressed());
+			puzzle.AddChild(new App.Drawing.SceneObject());
+
+			var module = new ScriptContainer();
+			Proc(module, "restart", new string[0], new string[0], Do("GameKit.Scene", "BeltRestart", C("belt")), Do("GameKit.Scene", "PuzzleRestart", C("puzzle")));
+			Proc(module, "missing", new string[0], new string[0], Do("GameKit.Scene", "BeltRestart", C("nothing")));
+			Assert.True(module.RunScript(maze, "restart"));
+			Assert.False(anchor.GetPressed());
+			Assert.True(anchor.GetEnabledOverride());
+			Assert.True(puzzle.IsEmpty());
+			Assert.False(module.RunScript(maze, "missing"));
+			Assert.False(module.RunScript(new object(), "restart"));
+
+			Assert.True(Act("GameKit.Scene", "Maze.Vertex.SetEnable", maze, 0, false));
+			Assert.False(vertex.GetIsActive());
+			Assert.True(Act("GameKit.Scene", "Maze.Vertex.SetEnable", maze, 0, true));
+			Assert.True(RunCall("GameKit.Scene", "Maze.Vertex.GetEnable", maze, 0)[0].AsBool());
+			Assert.Null(RunCall("GameKit.Scene", "Maze.Vertex.GetEnable", maze, 1));
+			Assert.False(Act("GameKit.Scene", "Maze.Vertex.SetEnable", new object(), 0, true));
+		}
+
+		[Fact]
+		public void GameKitDialogCommandsShowAndHideTheInfoDialog()
+		{
+			var windows = App.Widgets.WindowManager.Instance;
+			Assert.True(Act("GameKit.Dialogs", "ShowInfoDialog", "hello"));
+			string opened = db.StringTable.pae(73480), closed = db.StringTable.pae(73504);
+			Assert.IsType<App.Windows.InfoDialog>(windows.FindWindow(opened).Form);
+			// InfoDialog opens its window under id 73480 and closes it under id 73504: the shipped
+			// strings match, the ids don't, so the window is also opened under the closing id here.
+			windows.OpenWindow<App.Windows.InfoDialog>(closed);
+			Assert.True(Act("GameKit.Dialogs", "HideInfoDialog"));
+			Assert.Null(windows.FindWindow(closed));
+			windows.CloseWindow(opened);
+		}
+
+		[Fact]
+		public void Match3CommandsReadABoardSceneAndItsElements()
+		{
+			var scene = (Match3.Scene.BoardScene)Registry.NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
+			var field = scene.GetBoard();
+			Assert.Same(field, RunCall("Match3.Scene", "Get field", scene)[0].AsObject());
+			Assert.Equal(field.GetClearedCount(), RunCall("Match3.Scene", "Get burnt plate count", scene)[0].AsInt());
+			Assert.Equal(field.GetSettledCount(), RunCall("Match3.Scene", "Get max plate count", scene)[0].AsInt());
+			Assert.Null(RunCall("Match3.Scene", "Get field", field));
+
+			Assert.True(Act("Match3.Elements", "Add element", field, 1, 7));
+			Assert.False(Act("Match3.Elements", "Add element", scene, 1, 7));
+			var element = new CellGrid.BoardElement();
+			element.SetPosition(new Geometry.Vector22(3, 4));
+			element.Refresh();
+			Assert.Equal(new[] { 3f, 4f }, RunCall("Match3.Elements", "Get world position", element).ConvertAll(v => v.AsFloat()).ToArray());
+			// An element on no board has no image.
+			Assert.Null(RunCall("Match3.Elements", "Get image", element));
 		}
 
 		[Fact]

@@ -16,7 +16,7 @@ namespace Beams {
 
 		public const string RotatorTypeKey = "rotator";
 
-		protected ScriptContainer ScriptHost;
+		protected ScriptContainer ScriptHost = new ScriptContainer();
 		//!< script component
 
 		protected List<RotatorCell> Cells;
@@ -39,7 +39,6 @@ namespace Beams {
 		#endregion
 
 		public Rotator() {
-			ScriptHost = new ScriptContainer();
 			Cells = new List<RotatorCell>();
 			Elements = new List<RotatorElement>();
 			Handles = new List<RotatorHandle>();

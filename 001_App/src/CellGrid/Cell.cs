@@ -240,7 +240,15 @@ namespace CellGrid {
             }
             return base.Copy(other);
         }
-        public Cell() : base(db.StringTable.Get(80994)) { }
+        public Cell() : base(db.StringTable.Get(80994)) {
+            mover = new Tweening.Tween<Core2.Color2>();
+            renderBuffer = new Geometry.Matrix3x3(true);
+            renderTarget = new Geometry.Matrix3x3(true);
+            oneSprite = new Geometry2.Quad(); twoSprite = new Geometry2.Quad(); threeSprite = new Geometry2.Quad();
+            overlaySprite = new Geometry2.Quad(); flashSprite = new Geometry2.Quad();
+            oneTint = twoTint = threeTint = overlayTint = flashTint = Core2.Color2.White;
+            Expose();
+        }
         public override Data2.ICopyable Clone() { return new Cell().Copy(this); }
         public override Data2.ICopyable Get(System.String name) {
             // Reading this name creates the visual on demand, so a lookup can change the cell.

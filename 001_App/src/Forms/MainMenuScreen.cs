@@ -171,7 +171,7 @@ namespace Forms
         }
 
         /// <summary>
-        /// Acts only when a popup described as "LoadPopupBox" reaches the Closed state. The handler
+        /// Acts only when the new-player popup ("frm_newplayer") reaches the Closed state. The handler
         /// is removed before the confirmation checks, so it runs at most once per popup even when
         /// nothing is created.
         /// </summary>
@@ -182,7 +182,7 @@ namespace Forms
             if (state != App.Widgets.FormEventKind.Closed)
             {   return;
             }
-            if ( src.GetDescription() == "LoadPopupBox")
+            if ( src.GetDescription() == "frm_newplayer")
             {
                 src.Activated -= new App.Widgets.FormEventHandler(OnPlayerNameFormClosed);
                 comPop = src.Form as ProfileForm;

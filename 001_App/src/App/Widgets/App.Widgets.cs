@@ -854,12 +854,12 @@ namespace App.Widgets
             Content.SetMaxLines(value);
         }
 
-        public bool GetEnabled()
+        public bool GetWrap()
         {
             return Content.GetWrap();
         }
 
-        public void SetEnabled(bool value)
+        public void SetWrap(bool value)
         {
             Content.SetWrap(value);
         }
@@ -904,7 +904,7 @@ namespace App.Widgets
                 SetVerticalAlign(aStatic.GetVerticalAlign());
                 SetMargin(aStatic.GetMargin());
                 SetSpacing(aStatic.GetSpacing());
-                SetEnabled(aStatic.GetEnabled());
+                SetWrap(aStatic.GetWrap());
             }
             return base.Copy(other);
         }
@@ -987,7 +987,7 @@ namespace App.Widgets
                     SetSpacing(ReaderExtensions.ReadInt32(value));
                     return true;
                 case lb.LineBreak:
-                    SetEnabled(ReaderExtensions.ReadBool(value));
+                    SetWrap(ReaderExtensions.ReadBool(value));
                     return true;
 
                 default:
@@ -1021,7 +1021,7 @@ namespace App.Widgets
                     value.Write(GetSpacing());
                     return true;
                 case lb.LineBreak:
-                    value.Write(GetEnabled());
+                    value.Write(GetWrap());
                     return true;
 
                 default:
@@ -1050,7 +1050,7 @@ namespace App.Widgets
                 case lb.LineBreak:
                     // Here true is the default value, so a frame with wrapping enabled does not
                     // write the line-break attribute.
-                    return GetEnabled();
+                    return GetWrap();
 
                 default:
                     return base.IsDefaultAttribute(key);
