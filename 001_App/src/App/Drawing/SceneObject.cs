@@ -60,6 +60,9 @@ namespace App.Drawing
         {
             this.player = new Animation.SequencePlayer();
             this.ChildSet = this.CreateState();
+            // Expose initializes the player again, as after Reset's Dispose; clearing it first
+            // keeps its clock callbacks subscribed once.
+            this.player.ClearState();
             this.Expose();
         }
 
