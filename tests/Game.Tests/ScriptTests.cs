@@ -298,6 +298,14 @@ namespace Game.Tests
 			}
 			var results = Run(main);
 			Assert.Equal(new[] { 3, 7, 30 }, results.ConvertAll(v => v.AsInt()).ToArray());
+			// Growing an array (what Resize does) fills the new slots from the pool.
+			var list = new ItemCollection();
+			list.SetFactory(new Enumerators.ObjectPool<DataValue>());
+			list.Add(new DataValue(1));
+			list.Resize(3);
+			Assert.Equal(3, list.GetCount());
+			Assert.NotNull(list.GetItem(2));
+			Assert.Equal(1, list.GetItem(0).AsInt());
 		}
 
 		[Fact]

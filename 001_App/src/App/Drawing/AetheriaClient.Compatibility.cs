@@ -681,9 +681,10 @@ namespace Execution
             // Values past the new size are returned to the pool from the end down before the array
             // shrinks.
             for (int i = items.Count - 1; i >= size; i--) { factory.btr(items[i]); }
+            int oldCount = items.Count;
             items.Resize(size);
             // New slots are filled from the pool, so after growing every index holds a value.
-            for (int i = items.Count; i < size; i++) { items[i] = factory.btq(); }
+            for (int i = oldCount; i < size; i++) { items[i] = factory.btq(); }
         }
 
         /// <summary>
