@@ -324,9 +324,10 @@ namespace Game.Tests
 
 			CellGrid.BoardElement moved = board.GetCells().krp(1).Visual();
 			tap(0); tap(1);		// 0,1,0,0 -> 1,0,0,0: a line of three
-			settle();
 			Assert.Same(moved, board.GetCells().krp(0).Visual());
-			// The line went and new pieces fell into its cells; the board is idle again.
+			settle();
+			// The line went and new pieces (of random colours) fell into its cells; the board is
+			// idle again with no line left.
 			Assert.True(board.IsBusy());
 			for (int c = 0; c < 8; c++)
 				Assert.False(board.GetCells().krp(c).Visual().IsHighlighted());

@@ -220,7 +220,8 @@ namespace Game.Tests
 			Proc(module, "wrongType", new string[0], new string[0], Ret(Call("Math", "Cos", C("abc"))));
 			Proc(module, "oneParameter", new[] { "x" }, new string[0], Ret(R("x")));
 			Proc(module, "unknownVariable", new string[0], new string[0], Set("nothing", C(1)));
-			foreach (var name in new[] { "unknownFunction", "unknownLibrary", "unknownProcedure", "tooFewArguments", "wrongType", "unknownVariable" })
+			Proc(module, "callWithTooFew", new string[0], new string[0], Ret(CallProc("oneParameter")));
+			foreach (var name in new[] { "unknownFunction", "unknownLibrary", "unknownProcedure", "tooFewArguments", "wrongType", "unknownVariable", "callWithTooFew" })
 			{
 				Assert.False(module.RunScript(host, name), name);
 			}
@@ -399,6 +400,10 @@ namespace Game.Tests
 		{
 			Proc(ScriptCommands.GlobalProcedures.Instance, "twice", new[] { "x" }, new string[0], Ret(Op(ArithmeticOp.Multiply, R("x"), C(2))));
 			Assert.Equal(42, RunCall("Game", "ExecuteGlobalProcedure", "twice", 21)[0].AsInt());
+			// An unknown name, no name, or a procedure's missing argument makes the call fail.
+			Assert.Null(RunCall("Game", "ExecuteGlobalProcedure", "noSuchProcedure", 21));
+			Assert.Null(RunCall("Game", "ExecuteGlobalProcedure"));
+			Assert.Null(RunCall("Game", "ExecuteGlobalProcedure", "twice"));
 		}
 
 		// GameKit's scene commands look up their belt or puzzle by name under the root of the
