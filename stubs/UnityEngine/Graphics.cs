@@ -187,21 +187,24 @@ namespace UnityEngine
         public static int Vertices { get; private set; }
         /// <summary>Number of Material.SetPass calls.</summary>
         public static int Passes { get; internal set; }
+        /// <summary>Number of quads drawn: every fourth vertex of a QUADS batch.</summary>
+        public static int Quads { get { return quadVertices / 4; } }
 
-        public static void ResetCounters() { DrawCalls = 0; Vertices = 0; Passes = 0; }
+        public static void ResetCounters() { DrawCalls = 0; Vertices = 0; Passes = 0; quadVertices = 0; }
 
         private static int matrixDepth;
         private static bool inBatch;
+        private static int batchMode, quadVertices;
 
         public static void InvalidateState() { }
         public static void PushMatrix() { matrixDepth++; }
         public static void PopMatrix() { if (matrixDepth > 0) matrixDepth--; }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void Begin(int mode) { inBatch = true; }
+        public static void Begin(int mode) { inBatch = true; batchMode = mode; }
         public static void End() { if (inBatch) DrawCalls++; inBatch = false; }
         public static void Color(Color c) { }
         public static void MultiTexCoord2(int unit, float x, float y) { }
-        public static void Vertex3(float x, float y, float z) { Vertices++; }
+        public static void Vertex3(float x, float y, float z) { Vertices++; if (inBatch && batchMode == QUADS) quadVertices++; }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
         public static void Viewport(Rect pixelRect) { }
     }

@@ -129,7 +129,7 @@ namespace UnityPlayer
             if (cancelled) Console.WriteLine("UnityPlayer: the game cancelled quitting (Application.CancelQuit); exiting anyway");
 
             Console.WriteLine($"UnityPlayer: end after {ran} frames; quit asked by {(quitAsked ? "the game or input" : "nobody (frame limit)")}"
-                + $"{(cancelled ? ", cancelled" : "")}; {exceptions} exception(s)");
+                + $"{(cancelled ? ", cancelled" : "")}; drew {UnityEngine.GL.Quads} quad(s) in {UnityEngine.GL.DrawCalls} batch(es); {exceptions} exception(s)");
             return exceptions > 0 ? 3 : 0;
         }
 

@@ -26,7 +26,8 @@ namespace Effects2
 
 	/// <summary>
 	/// Direction a line, circle or polygon emitter gives its particles; Default keeps the
-	/// emitter's own velocity.
+	/// emitter's own velocity. App/Drawing's circle emitter also spawns inside its disk (Area), and
+	/// its polygon emitter inside the polygon, along its edges either way or both ways at random.
 	/// </summary>
 	public enum EmitterMode
 	{
@@ -34,6 +35,11 @@ namespace Effects2
 		Inward,
 		Outward,
 		Both,
+		Area,
+		INSIDE,
+		PERIMETER,
+		PERIMETER2,
+		CORNERS,
 
 		Forward = Inward,
 		Backward = Outward,

@@ -51,6 +51,14 @@ namespace Providers
 			Register<LinkGroup>();
 			Register<ScriptNode>();
 			Register<ThresholdCounter>();
+			Register<ParticleEmitter>();
+			Register<LineEmitter>();
+			Register<CircleEmitter>();
+			Register<PolygonEmitter>();
+			Register<Game.Switches.ScriptObject>();
+			Register<Game.Switches.ItemSwitch>();
+			Register<Game.Switches.AmbientSoundSetting>();
+			Register<Game.Switches.VoiceSoundSetting>();
 		}
 
 		/// <summary>

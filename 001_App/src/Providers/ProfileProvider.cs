@@ -20,13 +20,18 @@ namespace Providers
 			// FormLauncher's curtain: it waits for Opened and Paused, which only a curtain that
 			// runs its own transition raises (a plain CurtainForm stops at MiddleComplete).
 			RegisterType<ShadowForm>("mhhz0");
-			RegisterType<CurtainForm>(StringTable.Get(24468));
-			RegisterType<CurtainForm>(StringTable.Get(24490));
+			// FormManager's curtains, which capture the page under them (FormManager names
+			// StampForm), and the curtain Session.LoadScene launches a scene behind.
+			RegisterType<StampForm>(StringTable.Get(24468));
+			RegisterType<StampForm>(StringTable.Get(24490));
+			RegisterType<ShadowForm>(StringTable.Get(69422));
 			RegisterType<ImpressForm>(ImpressForm.ImpressFormName);
 			RegisterType<StampForm>(StampForm.StampFormName);
 			RegisterType<ShadowForm>(ShadowForm.ShadowFormName);
 			RegisterType<CurtainScene>(CurtainScene.CurtainSceneName);
-			RegisterType<SceneForm>(SceneForm.SceneFormName);
+			// A window named SceneForm is a game scene (Session.LoadScene opens scene types by
+			// name): SceneFormBase, which is also the widget layer's SceneForm.
+			RegisterType<SceneFormBase>(SceneFormBase.SceneFormName2);
 			RegisterType<PickerForm>(PickerForm.PickerFormName);
 			RegisterType<MoveWindow>(MoveWindow.MoveFormName);
 			RegisterType<ToolForm>(ToolForm.ToolFormName);
@@ -61,19 +66,25 @@ namespace Providers
 			RegisterType<DifficultyPanel>(DifficultyPanel.DifficultyForm);
 			RegisterType<TutorialForm>(TutorialForm.TutorialFormName);
 			RegisterType<TutorialForm>(StringTable.Get(56558));
-			RegisterType<SceneFormBase>(SceneFormBase.SceneFormName2);
 			RegisterType<SplashScreenForm>(SplashScreenForm.SplashScreenFormName);
+			// GameSetup launches the first forms with a callback that expects a splash screen and
+			// hands it the scene it leads to (the last form of that chain leads to none).
+			RegisterType<SplashScreenForm>(StringTable.Get(62048));
+			RegisterType<SplashScreenForm>(StringTable.Get(62216));
+			RegisterType<SplashScreenForm>(StringTable.Get(62384));
 			RegisterType<LoadingForm>(LoadingForm.LoadingFormName);
 			RegisterType<CreditsForm>(CreditsForm.CreditsFormName);
 			RegisterType<ProfileForm>(ProfileForm.ProfileFormName);
 			RegisterType<ProfileForm>("frm_newplayer");
 			RegisterType<ProfileForm>(StringTable.pae(57578));
+			RegisterType<ProfilesForm>(ProfilesForm.ProfilesFormName);
 			RegisterType<ProfilesForm>(StringTable.pae(57384));
 			RegisterType<OptionsDialog>(OptionsDialog.OptionsDialogName);
 			RegisterType<JournalForm>(JournalForm.JournalFormName);
 			RegisterType<HoCompleteForm>(HoCompleteForm.HoCompleteFormName);
 			RegisterType<HoCompleteForm>(StringTable.pae(55160));
 			RegisterType<HoCompleteForm>(StringTable.pae(60312));
+			RegisterType<CutSceneForm>(CutSceneForm.CutSceneFormName);
 			RegisterType<CutSceneForm>(StringTable.pae(57872));
 		}
 	}

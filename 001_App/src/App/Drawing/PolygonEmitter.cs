@@ -19,7 +19,7 @@ namespace App.Drawing
         /// <summary>
         /// 多边形
         /// </summary>
-        protected PointList Polygon;
+        protected PointList Polygon = new PointList();
         // 0 : all over the poly area
         // 1 : all over the poly perimeter
         // 2 : all over the poly perimeter, reversed direction
@@ -28,7 +28,7 @@ namespace App.Drawing
         /// <summary>
         /// 世界坐标系下的多边形
         /// </summary>
-        protected PointList WorldPolygon;
+        protected PointList WorldPolygon = new PointList();
 
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]
         {
@@ -43,8 +43,6 @@ namespace App.Drawing
 
         public PolygonEmitter()
         {
-            Polygon = new PointList();
-            WorldPolygon = new PointList();
         }
 
         //------------------------------------------------------------
