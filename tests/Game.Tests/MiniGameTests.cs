@@ -159,7 +159,7 @@ namespace Game.Tests
 			Assert.False(drag.GetIsReady());
 			((Presentation.DropTarget)tiles[1]).OnDragEnter(drag);
 			Assert.True(drag.GetIsReady());
-			((Presentation.DropTarget)tiles[1]).OnDrop(drag);
+			((Presentation.DropTarget)tiles[1]).OnDragDropped(drag);
 			Assert.Equal("img0", tiles[1].GetText());
 			Assert.Equal("img1", tiles[0].GetText());
 		}

@@ -415,19 +415,19 @@ namespace Beams
 			return Cells.VertexCount();
 		}
 		
-		Size2 IClothAnchor.__neb27a691a7b90b4f820052ca()
+		Size2 IClothAnchor.GetSize()
 		{
 			UpdateState();
 			return Cells.GetBorderPolyline().ily();
 		}
 		
-		void IClothAnchor.__nfabab01d2314a20b61e9161c(Size2 a)
+		void IClothAnchor.SetSize(Size2 a)
 		{
 			Cells.FillFromQuad(new Geometry.Quad(a.iqj(), a.iql()));
 			MarkDirty(256u);
 		}
 		
-		Size2 IClothAnchor.__n87ceffb378d522c09723e168()
+		Size2 IClothAnchor.GetNaturalSize()
 		{
 			UpdateState();
 			if (Material == null)

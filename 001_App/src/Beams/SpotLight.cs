@@ -338,17 +338,17 @@ namespace Beams
 			}
 		}
 
-		Size2 IClothAnchor.CreateSelection()
+		Size2 IClothAnchor.GetSize()
 		{
 			return Shape.ijb().ily();
 		}
 
-		void IClothAnchor.ApplySize(Size2 size)
+		void IClothAnchor.SetSize(Size2 size)
 		{
 			SetShape(new Geometry.Quad(size.iqj(),size.iql()));
 		}
 
-		Size2 IClothAnchor.GetNativeSize()
+		Size2 IClothAnchor.GetNaturalSize()
 		{
 			// Updates state first so BaseImage is loaded from its current name before its size is
 			// read. Without an image, the shape's size is returned.

@@ -269,34 +269,34 @@ namespace Beams
         //! Drag started
         public virtual void StartDrag()
         {
-            // The trigger hides itself while its image is dragged. StopDrag and RunHitScript show
-            // it again.
+            // The trigger hides itself while its image is dragged. OnDragCancelled and
+            // OnDropCompleted show it again.
             SetSelfVisible(false);
             scriptModule.RunScript(this, startScript, new object[0]);
         }
         //! Drag stopped
-        public virtual void StopDrag(Presentation.ViewState sender)
+        public virtual void OnDragCancelled(Presentation.ViewState sender)
         {
             SetSelfVisible(true);
             scriptModule.RunScript(this, stopScript, new object[0]);
         }
         //! Hit
-        public virtual void RunHitScript(Presentation.ViewState sender)
+        public virtual void OnDropCompleted(Presentation.ViewState sender)
         {
             SetSelfVisible(true);
             scriptModule.RunScript(this, hitScript, new object[0]);
         }
         /// <summary>
-        /// Left empty so subclasses can react on each swap tick.
+        /// Left empty so subclasses can react while a drag moves over the trigger.
         /// </summary>
-        public virtual void OnSwapTick(Presentation.ViewState sender)
+        public virtual void OnDragOver(Presentation.ViewState sender)
         {
         }
 
         //! Drag entered
         public virtual void OnDragEnter(Presentation.ViewState sender)
         {
-            // Hover state is set before the checks, so IsMouseHover reports true even when the
+            // Hover state is set before the checks, so IsDragOver reports true even when the
             // drop is not allowed.
             swapping = true;
             if (WorldEnabled && sender.GetCurrentPage().GetTypeName() == db.StringTable.Get(77914))
@@ -318,7 +318,7 @@ namespace Beams
         }
 
         //! Swap with the dragged image
-        public virtual void PerformSwap(Presentation.ViewState sender)
+        public virtual void OnDragDropped(Presentation.ViewState sender)
         {
             // Dropping a trigger on itself does nothing, so no scripts run.
             if (sender.GetNavigator() == this)
@@ -348,7 +348,7 @@ namespace Beams
             scriptModule.RunScript(this, swapScript, new object[] { theInvoker });
         }
 
-        bool Presentation.DropTarget.IsMouseHover()
+        bool Presentation.DropTarget.IsDragOver()
         {
             return swapping;
         }

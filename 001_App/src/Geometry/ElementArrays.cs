@@ -16,11 +16,11 @@ namespace Geometry
 			{
 				return null;
 			}
-			int num = a.__nd2053306e76eb25bfd9847ed();
+			int num = a.GetCount();
 			Vector22[] array = new Vector22[num];
 			for (int i = 0; i < num; i++)
 			{
-				array[i] = a.__n18bba8a00ac97960c3c4c23b(i);
+				array[i] = a.GetElementAt(i);
 			}
 			return array;
 		}
@@ -36,10 +36,10 @@ namespace Geometry
 			}
 			// Only the positions the two sets share are copied; any extra items in the target are
 			// left unchanged.
-			int num = Math.Min(a.__nd2053306e76eb25bfd9847ed(), b.__nd2053306e76eb25bfd9847ed());
+			int num = Math.Min(a.GetCount(), b.GetCount());
 			for (int i = 0; i < num; i++)
 			{
-				a.__nc4153cd004bc57bd8216f506(i, b.__n18bba8a00ac97960c3c4c23b(i));
+				a.SetElementAt(i, b.GetElementAt(i));
 			}
 			return a;
 		}

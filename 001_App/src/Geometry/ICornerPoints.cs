@@ -11,11 +11,5 @@ namespace Geometry
 		void SetElementAt(int index, Vector22 value);
 
 		int GetCount();
-
-		int __nd2053306e76eb25bfd9847ed() => GetCount();
-
-		Vector22 __n18bba8a00ac97960c3c4c23b(int index) => GetElementAt(index);
-
-		void __nc4153cd004bc57bd8216f506(int index, Vector22 value) => SetElementAt(index, value);
 	}
 }

@@ -16,15 +16,6 @@ namespace Geometry
         float M32 { get; }
         float M33 { get; }
 
-        float GetM11() => M11;
-        float GetM12() => M12;
-        float GetM13() => M13;
-        float GetM21() => M21;
-        float GetM22() => M22;
-        float GetM23() => M23;
-        float GetOffsetX() => M13;
-        float GetOffsetY() => M23;
-
         // Writes the inverse into the given matrix; false when there is none.
         bool TryInvert(Matrix3x3 inverse);
     }

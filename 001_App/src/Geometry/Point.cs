@@ -331,21 +331,21 @@ namespace Geometry {
         {
             Point result;
             result = new Point();
-            result.X = (int) (matrix.GetM11() * point.X + matrix.GetM12() * point.Y + matrix.GetM13());
-            result.Y = (int) (matrix.GetM21() * point.X + matrix.GetM22() * point.Y + matrix.GetM23());
+            result.X = (int) (matrix.M11 * point.X + matrix.M12 * point.Y + matrix.M13);
+            result.Y = (int) (matrix.M21 * point.X + matrix.M22 * point.Y + matrix.M23);
             return result;
         }
 
         public static void Transform(out Point result, Matrix2 matrix, ref Point point)
         {
-            result.X = (int) (matrix.GetM11() * point.X + matrix.GetM12() * point.Y + matrix.GetM13());
-            result.Y = (int) (matrix.GetM21() * point.X + matrix.GetM22() * point.Y + matrix.GetM23());
+            result.X = (int) (matrix.M11 * point.X + matrix.M12 * point.Y + matrix.M13);
+            result.Y = (int) (matrix.M21 * point.X + matrix.M22 * point.Y + matrix.M23);
         }
 
         public static void Transform(out Point result, Matrix2 matrix, Point point)
         {
-            result.X = (int) (matrix.GetM11() * point.X + matrix.GetM12() * point.Y + matrix.GetM13());
-            result.Y = (int) (matrix.GetM21() * point.X + matrix.GetM22() * point.Y + matrix.GetM23());
+            result.X = (int) (matrix.M11 * point.X + matrix.M12 * point.Y + matrix.M13);
+            result.Y = (int) (matrix.M21 * point.X + matrix.M22 * point.Y + matrix.M23);
         }
 
         public static int DistanceSquared(Point from, Point to)

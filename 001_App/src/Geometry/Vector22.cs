@@ -305,21 +305,21 @@ namespace Geometry {
         {
             Vector22 result;
             result = new Vector22();
-            result.X = matrix.GetM11() * vector.X + matrix.GetM12() * vector.Y + matrix.GetM13();
-            result.Y = matrix.GetM21() * vector.X + matrix.GetM22() * vector.Y + matrix.GetM23();
+            result.X = matrix.M11 * vector.X + matrix.M12 * vector.Y + matrix.M13;
+            result.Y = matrix.M21 * vector.X + matrix.M22 * vector.Y + matrix.M23;
             return result;
         }
 
         public static void Transform(out Vector22 result, Matrix2 matrix, ref Vector22 vector)
         {
-            result.X = matrix.GetM11() * vector.X + matrix.GetM12() * vector.Y + matrix.GetM13();
-            result.Y = matrix.GetM21() * vector.X + matrix.GetM22() * vector.Y + matrix.GetM23();
+            result.X = matrix.M11 * vector.X + matrix.M12 * vector.Y + matrix.M13;
+            result.Y = matrix.M21 * vector.X + matrix.M22 * vector.Y + matrix.M23;
         }
 
         public static void Transform(out Vector22 result, Matrix2 matrix, Vector22 vector)
         {
-            result.X = matrix.GetM11() * vector.X + matrix.GetM12() * vector.Y + matrix.GetM13();
-            result.Y = matrix.GetM21() * vector.X + matrix.GetM22() * vector.Y + matrix.GetM23();
+            result.X = matrix.M11 * vector.X + matrix.M12 * vector.Y + matrix.M13;
+            result.Y = matrix.M21 * vector.X + matrix.M22 * vector.Y + matrix.M23;
         }
 
         public static float Distance(Vector22 from, Vector22 to)

@@ -285,8 +285,8 @@ namespace Geometry2
 		{
 			// Only the position goes through the matrix; size and origin are copied unchanged, so
 			// rotation or scale does not affect them.
-			a.PositionX = b.GetM11() * g.PositionX + b.GetM12() * g.PositionY + b.GetM13();
-			a.PositionY = b.GetM21() * g.PositionX + b.GetM22() * g.PositionY + b.GetM23();
+			a.PositionX = b.M11 * g.PositionX + b.M12 * g.PositionY + b.M13;
+			a.PositionY = b.M21 * g.PositionX + b.M22 * g.PositionY + b.M23;
 			a.SizeX = g.SizeX;
 			a.SizeY = g.SizeY;
 			a.OriginX = g.OriginX;

@@ -177,8 +177,8 @@ namespace Geometry2 {
         /// </summary>
         public static void Transform(PositionState result, Geometry.Matrix2 matrix, PositionState source)
         {
-            result.PixelX = (int) (matrix.GetM11() * source.PixelX + matrix.GetM12() * source.PixelY + matrix.GetM13());
-            result.PixelY = (int) (matrix.GetM21() * source.PixelX + matrix.GetM22() * source.PixelY + matrix.GetM23());
+            result.PixelX = (int) (matrix.M11 * source.PixelX + matrix.M12 * source.PixelY + matrix.M13);
+            result.PixelY = (int) (matrix.M21 * source.PixelX + matrix.M22 * source.PixelY + matrix.M23);
             result.ExactX = source.ExactX;
             result.ExactY = source.ExactY;
         }
@@ -188,8 +188,8 @@ namespace Geometry2 {
         /// </summary>
         public static void Transform(PositionState result, Geometry.Matrix2 matrix, Geometry.Point point)
         {
-            result.PixelX = (int) (matrix.GetM11() * point.X + matrix.GetM12() * point.Y + matrix.GetM13());
-            result.PixelY = (int) (matrix.GetM21() * point.X + matrix.GetM22() * point.Y + matrix.GetM23());
+            result.PixelX = (int) (matrix.M11 * point.X + matrix.M12 * point.Y + matrix.M13);
+            result.PixelY = (int) (matrix.M21 * point.X + matrix.M22 * point.Y + matrix.M23);
         }
     }
 }

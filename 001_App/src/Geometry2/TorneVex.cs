@@ -690,10 +690,10 @@ namespace Rendering
         /// </summary>
         public static AffineTransform Transform(AffineTransform target, Geometry.Matrix2 matrix, AffineTransform source)
         {
-            target.X0 = matrix.GetM11() * source.X0 + matrix.GetM12() * source.Y0
-                + matrix.GetOffsetX();
-            target.Y0 = matrix.GetM21() * source.X0 + matrix.GetM22() * source.Y0
-                + matrix.GetOffsetY();
+            target.X0 = matrix.M11 * source.X0 + matrix.M12 * source.Y0
+                + matrix.M13;
+            target.Y0 = matrix.M21 * source.X0 + matrix.M22 * source.Y0
+                + matrix.M23;
             target.X1 = source.X1;
             target.Y1 = source.Y1;
             target.X2 = source.X2;

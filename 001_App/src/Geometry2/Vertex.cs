@@ -175,8 +175,8 @@ namespace Geometry2
         /// </summary>
         public static void Transform(Vertex target, Matrix2 matrix, Vertex source)
         {
-            target.PosX = matrix.GetM11() * source.PosX + matrix.GetM12() * source.PosY + matrix.GetOffsetX();
-            target.PosY = matrix.GetM21() * source.PosX + matrix.GetM22() * source.PosY + matrix.GetOffsetY();
+            target.PosX = matrix.M11 * source.PosX + matrix.M12 * source.PosY + matrix.M13;
+            target.PosY = matrix.M21 * source.PosX + matrix.M22 * source.PosY + matrix.M23;
             target.ExtentX = source.ExtentX;
             target.ExtentY = source.ExtentY;
             target.Style = source.Style;
@@ -187,8 +187,8 @@ namespace Geometry2
         /// </summary>
         public static void Transform(Vertex target, Matrix2 matrix, Vector22 point)
         {
-            target.PosX = matrix.GetM11() * point.X + matrix.GetM12() * point.Y + matrix.GetOffsetX();
-            target.PosY = matrix.GetM21() * point.X + matrix.GetM22() * point.Y + matrix.GetOffsetY();
+            target.PosX = matrix.M11 * point.X + matrix.M12 * point.Y + matrix.M13;
+            target.PosY = matrix.M21 * point.X + matrix.M22 * point.Y + matrix.M23;
         }
 
         /// <summary>

@@ -219,7 +219,7 @@ namespace Guidance
 				{
 					return null;
 				}
-				int count = corners.__nd2053306e76eb25bfd9847ed();
+				int count = corners.GetCount();
 				PointList points = new PointList();
 				// With no corner points the element's bounds are used.
 				if (0 == count)
@@ -231,7 +231,7 @@ namespace Guidance
 					points.Resize(count);
 					for (int i = 0; i < count; i++)
 					{
-						points.igg(i, corners.__n18bba8a00ac97960c3c4c23b(i));
+						points.igg(i, corners.GetElementAt(i));
 					}
 				}
 				// The points are moved into world space with the element's world transform.

@@ -1,35 +1,21 @@
 namespace Presentation
 {
     /// <summary>
-    /// Something a drag shown by TooltipController can enter, hover, leave and be dropped on. The
-    /// implementers name these under one of several names; each name forwards to the next one of
-    /// its ring, so whichever name a class implements answers them all.
+    /// Something a drag shown by TooltipController can enter, hover, leave and be dropped on.
     /// </summary>
     public interface DropTarget
     {
-        void OnDragEnter(ViewState state) => OnPressed(state);
-        void OnPressed(ViewState state) => OnDragEnter(state);
+        void OnDragEnter(ViewState state);
 
-        void OnDragLeave(ViewState state) => OnReleased(state);
-        void OnReleased(ViewState state) => OnDragLeave(state);
+        void OnDragLeave(ViewState state);
 
         // Marks the state ready when the dragged item would be accepted here.
-        void OnDragOver(ViewState state) => CheckCaseAccept(state);
-        void CheckCaseAccept(ViewState state) => OnSwapTick(state);
-        void OnSwapTick(ViewState state) => OnHoverEnter(state);
-        void OnHoverEnter(ViewState state) => OnDragOver(state);
+        void OnDragOver(ViewState state);
 
-        void OnDrop(ViewState state) => RunCaseLabelAction(state);
-        void RunCaseLabelAction(ViewState state) => PerformSwap(state);
-        void PerformSwap(ViewState state) => OnDropped(state);
-        void OnDropped(ViewState state) => OnDrop(state);
+        void OnDragDropped(ViewState state);
 
         // True while a drag is over the target.
-        bool AcceptsDrop() => IsMouseHover();
-        bool IsMouseHover() => IsPressed();
-        bool IsPressed() => __n91e0ef282949a069aa8431e9();
-        bool __n91e0ef282949a069aa8431e9() => AcceptsDrop();
-        bool IsDragOver() => AcceptsDrop();
+        bool IsDragOver();
     }
 
     /// <summary>
@@ -37,13 +23,9 @@ namespace Presentation
     /// </summary>
     public interface IDragHost
     {
-        void OnDropCompleted(ViewState state) => RunHitScript(state);
-        void RunHitScript(ViewState state) => OnClicked(state);
-        void OnClicked(ViewState state) => OnDropCompleted(state);
+        void OnDropCompleted(ViewState state);
 
-        void OnDragCancelled(ViewState state) => StopDrag(state);
-        void StopDrag(ViewState state) => OnHoverExit(state);
-        void OnHoverExit(ViewState state) => OnDragCancelled(state);
+        void OnDragCancelled(ViewState state);
     }
 
     public enum TooltipState

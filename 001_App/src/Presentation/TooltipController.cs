@@ -310,7 +310,7 @@ namespace Presentation
             }
             if (Target != null)
             {
-                Target.OnDrop(data);
+                Target.OnDragDropped(data);
             }
             if (Target != null)
             {

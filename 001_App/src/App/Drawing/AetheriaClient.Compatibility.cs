@@ -176,9 +176,9 @@ namespace App.Drawing
             Geometry.Vector22.isk(out tint, ref start, ref end, 0.5f);
         }
 
-        Geometry.Size2 Elements.IClothAnchor.__neb27a691a7b90b4f820052ca() => Shape.ijb().ily();
-        void Elements.IClothAnchor.__nfabab01d2314a20b61e9161c(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
-        Geometry.Size2 Elements.IClothAnchor.__n87ceffb378d522c09723e168()
+        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.ijb().ily();
+        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize()
         {
             // Brings the texture up to date before its first region's size is read.
             UpdateState();
@@ -509,9 +509,9 @@ namespace App.Drawing
         protected override void OnResourceRename(Resources.ResourceKind kind, string newName, string oldName)
         { base.OnResourceRename(kind, newName, oldName); if (kind != Resources.ResourceKind.Image) return; if (text == oldName) SetText(newName); }
 
-        Geometry.Size2 Elements.IClothAnchor.__neb27a691a7b90b4f820052ca() => Shape.ijb().ily();
-        void Elements.IClothAnchor.__nfabab01d2314a20b61e9161c(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
-        Geometry.Size2 Elements.IClothAnchor.__n87ceffb378d522c09723e168() => font == null ? Shape.ijb().ily() : (Geometry.Size2)font.izd(0).ijy();
+        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.ijb().ily();
+        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.ijb().ily() : (Geometry.Size2)font.izd(0).ijy();
 
         protected void UpdateGeometry()
         {

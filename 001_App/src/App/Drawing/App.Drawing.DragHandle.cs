@@ -351,7 +351,7 @@ namespace App.Drawing
 
 		public virtual void RaisePress()
 		{
-			// The handle hides itself while it is being dragged, and RaiseRelease shows it again.
+			// The handle hides itself while it is being dragged, and OnDragCancelled shows it again.
 			// Keep the two calls paired.
 			this.SetSelfVisible(false);
 			if (!string.IsNullOrEmpty(this.PressScript))
@@ -364,7 +364,7 @@ namespace App.Drawing
 			}
 		}
 
-		public virtual void RaiseRelease(Presentation.ViewState view)
+		public virtual void OnDragCancelled(Presentation.ViewState view)
 		{
 			this.SetSelfVisible(true);
 			if (!string.IsNullOrEmpty(this.ReleaseScript))
@@ -377,7 +377,7 @@ namespace App.Drawing
 			}
 		}
 
-		public virtual void RaiseDrag(Presentation.ViewState view)
+		public virtual void OnDropCompleted(Presentation.ViewState view)
 		{
 			if (!string.IsNullOrEmpty(this.DragScript))
 			{

@@ -146,12 +146,12 @@ namespace App.Drawing
             RebuildImage();
         }
 
-        public global::Geometry.Size2 GetPosition()
+        public global::Geometry.Size2 GetSize()
         {
             return Shape.GetBounds().GetSize();
         }
 
-        public void SetPosition(global::Geometry.Size2 size)
+        public void SetSize(global::Geometry.Size2 size)
         {
             SetShape(new global::Geometry.Quad(size.GetMin(), size.GetMax()));
         }
@@ -185,7 +185,7 @@ namespace App.Drawing
 
         public void ResizeToImage()
         {
-            SetPosition(GetNaturalSize());
+            SetSize(GetNaturalSize());
         }
 
         #region Texmap

@@ -309,20 +309,20 @@ namespace App.Drawing
 			return Points.VertexCount();
 		}
 
-		Size2 IClothAnchor.__neb27a691a7b90b4f820052ca()
+		Size2 IClothAnchor.GetSize()
 		{
 			UpdateState();
 			// Updates state first so the bounds reflect pending point edits.
 			return Points.GetBorderPolyline().ily();
 		}
 
-		void IClothAnchor.__nfabab01d2314a20b61e9161c(Size2 a)
+		void IClothAnchor.SetSize(Size2 a)
 		{
 			Points.FillFromQuad(new global::Geometry.Quad(a.iqj(), a.iql()));
 			MarkDirty(256u);
 		}
 
-		Size2 IClothAnchor.__n87ceffb378d522c09723e168()
+		Size2 IClothAnchor.GetNaturalSize()
 		{
 			UpdateState();
 			if (Texture == null)

@@ -182,7 +182,7 @@ namespace App.Drawing
         /// <summary>
         /// 拖拽处理事件
         /// </summary>
-        public virtual void OnDragRequested(ViewState kEventArg)
+        public virtual void OnDragOver(ViewState kEventArg)
         {
             // A drop is marked ready only while the target is enabled, the page kind matches, and
             // a case exists for the dragged owner.
@@ -223,11 +223,7 @@ namespace App.Drawing
             }
         }
 
-        void DropTarget.OnDragOver(ViewState kEventArg) => OnDragRequested(kEventArg);
-
-        void DropTarget.OnDrop(ViewState kEventArg) => OnDragDropped(kEventArg);
-
-        bool DropTarget.AcceptsDrop()
+        bool DropTarget.IsDragOver()
         {
             return Held;
         }

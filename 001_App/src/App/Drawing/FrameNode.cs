@@ -385,7 +385,7 @@ namespace App.Drawing
         /// <summary>
         /// Returns the size of the shape.
         /// </summary>
-        public Geometry.Size2 GetOutline()
+        public Geometry.Size2 GetSize()
         {
             // This returns only the size. Any offset of the shape is lost.
             return this.Shape.ijb().ily();
@@ -394,7 +394,7 @@ namespace App.Drawing
         /// <summary>
         /// Sets the shape to the given size.
         /// </summary>
-        public void SetOutline(Geometry.Size2 size)
+        public void SetSize(Geometry.Size2 size)
         {
             this.SetShape(new Geometry.Quad(size.iqj(), size.iql()));
         }

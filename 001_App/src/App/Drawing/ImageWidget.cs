@@ -405,7 +405,7 @@ namespace App.Drawing
         /// Obtain the default size.
         /// </summary>
         /// <returns>Default size.</returns>
-        public Geometry.Size2 CreateSelection()
+        public Geometry.Size2 GetSize()
         {
             return Shape.ijb().ily();
         }
@@ -413,7 +413,7 @@ namespace App.Drawing
         /// Set the shape of the image to the given size.
         /// </summary>
         /// <param name="size">Image size.</param>
-        public void ApplySize(Geometry.Size2 size)
+        public void SetSize(Geometry.Size2 size)
         {
             SetShape(new Geometry.Quad(size.iqj(), size.iql()));
         }
@@ -470,7 +470,7 @@ namespace App.Drawing
         /// </summary>
         public void ApplyCurrentSelection()
         {
-            ApplySize(GetNaturalSize());
+            SetSize(GetNaturalSize());
         }
     }
 }

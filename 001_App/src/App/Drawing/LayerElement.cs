@@ -247,13 +247,13 @@ namespace App.Drawing {
                 this.SetPrimaryName(newName);
             }
         }
-        Size2 IClothAnchor.GetPosition() {
+        Size2 IClothAnchor.GetSize() {
             return Shape.ijb().ily();
         }
-        void IClothAnchor.__nfabab01d2314a20b61e9161c(Size2 value) {
+        void IClothAnchor.SetSize(Size2 value) {
             this.SetShape(new Geometry.Quad(value.iqj(), value.iql()));
         }
-        Size2 IClothAnchor.__n87ceffb378d522c09723e168() {
+        Size2 IClothAnchor.GetNaturalSize() {
             if (PrimaryAnimation == null) {
                 return Shape.ijb().ily();
             }

@@ -254,13 +254,13 @@ namespace App.Drawing {
             }
             this.SetMovieName(newName);
         }
-        Size2 IClothAnchor.GetPosition() {
+        Size2 IClothAnchor.GetSize() {
             return Shape.ijb().ily();
         }
-        void IClothAnchor.__nfabab01d2314a20b61e9161c(Size2 value) {
+        void IClothAnchor.SetSize(Size2 value) {
             Shape.iiq(value.iqj(), value.iql());
         }
-        Size2 IClothAnchor.__n87ceffb378d522c09723e168() {
+        Size2 IClothAnchor.GetNaturalSize() {
             // UpdateState runs first so that a pending name change has already loaded the clip
             // before its size is read.
             this.UpdateState();

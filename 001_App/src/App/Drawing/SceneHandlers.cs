@@ -26,7 +26,7 @@ namespace App.Drawing
 	public enum ButtonEvent { Click, Hold, jco = Click }
 
 	/// <summary>
-	/// RaiseDrag reports a finished drop as Dragged; the forms read it as Dropped.
+	/// DragHandle.OnDropCompleted reports a finished drop as Dragged; the forms read it as Dropped.
 	/// </summary>
 	public enum DragState { Pressed, Released, Dragged, Dropped = Dragged }
 }

@@ -403,7 +403,7 @@ namespace App.Drawing
 			}
 		}
 
-		Size2 IClothAnchor.GetDefaultSize()
+		Size2 IClothAnchor.GetSize()
 		{
 			return Module.GetDisplayMode();
 		}
@@ -419,7 +419,7 @@ namespace App.Drawing
 		/// <summary>
 		/// レイヤの矩形を取得する。
 		/// </summary>
-		Size2 IClothAnchor.GetTextureSize()
+		Size2 IClothAnchor.GetNaturalSize()
 		{
 			if (source == null)
 			{

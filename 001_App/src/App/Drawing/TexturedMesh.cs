@@ -336,13 +336,13 @@ namespace App.Drawing
             return PointGrid.VertexCount();
         }
 
-        global::Geometry.Size2 Elements.IClothAnchor.GetPosition()
+        global::Geometry.Size2 Elements.IClothAnchor.GetSize()
         {
             UpdateState();
             return PointGrid.GetBorderPolyline().GetSize();
         }
 
-        void Elements.IClothAnchor.SetPosition(global::Geometry.Size2 size)
+        void Elements.IClothAnchor.SetSize(global::Geometry.Size2 size)
         {
             PointGrid.FillFromQuad(new global::Geometry.Quad(size.GetMin(), size.GetMax()));
             MarkDirty(256u);

@@ -353,7 +353,7 @@ namespace App.Drawing
 			SetShape(new Geometry.Quad(size.GetMin(), size.GetMax()));
 		}
 
-		Size2 IClothAnchor.GetTextureSize()
+		Size2 IClothAnchor.GetNaturalSize()
 		{
 			if (texture == null)
 			{

@@ -992,17 +992,17 @@ namespace App.Drawing
             return b;
         }
 
-        Geometry.Size2 Elements.IClothAnchor.CreateSelection()
+        Geometry.Size2 Elements.IClothAnchor.GetSize()
         {
             return (Geometry.Size2)GetPosition(); 
         }
 
-        void Elements.IClothAnchor.SetAnchorSize(Geometry.Size2 a)
+        void Elements.IClothAnchor.SetSize(Geometry.Size2 a)
         {
             SetPosition((Geometry.Size)a); 
         }
 
-        Geometry.Size2 Elements.IClothAnchor.MeasureSize()
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize()
         {
             UpdateState();
             // Without a font or text the current size is returned unchanged rather than a measured

@@ -6,7 +6,7 @@ namespace App.Widgets
         {
             // Skips owners with no text and no format arguments, since there would be nothing to
             // show.
-            if (owner == null || string.IsNullOrEmpty(owner.GetLocalizedText().Text) && owner.GetLocalizedText().GetFormatArgs() == null)
+            if (owner == null || string.IsNullOrEmpty(owner.GetCaption().Text) && owner.GetCaption().GetFormatArgs() == null)
             {
                 return;
             }
@@ -57,16 +57,16 @@ namespace App.Widgets
             {
                 return;
             }
-            if (owner.GetLocalizedText() == null)
+            if (owner.GetCaption() == null)
             {
                 return;
             }
-            if (owner.GetLocalizedText().Module == null)
+            if (owner.GetCaption().Module == null)
             {
                 return;
             }
             // Closes the hint window that ShowForm stored on the owner's text.
-            FormManager.Instance.CloseForm(owner.GetLocalizedText().Module);
+            FormManager.Instance.CloseForm(owner.GetCaption().Module);
         }
 
         private sealed class OwnerContext
@@ -76,7 +76,7 @@ namespace App.Widgets
             public void ShowForm(DialogForm theForm)
             {
                 // Keeps the opened window on the owner's text so ShowHint can close it later.
-                aOwner.GetLocalizedText().Module = (PageModule)theForm.Module;
+                aOwner.GetCaption().Module = (PageModule)theForm.Module;
                 theForm.SetModule(aOwner);
                 theForm.SetAnchor(aOwner.GetTextBounds());
             }

@@ -11,11 +11,5 @@ namespace App.Widgets
         bool IsTextEditing();
 
         global::Geometry.Rect2 GetTextBounds();
-
-        LocalizedText GetLocalizedText() => GetCaption();
-
-        LocalizedText GetWidget() => GetCaption();
-
-        LocalizedText GetLabel() => GetCaption();
     }
 }

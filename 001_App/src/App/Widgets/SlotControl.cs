@@ -291,7 +291,7 @@ namespace App.Widgets
 			return 0u;
 		}
 
-		public virtual void OnPressed(ViewState view)
+		public virtual void OnDragEnter(ViewState view)
 		{
 			this.isPressed = true;
 			if (this.stateChangedHandler != null)
@@ -300,7 +300,7 @@ namespace App.Widgets
 			}
 		}
 
-		public virtual void OnReleased(ViewState view)
+		public virtual void OnDragLeave(ViewState view)
 		{
 			this.isPressed = false;
 			if (this.stateChangedHandler != null)
@@ -309,7 +309,7 @@ namespace App.Widgets
 			}
 		}
 
-		public virtual void OnHoverEnter(ViewState view)
+		public virtual void OnDragOver(ViewState view)
 		{
 			if (this.stateChangedHandler != null)
 			{
@@ -317,7 +317,7 @@ namespace App.Widgets
 			}
 		}
 
-		public virtual void OnHoverExit(ViewState view)
+		public virtual void OnDragCancelled(ViewState view)
 		{
 			if (this.stateChangedHandler != null)
 			{
@@ -325,7 +325,7 @@ namespace App.Widgets
 			}
 		}
 
-		public virtual void OnDropped(ViewState view)
+		public virtual void OnDragDropped(ViewState view)
 		{
 			if (this.stateChangedHandler != null)
 			{
@@ -333,7 +333,7 @@ namespace App.Widgets
 			}
 		}
 
-		public virtual void OnClicked(ViewState view)
+		public virtual void OnDropCompleted(ViewState view)
 		{
 			if (this.stateChangedHandler != null)
 			{
@@ -341,7 +341,7 @@ namespace App.Widgets
 			}
 		}
 
-		bool DropTarget.IsPressed()
+		bool DropTarget.IsDragOver()
 		{
 			return this.isPressed;
 		}

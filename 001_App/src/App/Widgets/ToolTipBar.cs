@@ -185,9 +185,9 @@ namespace App.Widgets
                 cgc(element.GetDisplayMode().ipu());
                 // The text is copied only when it differs, so the resize and the preorder extent
                 // pass below run only on a real change, not on every dirty update.
-                if (Content != null && Content.Text != Source.GetLabel().Text)
+                if (Content != null && Content.Text != Source.GetCaption().Text)
                 {
-                    Content.Text = Source.GetLabel().Text;
+                    Content.Text = Source.GetCaption().Text;
                     Content.UpdateState();
                     cge(Content.GetPreferredSize(Width()).ipw());
                     cgc(element.GetDisplayMode().ipu());

@@ -159,9 +159,9 @@ namespace App.Widgets
         {
             // Work is done only when dirty flag 32768 is set and the text has actually changed,
             // which avoids re-layout on every update.
-            if (IsDirty(32768u) && TipContent != null && Source != null && TipContent.Text != Source.GetLabel().Text)
+            if (IsDirty(32768u) && TipContent != null && Source != null && TipContent.Text != Source.GetCaption().Text)
             {
-                TipContent.Text = Source.GetLabel().Text;
+                TipContent.Text = Source.GetCaption().Text;
                 TipContent.UpdateState();
                 SetExtent(TipContent.GetPreferredSize(DelayMs));
                 // Every widget in the tree, including the form, is given the new local bounds.

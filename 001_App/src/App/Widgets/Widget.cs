@@ -723,7 +723,7 @@ namespace App.Widgets {
             this.SetExtent(((Geometry.Size)(size)));
         }
 
-        Geometry.Size2 Elements.IClothAnchor.GetPreferredSize() {
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() {
             return ((Geometry.Size2)(this.GetPreferredSize()));
         }
         

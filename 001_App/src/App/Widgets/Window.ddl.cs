@@ -233,7 +233,7 @@ namespace App.Widgets
 			base.OnAttached();
 			if (attachedModule != null)
 			{
-				attachedModule.GetWidget().Module = null;
+				attachedModule.GetCaption().Module = null;
 				attachedModule = null;
 			}
 		}
@@ -242,7 +242,7 @@ namespace App.Widgets
 			base.OpenModuleDocs();
 			if (attachedModule != null)
 			{
-				attachedModule.GetWidget().Module = null;
+				attachedModule.GetCaption().Module = null;
 				attachedModule = null;
 			}
 		}
@@ -258,11 +258,11 @@ namespace App.Widgets
 		/// </summary>
 		public override bool TryTranslate(string key, ref string message)
 		{
-			if (this.attachedModule == null || this.attachedModule.GetWidget().GetValueTable() == null)
+			if (this.attachedModule == null || this.attachedModule.GetCaption().GetValueTable() == null)
 			{
 				return false;
 			}
-			return this.attachedModule.GetWidget().GetValueTable().TryTranslate(key, ref message);
+			return this.attachedModule.GetCaption().GetValueTable().TryTranslate(key, ref message);
 		}
 		/// <summary>
 		/// Align is index 17, after ToolForm's 0 to 16, for a count of 18.

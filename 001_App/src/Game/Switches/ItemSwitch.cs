@@ -128,7 +128,7 @@ namespace Game.Switches
         /// Only marks the sender ready when enabled, the current page is tagged "c", it is an item
         /// stack, and some case matches its id and quantity.
         /// </summary>
-        public virtual void CheckCaseAccept(ViewState sender)
+        public virtual void OnDragOver(ViewState sender)
         {
             if (!WorldEnabled)
             {
@@ -152,7 +152,7 @@ namespace Game.Switches
                 sender.SetIsReady(true);
             }
         }
-        public virtual void RunCaseLabelAction(ViewState sender)
+        public virtual void OnDragDropped(ViewState sender)
         {
             if (!WorldEnabled)
             {
@@ -177,9 +177,9 @@ namespace Game.Switches
             }
         }
         /// <summary>
-        /// Accepts a drop only while a drag is over the switch.
+        /// True while a drag is over the switch.
         /// </summary>
-        bool DropTarget.AcceptsDrop()
+        bool DropTarget.IsDragOver()
         {
             return (isDragOver);
         }
