@@ -206,7 +206,6 @@ namespace Containers
         public bool eys(TKey theKey) { return ContainsKey(theKey); }
         public bool eyt(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
         public bool TryGetValue(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
-        public bool TryGetEntry(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
         public bool AddEntry(TItem theItem) { return AddItem(theItem); }
         public bool Has(TKey theKey) { return ContainsKey(theKey); }
     }

@@ -170,7 +170,7 @@ namespace DialogData {
         }
         
         public bool TryGetNode(string key, out DialogNode node) {
-            return base.TryGetEntry(key, out node);
+            return base.TryGetItem(key, out node);
         }
         
         /// <summary>
@@ -179,7 +179,7 @@ namespace DialogData {
         /// </summary>
         public DialogNode GetOrCreateNode(string key) {
             DialogNode node = null;
-            if (base.TryGetEntry(key, out node)) {
+            if (base.TryGetItem(key, out node)) {
                 return node;
             }
             node = (base.Allocate(string.Empty) as DialogNode);

@@ -33,7 +33,7 @@ namespace DialogData {
         }
         
         public bool TryGetDialog(string key, out Dialog dialog) {
-            return base.TryGetEntry(key, out dialog);
+            return base.TryGetItem(key, out dialog);
         }
         
         /// <summary>
@@ -42,7 +42,7 @@ namespace DialogData {
         /// </summary>
         public Dialog GetOrCreateDialog(string key) {
             Dialog dialog = null;
-            if (base.TryGetEntry(key, out dialog)) {
+            if (base.TryGetItem(key, out dialog)) {
                 return dialog;
             }
             dialog = (base.Allocate(string.Empty) as Dialog);
@@ -59,7 +59,7 @@ namespace DialogData {
         public bool TryGetNode(string dialogKey, string nodeKey, out DialogNode node) {
             node = null;
             Dialog dialog = null;
-            return (base.TryGetEntry(dialogKey, out dialog) && dialog.TryGetNode(nodeKey, out node));
+            return (base.TryGetItem(dialogKey, out dialog) && dialog.TryGetNode(nodeKey, out node));
         }
         
         /// <summary>

@@ -192,8 +192,9 @@ namespace Forms
 			}
 		}
 		
-		protected virtual void OnShown()
+		public override void OnShown()
 		{
+			base.OnShown();
 		}
 		
 		protected virtual void OnHidden()
@@ -921,7 +922,7 @@ namespace Forms
 				// At a value of 0 the selector is at MaxPosition and transparent; at 1 it is at
 				// MinPosition and fully white.
 				TargetSelector.SetPosition((Point)Point.Lerp(MaxPosition, MinPosition, a.Value));
-				TargetSelector.SetColor(Color2.Lerp(Color2.Clear, Color2.White, a.Value));
+				TargetSelector.SetWireColor(Color2.Lerp(Color2.Clear, Color2.White, a.Value));
 			}
 		}
 		

@@ -583,7 +583,7 @@ namespace MapPoints
 		#region 📌 PointMap points
 		public bool TryGetPoint(uint id, out MapPoint point)
 		{
-			return TryGetEntry(id, out point);
+			return TryGetItem(id, out point);
 		}
 
 		/// <summary>
@@ -592,7 +592,7 @@ namespace MapPoints
 		public MapPoint GetOrCreatePoint(uint id)
 		{
 			MapPoint point = null;
-			if (TryGetEntry(id, out point))
+			if (TryGetItem(id, out point))
 			{
 				return point;
 			}

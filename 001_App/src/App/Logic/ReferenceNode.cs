@@ -11,7 +11,7 @@ namespace App.Logic
     {
         public const string KindName = "reference";
 
-        protected string name = string.Empty;
+        protected string variableName = string.Empty;
 
         private static readonly AttributeNameTable attributeNames = new AttributeNameTable(new string[] { "name" });
 
@@ -21,17 +21,17 @@ namespace App.Logic
 
         public string GetName()
         {
-            return this.name;
+            return this.variableName;
         }
 
         public void SetName(string value)
         {
-            this.name = value;
+            this.variableName = value;
         }
 
         public override string ToString()
         {
-            return this.name;
+            return this.variableName;
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace App.Logic
             ReferenceNode other = source as ReferenceNode;
             if (other != null)
             {
-                this.name = other.name;
+                this.variableName = other.variableName;
             }
             return base.Copy(source);
         }
@@ -76,7 +76,7 @@ namespace App.Logic
         {
             if ((ReferenceAttribute)attribute == ReferenceAttribute.Name)
             {
-                this.name = ReaderExtensions.ReadString(reader);
+                this.variableName = ReaderExtensions.ReadString(reader);
                 return true;
             }
             return false;
@@ -86,7 +86,7 @@ namespace App.Logic
         {
             if ((ReferenceAttribute)attribute == ReferenceAttribute.Name)
             {
-                writer.Write(this.name);
+                writer.Write(this.variableName);
                 return true;
             }
             return false;
@@ -94,7 +94,7 @@ namespace App.Logic
 
         public override bool IsDefaultAttribute(int attribute)
         {
-            return (ReferenceAttribute)attribute == ReferenceAttribute.Name && string.IsNullOrEmpty(this.name);
+            return (ReferenceAttribute)attribute == ReferenceAttribute.Name && string.IsNullOrEmpty(this.variableName);
         }
 
         public override int GetAttributeCount()

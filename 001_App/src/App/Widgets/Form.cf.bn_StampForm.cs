@@ -207,7 +207,7 @@ namespace App.Widgets
 
             this.BindStampForm(module);
             // The stamp starts clear and fades in to StampScale.
-            this.SetColor(Core2.Color2.Clear);
+            this.SetWireColor(Core2.Color2.Clear);
             this.UpdateState();
 
             this.StampFader.SnapOff();
@@ -253,7 +253,7 @@ namespace App.Widgets
 
             this.BindStampForm(module);
             // Pausing from any other state starts fully white and fades down from StampScale.
-            this.SetColor(Core2.Color2.White);
+            this.SetWireColor(Core2.Color2.White);
             this.UpdateState();
 
             this.StampFader.SnapOn();
@@ -344,7 +344,7 @@ namespace App.Widgets
         protected void HandleFaderStart(Components.Switch a)
         {
             // The fader value becomes the overlay alpha, with the color kept white.
-            this.SetColor(new Core2.Color2(1.0f, 1.0f, 1.0f, a.Value));
+            this.SetWireColor(new Core2.Color2(1.0f, 1.0f, 1.0f, a.Value));
         }
 
         protected void HandleFaderEnd(Components.Switch a)

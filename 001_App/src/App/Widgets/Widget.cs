@@ -302,7 +302,6 @@ namespace App.Widgets {
         public void cgg(bool value) => SetEnabled(value);
         public void cgi(bool value) => SetClickable(value);
         public void cgq(Core2.Color2 value) => SetWireColor(value);
-        public void SetColor(Core2.Color2 value) => SetWireColor(value);
         public void SetLocalBounds(Geometry.Rect2 value) => SetBounds(value);
 
         public Geometry.Rect2 ContentBounds() {
