@@ -97,21 +97,6 @@ namespace Forms
 			}
 		}
 
-		protected override void HandleNodeAdded(SceneWidget a, SceneObject b)
-		{
-			base.HandleNodeAdded(a, b);
-			DragHandle handle = b as DragHandle;
-			if (handle != null)
-			{
-				handle.SetStateHandler(handle.GetStateHandler() + OnActionTriggered);
-			}
-			ScriptObject item = b as ScriptObject;
-			if (item != null)
-			{
-				item.Activated += HandleRecordEvent;
-			}
-		}
-
 		/// <summary>
 		/// A picked scene item is taken like the TakeItemEx command: its index is the item id, its
 		/// tag the hint, and it flies from where it lay with its own picture.

@@ -109,10 +109,10 @@ namespace Forms
 
         protected override void HandleChildStateChange(Widget comPop, PointerEventKind theState, ShapeState theShape)
         {   base.HandleChildStateChange(comPop, theState, theShape);
-            if (theState != PointerEventKind.Click)
+            if (theState != PointerEventKind.Closed)
             {   return;
             }
-            // When the sub-scene view closes with no current scene left, it is hidden.
+            // When the sub-scene view closes with no object under the pointer, it is hidden.
             if (SubSceneView == comPop && SubSceneView.Scene.GetCurrent () == null)
             {   HideSubScene ();
             }

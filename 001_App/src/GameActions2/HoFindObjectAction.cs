@@ -19,7 +19,8 @@ namespace GameActions2
 		}
 
 		/// <summary>
-		/// Same lookup and activation as MaskFindObject, under a different command name.
+		/// Fails and logs when the HoGameController form is missing. Otherwise it activates the
+		/// object by name.
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{

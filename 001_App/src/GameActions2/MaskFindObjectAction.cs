@@ -19,18 +19,18 @@ namespace GameActions2
 		}
 
 		/// <summary>
-		/// Fails and logs when the HoGameController form is missing. Otherwise it activates the
-		/// object by name.
+		/// Fails and logs when the MaskGameLevel form is missing. Otherwise it uncovers the object
+		/// by name.
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{
-			HoGameController controller = WindowManager.Instance.FindForm<HoGameController>();
-			if (controller == null)
+			MaskGameLevel level = WindowManager.Instance.FindForm<MaskGameLevel>();
+			if (level == null)
 			{
 				LogSinkRegistry.WriteToDefault("Error: FindObjectForm is not registered!!!");
 				return false;
 			}
-			controller.ActivateByName(context.GetArgument(0).ToString());
+			level.SpawnByName(context.GetArgument(0).ToString());
 			return true;
 		}
 

@@ -52,7 +52,9 @@ namespace App.Widgets
     public delegate void SliderChangedHandler(Slider sender, PropertyEventKind kind);
 
     /// <summary>
-    /// What a SlotControl reports to its StateChanged3 subscribers.
+    /// What a SlotControl reports to its StateChanged3 subscribers. As the source of a drag it
+    /// reports the press that starts it (Enter), the drag's cancel (Leave) and its drop on a target
+    /// (Discard, the item is used up).
     /// </summary>
     public enum MarkerEventKind
     {
@@ -64,7 +66,7 @@ namespace App.Widgets
         Dropped,
         Clicked,
 
-        Enter = HoverEntered, Leave = HoverExited, Discard = Dropped,
+        Enter = DragStarted, Leave = HoverExited, Discard = Clicked,
     }
 
     public delegate void MarkerHandler(SlotControl sender, MarkerEventKind kind, Presentation.ViewState view);
