@@ -17,11 +17,20 @@ namespace Assets
         /// Bit 1 means the group volume changed, so the next FlushChanges pushes it to every voice.
         /// </summary>
         protected uint dirtyFlags;
+        /// <summary>
+        /// The group's clock runs at speed times the frame time. A timed span (ShowFor or
+        /// StartAfterDelay) of spanLength seconds runs on it; spanShows tells which of the two.
+        /// </summary>
+        protected float speed;
+        protected float spanLength;
+        protected float spanElapsed;
+        protected bool spanShows;
 
         public HintPanel()
         {
             voices = new List<AudioPlayer>();
             volume = 1f;
+            speed = 1f;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -89,14 +98,15 @@ namespace Assets
         public void Advance(float deltaTime) { UpdateAll(deltaTime); }
         public void Flush() { FlushChanges(); }
         public void Release() { ReleaseAll(); }
-        public void Prepare() { StopAll(); }
         public void Activate() { ResumeAll(); }
         public void Deactivate() { PauseAll(); }
-        public void SetSpeed(float value) { SetVolume(value); }
+        public void SetSpeed(float value) { speed = value; }
         public AudioPlayer CreatePlayer(Sound theSound) { return Play(theSound); }
-        public void StartAfterDelay(float fadeTime) { FadeOutAll(fadeTime); }
-        public void ShowFor(float fadeTime) { FadeOutAll(fadeTime); }
-        public float GetProgress() { return GetVolume(); }
+        // ShowFor keeps the voices playing for the time, then stops them; StartAfterDelay pauses
+        // them and resumes them once the time has run. GetProgress is the part of the span run.
+        public void ShowFor(float time) { spanLength = time; spanElapsed = 0f; spanShows = true; }
+        public void StartAfterDelay(float time) { PauseAll(); spanLength = time; spanElapsed = 0f; spanShows = false; }
+        public float GetProgress() { return spanLength > 0f ? spanElapsed / spanLength : 0f; }
         public AudioPlayer GetAsset(string path) { return Play(path); }
         public AudioPlayer GetAsset(string path, bool loops) { return PlayWithVolumeAndPan(path, loops); }
         public AudioPlayer GetAsset(string path, bool loops, float vol, float pan) { return PlayWithVolumeAndPan(path, loops, vol, pan); }
@@ -115,10 +125,16 @@ namespace Assets
 
         public void UpdateAll(float deltaTime)
         {
+            deltaTime *= speed;
             // Update can stop and release the voice, so this loop also runs backwards.
             for (int i = voices.Count - 1; i >= 0; i--)
             {
                 voices[i].Update(deltaTime);
+            }
+            if (spanLength > 0f && (spanElapsed += deltaTime) >= spanLength)
+            {
+                spanLength = 0f;
+                if (spanShows) StopAll(); else ResumeAll();
             }
         }
 
@@ -371,12 +387,11 @@ namespace Assets
         }
 
         public virtual bool IsLooping() { return false; }
-        // The names AudioTrack uses: the level goes to the fade level (as PlayWithVolumeAndPan
-        // does), Play starts with the looping set last, and PlayWithPitch fades in.
-        public void SetSpeed(float value) { SetFadeLevel(value); }
+        // The names AudioTrack uses: Play starts with the looping set last. The speed is the
+        // playback rate, which only a subclass with real playback applies.
+        public virtual void SetSpeed(float value) { }
         public void SetLooping(bool value) { looping = value; }
         public bool Play() { return Start(looping); }
-        public bool PlayWithPitch(bool loops, float fadeTime) { return FadeIn(loops, fadeTime); }
         public virtual bool NeedsStopBeforeRelease() { return false; }
         public virtual bool IsPlaying() { return false; }
         public virtual bool IsPaused() { return false; }

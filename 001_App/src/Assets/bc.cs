@@ -428,7 +428,7 @@ namespace Assets
         public void PrepareAll()
         {
             foreach (var i in bundles.Values)
-                i.Prepare();
+                i.StopAll();
         }
 
         /// <summary>

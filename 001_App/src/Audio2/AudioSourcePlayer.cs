@@ -96,6 +96,12 @@ namespace Audio2
 				Resources.UnloadUnusedAssets();
 			}
 		}
+		public override void SetSpeed(float speed)
+		{
+			if (this.IsValid) {
+				this.audioSource.pitch = speed;
+			}
+		}
 		protected override void ApplyVolume(float volume)
 		{
 			if (this.IsValid) {

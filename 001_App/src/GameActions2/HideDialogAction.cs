@@ -15,11 +15,11 @@ namespace GameActions2
 		}
 
 		/// <summary>
-		/// Closes the dialog window through the dialog manager.
+		/// Passes the "dt_dialog" form id to ShowOrSlide with the bis_scenes layer.
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{
-			Singletons.DefaultState.Instance.ExitDialog();
+			SlideFormManager.Instance.ShowOrSlide("dt_dialog", SlideFormManager.SlidePosition.bis_scenes);
 			return true;
 		}
 

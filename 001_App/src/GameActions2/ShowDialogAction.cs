@@ -2,6 +2,7 @@ namespace GameActions2
 {
 	using App.DialogTree;
 	using App.Widgets;
+	using App.Windows;
 	using db;
 	using Execution;
 	using Forms;
@@ -24,7 +25,24 @@ namespace GameActions2
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
 		{
-			return DefaultState.Instance.RunDialog(context.GetArgument(0).ToString());
+			DialogRecord dialog = DefaultState.Instance.GetModels().Find(context.GetArgument(0).ToString());
+			if (dialog == null)
+			{
+				return false;
+			}
+			string nodeName = DefaultState.Instance.GetDialogTitle(dialog.GetKeyValue());
+			if (!dialog.Nodes.ContainsKey(nodeName))
+			{
+				return false;
+			}
+			// The form is set up in the callback, with the core set before the dialog.
+			SlideFormManager.Instance.ShowForm<CoreDialogForm>(StringTable.pae(66294), SlideFormManager.SlidePosition.bis_scenes, false, module =>
+			{
+				CoreDialogForm form = (CoreDialogForm)module.Form;
+				form.SetCore(DefaultState.Instance);
+				form.SetDialog(dialog);
+			});
+			return true;
 		}
 
 		public const string ActionName = "ShowDialog";

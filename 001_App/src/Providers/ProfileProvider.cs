@@ -32,12 +32,12 @@ namespace Providers
 			RegisterType<ToolForm>(ToolForm.ToolFormName);
 			RegisterType<DialogForm>(DialogForm.ToolTipFormName);
 			RegisterType<DialogForm>("MessageBox");
-			RegisterType<DialogForm>(StringTable.pae(66294));
 			RegisterType<ToolTipForm>(ToolTipForm.TypeName);
 			RegisterType<ToolTipBar>(ToolTipBar.ToolTipBarName);
 			// App/Windows
 			RegisterType<CoreDialogForm>(CoreDialogForm.FormTypeName2);
 			RegisterType<CoreDialogForm>(StringTable.pae(74238));
+			RegisterType<CoreDialogForm>(StringTable.pae(66294));
 			RegisterType<YesNoDialogForm>(YesNoDialogForm.DialogName);
 			RegisterType<YesNoDialogForm>("frm_yesno");
 			RegisterType<YesNoDialogForm>(StringTable.pae(57646));

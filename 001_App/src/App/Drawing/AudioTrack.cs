@@ -750,7 +750,7 @@ namespace App.Drawing
 
 			if (ActivePlayer != null)
 			{
-				ActivePlayer.PlayWithPitch(Looping, Length);
+				ActivePlayer.FadeIn(Looping, Length);
 			}
 			else
 			{
@@ -768,7 +768,7 @@ namespace App.Drawing
 				}
 
 				ActivePlayer.StateChanged += OnPlayerStateChanged;
-				ActivePlayer.PlayWithPitch(Looping, Length);
+				ActivePlayer.FadeIn(Looping, Length);
 			}
 
 			return true;
@@ -820,7 +820,7 @@ namespace App.Drawing
 				return false;
 			}
 
-			source.Prepare();
+			source.StopAll();
 			return true;
 		}
 

@@ -81,6 +81,7 @@ namespace App.Widgets
             CenterRight1,
             TopCenter1,
             BottomCenter1,
+            bis_scenes,
         }
     }
 }

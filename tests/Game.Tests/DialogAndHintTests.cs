@@ -1,0 +1,85 @@
+using App.DialogTree;
+using App.Widgets;
+using App.Windows;
+using Singletons;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The conversation form that the ShowDialog action opens, and the main menu's hint sound.
+	public class DialogAndHintTests
+	{
+		[Fact]
+		public void ShowDialogOpensTheConversationFormWithItsDialog()
+		{
+			// A dialog whose speaker names one of its nodes, as the loaded dialog files give it.
+			var dialog = new DialogRecord();
+			dialog.SetKeyValue("intro");
+			dialog.SetSpeaker("start");
+			var node = new DialogNode();
+			node.SetKey("start");
+			dialog.Nodes.Add(node);
+			DefaultState.Instance.GetModels().Add(dialog);
+			string showDialog = new GameActions2.ShowDialogAction().GetName();
+			// The form slides in through a snapshot drawn by the renderer that GameBootstrap sets.
+			Core.ApplicationManager.Instance.SetRenderer(new App.Rendering.QuadBatchRenderer(Viewport2.DisplayViewport.Instance));
+
+			// The action runs from a script through the game action set that GameSetup adds.
+			Assert.True(ScriptTests.Act("Game", showDialog, "intro"));
+			PageModule page = WindowManager.Instance.FindWindow(db.StringTable.pae(66294));
+			var form = Assert.IsType<CoreDialogForm>(page.Form);
+			Assert.Same(dialog, form.GetDialog());
+			Assert.Same(DefaultState.Instance, form.GetCore());
+			WindowManager.Instance.CloseWindow(page);
+
+			// An unknown dialog, or one whose title names no node, opens nothing.
+			Assert.False(ScriptTests.Act("Game", showDialog, "nothing"));
+			dialog.SetSpeaker("elsewhere");
+			Assert.False(ScriptTests.Act("Game", showDialog, "intro"));
+			Assert.Null(WindowManager.Instance.FindWindow(db.StringTable.pae(66294)));
+			DefaultState.Instance.GetModels().Remove(dialog);
+		}
+
+		[Fact]
+		public void EditorButtonPlaysTheHintPanelForThreeSecondsThenStopsIt()
+		{
+			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hint-audio-" + System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(root);
+			System.IO.File.WriteAllBytes(System.IO.Path.Combine(root, "hint.wav"), new byte[64]);
+			string resources = UnityEngine.Resources.Root;
+			UnityEngine.Resources.Root = root;
+			try
+			{
+				Assets.AssetManager.Instance.SetResolver(new Audio2.AudioClipLoader());
+				Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("hint", "menu", "hint.wav");
+				var panel = new Assets.BehaviourFactoryOne();
+				Assets.AssetManager.Instance.AddBundle("hint_panel", panel);
+				// A looping voice, so only the panel's time ends it.
+				Assets.AudioPlayer voice = panel.GetAsset("hint", true);
+
+				var menu = new Forms.MainMenuScreen();
+				var button = new ButtonControl();
+				button.SetKey("btn_editor");
+				menu.AddChild(button);
+				menu.OnAttached();
+				button.OnEditStarted(button);
+				button.OnDragStarted(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
+				button.OnDragEnded(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
+				// The scene load that the click queues is dropped: no session is set up here.
+				Components.ActionScheduler.Instance.Clear();
+
+				// The frame's Advance runs the panel's time: still playing at 2 s, stopped after 3.
+				Assets.AssetManager.Instance.Advance(2f);
+				Assert.True(voice.IsPlaying());
+				Assert.Equal(2f / 3f, panel.GetProgress(), 3);
+				Assets.AssetManager.Instance.Advance(1.5f);
+				Assert.False(voice.IsPlaying());
+				Assets.AssetManager.Instance.RemoveBundle("hint_panel");
+			}
+			finally
+			{
+				UnityEngine.Resources.Root = resources;
+			}
+		}
+	}
+}
