@@ -57,12 +57,31 @@ namespace Game.Tests
 			button.OnDragEnded(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
 		}
 
+		// The main menu's quit button asks through the yes/no page, opened behind FormManager's
+		// curtain; answering yes exits the game.
 		[Fact]
-		public void FormByNameGetsRegisteredClassAndUnknownNameAPlainForm()
+		public void MainMenuQuitAsksAndYesQuitsTheGame()
 		{
-			Register();
-			Assert.IsType<YesNoDialogForm>(ProfileCatalog.Instance.Allocate("frm_yesno"));
-			Assert.IsType<FormWidget>(ProfileCatalog.Instance.Allocate("no_such_form"));
+			Play.Boot();
+			// With no profile the menu asks for a new player first.
+			Game.Saves.SaveManager.Instance.CreateProfile("Quitter");
+			try
+			{
+				Sessions.Session.Instance.LoadScene(Forms.MainMenuScreen.MainMenuName, string.Empty);
+				PageModule menu = Play.Until(Forms.MainMenuScreen.MainMenuName);
+				Play.Click(Play.AddButton(menu.Form, "btn_quit", 100, 100));
+				PageModule question = Play.Until("frm_yesno");
+				Assert.False(UnityEngine.Application.QuitRequested);
+				Play.Click(Play.AddButton(question.Form, db.StringTable.pae(74344), 300, 300));
+				Play.Frames(90);
+				Assert.Null(WindowManager.Instance.FindWindow("frm_yesno"));
+				Assert.True(UnityEngine.Application.QuitRequested);
+			}
+			finally
+			{
+				UnityEngine.Application.CancelQuit();
+				Game.Saves.SaveManager.Instance.DeleteProfile("Quitter");
+			}
 		}
 
 		[Fact]

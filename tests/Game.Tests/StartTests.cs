@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using App.Modules;
+using App.Widgets;
 using Xunit;
 
 namespace Game.Tests
@@ -11,37 +11,24 @@ namespace Game.Tests
 	// drives the application manager until the quit.
 	public class StartTests
 	{
-		private static void Send(object kernel, string message, params object[] args)
-		{
-			kernel.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(kernel, args);
-		}
-
 		[Fact]
-		public void KernelStartsTheModulesInOrderRunsFramesAndStopsThemOnQuit()
+		public void KernelStartsTheModulesInOrderOpensTheFirstFormAndStopsThemOnQuit()
 		{
-			string root = Path.Combine(Path.GetTempPath(), "start-" + Path.GetRandomFileName());
-			UnityEngine.Application.dataPath = Path.Combine(root, "data");
-			UnityEngine.Application.persistentDataPath = Path.Combine(root, "persistent");
-			Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
-			UnityEngine.Event.current.type = UnityEngine.EventType.Repaint;
-			UnityEngine.Time.deltaTime = UnityEngine.Time.fixedDeltaTime = 1f / 60f;
-
-			Kernel kernel = new UnityEngine.GameObject("kernel").AddComponent<Kernel>();
-			Send(kernel, "Awake");
+			// A fresh start, not the one another test left running.
+			Play.Quit();
+			Play.Boot();
 			var field = typeof(ModuleCollection).GetField("modules", BindingFlags.Instance | BindingFlags.NonPublic);
 			var modules = ((List<ModuleBase>)field.GetValue(ModuleCollection.Instance)).Select(m => m.GetType()).ToArray();
 			Assert.Equal(new[] { typeof(global::Startup.AppStartup), typeof(global::Game.Startup.GameBootstrap), typeof(Plugins.ExtraContentModule),
 				typeof(GameKit.GameKitExtension), typeof(Match3.Extension.MatchExtensionPlugin), typeof(GameHost.GameSetup) }, modules);
 			Assert.Equal(UnityEngine.Application.persistentDataPath.Replace('\\', '/').TrimEnd('/'),
 				Core.ApplicationManager.Instance.GetPersistentPath().TrimEnd('/'));
+			// GameSetup launches the first form behind FormLauncher's curtain, with a callback that
+			// hands a splash screen the scene it leads to.
+			PageModule first = Play.Until(db.StringTable.Get(62048));
+			Assert.NotEqual(string.Empty, Assert.IsType<Forms.SplashScreenForm>(first.Form).SceneName);
 
-			for (int frame = 0; frame < 3; frame++)
-			{
-				Send(kernel, "Update");
-				Send(kernel, "FixedUpdate");
-				Send(kernel, "OnGUI");
-			}
-			Send(kernel, "OnApplicationQuit");
+			Play.Quit();
 			Assert.Empty((List<ModuleBase>)field.GetValue(ModuleCollection.Instance));
 		}
 	}

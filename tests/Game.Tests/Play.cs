@@ -1,0 +1,134 @@
+using System.IO;
+using System.Reflection;
+using App.Widgets;
+using Geometry;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The game as stubs/UnityPlayer runs it: Unity's messages sent to one Kernel, with time,
+	// pointer and typed text set on the UnityEngine stand-in before each frame. The game boots once
+	// (to its first form) and keeps running for every test that plays it; StartTests quits it, and
+	// the next test to play boots it again.
+	public static class Play
+	{
+		static Kernel kernel;
+
+		static void Send(string message)
+		{
+			kernel.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(kernel, null);
+		}
+
+		public static void Boot()
+		{
+			if (kernel != null)
+			{
+				return;
+			}
+			string root = Path.Combine(Path.GetTempPath(), "play-" + Path.GetRandomFileName());
+			UnityEngine.Application.dataPath = Path.Combine(root, "data");
+			UnityEngine.Application.persistentDataPath = Path.Combine(root, "persistent");
+			Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+			UnityEngine.Application.CancelQuit();
+			UnityEngine.Screen.width = 1024;
+			UnityEngine.Screen.height = 768;
+			kernel = new UnityEngine.GameObject("kernel").AddComponent<Kernel>();
+			Send("Awake");
+			Send("Start");
+			// The launcher's curtain fades in, the first form opens and the curtain fades out.
+			Frames(150);
+		}
+
+		public static void Quit()
+		{
+			if (kernel != null)
+			{
+				UnityEngine.Application.Quit();
+				Send("OnApplicationQuit");
+				kernel = null;
+			}
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Frame(null);
+			}
+		}
+
+		// One frame in the host's order; the input is what the host sets at the frame's start.
+		static void Frame(System.Action input)
+		{
+			UnityEngine.Input.BeginFrame();
+			if (input != null)
+			{
+				input();
+			}
+			UnityEngine.Time.deltaTime = UnityEngine.Time.fixedDeltaTime = 1f / 60f;
+			Send("FixedUpdate");
+			Send("Update");
+			UnityEngine.Event.current.type = UnityEngine.EventType.Repaint;
+			Send("OnGUI");
+		}
+
+		// Runs frames until the window is open and no curtain covers it.
+		public static PageModule Until(string window)
+		{
+			for (int i = 0; i < 300; i++)
+			{
+				PageModule page = WindowManager.Instance.FindWindow(window);
+				if (page != null && page.Form.Visible && WindowManager.Instance.FindForm<CurtainForm>() == null)
+				{
+					return page;
+				}
+				Frames(1);
+			}
+			var open = new System.Collections.Generic.List<string>();
+			WindowManager.Instance.ForEachWindow(page => open.Add(page.GetDescription() + ":" + page.Form.GetType().Name));
+			Assert.Fail("window " + window + " did not open; open: " + string.Join(", ", open));
+			return null;
+		}
+
+		// Presses and releases the left button over the widget's centre, as the host feeds a click
+		// (Unity's screen origin is the bottom left).
+		public static void Click(Widget widget)
+		{
+			// A frame first lays the widget out, as a drawn frame would before the player clicks.
+			Frames(1);
+			Point centre = widget.AbsoluteBounds().GetCenter();
+			Frame(() => UnityEngine.Input.SetMousePosition(centre.X, UnityEngine.Screen.height - centre.Y));
+			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
+			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
+			// The click counts once the double-click window after the release has run.
+			Frames(10);
+		}
+
+		public static void Type(string text)
+		{
+			foreach (char c in text)
+			{
+				Frame(() => UnityEngine.Input.inputString = c.ToString());
+			}
+		}
+
+		// A button of the form's layout, which is not part of this source: the form gets it by key,
+		// and the screen's size as the layout would give it.
+		public static ButtonControl AddButton(FormWidget form, string key, int x, int y)
+		{
+			form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+			ButtonControl button = new ButtonControl();
+			button.SetKey(key);
+			button.SetBounds(new Rect2(x, y, x + 100, y + 40));
+			return Add(form, button);
+		}
+
+		// A widget of the form's layout, wired to the form as its attach wires the layout's.
+		public static TWidget Add<TWidget>(FormWidget form, TWidget widget) where TWidget : Widget
+		{
+			form.AddChild(widget);
+			typeof(FormWidget).GetMethod("WireChildEvents", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { widget });
+			return widget;
+		}
+	}
+}
