@@ -450,7 +450,7 @@ namespace Animation
 		{
 			float ratio = sender.GetRatio();
 
-			// Constant easing is skipped on step so a held value is not blended partway through.
+			// Step easing is skipped on step so a held value is not blended partway through.
 			if (playFlags.GetBit(2))
 			{
 				if (toKey.GetEasing() != EaseKind.Step)

@@ -1261,7 +1261,8 @@ namespace Execution
             // The caller may pass more arguments than the procedure declares; only fewer is
             // rejected, and the extra arguments get no slot.
             int num = (stack.GetArgumentCount());
-            // On the caller's context the frame's own value was pushed above the arguments, inside their scope: it is no argument.
+            // On the caller's context the frame's own value was pushed above the arguments,
+            // inside their scope: it is no argument.
             if (currentIndex > stack.GetFrameBase()) num--;
             int count = (a.GetParameters().Count);
             if (num < (count))

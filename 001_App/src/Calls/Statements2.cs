@@ -90,11 +90,6 @@ namespace Calls
             return this.FunctionName;
         }
 
-        public void SetFunctionName(string value)
-        {
-            this.FunctionName = value;
-        }
-
         public ArgumentList GetArguments()
         {
             return this.Arguments;

@@ -7,7 +7,6 @@ namespace CellGrid
 	public abstract class BoardBase
 	{
 		public abstract void SetHalfSize(int halfSize);
-		public abstract Geometry.Size ScreenSize();
 		public abstract Geometry.Point PixelToCell(Geometry.Point pixel);
 		public abstract Geometry.Point CellToPixel(Geometry.Point cell);
 		public abstract bool AreNeighbours(Geometry.Point from, Geometry.Point to);

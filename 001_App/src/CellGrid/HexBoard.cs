@@ -30,7 +30,7 @@ namespace CellGrid {
 		public void SetSize(int size) { layout.SetHeight(size); }
 		public override void SetHalfSize(int halfSize) { SetSize(halfSize); }
 
-		public override Geometry.Size ScreenSize() { return layout.DoubleOffset2(); }
+		public Geometry.Size ScreenSize() { return layout.DoubleOffset2(); }
 		/// <summary>
 		/// Divides the pixel into a coarse block of MidOffset2, then compares the remainder against
 		/// the diagonal hex edges to pick the block's cell or the one up or left. The remainder is

@@ -29,7 +29,7 @@ namespace CellGrid {
         [System.Runtime.CompilerServices.SpecialName]
         public override void SetHalfSize(int halfSize) { metrics.SetHalfUnit(halfSize); }
 
-        public override Geometry.Size ScreenSize() {
+        public Geometry.Size ScreenSize() {
             return metrics.DoubledSize();
         }
 

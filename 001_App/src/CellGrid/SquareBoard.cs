@@ -31,7 +31,7 @@ namespace CellGrid {
         [System.Runtime.CompilerServices.SpecialName]
         public override void SetHalfSize(int halfSize) { scale.SetHalf(halfSize); }
 
-        public override Geometry.Size ScreenSize() {
+        public Geometry.Size ScreenSize() {
             return scale.ToGridSize();
         }
 

@@ -1086,14 +1086,11 @@ namespace Components
         #region Other Names
         // Names that callers use for the setters and readers above.
         public void SetValue(bool val) { SetBool(val); }
-        public void SetValue(int val) { SetInt(val); }
         public void SetValue(float val) { SetFloat(val); }
         public void SetValue(string val) { SetString(val); }
         public void SetValue(object val) { SetObject(val); }
-        public void Set(bool val) { SetBool(val); }
         public void Set(int val) { SetInt(val); }
         public void Set(float val) { SetFloat(val); }
-        public void Set(string val) { SetString(val); }
         public void Set(object val) { SetObject(val); }
         public bool GetBool() { return AsBool(); }
         public int GetInt() { return AsInt(); }

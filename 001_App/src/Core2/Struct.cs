@@ -230,7 +230,6 @@ namespace Core2
 		public void cwb(object value) => SetUserData(value);
 		public ClipHandler cwc() => GetHandler();
 		public void cwd(ClipHandler value) => SetHandler(value);
-		public bool cwe() => Start();
 		public bool cwe(bool value) => Start(value);
 		public bool cwf() => Stop();
 		public bool cwg() => Pause();

@@ -13,10 +13,7 @@ namespace Data2
 	public interface IContainer : ICopyable, System.Collections.IEnumerable
 	{
 		int Count { get; }
-		bool Contains(ICopyable item);
-		bool CanContain(string typeName);
 		bool Add(ICopyable item);
-		bool Remove(ICopyable item);
 		void Clear();
 		ICopyable Allocate(string typeName);
 		string[] GetItemTypeNames();

@@ -48,8 +48,6 @@ namespace Geometry
         public Vector22 GetCorner(int index) => this[index];
         public void SetCorner(int index, Vector22 value) => this[index] = value;
         public void imo(Vector22 min, Size2 size) => Assign(min, size);
-        public void imo(Point min, Point max) => Assign(min, max);
-        public void imo(float left, float top, float width, float height) => Assign(left, top, width, height);
         public void Set(Vector22 min, Size2 size) => Assign(min, size);
         public void SetBounds(Vector22 min, Size2 size) => Assign(min, size);
         public void Encapsulate(Vector22 point) => Include(point);

@@ -26,7 +26,6 @@ namespace Geometry {
         public void irc(int x, int y) => SetXY(x, y);
         public void Set(int x, int y) => SetXY(x, y);
         public static bool irr(Serialization.AttributeWriter writer, Point point) => Write(writer, point);
-        public static bool irs(Serialization.AttributeReader reader, out Point point) => Read(reader, out point);
         public static Point irs(Serialization.AttributeReader reader) => Read(reader);
 
         public Point(int x, int y)

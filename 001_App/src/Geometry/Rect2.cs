@@ -65,11 +65,8 @@ namespace Geometry
         public void ikn(int index, Point value) => this[index] = value;
         public void SetCorner(int index, Point value) => this[index] = value;
         public void iko(int left, int top, int width, int height) => Assign(left, top, width, height);
-        public void iko(Point min, Size size) => Assign(min, size);
         public void iks(Point delta) => Offset(delta);
-        public void iks(int dx, int dy) => Offset(dx, dy);
         public void ikt(Rect2 rect) => Include(rect);
-        public void ikt(Point point) => Include(point);
         public void Union(Rect2 rect) => Include(rect);
         public Rect2 ikv(Rect2 other) => Intersect(other);
         public Defaults ikw(Rect2 other) => GetMargin(other);

@@ -15,7 +15,6 @@ namespace Geometry {
 
         // Other names the callers use for the members below.
         public static readonly Vector22 UnitX = new Vector22(1f, 0f);
-        public static readonly Vector22 Center = new Vector22(0.5f, 0.5f);
         public static Vector22 irv => Zero;
         public static Vector22 irw => One;
         public static Vector22 Any => Zero;
@@ -43,7 +42,6 @@ namespace Geometry {
         public static Vector22 isr(Vector22 vector) => Perpendicular(vector);
         public static bool isu(Serialization.AttributeWriter writer, Vector22 vector) => Write(writer, vector);
         public static bool WriteTo(Serialization.AttributeWriter writer, Vector22 vector) => Write(writer, vector);
-        public static bool isv(Serialization.AttributeReader reader, out Vector22 vector) => Read(reader, out vector);
         public static Vector22 isv(Serialization.AttributeReader reader) => Read(reader);
         public static bool ReadFrom(Serialization.AttributeReader reader, out Vector22 vector) => Read(reader, out vector);
 

@@ -69,10 +69,5 @@ namespace Model
 			}
 			return names;
 		}
-
-		public override bool CanContain(string typeName)
-		{
-			return Allocate(typeName) != null;
-		}
 	}
 }

@@ -39,19 +39,9 @@ namespace Model
 			return Name;
 		}
 
-		public void SetName(string name)
-		{
-			Name = name;
-		}
-
 		public ValueType GetDataType()
 		{
 			return DataType;
-		}
-
-		public void SetDataType(ValueType type)
-		{
-			DataType = type;
 		}
 
 		public override string ToString()

@@ -17,6 +17,7 @@ namespace App.Drawing
         public const string CheckTag = "check";
 
         protected ScriptContainer ScriptModuleValue = new ScriptContainer();
+        // 128u is the dirty flag EvaluateCheck tests before re-linking targets.
         protected ChildList<SceneObject, FrameCondition> ConditionsValue = new ChildList<SceneObject, FrameCondition>(128u);
         protected string TrueScriptValue;
         protected string FalseScriptValue;
@@ -24,7 +25,6 @@ namespace App.Drawing
 
         public ConditionCheck()
         {
-            // 128u is the dirty flag EvaluateCheck tests before re-linking targets.
             TrueScriptValue = string.Empty;
             FalseScriptValue = string.Empty;
         }

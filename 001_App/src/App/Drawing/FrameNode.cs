@@ -32,6 +32,8 @@ namespace App.Drawing
         /// <summary>
         /// Name of the image resource.
         /// </summary>
+        // The name starts empty rather than null, so the != test in the ResourceName setter
+        // and string.IsNullOrEmpty in IsDefaultAttribute both see a plain string.
         protected string resourceName = string.Empty;
 
         /// <summary>
@@ -73,8 +75,6 @@ namespace App.Drawing
         /// </summary>
         public FrameNode()
         {
-            // The name starts empty rather than null, so the != test in the ResourceName setter
-            // and string.IsNullOrEmpty in IsDefaultAttribute both see a plain string.
         }
 
         #endregion

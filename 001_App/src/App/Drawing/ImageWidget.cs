@@ -22,6 +22,7 @@ namespace App.Drawing
         /// <summary>
         /// Name of the image texture
         /// </summary>
+        // An empty name means no texture is loaded until a name is set.
         protected string CaptionText = string.Empty;
         /// <summary>
         /// Index of the item in the texture
@@ -44,7 +45,6 @@ namespace App.Drawing
         /// </summary>
         public ImageWidget()
         {
-            // An empty name means no texture is loaded until a name is set.
         }
         /// <summary>
         /// Texture associated with current image

@@ -15,6 +15,7 @@ namespace App.Drawing
         /// <summary>
         /// Container running the scripts
         /// </summary>
+        // Created with the widget but added to it only in Expose.
         protected Model.ScriptContainer ScriptHost = new Model.ScriptContainer();
         /// <summary>
         /// Localized text binding
@@ -49,7 +50,6 @@ namespace App.Drawing
         /// </summary>
         public ScriptedWidget()
         {
-            // The container is created here but added to the widget only in Expose.
         }
         Geometry.Rect2 IBoundsProvider.GetBounds()
         {

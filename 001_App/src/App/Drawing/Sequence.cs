@@ -172,8 +172,8 @@ namespace App.Drawing
             return this.Items;
         }
 
-        // Other names the forms use: the root, the stacked pages and their count, and the item
-        // under the pointer.
+        // Other names the forms use: the root, the stacked pages and their count, and the current
+        // item, the one the last hit test found under the pointer.
         public RootElement hiv() => GetRoot();
         public int hix() => GetItemCount();
         public LinkedList<SceneObject> hiy() => GetItems();

@@ -20,6 +20,8 @@ namespace App.Drawing
     {
         public const string SummatorKey = "summator";
 
+        // Created before the base constructor runs, yet they become attributes of the node only
+        // once its Expose adds them.
         protected ChildList<SceneObject, Pin> Slots = new ChildList<SceneObject, Pin>(1024u);
         protected Model.ScriptContainer moduleRuntime = new Model.ScriptContainer();
 
@@ -32,8 +34,6 @@ namespace App.Drawing
 
         public ThresholdCounter() : base()
         {
-            // Slots and the script container are created here but only become attributes of the
-            // node once Expose adds them.
             
             ValueOutput = string.Empty;
             TrueOutput = string.Empty;

@@ -290,7 +290,6 @@ namespace App.Widgets {
             this.name2 = value;
         }
         
-        [System.Runtime.CompilerServices.SpecialName()]
         // Short names of the setters above, as some callers use them.
         public void cfs(Geometry.Point value) => SetPosition(value);
         public void cfu(Geometry.Size value) => SetExtent(value);
@@ -304,6 +303,7 @@ namespace App.Widgets {
         public void cgq(Core2.Color2 value) => SetWireColor(value);
         public void SetLocalBounds(Geometry.Rect2 value) => SetBounds(value);
 
+        [System.Runtime.CompilerServices.SpecialName()]
         public Geometry.Rect2 ContentBounds() {
             return this.contentBounds;
         }

@@ -387,7 +387,7 @@ namespace App.Widgets
 						rect = client.Intersect(rect);
 					}
 				}
-				// bounds changes only while the tested dirty bits are set.
+				// placement2 changes only while the tested dirty bits are set.
 				placement2 = rect;
 			}
 		}
