@@ -84,7 +84,7 @@ namespace Game.Tests
 			var nodes = AssertDoorScene(LoadText());
 			// The scene's after-filter applied each object's first key.
 			Assert.Equal(new Vector22(10, 20), nodes.Item1.GetOrigin());
-			Assert.Equal(new Vector22(30, 40), nodes.Item1.GetShape().GetCorner(2));
+			Assert.Equal(new Vector22(30, 40), nodes.Item1.GetShape().GetCornerAt(2));
 			Assert.Equal(new Vector22(1, 2), nodes.Item2.GetOrigin());
 		}
 

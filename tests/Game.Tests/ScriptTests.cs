@@ -256,7 +256,7 @@ namespace Game.Tests
 			Viewport2.DisplayViewport.Instance.SetWindowSize(new Geometry.Size(640, 480));
 			Viewport2.DisplayViewport.Instance.Refresh();
 			var size = Viewport2.DisplayViewport.Instance.GetCurrentSize();
-			Assert.Equal(new[] { (float)size.Width(), (float)size.Height() }, RunCall("Log", "GetViewSize").ConvertAll(v => v.AsFloat()).ToArray());
+			Assert.Equal(new[] { (float)size.GetX(), (float)size.GetY() }, RunCall("Log", "GetViewSize").ConvertAll(v => v.AsFloat()).ToArray());
 			// The editor flag is the application's paused state.
 			Assert.False(RunCall("Log", "IsAppEditor")[0].AsBool());
 			Core.ApplicationManager.Instance.SetPaused(true);

@@ -338,7 +338,7 @@ namespace Beams
         {
             // The direction is kept normalized, so comparison and the default check against UnitX
             // work on unit vectors.
-            Vector22 b = Vector22.Normalize(a);
+            Vector22 b = Vector22.Normalized(a);
             if (!direction.Equals(b))
             {
                 direction = b;
@@ -556,7 +556,7 @@ namespace Beams
             if (IsDirty(2241u))
             {
                 // Set ray direction.
-                worldDirection = Vector22.Normalize(GetWorldPosition() * direction -
+                worldDirection = Vector22.Normalized(GetWorldPosition() * direction -
                     GetWorldPosition() * Vector22.Zero);
             }
 
@@ -599,7 +599,7 @@ namespace Beams
                         if (found)
                         {
                             SweepState reflected;
-                            if (ray.TryReflect(out reflected, (EdgeRef)next.GetWireShape().GetEdge(edgeIndex)))
+                            if (ray.TryReflect(out reflected, (EdgeRef)next.GetWireShape().GetSegment(edgeIndex)))
                             {
                                 Points.Add((Matrix2)transform * reflected.Start);
                                 if (next.GetEnabled3())

@@ -209,7 +209,7 @@ namespace Beams
 			// vertex rows has R cell rows.
 			int num = WorkingCells.LastRowIndex();
 			int num2 = WorkingCells.LastColumnIndex();
-			Geometry.Quad cell = Geometry.Quad.iid;
+			Geometry.Quad cell = Geometry.Quad.Empty;
 			for (int i = 0; i < num; i++)
 			{
 				for (int j = 0; j < num2; j++)
@@ -418,12 +418,12 @@ namespace Beams
 		Size2 IClothAnchor.GetSize()
 		{
 			UpdateState();
-			return Cells.GetBorderPolyline().ily();
+			return Cells.GetBorderPolyline().GetSize();
 		}
 		
 		void IClothAnchor.SetSize(Size2 a)
 		{
-			Cells.FillFromQuad(new Geometry.Quad(a.iqj(), a.iql()));
+			Cells.FillFromQuad(new Geometry.Quad(a.GetX(), a.GetY()));
 			MarkDirty(256u);
 		}
 		
@@ -432,9 +432,9 @@ namespace Beams
 			UpdateState();
 			if (Material == null)
 			{
-				return Cells.GetBorderPolyline().ily();
+				return Cells.GetBorderPolyline().GetSize();
 			}
-			return (Size2)Material.izd(0u).ijy();
+			return (Size2)Material.izd(0u).GetSize();
 		}
 		
 		public void RebuildCellVisuals()
@@ -515,25 +515,25 @@ namespace Beams
 			{
 				int num9 = WorkingCells.LastRowIndex();
 				int num10 = WorkingCells.LastColumnIndex();
-				Geometry.Bounds affineRect = (Material != null) ? Material.izc(Frame) : Geometry.Bounds.ilm;
-				float num11 = affineRect.imf() / num10;
-				float num12 = affineRect.imh() / num9;
+				Geometry.Bounds affineRect = (Material != null) ? Material.izc(Frame) : Geometry.Bounds.Empty;
+				float num11 = affineRect.GetWidth() / num10;
+				float num12 = affineRect.GetHeight() / num9;
 				int num13 = 0;
 				Geometry.Bounds affineRect2 = affineRect;
 				for (int i = 0; i < num9; i++)
 				{
-					affineRect2.ill.iru = affineRect2.ilk.iru + num12;
-					affineRect2.ilk.irt = affineRect.imb();
+					affineRect2.Max.Y = affineRect2.Min.Y + num12;
+					affineRect2.Min.X = affineRect.GetLeft();
 					for (int j = 0; j < num10; j++)
 					{
-						affineRect2.ill.irt = affineRect2.ilk.irt + num11;
+						affineRect2.Max.X = affineRect2.Min.X + num11;
 						Geometry2.Quad model3 = CellVisuals.GetAt(num13);
 						model3.SetSecondPointsFromRect(affineRect2);
 						model3.SetContext((Element)Material);
-						affineRect2.ilk.irt = affineRect2.ilk.irt + num11;
+						affineRect2.Min.X = affineRect2.Min.X + num11;
 						num13 = num13 + 1;
 					}
-					affineRect2.ilk.iru = affineRect2.ilk.iru + num12;
+					affineRect2.Min.Y = affineRect2.Min.Y + num12;
 				}
 			}
 		}

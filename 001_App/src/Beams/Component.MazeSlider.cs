@@ -56,7 +56,7 @@ namespace Beams
           Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.ieb);
           // Step is a fixed travel of 10 units as a fraction of the link's length. On a 200-unit
           // link, Step is 10/200 = 0.05, so the handle covers 5% of the link per fixed update.
-          this.Step = 10f / Vector22.ism(neuronetMazeVertex1.GetPosition(), neuronetMazeVertex2.GetPosition());
+          this.Step = 10f / Vector22.Distance(neuronetMazeVertex1.GetPosition(), neuronetMazeVertex2.GetPosition());
         }
       }
     }
@@ -275,7 +275,7 @@ namespace Beams
     {
       LineSegment neuronetLink = new LineSegment((Vector22) a, (Vector22) b);
       // Clamped to 0..1, so a drag beyond either end stops at that end.
-      return Math.Max(0.0f, Math.Min(1f, neuronetLink.ipi(point)));
+      return Math.Max(0.0f, Math.Min(1f, neuronetLink.ProjectionRatio(point)));
     }
 
     protected bool SnapToNearest()
@@ -297,7 +297,7 @@ namespace Beams
       LineSegment neuronetLink = new LineSegment((Vector22) neuronetMazeVertex1, (Vector22) neuronetMazeVertex2);
       // The current link's distance is the value to beat, so the handle turns only when another
       // link lies strictly closer to the drag point.
-      float bestDistance = neuronetLink.iph(this.DragPoint);
+      float bestDistance = neuronetLink.ClosestSquaredDistance(this.DragPoint);
       Vertex nearest = (Vertex) null;
       int nearestIndex = 0;
       using (ArrayEnumerator<int> enumerator =
@@ -313,7 +313,7 @@ namespace Beams
               neuronetLink =
                 new LineSegment(neuronetMazeVertex3.GetPosition(),
                   (Vector22) neuronetMazeVertex4);
-              float distance = neuronetLink.iph(this.DragPoint);
+              float distance = neuronetLink.ClosestSquaredDistance(this.DragPoint);
               if ((double) bestDistance > (double) distance) {
                 nearest = neuronetMazeVertex4;
                 bestDistance = distance;
@@ -352,7 +352,7 @@ namespace Beams
         return;
 
       Vector22 origin =
-        Vector22.isk((Vector22) neuronetMazeVertex1, (Vector22) neuronetMazeVertex2,
+        Vector22.Lerp((Vector22) neuronetMazeVertex1, (Vector22) neuronetMazeVertex2,
           this.Position);
       // An unchanged origin skips the child refresh and the grid lighting.
       if (this.Origin == origin)
@@ -367,8 +367,8 @@ namespace Beams
       bq.Bootstrap.pbr();
       this.Range = IndexPair.iec;
       this.SliderTransform = new Matrix3x3(true);
-      this.DragOffset = Vector22.irv;
-      this.DragPoint = Vector22.irv;
+      this.DragOffset = Vector22.Zero;
+      this.DragPoint = Vector22.Zero;
       // Stays 0.1 until SetRange sees a maze parent.
       this.Step = 0.1f;
       this.ActiveIndex = int.MinValue;

@@ -195,13 +195,13 @@ namespace Beams
           this.Neurons[1] == null)
         return;
 
-      this.SetOrigin(Vector22.isk(this.Neurons[0].GetOrigin(), this.Neurons[1].GetOrigin(), 0.5f));
+      this.SetOrigin(Vector22.Lerp(this.Neurons[0].GetOrigin(), this.Neurons[1].GetOrigin(), 0.5f));
       Vector22 delta = this.Neurons[1].GetOrigin() - this.Neurons[0].GetOrigin();
-      this.SetAngle(Vector22.isq(delta));
+      this.SetAngle(Vector22.Angle(delta));
       if (this.texture != null) {
         // The x scale stretches the texture across the gap. A 256-unit gap with a 128-unit texture
         // gives a scale of 2.
-        this.SetScale(new Vector22(delta.ise() / this.texture.iyv(), 1f));
+        this.SetScale(new Vector22(delta.Length() / this.texture.iyv(), 1f));
       }
       this.ChildSet.ForEachKey<PivotRotation>((System.Action<PivotRotation>) (rotation =>
       {

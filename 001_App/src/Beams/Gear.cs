@@ -636,7 +636,7 @@ namespace Beams
 			// of side 2*Radius around the world position.
 			if (IsDirty(449u))
 			{
-				Bounds.Set(GetWorldFacing(), (Size2)GetWorldFacing());
+				Bounds.Assign(GetWorldFacing(), (Size2)GetWorldFacing());
 				Bounds.Inflate(Radius, Radius);
 			}
 			
@@ -927,7 +927,7 @@ namespace Beams
 			switch ((GearBoxAttribute)id)
 			{
 				case GearBoxAttribute.bounds:
-					BoundsRect = Bounds.Read(r);
+					BoundsRect = Bounds.Deserialize5(r);
 					return true;
 
 				case GearBoxAttribute.anchorName:
@@ -943,7 +943,7 @@ namespace Beams
 			switch ((GearBoxAttribute)id)
 			{
 				case GearBoxAttribute.bounds:
-					Bounds.Write(w, BoundsRect);
+					Bounds.Serialize3(w, BoundsRect);
 					return true;
 					
 				case GearBoxAttribute.anchorName:
@@ -970,14 +970,14 @@ namespace Beams
 		
 		Vector22 ICornerPoints.GetElementAt(int i)
 		{
-			return BoundsRect.GetCorner(i);
+			return BoundsRect[i];
 		}
 		
 		void ICornerPoints.SetElementAt(int i, Vector22 a)
 		{
-			if (BoundsRect.GetCorner(i) != a)
+			if (BoundsRect[i] != a)
 			{
-				BoundsRect.SetCorner(i, a);
+				BoundsRect[i] = a;
 				MarkDirty(256u);
 			}
 		}

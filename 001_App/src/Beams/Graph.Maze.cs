@@ -158,7 +158,7 @@ namespace Beams
             // Each link is drawn from its start point only to the midpoint, so a link held by both
             // ends is drawn as two halves that meet in the middle.
             if (!(end == (Vertex) null))
-              a.DrawSegment((Vector22) start, Vector22.isk((Vector22) start, (Vector22) end, 0.5f), b);
+              a.DrawSegment((Vector22) start, Vector22.Lerp((Vector22) start, (Vector22) end, 0.5f), b);
           }
         }
       }

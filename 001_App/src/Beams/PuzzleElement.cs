@@ -320,7 +320,7 @@ namespace Beams
 				SetAssetName(ReaderExtensions.ReadString(val));
 				return true;
 			case PuzzleElementAttribute.QuadUI:
-				sourceQuad		= Geometry.Quad.Read(val);
+				sourceQuad		= Geometry.Quad.ReadFrom(val);
 				return true;
 			case PuzzleElementAttribute.PosUI:
 				position		= Vector22.Read(val);
@@ -340,7 +340,7 @@ namespace Beams
 				val.Write(assetName);
 				return true;
 			case PuzzleElementAttribute.QuadUI:
-				Geometry.Quad.Write(val, sourceQuad);
+				Geometry.Quad.WriteTo(val, sourceQuad);
 				return true;
 			case PuzzleElementAttribute.PosUI:
 				Vector22.Write(val, position);
@@ -819,7 +819,7 @@ namespace Beams
 				SetImageName(ReaderExtensions.ReadString(val));
 				return true;
 			case PuzzleBoardAttribute.Descriptor:
-				SetArea(Geometry.Bounds.Read(val));
+				SetArea(Geometry.Bounds.Deserialize5(val));
 				return true;
 			case PuzzleBoardAttribute.GridCountX:
 				SetRows(ReaderExtensions.ReadUInt32(val));
@@ -863,7 +863,7 @@ namespace Beams
 				val.Write(imageName);
 				return true;
 			case PuzzleBoardAttribute.Descriptor:
-				Geometry.Bounds.Write(val, area);
+				Geometry.Bounds.Serialize3(val, area);
 				return true;
 			case PuzzleBoardAttribute.GridCountX:
 				val.Write(rows);
@@ -906,7 +906,7 @@ namespace Beams
 			case PuzzleBoardAttribute.Base:
 				return string.IsNullOrEmpty(imageName);
 			case PuzzleBoardAttribute.Descriptor:
-				return area == Geometry.Bounds.Default;
+				return area == Geometry.Bounds.Empty;
 			case PuzzleBoardAttribute.GridCountX:
 				return rows == 0u;
 			case PuzzleBoardAttribute.GridCountY:
@@ -980,7 +980,7 @@ namespace Beams
 		}
 		Vector22 ICornerPoints.GetElementAt(int idxAxis)
 		{
-			return area.GetCorner(idxAxis);
+			return area[idxAxis];
 		}
 		int ICornerPoints.GetCount()
 		{
@@ -988,9 +988,9 @@ namespace Beams
 		}
 		void ICornerPoints.SetElementAt(int idxAxis, Vector22 val)
 		{
-			if (area.GetCorner(idxAxis) != val)
+			if (area[idxAxis] != val)
 			{
-				area.SetCorner(idxAxis, val);
+				area[idxAxis] = val;
 				MarkDirty(256u);
 			}
 		}
@@ -1060,8 +1060,8 @@ namespace Beams
 					bloc.aQuad.Offset(image.GetWidth() >> 1, image.GetHeight() >> 1);
 					for (i = 0; i < 4; i++)
 					{
-						bloc.aPos			= image.MapPoint((Point)bloc.aQuad.GetPoint(i));
-						bloc.aQuad.SetPoint(i, bloc.aPos);
+						bloc.aPos			= image.MapPoint((Point)bloc.aQuad.GetCornerAt(i));
+						bloc.aQuad.SetCornerAt(i, bloc.aPos);
 					}
 					element.SetKey(string.Format(StringTable.Get(77466), y, x));
 					element.SetOrigin(bloc.aQuad);

@@ -169,7 +169,7 @@ namespace Beams {
 					// The element is moved onto this cell with its shift and angle reset, so no
 					// leftover rotation stays on it.
 					Element.SetOrigin(Origin);
-					Element.SetShift(Vector22.irv);
+					Element.SetShift(Vector22.Zero);
 					Element.SetAngle(0f);
 					// Item index 1 shows the element as matching this cell's target, 0 as not
 					// matching.

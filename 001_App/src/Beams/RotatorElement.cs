@@ -60,7 +60,7 @@ namespace Beams {
 			if (Angle != 0.0f) {
 				// Negative angle turns the image against the handle's angle before the base matrix
 				// is built.
-				LocalMatrix.ifq(-Angle);
+				LocalMatrix.SetRotation(-Angle);
 			}
 			base.UpdateLocalMatrix();
 		}

@@ -36,10 +36,10 @@ namespace Beams
 		/// </summary>
 		protected int Order=int.MinValue;
 		/// <summary>
-		/// Offset added on top of the local matrix; irv is the default that UpdateLocalMatrix
+		/// Offset added on top of the local matrix; Zero is the default that UpdateLocalMatrix
 		/// skips.
 		/// </summary>
-		protected Vector22 Tint2=Vector22.irv;
+		protected Vector22 Tint2=Vector22.Zero;
 		/// <summary>
 		/// 动画效果
 		/// </summary>
@@ -192,7 +192,7 @@ namespace Beams
 			base.UpdateLocalMatrix();
 			// The translation is applied after the base matrix is built, so the animated offset
 			// moves the element in its parent's space.
-			if(Tint2!=Vector22.irv)
+			if(Tint2!=Vector22.Zero)
 			{
 				LocalMatrix.Translate(Tint2);
 			}
@@ -691,8 +691,8 @@ namespace Beams
 					// offset, shift and rotation from earlier animation.
 					Element.ApplyPosition();
 					Element.SetOrigin(Origin);
-					Element.SetTint(Vector22.irv);
-					Element.SetShift(Vector22.irv);
+					Element.SetTint(Vector22.Zero);
+					Element.SetShift(Vector22.Zero);
 					Element.SetAngle(0f);
 					// An element whose order matches the cell index is paused, with state code 2,
 					// so it stays in its correct slot.
@@ -962,7 +962,7 @@ namespace Appearance
 	/// </summary>
 	public class StyleState : Keyframe
 	{
-		protected Vector22 Value=Vector22.irv;
+		protected Vector22 Value=Vector22.Zero;
 		private static readonly AttributeNameTable AttributeNames=new AttributeNameTable(new String[]{StringTable.pae(76508)});
 
 		public Vector22 GetValue()
@@ -978,7 +978,7 @@ namespace Appearance
 		public override void Expose()
 		{
 			base.Expose();
-			Value=Vector22.irv;
+			Value=Vector22.Zero;
 		}
 		public override ICopyable Copy(ICopyable source)
 		{
@@ -1000,7 +1000,7 @@ namespace Appearance
 			StyleState end=to as StyleState;
 			if(start!=null&&end!=null)
 			{
-				Vector22.isk(out Value,ref start.Value,ref end.Value,amount);
+				Vector22.Lerp(out Value,ref start.Value,ref end.Value,amount);
 			}
 			return base.Lerp(from,to,amount);
 		}
@@ -1036,7 +1036,7 @@ namespace Appearance
 			{
 			case bhf.Value:
 			{
-				Value=Vector22.isv(reader);
+				Value=Vector22.Read(reader);
 				return true;
 			}
 			}
@@ -1050,7 +1050,7 @@ namespace Appearance
 			{
 			case bhf.Value:
 			{
-				Vector22.isu(writer,Value);
+				Vector22.Write(writer,Value);
 				return true;
 			}
 			}
@@ -1064,7 +1064,7 @@ namespace Appearance
 			{
 			case bhf.Value:
 			{
-				return Value==Vector22.irv;
+				return Value==Vector22.Zero;
 			}
 			}
 			return base.IsDefaultAttribute(index);

@@ -43,7 +43,7 @@ namespace Beams
 		/// <summary>
 		/// 变换器
 		/// </summary>
-		protected Bounds Region=Bounds.iln;
+		protected Bounds Region=Bounds.Unit;
 		/// <summary>
 		/// 定点裁剪器
 		/// </summary>
@@ -56,7 +56,7 @@ namespace Beams
 		/// <summary>
 		/// Pointer position in local space; it positions the overlay window.
 		/// </summary>
-		protected Vector22 Anchor=Vector22.irv;
+		protected Vector22 Anchor=Vector22.Zero;
 		/// <summary>
 		/// 跟随尺寸
 		/// </summary>
@@ -180,7 +180,7 @@ namespace Beams
 			SetBaseImageName(String.Empty);
 			FrameIndex=0U;
 			SetOverlayImageName(String.Empty);
-			Region=Bounds.iln;
+			Region=Bounds.Unit;
 			IsVisible=true;
 			// Subscribed on every Expose and removed in Dispose.
 			ModuleHost.Instance.StateChanged+=ApplyTranslation;
@@ -340,12 +340,12 @@ namespace Beams
 
 		Size2 IClothAnchor.GetSize()
 		{
-			return Shape.ijb().ily();
+			return Shape.GetBounds().GetSize();
 		}
 
 		void IClothAnchor.SetSize(Size2 size)
 		{
-			SetShape(new Geometry.Quad(size.iqj(),size.iql()));
+			SetShape(new Geometry.Quad(size.GetX(),size.GetY()));
 		}
 
 		Size2 IClothAnchor.GetNaturalSize()
@@ -355,9 +355,9 @@ namespace Beams
 			UpdateState(false);
 			if(BaseImage==null)
 			{
-				return Shape.ijb().ily();
+				return Shape.GetBounds().GetSize();
 			}
-			return (Size2)BaseImage.izd(0U).ijy();
+			return (Size2)BaseImage.izd(0U).GetSize();
 		}
 
 		/// <summary>
@@ -389,23 +389,23 @@ namespace Beams
 			// Mask 10496 combines 8192 from pointer moves, 2048 from an overlay change and 256.
 			if(IsDirty(10496U))
 			{
-				Bounds bounds=Shape.ijb();
+				Bounds bounds=Shape.GetBounds();
 				if(OverlayImage!=null)
 				{
 					// Region edges are measured in overlay widths, centred on the anchor. Example:
 					// bounds x 0 to 200, anchor x 50, width 100 gives min -(50-0-50)/100 = 0 and
 					// max (200-50+50)/100 = 2.
-					Region.ilk.irt=-(Anchor.irt-bounds.ilk.irt-OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.ill.irt=(bounds.ill.irt-Anchor.irt+OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.ilk.iru=-(Anchor.iru-bounds.ilk.iru-OverlayImage.iyu()/2f)/OverlayImage.iyu();
-					Region.ill.iru=(bounds.ill.iru-Anchor.iru+OverlayImage.iyu()/2f)/OverlayImage.iyu();
+					Region.Min.X=-(Anchor.X-bounds.Min.X-OverlayImage.iyt()/2f)/OverlayImage.iyt();
+					Region.Max.X=(bounds.Max.X-Anchor.X+OverlayImage.iyt()/2f)/OverlayImage.iyt();
+					Region.Min.Y=-(Anchor.Y-bounds.Min.Y-OverlayImage.iyu()/2f)/OverlayImage.iyu();
+					Region.Max.Y=(bounds.Max.Y-Anchor.Y+OverlayImage.iyu()/2f)/OverlayImage.iyu();
 					Renderer.ApplyQuadAccessScales(Region);
 				}
 				else
 				{
 					// With no overlay the region falls back to its default bounds and no scales
 					// are applied.
-					Region=Bounds.iln;
+					Region=Bounds.Unit;
 				}
 			}
 			if(IsDirty(512U))

@@ -22,7 +22,7 @@ namespace CellGrid
 
         public CellStyle()
         {
-            position = (Vector22)Point.iqw;
+            position = (Vector22)Point.Zero;
             scale = 1f;
             anchor = Color2.iuq;
         }
@@ -81,9 +81,9 @@ namespace CellGrid
         public override void Expose()
         {
             base.Expose();
-            // The reset position is Vector22.irv, while the constructor uses Point.iqw;
-            // IsDefaultAttribute compares against irv.
-            position = Vector22.irv;
+            // The reset position is Vector22.Zero, while the constructor uses Point.Zero;
+            // IsDefaultAttribute compares against Zero.
+            position = Vector22.Zero;
             scale = 1f;
             angleRadians = 0f;
             anchor = Color2.iuq;
@@ -114,7 +114,7 @@ namespace CellGrid
             CellStyle b = to as CellStyle;
             if (a != null && b != null)
             {
-                SetPosition(Vector22.isk(a.position, b.position, t));
+                SetPosition(Vector22.Lerp(a.position, b.position, t));
                 SetScale(EasingMath.idv(a.scale, b.scale, t));
                 SetAngleRadians(EasingMath.idv(a.angleRadians, b.angleRadians, t));
                 // The anchor is blended in place into the field through ref arguments.
@@ -153,7 +153,7 @@ namespace CellGrid
             switch ((CellStyleAttribute)index)
             {
                 case CellStyleAttribute.Position:
-                    position = Vector22.isv(content);
+                    position = Vector22.Read(content);
                     return true;
                 case CellStyleAttribute.Scale:
                     scale = ReaderExtensions.ReadSingle(content);
@@ -174,7 +174,7 @@ namespace CellGrid
             switch ((CellStyleAttribute)index)
             {
                 case CellStyleAttribute.Position:
-                    Vector22.isu(writeTo, position);
+                    Vector22.Write(writeTo, position);
                     return true;
                 case CellStyleAttribute.Scale:
                     writeTo.Write(scale);
@@ -194,7 +194,7 @@ namespace CellGrid
             switch ((CellStyleAttribute)index)
             {
                 case CellStyleAttribute.Position:
-                    return position == Vector22.irv;
+                    return position == Vector22.Zero;
                 case CellStyleAttribute.Scale:
                     return scale.Equals(1f);
                 case CellStyleAttribute.Angle:

@@ -602,7 +602,7 @@ namespace CellGrid
             Listeners.Expose();
             SecondaryListeners.Expose();
 
-            Origin = Vector22.irv;
+            Origin = Vector22.Zero;
             Mode = BoardPhase.Square;
             Speed = 48;
             ColorCount = 7;
@@ -929,7 +929,7 @@ namespace CellGrid
             // The tapped pixel is turned into a cell address by the mover, and its two parts are
             // passed as row and column.
             Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)a);
-            Cell cell = Cells.krp(location.iqv, location.iqu);
+            Cell cell = Cells.krp(location.Y, location.X);
             // Only a plain visible piece without stock or flag one reacts, and only when it is not
             // already animating.
             if (cell != null && cell.IsEnabled() && !cell.HasStockThree() && !cell.HasStockTwo() &&
@@ -1217,7 +1217,7 @@ namespace CellGrid
 
         protected void ApplyOrigin()
         {
-            if (Origin != Vector22.irv)
+            if (Origin != Vector22.Zero)
             {
                 CurrentMap.Translate(Origin);
             }
@@ -1322,13 +1322,13 @@ namespace CellGrid
             {
                 return false;
             }
-            Point location = Point.iqw;
+            Point location = Point.Zero;
             for (int row = 0; row < Cells.Rows; row++)
             {
-                location.irb(row);
+                location.SetY(row);
                 for (int column = 0; column < Cells.Columns; column++)
                 {
-                    location.iqz(column);
+                    location.SetX(column);
                     Cell cell = Cells.krp(row, column);
                     if (cell != null)
                     {
@@ -1422,7 +1422,7 @@ namespace CellGrid
                 {
                     gap++;
                     below = Mover.Step(below, Heading.Down, 1);
-                    cell = Cells.krp(below.iqv, below.iqu);
+                    cell = Cells.krp(below.Y, below.X);
                 }
                 // Spawn points step up from the top cell while the target steps back up from the
                 // first filled cell. With a gap of 3, the piece spawned one step above the top
@@ -1432,7 +1432,7 @@ namespace CellGrid
                 {
                     spawn = Mover.Step(spawn, Heading.Up, 1);
                     below = Mover.Step(below, Heading.Up, 1);
-                    cell = Cells.krp(below.iqv, below.iqu);
+                    cell = Cells.krp(below.Y, below.X);
                     BoardElement piece = null;
                     if (!drop.IsUnset())
                     {
@@ -1632,7 +1632,7 @@ namespace CellGrid
                 if (direction >= 3 && direction <= 5)
                 {
                     Point next = Mover.Step(cell.Location, (Heading)direction, 1);
-                    target = Cells.krp(next.iqv, next.iqu);
+                    target = Cells.krp(next.Y, next.X);
                     if (target != null && target.IsEnabled() && target.HasNoVisual() && !target.IsFlagTwoSet())
                     {
                         // A move in direction 3 or 5 gives way when the cell above the target
@@ -1641,7 +1641,7 @@ namespace CellGrid
                         if (direction != 4)
                         {
                             Point above = Mover.Step(next, Heading.Up, 1);
-                            Cell aboveCell = Cells.krp(above.iqv, above.iqu);
+                            Cell aboveCell = Cells.krp(above.Y, above.X);
                             if (aboveCell != null && aboveCell.IsEnabled() && !aboveCell.IsFlagTwoSet() && !aboveCell.HasStockThree() && !aboveCell.HasStockTwo() && !aboveCell.HasNoVisual() && !aboveCell.Visual().IsDisabled()) { continue; }
                         }
                         moved = true;
@@ -1670,7 +1670,7 @@ namespace CellGrid
                     if (direction >= 3 && direction <= 5)
                     {
                         Point next = Mover.Step(cell.Location, (Heading)direction, 1);
-                        target = Cells.krp(next.iqv, next.iqu);
+                        target = Cells.krp(next.Y, next.X);
                         if (target != null && target.IsEnabled()) { alone = false; break; }
                     }
                 }
@@ -1735,7 +1735,7 @@ namespace CellGrid
             for (int i = 0; i < count; i++)
             {
                 Point location = Mover.Step(a.Location, Mover.GetDirection(i), 1);
-                Cell neighbour = Cells.krp(location.iqv, location.iqu);
+                Cell neighbour = Cells.krp(location.Y, location.X);
                 if (neighbour != null)
                 {
                     neighbour.TryTakeStockTwo();
@@ -1861,7 +1861,7 @@ namespace CellGrid
                     {
                         piece.SetKind(ElementKind.Plain);
                         piece.SetLayerIndex((ushort)RandomUtil.NextIntBetween(0, ColorCount - 1));
-                        piece.SetPosition(Vector22.irv);
+                        piece.SetPosition(Vector22.Zero);
                     }
                 }
             }

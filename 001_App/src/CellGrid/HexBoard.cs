@@ -38,19 +38,19 @@ namespace CellGrid {
 		/// </summary>
 		public override Geometry.Point PixelToCell(Geometry.Point pixel) {
 			Geometry.Point cell = new Geometry.Point();
-			cell.SetX(pixel.GetX()/layout.MidOffset2().Width());
-			cell.SetY(pixel.GetY()/layout.MidOffset2().Height());
-			pixel.SetX(pixel.GetX()-cell.GetX()*layout.MidOffset2().Width());
-			pixel.SetY(pixel.GetY()-cell.GetY()*layout.MidOffset2().Height());
+			cell.SetX(pixel.GetX()/layout.MidOffset2().GetX());
+			cell.SetY(pixel.GetY()/layout.MidOffset2().GetY());
+			pixel.SetX(pixel.GetX()-cell.GetX()*layout.MidOffset2().GetX());
+			pixel.SetY(pixel.GetY()-cell.GetY()*layout.MidOffset2().GetY());
 			// The edge tests compare cross products instead of dividing slopes, which keeps them
 			// in integers; the products can overflow for very large sizes.
-			System.Int32 widthTerm = layout.HalfOffset2().Width()*pixel.GetY();
-			System.Int32 heightTerm = layout.HalfOffset2().Height()*pixel.GetX();
-			System.Int32 area = layout.HalfOffset2().Width()*layout.HalfOffset2().Height();
+			System.Int32 widthTerm = layout.HalfOffset2().GetX()*pixel.GetY();
+			System.Int32 heightTerm = layout.HalfOffset2().GetY()*pixel.GetX();
+			System.Int32 area = layout.HalfOffset2().GetX()*layout.HalfOffset2().GetY();
 			// Odd block columns cut the block with edges that differ from even ones, because those
 			// columns are shifted half a row.
 			if((cell.GetX()&1)==1) {
-				if(pixel.GetY()<layout.HalfOffset2().Height()) {
+				if(pixel.GetY()<layout.HalfOffset2().GetY()) {
 					if(widthTerm-heightTerm>0) {
 						cell.SetX(cell.GetX()-1);
 					} else {
@@ -73,11 +73,11 @@ namespace CellGrid {
 		}
 		public override Geometry.Point CellToPixel(Geometry.Point cell) {
 			Geometry.Point pixel = new Geometry.Point();
-			pixel.SetX(layout.DoubleOffset2().Width()>>1) /* Half the cell width. */;
-			pixel.SetX(pixel.GetX()+cell.GetX()*layout.MidOffset2().Width());
+			pixel.SetX(layout.DoubleOffset2().GetX()>>1) /* Half the cell width. */;
+			pixel.SetX(pixel.GetX()+cell.GetX()*layout.MidOffset2().GetX());
 			// Y steps half a block per unit of (parity + 2*row). For example, with MidOffset2
 			// height 20, cell (1, 2) gives (1 + 4) * 10 plus half the double-offset height.
-			pixel.SetY(((cell.GetX()&1)+2*cell.GetY())*(layout.MidOffset2().Height()>>1)+(layout.DoubleOffset2().Height()>>1));
+			pixel.SetY(((cell.GetX()&1)+2*cell.GetY())*(layout.MidOffset2().GetY()>>1)+(layout.DoubleOffset2().GetY()>>1));
 			return pixel;
 		}
 		/// <summary>

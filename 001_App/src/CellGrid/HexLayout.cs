@@ -14,13 +14,13 @@ namespace CellGrid
 			Side = a;
 			// Height is side times sqrt(3)/2 rounded, e.g. side 20 gives 17.
 			Height = (int)(Side * 0.8660254037844386 + 0.5);
-			HalfOffset.ipv(Side >> 1);
-			HalfOffset.ipx(Height);
+			HalfOffset.SetX(Side >> 1);
+			HalfOffset.SetY(Height);
 			// DoubleOffset width is side plus twice the half offset, e.g. side 20 gives 40.
-			DoubleOffset.ipv(Side + (HalfOffset.ipu() << 1));
-			DoubleOffset.ipx(Height << 1);
-			MidOffset.ipv(Side + HalfOffset.ipu());
-			MidOffset.ipx(DoubleOffset.ipw());
+			DoubleOffset.SetX(Side + (HalfOffset.GetX() << 1));
+			DoubleOffset.SetY(Height << 1);
+			MidOffset.SetX(Side + HalfOffset.GetX());
+			MidOffset.SetY(DoubleOffset.GetY());
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		public int Height2() {
@@ -32,12 +32,12 @@ namespace CellGrid
 			// Side is height times 2/sqrt(3) rounded, so the two setters are close inverses;
 			// height 17 gives side 20.
 			Side = (int)(Height * 1.1547005383792515 + 0.5);
-			HalfOffset.ipv(Side >> 1);
-			HalfOffset.ipx(Height2());
-			DoubleOffset.ipv(Side + (HalfOffset.ipu() << 1));
-			DoubleOffset.ipx(Height2() << 1);
-			MidOffset.ipv(Side + HalfOffset.ipu());
-			MidOffset.ipx(DoubleOffset.ipw());
+			HalfOffset.SetX(Side >> 1);
+			HalfOffset.SetY(Height2());
+			DoubleOffset.SetX(Side + (HalfOffset.GetX() << 1));
+			DoubleOffset.SetY(Height2() << 1);
+			MidOffset.SetX(Side + HalfOffset.GetX());
+			MidOffset.SetY(DoubleOffset.GetY());
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		public Geometry.Size HalfOffset2() {
@@ -53,9 +53,9 @@ namespace CellGrid
 		}
 
 		public HexLayout() {
-			HalfOffset = Geometry.Size.ips;
-			DoubleOffset = Geometry.Size.ips;
-			MidOffset = Geometry.Size.ips;
+			HalfOffset = Geometry.Size.Zero;
+			DoubleOffset = Geometry.Size.Zero;
+			MidOffset = Geometry.Size.Zero;
 		}
 
 		protected int Side;

@@ -19,12 +19,12 @@ namespace CellGrid {
             halfUnit = unitSize >> 1;
             // For example, unit 40 gives base 28x28 (40 * 0.7071 + 0.5 = 28.78), doubled 56x56 and
             // mixed 28x56.
-            baseSize.SetWidth((int)(unitSize * 0.70710677f + 0.5f));
-            baseSize.SetHeight((int)(unitSize * 0.70710677f + 0.5f));
-            doubledSize.SetWidth(baseSize.Width() << 1);
-            doubledSize.SetHeight(baseSize.Height() << 1);
-            mixedSize.SetWidth(baseSize.Width());
-            mixedSize.SetHeight(doubledSize.Height());
+            baseSize.SetX((int)(unitSize * 0.70710677f + 0.5f));
+            baseSize.SetY((int)(unitSize * 0.70710677f + 0.5f));
+            doubledSize.SetX(baseSize.GetX() << 1);
+            doubledSize.SetY(baseSize.GetY() << 1);
+            mixedSize.SetX(baseSize.GetX());
+            mixedSize.SetY(doubledSize.GetY());
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -37,12 +37,12 @@ namespace CellGrid {
         public void SetHalfUnit(int value) {
             halfUnit = value;
             unitSize = halfUnit << 1;
-            baseSize.SetWidth((int)(unitSize * 0.70710677f + 0.5f));
-            baseSize.SetHeight((int)(unitSize * 0.70710677f + 0.5f));
-            doubledSize.SetWidth(baseSize.Width() << 1);
-            doubledSize.SetHeight(baseSize.Height() << 1);
-            mixedSize.SetWidth(baseSize.Width());
-            mixedSize.SetHeight(doubledSize.Height());
+            baseSize.SetX((int)(unitSize * 0.70710677f + 0.5f));
+            baseSize.SetY((int)(unitSize * 0.70710677f + 0.5f));
+            doubledSize.SetX(baseSize.GetX() << 1);
+            doubledSize.SetY(baseSize.GetY() << 1);
+            mixedSize.SetX(baseSize.GetX());
+            mixedSize.SetY(doubledSize.GetY());
         }
 
         [System.Runtime.CompilerServices.SpecialName]

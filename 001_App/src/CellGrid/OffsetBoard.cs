@@ -39,16 +39,16 @@ namespace CellGrid {
         /// </summary>
         public override Geometry.Point PixelToCell(Geometry.Point pixel) {
             Geometry.Point cell = new Geometry.Point();
-            cell.SetX(pixel.GetX() / metrics.MixedSize().Width());
-            cell.SetY(pixel.GetY() / metrics.MixedSize().Height());
-            pixel.SetX(pixel.GetX() - cell.GetX() * metrics.MixedSize().Width());
-            pixel.SetY(pixel.GetY() - cell.GetY() * metrics.MixedSize().Height());
-            System.Int32 widthTerm = metrics.BaseSize().Width() * pixel.GetY();
-            System.Int32 heightTerm = metrics.BaseSize().Height() * pixel.GetX();
+            cell.SetX(pixel.GetX() / metrics.MixedSize().GetX());
+            cell.SetY(pixel.GetY() / metrics.MixedSize().GetY());
+            pixel.SetX(pixel.GetX() - cell.GetX() * metrics.MixedSize().GetX());
+            pixel.SetY(pixel.GetY() - cell.GetY() * metrics.MixedSize().GetY());
+            System.Int32 widthTerm = metrics.BaseSize().GetX() * pixel.GetY();
+            System.Int32 heightTerm = metrics.BaseSize().GetY() * pixel.GetX();
             // Cross-product terms avoid division and stay exact in integers.
-            System.Int32 area = metrics.BaseSize().Width() * metrics.BaseSize().Height();
+            System.Int32 area = metrics.BaseSize().GetX() * metrics.BaseSize().GetY();
             if((cell.GetX() & 1) == 1) {
-                if(pixel.GetY() < metrics.BaseSize().Height()) {
+                if(pixel.GetY() < metrics.BaseSize().GetY()) {
                     if(widthTerm - heightTerm > 0) {
                         cell.SetX(cell.GetX() - 1);
                     } else {
@@ -76,11 +76,11 @@ namespace CellGrid {
         }
         public override Geometry.Point CellToPixel(Geometry.Point cell) {
             Geometry.Point pixel = new Geometry.Point();
-            pixel.SetX((metrics.DoubledSize().Width() >> 1)/* The center. */);
-            pixel.SetX(pixel.GetX() + cell.GetX() * metrics.MixedSize().Width());
+            pixel.SetX((metrics.DoubledSize().GetX() >> 1)/* The center. */);
+            pixel.SetX(pixel.GetX() + cell.GetX() * metrics.MixedSize().GetX());
             // With MixedSize 28x56, cell (1, 2) gets Y = (1 + 4) * 28 + 28 = 168 and X = 28 + 28 =
             // 56.
-            pixel.SetY(((cell.GetX() & 1) + 2 * cell.GetY()) * (metrics.MixedSize().Height() >> 1) + (metrics.DoubledSize().Height() >> 1));
+            pixel.SetY(((cell.GetX() & 1) + 2 * cell.GetY()) * (metrics.MixedSize().GetY() >> 1) + (metrics.DoubledSize().GetY() >> 1));
             return pixel;
         }
         /// <summary>

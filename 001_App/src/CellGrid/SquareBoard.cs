@@ -41,8 +41,8 @@ namespace CellGrid {
         /// </summary>
         public override Geometry.Point PixelToCell(Geometry.Point pixel) {
             Geometry.Point cell = new Geometry.Point();
-            cell.SetX(pixel.GetX() / scale.ToGridSize().Width());
-            cell.SetY(pixel.GetY() / scale.ToGridSize().Height());
+            cell.SetX(pixel.GetX() / scale.ToGridSize().GetX());
+            cell.SetY(pixel.GetY() / scale.ToGridSize().GetY());
             return cell;
         }
 
@@ -50,10 +50,10 @@ namespace CellGrid {
             Geometry.Point pixel = new Geometry.Point();
             // Cell centres lie half a cell in from the top-left of each square, e.g. half size 16
             // gives cell (2, 1) at (80, 48).
-            pixel.SetX((scale.ToGridSize().Width() >> 1)/* Half the cell width. */);
-            pixel.SetX(pixel.GetX() + cell.GetX() * scale.ToGridSize().Width());
-            pixel.SetY((scale.ToGridSize().Height() >> 1)/* Half the cell height. */);
-            pixel.SetY(pixel.GetY() + cell.GetY() * scale.ToGridSize().Height());
+            pixel.SetX((scale.ToGridSize().GetX() >> 1)/* Half the cell width. */);
+            pixel.SetX(pixel.GetX() + cell.GetX() * scale.ToGridSize().GetX());
+            pixel.SetY((scale.ToGridSize().GetY() >> 1)/* Half the cell height. */);
+            pixel.SetY(pixel.GetY() + cell.GetY() * scale.ToGridSize().GetY());
             return pixel;
         }
 

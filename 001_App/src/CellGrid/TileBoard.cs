@@ -41,8 +41,8 @@ namespace CellGrid
 			ChainPool = new ObjectPool<ResizableArray<Cell>>(2);
 			PatternPool = new ReusableList<MatchPattern>(8);
 			ActivePair = new TilePair();
-			BaseTransform = Geometry.Quad.iid;
-			CurrentTransform = Geometry.Quad.iid;
+			BaseTransform = Geometry.Quad.Empty;
+			CurrentTransform = Geometry.Quad.Empty;
 			Highlight = new Geometry2.Quad();
 			DrawMode = Color2.iuq;
 		}
@@ -60,7 +60,7 @@ namespace CellGrid
 
 			Highlight.ResetVertices();
 			LoadStandardPatterns();
-			BaseTransform = Geometry.Quad.iid;
+			BaseTransform = Geometry.Quad.Empty;
 			DrawMode = Color2.iuq;
 		}
 
@@ -144,7 +144,7 @@ namespace CellGrid
 				Texture2 texture = Skin8.GetLoadedAsset();
 				if (texture != null) {
 					Rect2 bounds = texture.izd(0u);
-					BaseTransform = new Geometry.Quad(bounds.ikf(), bounds.ikh());
+					BaseTransform = new Geometry.Quad(bounds.GetWidth(), bounds.GetHeight());
 					Highlight.SetContext((Element)texture);
 					Highlight.SetSecondPointsFromRect(texture.izc(0u));
 				}
@@ -155,9 +155,9 @@ namespace CellGrid
 				if (ActivePair.First() != null && ActivePair.Second() != null) {
 					// The highlight is turned to the angle between the two hint cells and centred
 					// halfway between them, e.g. cells at (0,0) and (2,0) put it at (1,0).
-					float angle = Vector22.isq(
+					float angle = Vector22.Angle(
 						ActivePair.Second().CellSize() - ActivePair.First().CellSize());
-					Vector22 middlePoint = Vector22.isk(
+					Vector22 middlePoint = Vector22.Lerp(
 						ActivePair.First().CellSize()
 						, ActivePair.Second().CellSize(), 0.5f);
 
@@ -184,7 +184,7 @@ namespace CellGrid
 			base.OnCellChanging(pointer, position);
 
 			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
-			Cell clicked = Cells.krp(location.iqv, location.iqu);
+			Cell clicked = Cells.krp(location.Y, location.X);
 			if (clicked == null || clicked.IsFlagOneSet() || clicked.HasStockTwo()
 				|| clicked.HasStockThree() || clicked.IsFlagFourSet()) {
 				return;
@@ -221,7 +221,7 @@ namespace CellGrid
 				return;
 			}
 			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
-			Cell target = Cells.krp(location.iqv, location.iqu);
+			Cell target = Cells.krp(location.Y, location.X);
 			if (target == null || target.IsFlagOneSet() || target.HasStockTwo()
 				|| target.HasStockThree()) {
 				return;
@@ -510,7 +510,7 @@ namespace CellGrid
 			int length = 0;
 			Point position = start;
 			uint kind = 65535u;
-			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
+			while (CanChainContinue(Cells.krp(position.Y, position.X), ref kind)) {
 				position = Mover.__n7b473886e43e3067c49a2989(position,
 					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
 				length++;
@@ -525,7 +525,7 @@ namespace CellGrid
 			direction %= directions;
 			position = Mover.__n7b473886e43e3067c49a2989(start,
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
-			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
+			while (CanChainContinue(Cells.krp(position.Y, position.X), ref kind)) {
 				position = Mover.__n7b473886e43e3067c49a2989(position,
 					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
 				length++;
@@ -537,7 +537,7 @@ namespace CellGrid
 			Point position = start;
 			uint kind = 65535u;
 			while (true) {
-				Cell cell = Cells.krp(position.iqv, position.iqu);
+				Cell cell = Cells.krp(position.Y, position.X);
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
@@ -554,7 +554,7 @@ namespace CellGrid
 			position = Mover.__n7b473886e43e3067c49a2989(start,
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
 			while (true) {
-				Cell cell = Cells.krp(position.iqv, position.iqu);
+				Cell cell = Cells.krp(position.Y, position.X);
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
@@ -697,7 +697,7 @@ namespace CellGrid
 				Point current = Mover.__n7b473886e43e3067c49a2989(position,
 					Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), column);
 				for (int row = 0; row < 4; row++, bit++) {
-					Cell cell = Cells.krp(current.iqv, current.iqu);
+					Cell cell = Cells.krp(current.Y, current.X);
 					current = Mover.__n7b473886e43e3067c49a2989(current,
 						Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
 					if (!MatchesCell(cell, pattern, bit, ref kind)) {
@@ -745,14 +745,14 @@ namespace CellGrid
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
 			current = Mover.__n7b473886e43e3067c49a2989(current,
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
-			ActivePair.SetFirst(Cells.krp(current.iqv, current.iqu));
+			ActivePair.SetFirst(Cells.krp(current.Y, current.X));
 
 			current = position;
 			current = Mover.__n7b473886e43e3067c49a2989(current,
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
 			current = Mover.__n7b473886e43e3067c49a2989(current,
 				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
-			ActivePair.SetSecond(Cells.krp(current.iqv, current.iqu));
+			ActivePair.SetSecond(Cells.krp(current.Y, current.X));
 
 			// Bit 64 makes OnStateUpdate recompute the highlight transform.
 			MarkDirty(64u);

@@ -233,10 +233,10 @@ namespace Core2
         }
         public void DrawQuadOutline(Geometry.Quad a, Color2 b)
         {
-            DrawSegment(a.P0, a.P1, b);
-            DrawSegment(a.P1, a.P2, b);
-            DrawSegment(a.P2, a.P3, b);
-            DrawSegment(a.P3, a.P0, b);
+            DrawSegment(a.corner0, a.corner1, b);
+            DrawSegment(a.corner1, a.corner2, b);
+            DrawSegment(a.corner2, a.corner3, b);
+            DrawSegment(a.corner3, a.corner0, b);
         }
         public void DrawPolygon(Geometry.PointList a, Color2 b)
         {
@@ -244,7 +244,7 @@ namespace Core2
             // draws nothing.
             for (int g = a.Count, o = 0; o < g; o++)
             {
-                DrawSegment(a.GetPoint(o), a.GetPoint((o + 1) % g), b);
+                DrawSegment(a[o], a[(o + 1) % g], b);
             }
         }
         public void DrawCircle(Geometry.Vector22 a, float b, Color2 g)

@@ -44,35 +44,35 @@ namespace Data
 			region.SetCorners(new Rect2(0, 0, (int)(bounds.GetWidth() * element.GetWidth()), (int)(bounds.GetHeight() * element.GetHeight())));
 			region.SetBox(bounds);
 			region.SetViewport(element);
-			Point offset = Point.ZERO;
+			Point offset = Point.Zero;
 			switch (align)
 			{
 				case Core2.Alignment.HORIZONTAL_LEFT:
-					offset.x = rect.upperLeft.x;
+					offset.X = rect.Min.X;
 					break;
 				
 				case Core2.Alignment.HORIZONTAL_CENTER:
 					// Halving with >> 1 floors toward negative infinity, so content wider than
 					// rect spills one pixel further left than right when the slack is odd.
-					offset.x = rect.upperLeft.x + ((rect.GetWidth() - region.GetWidth()) >> 1);
+					offset.X = rect.Min.X + ((rect.GetWidth() - region.GetWidth()) >> 1);
 					break;
 				
 				case Core2.Alignment.HORIZONTAL_RIGHT:
-					offset.x = rect.lowerRight.x - region.GetWidth();
+					offset.X = rect.Max.X - region.GetWidth();
 					break;
 			}
 			switch (verticalAlign)
 			{
 				case VerticalAlignment.VERTICAL_TOP:
-					offset.y = rect.upperLeft.y;
+					offset.Y = rect.Min.Y;
 					break;
 				
 				case VerticalAlignment.VERTICAL_MIDDLE:
-					offset.y = rect.upperLeft.y + ((rect.GetHeight() - region.GetHeight()) >> 1);
+					offset.Y = rect.Min.Y + ((rect.GetHeight() - region.GetHeight()) >> 1);
 					break;
 				
 				case VerticalAlignment.VERTICAL_BOTTOM:
-					offset.y = rect.lowerRight.y - region.GetHeight();
+					offset.Y = rect.Max.Y - region.GetHeight();
 					break;
 			}
 			region.Offset(offset);
@@ -92,7 +92,7 @@ namespace Data
 		/// </summary>
 		public static void AddNineSliceMeshes(ReusableList<ClipRegion> theMeshes, Rect2 rect, Element element, Bounds bounds, Geometry.Alignment border, Color2 color)
 		{
-			if (!border.IsZero())
+			if (!border.IsEmpty())
 			{
 				// Capacity is reserved for all nine slices up front so AddNew does not grow the
 				// list part-way.
@@ -101,14 +101,14 @@ namespace Data
 					theMeshes.SetCapacity(theMeshes.GetCount() + 9);
 				}
 				Bounds outerBounds = bounds;
-				Bounds innerBounds = outerBounds - border * bounds.GetTexelSize();
+				Bounds innerBounds = outerBounds - border * bounds.GetSize();
 				Rect2 outerRect = rect;
 				Rect2 innerRect = outerRect - (Defaults)(border * new Size2(element.GetWidth() * bounds.GetWidth(), element.GetHeight() * bounds.GetHeight()));
 
-				var xs = new[] { outerRect.upperLeft.x, innerRect.upperLeft.x, innerRect.lowerRight.x, outerRect.lowerRight.x };
-				var ys = new[] { outerRect.upperLeft.y, innerRect.upperLeft.y, innerRect.lowerRight.y, outerRect.lowerRight.y };
-				var us = new[] { outerBounds.min.u, innerBounds.min.u, innerBounds.max.u, outerBounds.max.u };
-				var vs = new[] { outerBounds.min.v, innerBounds.min.v, innerBounds.max.v, outerBounds.max.v };
+				var xs = new[] { outerRect.Min.X, innerRect.Min.X, innerRect.Max.X, outerRect.Max.X };
+				var ys = new[] { outerRect.Min.Y, innerRect.Min.Y, innerRect.Max.Y, outerRect.Max.Y };
+				var us = new[] { outerBounds.Min.X, innerBounds.Min.X, innerBounds.Max.X, outerBounds.Max.X };
+				var vs = new[] { outerBounds.Min.Y, innerBounds.Min.Y, innerBounds.Max.Y, outerBounds.Max.Y };
 				// Slice (row, column) spans grid lines column..column+1 and row..row+1 on both the
 				// position and UV grids, which keeps the UVs aligned with the corners.
 				for (int row = 0; row < 3; row++)
@@ -281,11 +281,11 @@ namespace Data
 			switch (align)
 			{
 				case Core2.Alignment.HORIZONTAL_CENTER:
-					offset.x = (width - contentWidth) >> 1;
+					offset.X = (width - contentWidth) >> 1;
 					break;
 				
 				case Core2.Alignment.HORIZONTAL_RIGHT:
-					offset.x = width - contentWidth;
+					offset.X = width - contentWidth;
 					break;
 			}
 			AppendShifted(theDstSequence, theSrcSequence, offset);
@@ -299,11 +299,11 @@ namespace Data
 			switch (align)
 			{
 				case Core2.Alignment.HORIZONTAL_CENTER:
-					origin.x = origin.x + ((width - contentWidth) >> 1);
+					origin.X = origin.X + ((width - contentWidth) >> 1);
 					break;
 				
 				case Core2.Alignment.HORIZONTAL_RIGHT:
-					origin.x = origin.x + (width - contentWidth);
+					origin.X = origin.X + (width - contentWidth);
 					break;
 			}
 			AppendShifted(theDstSequence, theSrcSequence, origin);
@@ -318,7 +318,7 @@ namespace Data
 			BlockSequence.Clear();
 			WordSequence.Clear();
 			Point cursor = new Point(0, 0);
-			cursor.y = cursor.y + font.GetLineHeight();
+			cursor.Y = cursor.Y + font.GetLineHeight();
 			LineSequence.Clear();
 			Point word = new Point(0, 0);
 			char previous = '\0';
@@ -334,17 +334,17 @@ namespace Data
 				{
 					if (WordSequence.GetCount() > 0)
 					{
-						cursor.x = cursor.x + spacing;
+						cursor.X = cursor.X + spacing;
 						AppendShifted(LineSequence, WordSequence, cursor);
-						cursor.x = cursor.x + word.x;
-						word.Set(0, 0);
+						cursor.X = cursor.X + word.X;
+						word.SetXY(0, 0);
 					}
 					if (LineSequence.GetCount() > 0)
 					{
-						AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.x, align);
+						AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.X, align);
 					}
-					cursor.y = cursor.y + (font.GetLineHeight() + leading);
-					cursor.x = 0;
+					cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+					cursor.X = 0;
 					spacing = 0;
 				}
 				else
@@ -352,7 +352,7 @@ namespace Data
 					glyph = font.GetGlyph(current);
 					if (glyph != null)
 					{
-						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.GetXAdvance() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetXAdvance() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
 						{
 							// If the first word overflows while the line is still empty, it is
 							// committed to this line before the break, so an over-long word
@@ -360,23 +360,23 @@ namespace Data
 							if (WordSequence.GetCount() > 0 && LineSequence.GetCount() == 0)
 							{
 								AppendShifted(LineSequence, WordSequence, cursor);
-								cursor.x = cursor.x + word.x;
-								word.Set(0, 0);
+								cursor.X = cursor.X + word.X;
+								word.SetXY(0, 0);
 							}
 							if (LineSequence.GetCount() > 0)
 							{
-								AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.x, align);
+								AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.X, align);
 							}
-							cursor.y = cursor.y + (font.GetLineHeight() + leading);
-							cursor.x = 0;
+							cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+							cursor.X = 0;
 							spacing = 0;
 						}
 						else if (!char.IsWhiteSpace(previous) && char.IsWhiteSpace(current))
 						{
-							cursor.x = cursor.x + spacing;
+							cursor.X = cursor.X + spacing;
 							AppendShifted(LineSequence, WordSequence, cursor);
-							cursor.x = cursor.x + word.x;
-							word.Set(0, 0);
+							cursor.X = cursor.X + word.X;
+							word.SetXY(0, 0);
 							spacing = 0;
 						}
 						if (char.IsWhiteSpace(current))
@@ -393,17 +393,17 @@ namespace Data
 							mesh.SetBlendMode(color);
 							// Glyph y is word.y minus the glyph's vertical offset, so a positive
 							// offset raises the glyph relative to the word baseline.
-							mesh.GetStartState().x = word.x + glyph.GetOffset().x;
-							mesh.GetStartState().y = word.y - glyph.GetOffset().y;
-							mesh.GetStartState().u = glyph.GetUV().min.u;
-							mesh.GetStartState().v = glyph.GetUV().min.v;
-							mesh.GetEndState().x = mesh.GetStartState().x + glyph.GetSize().GetWidth();
-							mesh.GetEndState().y = mesh.GetStartState().y + glyph.GetSize().GetHeight();
-							mesh.GetEndState().u = glyph.GetUV().max.u;
-							mesh.GetEndState().v = glyph.GetUV().max.v;
+							mesh.GetStartState().x = word.X + glyph.GetOffset().X;
+							mesh.GetStartState().y = word.Y - glyph.GetOffset().Y;
+							mesh.GetStartState().u = glyph.GetUV().Min.X;
+							mesh.GetStartState().v = glyph.GetUV().Min.Y;
+							mesh.GetEndState().x = mesh.GetStartState().x + glyph.GetSize().GetX();
+							mesh.GetEndState().y = mesh.GetStartState().y + glyph.GetSize().GetY();
+							mesh.GetEndState().u = glyph.GetUV().Max.X;
+							mesh.GetEndState().v = glyph.GetUV().Max.Y;
 							// The pen advances by XAdvance, not by glyph width, so kerning space
 							// and side bearings come from the font.
-							word.x = word.x + glyph.GetXAdvance();
+							word.X = word.X + glyph.GetXAdvance();
 						}
 					}
 				}
@@ -414,43 +414,43 @@ namespace Data
 			// the loop.
 			if (WordSequence.GetCount() > 0)
 			{
-				cursor.x = cursor.x + spacing;
+				cursor.X = cursor.X + spacing;
 				AppendShifted(LineSequence, WordSequence, cursor);
-				cursor.x = cursor.x + word.x;
-				word.Set(0, 0);
+				cursor.X = cursor.X + word.X;
+				word.SetXY(0, 0);
 				spacing = 0;
 			}
 			else if (spacing > 0)
 			{
-				cursor.x = cursor.x + spacing;
+				cursor.X = cursor.X + spacing;
 				spacing = 0;
 			}
 			if (LineSequence.GetCount() > 0)
 			{
-				AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.x, align);
+				AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.X, align);
 			}
 			if (BlockSequence.GetCount() > 0)
 			{
 				// The total height is the sum of line heights and leading, minus the baseline.
 				// Example: 3 lines, line height 20, leading 4, baseline 5 gives 20+24+24-5 = 63.
-				cursor.y = cursor.y - font.GetBaseline();
+				cursor.Y = cursor.Y - font.GetBaseline();
 				Point shift = new Point(0, 0);
 				switch (verticalAlign)
 				{
 					case VerticalAlignment.VERTICAL_MIDDLE:
 						// Integer halving rounds down, so an odd slack leaves the extra pixel
 						// below the text.
-						shift.y = (rect.GetHeight() - cursor.y) >> 1;
+						shift.Y = (rect.GetHeight() - cursor.Y) >> 1;
 						break;
 
 					case VerticalAlignment.VERTICAL_BOTTOM:
-						shift.y = rect.GetHeight() - cursor.y;
+						shift.Y = rect.GetHeight() - cursor.Y;
 						break;
 				}
 				// The result goes into theSequence only at the end, and the shared static buffers
 				// are cleared by AppendShifted. This method is not re-entrant and must not run on
 				// two threads at once.
-				AppendShifted(theSequence, BlockSequence, rect.GetPosition() + shift);
+				AppendShifted(theSequence, BlockSequence, rect.GetTopLeft() + shift);
 			}
 		}
 		
@@ -462,7 +462,7 @@ namespace Data
 		{
 			if (font == null)
 			{
-				return Size.ZERO;
+				return Size.Zero;
 			}
 			// For empty text the height is line height plus baseline. For non-empty text it is
 			// line height minus baseline, because of the final subtraction below.
@@ -472,7 +472,7 @@ namespace Data
 				return size;
 			}
 			Point cursor = new Point(0, 0);
-			cursor.y = cursor.y + font.GetLineHeight();
+			cursor.Y = cursor.Y + font.GetLineHeight();
 			Point word = new Point(0, 0);
 			char previous = '\0';
 			char current = '\0';
@@ -483,18 +483,18 @@ namespace Data
 				current = text[index];
 				if (current == '\n')
 				{
-					if (word.x > 0)
+					if (word.X > 0)
 					{
-						cursor.x = cursor.x + spacing;
-						cursor.x = cursor.x + word.x;
-						word.Set(0, 0);
+						cursor.X = cursor.X + spacing;
+						cursor.X = cursor.X + word.X;
+						word.SetXY(0, 0);
 					}
-					if (size.width < cursor.x)
+					if (size.X < cursor.X)
 					{
-						size.width = cursor.x;
+						size.X = cursor.X;
 					}
-					cursor.y = cursor.y + (font.GetLineHeight() + leading);
-					cursor.x = 0;
+					cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+					cursor.X = 0;
 					spacing = 0;
 				}
 				else
@@ -502,32 +502,32 @@ namespace Data
 					Glyph glyph = font.GetGlyph(current);
 					if (glyph != null)
 					{
-						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.GetXAdvance() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetXAdvance() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
 						{
 							// This mirrors the layout rule: an over-long first word is counted on
 							// its own line before the break.
-							if (word.x > 0 && cursor.x == 0)
+							if (word.X > 0 && cursor.X == 0)
 							{
-								cursor.x = cursor.x + word.x;
-								word.Set(0, 0);
+								cursor.X = cursor.X + word.X;
+								word.SetXY(0, 0);
 							}
-							if (size.width < cursor.x)
+							if (size.X < cursor.X)
 							{
-								size.width = cursor.x;
+								size.X = cursor.X;
 							}
-							cursor.y = cursor.y + (font.GetLineHeight() + leading);
-							cursor.x = 0;
+							cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+							cursor.X = 0;
 							spacing = 0;
 						}
 						else if (!char.IsWhiteSpace(previous) && char.IsWhiteSpace(current))
 						{
-							cursor.x = cursor.x + spacing;
-							cursor.x = cursor.x + word.x;
-							if (size.width < cursor.x)
+							cursor.X = cursor.X + spacing;
+							cursor.X = cursor.X + word.X;
+							if (size.X < cursor.X)
 							{
-								size.width = cursor.x;
+								size.X = cursor.X;
 							}
-							word.Set(0, 0);
+							word.SetXY(0, 0);
 							spacing = 0;
 						}
 						if (char.IsWhiteSpace(current))
@@ -536,34 +536,34 @@ namespace Data
 						}
 						else
 						{
-							word.x = word.x + glyph.GetXAdvance();
+							word.X = word.X + glyph.GetXAdvance();
 						}
 					}
 				}
 				index++;
 				previous = current;
 			}
-			if (word.x > 0)
+			if (word.X > 0)
 			{
-				cursor.x = cursor.x + spacing;
-				cursor.x = cursor.x + word.x;
-				word.Set(0, 0);
+				cursor.X = cursor.X + spacing;
+				cursor.X = cursor.X + word.X;
+				word.SetXY(0, 0);
 				spacing = 0;
-				if (size.width < cursor.x)
+				if (size.X < cursor.X)
 				{
-					size.width = cursor.x;
+					size.X = cursor.X;
 				}
 			}
 			else if (spacing > 0)
 			{
-				cursor.x = cursor.x + spacing;
+				cursor.X = cursor.X + spacing;
 				spacing = 0;
-				if (size.width < cursor.x)
+				if (size.X < cursor.X)
 				{
-					size.width = cursor.x;
+					size.X = cursor.X;
 				}
 			}
-			size.height = cursor.y - font.GetBaseline();
+			size.Y = cursor.Y - font.GetBaseline();
 			return size;
 		}
 		
@@ -729,7 +729,7 @@ namespace Data
 						uint frame = 0u;
 						VerticalAlignment imageAlign = VerticalAlignment.VERTICAL_TOP;
 						Color2 tint = Color2.DEFAULT;
-						Size imageSize = Size.ZERO;
+						Size imageSize = Size.Zero;
 						bool fitLine = false;
 						if (parts.Length > 1)
 						{
@@ -757,11 +757,11 @@ namespace Data
 								}
 								else if (key == StringTable.Get(42598))
 								{
-									imageSize.width = Convert.ToInt32(attribute[1]);
+									imageSize.X = Convert.ToInt32(attribute[1]);
 								}
 								else if (key == StringTable.Get(42612))
 								{
-									imageSize.height = Convert.ToInt32(attribute[1]);
+									imageSize.Y = Convert.ToInt32(attribute[1]);
 								}
 								else if (key == StringTable.Get(42628))
 								{
@@ -774,13 +774,13 @@ namespace Data
 						{
 							ClipRegion imageMesh = cursor.GetBuffer();
 							Bounds region = image.GetRegion(frame);
-							if (imageSize.width == 0)
+							if (imageSize.X == 0)
 							{
-								imageSize.width = image.GetWidth();
+								imageSize.X = image.GetWidth();
 							}
-							if (imageSize.height == 0)
+							if (imageSize.Y == 0)
 							{
-								imageSize.height = image.GetHeight();
+								imageSize.Y = image.GetHeight();
 							}
 							switch (imageAlign)
 							{
@@ -788,24 +788,24 @@ namespace Data
 									// Middle and bottom shift the image against the current font's
 									// line height. Example: image 32 high, line 20 gives offsetY
 									// += 6 for middle and 12 for bottom.
-									offsetY += (imageSize.height - state.GetFrame().GetLineHeight()) >> 1;
+									offsetY += (imageSize.Y - state.GetFrame().GetLineHeight()) >> 1;
 									break;
 
 								case VerticalAlignment.VERTICAL_BOTTOM:
-									offsetY += imageSize.height - state.GetFrame().GetLineHeight();
+									offsetY += imageSize.Y - state.GetFrame().GetLineHeight();
 									break;
 							}
 							imageMesh.SetViewport(image);
 							imageMesh.SetBlendMode(tint);
 							imageMesh.SetBox(region);
-							imageMesh.SetCorners(new Rect2(Point.ZERO, imageSize));
+							imageMesh.SetCorners(new Rect2(Point.Zero, imageSize));
 							// The image is drawn upward from the baseline, so its top sits at
 							// offsetY - height.
-							imageMesh.Offset(0, offsetY - imageSize.height);
+							imageMesh.Offset(0, offsetY - imageSize.Y);
 							// The reported height is either one line, when the fit flag is set, or
 							// the image height less the offset. This height is used for line
 							// height.
-							imageSize.height = fitLine ? state.GetFrame().GetLineHeight() : imageSize.height - offsetY;
+							imageSize.Y = fitLine ? state.GetFrame().GetLineHeight() : imageSize.Y - offsetY;
 							cursor.SetKind(imageSize);
 						}
 						state.SetName(name);
@@ -821,14 +821,14 @@ namespace Data
 				ClipRegion glyphMesh = cursor.GetBuffer();
 				glyphMesh.SetViewport(state.GetFrame());
 				glyphMesh.SetBlendMode(state.GetWeight());
-				glyphMesh.GetStartState().x = glyph.GetOffset().x;
-				glyphMesh.GetStartState().y = -glyph.GetOffset().y;
-				glyphMesh.GetStartState().u = glyph.GetUV().min.u;
-				glyphMesh.GetStartState().v = glyph.GetUV().min.v;
-				glyphMesh.GetEndState().x = glyphMesh.GetStartState().x + glyph.GetSize().GetWidth();
-				glyphMesh.GetEndState().y = glyphMesh.GetStartState().y + glyph.GetSize().GetHeight();
-				glyphMesh.GetEndState().u = glyph.GetUV().max.u;
-				glyphMesh.GetEndState().v = glyph.GetUV().max.v;
+				glyphMesh.GetStartState().x = glyph.GetOffset().X;
+				glyphMesh.GetStartState().y = -glyph.GetOffset().Y;
+				glyphMesh.GetStartState().u = glyph.GetUV().Min.X;
+				glyphMesh.GetStartState().v = glyph.GetUV().Min.Y;
+				glyphMesh.GetEndState().x = glyphMesh.GetStartState().x + glyph.GetSize().GetX();
+				glyphMesh.GetEndState().y = glyphMesh.GetStartState().y + glyph.GetSize().GetY();
+				glyphMesh.GetEndState().u = glyph.GetUV().Max.X;
+				glyphMesh.GetEndState().v = glyph.GetUV().Max.Y;
 				// Glyphs report advance and font line height. Unknown characters report nothing,
 				// so the caller skips them.
 				cursor.SetKind(new Size(glyph.GetXAdvance(), state.GetFrame().GetLineHeight()));
@@ -854,9 +854,9 @@ namespace Data
 			BlockSequence.Clear();
 			WordSequence.Clear();
 			LineSequence.Clear();
-			Point word = Point.ZERO;
-			Point line = Point.ZERO;
-			Point block = Point.ZERO;
+			Point word = Point.Zero;
+			Point line = Point.Zero;
+			Point block = Point.Zero;
 			int spacing = 0;
 			int lineHeight = 0;
 			int wordHeight = 0;
@@ -872,13 +872,13 @@ namespace Data
 				{
 					if (WordSequence.GetCount() > 0)
 					{
-						line.x = line.x + spacing;
+						line.X = line.X + spacing;
 						AppendShifted(LineSequence, WordSequence, line);
 						// lineState records the state when the last word joined the line. Its
 						// alignment and leading apply to the whole line.
 						lineState = state;
-						line.x = line.x + word.x;
-						word = Point.ZERO;
+						line.X = line.X + word.X;
+						word = Point.Zero;
 						if (lineHeight < wordHeight)
 						{
 							lineHeight = wordHeight;
@@ -889,30 +889,30 @@ namespace Data
 					{
 						// block.y is moved down by the line height before placing, so line origins
 						// sit at baselines.
-						block.y = block.y + lineHeight;
-						AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.x, lineState.GetMode());
-						block.y = block.y + lineState.GetIndex();
-						line = Point.ZERO;
+						block.Y = block.Y + lineHeight;
+						AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.X, lineState.GetMode());
+						block.Y = block.Y + lineState.GetIndex();
+						line = Point.Zero;
 						spacing = 0;
 						lineHeight = 0;
 					}
 					else
 					{
 						// An empty line advances by the current font's line height plus leading.
-						block.y = block.y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.Y = block.Y + (state.GetFrame().GetLineHeight() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
 				{
-					if ((line.x > 0 || word.x > 0) && line.x + word.x + cursor.GetKind().GetWidth() + spacing > rect.GetWidth() && !char.IsWhiteSpace(cursor.GetCurrent()) && state.GetVisible())
+					if ((line.X > 0 || word.X > 0) && line.X + word.X + cursor.GetKind().GetX() + spacing > rect.GetWidth() && !char.IsWhiteSpace(cursor.GetCurrent()) && state.GetVisible())
 					{
 						if (WordSequence.GetCount() > 0 && LineSequence.GetCount() == 0)
 						{
-							line.x = line.x + spacing;
+							line.X = line.X + spacing;
 							AppendShifted(LineSequence, WordSequence, line);
 							lineState = state;
-							line.x = line.x + word.x;
-							word = Point.ZERO;
+							line.X = line.X + word.X;
+							word = Point.Zero;
 							if (lineHeight < wordHeight)
 							{
 								lineHeight = wordHeight;
@@ -921,21 +921,21 @@ namespace Data
 						}
 						if (LineSequence.GetCount() > 0)
 						{
-							block.y = block.y + lineHeight;
-							AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.x, lineState.GetMode());
-							block.y = block.y + lineState.GetIndex();
-							line = Point.ZERO;
+							block.Y = block.Y + lineHeight;
+							AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.X, lineState.GetMode());
+							block.Y = block.Y + lineState.GetIndex();
+							line = Point.Zero;
 							spacing = 0;
 							lineHeight = 0;
 						}
 					}
 					else if (!char.IsWhiteSpace(previous) && char.IsWhiteSpace(cursor.GetCurrent()))
 					{
-						line.x = line.x + spacing;
+						line.X = line.X + spacing;
 						AppendShifted(LineSequence, WordSequence, line);
 						lineState = state;
-						line.x = line.x + word.x;
-						word = Point.ZERO;
+						line.X = line.X + word.X;
+						word = Point.Zero;
 						spacing = 0;
 						if (lineHeight < wordHeight)
 						{
@@ -945,17 +945,17 @@ namespace Data
 					}
 					if (char.IsWhiteSpace(cursor.GetCurrent()))
 					{
-						spacing += cursor.GetKind().GetWidth();
+						spacing += cursor.GetKind().GetX();
 					}
 					else
 					{
 						mesh = WordSequence.AddNew();
 						mesh.CopyFrom(cursor.GetBuffer());
 						mesh.Offset(word);
-						word.x = word.x + cursor.GetKind().GetWidth();
-						if (wordHeight < cursor.GetKind().GetHeight())
+						word.X = word.X + cursor.GetKind().GetX();
+						if (wordHeight < cursor.GetKind().GetY())
 						{
-							wordHeight = cursor.GetKind().GetHeight();
+							wordHeight = cursor.GetKind().GetY();
 						}
 					}
 				}
@@ -963,11 +963,11 @@ namespace Data
 			}
 			if (WordSequence.GetCount() > 0)
 			{
-				line.x = line.x + spacing;
+				line.X = line.X + spacing;
 				AppendShifted(LineSequence, WordSequence, line);
 				lineState = state;
-				line.x = line.x + word.x;
-				word = Point.ZERO;
+				line.X = line.X + word.X;
+				word = Point.Zero;
 				spacing = 0;
 				if (lineHeight < wordHeight)
 				{
@@ -977,31 +977,31 @@ namespace Data
 			}
 			if (spacing > 0)
 			{
-				line.x = line.x + spacing;
+				line.X = line.X + spacing;
 				spacing = 0;
 			}
 			if (LineSequence.GetCount() > 0)
 			{
-				block.y = block.y + lineHeight;
-				AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.x, lineState.GetMode());
+				block.Y = block.Y + lineHeight;
+				AlignAndAppendAt(BlockSequence, LineSequence, block, rect.GetWidth(), line.X, lineState.GetMode());
 			}
 			if (BlockSequence.GetCount() > 0)
 			{
-				block.y = block.y - state.GetFrame().GetBaseline();
+				block.Y = block.Y - state.GetFrame().GetBaseline();
 				Point shift = new Point(0, 0);
 				// Vertical alignment comes from the state of the last line, not from the
 				// verticalAlign argument, except through the root state.
 				switch (lineState.GetFlags())
 				{
 					case VerticalAlignment.VERTICAL_MIDDLE:
-						shift.y = (rect.GetHeight() - block.y) >> 1;
+						shift.Y = (rect.GetHeight() - block.Y) >> 1;
 						break;
 
 					case VerticalAlignment.VERTICAL_BOTTOM:
-						shift.y = rect.GetHeight() - block.y;
+						shift.Y = rect.GetHeight() - block.Y;
 						break;
 				}
-				AppendShifted(theSequence, BlockSequence, rect.GetPosition() + shift);
+				AppendShifted(theSequence, BlockSequence, rect.GetTopLeft() + shift);
 			}
 		}
 		
@@ -1014,7 +1014,7 @@ namespace Data
 		{
 			if (font == null)
 			{
-				return Size.ZERO;
+				return Size.Zero;
 			}
 			Size size = new Size(0, font.GetLineHeight() + font.GetBaseline());
 			if (string.IsNullOrEmpty(text))
@@ -1025,9 +1025,9 @@ namespace Data
 			ItemRecord state = new ItemRecord(StringTable.Get(42650), font, Color2.DEFAULT, Core2.Alignment.HORIZONTAL_LEFT, VerticalAlignment.VERTICAL_TOP, leading, wrap);
 			ItemRecord lineState = state;
 			stack.Push(state);
-			Point word = Point.ZERO;
-			Point line = Point.ZERO;
-			Point block = Point.ZERO;
+			Point word = Point.Zero;
+			Point line = Point.Zero;
+			Point block = Point.Zero;
 			int spacing = 0;
 			int lineHeight = 0;
 			int wordHeight = 0;
@@ -1040,74 +1040,74 @@ namespace Data
 				index += ParseToken(cursor, stack, ref state, ref text, index);
 				if (cursor.GetCurrent() == '\n')
 				{
-					if (word.x > 0)
+					if (word.X > 0)
 					{
-						line.x = line.x + spacing;
+						line.X = line.X + spacing;
 						// On a newline this path moves quads from the shared WordSequence into
 						// LineSequence, which then keeps them. Measuring after layout can
 						// therefore leave data in the static lists.
 						AppendShifted(LineSequence, WordSequence, line);
 						lineState = state;
-						line.x = line.x + word.x;
-						word = Point.ZERO;
+						line.X = line.X + word.X;
+						word = Point.Zero;
 						if (lineHeight < wordHeight)
 						{
 							lineHeight = wordHeight;
 						}
 						wordHeight = 0;
 					}
-					if (line.x > 0)
+					if (line.X > 0)
 					{
-						if (size.width < line.x)
+						if (size.X < line.X)
 						{
-							size.width = line.x;
+							size.X = line.X;
 						}
-						block.y = block.y + lineHeight;
-						block.y = block.y + lineState.GetIndex();
-						line = Point.ZERO;
+						block.Y = block.Y + lineHeight;
+						block.Y = block.Y + lineState.GetIndex();
+						line = Point.Zero;
 						spacing = 0;
 						lineHeight = 0;
 					}
 					else
 					{
-						block.y = block.y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.Y = block.Y + (state.GetFrame().GetLineHeight() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
 				{
-					if ((line.x > 0 || word.x > 0) && line.x + word.x + cursor.GetKind().GetWidth() + spacing > maxWidth && !char.IsWhiteSpace(cursor.GetCurrent()) && state.GetVisible())
+					if ((line.X > 0 || word.X > 0) && line.X + word.X + cursor.GetKind().GetX() + spacing > maxWidth && !char.IsWhiteSpace(cursor.GetCurrent()) && state.GetVisible())
 					{
-						if (word.x > 0 && line.x == 0)
+						if (word.X > 0 && line.X == 0)
 						{
-							line.x = line.x + spacing;
+							line.X = line.X + spacing;
 							lineState = state;
-							line.x = line.x + word.x;
-							word = Point.ZERO;
+							line.X = line.X + word.X;
+							word = Point.Zero;
 							if (lineHeight < wordHeight)
 							{
 								lineHeight = wordHeight;
 							}
 							wordHeight = 0;
 						}
-						if (line.x > 0)
+						if (line.X > 0)
 						{
-							if (size.width < line.x)
+							if (size.X < line.X)
 							{
-								size.width = line.x;
+								size.X = line.X;
 							}
-							block.y = block.y + lineHeight;
-							block.y = block.y + lineState.GetIndex();
-							line = Point.ZERO;
+							block.Y = block.Y + lineHeight;
+							block.Y = block.Y + lineState.GetIndex();
+							line = Point.Zero;
 							spacing = 0;
 							lineHeight = 0;
 						}
 					}
 					else if (!char.IsWhiteSpace(previous) && char.IsWhiteSpace(cursor.GetCurrent()))
 					{
-						line.x = line.x + spacing;
+						line.X = line.X + spacing;
 						lineState = state;
-						line.x = line.x + word.x;
-						word = Point.ZERO;
+						line.X = line.X + word.X;
+						word = Point.Zero;
 						spacing = 0;
 						if (lineHeight < wordHeight)
 						{
@@ -1117,25 +1117,25 @@ namespace Data
 					}
 					if (char.IsWhiteSpace(cursor.GetCurrent()))
 					{
-						spacing += cursor.GetKind().GetWidth();
+						spacing += cursor.GetKind().GetX();
 					}
 					else
 					{
-						word.x = word.x + cursor.GetKind().GetWidth();
-						if (wordHeight < cursor.GetKind().GetHeight())
+						word.X = word.X + cursor.GetKind().GetX();
+						if (wordHeight < cursor.GetKind().GetY())
 						{
-							wordHeight = cursor.GetKind().GetHeight();
+							wordHeight = cursor.GetKind().GetY();
 						}
 					}
 				}
 				previous = cursor.GetCurrent();
 			}
-			if (word.x > 0)
+			if (word.X > 0)
 			{
-				line.x = line.x + spacing;
+				line.X = line.X + spacing;
 				lineState = state;
-				line.x = line.x + word.x;
-				word = Point.ZERO;
+				line.X = line.X + word.X;
+				word = Point.Zero;
 				spacing = 0;
 				if (lineHeight < wordHeight)
 				{
@@ -1145,23 +1145,23 @@ namespace Data
 			}
 			if (spacing > 0)
 			{
-				line.x = line.x + spacing;
+				line.X = line.X + spacing;
 				spacing = 0;
 			}
-			if (line.x > 0)
+			if (line.X > 0)
 			{
-				block.y = block.y + lineHeight;
-				if (size.width < line.x)
+				block.Y = block.Y + lineHeight;
+				if (size.X < line.X)
 				{
-					size.width = line.x;
+					size.X = line.X;
 				}
 			}
-			size.height = block.y - font.GetBaseline();
-			if (size.GetWidth() > maxWidth)
+			size.Y = block.Y - font.GetBaseline();
+			if (size.GetX() > maxWidth)
 			{
 				// The recursive call gets a limit equal to the measured width, so it no longer
 				// exceeds it and stops after one extra pass.
-				return MeasureRichText(text, font, leading, size.GetWidth(), wrap);
+				return MeasureRichText(text, font, leading, size.GetX(), wrap);
 			}
 			return size;
 		}

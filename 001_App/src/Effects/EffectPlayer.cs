@@ -48,15 +48,15 @@ namespace Effects
 		{
 			Data = new TypedAnimationTrack<ShapeStyle>();
 			Timer = new SequencePlayer();
-			StartPosition = Vector22.irv;
-			EndPosition = Vector22.irv;
-			ControlPosition = Vector22.irv;
-			CurrentPosition = Vector22.irv;
-			Offset = (Vector22)Point.iqw;
+			StartPosition = Vector22.Zero;
+			EndPosition = Vector22.Zero;
+			ControlPosition = Vector22.Zero;
+			CurrentPosition = Vector22.Zero;
+			Offset = (Vector22)Point.Zero;
 			Scale = 1f;
 			Label = string.Empty;
 			Transform = new Matrix3x3();
-			Orientation = Geometry.Quad.iid;
+			Orientation = Geometry.Quad.Empty;
 			RenderState = new Geometry2.Quad();
 			InitializeState();
 		}
@@ -83,11 +83,11 @@ namespace Effects
 				Sprite = a;
 				if (Sprite != null)
 				{
-					Orientation.iiq(Sprite.iyv(), Sprite.iyw());
+					Orientation.Assign(Sprite.iyv(), Sprite.iyw());
 					return;
 				}
 
-				Orientation = Geometry.Quad.iid;
+				Orientation = Geometry.Quad.Empty;
 			}
 		}
 
@@ -186,18 +186,18 @@ namespace Effects
 
 		public void InitializeState()
 		{
-			StartPosition = Vector22.irv;
-			EndPosition = Vector22.irv;
-			ControlPosition = Vector22.irv;
-			CurrentPosition = Vector22.irv;
-			Offset = Vector22.irv;
+			StartPosition = Vector22.Zero;
+			EndPosition = Vector22.Zero;
+			ControlPosition = Vector22.Zero;
+			CurrentPosition = Vector22.Zero;
+			Offset = Vector22.Zero;
 			Scale = 1f;
 			Rotation = 0f;
 			RotationSpeed = 0f;
 			Interpolation = Color2.iuq;
 			Label = string.Empty;
 			RenderState.ResetVertices();
-			Orientation = Geometry.Quad.iid;
+			Orientation = Geometry.Quad.Empty;
 			Transform.SetIdentity();
 			Timer.Initialize();
 			// Timer.Initialize is assumed to clear earlier handlers; these are added again on
@@ -316,7 +316,7 @@ namespace Effects
 				Transform.Rotate(Rotation);
 			}
 
-			if (CurrentPosition != Vector22.irv)
+			if (CurrentPosition != Vector22.Zero)
 			{
 				Transform.Translate(CurrentPosition);
 			}

@@ -104,7 +104,7 @@ namespace Effects2
 		/// </summary>
 		public override bool ContainsOutline(Geometry.Vector22[] a)
 		{
-			Radius = a[0].irt;
+			Radius = a[0].X;
 			return true;
 		}
 
@@ -133,8 +133,8 @@ namespace Effects2
 				// rim.
 				distance = RandomUtil.NextFloatBetween(0f, Radius);
 			}
-			a.irt = Components.MathUtil.Cos(angle) * distance;
-			a.iru = Components.MathUtil.Sin(angle) * distance;
+			a.X = Components.MathUtil.Cos(angle) * distance;
+			a.Y = Components.MathUtil.Sin(angle) * distance;
 			// The point is moved to world space before the directions below are taken. Those
 			// directions therefore measure against GetWorldPosition, not the local origin.
 			a = WorldMatrix * a;
@@ -147,12 +147,12 @@ namespace Effects2
 			}
 			case Effects2.EmitterMode.Inward:
 			{
-				b = Geometry.Vector22.isp(GetWorldPosition() - a);
+				b = Geometry.Vector22.Normalized(GetWorldPosition() - a);
 				break;
 			}
 			case Effects2.EmitterMode.Outward:
 			{
-				b = Geometry.Vector22.isp(a - GetWorldPosition());
+				b = Geometry.Vector22.Normalized(a - GetWorldPosition());
 				break;
 			}
 			case Effects2.EmitterMode.Both:
@@ -161,11 +161,11 @@ namespace Effects2
 				// 1).
 				if (RandomUtil.NextIntBetween(0, 1) == 0)
 				{
-					b = Geometry.Vector22.isp(a - GetWorldPosition());
+					b = Geometry.Vector22.Normalized(a - GetWorldPosition());
 				}
 				else
 				{
-					b = Geometry.Vector22.isp(GetWorldPosition() - a);
+					b = Geometry.Vector22.Normalized(GetWorldPosition() - a);
 				}
 				break;
 			}
@@ -178,8 +178,8 @@ namespace Effects2
 			// covers only 0..π, so a positive y folds it into π..2π. Example: (0, 1) gives π/2,
 			// which becomes 3π/2. Cos and Sin of -angle then restore the same direction before
 			// spread is added.
-			angle = (float)System.Math.Acos((double)b.irt);
-			if (b.iru > 0f)
+			angle = (float)System.Math.Acos((double)b.X);
+			if (b.Y > 0f)
 			{
 				angle = 6.2831855f - angle;
 			}
@@ -187,8 +187,8 @@ namespace Effects2
 			// The direction is jittered by half of a rotation value drawn between RotationMin and
 			// RotationMax, around the base angle offset by SpreadMin.
 			angle = RandomUtil.NextFloatSpread(angle + SpreadMin, rotation * 0.5f);
-			b.irt = Components.MathUtil.Cos(-angle);
-			b.iru = Components.MathUtil.Sin(-angle);
+			b.X = Components.MathUtil.Cos(-angle);
+			b.Y = Components.MathUtil.Sin(-angle);
 			return true;
 		}
 
@@ -294,7 +294,7 @@ namespace Effects2
 		void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
 		{
 			// This writes the field directly and does not call MarkDirty, unlike SetRadius.
-			Radius = b.irt;
+			Radius = b.X;
 		}
 
 		int Geometry.ICornerPoints.GetCount()
@@ -309,11 +309,11 @@ namespace Effects2
 			if (IsDirty(177u))
 			{
 				Geometry.Size2 extent = GetWorldPosition();
-				Shape.imo(GetWorldPosition(), extent);
+				Shape.Assign(GetWorldPosition(), extent);
 				// Bounds are a square of ±Radius around the world position. They ignore rotation
 				// and scale in the world matrix.
-				Shape.ilk.isc(-Radius, -Radius);
-				Shape.ill.isc(Radius, Radius);
+				Shape.Min.Translate(-Radius, -Radius);
+				Shape.Max.Translate(Radius, Radius);
 			}
 		}
 	}

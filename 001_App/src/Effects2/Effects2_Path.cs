@@ -874,12 +874,12 @@ namespace Effects2
             this.rootNode.SetModule( this );
             // These defaults match the condition OnStateUpdate uses to skip scaling and
             // translation.
-            this.orientation = Vector22.irv;
+            this.orientation = Vector22.Zero;
             this.scale = 1f;
             this.pose.SetIdentity();
             this.playCount = 0;
             this.pauseDepth = 0;
-            this.displayMode = Size.ips;
+            this.displayMode = Size.Zero;
         }
         public override ICopyable Copy( ICopyable a )
         {
@@ -915,7 +915,7 @@ namespace Effects2
                 {
                     this.pose.Scale( this.scale, this.scale );
                 }
-                bool flag2 = this.orientation != Vector22.irv;
+                bool flag2 = this.orientation != Vector22.Zero;
                 if ( flag2 )
                 {
                     this.pose.Translate( this.orientation );
@@ -1144,7 +1144,7 @@ namespace Effects2
             this.timeline = new SequencePlayer();
             this.matrix = new Matrix3x3( true );
             this.spinMatrix = new Matrix3x3( true );
-            this.basis = Geometry.Quad.iid;
+            this.basis = Geometry.Quad.Empty;
             this.bones = new Geometry2.Quad();
             this.Initialize();
         }
@@ -1254,11 +1254,11 @@ namespace Effects2
                 bool flag2 = this.track != null;
                 if ( flag2 )
                 {
-                    this.basis.iiq( this.track.iyv(), this.track.iyw() );
+                    this.basis.Assign( this.track.iyv(), this.track.iyw() );
                 }
                 else
                 {
-                    this.basis = Geometry.Quad.iid;
+                    this.basis = Geometry.Quad.Empty;
                 }
             }
         }
@@ -1306,19 +1306,19 @@ namespace Effects2
             this.timeline.Started += new HostEventHandler( this.OnTimerStarted );
             this.timeline.Stopped += new HostEventHandler( this.OnTimerStopped );
             this.timeline.Changed += new HostEventHandler( this.OnTimerTick );
-            this.baseOrientation = Vector22.irv;
+            this.baseOrientation = Vector22.Zero;
             this.baseScale = 1f;
             this.baseSpin = 0f;
-            this.spinRate = Vector22.irw;
+            this.spinRate = Vector22.One;
             this.drag = 0f;
             this.weight = 0f;
             this.gravity = 0f;
-            this.currentOrientation = Vector22.irv;
-            this.pivot = Vector22.irv;
+            this.currentOrientation = Vector22.Zero;
+            this.pivot = Vector22.Zero;
             this.currentScale = 1f;
             this.angle = 0f;
             this.angularVelocity = 0f;
-            this.rotationStep = Vector22.irw;
+            this.rotationStep = Vector22.One;
             this.acceleration = 0f;
             this.momentum = 0f;
             this.force = 0f;
@@ -1329,7 +1329,7 @@ namespace Effects2
             this.factor = 1f;
             this.gain = 1f;
             this.matrix.SetIdentity();
-            this.basis = Geometry.Quad.iid;
+            this.basis = Geometry.Quad.Empty;
             this.bones.ResetVertices();
         }
         public bool ApplySnapshot( Keyframe a )
@@ -1392,7 +1392,7 @@ namespace Effects2
             {
                 this.matrix.Scale( this.currentScale, this.currentScale );
             }
-            bool flag3 = this.pivot != Vector22.irv;
+            bool flag3 = this.pivot != Vector22.Zero;
             if ( flag3 )
             {
                 Matrix3x3.MakeTranslation( this.matrix, -this.pivot );
@@ -1402,7 +1402,7 @@ namespace Effects2
             {
                 this.matrix.Rotate( this.angle );
             }
-            bool flag5 = this.currentOrientation != Vector22.irv || this.pivot != Vector22.irv;
+            bool flag5 = this.currentOrientation != Vector22.Zero || this.pivot != Vector22.Zero;
             if ( flag5 )
             {
                 this.matrix.Translate( this.currentOrientation + this.pivot );

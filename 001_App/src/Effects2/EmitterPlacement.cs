@@ -35,9 +35,9 @@ namespace Effects2
 
 		public EmitterPlacement()
 		{
-			Origin = Geometry.Vector22.irv;
-			Offset = Geometry.Vector22.irv;
-			Direction = Geometry.Vector22.irw;
+			Origin = Geometry.Vector22.Zero;
+			Offset = Geometry.Vector22.Zero;
+			Direction = Geometry.Vector22.One;
 			Color = Core2.Color2.iuq;
 		}
 
@@ -117,9 +117,9 @@ namespace Effects2
 		public override void Expose()
 		{
 			base.Expose();
-			Origin = Geometry.Vector22.irv;
-			Offset = Geometry.Vector22.irv;
-			Direction = Geometry.Vector22.irw;
+			Origin = Geometry.Vector22.Zero;
+			Offset = Geometry.Vector22.Zero;
+			Direction = Geometry.Vector22.One;
 			Angle = 0f;
 			Color = Core2.Color2.iuq;
 		}
@@ -152,9 +152,9 @@ namespace Effects2
 				// Each field is blended linearly between the source and target keyframes. The
 				// result is written into this keyframe. If either keyframe is not an
 				// EmitterPlacement, nothing is blended here and only the base class runs.
-				Geometry.Vector22.isk(out Offset, ref source.Offset, ref target.Offset, g);
-				Geometry.Vector22.isk(out Origin, ref source.Origin, ref target.Origin, g);
-				Geometry.Vector22.isk(out Direction, ref source.Direction, ref target.Direction, g);
+				Geometry.Vector22.Lerp(out Offset, ref source.Offset, ref target.Offset, g);
+				Geometry.Vector22.Lerp(out Origin, ref source.Origin, ref target.Origin, g);
+				Geometry.Vector22.Lerp(out Direction, ref source.Direction, ref target.Direction, g);
 				// The angle is blended as a plain number, so it does not take the shorter way
 				// around. Blending 6 radians to 0.2 radians sweeps back through π.
 				Angle = Components.EasingMath.idv(source.Angle, target.Angle, g);
@@ -202,17 +202,17 @@ namespace Effects2
 			{
 			case Effects2.EmitterPlacementAttribute.Origin:
 			{
-				Origin = Geometry.Vector22.isv(b);
+				Origin = Geometry.Vector22.Read(b);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Offset:
 			{
-				Offset = Geometry.Vector22.isv(b);
+				Offset = Geometry.Vector22.Read(b);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Direction:
 			{
-				Direction = Geometry.Vector22.isv(b);
+				Direction = Geometry.Vector22.Read(b);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Angle:
@@ -239,17 +239,17 @@ namespace Effects2
 			{
 			case Effects2.EmitterPlacementAttribute.Origin:
 			{
-				Geometry.Vector22.isu(b, Origin);
+				Geometry.Vector22.Write(b, Origin);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Offset:
 			{
-				Geometry.Vector22.isu(b, Offset);
+				Geometry.Vector22.Write(b, Offset);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Direction:
 			{
-				Geometry.Vector22.isu(b, Direction);
+				Geometry.Vector22.Write(b, Direction);
 				return true;
 			}
 			case Effects2.EmitterPlacementAttribute.Angle:
@@ -276,15 +276,15 @@ namespace Effects2
 			{
 			case Effects2.EmitterPlacementAttribute.Origin:
 			{
-				return Origin == Geometry.Vector22.irv;
+				return Origin == Geometry.Vector22.Zero;
 			}
 			case Effects2.EmitterPlacementAttribute.Offset:
 			{
-				return Offset == Geometry.Vector22.irv;
+				return Offset == Geometry.Vector22.Zero;
 			}
 			case Effects2.EmitterPlacementAttribute.Direction:
 			{
-				return Direction == Geometry.Vector22.irw;
+				return Direction == Geometry.Vector22.One;
 			}
 			case Effects2.EmitterPlacementAttribute.Angle:
 			{

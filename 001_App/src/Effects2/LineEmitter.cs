@@ -108,7 +108,7 @@ namespace Effects2
 		{
 			// The spawn point is placed uniformly along the segment between the cached world
 			// endpoints.
-			Geometry.Vector22.isk(out a, ref StartPoint, ref EndPoint, RandomUtil.NextFloatBetween(0f, 1f));
+			Geometry.Vector22.Lerp(out a, ref StartPoint, ref EndPoint, RandomUtil.NextFloatBetween(0f, 1f));
 			switch (EmitMode)
 			{
 			case Effects2.EmitterMode.Default:
@@ -119,24 +119,24 @@ namespace Effects2
 			case Effects2.EmitterMode.Inward:
 			{
 				// Inward and Outward are opposite directions along the segment, derived from the
-				// same isr and isp pair. They are not opposite perpendicular sides.
-				b = Geometry.Vector22.isp(Geometry.Vector22.isr(EndPoint - StartPoint));
+				// same Perpendicular and Normalized pair. They are not opposite perpendicular sides.
+				b = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(EndPoint - StartPoint));
 				break;
 			}
 			case Effects2.EmitterMode.Outward:
 			{
-				b = Geometry.Vector22.isp(Geometry.Vector22.isr(StartPoint - EndPoint));
+				b = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(StartPoint - EndPoint));
 				break;
 			}
 			case Effects2.EmitterMode.Both:
 			{
 				if (RandomUtil.NextIntBetween(0, 1) == 0)
 				{
-					b = Geometry.Vector22.isp(Geometry.Vector22.isr(EndPoint - StartPoint));
+					b = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(EndPoint - StartPoint));
 				}
 				else
 				{
-					b = Geometry.Vector22.isp(Geometry.Vector22.isr(StartPoint - EndPoint));
+					b = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(StartPoint - EndPoint));
 				}
 				break;
 			}
@@ -147,15 +147,15 @@ namespace Effects2
 			}
 			// Acos gives only 0..π, so a positive y is folded into π..2π. This is the same
 			// reconstruction used in CircleEmitter.
-			float angle = (float)System.Math.Acos(b.irt);
-			if (b.iru > 0f)
+			float angle = (float)System.Math.Acos(b.X);
+			if (b.Y > 0f)
 			{
 				angle = 6.2831855f - angle;
 			}
 			float rotation = RandomUtil.NextFloatSpread(RotationMin, RotationMax);
 			angle = RandomUtil.NextFloatSpread(angle + SpreadMin, rotation * 0.5f);
-			b.irt = Components.MathUtil.Cos(-angle);
-			b.iru = Components.MathUtil.Sin(-angle);
+			b.X = Components.MathUtil.Cos(-angle);
+			b.Y = Components.MathUtil.Sin(-angle);
 			return true;
 		}
 
@@ -256,12 +256,12 @@ namespace Effects2
 			if (index == 0)
 			{
 				// Corner 0 is the left end and corner 1 the right end. Any other index returns
-				// Vector22.irv.
+				// Vector22.Zero.
 				return new Geometry.Vector22(-LineLength * 0.5f, 0f);
 			}
 			if (index != 1)
 			{
-				return Geometry.Vector22.irv;
+				return Geometry.Vector22.Zero;
 			}
 			return new Geometry.Vector22(LineLength * 0.5f, 0f);
 		}
@@ -276,11 +276,11 @@ namespace Effects2
 					// Each handle's x is half the length, so dragging the right end to x = 20
 					// gives a length of 40. The left end is negated, so x = -20 also gives 40. y
 					// is ignored. Other indices change nothing.
-					LineLength = 2f * b.irt;
+					LineLength = 2f * b.X;
 				}
 				return;
 			}
-			LineLength = -2f * b.irt;
+			LineLength = -2f * b.X;
 		}
 
 		int Geometry.ICornerPoints.GetCount()
@@ -296,7 +296,7 @@ namespace Effects2
 				StartPoint = matrix * new Geometry.Vector22(-LineLength * 0.5f, 0f);
 				EndPoint = matrix * new Geometry.Vector22(LineLength * 0.5f, 0f);
 				// Shape spans the two world-space endpoints.
-				Shape.imo(StartPoint, EndPoint);
+				Shape.Assign(StartPoint, EndPoint);
 			}
 		}
 	}

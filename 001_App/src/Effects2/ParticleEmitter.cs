@@ -592,7 +592,7 @@ namespace Effects2
 
 			// The direction is transformed as a point, and the world origin is subtracted, so the
 			// result is the rotated and scaled direction before normalizing.
-			velocity = Vector22.Normalize(WorldMatrix * direction - GetWorldPosition());
+			velocity = Vector22.Normalized(WorldMatrix * direction - GetWorldPosition());
 		}
 
 		static readonly AttributeNameTable EmitterAttributeNames = new AttributeNameTable(db.StringTable.Get(32642), db.StringTable.Get(32660), db.StringTable.Get(32682), db.StringTable.Get(32700), db.StringTable.Get(32724));
@@ -887,7 +887,7 @@ namespace Effects2
 
 			// The base spin is the Gravity value. When UseDirectionForce is set, the angle of the
 			// velocity is added to it.
-			particle.SetBaseSpin(Gravity + (UseDirectionForce ? Vector22.ToAngle(velocity) : 0.0f));
+			particle.SetBaseSpin(Gravity + (UseDirectionForce ? Vector22.Angle(velocity) : 0.0f));
 
 			particle.SetGravity(RandomUtil.NextFloatSpread(SpinMin, SpinMax));
 

@@ -84,10 +84,10 @@ namespace Effects2
 			// The default is a 32×32 square centred on the origin, wound in order from the
 			// lower-left corner.
 			Points.Resize(4);
-			Points.igg(0, new Geometry.Vector22(-16f, -16f));
-			Points.igg(1, new Geometry.Vector22(16f, -16f));
-			Points.igg(2, new Geometry.Vector22(16f, 16f));
-			Points.igg(3, new Geometry.Vector22(-16f, 16f));
+			Points[0] = new Geometry.Vector22(-16f, -16f);
+			Points[1] = new Geometry.Vector22(16f, -16f);
+			Points[2] = new Geometry.Vector22(16f, 16f);
+			Points[3] = new Geometry.Vector22(-16f, 16f);
 			EmitMode = Effects2.EmitterMode.Default;
 		}
 
@@ -142,8 +142,8 @@ namespace Effects2
 				// the loop never ends. Thin polygons need many tries.
 				do
 				{
-					a.irt = Components.EasingMath.idv(Shape.ilk.irt, Shape.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
-					a.iru = Components.EasingMath.idv(Shape.ilk.iru, Shape.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+					a.X = Components.EasingMath.idv(Shape.Min.X, Shape.Max.X, RandomUtil.NextFloatBetween(0f, 1f));
+					a.Y = Components.EasingMath.idv(Shape.Min.Y, Shape.Max.Y, RandomUtil.NextFloatBetween(0f, 1f));
 				}
 				while (!Border.Contains(a));
 				base.ComputeEmitVelocity(ref b);
@@ -155,18 +155,18 @@ namespace Effects2
 				// proportionally more particles. The modulo closes the loop from the last corner
 				// back to the first.
 				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
-				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
-				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				Geometry.Vector22 start = Border[index];
+				Geometry.Vector22 end = Border[(index + 1) % Border.Count];
+				Geometry.Vector22.Lerp(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				SetEdgeDirection(start, end, ref b);
 				break;
 			}
 			case Effects2.EmitterMode.Outward:
 			{
 				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
-				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
-				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				Geometry.Vector22 start = Border[index];
+				Geometry.Vector22 end = Border[(index + 1) % Border.Count];
+				Geometry.Vector22.Lerp(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				// Passing end then start reverses the edge direction used by Inward.
 				SetEdgeDirection(end, start, ref b);
 				break;
@@ -174,9 +174,9 @@ namespace Effects2
 			case Effects2.EmitterMode.Both:
 			{
 				int index = RandomUtil.NextIntBetween(0, Border.Count - 1);
-				Geometry.Vector22 start = Border.igf(index);
-				Geometry.Vector22 end = Border.igf((index + 1) % Border.Count);
-				Geometry.Vector22.isk(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
+				Geometry.Vector22 start = Border[index];
+				Geometry.Vector22 end = Border[(index + 1) % Border.Count];
+				Geometry.Vector22.Lerp(out a, ref start, ref end, RandomUtil.NextFloatBetween(0f, 1f));
 				if (RandomUtil.NextIntBetween(0, 1) == 0)
 				{
 					SetEdgeDirection(start, end, ref b);
@@ -290,14 +290,14 @@ namespace Effects2
 
 		Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int a)
 		{
-			return Points.igf(a);
+			return Points[a];
 		}
 
 		void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
 		{
-			if (Points.igf(a) != b)
+			if (Points[a] != b)
 			{
-				Points.igg(a, b);
+				Points[a] = b;
 				// Flag 128 makes the next UpdateGeometry rebuild Border and Shape.
 				MarkDirty(128u);
 			}
@@ -321,18 +321,18 @@ namespace Effects2
 
 		private void SetEdgeDirection(Geometry.Vector22 a, Geometry.Vector22 b, ref Geometry.Vector22 g)
 		{
-			// The edge vector is passed through isr and then isp. The result is read back as a
+			// The edge vector is passed through Perpendicular and then Normalized. The result is read back as a
 			// unit vector by the Acos below, so its x must stay within -1..1.
-			g = Geometry.Vector22.isp(Geometry.Vector22.isr(b - a));
-			float angle = (float)System.Math.Acos((double)g.irt);
-			if (g.iru > 0f)
+			g = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(b - a));
+			float angle = (float)System.Math.Acos((double)g.X);
+			if (g.Y > 0f)
 			{
 				angle = 6.2831855f - angle;
 			}
 			float rotation = RandomUtil.NextFloatSpread(RotationMin, RotationMax);
 			angle = RandomUtil.NextFloatSpread(angle + SpreadMin, rotation * 0.5f);
-			g.irt = Components.MathUtil.Cos(-angle);
-			g.iru = Components.MathUtil.Sin(-angle);
+			g.X = Components.MathUtil.Cos(-angle);
+			g.Y = Components.MathUtil.Sin(-angle);
 		}
 	}
 }

@@ -164,7 +164,7 @@ namespace Effects2
                 {
                     WorldMatrix = LocalMatrix;
                 }
-                Shape.SetBounds(GetWorldPosition(), (Size2)GetWorldPosition());
+                Shape.Assign(GetWorldPosition(), (Size2)GetWorldPosition());
                 // Children are re-marked only on an actual change, which avoids cascading updates
                 // when the pose stays still.
                 if (aPreviousWorldMatrix != WorldMatrix)

@@ -745,7 +745,7 @@ namespace Effects2
 					}
 
 					// The hit bounds are placed at the world origin of the node.
-					Shape.Set(GetWorldPosition(), (Size2)GetWorldPosition());
+					Shape.Assign(GetWorldPosition(), (Size2)GetWorldPosition());
 
 					if (previousMatrix != WorldMatrix)
 					{

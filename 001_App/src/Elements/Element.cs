@@ -44,7 +44,7 @@ namespace Elements
         public Element(string nodeTypeName)
 			: base(nodeTypeName)
         {
-            displayMode = Geometry.Size.None;
+            displayMode = Geometry.Size.Zero;
             text = string.Empty;
             userAttributes = new Dictionary<string, string>();
 
@@ -113,7 +113,7 @@ namespace Elements
         {
             // Runs from the constructor and from Reset, so subclass overrides run before their own
             // constructors have finished.
-            this.SetDisplayMode(Geometry.Size.None);
+            this.SetDisplayMode(Geometry.Size.Zero);
             this.SetText(string.Empty);
         }
 

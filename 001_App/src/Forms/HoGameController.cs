@@ -296,7 +296,7 @@ namespace Forms
                     UpdateGroupDisplay(group);
                     if (dispatcher != null && group.GetOwner() != null)
                     {
-                        dispatcher.fnk(group.GetOwner().AbsoluteBounds().ikj(), StringTable.pae(59898));
+                        dispatcher.fnk(group.GetOwner().AbsoluteBounds().GetCenter(), StringTable.pae(59898));
                     }
                 }
             }
@@ -446,7 +446,7 @@ namespace Forms
                     }
                     // The hint line keeps the anchor's y and takes x from the target. For example,
                     // anchor (10,50) with target (300,80) ends at (300,50).
-                    Vector22 aEnd = new Vector22(aTargetObject.GetWorldFacing().irt, aAnchor.iru);
+                    Vector22 aEnd = new Vector22(aTargetObject.GetWorldFacing().X, aAnchor.Y);
                     if (layer != null)
                     {
                         EffectPlayer anEffect = layer.StartItem(1, aAnchor, aTargetObject.GetWorldFacing(), aEnd, ResourceManager.Instance.LoadImage(StringTable.pae(59986)), StringTable.pae(60008));
@@ -505,8 +505,8 @@ namespace Forms
                     Rect2 aBounds = aGroup.GetOwner().AbsoluteBounds();
                     // The item flies level toward the counter: x from the counter's centre, y from
                     // where the item sits.
-                    Vector22 aEnd = new Vector22((float)aBounds.ikj().iqu, a.GetWorldFacing().iru);
-                    EffectPlayer anEffect = layer.StartItem(0, a.GetWorldFacing(), (Vector22)aGroup.GetOwner().AbsoluteBounds().ikj(), aEnd, a.GetTexture(), StringTable.pae(60096));
+                    Vector22 aEnd = new Vector22((float)aBounds.GetCenter().X, a.GetWorldFacing().Y);
+                    EffectPlayer anEffect = layer.StartItem(0, a.GetWorldFacing(), (Vector22)aGroup.GetOwner().AbsoluteBounds().GetCenter(), aEnd, a.GetTexture(), StringTable.pae(60096));
                     anEffect.SetTag(new object[] { aGroup, a });
                     anEffect.SetLabel(StringTable.pae(60108));
                     if (dispatcher != null)

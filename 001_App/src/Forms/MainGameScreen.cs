@@ -521,8 +521,8 @@ namespace Forms
 				Vector22 start = g;
 				// The effect path ends level with the start point at the hint panel's horizontal
 				// centre, passing through the panel's centre.
-				Vector22 end = new Vector22((float)SceneView.AbsoluteBounds().Center().X, start.Y);
-				EffectPlayer effect = layer.StartItem(1, start, (Vector22)SceneView.AbsoluteBounds().Center(), end, o, StringTable.Get(53962));
+				Vector22 end = new Vector22((float)SceneView.AbsoluteBounds().GetCenter().X, start.Y);
+				EffectPlayer effect = layer.StartItem(1, start, (Vector22)SceneView.AbsoluteBounds().GetCenter(), end, o, StringTable.Get(53962));
 				effect.SetLabel(StringTable.Get(53974));
 				if (dispatcher != null)
 				{
@@ -800,7 +800,7 @@ namespace Forms
 					}
 					else
 					{
-						target = a.AbsoluteBounds().Center();
+						target = a.AbsoluteBounds().GetCenter();
 					}
 					dispatcher.Spawn(target, StringTable.Get(54230));
 					SlotState slot = InventoryContainer.Default.GetItem(1u, 0u);
@@ -865,7 +865,7 @@ namespace Forms
 			AssetManager.Instance.GetAsset(StringTable.Get(54384), StringTable.Get(54394));
 			if (dispatcher != null && CommandPanel != null)
 			{
-				dispatcher.Spawn(CommandPanel.AbsoluteBounds().Center(), StringTable.Get(54438));
+				dispatcher.Spawn(CommandPanel.AbsoluteBounds().GetCenter(), StringTable.Get(54438));
 			}
 		}
 		

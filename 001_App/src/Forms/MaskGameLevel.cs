@@ -260,7 +260,7 @@ public class MaskGameLevel : MainGameScreen
         Animation2 exhausted3;
         if (dispatcher != null)
         {
-            exhausted3 = dispatcher.fnk(exhausted.AbsoluteBounds().ikj(), StringTable.pae(54818));
+            exhausted3 = dispatcher.fnk(exhausted.AbsoluteBounds().GetCenter(), StringTable.pae(54818));
             if (exhausted3 != null)
             {
                 // OnPlaced is added to the existing callbacks rather than replacing them. It
@@ -407,7 +407,7 @@ public class MaskGameLevel : MainGameScreen
                 }
                 // The arrow ends at the target's x position and stays at the anchor's y position,
                 // so it moves horizontally.
-                Vector22 theAnswerEnd = new Vector22(theDrag.GetWorldFacing().irt, theAnswerBox.iru);
+                Vector22 theAnswerEnd = new Vector22(theDrag.GetWorldFacing().X, theAnswerBox.Y);
                 if (layer != null)
                 {
                     EffectPlayer theAction = layer.StartItem(1, theAnswerBox, theDrag.GetWorldFacing(), theAnswerEnd, ResourceManager.Instance.LoadImage(StringTable.pae(54910)), StringTable.pae(54954));
@@ -462,8 +462,8 @@ public class MaskGameLevel : MainGameScreen
         {
             Rect2 bounds = exhausted2.AbsoluteBounds();
             // The effect's midpoint uses the icon centre's x position and the cover's y position.
-            Vector22 theAnswerBegin = new Vector22(bounds.ikj().iqu, mask.GetWorldFacing().iru);
-            EffectPlayer exhausted3 = layer.StartItem(0, mask.GetWorldFacing(), exhausted2.AbsoluteBounds().ikj(), theAnswerBegin, mask.GetTexture(), StringTable.pae(55042));
+            Vector22 theAnswerBegin = new Vector22(bounds.GetCenter().X, mask.GetWorldFacing().Y);
+            EffectPlayer exhausted3 = layer.StartItem(0, mask.GetWorldFacing(), exhausted2.AbsoluteBounds().GetCenter(), theAnswerBegin, mask.GetTexture(), StringTable.pae(55042));
             exhausted3.SetTag(exhausted2);
             exhausted3.SetLabel(StringTable.pae(55054));
             if (dispatcher != null)

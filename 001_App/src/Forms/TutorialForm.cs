@@ -233,7 +233,7 @@ namespace Forms
 			base.OnDraw(canvas);
 			// Draws the arrow only after LayoutBody has set the line. Until then the quad is left
 			// undrawn.
-			if (!CameraState.IsEmpty())
+			if (!CameraState.IsZeroLength())
 			{
 				canvas.SetFill(BlendState.Default);
 				canvas.DrawItem(SpriteBatch);
@@ -424,17 +424,17 @@ namespace Forms
 			if (BodyControl != null)
 			{
 				Size bodySize = BodyControl.GetPreferredSize();
-				BodyControl.SetHeight(bodySize.GetHeight());
+				BodyControl.SetHeight(bodySize.GetY());
 				BodyControl.UpdateState();
 			}
 			if (ExtraControl != null)
 			{
 				Size extraSize = ExtraControl.GetPreferredSize();
-				ExtraControl.SetHeight(extraSize.GetHeight());
+				ExtraControl.SetHeight(extraSize.GetY());
 				ExtraControl.UpdateState();
 				if (ActiveElement != null)
 				{
-					ActiveElement.SetHeight(extraSize.GetHeight());
+					ActiveElement.SetHeight(extraSize.GetY());
 					ActiveElement.UpdateState();
 				}
 			}
@@ -463,10 +463,10 @@ namespace Forms
 			Alignment horizontal = Alignment.Right;
 			VerticalAlignment vertical = VerticalAlignment.Top;
 			Bounds target = Regions[0].GetState().Bounds();
-			Rect2 bubble = new Rect2((Point)target.Center(), new Size(ActiveElement.Width() + arrowSize.X, ActiveElement.Height() + arrowSize.Y));
-			CameraState.End = target.Center();
+			Rect2 bubble = new Rect2((Point)target.GetCenter(), new Size(ActiveElement.Width() + arrowSize.X, ActiveElement.Height() + arrowSize.Y));
+			CameraState.End = target.GetCenter();
 			// Shifts the rect up by its full height so that its bottom sits at the target centre.
-			bubble.SetY(bubble.GetY() - bubble.GetHeight());
+			bubble.SetTop(bubble.GetTop() - bubble.GetHeight());
 			PageModule page = Module as PageModule;
 			if (page != null)
 			{
@@ -478,22 +478,22 @@ namespace Forms
 					// flipping down is moved to Y 0 and centred.
 					if (bubble.Min.Y < screen.Min.Y)
 					{
-						bubble.SetY(bubble.GetY() + bubble.GetHeight());
+						bubble.SetTop(bubble.GetTop() + bubble.GetHeight());
 						vertical = VerticalAlignment.Bottom;
 					}
 					if (bubble.Max.Y > screen.Max.Y)
 					{
-						bubble.SetY(0);
+						bubble.SetTop(0);
 						vertical = VerticalAlignment.Center;
 					}
 					if (bubble.Max.X > screen.Max.X)
 					{
-						bubble.SetX(bubble.GetX() - bubble.GetWidth());
+						bubble.SetLeft(bubble.GetLeft() - bubble.GetWidth());
 						horizontal = Alignment.Left;
 					}
 					if (bubble.Min.X < screen.Min.X)
 					{
-						bubble.SetX(0);
+						bubble.SetLeft(0);
 						horizontal = Alignment.Center;
 					}
 				}
@@ -543,19 +543,19 @@ namespace Forms
 			switch (vertical)
 			{
 				case VerticalAlignment.Top:
-					bubble.SetY(bubble.GetY() + arrowSize.Y);
+					bubble.SetTop(bubble.GetTop() + arrowSize.Y);
 					break;
 				case VerticalAlignment.Bottom:
-					bubble.SetY(bubble.GetY() - arrowSize.Y);
+					bubble.SetTop(bubble.GetTop() - arrowSize.Y);
 					break;
 			}
 			switch (horizontal)
 			{
 				case Alignment.Left:
-					bubble.SetX(bubble.GetX() + arrowSize.X);
+					bubble.SetLeft(bubble.GetLeft() + arrowSize.X);
 					break;
 				case Alignment.Right:
-					bubble.SetX(bubble.GetX() - arrowSize.X);
+					bubble.SetLeft(bubble.GetLeft() - arrowSize.X);
 					break;
 			}
 			ActiveElement.SetPosition(bubble.Min);

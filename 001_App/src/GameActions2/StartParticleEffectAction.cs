@@ -33,8 +33,8 @@ namespace GameActions2
 				return false;
 			}
 			Vector22 position = new Vector22();
-			position.irt = context.GetArgument(0).AsFloat();
-			position.iru = context.GetArgument(1).AsFloat();
+			position.X = context.GetArgument(0).AsFloat();
+			position.Y = context.GetArgument(1).AsFloat();
 			string effectName = context.GetArgument(2).ToString();
 			scene.DispatchEvent(position, effectName);
 			return true;

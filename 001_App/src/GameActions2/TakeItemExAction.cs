@@ -42,10 +42,10 @@ namespace GameActions2
 			}
 			uint num = (uint)context.GetArgument(0).AsInt();
 			string text = context.GetArgument(1).ToString();
-			// Starts from Vector22.irv, then overwrites both components from arguments 2 and 3.
-			Vector22 value = Vector22.irv;
-			value.irt = context.GetArgument(2).AsFloat();
-			value.iru = context.GetArgument(3).AsFloat();
+			// Starts from Vector22.Zero, then overwrites both components from arguments 2 and 3.
+			Vector22 value = Vector22.Zero;
+			value.X = context.GetArgument(2).AsFloat();
+			value.Y = context.GetArgument(3).AsFloat();
 			// If argument 4 is not a Texture2, null is passed on.
 			Texture2 texture = context.GetArgument(4).AsObject() as Texture2;
 			scene.TryEnterGame(num, text, value, texture);

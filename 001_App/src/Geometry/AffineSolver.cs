@@ -83,24 +83,24 @@ namespace Geometry
 
                 // Each row is (x, y, 1) for one source point, so a*x + b*y + c equals the target
                 // coordinate.
-                system.M11 = source[0].irt;
-                system.M12 = source[0].iru;
+                system.M11 = source[0].X;
+                system.M12 = source[0].Y;
                 system.M13 = 1f;
 
-                system.M21 = source[1].irt;
-                system.M22 = source[1].iru;
+                system.M21 = source[1].X;
+                system.M22 = source[1].Y;
                 system.M23 = 1f;
 
-                system.M31 = source[2].irt;
-                system.M32 = source[2].iru;
+                system.M31 = source[2].X;
+                system.M32 = source[2].Y;
                 system.M33 = 1f;
 
                 // The first pass solves for target x, the second for target y.
                 float[] column = new float[3];
 
-                column[0] = target[0].irt;
-                column[1] = target[1].irt;
-                column[2] = target[2].irt;
+                column[0] = target[0].X;
+                column[1] = target[1].X;
+                column[2] = target[2].X;
 
                 float[] coefficients = new float[3];
                 if (!AffineSolver.SolveCoefficients(coefficients, system, column))
@@ -114,9 +114,9 @@ namespace Geometry
                 result.M12 = coefficients[1];
                 result.M13 = coefficients[2];
 
-                column[0] = target[0].iru;
-                column[1] = target[1].iru;
-                column[2] = target[2].iru;
+                column[0] = target[0].Y;
+                column[1] = target[1].Y;
+                column[2] = target[2].Y;
 
                 if (!AffineSolver.SolveCoefficients(coefficients, system, column))
                 {

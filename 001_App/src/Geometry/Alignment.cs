@@ -14,21 +14,6 @@ namespace Geometry {
 
         public static readonly Alignment Empty;
 
-        // Other names the callers use for the members below.
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float isw => ref Left;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float isx => ref Top;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float isy => ref Width;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float isz => ref Height;
-        public static Alignment ita => Empty;
-        public float itb() => GetLeft();
-        public float itd() => GetTop();
-        public float itf() => GetWidth();
-        public float ith() => GetHeight();
-        public bool itp() => IsEmpty();
-        public bool IsZero() => IsEmpty();
-        public static bool itw(Serialization.AttributeWriter writer, Alignment alignment) => Write(writer, alignment);
-        public static Alignment itx(Serialization.AttributeReader reader) => Read(reader);
-
         public Alignment(Alignment other)
         {
             Left = other.Left;

@@ -16,50 +16,8 @@ namespace Geometry
         public static readonly Bounds Unit;
 
         // Other names the callers use for the members below.
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ilk => ref Min;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ill => ref Max;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 min => ref Min;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 max => ref Max;
-        public static Bounds ilm => Empty;
-        public static Bounds Default => Empty;
-        public static Bounds iln => Unit;
-        public static Bounds Full => Unit;
-        public static Bounds Identity => Unit;
-        public Vector22 ilo() => GetMin();
-        public Vector22 ilq() => GetMax();
-        public Vector22 ils() => GetTopRight();
-        public Vector22 TopRight() => GetTopRight();
-        public Vector22 ilu() => GetBottomLeft();
-        public Vector22 BottomLeft() => GetBottomLeft();
-        public Vector22 TopLeft() => GetTopLeft();
-        public Vector22 BottomRight() => GetMax();
-        public Vector22 GetBottomRight() => GetMax();
-        public void SetAnchor(Vector22 value) => SetTopLeft(value);
-        public void SetOffset(Vector22 value) => SetTopLeft(value);
-        public Size2 ily() => GetSize();
-        public Size2 GetTexelSize() => GetSize();
-        public float imb() => GetLeft();
-        public float imf() => GetWidth();
-        public void SetElementWidth(float value) => SetWidth(value);
-        public float imh() => GetHeight();
-        public void SetElementHeight(float value) => SetHeight(value);
-        public Vector22 Center() => GetCenter();
-        public bool iml() => IsDegenerate();
-        public Vector22 GetCorner(int index) => this[index];
-        public void SetCorner(int index, Vector22 value) => this[index] = value;
-        public void imo(Vector22 min, Size2 size) => Assign(min, size);
         public void imo(Point min, Point max) => Assign(min, max);
         public void imo(float left, float top, float width, float height) => Assign(left, top, width, height);
-        public void Set(Vector22 min, Size2 size) => Assign(min, size);
-        public void SetBounds(Vector22 min, Size2 size) => Assign(min, size);
-        public void Encapsulate(Vector22 point) => Include(point);
-        public bool imx(Vector22 point) => Contains(point);
-        public bool imy(Vector22 point) => ContainsHalfOpen(point);
-        public static void ine(out Bounds result, ref Bounds from, ref Bounds to, float amount) => Lerp(out result, ref from, ref to, amount);
-        public static bool inh(AttributeWriter writer, Bounds bounds) => Serialize3(writer, bounds);
-        public static bool Write(AttributeWriter writer, Bounds bounds) => Serialize3(writer, bounds);
-        public static Bounds ini(AttributeReader reader) => Deserialize5(reader);
-        public static Bounds Read(AttributeReader reader) => Deserialize5(reader);
         public Bounds(Vector22 min, Vector22 max)
         {
             Min = min;

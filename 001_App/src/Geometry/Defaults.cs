@@ -377,20 +377,5 @@ namespace Geometry
         {
             return ReadCorners(reader, out this);
         }
-
-        // Other names the callers use for the members above.
-        public int inj => X1;
-        public int ink => Y1;
-        public int inl => X2;
-        public int inm => Y2;
-        public static Defaults inn => Empty;
-        public static Defaults Zero => Empty;
-        public int inx() => SumY();
-        public int iny() => SumX();
-        public bool ioe() => IsZero();
-        public static bool iol(AttributeWriter writer, Defaults value) => WriteCorners(writer, value);
-        public static bool Write(AttributeWriter writer, Defaults value) => WriteCorners(writer, value);
-        public static Defaults iom(AttributeReader reader) => ReadCorners(reader);
-        public static Defaults Read(AttributeReader reader) => ReadCorners(reader);
     }
 }

@@ -378,16 +378,5 @@ namespace Geometry
         {
             return ReadEnds(reader, out this);
         }
-
-        // Other names the callers use for the members above.
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ion => ref Start;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ioo => ref End;
-        public static LineSegment iop => Empty;
-        public bool IsEmpty() => IsZeroLength();
-        public Vector22 ipa() => Direction();
-        public bool ipd(out Vector22 intersection, LineSegment other) => IntersectWith(out intersection, other);
-        public float iph(Vector22 point) => ClosestSquaredDistance(point);
-        public float ipi(Vector22 point) => ProjectionRatio(point);
-        public static Vector22 ipl(LineSegment segment) => UnitDirection(segment);
     }
 }

@@ -416,21 +416,6 @@ namespace Geometry
 
 		protected int count;
 
-		// Other names the callers use for the members above. ihg hands out the slot itself, so
-		// a caller can set a point in place.
-		public int ihe() => GetCount();
-		public ref Vector22 ihg(int a) => ref points[a];
-		public void ihh(int a, Vector22 b) => SetItemAt(a, b);
-		public Matrix ihj(Matrix a) => CopyFrom(a);
-		public void ihl(int a) => Resize(a);
-		public void ihn() => Clear();
-		public Bounds ihp() => GetBounds();
-		public LineSegment ihq(int a) => GetSegment(a);
-		public static Matrix ihr(Matrix a, Matrix2 b, Matrix c) => TransformInto(a, b, c);
-		public static bool ihs(Matrix a, Matrix b, Matrix c, float d) => Interpolate(a, b, c, d);
-		public static bool ihv(Serialization.AttributeWriter a, Matrix b) => WriteTo(a, b);
-		public static bool ihw(Serialization.AttributeReader a, Matrix b) => ReadInto(a, b);
-
 	}
 
 }

@@ -1122,8 +1122,5 @@ namespace Geometry
         {
             Identity = new Matrix3x3(true);
         }
-
-        // Another name the callers use for SetRotation.
-        public Matrix3x3 ifq(float angle) => SetRotation(angle);
     }
 }

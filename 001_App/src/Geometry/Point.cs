@@ -14,20 +14,7 @@ namespace Geometry {
         public int Y;
 
         // Other names the callers use for the members below.
-        public static Point iqw => Zero;
-        public static Point ZERO => Zero;
-        public static Point Default => Zero;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int iqu => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int iqv => ref Y;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int x => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int y => ref Y;
-        public void iqz(int value) => SetX(value);
-        public void irb(int value) => SetY(value);
-        public void irc(int x, int y) => SetXY(x, y);
-        public void Set(int x, int y) => SetXY(x, y);
-        public static bool irr(Serialization.AttributeWriter writer, Point point) => Write(writer, point);
         public static bool irs(Serialization.AttributeReader reader, out Point point) => Read(reader, out point);
-        public static Point irs(Serialization.AttributeReader reader) => Read(reader);
 
         public Point(int x, int y)
         {

@@ -204,7 +204,7 @@ namespace Geometry
             Resize(4);
             for(num = 0; num < count; num++)
             {
-                points[num] = rect.GetCorner(num);
+                points[num] = rect[num];
             }
             return this;
         }
@@ -432,7 +432,7 @@ namespace Geometry
             int num;
             for(num = 0; num < 4; num++)
             {
-                if(!Contains(rect.GetCorner(num)))
+                if(!Contains(rect.GetCornerAt(num)))
                 {
                     return false;
                 }
@@ -451,7 +451,7 @@ namespace Geometry
             num = new Bounds(points[0], points[0]);
             for(num1 = 1; num1 < count; num1++)
             {
-                num.Encapsulate(points[num1]);
+                num.Include(points[num1]);
             }
             return num;
         }
@@ -469,13 +469,6 @@ namespace Geometry
             }
             return GetSegment(edgeId % Size);
         }
-
-        // Other names the callers use for the indexer and GetSegment.
-        public Vector22 GetPoint(int vertexId) => this[vertexId];
-        public void SetPoint(int vertexId, Vector22 vertex) => this[vertexId] = vertex;
-        public Vector22 igf(int vertexId) => this[vertexId];
-        public void igg(int vertexId, Vector22 vertex) => this[vertexId] = vertex;
-        public LineSegment GetEdge(int edgeId) => GetSegment(edgeId);
 
         public static bool operator ==(PointList a, PointList b)
         {
@@ -640,7 +633,7 @@ namespace Geometry
         {
             foreach(Vector22 num in structure)
             {
-                Vector22.WriteTo(consumer, num);
+                Vector22.Write(consumer, num);
             }
             return true;
         }
@@ -649,7 +642,7 @@ namespace Geometry
         {
             Vector22 num;
             structure.Count = 0;
-            while(Vector22.ReadFrom(producer, out num))
+            while(Vector22.Read(producer, out num))
             {
                 structure.Add(num);
             }

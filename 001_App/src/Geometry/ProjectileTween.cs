@@ -24,8 +24,8 @@ namespace Geometry
 		public override void Expose()
 		{
 			base.Expose();
-			acceleration = Vector22.irv;
-			velocity = Vector22.irv;
+			acceleration = Vector22.Zero;
+			velocity = Vector22.Zero;
 			// The interpolator is set again after every Expose, because Dispose clears it on each
 			// Reset.
 			interpolator = ComputePosition;
@@ -57,7 +57,7 @@ namespace Geometry
 		public bool Launch( Vector22 a, Vector22 b, float g, float o )
 		{
 			//距离
-			float r = Vector22.ism( a, b );
+			float r = Vector22.Distance( a, b );
 			//距离是否为0
 			if( r.Equals( 0f ) )
 			{
@@ -119,8 +119,8 @@ namespace Geometry
 		/// </summary>
 		public ProjectileTween()
 		{
-			acceleration = Vector22.irv;
-			velocity = Vector22.irv;
+			acceleration = Vector22.Zero;
+			velocity = Vector22.Zero;
 		}
 	}
 }

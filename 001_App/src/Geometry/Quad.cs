@@ -732,56 +732,11 @@ namespace Geometry
 
 
 		public static readonly Quad Empty;
-
-		// Other names the callers use for the corners, in the order top-left, top-right,
-		// bottom-right, bottom-left.
-		public static Quad Zero => Empty;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 ihz => ref corner0;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iia => ref corner1;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iib => ref corner2;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 iic => ref corner3;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 TopLeft => ref corner0;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 TopRight => ref corner1;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 BottomRight => ref corner2;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 BottomLeft => ref corner3;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point0 => ref corner0;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point1 => ref corner1;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point2 => ref corner2;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 Point3 => ref corner3;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P0 => ref corner0;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P1 => ref corner1;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P2 => ref corner2;
-		[System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Vector22 P3 => ref corner3;
-		public Vector22 GetCorner(int index) => GetCornerAt(index);
-		public void SetCorner(int index, Vector22 value) => SetCornerAt(index, value);
-		public static Quad iid => Empty;
 		// A unit box anchored at the origin: (0,0), (1,0), (1,1), (0,1).
 		public static readonly Quad Unit = new Quad(1f, 1f, false);
-		public Vector22 iie() => GetCorner0();
-		public void iif(Vector22 value) => SetCorner0(value);
-		public Vector22 iig() => GetCorner1();
-		public void iih(Vector22 value) => SetCorner1(value);
-		public Vector22 iii() => GetCorner2();
-		public void iij(Vector22 value) => SetCorner2(value);
-		public Vector22 iik() => GetCorner3();
-		public void iil(Vector22 value) => SetCorner3(value);
-		public Vector22 iim(int index) => GetCornerAt(index);
-		public Vector22 GetPoint(int index) => GetCornerAt(index);
-		public void iin(int index, Vector22 value) => SetCornerAt(index, value);
-		public void SetPoint(int index, Vector22 value) => SetCornerAt(index, value);
-		public void iiq(float width, float height) => Assign(width, height);
-		public void iiq(int width, int height) => Assign(width, height);
-		public void SetSize(float width, float height) => Assign(width, height);
-		public bool iis(Vector22 point) => Contains(point);
 		// A quad wound the other way (mirrored by its transform) fails the convexity test, so
 		// it shows its back.
 		public bool IsFrontFacing() => IsConvex();
-		public Bounds ijb() => GetBounds();
-		public static void ije(out Quad result, ref Quad from, ref Quad to, float amount) => Interpolate(out result, ref from, ref to, amount);
-		public static bool ijh(Serialization.AttributeWriter writer, Quad quad) => WriteTo(writer, quad);
-		public static bool Write(Serialization.AttributeWriter writer, Quad quad) => WriteTo(writer, quad);
-		public static Quad iji(Serialization.AttributeReader reader) => ReadFrom(reader);
-		public static Quad Read(Serialization.AttributeReader reader) => ReadFrom(reader);
 
 		static Quad()
 		{

@@ -19,68 +19,9 @@ namespace Geometry
         public static readonly Rect2 Unit;
 
         // Other names the callers use for the members below.
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Point ijk => ref Min;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref Point ijl => ref Max;
-        public Point upperLeft => Min;
-        public Point lowerRight => Max;
-        public Point Position { get => Min; set => SetTopLeft(value); }
-        public Point Location => Min;
-        public Point TopLeft => Min;
-        public Point BottomRight => Max;
-        public static Rect2 ijm => Empty;
-        public static Rect2 Default => Empty;
-        public Point ijo() => GetMin();
-        public Point ijq() => GetMax();
-        public Point GetMaxCorner() => GetMax();
-        public Point ijs() => GetTopRight();
-        public Point iju() => GetBottomLeft();
-        public Point GetPosition() => GetTopLeft();
-        public Point GetLocation() => GetTopLeft();
-        public Point GetAnchor() => GetTopLeft();
-        public void ijx(Point value) => SetTopLeft(value);
-        public void SetPosition(Point value) => SetTopLeft(value);
-        public Size ijy() => GetSize();
-        public void ijz(Size value) => SetSize(value);
-        public int ikb() => GetLeft();
-        public int GetX() => GetLeft();
-        public int X() => GetLeft();
-        public void ikc(int value) => SetLeft(value);
-        public void SetX(int value) => SetLeft(value);
-        public int ikd() => GetTop();
-        public int GetY() => GetTop();
-        public int Y() => GetTop();
-        public void ike(int value) => SetTop(value);
-        public void SetY(int value) => SetTop(value);
-        public int ikf() => GetWidth();
-        public int Width() => GetWidth();
-        public void ikg(int value) => SetWidth(value);
-        public int ikh() => GetHeight();
-        public int Height() => GetHeight();
-        public void iki(int value) => SetHeight(value);
-        public Point ikj() => GetCenter();
-        public Point Center() => GetCenter();
-        public bool ikl() => IsDegenerate();
-        public Point ikm(int index) => this[index];
-        public Point GetCorner(int index) => this[index];
-        public void ikn(int index, Point value) => this[index] = value;
-        public void SetCorner(int index, Point value) => this[index] = value;
-        public void iko(int left, int top, int width, int height) => Assign(left, top, width, height);
         public void iko(Point min, Size size) => Assign(min, size);
-        public void iks(Point delta) => Offset(delta);
         public void iks(int dx, int dy) => Offset(dx, dy);
-        public void ikt(Rect2 rect) => Include(rect);
         public void ikt(Point point) => Include(point);
-        public void Union(Rect2 rect) => Include(rect);
-        public Rect2 ikv(Rect2 other) => Intersect(other);
-        public Defaults ikw(Rect2 other) => GetMargin(other);
-        public bool iky(Point point) => ContainsHalfOpen(point);
-        public bool ilb(Rect2 rect) => Contains(rect);
-        public static void ild(out Quad quad, Matrix2 matrix, ref Rect2 rect) => Transform(out quad, matrix, ref rect);
-        public static Rect2 ile(Rect2 from, Rect2 to, float amount) => Lerp(from, to, amount);
-        public static bool ilh(AttributeWriter writer, Rect2 rect) => Serialize2(writer, rect);
-        public static bool Write(AttributeWriter writer, Rect2 rect) => Serialize2(writer, rect);
-        public static Rect2 ili(AttributeReader reader) => Deserialize3(reader);
-        public static Rect2 Read(AttributeReader reader) => Deserialize3(reader);
         public Rect2(Point min, Point max)
         {
             Min = min;

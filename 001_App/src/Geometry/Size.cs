@@ -16,29 +16,7 @@ namespace Geometry
         public static readonly Size Zero = new Size(0, 0);
         public static readonly Size One = new Size(1, 1);
 
-        // Other names the callers use for the members below.
-        public static Size ips => Zero;
-        public static Size ZERO => Zero;
-        public static Size None => Zero;
-        public static Size Empty => Zero;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int ipq => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int ipr => ref Y;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int width => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref int height => ref Y;
-        public int ipu() => GetX();
-        public int Width() => GetX();
-        public int GetWidth() => GetX();
-        public void ipv(int value) => SetX(value);
-        public void SetWidth(int value) => SetX(value);
-        public int ipw() => GetY();
-        public int Height() => GetY();
-        public int GetHeight() => GetY();
-        public void ipx(int value) => SetY(value);
-        public void SetHeight(int value) => SetY(value);
-        public bool ipy() => IsZero();
         public bool IsValid() => !IsZero();
-        public static bool iqd(AttributeWriter writer, Size value) => WriteCoords(writer, value);
-        public static Size iqe(AttributeReader reader) => ReadCoords(reader);
 
         /* constructor */
         public Size(int x, int y)

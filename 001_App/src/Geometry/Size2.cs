@@ -16,19 +16,6 @@ namespace Geometry
         public static readonly Size2 Zero = new Size2(0, 0);
         public static readonly Size2 One = new Size2(1, 1);
 
-        // Other names the callers use for the members below.
-        public static Size2 iqh => Zero;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float Width => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float Height => ref Y;
-        public float iqj() => GetX();
-        public float GetMin() => GetX();
-        public float GetWidth() => GetX();
-        public float iql() => GetY();
-        public float GetMax() => GetY();
-        public float GetHeight() => GetY();
-        public static bool Write(AttributeWriter writer, Size2 value) => WriteCoords(writer, value);
-        public static Size2 Read(AttributeReader reader) => ReadCoords(reader);
-
         /* constructor */
         public Size2(float x, float y)
         {

@@ -16,36 +16,7 @@ namespace Geometry {
         // Other names the callers use for the members below.
         public static readonly Vector22 UnitX = new Vector22(1f, 0f);
         public static readonly Vector22 Center = new Vector22(0.5f, 0.5f);
-        public static Vector22 irv => Zero;
-        public static Vector22 irw => One;
-        public static Vector22 Any => Zero;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float irt => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float iru => ref Y;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float u => ref X;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref float v => ref Y;
-        public void isc(float dx, float dy) => Translate(dx, dy);
-        public void isc(Vector22 offset) => Translate(offset);
-        public void isb(float x, float y) => Set(x, y);
-        public float ise() => Length();
-        public float isg() => LengthSquared();
-        public float SqrMagnitude() => LengthSquared();
-        public static bool ish(Vector22 left, Vector22 right, float tolerance) => ApproximatelyEqual(left, right, tolerance);
-        public static void isk(out Vector22 result, ref Vector22 from, ref Vector22 to, float amount) => Lerp(out result, ref from, ref to, amount);
-        public static Vector22 isk(Vector22 from, Vector22 to, float amount) => Lerp(from, to, amount);
-        public static void isl(out Vector22 result, Matrix2 matrix, ref Vector22 vector) => Transform(out result, matrix, ref vector);
-        public static void isl(out Vector22 result, Matrix2 matrix, Vector22 vector) => Transform(out result, matrix, vector);
-        public static float ism(Vector22 from, Vector22 to) => Distance(from, to);
-        public static Vector22 isp(Vector22 vector) => Normalized(vector);
-        public static Vector22 Normalize(Vector22 vector) => Normalized(vector);
-        public static float isq(Vector22 vector) => Angle(vector);
-        public static float isq(Vector22 from, Vector22 to) => Angle(from, to);
-        public static float ToAngle(Vector22 vector) => Angle(vector);
-        public static Vector22 isr(Vector22 vector) => Perpendicular(vector);
-        public static bool isu(Serialization.AttributeWriter writer, Vector22 vector) => Write(writer, vector);
-        public static bool WriteTo(Serialization.AttributeWriter writer, Vector22 vector) => Write(writer, vector);
         public static bool isv(Serialization.AttributeReader reader, out Vector22 vector) => Read(reader, out vector);
-        public static Vector22 isv(Serialization.AttributeReader reader) => Read(reader);
-        public static bool ReadFrom(Serialization.AttributeReader reader, out Vector22 vector) => Read(reader, out vector);
 
         public Vector22(float x, float y)
         {

@@ -284,8 +284,8 @@ namespace Geometry2
         }
         public void Offset(Geometry.Size a)
         {
-            StartCorner.Offset(a.GetWidth(), a.GetHeight());
-            EndCorner.Offset(a.GetWidth(), a.GetHeight());
+            StartCorner.Offset(a.GetX(), a.GetY());
+            EndCorner.Offset(a.GetX(), a.GetY());
         }
         public static implicit operator Geometry.Rect2(ClipRegion a)
         {

@@ -58,8 +58,8 @@ namespace Geometry2
 			}
 			set
 			{
-				PositionX = value.irt;
-				PositionY = value.iru;
+				PositionX = value.X;
+				PositionY = value.Y;
 			}
 		}
 		
@@ -74,8 +74,8 @@ namespace Geometry2
 			}
 			set
 			{
-				SizeX = value.irt;
-				SizeY = value.iru;
+				SizeX = value.X;
+				SizeY = value.Y;
 			}
 		}
 		
@@ -90,8 +90,8 @@ namespace Geometry2
 			}
 			set
 			{
-				OriginX = value.irt;
-				OriginY = value.iru;
+				OriginX = value.X;
+				OriginY = value.Y;
 			}
 		}
 		
@@ -178,8 +178,8 @@ namespace Geometry2
 		/// <returns>无</returns>
 		public void Translate( Geometry.Vector22 a )
 		{
-			PositionX += a.irt;
-			PositionY += a.iru;
+			PositionX += a.X;
+			PositionY += a.Y;
 		}
 		
 		/// <summary>

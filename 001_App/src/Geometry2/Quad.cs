@@ -140,10 +140,10 @@ namespace Geometry2
 
         public void SetFirstPoints(Geometry.Quad points)
         {
-            Vertex0.SetPosition(points.Point0);
-            Vertex1.SetPosition(points.Point1);
-            Vertex2.SetPosition(points.Point2);
-            Vertex3.SetPosition(points.Point3);
+            Vertex0.SetPosition(points.corner0);
+            Vertex1.SetPosition(points.corner1);
+            Vertex2.SetPosition(points.corner2);
+            Vertex3.SetPosition(points.corner3);
         }
 
         /// <summary>
@@ -165,10 +165,10 @@ namespace Geometry2
 
         public void SetSecondPoints(Geometry.Quad points)
         {
-            Vertex0.SetExtent(points.Point0);
-            Vertex1.SetExtent(points.Point1);
-            Vertex2.SetExtent(points.Point2);
-            Vertex3.SetExtent(points.Point3);
+            Vertex0.SetExtent(points.corner0);
+            Vertex1.SetExtent(points.corner1);
+            Vertex2.SetExtent(points.corner2);
+            Vertex3.SetExtent(points.corner3);
         }
 
         /// <summary>
@@ -368,10 +368,10 @@ namespace Geometry2
         /// </summary>
         public static void Transform(Quad target, Matrix3x3 matrix, ref Geometry.Quad points)
         {
-            Vertex.Transform(target.Vertex0, (Matrix2)matrix, points.Point0);
-            Vertex.Transform(target.Vertex1, (Matrix2)matrix, points.Point1);
-            Vertex.Transform(target.Vertex2, (Matrix2)matrix, points.Point2);
-            Vertex.Transform(target.Vertex3, (Matrix2)matrix, points.Point3);
+            Vertex.Transform(target.Vertex0, (Matrix2)matrix, points.corner0);
+            Vertex.Transform(target.Vertex1, (Matrix2)matrix, points.corner1);
+            Vertex.Transform(target.Vertex2, (Matrix2)matrix, points.corner2);
+            Vertex.Transform(target.Vertex3, (Matrix2)matrix, points.corner3);
         }
 
         /// <summary>

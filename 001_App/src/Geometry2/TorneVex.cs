@@ -133,10 +133,10 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public void SetFromPointQuad(Geometry.Quad quad)
         {
-            TopLeft.Position = quad.TopLeft;
-            TopRight.Position = quad.TopRight;
-            BottomLeft.Position = quad.BottomLeft;
-            BottomRight.Position = quad.BottomRight;
+            TopLeft.Position = quad.corner0;
+            TopRight.Position = quad.corner1;
+            BottomLeft.Position = quad.corner3;
+            BottomRight.Position = quad.corner2;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -145,7 +145,7 @@ namespace Geometry2
             TopLeft.Position = bounds.GetTopLeft();
             TopRight.Position = bounds.GetTopRight();
             BottomLeft.Position = bounds.GetBottomLeft();
-            BottomRight.Position = bounds.GetBottomRight();
+            BottomRight.Position = bounds.GetMax();
         }
 
         /// <summary>
@@ -160,10 +160,10 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyCornerOffsets(Geometry.Quad quad)
         {
-            TopLeft.Size = quad.TopLeft;
-            TopRight.Size = quad.TopRight;
-            BottomLeft.Size = quad.BottomLeft;
-            BottomRight.Size = quad.BottomRight;
+            TopLeft.Size = quad.corner0;
+            TopRight.Size = quad.corner1;
+            BottomLeft.Size = quad.corner3;
+            BottomRight.Size = quad.corner2;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -172,7 +172,7 @@ namespace Geometry2
             TopLeft.Size = bounds.GetTopLeft();
             TopRight.Size = bounds.GetTopRight();
             BottomLeft.Size = bounds.GetBottomLeft();
-            BottomRight.Size = bounds.GetBottomRight();
+            BottomRight.Size = bounds.GetMax();
         }
 
         /// <summary>
@@ -187,10 +187,10 @@ namespace Geometry2
         [System.Runtime.CompilerServices.SpecialName]
         public void ApplyCornerScales(Geometry.Quad quad)
         {
-            TopLeft.Origin = quad.TopLeft;
-            TopRight.Origin = quad.TopRight;
-            BottomLeft.Origin = quad.BottomLeft;
-            BottomRight.Origin = quad.BottomRight;
+            TopLeft.Origin = quad.corner0;
+            TopRight.Origin = quad.corner1;
+            BottomLeft.Origin = quad.corner3;
+            BottomRight.Origin = quad.corner2;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -199,7 +199,7 @@ namespace Geometry2
             TopLeft.Origin = bounds.GetTopLeft();
             TopRight.Origin = bounds.GetTopRight();
             BottomLeft.Origin = bounds.GetBottomLeft();
-            BottomRight.Origin = bounds.GetBottomRight();
+            BottomRight.Origin = bounds.GetMax();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -845,7 +845,7 @@ namespace Data
         {
             this.buffer = new Geometry2.ClipRegion();
             this.buffer.Reset();
-            this.kind = Geometry.Size.Empty;
+            this.kind = Geometry.Size.Zero;
             this.current = (char)0;
             this.position = 0;
         }
@@ -927,7 +927,7 @@ namespace Data
         public void ResetState()
         {
             this.buffer.Reset();
-            this.kind = Geometry.Size.Empty;
+            this.kind = Geometry.Size.Zero;
             this.current = (char)0;
             this.position = 0;
         }

@@ -458,8 +458,8 @@ namespace Grids
 
 		    for (int r = 0; r < this.rows; ++r)
 		    {
-			    Vector22 leftPos = Vector22.Lerp(bb.TopLeft, bb.BottomLeft, rowStep * r);
-			    Vector22 rightPos = Vector22.Lerp(bb.TopRight, bb.BottomRight, rowStep * r);
+			    Vector22 leftPos = Vector22.Lerp(bb.corner0, bb.corner3, rowStep * r);
+			    Vector22 rightPos = Vector22.Lerp(bb.corner1, bb.corner2, rowStep * r);
 
 			    for(int c = 0; c < this.columns; ++c)
 			    {

@@ -231,7 +231,7 @@ namespace Guidance
 					points.Resize(count);
 					for (int i = 0; i < count; i++)
 					{
-						points.igg(i, corners.GetElementAt(i));
+						points[i] = corners.GetElementAt(i);
 					}
 				}
 				// The points are moved into world space with the element's world transform.

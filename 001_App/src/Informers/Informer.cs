@@ -933,7 +933,7 @@ namespace Beams
 		public override bool SetAttribute (int a, AttributeReader b)
 		{
 			if (a == AreaAttribute) {
-				SetArea (Geometry.Bounds.Read (b));
+				SetArea (Geometry.Bounds.Deserialize5 (b));
 				return true;
 			}
 			return base.SetAttribute (a, b);
@@ -941,7 +941,7 @@ namespace Beams
 		public override bool GetAttribute (int a, AttributeWriter b)
 		{
 			if (a == AreaAttribute) {
-				Geometry.Bounds.Write (b, Area);
+				Geometry.Bounds.Serialize3 (b, Area);
 				return true;
 			}
 			return base.GetAttribute (a, b);
@@ -949,13 +949,13 @@ namespace Beams
 		public override bool IsDefaultAttribute (int a)
 		{
 			if (a == AreaAttribute) {
-				return Area == Geometry.Bounds.Default;
+				return Area == Geometry.Bounds.Empty;
 			}
 			return base.IsDefaultAttribute (a);
 		}
 		Vector22 ICornerPoints.GetElementAt (int a)
 		{
-			return Area.GetCorner (a);
+			return Area[a];
 		}
 		int ICornerPoints.GetCount ()
 		{
@@ -967,8 +967,8 @@ namespace Beams
 		/// </summary>
 		void ICornerPoints.SetElementAt (int a, Vector22 b)
 		{
-			if (Area.GetCorner (a) != b) {
-				Area.SetCorner (a, b);
+			if (Area[a] != b) {
+				Area[a] = b;
 				MarkDirty (256u);
 			}
 		}

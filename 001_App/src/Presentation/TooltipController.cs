@@ -197,7 +197,7 @@ namespace Presentation
                 frame = texture.GetFrameRect(0u);
                 bounds = texture.GetFrameBounds(0u);
             }
-            return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetLocation());
+            return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetTopLeft());
         }
 
         public bool Show(IDragHost host, IDragTarget placement, Texture2 texture, Point hotspot)
@@ -221,7 +221,7 @@ namespace Presentation
             }
             // The hotspot is half the size, using integer halving, for example 31 by 20 gives 15
             // by 10.
-            return Show(host, placement, texture, bounds, size, new Point(size.GetWidth() >> 1, size.GetHeight() >> 1));
+            return Show(host, placement, texture, bounds, size, new Point(size.GetX() >> 1, size.GetY() >> 1));
         }
 
         public bool Show(IDragHost host, IDragTarget placement, Texture2 texture, Bounds bounds)
@@ -231,7 +231,7 @@ namespace Presentation
             {
                 frame = texture.GetFrameRect(0u);
             }
-            return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetLocation());
+            return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetTopLeft());
         }
 
         public bool Show(IDragHost host, IDragTarget placement, Texture2 texture, Bounds bounds, Point hotspot)
@@ -246,7 +246,7 @@ namespace Presentation
 
         public bool Show(IDragHost host, IDragTarget placement, Texture2 texture, Bounds bounds, Size size)
         {
-            return Show(host, placement, texture, bounds, size, new Point(size.GetWidth() >> 1, size.GetHeight() >> 1));
+            return Show(host, placement, texture, bounds, size, new Point(size.GetX() >> 1, size.GetY() >> 1));
         }
 
         /// <summary>

@@ -108,10 +108,10 @@ namespace Rendering
 			}
 			set
 			{
-				vertices[0].SetFirstPoint( value.ihz );
-				vertices[1].SetFirstPoint( value.iia );
-				vertices[2].SetFirstPoint( value.iib );
-				vertices[3].SetFirstPoint( value.iic );
+				vertices[0].SetFirstPoint( value.corner0 );
+				vertices[1].SetFirstPoint( value.corner1 );
+				vertices[2].SetFirstPoint( value.corner2 );
+				vertices[3].SetFirstPoint( value.corner3 );
 			}
 		}
 		
@@ -122,10 +122,10 @@ namespace Rendering
 		{
 			set
 			{
-				vertices[0].SetFirstPoint( value.ilk );
-				vertices[1].SetFirstPoint( value.ilu() );
-				vertices[2].SetFirstPoint( value.ill );
-				vertices[3].SetFirstPoint( value.ils() );
+				vertices[0].SetFirstPoint( value.Min );
+				vertices[1].SetFirstPoint( value.GetBottomLeft() );
+				vertices[2].SetFirstPoint( value.Max );
+				vertices[3].SetFirstPoint( value.GetTopRight() );
 			}
 		}
 		
@@ -140,10 +140,10 @@ namespace Rendering
 			}
 			set
 			{
-				vertices[0].SetSecondPoint( value.ihz );
-				vertices[1].SetSecondPoint( value.iia );
-				vertices[2].SetSecondPoint( value.iib );
-				vertices[3].SetSecondPoint( value.iic );
+				vertices[0].SetSecondPoint( value.corner0 );
+				vertices[1].SetSecondPoint( value.corner1 );
+				vertices[2].SetSecondPoint( value.corner2 );
+				vertices[3].SetSecondPoint( value.corner3 );
 			}
 		}
 		
@@ -154,10 +154,10 @@ namespace Rendering
 		{
 			set
 			{
-				vertices[0].SetSecondPoint( value.ilk );
-				vertices[1].SetSecondPoint( value.ilu() );
-				vertices[2].SetSecondPoint( value.ill );
-				vertices[3].SetSecondPoint( value.ils() );
+				vertices[0].SetSecondPoint( value.Min );
+				vertices[1].SetSecondPoint( value.GetBottomLeft() );
+				vertices[2].SetSecondPoint( value.Max );
+				vertices[3].SetSecondPoint( value.GetTopRight() );
 			}
 		}
 		
@@ -172,10 +172,10 @@ namespace Rendering
 			}
 			set
 			{
-				vertices[0].SetThirdPoint( value.ihz );
-				vertices[1].SetThirdPoint( value.iia );
-				vertices[2].SetThirdPoint( value.iib );
-				vertices[3].SetThirdPoint( value.iic );
+				vertices[0].SetThirdPoint( value.corner0 );
+				vertices[1].SetThirdPoint( value.corner1 );
+				vertices[2].SetThirdPoint( value.corner2 );
+				vertices[3].SetThirdPoint( value.corner3 );
 			}
 		}
 		
@@ -186,10 +186,10 @@ namespace Rendering
 		{
 			set
 			{
-				vertices[0].SetThirdPoint( value.ilk );
-				vertices[1].SetThirdPoint( value.ilu() );
-				vertices[2].SetThirdPoint( value.ill );
-				vertices[3].SetThirdPoint( value.ils() );
+				vertices[0].SetThirdPoint( value.Min );
+				vertices[1].SetThirdPoint( value.GetBottomLeft() );
+				vertices[2].SetThirdPoint( value.Max );
+				vertices[3].SetThirdPoint( value.GetTopRight() );
 			}
 		}
 		

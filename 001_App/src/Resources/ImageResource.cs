@@ -159,7 +159,7 @@ public class ImageResource : Resource
 		// The format goes onto the element before the texture is built from it, and the texture is
 		// tagged with the resource key.
 		element.cvs(this.Format);
-		Core2.Texture2 texture = new Core2.Texture2(element, Geometry.Bounds.iln, this.Height, this.Width, false);
+		Core2.Texture2 texture = new Core2.Texture2(element, Geometry.Bounds.Unit, this.Height, this.Width, false);
 		texture.iym(this.key);
 		this.LoadedImage = texture;
 		return true;

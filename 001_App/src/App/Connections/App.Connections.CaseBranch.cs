@@ -469,19 +469,19 @@ namespace App.Connections
 			{
 				case AnchorKind.OriginX:
 				{
-					return element.GetOrigin().irt;
+					return element.GetOrigin().X;
 				}
 				case AnchorKind.OriginY:
 				{
-					return element.GetOrigin().iru;
+					return element.GetOrigin().Y;
 				}
 				case AnchorKind.ScaleX:
 				{
-					return element.GetScale().irt;
+					return element.GetScale().X;
 				}
 				case AnchorKind.ScaleY:
 				{
-					return element.GetScale().iru;
+					return element.GetScale().Y;
 				}
 				case AnchorKind.Angle:
 				{
@@ -492,7 +492,7 @@ namespace App.Connections
 					cornersX = element as Geometry.ICornerPoints;
 					if (cornersX != null)
 					{
-						return cornersX.GetElementAt(index).irt;
+						return cornersX.GetElementAt(index).X;
 					}
 					return 0f;
 				}
@@ -501,7 +501,7 @@ namespace App.Connections
 					cornersY = element as Geometry.ICornerPoints;
 					if (cornersY != null)
 					{
-						return cornersY.GetElementAt(index).iru;
+						return cornersY.GetElementAt(index).Y;
 					}
 					return 0f;
 				}
@@ -522,22 +522,22 @@ namespace App.Connections
 				case AnchorKind.OriginX:
 				{
 					// Only one axis is written; the other axis is read back and kept.
-					element.SetOrigin(new Geometry.Vector22(value, element.GetOrigin().iru));
+					element.SetOrigin(new Geometry.Vector22(value, element.GetOrigin().Y));
 					return true;
 				}
 				case AnchorKind.OriginY:
 				{
-					element.SetOrigin(new Geometry.Vector22(element.GetOrigin().irt, value));
+					element.SetOrigin(new Geometry.Vector22(element.GetOrigin().X, value));
 					return true;
 				}
 				case AnchorKind.ScaleX:
 				{
-					element.SetScale(new Geometry.Vector22(value, element.GetScale().iru));
+					element.SetScale(new Geometry.Vector22(value, element.GetScale().Y));
 					return true;
 				}
 				case AnchorKind.ScaleY:
 				{
-					element.SetScale(new Geometry.Vector22(element.GetScale().irt, value));
+					element.SetScale(new Geometry.Vector22(element.GetScale().X, value));
 					return true;
 				}
 				case AnchorKind.Angle:
@@ -552,7 +552,7 @@ namespace App.Connections
 					{
 						// Writes one corner axis and keeps the other. On a LineEmitter, only x
 						// changes the length.
-						cornersX.SetElementAt(index, new Geometry.Vector22(value, cornersX.GetElementAt(index).iru));
+						cornersX.SetElementAt(index, new Geometry.Vector22(value, cornersX.GetElementAt(index).Y));
 						return true;
 					}
 					break;
@@ -562,7 +562,7 @@ namespace App.Connections
 					cornersY = element as Geometry.ICornerPoints;
 					if (cornersY != null)
 					{
-						cornersY.SetElementAt(index, new Geometry.Vector22(cornersY.GetElementAt(index).irt, value));
+						cornersY.SetElementAt(index, new Geometry.Vector22(cornersY.GetElementAt(index).X, value));
 						return true;
 					}
 					break;

@@ -33,7 +33,7 @@ namespace App.Drawing
         public ProgressBar()
         {
             Bootstrap.Bootstrap.pbr();
-            resourceName = string.Empty; toIndex = 1; tint = Geometry.Vector22.irv;
+            resourceName = string.Empty; toIndex = 1; tint = Geometry.Vector22.Zero;
             workBatch = new Enumerators.ReusableList<Geometry2.Quad>(2);
             drawBatch = new Enumerators.ReusableList<Geometry2.Quad>(2);
         }
@@ -169,21 +169,21 @@ namespace App.Drawing
             // Maps value into the band left after the lead and tail margins: lead 0.1, tail 0.2,
             // value 0.5 gives t = 0.1 + 0.5 * 0.7 = 0.45.
             float t = leadRatio + value * (1 - leadRatio - tailRatio);
-            Geometry.Vector22 start = Geometry.Vector22.isk(Shape.ihz, Shape.iia, t);
-            Geometry.Vector22 end = Geometry.Vector22.isk(Shape.iic, Shape.iib, t);
+            Geometry.Vector22 start = Geometry.Vector22.Lerp(Shape.corner0, Shape.corner1, t);
+            Geometry.Vector22 end = Geometry.Vector22.Lerp(Shape.corner3, Shape.corner2, t);
             // The stored tint is the midpoint of the two split points, i.e. the centre of the
             // dividing edge.
-            Geometry.Vector22.isk(out tint, ref start, ref end, 0.5f);
+            Geometry.Vector22.Lerp(out tint, ref start, ref end, 0.5f);
         }
 
-        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.ijb().ily();
-        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.GetBounds().GetSize();
+        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
         Geometry.Size2 Elements.IClothAnchor.GetNaturalSize()
         {
             // Brings the texture up to date before its first region's size is read.
             UpdateState();
             // Falls back to the shape's size when no texture is loaded.
-            return (texture == null) ? Shape.ijb().ily() : (Geometry.Size2)texture.izd(0).ijy();
+            return (texture == null) ? Shape.GetBounds().GetSize() : (Geometry.Size2)texture.izd(0).GetSize();
         }
 
         public void RebuildVertices()
@@ -213,8 +213,8 @@ namespace App.Drawing
                     {
                         case SliderOrientation.LeftToRight:
                             {
-                                Geometry.Vector22 first = Geometry.Vector22.isk(Shape.ihz, Shape.iia, t);
-                                Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iic, Shape.iib, t);
+                                Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner0, Shape.corner1, t);
+                                Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner3, Shape.corner2, t);
 
                                 // At t == 1 the first quad would have zero width, so it is
                                 // skipped; it is also skipped when the texture has no region at
@@ -224,15 +224,15 @@ namespace App.Drawing
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
                                     quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(Shape.corner2);
 
                                     // Texture coordinates are split at the same t as the
                                     // positions, so the region is cropped rather than squashed.
                                     var bounds = texture.izc(fromIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ilu(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ils(), bounds.ilq(), t);
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetBottomLeft(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMax(), t);
                                     quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
 
@@ -242,13 +242,13 @@ namespace App.Drawing
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz); quad.GetVertex3().hos(Shape.iic);
+                                    quad.GetVertex0().hos(Shape.corner0); quad.GetVertex3().hos(Shape.corner3);
                                     quad.GetVertex1().hos(first); quad.GetVertex2().hos(second);
 
                                     var bounds = texture.izc(toIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ilu(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ils(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(bounds.ilo()); quad.GetVertex3().hou(bounds.ils());
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetBottomLeft(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMax(), t);
+                                    quad.GetVertex0().hou(bounds.GetMin()); quad.GetVertex3().hou(bounds.GetTopRight());
                                     quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
@@ -258,8 +258,8 @@ namespace App.Drawing
                             {
                                 // In this mode the split runs along the other pair of edges, so
                                 // the two quads are stacked instead of side by side.
-                                Geometry.Vector22 first = Geometry.Vector22.isk(Shape.ihz, Shape.iic, t);
-                                Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iia, Shape.iib, t);
+                                Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner0, Shape.corner3, t);
+                                Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner1, Shape.corner2, t);
 
                                 if (!t.Equals(1) && texture.iza(fromIndex))
                                 {
@@ -267,14 +267,14 @@ namespace App.Drawing
                                     quad.SetContext(texture);
                                     quad.GetVertex0().hos(first);
                                     quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.iic); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex3().hos(Shape.corner3); quad.GetVertex2().hos(Shape.corner2);
 
                                     var bounds = texture.izc(fromIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ils(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilu(), bounds.ilq(), t);
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetTopRight(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMax(), t);
                                     quad.GetVertex0().hou(uvFirst);
                                     quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.ils()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex3().hou(bounds.GetTopRight()); quad.GetVertex2().hou(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
 
@@ -282,16 +282,16 @@ namespace App.Drawing
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz);
-                                    quad.GetVertex1().hos(Shape.iia);
+                                    quad.GetVertex0().hos(Shape.corner0);
+                                    quad.GetVertex1().hos(Shape.corner1);
                                     quad.GetVertex3().hos(first);
                                     quad.GetVertex2().hos(second);
 
                                     var bounds = texture.izc(toIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ils(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilu(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(bounds.ilo());
-                                    quad.GetVertex1().hou(bounds.ilu());
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetTopRight(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMax(), t);
+                                    quad.GetVertex0().hou(bounds.GetMin());
+                                    quad.GetVertex1().hou(bounds.GetBottomLeft());
                                     quad.GetVertex3().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
@@ -301,23 +301,23 @@ namespace App.Drawing
                             {
                                 // Endpoints are swapped compared with the first mode, so t is
                                 // measured from the opposite side.
-                                Geometry.Vector22 first = Geometry.Vector22.isk(Shape.iia, Shape.ihz, t);
-                                Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iib, Shape.iic, t);
+                                Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner1, Shape.corner0, t);
+                                Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner2, Shape.corner3, t);
 
                                 if (!t.Equals(1) && texture.iza(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz);
-                                    quad.GetVertex3().hos(Shape.iic);
+                                    quad.GetVertex0().hos(Shape.corner0);
+                                    quad.GetVertex3().hos(Shape.corner3);
                                     quad.GetVertex1().hos(first);
                                     quad.GetVertex2().hos(second);
 
                                     var bounds = texture.izc(fromIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilu(), bounds.ilo(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ils(), t);
-                                    quad.GetVertex0().hou(bounds.ilo());
-                                    quad.GetVertex3().hou(bounds.ils());
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMin(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetTopRight(), t);
+                                    quad.GetVertex0().hou(bounds.GetMin());
+                                    quad.GetVertex3().hou(bounds.GetTopRight());
                                     quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
@@ -327,13 +327,13 @@ namespace App.Drawing
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
                                     quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(Shape.corner2);
 
                                     var bounds = texture.izc(toIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ilu(), bounds.ilo(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ils(), t);
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMin(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetTopRight(), t);
                                     quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -342,21 +342,21 @@ namespace App.Drawing
                             {
                                 // Both endpoints and the edge pair are swapped, giving the fourth
                                 // direction.
-                                Geometry.Vector22 first = Geometry.Vector22.isk(Shape.iic, Shape.ihz, t);
-                                Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iib, Shape.iia, t);
+                                Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner3, Shape.corner0, t);
+                                Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner2, Shape.corner1, t);
 
                                 if (!t.Equals(1) && texture.iza(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz); quad.GetVertex3().hos(first);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().hos(Shape.corner0); quad.GetVertex3().hos(first);
+                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(second);
 
                                     var bounds = texture.izc(fromIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ils(), bounds.ilo(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ilu(), t);
-                                    quad.GetVertex0().hou(bounds.ilo()); quad.GetVertex3().hou(uvFirst);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(uvSecond);
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMin(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetBottomLeft(), t);
+                                    quad.GetVertex0().hou(bounds.GetMin()); quad.GetVertex3().hou(uvFirst);
+                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
 
@@ -365,13 +365,13 @@ namespace App.Drawing
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
                                     quad.GetVertex0().hos(first); quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.iic); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex3().hos(Shape.corner3); quad.GetVertex2().hos(Shape.corner2);
 
                                     var bounds = texture.izc(toIndex);
-                                    var uvFirst = Geometry.Vector22.isk(bounds.ils(), bounds.ilo(), t);
-                                    var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ilu(), t);
+                                    var uvFirst = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMin(), t);
+                                    var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetBottomLeft(), t);
                                     quad.GetVertex0().hou(uvFirst); quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.ils()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex3().hou(bounds.GetTopRight()); quad.GetVertex2().hou(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -509,9 +509,9 @@ namespace App.Drawing
         protected override void OnResourceRename(Resources.ResourceKind kind, string newName, string oldName)
         { base.OnResourceRename(kind, newName, oldName); if (kind != Resources.ResourceKind.Image) return; if (text == oldName) SetText(newName); }
 
-        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.ijb().ily();
-        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
-        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.ijb().ily() : (Geometry.Size2)font.izd(0).ijy();
+        Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.GetBounds().GetSize();
+        void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.GetBounds().GetSize() : (Geometry.Size2)font.izd(0).GetSize();
 
         protected void UpdateGeometry()
         {

@@ -27,7 +27,7 @@ namespace App.Drawing {
             // The parameter is ignored. ParentTrack must be set, because a null track throws here.
             MovieElement movie = ParentTrack.GetParent() as MovieElement;
             if (movie != null && movie.GetClip() != null) {
-                this.Size.iiq(movie.GetClip().cvt(), movie.GetClip().cvu());
+                this.Size.Assign(movie.GetClip().cvt(), movie.GetClip().cvu());
             }
         }
         [System.Runtime.CompilerServices.SpecialName]

@@ -31,7 +31,7 @@ namespace App.Drawing
 		{
 			this.SourceName = string.Empty;
 			this.TargetName = string.Empty;
-			this.Offset = Geometry.Point.iqw;
+			this.Offset = Geometry.Point.Zero;
 			this.PressScript = string.Empty;
 			this.ReleaseScript = string.Empty;
 			this.DragScript = string.Empty;
@@ -141,7 +141,7 @@ namespace App.Drawing
 			this.SelectableFlag.Base = false;
 			this.SetSourceName(string.Empty);
 			this.SetTargetName(string.Empty);
-			this.SetOffset(Geometry.Point.iqw);
+			this.SetOffset(Geometry.Point.Zero);
 			this.SetPressScript2(string.Empty);
 			this.SetReleaseScript2(string.Empty);
 			this.SetDragScript2(string.Empty);
@@ -193,7 +193,7 @@ namespace App.Drawing
 			base.OnDrawWire(renderer, color);
 			// Marks the drag anchor: the first shape point moved by Offset, drawn in world space
 			// with a radius of 2.
-			renderer.DrawCircle((Geometry.Vector22)((Geometry.Matrix2)this.WorldMatrix * (this.Offset + (Geometry.Point)this.Shape.iim(0))), 2f, color);
+			renderer.DrawCircle((Geometry.Vector22)((Geometry.Matrix2)this.WorldMatrix * (this.Offset + (Geometry.Point)this.Shape.GetCornerAt(0))), 2f, color);
 		}
 
 		public override int GetAttributeIndex(string name)
@@ -238,7 +238,7 @@ namespace App.Drawing
 				}
 				case DragAttribute.Offset:
 				{
-					this.Offset = Geometry.Point.irs(reader);
+					this.Offset = Geometry.Point.Read(reader);
 					return true;
 				}
 				case DragAttribute.PressScript:
@@ -276,7 +276,7 @@ namespace App.Drawing
 				}
 				case DragAttribute.Offset:
 				{
-					Geometry.Point.irr(writer, this.Offset);
+					Geometry.Point.Write(writer, this.Offset);
 					return true;
 				}
 				case DragAttribute.PressScript:
@@ -312,7 +312,7 @@ namespace App.Drawing
 				}
 				case DragAttribute.Offset:
 				{
-					return this.Offset == Geometry.Point.iqw;
+					return this.Offset == Geometry.Point.Zero;
 				}
 				case DragAttribute.PressScript:
 				{
@@ -403,9 +403,9 @@ namespace App.Drawing
 			Geometry.Matrix3x3 matrix = Geometry.AffineSolver.RentMatrix();
 			Geometry.Vector22[] corners = new Geometry.Vector22[]
 				{
-					this.TransformedShape.ihz,
-					this.TransformedShape.iic,
-					this.TransformedShape.iia
+					this.TransformedShape.corner0,
+					this.TransformedShape.corner3,
+					this.TransformedShape.corner1
 				};
 			Geometry.Vector22[] textureCorners = new Geometry.Vector22[]
 				{

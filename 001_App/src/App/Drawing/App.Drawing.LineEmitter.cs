@@ -107,7 +107,7 @@ namespace App.Drawing
 		/// </summary>
 		public override bool ComputeEmission(ref Geometry.Vector22 position, ref Geometry.Vector22 velocity)
 		{
-			Geometry.Vector22.isk(out position, ref this.StartPoint, ref this.EndPoint, Components.RandomUtil.NextFloatBetween(0f, 1f));
+			Geometry.Vector22.Lerp(out position, ref this.StartPoint, ref this.EndPoint, Components.RandomUtil.NextFloatBetween(0f, 1f));
 			switch (this.Mode)
 			{
 				case Effects2.EmitterMode.Default:
@@ -117,12 +117,12 @@ namespace App.Drawing
 				}
 				case Effects2.EmitterMode.Forward:
 				{
-					velocity = Geometry.Vector22.isp(Geometry.Vector22.isr(this.EndPoint - this.StartPoint));
+					velocity = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(this.EndPoint - this.StartPoint));
 					break;
 				}
 				case Effects2.EmitterMode.Backward:
 				{
-					velocity = Geometry.Vector22.isp(Geometry.Vector22.isr(this.StartPoint - this.EndPoint));
+					velocity = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(this.StartPoint - this.EndPoint));
 					break;
 				}
 				case Effects2.EmitterMode.Both:
@@ -130,11 +130,11 @@ namespace App.Drawing
 					// Both picks one of the two directions at random for each particle.
 					if (Components.RandomUtil.NextIntBetween(0, 1) == 0)
 					{
-						velocity = Geometry.Vector22.isp(Geometry.Vector22.isr(this.EndPoint - this.StartPoint));
+						velocity = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(this.EndPoint - this.StartPoint));
 					}
 					else
 					{
-						velocity = Geometry.Vector22.isp(Geometry.Vector22.isr(this.StartPoint - this.EndPoint));
+						velocity = Geometry.Vector22.Normalized(Geometry.Vector22.Perpendicular(this.StartPoint - this.EndPoint));
 					}
 					break;
 				}
@@ -146,8 +146,8 @@ namespace App.Drawing
 			// Acos only gives 0 to pi, so a positive y component is mirrored to 2*pi - angle. For
 			// a direction (0, 1) this gives 3*pi/2, and the negated angle below maps it back to y
 			// = 1.
-			float angle = (float)System.Math.Acos((double)velocity.irt);
-			if (velocity.iru > 0f)
+			float angle = (float)System.Math.Acos((double)velocity.X);
+			if (velocity.Y > 0f)
 			{
 				angle = 6.2831855f - angle;
 			}
@@ -155,8 +155,8 @@ namespace App.Drawing
 			// The angle is offset by AngleSpread and then jittered by half of a spread drawn from
 			// the MinRadius to MaxRadius range.
 			angle = Components.RandomUtil.NextFloatSpread(angle + this.AngleSpread, spread * 0.5f);
-			velocity.irt = Components.MathUtil.Cos(-angle);
-			velocity.iru = Components.MathUtil.Sin(-angle);
+			velocity.X = Components.MathUtil.Cos(-angle);
+			velocity.Y = Components.MathUtil.Sin(-angle);
 			return true;
 		}
 
@@ -240,7 +240,7 @@ namespace App.Drawing
 
 		/// <summary>
 		/// Corner 0 is the left end and corner 1 the right end, both in local space; any other
-		/// index gives irv.
+		/// index gives Zero.
 		/// </summary>
 		Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int index)
 		{
@@ -257,7 +257,7 @@ namespace App.Drawing
 				}
 				default:
 				{
-					return Geometry.Vector22.irv;
+					return Geometry.Vector22.Zero;
 				}
 			}
 		}
@@ -280,12 +280,12 @@ namespace App.Drawing
 				{
 					// This assigns the field and skips the Length setter, so no dirty flag is
 					// raised.
-					this.LineLength = -2f * value.irt;
+					this.LineLength = -2f * value.X;
 					return;
 				}
 				case 1:
 				{
-					this.LineLength = 2f * value.irt;
+					this.LineLength = 2f * value.X;
 					return;
 				}
 			}

@@ -153,7 +153,7 @@ namespace App.Drawing
 
         public void SetSize(global::Geometry.Size2 size)
         {
-            SetShape(new global::Geometry.Quad(size.GetMin(), size.GetMax()));
+            SetShape(new global::Geometry.Quad(size.GetX(), size.GetY()));
         }
 
         public global::Geometry.Size2 GetNaturalSize()

@@ -14,7 +14,7 @@ namespace App.Drawing
     /// </summary>
     public class CenteredSprite : PivotRotation, ICornerPoints
     {
-        protected Rect2 Matrix = Rect2.ijm;
+        protected Rect2 Matrix = Rect2.Empty;
 
 		public Rect2 GetMatrix()
         {
@@ -32,7 +32,7 @@ namespace App.Drawing
 
             // The default rectangle is 32 by 32 and centred on the origin, spanning -16 to 16 on
             // both axes.
-            Matrix.iko(-16, -16, 32, 32);
+            Matrix.Assign(-16, -16, 32, 32);
         }
 
 		public override ICopyable Copy(ICopyable source)
@@ -61,7 +61,7 @@ namespace App.Drawing
             CenteredSprite endSprite = end as CenteredSprite;
             if ((Keyframe)startSprite != null && (Keyframe)endSprite != null)
             {
-                SetMatrix(Rect2.ile(startSprite.GetMatrix(), endSprite.GetMatrix(), t));
+                SetMatrix(Rect2.Lerp(startSprite.GetMatrix(), endSprite.GetMatrix(), t));
             }
 
             return true;
@@ -98,7 +98,7 @@ namespace App.Drawing
         {
             switch (index)
             {
-                case 12: SetMatrix(Rect2.ili(reader)); return true;
+                case 12: SetMatrix(Rect2.Deserialize3(reader)); return true;
             }
 
             return base.SetAttribute(index, reader);
@@ -108,7 +108,7 @@ namespace App.Drawing
         {
             switch (index)
             {
-                case 12: Rect2.ilh(writer, Matrix); return true;
+                case 12: Rect2.Serialize2(writer, Matrix); return true;
             }
 
             return base.GetAttribute(index, writer);
@@ -127,12 +127,12 @@ namespace App.Drawing
 
         public Vector22 GetStop(int index)
         {
-            return (Vector22)Matrix.ikm(index);
+            return (Vector22)Matrix[index];
         }
 
         public void SetStop(int index, Vector22 value)
         {
-            Matrix.ikn(index, (Point)value);
+            Matrix[index] = (Point)value;
         }
 
         public int GetStopCount()

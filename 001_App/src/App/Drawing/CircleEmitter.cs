@@ -95,8 +95,8 @@ namespace App.Drawing
 				// center; other modes spawn on the rim.
 				num = RandomUtil.NextFloatBetween(0f, Radius);
 			}
-			a.irt = MathUtil.Cos(angle) * num;
-			a.iru = MathUtil.Sin(angle) * num;
+			a.X = MathUtil.Cos(angle) * num;
+			a.Y = MathUtil.Sin(angle) * num;
 			a = (Matrix2)WorldMatrix * a;
 			switch (Shape)
 			{
@@ -106,21 +106,21 @@ namespace App.Drawing
 				base.ComputeVelocity(ref b);
 				return true;
 			case EmitterMode.Inward:
-				b = Vector22.isp(GetWorldFacing() - a);
+				b = Vector22.Normalized(GetWorldFacing() - a);
 				break;
 			case EmitterMode.Outward:
-				b = Vector22.isp(a - GetWorldFacing());
+				b = Vector22.Normalized(a - GetWorldFacing());
 				break;
 			case EmitterMode.Both:
 				// Picks outward or inward with NextIntBetween(0, 1); the split depends on whether
 				// its upper bound is inclusive.
 				if (RandomUtil.NextIntBetween(0, 1) == 0)
 				{
-					b = Vector22.isp(a - GetWorldFacing());
+					b = Vector22.Normalized(a - GetWorldFacing());
 				}
 				else
 				{
-					b = Vector22.isp(GetWorldFacing() - a);
+					b = Vector22.Normalized(GetWorldFacing() - a);
 				}
 				break;
 			default:
@@ -128,8 +128,8 @@ namespace App.Drawing
 			}
 			// Recovers the direction angle from its x component; the check on y flips it into the
 			// lower half so the full turn is covered.
-			angle = (float)Math.Acos((double)b.irt);
-			if (b.iru > 0f)
+			angle = (float)Math.Acos((double)b.X);
+			if (b.Y > 0f)
 			{
 				angle = 6.2831855f - angle;
 			}
@@ -137,8 +137,8 @@ namespace App.Drawing
 			// Adds AngleSpread and jitters by half the sampled spread, as in the base emitter,
 			// then rebuilds a unit direction.
 			angle = RandomUtil.NextFloatSpread(angle + AngleSpread, num2 * 0.5f);
-			b.irt = MathUtil.Cos(-angle);
-			b.iru = MathUtil.Sin(-angle);
+			b.X = MathUtil.Cos(-angle);
+			b.Y = MathUtil.Sin(-angle);
 			return true;
 		}
 
@@ -221,7 +221,7 @@ namespace App.Drawing
 		/// </summary>
 		void ICornerPoints.SetElementAt(int a, Vector22 b)
 		{
-			Radius = b.irt;
+			Radius = b.X;
 		}
 
 		int ICornerPoints.GetCount()

@@ -198,7 +198,7 @@ namespace App.Drawing
 			// Loop bounds are last-index values, so each (row, column) cell is drawn once.
 			int num = Solved.LastRowIndex();
 			int num2 = Solved.LastColumnIndex();
-			global::Geometry.Quad quad = global::Geometry.Quad.iid;
+			global::Geometry.Quad quad = global::Geometry.Quad.Empty;
 			for (int i = 0; i < num; i++)
 			{
 				for (int j = 0; j < num2; j++)
@@ -313,12 +313,12 @@ namespace App.Drawing
 		{
 			UpdateState();
 			// Updates state first so the bounds reflect pending point edits.
-			return Points.GetBorderPolyline().ily();
+			return Points.GetBorderPolyline().GetSize();
 		}
 
 		void IClothAnchor.SetSize(Size2 a)
 		{
-			Points.FillFromQuad(new global::Geometry.Quad(a.iqj(), a.iql()));
+			Points.FillFromQuad(new global::Geometry.Quad(a.GetX(), a.GetY()));
 			MarkDirty(256u);
 		}
 
@@ -327,10 +327,10 @@ namespace App.Drawing
 			UpdateState();
 			if (Texture == null)
 			{
-				return Points.GetBorderPolyline().ily();
+				return Points.GetBorderPolyline().GetSize();
 			}
 			// With no texture, falls back to the grid's border size.
-			return (Size2)Texture.izd(0u).ijy();
+			return (Size2)Texture.izd(0u).GetSize();
 		}
 
 		public void UpdateCloth()
@@ -397,29 +397,29 @@ namespace App.Drawing
 			{
 				int num6 = Solved.LastRowIndex();
 				int num7 = Solved.LastColumnIndex();
-				Bounds region = (Texture != null) ? Texture.izc(Region) : global::Geometry.Bounds.ilm;
+				Bounds region = (Texture != null) ? Texture.izc(Region) : global::Geometry.Bounds.Empty;
 				// Splits the texture region evenly; e.g. width 100 across 4 columns gives 25 per
 				// cell.
-				float num8 = region.imf() / (float)num7;
-				float num9 = region.imh() / (float)num6;
+				float num8 = region.GetWidth() / (float)num7;
+				float num9 = region.GetHeight() / (float)num6;
 				int num10 = 0;
 				Bounds cell = region;
 				for (int n = 0; n < num6; n++)
 				{
-					cell.ill.iru = cell.ilk.iru + num9;
+					cell.Max.Y = cell.Min.Y + num9;
 					// Each row starts again at the region's left edge while the top moves down by
 					// one cell height.
-					cell.ilk.irt = region.imb();
+					cell.Min.X = region.GetLeft();
 					for (int num11 = 0; num11 < num7; num11++)
 					{
-						cell.ill.irt = cell.ilk.irt + num8;
+						cell.Max.X = cell.Min.X + num8;
 						Geometry2.Quad quad2 = Vertices.GetAt(num10);
 						quad2.SetSecondPointsFromRect(cell);
 						quad2.SetContext((Element)Texture);
-						cell.ilk.irt += num8;
+						cell.Min.X += num8;
 						num10++;
 					}
-					cell.ilk.iru += num9;
+					cell.Min.Y += num9;
 				}
 			}
 		}

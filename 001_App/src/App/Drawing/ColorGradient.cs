@@ -58,7 +58,7 @@ namespace App.Drawing
             {
                 return new global::Geometry.Quad((Vector22)Stops.FirstVertex(), (Vector22)Stops.TopRightVertex(), (Vector22)Stops.LastVertex(), (Vector22)Stops.BottomLeftVertex());
             }
-            return global::Geometry.Quad.iid;
+            return global::Geometry.Quad.Empty;
         }
 
 		public override void Dispose()

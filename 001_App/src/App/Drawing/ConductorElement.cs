@@ -305,7 +305,7 @@ namespace App.Drawing
             if (IsDirty(1280u))
             {
                 float halfWidth = Width * 0.5f;
-                int segmentTotal = Points.ihe() - 1;
+                int segmentTotal = Points.GetCount() - 1;
                 int jointTotal = segmentTotal - 1;
                 // Room for one straight quad per segment plus SegmentCount curve quads per joint;
                 // for example 4 points and SegmentCount 2 give 3 + 2 * 2 = 7 quads.
@@ -313,45 +313,45 @@ namespace App.Drawing
                 // Each segment owns one block of stride slots: its straight quad at (i * stride),
                 // followed by the curve quads of the joint that comes after it.
                 int stride = SegmentCount + 1;
-                Geometry.Quad quad = Geometry.Quad.iid;
+                Geometry.Quad quad = Geometry.Quad.Empty;
                 QuadraticCurve outerCurve = new QuadraticCurve();
                 QuadraticCurve innerCurve = new QuadraticCurve();
                 float step = 1f / SegmentCount;
-                LineSegment previous = LineSegment.iop;
+                LineSegment previous = LineSegment.Empty;
                 float previousLength = 0f;
-                Vector22 previousNormal = Vector22.irv;
-                Vector22 previousDirection = Vector22.irv;
-                Vector22 previousOffset = Vector22.irv;
+                Vector22 previousNormal = Vector22.Zero;
+                Vector22 previousDirection = Vector22.Zero;
+                Vector22 previousOffset = Vector22.Zero;
                 float previousTrim = 0f;
                 float trim = 0f;
-                Vector22 previousStartTrim = Vector22.irv;
-                Vector22 endTrim = Vector22.irv;
+                Vector22 previousStartTrim = Vector22.Zero;
+                Vector22 endTrim = Vector22.Zero;
                 int i = 0;
                 // A straight quad is written one iteration late, because its end trim is only
                 // known once the next segment's joint angle has been computed.
                 for (; i < segmentTotal; i++)
                 {
-                    LineSegment segment = Points.ihq(i);
+                    LineSegment segment = Points.GetSegment(i);
                     float length = segment.Length;
                     // A zero-length segment makes inverseLength infinite, which turns normal,
                     // direction and offset into non-finite values.
                     float inverseLength = 1f / length;
-                    Vector22 normal = LineSegment.ipl(segment) * inverseLength;
-                    Vector22 direction = segment.ipa() * inverseLength;
+                    Vector22 normal = LineSegment.UnitDirection(segment) * inverseLength;
+                    Vector22 direction = segment.Direction() * inverseLength;
                     Vector22 offset = normal * halfWidth;
-                    Vector22 startTrim = Vector22.irv;
-                    Vector22 nextEndTrim = Vector22.irv;
+                    Vector22 startTrim = Vector22.Zero;
+                    Vector22 nextEndTrim = Vector22.Zero;
                     if (i > 0)
                     {
                         Vector22 bisector = previousNormal + normal;
                         // Normals that cancel each other out (a full reversal) leave no bisector,
                         // so the previous direction is used in its place.
-                        if (Vector22.ish(bisector, Vector22.irv, 0.0001f))
+                        if (Vector22.ApproximatelyEqual(bisector, Vector22.Zero, 0.0001f))
                         {
                             bisector = previousDirection;
                         }
-                        bisector = Vector22.isp(bisector);
-                        float angle = Vector22.isq(previousDirection, direction);
+                        bisector = Vector22.Normalized(bisector);
+                        float angle = Vector22.Angle(previousDirection, direction);
                         // The joint angle is clamped to between 45 and 135 degrees, which bounds
                         // the miter; with a width of 8 and 90 degrees, miter = 4 / cos(45°) ≈ 5.66
                         // and trim = 4.
@@ -374,36 +374,36 @@ namespace App.Drawing
                         // collapsed to a zero quad, so that overlapping quads are not drawn.
                         if (previousLength > previousTrim + trim)
                         {
-                            quad.iif(previous.ion + previousOffset + previousStartTrim);
-                            quad.iil(previous.ion - previousOffset + previousStartTrim);
-                            quad.iih(previous.ioo + previousOffset - endTrim);
-                            quad.iij(previous.ioo - previousOffset - endTrim);
+                            quad.SetCorner0(previous.Start + previousOffset + previousStartTrim);
+                            quad.SetCorner3(previous.Start - previousOffset + previousStartTrim);
+                            quad.SetCorner1(previous.End + previousOffset - endTrim);
+                            quad.SetCorner2(previous.End - previousOffset - endTrim);
                             Quads[(i - 1) * stride] = quad;
                         }
                         else
                         {
-                            quad.iif(Vector22.irv);
-                            quad.iil(Vector22.irv);
-                            quad.iih(Vector22.irv);
-                            quad.iij(Vector22.irv);
+                            quad.SetCorner0(Vector22.Zero);
+                            quad.SetCorner3(Vector22.Zero);
+                            quad.SetCorner1(Vector22.Zero);
+                            quad.SetCorner2(Vector22.Zero);
                             Quads[(i - 1) * stride] = quad;
                         }
-                        outerCurve.StartPoint = previous.ioo + previousOffset - endTrim;
-                        outerCurve.ControlPoint = previous.ioo + miterOffset;
-                        outerCurve.EndPoint = segment.ion + offset + startTrim;
-                        innerCurve.StartPoint = previous.ioo - previousOffset - endTrim;
-                        innerCurve.ControlPoint = previous.ioo - miterOffset;
-                        innerCurve.EndPoint = segment.ion - offset + startTrim;
+                        outerCurve.StartPoint = previous.End + previousOffset - endTrim;
+                        outerCurve.ControlPoint = previous.End + miterOffset;
+                        outerCurve.EndPoint = segment.Start + offset + startTrim;
+                        innerCurve.StartPoint = previous.End - previousOffset - endTrim;
+                        innerCurve.ControlPoint = previous.End - miterOffset;
+                        innerCurve.EndPoint = segment.Start - offset + startTrim;
                         // Each curve quad covers one step of the parameter t on the outer and
                         // inner quadratic curves, so SegmentCount quads together span t from 0 to
                         // 1.
                         float t = 0f;
                         for (int j = 0; j < SegmentCount; j++)
                         {
-                            quad.iif(outerCurve.Evaluate(t));
-                            quad.iil(innerCurve.Evaluate(t));
-                            quad.iih(outerCurve.Evaluate(t + step));
-                            quad.iij(innerCurve.Evaluate(t + step));
+                            quad.SetCorner0(outerCurve.Evaluate(t));
+                            quad.SetCorner3(innerCurve.Evaluate(t));
+                            quad.SetCorner1(outerCurve.Evaluate(t + step));
+                            quad.SetCorner2(innerCurve.Evaluate(t + step));
                             Quads[(i - 1) * stride + j + 1] = quad;
                             t += step;
                         }
@@ -425,18 +425,18 @@ namespace App.Drawing
                 {
                     if (previousLength > previousTrim)
                     {
-                        quad.iif(previous.ion + previousOffset + previousStartTrim);
-                        quad.iil(previous.ion - previousOffset + previousStartTrim);
-                        quad.iih(previous.ioo + previousOffset - endTrim);
-                        quad.iij(previous.ioo - previousOffset - endTrim);
+                        quad.SetCorner0(previous.Start + previousOffset + previousStartTrim);
+                        quad.SetCorner3(previous.Start - previousOffset + previousStartTrim);
+                        quad.SetCorner1(previous.End + previousOffset - endTrim);
+                        quad.SetCorner2(previous.End - previousOffset - endTrim);
                         Quads[(i - 1) * stride] = quad;
                     }
                     else
                     {
-                        quad.iif(Vector22.irv);
-                        quad.iil(Vector22.irv);
-                        quad.iih(Vector22.irv);
-                        quad.iij(Vector22.irv);
+                        quad.SetCorner0(Vector22.Zero);
+                        quad.SetCorner3(Vector22.Zero);
+                        quad.SetCorner1(Vector22.Zero);
+                        quad.SetCorner2(Vector22.Zero);
                         Quads[(i - 1) * stride] = quad;
                     }
                 }
@@ -450,17 +450,17 @@ namespace App.Drawing
                 {
                     Geometry.Quad source = Quads[k];
                     Geometry2.Quad node = Nodes.GetAt(k);
-                    node.GetVertex0().hos(WorldMatrix * source.iie());
-                    node.GetVertex3().hos(WorldMatrix * source.iik());
-                    node.GetVertex1().hos(WorldMatrix * source.iig());
-                    node.GetVertex2().hos(WorldMatrix * source.iii());
+                    node.GetVertex0().hos(WorldMatrix * source.GetCorner0());
+                    node.GetVertex3().hos(WorldMatrix * source.GetCorner3());
+                    node.GetVertex1().hos(WorldMatrix * source.GetCorner1());
+                    node.GetVertex2().hos(WorldMatrix * source.GetCorner2());
                 }
             }
             // Texture coordinates and the texture context are reapplied whenever the geometry, the
             // world transform or the texture (512) changes.
             if (IsDirty(1985u))
             {
-                Geometry.Bounds frame = (Texture != null) ? Texture.izc(TextureFrame) : Geometry.Bounds.ilm;
+                Geometry.Bounds frame = (Texture != null) ? Texture.izc(TextureFrame) : Geometry.Bounds.Empty;
                 for (int l = 0; l < Quads.Count; l++)
                 {
                     Geometry2.Quad node = Nodes.GetAt(l);

@@ -42,7 +42,7 @@ namespace App.Drawing
         /// <summary>
         /// Frame margins.
         /// </summary>
-        protected Geometry.Alignment margins = (Geometry.Alignment)Geometry.Defaults.inn;
+        protected Geometry.Alignment margins = (Geometry.Alignment)Geometry.Defaults.Empty;
 
         /// <summary>
         /// Whether the edges are tiled instead of stretched.
@@ -214,7 +214,7 @@ namespace App.Drawing
             // next state update rebuilds the geometry.
             this.ResourceName = string.Empty;
             this.ItemIndex = 0u;
-            this.Margins = Geometry.Alignment.ita;
+            this.Margins = Geometry.Alignment.Empty;
             this.Flipped = false;
         }
 
@@ -316,7 +316,7 @@ namespace App.Drawing
                     this.ItemIndex = Serialization.ReaderExtensions.ReadUInt32(reader);
                     return true;
                 case MarginsAttribute:
-                    this.Margins = Geometry.Alignment.itx(reader);
+                    this.Margins = Geometry.Alignment.Read(reader);
                     return true;
                 case FlippedAttribute:
                     this.Flipped = Serialization.ReaderExtensions.ReadBool(reader);
@@ -337,7 +337,7 @@ namespace App.Drawing
                     writer.Write(this.itemIndex);
                     return true;
                 case MarginsAttribute:
-                    Geometry.Alignment.itw(writer, this.margins);
+                    Geometry.Alignment.Write(writer, this.margins);
                     return true;
                 case FlippedAttribute:
                     writer.Write(this.flipped);
@@ -358,7 +358,7 @@ namespace App.Drawing
                 case ItemIndexAttribute:
                     return this.itemIndex == 0u;
                 case MarginsAttribute:
-                    return this.margins.itp();
+                    return this.margins.IsEmpty();
                 case FlippedAttribute:
                     return !this.flipped;
                 default:
@@ -388,7 +388,7 @@ namespace App.Drawing
         public Geometry.Size2 GetSize()
         {
             // This returns only the size. Any offset of the shape is lost.
-            return this.Shape.ijb().ily();
+            return this.Shape.GetBounds().GetSize();
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace App.Drawing
         /// </summary>
         public void SetSize(Geometry.Size2 size)
         {
-            this.SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+            this.SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
         }
 
         /// <summary>
@@ -409,10 +409,10 @@ namespace App.Drawing
             this.UpdateState();
             if (this.target == null)
             {
-                return this.Shape.ijb().ily();
+                return this.Shape.GetBounds().GetSize();
             }
             // This always uses region 0, not ItemIndex.
-            return (Geometry.Size2)this.target.izd(0u).ijy();
+            return (Geometry.Size2)this.target.izd(0u).GetSize();
         }
 
         /// <summary>
@@ -439,12 +439,12 @@ namespace App.Drawing
                 {
                     // If the edges are stretched and all margins are default, the frame is a
                     // single quad that maps the whole region onto the shape.
-                    if (!this.Flipped && this.margins.itp())
+                    if (!this.Flipped && this.margins.IsEmpty())
                     {
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetFirstPoints(this.Shape);
                         quad.SetStyle(this.Tint);
-                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.izc(this.itemIndex) : Geometry.Bounds.iln);
+                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.izc(this.itemIndex) : Geometry.Bounds.Unit);
                     }
                     else if (!this.Flipped)
                     {
@@ -453,83 +453,83 @@ namespace App.Drawing
                         Geometry.Bounds uv = region;
                         // These are the unit edge directions from corner 0 to 1, 1 to 2, 2 to 3
                         // and 3 to 0. A shape with a zero-length edge divides by zero here.
-                        Geometry.Vector22 dir01 = this.Shape.iig() - this.Shape.iie();
-                        dir01 /= dir01.ise();
-                        Geometry.Vector22 dir12 = this.Shape.iii() - this.Shape.iig();
-                        dir12 /= dir12.ise();
-                        Geometry.Vector22 dir23 = this.Shape.iik() - this.Shape.iii();
-                        dir23 /= dir23.ise();
-                        Geometry.Vector22 dir30 = this.Shape.iie() - this.Shape.iik();
-                        dir30 /= dir30.ise();
+                        Geometry.Vector22 dir01 = this.Shape.GetCorner1() - this.Shape.GetCorner0();
+                        dir01 /= dir01.Length();
+                        Geometry.Vector22 dir12 = this.Shape.GetCorner2() - this.Shape.GetCorner1();
+                        dir12 /= dir12.Length();
+                        Geometry.Vector22 dir23 = this.Shape.GetCorner3() - this.Shape.GetCorner2();
+                        dir23 /= dir23.Length();
+                        Geometry.Vector22 dir30 = this.Shape.GetCorner0() - this.Shape.GetCorner3();
+                        dir30 /= dir30.Length();
                         // The margins are fractions of the region's size in pixels. For example,
                         // 0.25 of a region 64 pixels wide gives a 16-unit left inset.
-                        float leftMargin = this.margins.itb() * rect.ikf();
-                        float rightMargin = this.margins.itf() * rect.ikf();
-                        float topMargin = this.margins.itd() * rect.ikh();
-                        float bottomMargin = this.margins.ith() * rect.ikh();
+                        float leftMargin = this.margins.GetLeft() * rect.GetWidth();
+                        float rightMargin = this.margins.GetWidth() * rect.GetWidth();
+                        float topMargin = this.margins.GetTop() * rect.GetHeight();
+                        float bottomMargin = this.margins.GetHeight() * rect.GetHeight();
                         // Each line is a shape edge moved inward by its margin along the two
                         // adjacent edges. Where these lines cross, they give the inner quad's
                         // corners.
-                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.iie() - dir30 * topMargin, this.Shape.iig() + dir12 * topMargin);
-                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.iig() - dir01 * rightMargin, this.Shape.iii() + dir23 * rightMargin);
-                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.iii() - dir12 * bottomMargin, this.Shape.iik() + dir30 * bottomMargin);
-                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.iik() - dir23 * leftMargin, this.Shape.iie() + dir01 * leftMargin);
-                        Geometry.Quad inner = Geometry.Quad.iid;
+                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.GetCorner0() - dir30 * topMargin, this.Shape.GetCorner1() + dir12 * topMargin);
+                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.GetCorner1() - dir01 * rightMargin, this.Shape.GetCorner2() + dir23 * rightMargin);
+                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.GetCorner2() - dir12 * bottomMargin, this.Shape.GetCorner3() + dir30 * bottomMargin);
+                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.GetCorner3() - dir23 * leftMargin, this.Shape.GetCorner0() + dir01 * leftMargin);
+                        Geometry.Quad inner = Geometry.Quad.Empty;
                         // The inner corners are the crossings of the inset lines. They are shared
                         // by the corner, edge and centre quads, so the pieces meet without gaps.
-                        leftLine.ipd(out inner.ihz, topLine);
-                        rightLine.ipd(out inner.iia, topLine);
-                        leftLine.ipd(out inner.iic, bottomLine);
-                        rightLine.ipd(out inner.iib, bottomLine);
+                        leftLine.IntersectWith(out inner.corner0, topLine);
+                        rightLine.IntersectWith(out inner.corner1, topLine);
+                        leftLine.IntersectWith(out inner.corner3, bottomLine);
+                        rightLine.IntersectWith(out inner.corner2, bottomLine);
                         // Items 0 to 3 are the corners, in the order top-left, top-right,
                         // bottom-right, bottom-left. The edge quads and the centre quad read their
                         // vertices by these indices, so this order must be kept.
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.iie());
-                        quad.GetVertex1().hos(leftLine.ioo);
-                        quad.GetVertex2().hos(inner.ihz);
-                        quad.GetVertex3().hos(topLine.ion);
+                        quad.GetVertex0().hos(this.Shape.GetCorner0());
+                        quad.GetVertex1().hos(leftLine.End);
+                        quad.GetVertex2().hos(inner.corner0);
+                        quad.GetVertex3().hos(topLine.Start);
                         // The corner UV runs from the region's corner inward by a margin fraction
                         // of the region's size. For example, margin 0.1 on a region 0.5 wide gives
                         // 0.05.
-                        uv.ilk = (uv.ill = region.ilk);
-                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
-                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        uv.Min = (uv.Max = region.Min);
+                        uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
+                        uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.ion);
-                        quad.GetVertex1().hos(this.Shape.iig());
-                        quad.GetVertex2().hos(topLine.ioo);
-                        quad.GetVertex3().hos(inner.iia);
-                        uv.ill = (uv.ilk = region.ilu());
-                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
-                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.GetVertex0().hos(rightLine.Start);
+                        quad.GetVertex1().hos(this.Shape.GetCorner1());
+                        quad.GetVertex2().hos(topLine.End);
+                        quad.GetVertex3().hos(inner.corner1);
+                        uv.Max = (uv.Min = region.GetBottomLeft());
+                        uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
+                        uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.iib);
-                        quad.GetVertex1().hos(bottomLine.ion);
-                        quad.GetVertex2().hos(this.Shape.iii());
-                        quad.GetVertex3().hos(rightLine.ioo);
-                        uv.ill = (uv.ilk = region.ill);
-                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
-                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.GetVertex0().hos(inner.corner2);
+                        quad.GetVertex1().hos(bottomLine.Start);
+                        quad.GetVertex2().hos(this.Shape.GetCorner2());
+                        quad.GetVertex3().hos(rightLine.End);
+                        uv.Max = (uv.Min = region.Max);
+                        uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
+                        uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.ioo);
-                        quad.GetVertex1().hos(inner.iic);
-                        quad.GetVertex2().hos(leftLine.ion);
-                        quad.GetVertex3().hos(this.Shape.iik());
-                        uv.ill = (uv.ilk = region.ils());
-                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
-                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.GetVertex0().hos(bottomLine.End);
+                        quad.GetVertex1().hos(inner.corner3);
+                        quad.GetVertex2().hos(leftLine.Start);
+                        quad.GetVertex3().hos(this.Shape.GetCorner3());
+                        uv.Max = (uv.Min = region.GetTopRight());
+                        uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
+                        uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
@@ -577,84 +577,84 @@ namespace App.Drawing
                         Geometry.Bounds uv = region;
                         // Here the directions are normalised by a library call, not by dividing by
                         // their own length.
-                        Geometry.Vector22 dir01 = Geometry.Vector22.isp(this.Shape.iig() - this.Shape.iie());
-                        Geometry.Vector22 dir12 = Geometry.Vector22.isp(this.Shape.iii() - this.Shape.iig());
-                        Geometry.Vector22 dir23 = Geometry.Vector22.isp(this.Shape.iik() - this.Shape.iii());
-                        Geometry.Vector22 dir30 = Geometry.Vector22.isp(this.Shape.iie() - this.Shape.iik());
-                        float leftMargin = this.margins.itb() * rect.ikf();
-                        float rightMargin = this.margins.itf() * rect.ikf();
-                        float topMargin = this.margins.itd() * rect.ikh();
-                        float bottomMargin = this.margins.ith() * rect.ikh();
-                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.iie() - dir30 * topMargin, this.Shape.iig() + dir12 * topMargin);
-                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.iig() - dir01 * rightMargin, this.Shape.iii() + dir23 * rightMargin);
-                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.iii() - dir12 * bottomMargin, this.Shape.iik() + dir30 * bottomMargin);
-                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.iik() - dir23 * leftMargin, this.Shape.iie() + dir01 * leftMargin);
-                        Geometry.Quad inner = Geometry.Quad.iid;
-                        leftLine.ipd(out inner.ihz, topLine);
-                        rightLine.ipd(out inner.iia, topLine);
-                        leftLine.ipd(out inner.iic, bottomLine);
-                        rightLine.ipd(out inner.iib, bottomLine);
+                        Geometry.Vector22 dir01 = Geometry.Vector22.Normalized(this.Shape.GetCorner1() - this.Shape.GetCorner0());
+                        Geometry.Vector22 dir12 = Geometry.Vector22.Normalized(this.Shape.GetCorner2() - this.Shape.GetCorner1());
+                        Geometry.Vector22 dir23 = Geometry.Vector22.Normalized(this.Shape.GetCorner3() - this.Shape.GetCorner2());
+                        Geometry.Vector22 dir30 = Geometry.Vector22.Normalized(this.Shape.GetCorner0() - this.Shape.GetCorner3());
+                        float leftMargin = this.margins.GetLeft() * rect.GetWidth();
+                        float rightMargin = this.margins.GetWidth() * rect.GetWidth();
+                        float topMargin = this.margins.GetTop() * rect.GetHeight();
+                        float bottomMargin = this.margins.GetHeight() * rect.GetHeight();
+                        Geometry.LineSegment topLine = new Geometry.LineSegment(this.Shape.GetCorner0() - dir30 * topMargin, this.Shape.GetCorner1() + dir12 * topMargin);
+                        Geometry.LineSegment rightLine = new Geometry.LineSegment(this.Shape.GetCorner1() - dir01 * rightMargin, this.Shape.GetCorner2() + dir23 * rightMargin);
+                        Geometry.LineSegment bottomLine = new Geometry.LineSegment(this.Shape.GetCorner2() - dir12 * bottomMargin, this.Shape.GetCorner3() + dir30 * bottomMargin);
+                        Geometry.LineSegment leftLine = new Geometry.LineSegment(this.Shape.GetCorner3() - dir23 * leftMargin, this.Shape.GetCorner0() + dir01 * leftMargin);
+                        Geometry.Quad inner = Geometry.Quad.Empty;
+                        leftLine.IntersectWith(out inner.corner0, topLine);
+                        rightLine.IntersectWith(out inner.corner1, topLine);
+                        leftLine.IntersectWith(out inner.corner3, bottomLine);
+                        rightLine.IntersectWith(out inner.corner2, bottomLine);
                         // These are the inner quad's edge directions. On a non-rectangular shape
                         // the inner side of each tile row advances along these, not along the
                         // outer edge.
-                        Geometry.Vector22 innerDir01 = Geometry.Vector22.isp(inner.iig() - inner.iie());
-                        Geometry.Vector22 innerDir12 = Geometry.Vector22.isp(inner.iii() - inner.iig());
-                        Geometry.Vector22 innerDir23 = Geometry.Vector22.isp(inner.iik() - inner.iii());
-                        Geometry.Vector22 innerDir30 = Geometry.Vector22.isp(inner.iie() - inner.iik());
+                        Geometry.Vector22 innerDir01 = Geometry.Vector22.Normalized(inner.GetCorner1() - inner.GetCorner0());
+                        Geometry.Vector22 innerDir12 = Geometry.Vector22.Normalized(inner.GetCorner2() - inner.GetCorner1());
+                        Geometry.Vector22 innerDir23 = Geometry.Vector22.Normalized(inner.GetCorner3() - inner.GetCorner2());
+                        Geometry.Vector22 innerDir30 = Geometry.Vector22.Normalized(inner.GetCorner0() - inner.GetCorner3());
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.iie());
-                        quad.GetVertex1().hos(leftLine.ioo);
-                        quad.GetVertex2().hos(inner.ihz);
-                        quad.GetVertex3().hos(topLine.ion);
-                        uv.ilk = (uv.ill = region.ilk);
-                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
-                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.GetVertex0().hos(this.Shape.GetCorner0());
+                        quad.GetVertex1().hos(leftLine.End);
+                        quad.GetVertex2().hos(inner.corner0);
+                        quad.GetVertex3().hos(topLine.Start);
+                        uv.Min = (uv.Max = region.Min);
+                        uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
+                        uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.ion);
-                        quad.GetVertex1().hos(this.Shape.iig());
-                        quad.GetVertex2().hos(topLine.ioo);
-                        quad.GetVertex3().hos(inner.iia);
-                        uv.ill = (uv.ilk = region.ilu());
-                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
-                        uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
+                        quad.GetVertex0().hos(rightLine.Start);
+                        quad.GetVertex1().hos(this.Shape.GetCorner1());
+                        quad.GetVertex2().hos(topLine.End);
+                        quad.GetVertex3().hos(inner.corner1);
+                        uv.Max = (uv.Min = region.GetBottomLeft());
+                        uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
+                        uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.iib);
-                        quad.GetVertex1().hos(bottomLine.ion);
-                        quad.GetVertex2().hos(this.Shape.iii());
-                        quad.GetVertex3().hos(rightLine.ioo);
-                        uv.ill = (uv.ilk = region.ill);
-                        uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
-                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.GetVertex0().hos(inner.corner2);
+                        quad.GetVertex1().hos(bottomLine.Start);
+                        quad.GetVertex2().hos(this.Shape.GetCorner2());
+                        quad.GetVertex3().hos(rightLine.End);
+                        uv.Max = (uv.Min = region.Max);
+                        uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
+                        uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.ioo);
-                        quad.GetVertex1().hos(inner.iic);
-                        quad.GetVertex2().hos(leftLine.ion);
-                        quad.GetVertex3().hos(this.Shape.iik());
-                        uv.ill = (uv.ilk = region.ils());
-                        uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
-                        uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
+                        quad.GetVertex0().hos(bottomLine.End);
+                        quad.GetVertex1().hos(inner.corner3);
+                        quad.GetVertex2().hos(leftLine.Start);
+                        quad.GetVertex3().hos(this.Shape.GetCorner3());
+                        uv.Max = (uv.Min = region.GetTopRight());
+                        uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
+                        uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
                         quad.SetSecondPointsFromRect(uv);
 
                         // span is the length of one tile in world units, equal to the region's
                         // middle width in pixels. For example, width 64 with margins 16 and 16
                         // gives a span of 32.
-                        float span = rect.ikf() - leftMargin - rightMargin;
+                        float span = rect.GetWidth() - leftMargin - rightMargin;
                         // tileSize is the width of the middle strip in UV units, so one full tile
                         // shows the whole strip once.
-                        float tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
-                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex0().hor()).ise();
-                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        float tileSize = region.GetWidth() * (1f - this.margins.Left - this.margins.Width);
+                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex0().hor()).Length();
+                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).Length();
                         float longest = Math.Max(lengthA, lengthB);
                         // The step of each tile is scaled by span divided by the longer side. The
                         // outer and inner rows then each take the same number of steps and reach
@@ -689,8 +689,8 @@ namespace App.Drawing
                         // This reads as a squared length. Its inverse square root is taken below,
                         // and the partial tile's UV is cut down in proportion to the gap that
                         // remains.
-                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().hor() - pointA).isg();
-                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().hor() - pointB).isg();
+                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().hor() - pointA).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().hor() - pointB).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         // If the gap is nearly zero, no sliver quad is added, so no tile of zero
                         // width is produced.
@@ -715,9 +715,9 @@ namespace App.Drawing
 
                         // tileSize is reset because the partial-tile branch above may have shrunk
                         // it.
-                        tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - this.RenderItems.GetAt(3).GetVertex2().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(3).GetVertex1().hor()).ise();
+                        tileSize = region.GetWidth() * (1f - this.margins.Left - this.margins.Width);
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - this.RenderItems.GetAt(3).GetVertex2().hor()).Length();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(3).GetVertex1().hor()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1();
@@ -745,8 +745,8 @@ namespace App.Drawing
                             quad.GetVertex1().hou(uv1);
                             quad.GetVertex2().hou(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - pointB).isg();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - pointB).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -769,10 +769,10 @@ namespace App.Drawing
 
                         // The vertical edges use the region's middle height in the same way as the
                         // horizontal edges use its middle width. The tiles advance in V, not U.
-                        span = rect.ikh() - topMargin - bottomMargin;
-                        tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - this.RenderItems.GetAt(0).GetVertex3().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - this.RenderItems.GetAt(0).GetVertex2().hor()).ise();
+                        span = rect.GetHeight() - topMargin - bottomMargin;
+                        tileSize = region.GetHeight() * (1f - this.margins.Top - this.margins.Height);
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - this.RenderItems.GetAt(0).GetVertex3().hor()).Length();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - this.RenderItems.GetAt(0).GetVertex2().hor()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex3();
@@ -798,8 +798,8 @@ namespace App.Drawing
                             quad.GetVertex1().hou(uv1);
                             quad.GetVertex2().hou(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - pointA).isg();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - pointC).isg();
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - pointA).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - pointC).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -820,9 +820,9 @@ namespace App.Drawing
                             quad.GetVertex2().hou(uv2);
                         }
 
-                        tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex2().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        tileSize = region.GetHeight() * (1f - this.margins.Top - this.margins.Height);
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex2().hor()).Length();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3();
@@ -848,8 +848,8 @@ namespace App.Drawing
                             quad.GetVertex1().hou(uv1);
                             quad.GetVertex2().hou(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - pointC).isg();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - pointC).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {

@@ -30,7 +30,7 @@ namespace App.Drawing
         /// <summary>
         /// Area of the texture used when no item index is set
         /// </summary>
-        protected Geometry.Bounds AlignmentMode = Geometry.Bounds.ilm;
+        protected Geometry.Bounds AlignmentMode = Geometry.Bounds.Empty;
         /// <summary>
         /// Geometry used to render the image
         /// </summary>
@@ -146,7 +146,7 @@ namespace App.Drawing
             // Index 0 selects the first item; uint.MaxValue would instead select the alignment
             // area.
             SetItemIndex(0u);
-            SetAlignment(Geometry.Bounds.ilm);
+            SetAlignment(Geometry.Bounds.Empty);
         }
         /// <summary>
         /// Copy member variables from a matching widget.
@@ -195,9 +195,9 @@ namespace App.Drawing
             StyledElement styled = widgetComponent as StyledElement;
             if (styled != null)
             {
-                // When the shadow area reports itself by iml, the tint is taken as an item index;
+                // When the shadow area reports itself by IsDegenerate, the tint is taken as an item index;
                 // otherwise the widget switches to alignment mode.
-                if (styled.GetShadow().iml())
+                if (styled.GetShadow().IsDegenerate())
                 {
                     SetItemIndex(styled.GetTint());
                 }
@@ -229,7 +229,7 @@ namespace App.Drawing
                 else
                 {
                     styled.SetTint(ItemIndex);
-                    styled.SetShadow(Geometry.Bounds.ilm);
+                    styled.SetShadow(Geometry.Bounds.Empty);
                 }
             }
             base.WriteState(widgetComponent);
@@ -398,7 +398,7 @@ namespace App.Drawing
                 return ImageTexture.ize(AlignmentMode);
             }
             // With no texture the default area is used.
-            return Geometry.Bounds.ilm;
+            return Geometry.Bounds.Empty;
         }
         #endregion
         /// <summary>
@@ -407,7 +407,7 @@ namespace App.Drawing
         /// <returns>Default size.</returns>
         public Geometry.Size2 GetSize()
         {
-            return Shape.ijb().ily();
+            return Shape.GetBounds().GetSize();
         }
         /// <summary>
         /// Set the shape of the image to the given size.
@@ -415,7 +415,7 @@ namespace App.Drawing
         /// <param name="size">Image size.</param>
         public void SetSize(Geometry.Size2 size)
         {
-            SetShape(new Geometry.Quad(size.iqj(), size.iql()));
+            SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
         }
         /// <summary>
         /// Obtain the natural size of the texture.
@@ -428,10 +428,10 @@ namespace App.Drawing
             UpdateState();
             if (ImageTexture == null)
             {
-                return Shape.ijb().ily();
+                return Shape.GetBounds().GetSize();
             }
             // The size of item 0 of the texture is taken as its natural size.
-            return (Geometry.Size2)ImageTexture.izd(0u).ijy();
+            return (Geometry.Size2)ImageTexture.izd(0u).GetSize();
         }
         /// <summary>
         /// Update the render geometry from the texture and the widget state.

@@ -248,18 +248,18 @@ namespace App.Drawing {
             }
         }
         Size2 IClothAnchor.GetSize() {
-            return Shape.ijb().ily();
+            return Shape.GetBounds().GetSize();
         }
         void IClothAnchor.SetSize(Size2 value) {
-            this.SetShape(new Geometry.Quad(value.iqj(), value.iql()));
+            this.SetShape(new Geometry.Quad(value.GetX(), value.GetY()));
         }
         Size2 IClothAnchor.GetNaturalSize() {
             if (PrimaryAnimation == null) {
-                return Shape.ijb().ily();
+                return Shape.GetBounds().GetSize();
             }
             // The size is taken from frame 0 of the primary image, whatever the current
             // PrimaryFrame is.
-            return (Size2)PrimaryAnimation.izd(0u).ijy();
+            return (Size2)PrimaryAnimation.izd(0u).GetSize();
         }
         protected void ApplyChanges() {
             // On bit 2, each non-empty name is blanked and set again. This gets past the setter's

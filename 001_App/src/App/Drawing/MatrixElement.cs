@@ -7,7 +7,7 @@ namespace App.Drawing {
     using Geometry = global::Geometry;
     /// <summary>
     /// Keyframe holding a variable-length point matrix at index 12. ICornerPoints exposes its
-    /// points, and the count comes from ihe.
+    /// points, and the count comes from GetCount.
     /// </summary>
     public class MatrixElement : PivotRotation, ICornerPoints {
         protected Geometry.Matrix Matrix;
@@ -23,10 +23,10 @@ namespace App.Drawing {
         public void SetMatrix(Geometry.Matrix value) {
             // Copies into the existing matrix instead of replacing the reference, so a caller's
             // matrix never becomes shared with this element.
-            Matrix.ihj(value);
+            Matrix.CopyFrom(value);
         }
         public override void Dispose() {
-            Matrix.ihn();
+            Matrix.Clear();
             base.Dispose();
         }
         public override ICopyable Copy(ICopyable source) {
@@ -43,14 +43,14 @@ namespace App.Drawing {
             MatrixElement start = left as MatrixElement;
             MatrixElement end = right as MatrixElement;
             if (start != null && end != null) {
-                // Blends only when both matrices report the same ihe count. Otherwise it snaps to
+                // Blends only when both matrices report the same GetCount count. Otherwise it snaps to
                 // the start key below t = 1 and to the end key at t = 1.
-                if (start.GetMatrix().ihe() == end.GetMatrix().ihe()) {
-                    Geometry.Matrix.ihs(this.Matrix, start.GetMatrix(), end.GetMatrix(), t);
+                if (start.GetMatrix().GetCount() == end.GetMatrix().GetCount()) {
+                    Geometry.Matrix.Interpolate(this.Matrix, start.GetMatrix(), end.GetMatrix(), t);
                 } else if (t < 1f) {
-                    this.Matrix.ihj(start.GetMatrix());
+                    this.Matrix.CopyFrom(start.GetMatrix());
                 } else {
-                    this.Matrix.ihj(end.GetMatrix());
+                    this.Matrix.CopyFrom(end.GetMatrix());
                 }
             }
             return base.Lerp(left, right, t);
@@ -79,14 +79,14 @@ namespace App.Drawing {
                 return base.SetAttribute(index, reader);
             }
             // Reads into the existing instance, keeping the reference that Copy and Lerp rely on.
-            Geometry.Matrix.ihw(reader, Matrix);
+            Geometry.Matrix.ReadInto(reader, Matrix);
             return true;
         }
         public override bool GetAttribute(int index, AttributeWriter writer) {
             if (index != 12) {
                 return base.GetAttribute(index, writer);
             }
-            Geometry.Matrix.ihv(writer, Matrix);
+            Geometry.Matrix.WriteTo(writer, Matrix);
             return true;
         }
         public override bool IsDefaultAttribute(int index) {
@@ -94,16 +94,16 @@ namespace App.Drawing {
                 return base.IsDefaultAttribute(index);
             }
             // Default means the matrix reports no points.
-            return Matrix.ihe() == 0;
+            return Matrix.GetCount() == 0;
         }
         Vector22 ICornerPoints.GetElementAt(int index) {
-            return Matrix.ihg(index);
+            return Matrix.GetItemAt(index);
         }
         void ICornerPoints.SetElementAt(int index, Vector22 value) {
-            Matrix.ihh(index, value);
+            Matrix.SetItemAt(index, value);
         }
         int ICornerPoints.GetCount() {
-            return Matrix.ihe();
+            return Matrix.GetCount();
         }
     }
 }

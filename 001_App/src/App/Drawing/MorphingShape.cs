@@ -129,14 +129,14 @@ namespace App.Drawing
 
         Vector22 ICornerPoints.GetElementAt(int i)
         {
-            return MorphShape.GetPoint(i);
+            return MorphShape[i];
         }
 
         void ICornerPoints.SetElementAt(int i, Vector22 p)
         {
             // Unlike PolygonObject, this writes no dirty flag, since a keyframe has no world
             // outline to rebuild.
-            MorphShape.SetPoint(i, p);
+            MorphShape[i] = p;
         }
 
         int ICornerPoints.GetCount()

@@ -165,7 +165,7 @@ namespace App.Drawing
 
             // These reset values must match IsDefaultAttribute, or attributes reset here will
             // still be written out as non-default.
-            SetBounds(Bounds.ilm);
+            SetBounds(Bounds.Empty);
             SetSnapToFrame(false);
             SetSnapRadius(10.0f);
             SetSmoothing(1.0f);
@@ -249,7 +249,7 @@ namespace App.Drawing
         {
             switch ((MovableAttribute)attribIndex)
             {
-                case MovableAttribute.Bounds: SetBounds(Bounds.ini(reader)); return true;
+                case MovableAttribute.Bounds: SetBounds(Bounds.Deserialize5(reader)); return true;
                 case MovableAttribute.SnapToFrame: SetSnapToFrame(ReaderExtensions.ReadBool(reader)); return true;
                 case MovableAttribute.SnapRadius: SetSnapRadius(ReaderExtensions.ReadSingle(reader)); return true;
                 case MovableAttribute.Smoothing: SetSmoothing(ReaderExtensions.ReadSingle(reader)); return true;
@@ -266,7 +266,7 @@ namespace App.Drawing
         {
             switch ((MovableAttribute)attribIndex)
             {
-                case MovableAttribute.Bounds: Bounds.inh(writer, Bounds2); return true;
+                case MovableAttribute.Bounds: Bounds.Serialize3(writer, Bounds2); return true;
                 case MovableAttribute.SnapToFrame: writer.Write(SnapToFrame); return true;
                 case MovableAttribute.SnapRadius: writer.Write(SnapRadius); return true;
                 case MovableAttribute.Smoothing: writer.Write(Smoothing); return true;
@@ -283,7 +283,7 @@ namespace App.Drawing
         {
             switch ((MovableAttribute)attribIndex)
             {
-                case MovableAttribute.Bounds: return Bounds2 == Bounds.ilm;
+                case MovableAttribute.Bounds: return Bounds2 == Bounds.Empty;
                 case MovableAttribute.SnapToFrame: return !SnapToFrame;
                 case MovableAttribute.SnapRadius: return SnapRadius.Equals(10.0f);
                 case MovableAttribute.Smoothing: return Smoothing.Equals(1.0f);
@@ -350,25 +350,25 @@ namespace App.Drawing
                 // Smoothing. A Smoothing of 1 follows the finger fully, and smaller values damp
                 // the move.
                 Vector22 diff = (Matrix2)Transform * absPos - DragOffset;
-                diff = Vector22.isk(DragStart, diff, Smoothing);
+                diff = Vector22.Lerp(DragStart, diff, Smoothing);
                 //范围裁剪
-                if (!Bounds2.iml() && !Bounds2.imx(diff))
+                if (!Bounds2.IsDegenerate() && !Bounds2.Contains(diff))
                 {
-                    if (diff.irt > Bounds2.ill.irt)
+                    if (diff.X > Bounds2.Max.X)
                     {
-                        diff.irt = Bounds2.ill.irt;
+                        diff.X = Bounds2.Max.X;
                     }
-                    else if (diff.irt < Bounds2.ilk.irt)
+                    else if (diff.X < Bounds2.Min.X)
                     {
-                        diff.irt = Bounds2.ilk.irt;
+                        diff.X = Bounds2.Min.X;
                     }
-                    if (diff.iru > Bounds2.ill.iru)
+                    if (diff.Y > Bounds2.Max.Y)
                     {
-                        diff.iru = Bounds2.ill.iru;
+                        diff.Y = Bounds2.Max.Y;
                     }
-                    else if (diff.iru < Bounds2.ilk.iru)
+                    else if (diff.Y < Bounds2.Min.Y)
                     {
-                        diff.iru = Bounds2.ilk.iru;
+                        diff.Y = Bounds2.Min.Y;
                     }
                 }
                 SetOrigin(diff);
@@ -479,7 +479,7 @@ namespace App.Drawing
                 {
                     continue;
                 }
-                float dist = (Origin - frme.GetOrigin()).isg();
+                float dist = (Origin - frme.GetOrigin()).LengthSquared();
                 // Only PivotRotation children strictly inside the radius are considered, and the
                 // nearest one wins. A tie keeps the first one found.
                 if (radius2 > dist && dist < distMin)

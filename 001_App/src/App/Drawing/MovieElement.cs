@@ -255,10 +255,10 @@ namespace App.Drawing {
             this.SetMovieName(newName);
         }
         Size2 IClothAnchor.GetSize() {
-            return Shape.ijb().ily();
+            return Shape.GetBounds().GetSize();
         }
         void IClothAnchor.SetSize(Size2 value) {
-            Shape.iiq(value.iqj(), value.iql());
+            Shape.Assign(value.GetX(), value.GetY());
         }
         Size2 IClothAnchor.GetNaturalSize() {
             // UpdateState runs first so that a pending name change has already loaded the clip
@@ -267,7 +267,7 @@ namespace App.Drawing {
             if (Clip != null) {
                 return new Size2((float)Clip.cvt(), (float)Clip.cvu());
             }
-            return Shape.ijb().ily();
+            return Shape.GetBounds().GetSize();
         }
         protected void OnClipStateChanged(MovieClip clip, ClipEvent clipEvent) {
             // Ignores events from a clip that is no longer the current one.
@@ -302,7 +302,7 @@ namespace App.Drawing {
             }
             // Runs after the reload above on purpose, so the context is the clip just loaded.
             if (this.IsDirty(512u)) {
-                Renderer.SetSecondPointsFromRect(Bounds.iln);
+                Renderer.SetSecondPointsFromRect(Bounds.Unit);
                 Renderer.SetContext(Clip);
             }
         }

@@ -200,7 +200,7 @@ namespace App.Drawing
 			SetTextureName(string.Empty);
 			SetEmitCount(1u);
 			SetInheritVelocity(false);
-			SetOrigin2(Vector22.irv);
+			SetOrigin2(Vector22.Zero);
 			Rate = 0.1f;
 			isEmitting = false;
 			MinLife = 0f;
@@ -397,7 +397,7 @@ namespace App.Drawing
 
 		protected virtual void ComputeOrigin(ref Vector22 a)
 		{
-			a = (Matrix2)WorldMatrix * Vector22.irv;
+			a = (Matrix2)WorldMatrix * Vector22.Zero;
 		}
 
 		protected virtual void ComputeVelocity(ref Vector22 a)
@@ -409,7 +409,7 @@ namespace App.Drawing
 			Vector22 b = new Vector22(MathUtil.Cos(-angle), MathUtil.Sin(-angle));
 			// Direction is the transformed unit point minus the world position, normalized, so
 			// only rotation and scale of WorldMatrix affect it.
-			a = Vector22.isp((Matrix2)WorldMatrix * b - GetWorldFacing());
+			a = Vector22.Normalized((Matrix2)WorldMatrix * b - GetWorldFacing());
 		}
 
 		public override int GetAttributeIndex(string a)
@@ -456,7 +456,7 @@ namespace App.Drawing
 				SetInheritVelocity(ReaderExtensions.ReadBool(b));
 				return true;
 			case EmitterAttribute.Origin:
-				SetOrigin2(Vector22.isv(b));
+				SetOrigin2(Vector22.Read(b));
 				return true;
 			default:
 				return base.SetAttribute(a, b);
@@ -477,7 +477,7 @@ namespace App.Drawing
 				b.Write(InheritVelocity);
 				return true;
 			case EmitterAttribute.Origin:
-				Vector22.isu(b, Origin2);
+				Vector22.Write(b, Origin2);
 				return true;
 			default:
 				return base.GetAttribute(a, b);
@@ -495,7 +495,7 @@ namespace App.Drawing
 			case EmitterAttribute.InheritVelocity:
 				return !InheritVelocity;
 			case EmitterAttribute.Origin:
-				return Origin2 == Vector22.irv;
+				return Origin2 == Vector22.Zero;
 			default:
 				return base.IsDefaultAttribute(a);
 			}
@@ -575,8 +575,8 @@ namespace App.Drawing
 
 		protected bool EmitParticle()
 		{
-			Vector22 a = (Vector22)Point.iqw;
-			Vector22 b = Vector22.irv;
+			Vector22 a = (Vector22)Point.Zero;
+			Vector22 b = Vector22.Zero;
 			if (!ComputeEmission(ref a, ref b))
 			{
 				return false;
@@ -586,7 +586,7 @@ namespace App.Drawing
 			{
 				// Measures the emission vector only when velocity is inherited; otherwise it adds
 				// nothing.
-				num = Vector22.isq(b);
+				num = Vector22.Angle(b);
 			}
 			Projectile particle = NodePool.Instance.Acquire();
 			particle.Emitter = this;

@@ -115,10 +115,10 @@ namespace App.Drawing
            // The default is a 32 by 32 square centred on the origin, but IsDefaultAttribute only
            // treats an empty polygon as default, so this square is always serialized.
            Polygon.Resize(4);
-           Polygon.igg(0, new Vector22( -16f, -16f ));
-           Polygon.igg(1, new Vector22( 16f, -16f ));
-           Polygon.igg(2, new Vector22( 16f, 16f ));
-           Polygon.igg(3, new Vector22( -16f, 16f ));
+           Polygon[0] = new Vector22( -16f, -16f );
+           Polygon[1] = new Vector22( 16f, -16f );
+           Polygon[2] = new Vector22( 16f, 16f );
+           Polygon[3] = new Vector22( -16f, 16f );
            SetMode(EmitterMode.INSIDE);
         }
         
@@ -228,7 +228,7 @@ namespace App.Drawing
         /// </summary>
         Vector22 ICornerPoints.GetElementAt(int index)
         {
-            return Polygon.igf(index);
+            return Polygon[index];
         }
 
         /// <summary>
@@ -236,9 +236,9 @@ namespace App.Drawing
         /// </summary>
         void ICornerPoints.SetElementAt(int index, Vector22 control)
         {
-            if (Polygon.igf(index) != control)
+            if (Polygon[index] != control)
             {
-                Polygon.igg(index, control);
+                Polygon[index] = control;
                 MarkDirty(256u);
             }
         }
@@ -280,7 +280,7 @@ namespace App.Drawing
         public override bool ComputeEmission(ref Vector22 l, ref Vector22 v)
         {
             // Empty bounds mean there is no area to emit into, so no particle is made.
-            if (Bounds.iml())
+            if (Bounds.IsDegenerate())
             {
                 return false;
             }
@@ -292,8 +292,8 @@ namespace App.Drawing
                     // falls inside the polygon. A polygon with no inner area never ends this loop.
                     do
                     {
-                        l.irt = EasingMath.idv(Bounds.ilk.irt, Bounds.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
-                        l.iru = EasingMath.idv(Bounds.ilk.iru, Bounds.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+                        l.X = EasingMath.idv(Bounds.Min.X, Bounds.Max.X, RandomUtil.NextFloatBetween(0f, 1f));
+                        l.Y = EasingMath.idv(Bounds.Min.Y, Bounds.Max.Y, RandomUtil.NextFloatBetween(0f, 1f));
                     } while (!WorldPolygon.Contains(l));
                     base.ComputeVelocity(ref v);
                     return true;
@@ -303,18 +303,18 @@ namespace App.Drawing
                     // and the point is placed along that edge. An empty polygon is not guarded
                     // against here.
                     int pointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
-                    Vector22 point0 = WorldPolygon.igf(pointIndex);
-                    Vector22 point1 = WorldPolygon.igf((pointIndex + 1) % WorldPolygon.Count);
-                    Vector22.isk(out l, ref point0, ref point1, RandomUtil.NextFloatBetween(0f, 1f));
+                    Vector22 point0 = WorldPolygon[pointIndex];
+                    Vector22 point1 = WorldPolygon[(pointIndex + 1) % WorldPolygon.Count];
+                    Vector22.Lerp(out l, ref point0, ref point1, RandomUtil.NextFloatBetween(0f, 1f));
                     CorrectSpeed(point0, point1, ref v);
                     break;
 
             //EMMISION_PERIMETER2
             case EmitterMode.PERIMETER2:
                     int iPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
-                    Vector22 iPoint0 = WorldPolygon.igf(iPointIndex);
-                    Vector22 iPoint1 = WorldPolygon.igf((iPointIndex + 1) % WorldPolygon.Count);
-                    Vector22.isk(out l, ref iPoint0, ref iPoint1, RandomUtil.NextFloatBetween(0f, 1f));
+                    Vector22 iPoint0 = WorldPolygon[iPointIndex];
+                    Vector22 iPoint1 = WorldPolygon[(iPointIndex + 1) % WorldPolygon.Count];
+                    Vector22.Lerp(out l, ref iPoint0, ref iPoint1, RandomUtil.NextFloatBetween(0f, 1f));
                     // Passing the end points in reverse order flips the emission direction along
                     // the edge.
                     CorrectSpeed(iPoint1, iPoint0, ref v);
@@ -323,9 +323,9 @@ namespace App.Drawing
             //EMMISION_CORNERS
             case EmitterMode.CORNERS:
                     int cPointIndex = RandomUtil.NextIntBetween(0, WorldPolygon.Count - 1);
-                    Vector22 cPoint0 = WorldPolygon.igf(cPointIndex);
-                    Vector22 cPoint1 = WorldPolygon.igf((cPointIndex + 1) % WorldPolygon.Count);
-                    Vector22.isk(out l, ref cPoint0, ref cPoint1, RandomUtil.NextFloatBetween(0f, 1f));
+                    Vector22 cPoint0 = WorldPolygon[cPointIndex];
+                    Vector22 cPoint1 = WorldPolygon[(cPointIndex + 1) % WorldPolygon.Count];
+                    Vector22.Lerp(out l, ref cPoint0, ref cPoint1, RandomUtil.NextFloatBetween(0f, 1f));
                     // Each particle picks one of the two edge directions at random.
                     if (RandomUtil.NextIntBetween(0, 1) == 0)
                     {
@@ -352,10 +352,10 @@ namespace App.Drawing
             // positive y mirrors the angle; the angle is then negated when it is turned back into
             // a vector. AngleSpread shifts the angle, and a random spread from the radius range is
             // added.
-            v = Vector22.isp(Vector22.isr(vPoint1 - vPoint0));
+            v = Vector22.Normalized(Vector22.Perpendicular(vPoint1 - vPoint0));
 
-            float dot = (float)Math.Acos(v.irt);
-            if (v.iru > 0f)
+            float dot = (float)Math.Acos(v.X);
+            if (v.Y > 0f)
             {
                 dot = 6.2831855f - dot;
             }
@@ -363,8 +363,8 @@ namespace App.Drawing
             float rnd = RandomUtil.NextFloatSpread(MinRadius, MaxRadius);
             dot = RandomUtil.NextFloatSpread(dot + AngleSpread, rnd * 0.5f);
 
-            v.irt = MathUtil.Cos(-dot);
-            v.iru = MathUtil.Sin(-dot);
+            v.X = MathUtil.Cos(-dot);
+            v.Y = MathUtil.Sin(-dot);
         }
     }
 }

@@ -75,10 +75,10 @@ namespace App.Drawing
         {
             base.Expose();
             Shape.Resize(4);
-            Shape.SetPoint(0, new Vector22(-16f, -16f));
-            Shape.SetPoint(1, new Vector22(16f, -16f));
-            Shape.SetPoint(2, new Vector22(16f, 16f));
-            Shape.SetPoint(3, new Vector22(-16f, 16f));
+            Shape[0] = new Vector22(-16f, -16f);
+            Shape[1] = new Vector22(16f, -16f);
+            Shape[2] = new Vector22(16f, 16f);
+            Shape[3] = new Vector22(-16f, 16f);
         }
 
         public override ICopyable Copy(ICopyable o)
@@ -208,7 +208,7 @@ namespace App.Drawing
 
         Vector22 ICornerPoints.GetElementAt(int i)
         {
-            return Shape.GetPoint(i);
+            return Shape[i];
         }
 
         /// <summary>
@@ -217,9 +217,9 @@ namespace App.Drawing
         /// </summary>
         void ICornerPoints.SetElementAt(int i, Vector22 p)
         {
-            if (Shape.GetPoint(i) != p)
+            if (Shape[i] != p)
             {
-                Shape.SetPoint(i, p);
+                Shape[i] = p;
                 MarkDirty(256u);
             }
         }

@@ -41,7 +41,7 @@ namespace App.Drawing
             {
                 // The source points are copied into the existing Points matrix instead of sharing
                 // the reference, so Points keeps its own storage.
-                Points.ihj(value);
+                Points.CopyFrom(value);
                 MarkDirty(256u);
             }
         }
@@ -57,15 +57,15 @@ namespace App.Drawing
         public override void Dispose()
         {
             base.Dispose();
-            Points.ihn();
+            Points.Clear();
         }
         public override void Expose()
         {
             base.Expose();
             // The default path is a two-point diagonal from (-10,-10) to (10,10).
-            Points.ihl(2);
-            Points.ihg(0).isb(-10f, -10f);
-            Points.ihg(1).isb(10f, 10f);
+            Points.Resize(2);
+            Points.SetItemAt(0, new Vector22(-10f, -10f));
+            Points.SetItemAt(1, new Vector22(10f, 10f));
         }
         public override ICopyable Copy(ICopyable source)
         {
@@ -170,21 +170,21 @@ namespace App.Drawing
         }
         Vector22 ICornerPoints.GetElementAt(int index)
         {
-            return Points.ihg(index);
+            return Points.GetItemAt(index);
         }
         void ICornerPoints.SetElementAt(int index, Vector22 value)
         {
-            if (Points.ihg(index) != value)
+            if (Points.GetItemAt(index) != value)
             {
                 // Changing a single corner marks only the points flag (256), the same flag that
                 // SetPoints uses.
-                Points.ihh(index, value);
+                Points.SetItemAt(index, value);
                 MarkDirty(256u);
             }
         }
         int ICornerPoints.GetCount()
         {
-            return Points.ihe();
+            return Points.GetCount();
         }
         /// <summary>
         /// Updates render path of the polyline.
@@ -195,8 +195,8 @@ namespace App.Drawing
             // change, and Bounds is taken from it.
             if (IsDirty(449u))
             {
-                Matrix.ihr(RenderPoints, WorldMatrix, Points);
-                Bounds = RenderPoints.ihp();
+                Matrix.TransformInto(RenderPoints, WorldMatrix, Points);
+                Bounds = RenderPoints.GetBounds();
             }
         }
     }

@@ -49,7 +49,7 @@ namespace App.Drawing
         public override void Expose()
         {
             base.Expose();
-            Shape.SetSize(32f, 32f);
+            Shape.Assign(32f, 32f);
         }
 
         public override Data2.ICopyable Copy(Data2.ICopyable other)
@@ -117,7 +117,7 @@ namespace App.Drawing
 
         global::Geometry.Vector22 global::Geometry.ICornerPoints.GetElementAt(int index)
         {
-            return Shape.GetCorner(index);
+            return Shape.GetCornerAt(index);
         }
 
         /// <summary>
@@ -126,9 +126,9 @@ namespace App.Drawing
         /// </summary>
         void global::Geometry.ICornerPoints.SetElementAt(int index, global::Geometry.Vector22 point)
         {
-            if (Shape.GetCorner(index) == point)
+            if (Shape.GetCornerAt(index) == point)
                 return;
-            Shape.SetCorner(index, point);
+            Shape.SetCornerAt(index, point);
             MarkDirty(256u);
         }
 

@@ -224,15 +224,15 @@ namespace App.Drawing
             if (IsDragging)
             {
                 Vector22 absTouchPos = a - GetLocalFacing();
-                float length0 = absTouchPos.ise();
-                float length1 = DragOffset.ise();
+                float length0 = absTouchPos.Length();
+                float length1 = DragOffset.Length();
                 // A touch exactly on the pivot has no direction, so the move is ignored rather
                 // than dividing by zero.
                 if (length0.Equals(0.0f) || length1.Equals(0.0f))
                 {
                     return;
                 }
-                float fDotRet = Vector22.isq(DragOffset, absTouchPos);
+                float fDotRet = Vector22.Angle(DragOffset, absTouchPos);
                 // The rotation is the start angle plus the signed angle from the grab arm to the
                 // current arm, wrapped into 0 to 2π. For example, 6.0 + 0.5 = 6.5, which wraps to
                 // about 0.217.

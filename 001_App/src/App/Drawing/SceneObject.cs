@@ -202,7 +202,7 @@ namespace App.Drawing
             // A locked or invisible node cannot be hit itself, but its children are still tested
             // above. A node must pass both the bounds test and AcceptsPoint. AcceptsPoint returns
             // false in this class, so a plain SceneObject is never a hit target itself.
-            if((!(bool) this.LockedFlag && this.WorldVisibility) && (this.Bounds.imy(point) && this.AcceptsPoint(point)))
+            if((!(bool) this.LockedFlag && this.WorldVisibility) && (this.Bounds.ContainsHalfOpen(point) && this.AcceptsPoint(point)))
             {
                 return this;
             }
@@ -1085,7 +1085,7 @@ namespace App.Drawing
             SceneObject parent = this.GetParent() as SceneObject;
             if(parent == null)
             {
-                return Vector22.irv;
+                return Vector22.Zero;
             }
             return parent.GetWorldFacing();
         }
@@ -1095,7 +1095,7 @@ namespace App.Drawing
             SceneObject parent = this.GetParent() as SceneObject;
             if(parent == null)
             {
-                return Vector22.irv;
+                return Vector22.Zero;
             }
             return parent.GetLocalFacing();
         }

@@ -27,9 +27,9 @@ namespace App.Drawing
         });
         public SchematicElement()
         {
-            Origin = Vector22.irv;
-            Shift = Vector22.irv;
-            Scale = Vector22.irw;
+            Origin = Vector22.Zero;
+            Shift = Vector22.Zero;
+            Scale = Vector22.One;
         }
         [SpecialName]
         public override Matrix2 GetWorldPosition()
@@ -50,14 +50,14 @@ namespace App.Drawing
             Vector22 result = Shift + Origin;
             if (parent != null)
             {
-                Vector22.isl(out result, parent.GetWorldPosition(), result);
+                Vector22.Transform(out result, parent.GetWorldPosition(), result);
             }
             else
             {
                 Sequence sequence = Module as Sequence;
                 if (sequence != null)
                 {
-                    Vector22.isl(out result, sequence.GetAnimator(), result);
+                    Vector22.Transform(out result, sequence.GetAnimator(), result);
                 }
             }
             return result;
@@ -194,9 +194,9 @@ namespace App.Drawing
             base.Expose();
             // The setters compare values first, so a reset that does not change anything raises no
             // dirty flag; the matrices are reset directly.
-            SetOrigin(Vector22.irv);
-            SetShift(Vector22.irv);
-            SetScale(Vector22.irw);
+            SetOrigin(Vector22.Zero);
+            SetShift(Vector22.Zero);
+            SetScale(Vector22.One);
             SetAngle(0f);
             LocalMatrix.SetIdentity();
             WorldMatrix.SetIdentity();
@@ -262,11 +262,11 @@ namespace App.Drawing
             // The order is scale, move by -Shift, rotate, then move by Shift + Origin, which makes
             // rotation happen about the shifted pivot; steps whose values are identity are
             // skipped.
-            if (Scale != Vector22.irw)
+            if (Scale != Vector22.One)
             {
                 LocalMatrix.Scale(Scale);
             }
-            if (Shift != Vector22.irv)
+            if (Shift != Vector22.Zero)
             {
                 LocalMatrix.Translate(-Shift);
             }
@@ -274,7 +274,7 @@ namespace App.Drawing
             {
                 LocalMatrix.Rotate(Angle);
             }
-            if (Shift != Vector22.irv || Origin != Vector22.irv)
+            if (Shift != Vector22.Zero || Origin != Vector22.Zero)
             {
                 LocalMatrix.Translate(Shift + Origin);
             }
@@ -284,7 +284,7 @@ namespace App.Drawing
         /// </summary>
         protected virtual void RaiseResized()
         {
-            Bounds.imo(GetWorldFacing(), Size2.iqh);
+            Bounds.Assign(GetWorldFacing(), Size2.Zero);
             if (Resized != null)
             {
                 Resized(this);

@@ -239,13 +239,13 @@ namespace App.Drawing
 
             this.rootNode.SetKey("view_port");
 
-            this.interpolationMode = Vector22.Any;
+            this.interpolationMode = Vector22.Zero;
             this.Speed = 1f;
             this.Animator.SetIdentity();
 
             this.ActiveCount = 0;
             this.SuspendCount = 0;
-            this.CurrentPosition = (Point)Vector22.Any;
+            this.CurrentPosition = (Point)Vector22.Zero;
             this.Forward = false;
 
             this.StartHandler = string.Empty;
@@ -312,7 +312,7 @@ namespace App.Drawing
                     this.Animator.Scale(this.Speed, this.Speed);
                 }
 
-                if (this.interpolationMode != Vector22.Any)
+                if (this.interpolationMode != Vector22.Zero)
                 {
                     this.Animator.Translate(this.interpolationMode);
                 }

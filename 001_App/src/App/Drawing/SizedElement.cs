@@ -13,7 +13,7 @@ namespace App.Drawing {
         protected Geometry.Quad Size;
         private static readonly AttributeNameTable AttributeNames = new AttributeNameTable(new string[]{db.StringTable.pae(8794)});
         public SizedElement() {
-            Size = Geometry.Quad.iid;
+            Size = Geometry.Quad.Empty;
         }
         [System.Runtime.CompilerServices.SpecialName]
         public Geometry.Quad GetSize() {
@@ -25,9 +25,9 @@ namespace App.Drawing {
         }
         public override void Expose() {
             base.Expose();
-            // Expose resets the size to 32 by 32 through iiq. The Geometry.Quad.iid value set in
+            // Expose resets the size to 32 by 32 through Assign. The Geometry.Quad.Empty value set in
             // the constructor applies only until then.
-            Size.iiq(32, 32);
+            Size.Assign(32, 32);
         }
         public override ICopyable Copy(ICopyable source) {
             SizedElement other = source as SizedElement;
@@ -45,7 +45,7 @@ namespace App.Drawing {
             if (start != null && end != null) {
                 // Interpolated in place into this.Size, with no null check on the neighbours'
                 // sizes.
-                Geometry.Quad.ije(out this.Size, ref start.Size, ref end.Size, t);
+                Geometry.Quad.Interpolate(out this.Size, ref start.Size, ref end.Size, t);
             }
             return base.Lerp(left, right, t);
         }
@@ -72,14 +72,14 @@ namespace App.Drawing {
             if (index != 12) {
                 return base.SetAttribute(index, reader);
             }
-            this.SetSize(Geometry.Quad.iji(reader));
+            this.SetSize(Geometry.Quad.ReadFrom(reader));
             return true;
         }
         public override bool GetAttribute(int index, AttributeWriter writer) {
             if (index != 12) {
                 return base.GetAttribute(index, writer);
             }
-            Geometry.Quad.ijh(writer, Size);
+            Geometry.Quad.WriteTo(writer, Size);
             return true;
         }
         public override bool IsDefaultAttribute(int index) {
@@ -93,10 +93,10 @@ namespace App.Drawing {
         /// The four corners map straight onto Size.
         /// </summary>
         Vector22 ICornerPoints.GetElementAt(int index) {
-            return Size.iim(index);
+            return Size.GetCornerAt(index);
         }
         void ICornerPoints.SetElementAt(int index, Vector22 value) {
-            Size.iin(index, value);
+            Size.SetCornerAt(index, value);
         }
         int ICornerPoints.GetCount() {
             return 4;

@@ -328,7 +328,7 @@ namespace App.Drawing
 				case StreamAttribute.Filter:
 					// Set on the field directly, so the 1024 flag is not raised and the new scale
 					// waits for another change.
-					filter = Size2.Read(reader);
+					filter = Size2.ReadCoords(reader);
 					return true;
 
 				default:
@@ -349,7 +349,7 @@ namespace App.Drawing
 					return true;
 
 				case StreamAttribute.Filter:
-					Size2.Write(writer, filter);
+					Size2.WriteCoords(writer, filter);
 					return true;
 
 				default:
@@ -413,7 +413,7 @@ namespace App.Drawing
 		/// </summary>
 		void IClothAnchor.SetSize(Size2 size)
 		{
-			SetShape(new global::Geometry.Quad(size.GetWidth(), size.GetHeight()));
+			SetShape(new global::Geometry.Quad(size.GetX(), size.GetY()));
 		}
 
 		/// <summary>
@@ -478,10 +478,10 @@ namespace App.Drawing
 
 			if (IsDirty(1024u))
 			{
-				Bounds bounds = Bounds.Identity;
-				bounds.SetWidth(filter.Width);
-				bounds.SetHeight(filter.Height);
-				bounds.SetOffset(blend);
+				Bounds bounds = Bounds.Unit;
+				bounds.SetWidth(filter.X);
+				bounds.SetHeight(filter.Y);
+				bounds.SetTopLeft(blend);
 				renderer.ApplyQuadAccessOffsets(bounds);
 			}
 		}

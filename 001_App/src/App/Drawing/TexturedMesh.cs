@@ -344,7 +344,7 @@ namespace App.Drawing
 
         void Elements.IClothAnchor.SetSize(global::Geometry.Size2 size)
         {
-            PointGrid.FillFromQuad(new global::Geometry.Quad(size.GetMin(), size.GetMax()));
+            PointGrid.FillFromQuad(new global::Geometry.Quad(size.GetX(), size.GetY()));
             MarkDirty(256u);
         }
 
@@ -447,7 +447,7 @@ namespace App.Drawing
             {
                 int rows = CellGrid.LastRowIndex();
                 int columns = CellGrid.LastColumnIndex();
-                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(HorizontalTile) : global::Geometry.Bounds.Default;
+                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(HorizontalTile) : global::Geometry.Bounds.Empty;
                 // The tile rectangle is split evenly over the cells. For example, a tile 120 wide
                 // over 3 columns gives cells 40 wide.
                 float cellWidth = tileRect.GetWidth() / columns;
@@ -478,7 +478,7 @@ namespace App.Drawing
             {
                 int rows = CellGrid.LastRowIndex();
                 int columns = CellGrid.LastColumnIndex();
-                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(VerticalTile) : global::Geometry.Bounds.Default;
+                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(VerticalTile) : global::Geometry.Bounds.Empty;
                 float cellWidth = tileRect.GetWidth() / columns;
                 float cellHeight = tileRect.GetHeight() / rows;
                 int index = 0;

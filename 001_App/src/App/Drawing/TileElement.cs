@@ -258,9 +258,9 @@ namespace App.Drawing
 					// The unit rect is scaled by the tile size and anchored at the origin; a scale
 					// of (1, 1) with a zero origin leaves it unchanged.
 					Bounds tm = Bounds.Unit;
-					tm.SetElementWidth(scale.Width);
-					tm.SetElementHeight(scale.Height);
-					tm.SetAnchor(origin);
+					tm.SetWidth(scale.X);
+					tm.SetHeight(scale.Y);
+					tm.SetTopLeft(origin);
 					renderer.SetSecondPointsFromRect(tm);
 				}
 			}
@@ -305,7 +305,7 @@ namespace App.Drawing
 			switch ((AttributeId4)i)
 			{
 				case AttributeId4.TextureName:	writer.Write(textureName); return true;
-				case AttributeId4.Scale:	Size2.Write(writer, scale); return true;
+				case AttributeId4.Scale:	Size2.WriteCoords(writer, scale); return true;
 
 				default:		return base.GetAttribute(i, writer);
 			}
@@ -350,7 +350,7 @@ namespace App.Drawing
 		void IClothAnchor.SetSize(Size2 size)
 		{
 			// The shape is rebuilt as a quad spanning the given size.
-			SetShape(new Geometry.Quad(size.GetMin(), size.GetMax()));
+			SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
 		}
 
 		Size2 IClothAnchor.GetNaturalSize()

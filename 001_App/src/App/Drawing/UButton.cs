@@ -342,7 +342,7 @@ namespace App.Drawing
                 }
                 return this.ImageTexture.ize(this.AlignmentMode);
             }
-            return Geometry.Bounds.ilm;
+            return Geometry.Bounds.Empty;
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace App.Drawing
         /// </summary>
         public RectElement()
         {
-            Rect = Geometry.Rect2.ijm; 
-            Offset = Geometry.Quad.iid; 
+            Rect = Geometry.Rect2.Empty; 
+            Offset = Geometry.Quad.Empty; 
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public virtual Geometry.Size GetPosition()
         {
-            return Rect.ijy(); 
+            return Rect.GetSize(); 
         }
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace App.Drawing
         public virtual void SetPosition(Geometry.Size a)
         {
             // Setters compare first so unchanged values never mark the element dirty.
-            if (Rect.ijy() != a)
+            if (Rect.GetSize() != a)
             {
-                Rect.ijz(a); 
+                Rect.SetSize(a); 
                 MarkDirty(256u);
             }
         }
@@ -84,7 +84,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public virtual int GetLeft()
         {
-            return Rect.ikf(); 
+            return Rect.GetWidth(); 
         }
 
         /// <summary>
@@ -93,9 +93,9 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public virtual void SetLeft(int a)
         {
-            if (Rect.ikf() != a)
+            if (Rect.GetWidth() != a)
             {
-                Rect.ikg(a); 
+                Rect.SetWidth(a); 
                 MarkDirty(256u);
             }
         }
@@ -106,7 +106,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public virtual int GetTop()
         {
-            return Rect.ikh(); 
+            return Rect.GetHeight(); 
         }
 
         /// <summary>
@@ -115,9 +115,9 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public virtual void SetTop(int a)
         {
-            if (Rect.ikh() != a)
+            if (Rect.GetHeight() != a)
             {
-                Rect.iki(a); 
+                Rect.SetHeight(a); 
                 MarkDirty(256u);
             }
         }
@@ -141,7 +141,7 @@ namespace App.Drawing
             base.Expose();
             // Exposed elements get a 32 by 32 rectangle centred on the origin, from -16 to 16 on
             // both axes.
-            Rect.iko(-16, -16, 32, 32); 
+            Rect.Assign(-16, -16, 32, 32); 
         }
 
         public override Data2.ICopyable Copy(Data2.ICopyable a)
@@ -209,7 +209,7 @@ namespace App.Drawing
         {
             // Hit testing uses the transformed quad, so it reflects rotation and scale rather than
             // the raw rectangle.
-            return Offset.iis(a); 
+            return Offset.Contains(a); 
         }
 
         /// <summary>
@@ -218,14 +218,14 @@ namespace App.Drawing
         /// </summary>
         Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int a)
         {
-            return (Geometry.Vector22)Rect.ikm(a); 
+            return (Geometry.Vector22)Rect[a]; 
         }
 
         void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
         {
-            if (Rect.ikm(a) != (Geometry.Point)b)
+            if (Rect[a] != (Geometry.Point)b)
             {
-                Rect.ikn(a, (Geometry.Point)b);
+                Rect[a] = (Geometry.Point)b;
                 MarkDirty(256u);
             } 
         }
@@ -244,8 +244,8 @@ namespace App.Drawing
             // change rebuilds the quad and the bounds derived from it.
             if (IsDirty(449u))
             { 
-                Geometry.Rect2.ild(out Offset, WorldMatrix, ref Rect);
-                Bounds = Offset.ijb(); 
+                Geometry.Rect2.Transform(out Offset, WorldMatrix, ref Rect);
+                Bounds = Offset.GetBounds(); 
             }
         }
     }
@@ -343,7 +343,7 @@ namespace App.Drawing
             Alignment = Core2.Color2.iuq; 
             Overflow = Core2.Alignment.his; 
             VerticalAlignment = Core2.VerticalAlignment.him; 
-            Insets = Geometry.Defaults.inn; 
+            Insets = Geometry.Defaults.Empty; 
             // Auto size starts on, and IsDefaultAttribute treats true as the default for index 17.
             AutoSize = true; 
             Glyphs = new Enumerators.ReusableList<Geometry2.ClipRegion>(); 
@@ -380,7 +380,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override Geometry.Size GetPosition()
         {
-            return Rect.ijy(); 
+            return Rect.GetSize(); 
         }
 
         /// <summary>
@@ -389,9 +389,9 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override void SetPosition(Geometry.Size a)
         {
-            if (Rect.ijy() != a)
+            if (Rect.GetSize() != a)
             {
-                Rect.ijz(a); 
+                Rect.SetSize(a); 
                 MarkDirty(512u);
             }
         }
@@ -402,7 +402,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override int GetLeft()
         {
-            return Rect.ikf(); 
+            return Rect.GetWidth(); 
         }
 
         /// <summary>
@@ -411,9 +411,9 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override void SetLeft(int a)
         {
-            if (Rect.ikf() != a)
+            if (Rect.GetWidth() != a)
             {
-                Rect.ikg(a); 
+                Rect.SetWidth(a); 
                 MarkDirty(512u);
             }
         }
@@ -424,7 +424,7 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override int GetTop()
         {
-            return Rect.ikh(); 
+            return Rect.GetHeight(); 
         }
 
         /// <summary>
@@ -433,9 +433,9 @@ namespace App.Drawing
         [System.Runtime.CompilerServices.SpecialName]
         public override void SetTop(int a)
         {
-            if (Rect.ikh() != a)
+            if (Rect.GetHeight() != a)
             {
-                Rect.iki(a); 
+                Rect.SetHeight(a); 
                 MarkDirty(512u);
             }
         }
@@ -741,7 +741,7 @@ namespace App.Drawing
             SetAlignment(Core2.Color2.iuq); 
             SetOverflow(Core2.Alignment.his); 
             SetVerticalAlignment(Core2.VerticalAlignment.him); 
-            SetInsets(Geometry.Defaults.inn); 
+            SetInsets(Geometry.Defaults.Empty); 
             SetShrink(false);
             SetLineSpacing(0); 
             SetAutoSize(true); 
@@ -838,7 +838,7 @@ namespace App.Drawing
                     SetAlignment(Serialization.ReaderExtensions.ReadAkvValue(b));
                     return true;
                 case 15:
-                    SetInsets(Geometry.Defaults.iom(b));
+                    SetInsets(Geometry.Defaults.ReadCorners(b));
                     return true;
                 // Index 18 is the shrink flag and 16, 17 are line spacing and auto size; the table
                 // order must keep this mapping.
@@ -876,7 +876,7 @@ namespace App.Drawing
                     b.Write(Alignment);
                     return true;
                 case 15:
-                    Geometry.Defaults.iol(b, Insets);
+                    Geometry.Defaults.WriteCorners(b, Insets);
                     return true;
                 case 18:
                     b.Write(Shrink);
@@ -907,7 +907,7 @@ namespace App.Drawing
                 case 14:
                     return Alignment == Core2.Color2.iuq;
                 case 15:
-                    return Insets.ioe(); 
+                    return Insets.IsZero(); 
                 case 18:
                     return !Shrink;
                 case 16:
@@ -986,9 +986,9 @@ namespace App.Drawing
             // Insets are removed from the width before measuring and added back to the result; for
             // a width of 200 with left and right insets of 10, text is measured at 180 and 20 is
             // added back.
-            Geometry.Size b = Data.TextLayoutEngine.MeasureText(Content, Font, LineSpacing, a - Insets.inj - Insets.inl, AutoSize); 
-            b.ipq += Insets.inj + Insets.inl; 
-            b.ipr += Insets.ink + Insets.inm; 
+            Geometry.Size b = Data.TextLayoutEngine.MeasureText(Content, Font, LineSpacing, a - Insets.X1 - Insets.X2, AutoSize); 
+            b.X += Insets.X1 + Insets.X2; 
+            b.Y += Insets.Y1 + Insets.Y2; 
             return b;
         }
 
@@ -1011,9 +1011,9 @@ namespace App.Drawing
             {
                 return (Geometry.Size2)GetPosition(); 
             }
-            Geometry.Size a = Data.TextLayoutEngine.MeasureText(Content, Font, LineSpacing, GetLeft() - Insets.iny(), AutoSize); 
-            a.ipq += Insets.iny(); 
-            a.ipr += Insets.inx(); 
+            Geometry.Size a = Data.TextLayoutEngine.MeasureText(Content, Font, LineSpacing, GetLeft() - Insets.SumX(), AutoSize); 
+            a.X += Insets.SumX(); 
+            a.Y += Insets.SumY(); 
             return (Geometry.Size2)a;
         }
 
@@ -1255,9 +1255,9 @@ namespace App.Drawing
         public override Geometry.Size MeasureSize(int a)
         {
             UpdateState();
-            Geometry.Size b = Data.TextLayoutEngine.MeasureRichText(Content, Font, LineSpacing, a - Insets.inj - Insets.inl, AutoSize);
-            b.ipq += Insets.inj + Insets.inl;
-            b.ipr += Insets.ink + Insets.inm;
+            Geometry.Size b = Data.TextLayoutEngine.MeasureRichText(Content, Font, LineSpacing, a - Insets.X1 - Insets.X2, AutoSize);
+            b.X += Insets.X1 + Insets.X2;
+            b.Y += Insets.Y1 + Insets.Y2;
             return b; 
         }
 

@@ -10,7 +10,7 @@ namespace App.Drawing
     {
         protected uint Tint = 0u;
 
-        protected Geometry.Bounds Shadow = Geometry.Bounds.ilm;
+        protected Geometry.Bounds Shadow = Geometry.Bounds.Empty;
 
         private static readonly Data2.AttributeNameTable AttributeNames;
 
@@ -21,7 +21,7 @@ namespace App.Drawing
         {
             // Set again here so every fresh instance starts equal to the value Expose restores and
             // IsDefaultAttribute tests against.
-            Shadow = Geometry.Bounds.ilm; 
+            Shadow = Geometry.Bounds.Empty; 
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -59,7 +59,7 @@ namespace App.Drawing
             if (b != null && b.GetTexture() != null)
             {
                 Geometry.Rect2 g = b.GetTexture().izd(0u);
-                Size.iiq(g.ikf(), g.ikh());
+                Size.Assign(g.GetWidth(), g.GetHeight());
             }
         }
 
@@ -74,7 +74,7 @@ namespace App.Drawing
             if (a != null && a.GetTexture() != null)
             {
                 Geometry.Rect2 b = a.GetTexture().izd(0u);
-                return (Size == (new Geometry.Quad(b.ikf(), b.ikh())));
+                return (Size == (new Geometry.Quad(b.GetWidth(), b.GetHeight())));
             }
             return false;
         }
@@ -87,7 +87,7 @@ namespace App.Drawing
         {
             base.Expose();
             Tint = 0u;
-            Shadow = Geometry.Bounds.ilm; 
+            Shadow = Geometry.Bounds.Empty; 
         }
 
         public override Data2.ICopyable Copy(Data2.ICopyable a)
@@ -117,7 +117,7 @@ namespace App.Drawing
                 // Both ends must be StyledElement; with a mixed pair the tint and shadow keep
                 // their current values and only the base interpolates.
                 SetTint(Components.EasingMath.Lerp(o.Tint, r.Tint, g));
-                Geometry.Bounds.ine(out Shadow, ref o.Shadow, ref r.Shadow, g); 
+                Geometry.Bounds.Lerp(out Shadow, ref o.Shadow, ref r.Shadow, g); 
             }
             return base.Lerp(a, b, g);
         }
@@ -156,7 +156,7 @@ namespace App.Drawing
                     SetTint(Serialization.ReaderExtensions.ReadUInt32(b));
                     return true;
                 case 14:
-                    Shadow = Geometry.Bounds.ini(b);
+                    Shadow = Geometry.Bounds.Deserialize5(b);
                     return true;
                 default:
                     return base.SetAttribute(a, b);
@@ -171,7 +171,7 @@ namespace App.Drawing
                     b.Write(Tint);
                     return true;
                 case 14:
-                    Geometry.Bounds.inh(b, Shadow); 
+                    Geometry.Bounds.Serialize3(b, Shadow); 
                     return true;
                 default:
                     return base.GetAttribute(a, b);
@@ -185,7 +185,7 @@ namespace App.Drawing
                 case 13:
                     return Tint == 0u;
                 case 14:
-                    return Shadow == Geometry.Bounds.ilm; 
+                    return Shadow == Geometry.Bounds.Empty; 
                 default:
                     return base.IsDefaultAttribute(a);
             }

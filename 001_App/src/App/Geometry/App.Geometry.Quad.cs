@@ -98,10 +98,10 @@ namespace App.Geometry
             vertexB = new TVertex( );
             vertexC = new TVertex( );
             vertexD = new TVertex( );
-            vertexA.SetCoordinates( theShape.ihz );
-            vertexB.SetCoordinates( theShape.iia );
-            vertexC.SetCoordinates( theShape.iib );
-            vertexD.SetCoordinates( theShape.iic );
+            vertexA.SetCoordinates( theShape.corner0 );
+            vertexB.SetCoordinates( theShape.corner1 );
+            vertexC.SetCoordinates( theShape.corner2 );
+            vertexD.SetCoordinates( theShape.corner3 );
         }
 
         /// <summary>
@@ -392,10 +392,10 @@ namespace App.Geometry
         /// </summary>
         public void SetVertices( Rect2 theRect )
         {
-            vertexA.SetCoordinates( ( Vector22 )theRect.ijk );
-            vertexB.SetCoordinates( ( Vector22 )theRect.iju( ) );
-            vertexC.SetCoordinates( ( Vector22 )theRect.ijl );
-            vertexD.SetCoordinates( ( Vector22 )theRect.ijs( ) );
+            vertexA.SetCoordinates( ( Vector22 )theRect.Min );
+            vertexB.SetCoordinates( ( Vector22 )theRect.GetBottomLeft( ) );
+            vertexC.SetCoordinates( ( Vector22 )theRect.Max );
+            vertexD.SetCoordinates( ( Vector22 )theRect.GetTopRight( ) );
         }
 
         /// <summary>
@@ -403,10 +403,10 @@ namespace App.Geometry
         /// </summary>
         public void SetVertices( global::Geometry.Quad theShape )
         {
-            vertexA.SetCoordinates( theShape.ihz );
-            vertexB.SetCoordinates( theShape.iia );
-            vertexC.SetCoordinates( theShape.iib );
-            vertexD.SetCoordinates( theShape.iic );
+            vertexA.SetCoordinates( theShape.corner0 );
+            vertexB.SetCoordinates( theShape.corner1 );
+            vertexC.SetCoordinates( theShape.corner2 );
+            vertexD.SetCoordinates( theShape.corner3 );
         }
 
         /// <summary>
@@ -426,10 +426,10 @@ namespace App.Geometry
         public void Translate( Vector22 theOffset )
         {
             // Offsets each vertex's coordinates where they are stored.
-            vertexA.Coordinates.isc( theOffset );
-            vertexB.Coordinates.isc( theOffset );
-            vertexC.Coordinates.isc( theOffset );
-            vertexD.Coordinates.isc( theOffset );
+            vertexA.Coordinates.Translate( theOffset );
+            vertexB.Coordinates.Translate( theOffset );
+            vertexC.Coordinates.Translate( theOffset );
+            vertexD.Coordinates.Translate( theOffset );
         }
 
         /// <summary>
@@ -437,10 +437,10 @@ namespace App.Geometry
         /// </summary>
         public void Translate( float x, float y )
         {
-            vertexA.Coordinates.isc( x, y );
-            vertexB.Coordinates.isc( x, y );
-            vertexC.Coordinates.isc( x, y );
-            vertexD.Coordinates.isc( x, y );
+            vertexA.Coordinates.Translate( x, y );
+            vertexB.Coordinates.Translate( x, y );
+            vertexC.Coordinates.Translate( x, y );
+            vertexD.Coordinates.Translate( x, y );
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace App.Geometry
         {
             // This is a 2D cross product. For start (0,0), end (1,0) and point (0,1): (0-0)*(1-0)
             // - (1-0)*(0-0) = 0 - 1 = -1.
-            return ( thePoint.iru - theStart.iru ) * ( theEnd.irt - theStart.irt ) - ( thePoint.irt - theStart.irt ) * ( theEnd.iru - theStart.iru );
+            return ( thePoint.Y - theStart.Y ) * ( theEnd.X - theStart.X ) - ( thePoint.X - theStart.X ) * ( theEnd.Y - theStart.Y );
         }
 
         /// <summary>

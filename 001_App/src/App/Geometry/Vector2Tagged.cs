@@ -156,7 +156,7 @@ namespace App.Geometry
 			// returned unchanged.
 			if (ln != null && ln2 != null)
 			{
-				Vector22.isk(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
+				Vector22.Lerp(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
 				Color2.ivq(out Style, ref ln.Style, ref ln2.Style, g);
 			}
 			return this;
@@ -250,8 +250,8 @@ namespace App.Geometry
 		/// </summary>
 		public void SetValue(float a, float b, Color2 g)
 		{
-			Coordinates.irt = a;
-			Coordinates.iru = b;
+			Coordinates.X = a;
+			Coordinates.Y = b;
 			Style = g;
 		}
 		/// <summary>

@@ -32,14 +32,14 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Value()
 		{
-			Coordinates = Vector22.irv;
+			Coordinates = Vector22.Zero;
 		}
 		/// <summary>
 		/// Конструктор по копии
 		/// </summary>
 		public Vector2Value(Vector2Value a)
 		{
-			Coordinates = Vector22.irv;
+			Coordinates = Vector22.Zero;
 			Coordinates = a.Coordinates;
 		}
 		/// <summary>
@@ -47,7 +47,7 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Value(Vector22 a)
 		{
-			Coordinates = Vector22.irv;
+			Coordinates = Vector22.Zero;
 			Coordinates = a;
 		}
 		/// <summary>
@@ -159,7 +159,7 @@ namespace App.Geometry
 		{
 			// The result is written into this object and also returned; a and b are left
 			// unchanged.
-			Vector22.isk(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
+			Vector22.Lerp(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
 			return this;
 		}
 
@@ -205,7 +205,7 @@ namespace App.Geometry
 			VectorAttr c = (VectorAttr)a;
 			if (c == VectorAttr.Coordinates)
 			{
-				SetCoordinates(Vector22.isv(b));
+				SetCoordinates(Vector22.Read(b));
 				return true;
 			}
 			return base.SetAttribute(a, b);
@@ -219,7 +219,7 @@ namespace App.Geometry
 			VectorAttr c = (VectorAttr)a;
 			if (c == VectorAttr.Coordinates)
 			{
-				Vector22.isu(b, Coordinates);
+				Vector22.Write(b, Coordinates);
 				return true;
 			}
 			return base.GetAttribute(a, b);
@@ -233,7 +233,7 @@ namespace App.Geometry
 			VectorAttr b = (VectorAttr)a;
 			if (b == VectorAttr.Coordinates)
 			{
-				return Coordinates == Vector22.irv;
+				return Coordinates == Vector22.Zero;
 			}
 			return base.IsDefaultAttribute(a);
 		}
@@ -243,8 +243,8 @@ namespace App.Geometry
 		/// </summary>
 		public void SetComponents(float a, float b)
 		{
-			Coordinates.irt = a;
-			Coordinates.iru = b;
+			Coordinates.X = a;
+			Coordinates.Y = b;
 		}
 
 		/// <summary>
@@ -313,7 +313,7 @@ namespace App.Geometry
 		{
 			// The result is written into a and returned, so that one object can be reused across
 			// many transforms.
-			Vector22.isl(out a.Coordinates, b, ref g.Coordinates);
+			Vector22.Transform(out a.Coordinates, b, ref g.Coordinates);
 			return a;
 		}
 		/// <summary>

@@ -363,7 +363,7 @@ namespace App.Geometry
 
 		public bool TryGetCell(int row, int column, out Quad outrect)
 		{
-			outrect = Quad.Zero;
+			outrect = Quad.Empty;
 			if (row >= this.LastRowIndex() || column >= this.LastColumnIndex())
 				return false;
 			// The corners are passed in the order top-left, top-right, bottom-right, bottom-left.
@@ -502,9 +502,9 @@ namespace App.Geometry
 			for (int i = 0; i < this.rows; i++)
 			{
 				Vector22 tl;
-				Vector22.Lerp(out tl, ref rect.TopLeft, ref rect.BottomLeft, rStep * i);
+				Vector22.Lerp(out tl, ref rect.corner0, ref rect.corner3, rStep * i);
 				Vector22 tr;
-				Vector22.Lerp(out tr, ref rect.TopRight, ref rect.BottomRight, rStep * i);
+				Vector22.Lerp(out tr, ref rect.corner1, ref rect.corner2, rStep * i);
 				for (int j = 0; j < this.columns; ++j)
 				{
 					this.vertices[n].Coordinates = Vector22.Lerp(tl, tr, cStep * j);
@@ -523,14 +523,14 @@ namespace App.Geometry
 			int low = (this.rows - 1) * this.columns;
 			for (int i = 0; i < this.columns; ++i)
 			{
-				box.Encapsulate((Vector22)(Vector2Value)this.vertices[i]);
-				box.Encapsulate((Vector22)(Vector2Value)this.vertices[i + low]);
+				box.Include((Vector22)(Vector2Value)this.vertices[i]);
+				box.Include((Vector22)(Vector2Value)this.vertices[i + low]);
 			}
 			for (int i = 0; i < this.rows; ++i)
 			{
 				int r = i * this.columns;
-				box.Encapsulate((Vector22)(Vector2Value)this.vertices[r]);
-				box.Encapsulate((Vector22)(Vector2Value)this.vertices[r + this.columns - 1]);
+				box.Include((Vector22)(Vector2Value)this.vertices[r]);
+				box.Include((Vector22)(Vector2Value)this.vertices[r + this.columns - 1]);
 			}
 			return box;
 		}
@@ -567,7 +567,7 @@ namespace App.Geometry
 			// A grid of fewer than 2x2 vertices has no cells, so no point can be inside it.
 			if (rowCount == 0 || columnCount == 0)
 				return false;
-			Quad rect = Quad.Zero;
+			Quad rect = Quad.Empty;
 			for (int i = 0; i < rowCount; ++i)
 			{
 				for (int j = 0; j < columnCount; ++j)
@@ -589,7 +589,7 @@ namespace App.Geometry
 			int columnCount = this.LastColumnIndex();
 			if (rowCount == 0 || columnCount == 0)
 				return false;
-			Quad rect = Quad.Zero;
+			Quad rect = Quad.Empty;
 			// The scan is row-major, and the first cell containing the point wins. A point on a
 			// shared edge is reported for the earlier cell.
 			for (int i = 0; i < rowCount; ++i)
@@ -621,22 +621,22 @@ namespace App.Geometry
 			// Squared distances compare the same way as true distances, so no square root is
 			// needed. If two corners tie, the one checked earlier is kept.
 			Vector22 v2 = thePoint - (Vector22)(Vector2Value)this.vertices[row * columns + column];
-			min = v2.SqrMagnitude();
+			min = v2.LengthSquared();
 			Vector22 v3 = thePoint - (Vector22)(Vector2Value)this.vertices[row * columns + column + 1];
-			diff = v3.SqrMagnitude();
+			diff = v3.LengthSquared();
 			if (min > diff)
 			{
 				min = diff;
 				theColumn = column + 1;
 			}
 			Vector22 v4 = thePoint - (Vector22)(Vector2Value)this.vertices[(row + 1) * columns + column];
-			diff = v4.SqrMagnitude();
+			diff = v4.LengthSquared();
 			if (min > diff)
 			{
 				min = diff;
 				theRow = row + 1;
 			}
-			diff = (thePoint - (Vector22)(Vector2Value)this.vertices[(row + 1) * columns + column + 1]).SqrMagnitude();
+			diff = (thePoint - (Vector22)(Vector2Value)this.vertices[(row + 1) * columns + column + 1]).LengthSquared();
 			if (min > diff)
 			{
 				theRow = row + 1;
@@ -654,7 +654,7 @@ namespace App.Geometry
 			float r = radius * radius;
 			foreach (TVertex v in this.vertices)
 			{
-				if ((centre - v.Coordinates).SqrMagnitude() <= r)
+				if ((centre - v.Coordinates).LengthSquared() <= r)
 				{
 					theAction(v);
 				}

@@ -27,8 +27,8 @@ namespace App.Logging
         protected override bool OnExecute(ScriptContext context)
         {
             Size size = DisplayViewport.Instance.GetCurrentSize();
-            context.PushResult().SetFloat(size.Width());
-            context.PushResult().SetFloat(size.Height());
+            context.PushResult().SetFloat(size.GetX());
+            context.PushResult().SetFloat(size.GetY());
 
             return true;
         }

@@ -189,14 +189,14 @@ namespace App.Rendering {
 
 			// LINES takes vertex pairs, so each corner appears twice to close the outline: 4 edges
 			// give 8 vertices.
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.TopLeft,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Min,color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetTopRight( ),color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetTopRight( ),color );
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.BottomRight,color );
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.BottomRight,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Max,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Max,color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetBottomLeft( ),color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetBottomLeft( ),color );
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.TopLeft,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Min,color );
 		}
 
 		protected override void OnDrawQuad( Geometry.Quad a,Core2.Color2 color )
@@ -207,14 +207,14 @@ namespace App.Rendering {
 				MainTexture=null;
 				SecondaryTexture=null;
 			}
-			Vertices.AddNew( ).Set( a.P0,color );
-			Vertices.AddNew( ).Set( a.P1,color );
-			Vertices.AddNew( ).Set( a.P1,color );
-			Vertices.AddNew( ).Set( a.P2,color );
-			Vertices.AddNew( ).Set( a.P2,color );
-			Vertices.AddNew( ).Set( a.P3,color );
-			Vertices.AddNew( ).Set( a.P3,color );
-			Vertices.AddNew( ).Set( a.P0,color );
+			Vertices.AddNew( ).Set( a.corner0,color );
+			Vertices.AddNew( ).Set( a.corner1,color );
+			Vertices.AddNew( ).Set( a.corner1,color );
+			Vertices.AddNew( ).Set( a.corner2,color );
+			Vertices.AddNew( ).Set( a.corner2,color );
+			Vertices.AddNew( ).Set( a.corner3,color );
+			Vertices.AddNew( ).Set( a.corner3,color );
+			Vertices.AddNew( ).Set( a.corner0,color );
 		}
 
 		protected override void OnDrawFilledRect( Geometry.Rect2 a,Core2.Color2 color )
@@ -226,9 +226,9 @@ namespace App.Rendering {
 				SecondaryTexture=null;
 			}
 
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.TopLeft,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Min,color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetTopRight( ),color );
-			Vertices.AddNew( ).Set( (Geometry.Vector22)a.BottomRight,color );
+			Vertices.AddNew( ).Set( (Geometry.Vector22)a.Max,color );
 			Vertices.AddNew( ).Set( (Geometry.Vector22)a.GetBottomLeft( ),color );
 		}
 
@@ -240,10 +240,10 @@ namespace App.Rendering {
 				MainTexture=null;
 				SecondaryTexture=null;
 			}
-			Vertices.AddNew( ).Set( a.P0,color );
-			Vertices.AddNew( ).Set( a.P1,color );
-			Vertices.AddNew( ).Set( a.P2,color );
-			Vertices.AddNew( ).Set( a.P3,color );
+			Vertices.AddNew( ).Set( a.corner0,color );
+			Vertices.AddNew( ).Set( a.corner1,color );
+			Vertices.AddNew( ).Set( a.corner2,color );
+			Vertices.AddNew( ).Set( a.corner3,color );
 		}
 
 		protected override void OnDrawItem( Geometry2.ClipRegion a )
@@ -560,7 +560,7 @@ namespace App.Rendering {
 		{
 			if( RenderTexture.active==null ) {
 				// Top and bottom are swapped so y grows downward, in pixel units.
-				GL.LoadPixelMatrix( 0.0f,(float)Source.GetCurrentSize( ).Width( ),(float)Source.GetCurrentSize( ).Height( ),0.0f );
+				GL.LoadPixelMatrix( 0.0f,(float)Source.GetCurrentSize( ).GetX( ),(float)Source.GetCurrentSize( ).GetY( ),0.0f );
 				GL.Viewport( Conversions.TypeConverters.ToUnityRect( (Geometry.Bounds)Source.GetCanvas( ) ) );
 			}
 			else {

@@ -177,11 +177,11 @@ namespace App.Widgets {
                         // area.
                         case StretchMode.Vertical:
                             this.SetY(0);
-                            this.SetHeight(area.Height());
+                            this.SetHeight(area.GetHeight());
                             break;
                         case StretchMode.Horizontal:
                             this.SetX(0);
-                            this.SetWidth(area.Width());
+                            this.SetWidth(area.GetWidth());
                             break;
                         case StretchMode.Both:
                             this.SetBounds(area);
@@ -189,31 +189,31 @@ namespace App.Widgets {
                     }
                     switch (this.verticalAnchor) {
                         case VerticalAlignment.Top:
-                            this.SetY(area.Position.Y);
+                            this.SetY(area.Min.Y);
                             break;
                         case VerticalAlignment.Middle:
                             // Middle alignment with an area height of 80 at Y=10 and a child
                             // height of 20 gives Y = 10 + (80 - 20) / 2 = 40. Integer division
                             // rounds odd remainders toward zero.
-                            this.SetY((area.Position.Y + ((area.Height() - this.Height()) 
+                            this.SetY((area.Min.Y + ((area.GetHeight() - this.Height()) 
                                             / 2)));
                             break;
                         case VerticalAlignment.Bottom:
-                            this.SetY(((area.Position.Y + area.Height()) 
-                                            - this.placement2.Height()));
+                            this.SetY(((area.Min.Y + area.GetHeight()) 
+                                            - this.placement2.GetHeight()));
                             break;
                     }
                     switch (this.horizontalAnchor) {
                         case HorizontalAlignment.Left:
-                            this.SetX(area.Position.X);
+                            this.SetX(area.Min.X);
                             break;
                         case HorizontalAlignment.Center:
-                            this.SetX((area.Position.X + ((area.Width() - this.placement2.Width()) 
+                            this.SetX((area.Min.X + ((area.GetWidth() - this.placement2.GetWidth()) 
                                             / 2)));
                             break;
                         case HorizontalAlignment.Right:
-                            this.SetX(((area.Position.X + area.Width()) 
-                                            - this.placement2.Width()));
+                            this.SetX(((area.Min.X + area.GetWidth()) 
+                                            - this.placement2.GetWidth()));
                             break;
                     }
                 }

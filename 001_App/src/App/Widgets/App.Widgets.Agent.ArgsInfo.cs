@@ -279,7 +279,7 @@ namespace App.Widgets
                 Geometry.Size preferredSize = GetPreferredSize();
                 // Starts at the anchor point with the list's preferred size, then moves left or
                 // right and up from there.
-                Geometry.Rect2 bounds = new Geometry.Rect2(anchorBounds.GetAnchor(), preferredSize);
+                Geometry.Rect2 bounds = new Geometry.Rect2(anchorBounds.GetTopLeft(), preferredSize);
                 PageModule module = Module as PageModule;
                 if (module != null && Scroller != null)
                 {
@@ -297,8 +297,8 @@ namespace App.Widgets
                 {
                     // Example: anchor x=100 with width 200 and picker width 120 gives x = 100 +
                     // (80 >> 1) = 140.
-                    case Core2.Alignment.Center: bounds.SetX(anchorBounds.Min.X + ((anchorBounds.GetWidth() - bounds.GetWidth()) >> 1)); break;
-                    case Core2.Alignment.Right: bounds.SetX(anchorBounds.Min.X + (anchorBounds.GetWidth() - bounds.GetWidth())); break;
+                    case Core2.Alignment.Center: bounds.SetLeft(anchorBounds.Min.X + ((anchorBounds.GetWidth() - bounds.GetWidth()) >> 1)); break;
+                    case Core2.Alignment.Right: bounds.SetLeft(anchorBounds.Min.X + (anchorBounds.GetWidth() - bounds.GetWidth())); break;
                 }
 
                 if (module != null)
@@ -308,20 +308,20 @@ namespace App.Widgets
                     {
                         // Clamps horizontally. The right edge is handled first so that a picker
                         // wider than the window ends up pinned to the left edge.
-                        if (bounds.Max.X > moduleBounds.GetMaxCorner().X)
+                        if (bounds.Max.X > moduleBounds.GetMax().X)
                         {
-                            bounds.SetX(moduleBounds.Max.X - bounds.GetWidth());
+                            bounds.SetLeft(moduleBounds.Max.X - bounds.GetWidth());
                         }
                         if (bounds.Min.X < moduleBounds.Min.X)
                         {
-                            bounds.SetX(moduleBounds.Min.X);
+                            bounds.SetLeft(moduleBounds.Min.X);
                         }
                         // Flips above the anchor only when the anchor sits in the lower half of
                         // the window, where more room is likely above it.
                         if (bounds.Max.Y > moduleBounds.Max.Y &&
                             anchorBounds.GetCenter().Y > moduleBounds.GetCenter().Y)
                         {
-                            bounds.SetY(anchorBounds.Min.Y - bounds.GetHeight());
+                            bounds.SetTop(anchorBounds.Min.Y - bounds.GetHeight());
                         }
                     }
                     if (!moduleBounds.Contains(bounds))
@@ -344,8 +344,8 @@ namespace App.Widgets
                 {
                     // The list keeps its preferred size even when the bounds were clipped, so the
                     // frame and scroll bar can show a partial view of it.
-                    ItemList.SetWidth(preferredSize.GetWidth());
-                    ItemList.SetHeight(preferredSize.GetHeight());
+                    ItemList.SetWidth(preferredSize.GetX());
+                    ItemList.SetHeight(preferredSize.GetY());
                 }
                 if (Scroller != null)
                 {

@@ -480,7 +480,7 @@ namespace App.Widgets
         public Frame()
         {
             Source = string.Empty;
-            Alignment = Geometry.Alignment.ita;
+            Alignment = Geometry.Alignment.Empty;
             InputItems = new ReusableList<ClipRegion>(9);
             OutputItems = new ReusableList<ClipRegion>(9);
         }
@@ -562,7 +562,7 @@ namespace App.Widgets
             base.Expose();
             Source = string.Empty;
             Index = 0u;
-            Alignment = (Geometry.Alignment)Geometry.Defaults.inn;
+            Alignment = (Geometry.Alignment)Geometry.Defaults.Empty;
         }
 
         public override ICopyable Copy(ICopyable other)
@@ -609,9 +609,9 @@ namespace App.Widgets
             UpdateState();
             if (Resource != null && Resource.iyx())
             {
-                return Resource.izd(0u).ijy();
+                return Resource.izd(0u).GetSize();
             }
-            return placement2.ijy();
+            return placement2.GetSize();
         }
 
         public override int GetAttributeIndex(string key)
@@ -651,7 +651,7 @@ namespace App.Widgets
                     SetIndex(ReaderExtensions.ReadUInt32(value));
                     return true;
                 case anh.Alignment:
-                    SetAlignment(Geometry.Alignment.itx(value));
+                    SetAlignment(Geometry.Alignment.Read(value));
                     return true;
                 default:
                     return base.SetAttribute(key, value);
@@ -669,7 +669,7 @@ namespace App.Widgets
                     value.Write(Index);
                     return true;
                 case anh.Alignment:
-                    Geometry.Alignment.itw(value, Alignment);
+                    Geometry.Alignment.Write(value, Alignment);
                     return true;
                 default:
                     return base.GetAttribute(key, value);
@@ -685,7 +685,7 @@ namespace App.Widgets
                 case anh.Index:
                     return Index == 0u;
                 case anh.Alignment:
-                    return Alignment.itp();
+                    return Alignment.IsEmpty();
                 default:
                     return base.IsDefaultAttribute(key);
             }
@@ -920,8 +920,8 @@ namespace App.Widgets
             Size bT = Content.GetPreferredSize();
             // The preferred size takes the larger width and the larger height of the image and the
             // text, taken separately. Example: image 40x10 and text 30x20 give 40x20.
-            aT.ipq = Math.Max(bT.ipq, aT.ipq);
-            aT.ipr = Math.Max(bT.ipr, aT.ipr);
+            aT.X = Math.Max(bT.X, aT.X);
+            aT.Y = Math.Max(bT.Y, aT.Y);
             return aT;
         }
 
@@ -981,7 +981,7 @@ namespace App.Widgets
                     SetColor(ReaderExtensions.ReadAkvValue(value));
                     return true;
                 case lb.Overflow:
-                    SetMargin(Geometry.Defaults.iom(value));
+                    SetMargin(Geometry.Defaults.ReadCorners(value));
                     return true;
                 case lb.MaxLineCount:
                     SetSpacing(ReaderExtensions.ReadInt32(value));
@@ -1015,7 +1015,7 @@ namespace App.Widgets
                     value.Write(GetColor());
                     return true;
                 case lb.Overflow:
-                    Geometry.Defaults.iol(value, GetMargin());
+                    Geometry.Defaults.WriteCorners(value, GetMargin());
                     return true;
                 case lb.MaxLineCount:
                     value.Write(GetSpacing());
@@ -1044,7 +1044,7 @@ namespace App.Widgets
                 case lb.ColorPixelShader:
                     return GetColor() == Color2.iuq;
                 case lb.Overflow:
-                    return GetMargin().ioe();
+                    return GetMargin().IsZero();
                 case lb.MaxLineCount:
                     return GetSpacing() == 0;
                 case lb.LineBreak:

@@ -17,12 +17,12 @@ namespace App.Widgets
         public CustomWidget()
         {
             this.customName = string.Empty;
-            margin2 = Geometry.Size.ips;
+            margin2 = Geometry.Size.Zero;
             // Only when SaveWindowState accepts this widget is the size taken from placement2 and
             // the children locked.
             if (WindowManager.Instance.SaveWindowState(this))
             {
-                margin2 = placement2.ijy();
+                margin2 = placement2.GetSize();
                 MarkChildren(this);
             }
         }
@@ -30,13 +30,13 @@ namespace App.Widgets
         public CustomWidget(string typeName)
         {
             this.customName = string.Empty;
-            margin2 = Geometry.Size.ips;
+            margin2 = Geometry.Size.Zero;
             // customName is set before SaveWindowState runs, so that call can already see the type
             // name.
             this.customName = typeName;
             if (WindowManager.Instance.SaveWindowState(this))
             {
-                margin2 = placement2.ijy();
+                margin2 = placement2.GetSize();
                 MarkChildren(this);
             }
         }

@@ -44,7 +44,7 @@ namespace App.Widgets
 
         public FlowLayout()
         {
-            spacing = Geometry.Size.ips;
+            spacing = Geometry.Size.Zero;
         }
 
         #region properties
@@ -179,7 +179,7 @@ namespace App.Widgets
             base.Expose();
             horizontalAlign = Alignment.LeftToRightThenTopToBottom;
             flowDirection = FlowDirection.TopLeft;
-            spacing = Geometry.Size.ips;
+            spacing = Geometry.Size.Zero;
             wrap = false;
             center = false;
             centerLastLine = false;
@@ -239,7 +239,7 @@ namespace App.Widgets
                     this.Direction = (FlowDirection)Serialization.ReaderExtensions.ReadInt32(b);
                     return true;
                 case FlowLayoutAttribute.ATTRIBUTE_MARGIN_OR_PADDING:
-                    this.Spacing = Geometry.Size.iqe(b);
+                    this.Spacing = Geometry.Size.ReadCoords(b);
                     return true;
                 case FlowLayoutAttribute.MULTILINE:
                     this.Wrap = Serialization.ReaderExtensions.ReadBool(b);
@@ -265,7 +265,7 @@ namespace App.Widgets
                     b.Write((int)flowDirection);
                     return true;
                 case FlowLayoutAttribute.ATTRIBUTE_MARGIN_OR_PADDING:
-                    Geometry.Size.iqd(b, spacing);
+                    Geometry.Size.WriteCoords(b, spacing);
                     return true;
                 case FlowLayoutAttribute.MULTILINE:
                     b.Write(wrap);
@@ -289,9 +289,9 @@ namespace App.Widgets
                 case FlowLayoutAttribute.MAJOR_ALIGN:
                     return flowDirection == FlowDirection.TopLeft;
                 case FlowLayoutAttribute.ATTRIBUTE_MARGIN_OR_PADDING:
-                    // Spacing is default only when ipy() holds for it, matching Geometry.Size.ips
+                    // Spacing is default only when IsZero() holds for it, matching Geometry.Size.Zero
                     // set in Expose.
-                    return spacing.ipy();
+                    return spacing.IsZero();
                 case FlowLayoutAttribute.MULTILINE:
                     return !wrap;
                 case FlowLayoutAttribute.ADJUST_TO_CHILDREN_IN_MAJOR_AXIS:
@@ -310,13 +310,13 @@ namespace App.Widgets
         /// </summary>
         protected void ArrangeWidgets()
         {
-            mBindingAnchors = Geometry.Rect2.ijm;
-            // With no children, mBindingAnchors stays at ijm and nothing is moved.
+            mBindingAnchors = Geometry.Rect2.Empty;
+            // With no children, mBindingAnchors stays at Empty and nothing is moved.
             if (children2.Count == 0) return;
             List<Widget> rowWidgets = new List<Widget>();
             //总区域
-            mBindingAnchors = Geometry.Rect2.ijm;
-            Geometry.Rect2 chilrenBox = Geometry.Rect2.ijm;
+            mBindingAnchors = Geometry.Rect2.Empty;
+            Geometry.Rect2 chilrenBox = Geometry.Rect2.Empty;
             Geometry.Rect2 insetsArea = LocalBounds() - Margin2;
             // Maps each direction index to the corner where the next item on the same line starts.
             // For example, index 0 maps to corner 1, which is the opposite corner along the main
@@ -327,31 +327,31 @@ namespace App.Widgets
             {
                 case Alignment.LeftToRightThenTopToBottom:
                     // The first line starts at the corner of the inset area chosen by Direction.
-                    chilrenBox.ijk = insetsArea.ikm((int)flowDirection);
-                    chilrenBox.ijl = chilrenBox.ijk;
+                    chilrenBox.Min = insetsArea[(int)flowDirection];
+                    chilrenBox.Max = chilrenBox.Min;
                     for (LinkedListNode<Elements.SceneNode> node = children2.cql(); node != null; node = node.Next)
                     {
                         Widget child = node.Value as Widget;
                         if (child == null) continue;
                         //是否需要换行
-                        if (wrap && chilrenBox.ikf() > 0)
+                        if (wrap && chilrenBox.GetWidth() > 0)
                         {
-                            if (chilrenBox.ikf() + child.GetMarginBounds().ikf() + spacing.ipq > insetsArea.ikf())
+                            if (chilrenBox.GetWidth() + child.GetMarginBounds().GetWidth() + spacing.X > insetsArea.GetWidth())
                             {
                                 if (center)
                                 {
                                     // Centers the finished row on the main axis. For example, with
                                     // an area 300 wide and a row 200 wide, the offset is 50, or
                                     // -50 for right-anchored directions.
-                                    int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
+                                    int offset = (insetsArea.GetWidth() - chilrenBox.GetWidth()) / 2;
                                     if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
                                     rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
                                 }
                                 // The next row starts from the corner that sits across the
                                 // finished row, one vertical spacing further on.
-                                chilrenBox.ijk = chilrenBox.ikm(3 - (int)flowDirection);
-                                chilrenBox.ijk.iqv += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.TopRight ? spacing.ipr : -spacing.ipr;
-                                chilrenBox.ijl = chilrenBox.ijk;
+                                chilrenBox.Min = chilrenBox[3 - (int)flowDirection];
+                                chilrenBox.Min.Y += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.TopRight ? spacing.Y : -spacing.Y;
+                                chilrenBox.Max = chilrenBox.Min;
                                 rowWidgets.Clear();
                             }
                         }
@@ -359,25 +359,25 @@ namespace App.Widgets
                         // The child is positioned at the line corner, less its margin on that
                         // side. For right or bottom anchoring it is then shifted back by its own
                         // size.
-                        child.cfs(chilrenBox.ikm(constraints[(int)flowDirection]) - child.Margin().GetCorner((int)flowDirection));
-                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Bounds().ikf());
-                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Bounds().ikh());
+                        child.cfs(chilrenBox[constraints[(int)flowDirection]] - child.Margin().GetCorner((int)flowDirection));
+                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Bounds().GetWidth());
+                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Bounds().GetHeight());
 
                         rowWidgets.Add(child);
                         // chilrenBox grows to enclose the placed child, and its extent is what the
                         // next wrap test measures.
-                        chilrenBox.ikt(child.GetMarginBounds());
-                        if (mBindingAnchors.ikl()) mBindingAnchors = child.GetMarginBounds();
-                        else mBindingAnchors.ikt(child.GetMarginBounds());
+                        chilrenBox.Include(child.GetMarginBounds());
+                        if (mBindingAnchors.IsDegenerate()) mBindingAnchors = child.GetMarginBounds();
+                        else mBindingAnchors.Include(child.GetMarginBounds());
 
                         //默认为从左往右排版
-                        if (flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft) chilrenBox.ijl.iqu += spacing.ipq;
-                        else chilrenBox.ijk.iqu -= spacing.ipq;
+                        if (flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft) chilrenBox.Max.X += spacing.X;
+                        else chilrenBox.Min.X -= spacing.X;
                     }
                     //调整主轴方向尺寸
                     if (center && rowWidgets.Count > 0)
                     {
-                        int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
+                        int offset = (insetsArea.GetWidth() - chilrenBox.GetWidth()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
                         rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
                     }
@@ -388,7 +388,7 @@ namespace App.Widgets
                     {
                         // For example, with an area 400 high and a block 300 high, every child
                         // moves by 50, or by -50 for bottom-anchored directions.
-                        int fcoffset = (insetsArea.ikh() - mBindingAnchors.ikh()) / 2;
+                        int fcoffset = (insetsArea.GetHeight() - mBindingAnchors.GetHeight()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
                         this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + fcoffset); });
                     }
@@ -396,55 +396,55 @@ namespace App.Widgets
                 // This mirrors the row case with the axes swapped: columns fill downward and wrap
                 // across.
                 case Alignment.TopToBottomThenLeftToRight:
-                    chilrenBox.ijk = insetsArea.ikm((int)flowDirection);
-                    chilrenBox.ijl = chilrenBox.ijk;
+                    chilrenBox.Min = insetsArea[(int)flowDirection];
+                    chilrenBox.Max = chilrenBox.Min;
                     for (LinkedListNode<Elements.SceneNode> node = children2.cql(); node != null; node = node.Next)
                     {
                         Widget child = node.Value as Widget;
                         if (child == null) continue;
                         //是否需要换列
-                        if (wrap && chilrenBox.ikh() > 0)
+                        if (wrap && chilrenBox.GetHeight() > 0)
                         {
-                            if (chilrenBox.ikh() + child.GetMarginBounds().ikh() + spacing.ipr > insetsArea.ikh())
+                            if (chilrenBox.GetHeight() + child.GetMarginBounds().GetHeight() + spacing.Y > insetsArea.GetHeight())
                             {
                                 if (center)
                                 {
-                                    int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
+                                    int offset = (insetsArea.GetHeight() - chilrenBox.GetHeight()) / 2;
                                     if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
                                     rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
                                 }
-                                chilrenBox.ijk = chilrenBox.ikm(constraints[(int)flowDirection]);
-                                chilrenBox.ijk.iqu += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft ? spacing.ipq : -spacing.ipq;
-                                chilrenBox.ijl = chilrenBox.ijk;
+                                chilrenBox.Min = chilrenBox[constraints[(int)flowDirection]];
+                                chilrenBox.Min.X += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft ? spacing.X : -spacing.X;
+                                chilrenBox.Max = chilrenBox.Min;
                                 rowWidgets.Clear();
                             }
                         }
                         // Here the column corner uses 3 - direction, and the wrap path uses the
                         // constraints table. This is the reverse of the row case.
-                        child.cfs(chilrenBox.ikm(3 - (int)flowDirection) - child.Margin().GetCorner((int)flowDirection));
+                        child.cfs(chilrenBox[3 - (int)flowDirection] - child.Margin().GetCorner((int)flowDirection));
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Width());
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Height());
 
                         rowWidgets.Add(child);
-                        chilrenBox.ikt(child.GetMarginBounds());
-                        if (mBindingAnchors.ikl()) mBindingAnchors = child.GetMarginBounds();
-                        else mBindingAnchors.ikt(child.GetMarginBounds());
+                        chilrenBox.Include(child.GetMarginBounds());
+                        if (mBindingAnchors.IsDegenerate()) mBindingAnchors = child.GetMarginBounds();
+                        else mBindingAnchors.Include(child.GetMarginBounds());
 
                         //默认为从上往下排版
-                        if (flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.TopRight) chilrenBox.ijl.iqv += spacing.ipr;
-                        else chilrenBox.ijk.iqv -= spacing.ipr;
+                        if (flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.TopRight) chilrenBox.Max.Y += spacing.Y;
+                        else chilrenBox.Min.Y -= spacing.Y;
                     }
                     //调整主轴方向尺寸
                     if (center && rowWidgets.Count > 0)
                     {
-                        int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
+                        int offset = (insetsArea.GetHeight() - chilrenBox.GetHeight()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
                         rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
                     }
                     rowWidgets.Clear();
                     if (centerLastLine)
                     {
-                        int fcoffset = (insetsArea.ikf() - mBindingAnchors.ikf()) / 2;
+                        int fcoffset = (insetsArea.GetWidth() - mBindingAnchors.GetWidth()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
                         this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + fcoffset); });
                     }
@@ -452,8 +452,8 @@ namespace App.Widgets
             }
             //设置绑定锚点
             if (GetChildren().Count > 0) mBindingAnchors = ((Widget)GetChildren().cql().Value).GetMarginBounds();
-            else mBindingAnchors = (Geometry.Rect2)Geometry.Bounds.ilm;
-            this.ForEachChild<Widget>(delegate (Widget theWidget) { mBindingAnchors.ikt(theWidget.GetMarginBounds()); });
+            else mBindingAnchors = (Geometry.Rect2)Geometry.Bounds.Empty;
+            this.ForEachChild<Widget>(delegate (Widget theWidget) { mBindingAnchors.Include(theWidget.GetMarginBounds()); });
         }
 
         #endregion Layout

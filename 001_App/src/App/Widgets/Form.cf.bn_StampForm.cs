@@ -275,8 +275,8 @@ namespace App.Widgets
             {
                 this.StampSprite.SetViewport(this.StampTexture);
                 this.StampDrawable.SetViewport(this.StampTexture);
-                this.StampSprite.SetBox(Geometry.Bounds.Full);
-                this.StampDrawable.SetBox(Geometry.Bounds.Full);
+                this.StampSprite.SetBox(Geometry.Bounds.Unit);
+                this.StampDrawable.SetBox(Geometry.Bounds.Unit);
             }
 
             // The 0x4F81 mask covers the 0x4000 texture bit and other layout bits, so any of them

@@ -294,12 +294,12 @@ namespace App.Widgets {
                 Geometry.Rect2 area = (page.GetRectangle() - this.margin);
                 switch (this.anchorMode) {
                     case StretchMode.Vertical:
-                        this.SetY(area.Y());
-                        this.SetHeight(area.Height());
+                        this.SetY(area.GetTop());
+                        this.SetHeight(area.GetHeight());
                         break;
                     case StretchMode.Horizontal:
-                        this.SetX(area.X());
-                        this.SetWidth(area.Width());
+                        this.SetX(area.GetLeft());
+                        this.SetWidth(area.GetWidth());
                         break;
                     case StretchMode.Both:
                         this.SetBounds(area);
@@ -307,28 +307,28 @@ namespace App.Widgets {
                 }
                 switch (this.verticalAnchor) {
                     case VerticalAlignment.Top:
-                        this.SetY(area.Position.Y);
+                        this.SetY(area.Min.Y);
                         break;
                     case VerticalAlignment.Middle:
-                        this.SetY((area.Position.Y + ((area.Height() - this.Height()) 
+                        this.SetY((area.Min.Y + ((area.GetHeight() - this.Height()) 
                                         / 2)));
                         break;
                     case VerticalAlignment.Bottom:
-                        this.SetY(((area.Position.Y + area.Height()) 
-                                        - this.placement2.Height()));
+                        this.SetY(((area.Min.Y + area.GetHeight()) 
+                                        - this.placement2.GetHeight()));
                         break;
                 }
                 switch (this.horizontalAnchor) {
                     case HorizontalAlignment.Left:
-                        this.SetX(area.Position.X);
+                        this.SetX(area.Min.X);
                         break;
                     case HorizontalAlignment.Center:
-                        this.SetX((area.Position.X + ((area.Width() - this.placement2.Width()) 
+                        this.SetX((area.Min.X + ((area.GetWidth() - this.placement2.GetWidth()) 
                                         / 2)));
                         break;
                     case HorizontalAlignment.Right:
-                        this.SetX(((area.Position.X + area.Width()) 
-                                        - this.placement2.Width()));
+                        this.SetX(((area.Min.X + area.GetWidth()) 
+                                        - this.placement2.GetWidth()));
                         break;
                 }
             }
@@ -341,10 +341,10 @@ namespace App.Widgets {
                     absolute.Offset(page.GetLocation());
                     content.Offset(page.GetLocation());
                 }
-                if ((this.absoluteBounds.Position != absolute.Position)) {
+                if ((this.absoluteBounds.Min != absolute.Min)) {
                     // Position and size are updated separately so that each one marks its own
                     // child dirty bit.
-                    this.absoluteBounds.Position = absolute.Position;
+                    this.absoluteBounds.SetTopLeft(absolute.Min);
                     this.MarkChildrenDirty(128u);
                 }
                 if ((this.absoluteBounds.GetSize() != absolute.GetSize())) {

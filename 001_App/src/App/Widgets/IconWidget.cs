@@ -166,36 +166,36 @@ namespace App.Widgets
                     // The icon is sized to the current frame. The widget's own bounds are used
                     // only for alignment.
                     Geometry.Rect2 orgLayout = imageSource.izd(frameIndex);
-                    layoutState.SetCorners(new Geometry.Rect2(Geometry.Point.iqw, orgLayout.ijy()));
-                    Geometry.Point pos = Geometry.Point.iqw;
+                    layoutState.SetCorners(new Geometry.Rect2(Geometry.Point.Zero, orgLayout.GetSize()));
+                    Geometry.Point pos = Geometry.Point.Zero;
                     Geometry.Rect2 parentLayout = LocalBounds();
                     switch (horizontalPlacement)
                     {
                         case Core2.Alignment.Left:
-                            pos.iqu = parentLayout.ijk.iqu;
+                            pos.X = parentLayout.Min.X;
                             break;
                         case Core2.Alignment.Center:
                             // For example, with bounds 100 wide and an icon 40 wide, the icon
                             // starts 30 in from the left edge. It can be negative when the icon is
                             // larger than the bounds.
-                            pos.iqu = parentLayout.ijk.iqu + (parentLayout.ikf() - layoutState.GetWidth()) / 2;
+                            pos.X = parentLayout.Min.X + (parentLayout.GetWidth() - layoutState.GetWidth()) / 2;
                             break;
                         case Core2.Alignment.Right:
-                            pos.iqu = parentLayout.ijl.iqu - layoutState.GetWidth();
+                            pos.X = parentLayout.Max.X - layoutState.GetWidth();
                             break;
                     }
                     switch (verticalPlacement)
                     {
                         case Core2.VerticalAlignment.Top:
-                            pos.iqv = parentLayout.ijk.iqv;
+                            pos.Y = parentLayout.Min.Y;
                             break;
                         case Core2.VerticalAlignment.Middle:
                             // The shift by one binds after the subtraction, so this is half of the
                             // leftover height, like the horizontal case.
-                            pos.iqv = parentLayout.ijk.iqv + (parentLayout.ikh() - layoutState.GetHeight() >> 1);
+                            pos.Y = parentLayout.Min.Y + (parentLayout.GetHeight() - layoutState.GetHeight() >> 1);
                             break;
                         case Core2.VerticalAlignment.Bottom:
-                            pos.iqv = parentLayout.ijl.iqv - layoutState.GetHeight();
+                            pos.Y = parentLayout.Max.Y - layoutState.GetHeight();
                             break;
                     }
 
@@ -216,7 +216,7 @@ namespace App.Widgets
             {
                 // Unlike ImageWidget, this test does not check iyx(), so izc is called on any
                 // texture that is not null.
-                layoutState.SetBox(imageSource != null ? imageSource.izc(frameIndex) : Geometry.Bounds.ilm);
+                layoutState.SetBox(imageSource != null ? imageSource.izc(frameIndex) : Geometry.Bounds.Empty);
                 drawState.SetBox(layoutState.GetBox());
             }
 

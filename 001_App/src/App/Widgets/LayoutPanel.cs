@@ -30,7 +30,7 @@ namespace App.Widgets
 		/// </summary>
 		public LayoutPanel()
 		{
-			Layout = c.Size.ips;
+			Layout = c.Size.Zero;
 		}
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace App.Widgets
 
 			// Plain assignment is used here, so unlike the setters no dirty bit is raised by this
 			// reset.
-			Layout = c.Size.ips;
+			Layout = c.Size.Zero;
 			Formatted = false;
 		}
 
@@ -177,7 +177,7 @@ namespace App.Widgets
 				case LayoutAttr.Layout:
 					// Reading the attribute assigns the field directly, so no dirty bit is raised,
 					// unlike SetLayout.
-					Layout = c.Size.iqe(b);
+					Layout = c.Size.ReadCoords(b);
 					return true;
 				case LayoutAttr.Formatted:
 					// Any non-zero integer is read as true.
@@ -196,7 +196,7 @@ namespace App.Widgets
 			switch ((LayoutAttr)a)
 			{
 				case LayoutAttr.Layout:
-					c.Size.iqd(b, Layout);
+					c.Size.WriteCoords(b, Layout);
 					return true;
 				case LayoutAttr.Formatted:
 					b.Write(Formatted);
@@ -214,7 +214,7 @@ namespace App.Widgets
 			switch ((LayoutAttr)a)
 			{
 				case LayoutAttr.Layout:
-					return Layout.ipy();
+					return Layout.IsZero();
 				case LayoutAttr.Formatted:
 					return !Formatted;
 				default:
@@ -227,13 +227,13 @@ namespace App.Widgets
 		/// </summary>
 		protected void ResetFormatState()
 		{
-			ChildBounds = c.Rect2.ijm;
+			ChildBounds = c.Rect2.Empty;
 			if (children2.Count == 0)
 			{
 				return;
 			}
 			// Both branches end with ChildBounds empty, whether or not there are children.
-			ChildBounds = c.Rect2.ijm;
+			ChildBounds = c.Rect2.Empty;
 		}
 
 		/// <summary>

@@ -92,11 +92,11 @@ namespace App.Widgets
             fontName = string.Empty;
             alignment = Core2.Alignment.iup;
             textColor = Color2.iuq;
-            padding = Defaults.inn;
+            padding = Defaults.Empty;
             enabled2 = true;
             imagePath = string.Empty;
-            itemSize = Size.ips;
-            layout = Geometry.Alignment.ita;
+            itemSize = Size.Zero;
+            layout = Geometry.Alignment.Empty;
             allowSelection = true;
         }
 
@@ -285,11 +285,11 @@ namespace App.Widgets
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.iut;
             textColor = Color2.iuq;
-            padding = Defaults.inn;
+            padding = Defaults.Empty;
             enabled2 = true;
             imagePath = string.Empty;
-            itemSize = Size.ips;
-            layout = Geometry.Alignment.ita;
+            itemSize = Size.Zero;
+            layout = Geometry.Alignment.Empty;
             allowSelection = true;
         }
 
@@ -379,11 +379,11 @@ namespace App.Widgets
                 case ListBoxAttribute.layout_set: alignment = (Core2.Alignment)ReaderExtensions.ReadInt32(reader); return true;
                 case ListBoxAttribute.align_set: verticalAlignment = (VerticalAlignment)ReaderExtensions.ReadInt32(reader); return true;
                 case ListBoxAttribute.select_set: textColor = ReaderExtensions.ReadAkvValue(reader); return true;
-                case ListBoxAttribute.item_layout_set: SetPadding(Defaults.iom(reader)); return true;
+                case ListBoxAttribute.item_layout_set: SetPadding(Defaults.ReadCorners(reader)); return true;
                 case ListBoxAttribute.is_descend_set: enabled2 = ReaderExtensions.ReadBool(reader); return true;
-                case ListBoxAttribute.item_size_set: SetItemSizeValue(Size.iqe(reader)); return true;
+                case ListBoxAttribute.item_size_set: SetItemSizeValue(Size.ReadCoords(reader)); return true;
                 case ListBoxAttribute.item_font_set: SetImagePath(ReaderExtensions.ReadString(reader)); return true;
-                case ListBoxAttribute.item_align_set: layout = Geometry.Alignment.itx(reader); return true;
+                case ListBoxAttribute.item_align_set: layout = Geometry.Alignment.Read(reader); return true;
                 default: return base.SetAttribute(index, reader);
             }
         }
@@ -396,11 +396,11 @@ namespace App.Widgets
                 case ListBoxAttribute.layout_set: writer.Write((int)alignment); return true;
                 case ListBoxAttribute.align_set: writer.Write((int)verticalAlignment); return true;
                 case ListBoxAttribute.select_set: writer.Write(textColor); return true;
-                case ListBoxAttribute.item_layout_set: Defaults.iol(writer, padding); return true;
+                case ListBoxAttribute.item_layout_set: Defaults.WriteCorners(writer, padding); return true;
                 case ListBoxAttribute.is_descend_set: writer.Write(enabled2); return true;
-                case ListBoxAttribute.item_size_set: Size.iqd(writer, itemSize); return true;
+                case ListBoxAttribute.item_size_set: Size.WriteCoords(writer, itemSize); return true;
                 case ListBoxAttribute.item_font_set: writer.Write(imagePath); return true;
-                case ListBoxAttribute.item_align_set: Geometry.Alignment.itw(writer, layout); return true;
+                case ListBoxAttribute.item_align_set: Geometry.Alignment.Write(writer, layout); return true;
                 default: return base.GetAttribute(index, writer);
             }
         }
@@ -419,11 +419,11 @@ namespace App.Widgets
                 case ListBoxAttribute.layout_set: return alignment == Core2.Alignment.iup;
                 case ListBoxAttribute.align_set: return verticalAlignment == VerticalAlignment.iut;
                 case ListBoxAttribute.select_set: return textColor == Color2.iuq;
-                case ListBoxAttribute.item_layout_set: return padding.ioe();
+                case ListBoxAttribute.item_layout_set: return padding.IsZero();
                 // The default for this attribute is true, so the stored value itself is the
                 // answer.
                 case ListBoxAttribute.is_descend_set: return enabled2;
-                case ListBoxAttribute.item_size_set: return itemSize == Size.ips;
+                case ListBoxAttribute.item_size_set: return itemSize == Size.Zero;
                 case ListBoxAttribute.item_font_set: return imagePath == string.Empty;
             }
             var common = (CommonAttribute)index;
@@ -533,8 +533,8 @@ namespace App.Widgets
             // The size is measured after AddChild, with the item already in the list. The fit
             // flags then resize the item to that measured size.
             var size = item.GetPreferredSize();
-            if (fitWidth) item.cgc(size.ipu());
-            if (fitHeight) item.cge(size.ipw());
+            if (fitWidth) item.cgc(size.GetX());
+            if (fitHeight) item.cge(size.GetY());
             // Without update, the new item's layout waits for the list's next state update.
             if (update) UpdateState();
             return item;
@@ -571,8 +571,8 @@ namespace App.Widgets
             item = created;
             AddChild(item);
             var size = item.GetPreferredSize();
-            if (fitWidth) item.cgc(size.ipu());
-            if (fitHeight) item.cge(size.ipw());
+            if (fitWidth) item.cgc(size.GetX());
+            if (fitHeight) item.cge(size.GetY());
             if (update) UpdateState();
             return item;
         }

@@ -79,7 +79,7 @@ namespace App.Widgets
 			HoverWidget = null;
 			PressedWidget = null;
 			CachedWidget = null;
-			DirtyRect = Geometry.Rect2.ijm;
+			DirtyRect = Geometry.Rect2.Empty;
 			Position = new Geometry.Point();
 			// The list starts with a capacity of 4 and grows as RebuildRectCache appends.
 			OccupiedRects = new Enumerators.ResizableArray<Geometry.Rect2>(4, default(Geometry.Rect2));
@@ -241,7 +241,7 @@ namespace App.Widgets
 			// 检测合法
 			if (Form == null)
 			{
-				return Geometry.Point.iqw;
+				return Geometry.Point.Zero;
 			}
 
 			// 返回参数
@@ -394,7 +394,7 @@ namespace App.Widgets
 			IsLocked = false;
 			IsDisabled = false;
 			IsInactive = false;
-			Position = Geometry.Point.iqw;
+			Position = Geometry.Point.Zero;
 
 			// 设置属性
 			SetEnterScript(string.Empty);
@@ -892,7 +892,7 @@ namespace App.Widgets
 			OccupiedRects.Clear();
 
 			// 清空矩形
-			DirtyRect = Geometry.Rect2.ijm;
+			DirtyRect = Geometry.Rect2.Empty;
 
 			// 设置矩形
 			a.ForEachNodePreorder<Widget>(CollectWidgetRect);
@@ -1072,7 +1072,7 @@ namespace App.Widgets
 			if (!OccupiedRects.Exists(delegate(Geometry.Rect2 theRect)
 			{
 				// 判断点内
-				return theRect.iky(a);
+				return theRect.ContainsHalfOpen(a);
 			}))
 			{
 				// 返回结果
@@ -1173,7 +1173,7 @@ namespace App.Widgets
 			if (a.WorldVisible)
 			{
 				// 检测矩形
-				if (DirtyRect.ikl())
+				if (DirtyRect.IsDegenerate())
 				{
 					// 设置矩形
 					DirtyRect = a.ContentBounds();
@@ -1181,7 +1181,7 @@ namespace App.Widgets
 				else
 				{
 					// 合并矩形
-					DirtyRect.ikt(a.ContentBounds());
+					DirtyRect.Include(a.ContentBounds());
 				}
 
 				// 检测可点击
@@ -1199,7 +1199,7 @@ namespace App.Widgets
 						if (!OccupiedRects.Exists(delegate(Geometry.Rect2 theRect)
 						{
 							// 查找包含
-							return theRect.ilb(a.ContentBounds());
+							return theRect.Contains(a.ContentBounds());
 						}))
 						{
 							// 更新矩形

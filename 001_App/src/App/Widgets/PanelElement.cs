@@ -55,10 +55,10 @@ namespace App.Widgets
 		{
 			// ChildBounds starts at the same empty value ResetOffset restores, so content size
 			// falls back to placement until children are measured.
-			ChildBounds = c.Rect2.ijm;
+			ChildBounds = c.Rect2.Empty;
 			PrimarySourceName = string.Empty;
 			SecondarySourceName = string.Empty;
-			Margin2 = c.Defaults.inn;
+			Margin2 = c.Defaults.Empty;
 			solid = true;
 		}
 
@@ -180,12 +180,12 @@ namespace App.Widgets
 			base.Expose();
 
 			solid = true;
-			ChildBounds = c.Rect2.ijm;
+			ChildBounds = c.Rect2.Empty;
 			// The setters are used rather than plain assignment so that the dirty bits are raised
 			// and the sources are looked up again.
 			SetPrimarySourceName(string.Empty);
 			SetSecondarySourceName(string.Empty);
-			SetMargin(c.Defaults.inn);
+			SetMargin(c.Defaults.Empty);
 		}
 
 		/// <summary>
@@ -311,7 +311,7 @@ namespace App.Widgets
 					SetSecondarySourceName(ReaderExtensions.ReadString(b));
 					return true;
 				case PanelAttr.Margin:
-					SetMargin(c.Defaults.iom(b));
+					SetMargin(c.Defaults.ReadCorners(b));
 					return true;
 				default:
 					return base.SetAttribute(a, b);
@@ -332,7 +332,7 @@ namespace App.Widgets
 					b.Write(SecondarySourceName);
 					return true;
 				case PanelAttr.Margin:
-					c.Defaults.iol(b, Margin2);
+					c.Defaults.WriteCorners(b, Margin2);
 					return true;
 				default:
 					return base.GetAttribute(a, b);
@@ -352,7 +352,7 @@ namespace App.Widgets
 				case PanelAttr.SecondarySource:
 					return SecondarySourceName == string.Empty;
 				case PanelAttr.Margin:
-					return Margin2 == c.Defaults.inn;
+					return Margin2 == c.Defaults.Empty;
 				default:
 				{
 					CommonAttribute g = (CommonAttribute)a;
@@ -378,35 +378,35 @@ namespace App.Widgets
 			}
 			c.Rect2 b = LocalBounds() - Margin2;
 			c.Rect2 g = a.Bounds();
-			g.iks(offset);
+			g.Offset(offset);
 			// If the child already fits inside the area within the margin, the offset is left
 			// unchanged.
-			if (b.ilb(g))
+			if (b.Contains(g))
 			{
 				return false;
 			}
 			c.Point o = offset;
-			if (g.ijk.iqv < b.ijk.iqv)
+			if (g.Min.Y < b.Min.Y)
 			{
 				// Moves the content down by the top gap so that the child's top edge meets the
 				// visible top edge.
-				o.iqv = o.iqv + (b.ijo().iqv - g.ijo().iqv);
+				o.Y = o.Y + (b.GetMin().Y - g.GetMin().Y);
 			}
-			else if (g.ijl.iqv > b.ijl.iqv)
+			else if (g.Max.Y > b.Max.Y)
 			{
 				// The upward shift is capped by the child's own top coordinate, so content is
 				// never pushed past its origin.
-				o.iqv = o.iqv - Math.Min(g.ijl.iqv - b.ijq().iqv, g.ijk.iqv);
+				o.Y = o.Y - Math.Min(g.Max.Y - b.GetMax().Y, g.Min.Y);
 			}
-			if (g.ijk.iqu < b.ijk.iqu)
+			if (g.Min.X < b.Min.X)
 			{
 				// Horizontal counterpart of the vertical case above, handling the left edge.
-				o.iqu = o.iqu + (b.ijk.iqu - g.ijo().iqu);
+				o.X = o.X + (b.Min.X - g.GetMin().X);
 			}
-			else if (g.ijl.iqu > b.ijl.iqu)
+			else if (g.Max.X > b.Max.X)
 			{
 				// Horizontal counterpart of the vertical case above, handling the right edge.
-				o.iqu = o.iqu - Math.Min(g.ijl.iqu - b.ijl.iqu, g.ijk.iqu);
+				o.X = o.X - Math.Min(g.Max.X - b.Max.X, g.Min.X);
 			}
 			cfw(o);
 			return true;
@@ -418,14 +418,14 @@ namespace App.Widgets
 		public override c.Size GetPreferredSize()
 		{
 			UpdateState();
-			if (ChildBounds.ikl())
+			if (ChildBounds.IsDegenerate())
 			{
 				// With no measured children, the content size is the panel's own placement size.
-				return placement2.ijy();
+				return placement2.GetSize();
 			}
 			// The margin is added back so that the scroll range includes padding around the
 			// children.
-			return (ChildBounds + Margin2).ijy();
+			return (ChildBounds + Margin2).GetSize();
 		}
 
 		/// <summary>
@@ -480,13 +480,13 @@ namespace App.Widgets
 			}
 			// The value check stops an update loop between the bar and the offset. Vertical bar
 			// values are the negated offset, so 30 on the bar gives offset -30.
-			if (object.ReferenceEquals(a, PrimarySource) && offset.iqv != a.Value)
+			if (object.ReferenceEquals(a, PrimarySource) && offset.Y != a.Value)
 			{
-				cfw(new c.Point(offset.iqu, -a.Value));
+				cfw(new c.Point(offset.X, -a.Value));
 			}
-			if (object.ReferenceEquals(a, SecondarySource) && offset.iqu != a.Value)
+			if (object.ReferenceEquals(a, SecondarySource) && offset.X != a.Value)
 			{
-				cfw(new c.Point(-a.Value, offset.iqv));
+				cfw(new c.Point(-a.Value, offset.Y));
 			}
 		}
 
@@ -499,37 +499,37 @@ namespace App.Widgets
 			c.Point g = offset;
 			// An axis is skipped when its range is empty, that is when the content fits on that
 			// axis.
-			if (b.ink < 0 || b.inm > 0)
+			if (b.Y1 < 0 || b.Y2 > 0)
 			{
 				// Movement is applied only toward the open end of the range, so an offset past a
 				// limit is not pushed further out.
-				if (g.iqv < b.inm && a.iqv > 0 || g.iqv > b.ink && a.iqv < 0)
+				if (g.Y < b.Y2 && a.Y > 0 || g.Y > b.Y1 && a.Y < 0)
 				{
-					g.iqv = g.iqv + a.iqv;
+					g.Y = g.Y + a.Y;
 					// After the move the offset is clamped into the range; for example, range
 					// -200..0 with offset -190 and delta -50 gives -200.
-					if (g.iqv < b.ink)
+					if (g.Y < b.Y1)
 					{
-						g.iqv = b.ink;
+						g.Y = b.Y1;
 					}
-					if (g.iqv > b.inm)
+					if (g.Y > b.Y2)
 					{
-						g.iqv = b.inm;
+						g.Y = b.Y2;
 					}
 				}
 			}
-			if (b.inj < 0 || b.inl > 0)
+			if (b.X1 < 0 || b.X2 > 0)
 			{
-				if (g.iqu < b.inl && a.iqu > 0 || g.iqu > b.inj && a.iqu < 0)
+				if (g.X < b.X2 && a.X > 0 || g.X > b.X1 && a.X < 0)
 				{
-					g.iqu = g.iqu + a.iqu;
-					if (g.iqu < b.inj)
+					g.X = g.X + a.X;
+					if (g.X < b.X1)
 					{
-						g.iqu = b.inj;
+						g.X = b.X1;
 					}
-					if (g.iqu > b.inl)
+					if (g.X > b.X2)
 					{
-						g.iqu = b.inl;
+						g.X = b.X2;
 					}
 				}
 			}
@@ -541,7 +541,7 @@ namespace App.Widgets
 		/// </summary>
 		protected void ResetOffset()
 		{
-			ChildBounds = c.Rect2.ijm;
+			ChildBounds = c.Rect2.Empty;
 			// With no children the bounds stay empty, and GetClampRange and the content size treat
 			// the content as having no extent.
 			if (children2.Count == 0)
@@ -561,15 +561,15 @@ namespace App.Widgets
 			{
 				// The bar's range is the negated offset range, so bar values grow as the content
 				// moves up or left.
-				PrimarySource.SetRange(-a.ink, -a.inm);
+				PrimarySource.SetRange(-a.Y1, -a.Y2);
 				// SetValueClamped keeps the bar inside its range even when the current offset is
 				// outside it.
-				PrimarySource.SetValueClamped(-Offset().iqv);
+				PrimarySource.SetValueClamped(-Offset().Y);
 			}
 			if (SecondarySource != null)
 			{
-				SecondarySource.SetRange(-a.inj, -a.inl);
-				SecondarySource.SetValueClamped(-Offset().iqu);
+				SecondarySource.SetRange(-a.X1, -a.X2);
+				SecondarySource.SetValueClamped(-Offset().X);
 			}
 		}
 
@@ -579,14 +579,14 @@ namespace App.Widgets
 		public c.Defaults GetClampRange()
 		{
 			c.Rect2 a = LocalBounds() - Margin2;
-			c.Rect2 b = a.ikv(ChildBounds);
+			c.Rect2 b = a.Intersect(ChildBounds);
 			// If the visible area and the child bounds do not overlap, the range is taken from the
 			// visible area itself.
-			if (b.ikl())
+			if (b.IsDegenerate())
 			{
-				return a.ikw(ChildBounds);
+				return a.GetMargin(ChildBounds);
 			}
-			return b.ikw(ChildBounds);
+			return b.GetMargin(ChildBounds);
 		}
 
 		/// <summary>
@@ -594,7 +594,7 @@ namespace App.Widgets
 		/// </summary>
 		private void CollectChildBounds(Widget a)
 		{
-			ChildBounds.ikt(a.GetMarginBounds());
+			ChildBounds.Include(a.GetMarginBounds());
 		}
 
 		/// <summary>

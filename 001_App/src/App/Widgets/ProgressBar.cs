@@ -277,7 +277,7 @@ namespace App.Widgets
 			if (FillImage != null && FillImage.iyx())
 			{
 				// The natural size is the size of tile 0 of the image.
-				return FillImage.izd(0).ijy();
+				return FillImage.izd(0).GetSize();
 			}
 
 			// 返回默认
@@ -507,25 +507,25 @@ namespace App.Widgets
 				// The offsets shrink the usable span. With StartOffset 0.1, EndOffset 0.1 and
 				// Value 0.5, a is 0.1 + 0.5*0.8 = 0.5. On a width of 200 that gives x = 100.
 				case SliderOrientation.LeftToRight:
-					FillRect.iqu = (int) (Width() * a);
-					FillRect.iqv = Height() >> 1;
+					FillRect.X = (int) (Width() * a);
+					FillRect.Y = Height() >> 1;
 					break;
 
 				case SliderOrientation.BottomToTop:
-					FillRect.iqu = Width() >> 1;
+					FillRect.X = Width() >> 1;
 					// Bottom-to-top is measured from the top edge, hence 1 - a. With a = 0.25 on a
 					// height of 80, y = 60.
-					FillRect.iqv = (int) (Height() * (1.0f - a));
+					FillRect.Y = (int) (Height() * (1.0f - a));
 					break;
 
 				case SliderOrientation.RightToLeft:
-					FillRect.iqu = (int) (Width() * (1.0f - a));
-					FillRect.iqv = Height() >> 1;
+					FillRect.X = (int) (Width() * (1.0f - a));
+					FillRect.Y = Height() >> 1;
 					break;
 
 				case SliderOrientation.TopToBottom:
-					FillRect.iqu = Width() >> 1;
-					FillRect.iqv = (int) (Height() * a);
+					FillRect.X = Width() >> 1;
+					FillRect.Y = (int) (Height() * a);
 					break;
 			}
 		}
@@ -560,35 +560,35 @@ namespace App.Widgets
 				if (FillImage != null && FillImage.iyx())
 				{
 					// 计算矩形
-					var r = Geometry.Rect2.ijm;
-					var r1 = Geometry.Rect2.ijm;
+					var r = Geometry.Rect2.Empty;
+					var r1 = Geometry.Rect2.Empty;
 					switch (FillDirection)
 					{
 						case SliderOrientation.LeftToRight:
 							// r is the filled part, drawn with the OverlayIndex tile. r1 is the
 							// remainder, drawn with the ImageIndex tile.
-							r = new Geometry.Rect2(0, 0, FillRect.iqu, placement2.ikh());
-							r1 = new Geometry.Rect2(FillRect.iqu, 0, placement2.ikf() - FillRect.iqu, placement2.ikh());
+							r = new Geometry.Rect2(0, 0, FillRect.X, placement2.GetHeight());
+							r1 = new Geometry.Rect2(FillRect.X, 0, placement2.GetWidth() - FillRect.X, placement2.GetHeight());
 							break;
 
 						case SliderOrientation.RightToLeft:
-							r = new Geometry.Rect2(FillRect.iqu, 0, placement2.ikf() - FillRect.iqu, placement2.ikh());
-							r1 = new Geometry.Rect2(0, 0, FillRect.iqu, placement2.ikh());
+							r = new Geometry.Rect2(FillRect.X, 0, placement2.GetWidth() - FillRect.X, placement2.GetHeight());
+							r1 = new Geometry.Rect2(0, 0, FillRect.X, placement2.GetHeight());
 							break;
 
 						case SliderOrientation.TopToBottom:
-							r = new Geometry.Rect2(0, 0, placement2.ikf(), FillRect.iqv);
-							r1 = new Geometry.Rect2(0, FillRect.iqv, placement2.ikf(), placement2.ikh() - FillRect.iqv);
+							r = new Geometry.Rect2(0, 0, placement2.GetWidth(), FillRect.Y);
+							r1 = new Geometry.Rect2(0, FillRect.Y, placement2.GetWidth(), placement2.GetHeight() - FillRect.Y);
 							break;
 
 						case SliderOrientation.BottomToTop:
-							r = new Geometry.Rect2(0, FillRect.iqv, placement2.ikf(), placement2.ikh() - FillRect.iqv);
-							r1 = new Geometry.Rect2(0, 0, placement2.ikf(), FillRect.iqv);
+							r = new Geometry.Rect2(0, FillRect.Y, placement2.GetWidth(), placement2.GetHeight() - FillRect.Y);
+							r1 = new Geometry.Rect2(0, 0, placement2.GetWidth(), FillRect.Y);
 							break;
 					}
 
 					// 获取区块
-					if (!r1.ikl() && FillImage.iza(ImageIndex))
+					if (!r1.IsDegenerate() && FillImage.iza(ImageIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);
@@ -599,7 +599,7 @@ namespace App.Widgets
 					}
 
 					// 获取区块
-					if (!r.ikl() && FillImage.iza(OverlayIndex))
+					if (!r.IsDegenerate() && FillImage.iza(OverlayIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);

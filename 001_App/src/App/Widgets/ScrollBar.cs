@@ -159,10 +159,10 @@ namespace App.Widgets
 			
 			// Process the attributes.
 			this.ImagePathText = string.Empty;
-			this.ArrangeMode = Geometry.Alignment.ita;
+			this.ArrangeMode = Geometry.Alignment.Empty;
 
 			// Set the other attributes.
-			this.DragOffset = Geometry.Point.iqw;
+			this.DragOffset = Geometry.Point.Zero;
 
 			// Default range is 0 to 100 with a step of one, so the value moves in whole numbers
 			// within that range until SetRange changes it.
@@ -649,7 +649,7 @@ namespace App.Widgets
 			this.ImageHandle = null;
 			// These reset values must match the checks in IsDefaultAttribute; otherwise a freshly
 			// reset bar would save attributes it does not need.
-			this.ArrangeMode = (Geometry.Alignment)Geometry.Defaults.inn;
+			this.ArrangeMode = (Geometry.Alignment)Geometry.Defaults.Empty;
 			this.LayoutMode = LayoutMode.Overlay;
 			this.PlacementSide = Side.Left;
 			this.Ratio = 0.0f;
@@ -758,7 +758,7 @@ namespace App.Widgets
 			if (this.effectiveEnabled)
 			{
 				// Initialize the drag origin.
-				this.DragOffset.irc(0, 0);
+				this.DragOffset.SetXY(0, 0);
 
 				// Access the entry.
 				this.SetRatio(this.PositionToRatio(b - this.AbsolutePosition()));
@@ -871,7 +871,7 @@ namespace App.Widgets
 				case ScrollBarAttribute.Alignment:
 				{
 					// Update the alignment.
-					this.Alignment = Geometry.Alignment.itx(b);
+					this.Alignment = Geometry.Alignment.Read(b);
 					return true;
 				}
 
@@ -950,7 +950,7 @@ namespace App.Widgets
 				case ScrollBarAttribute.Alignment:
 				{
 					// Write the alignment.
-					Geometry.Alignment.itw(b, this.ArrangeMode);
+					Geometry.Alignment.Write(b, this.ArrangeMode);
 					return true;
 				}
 
@@ -1028,7 +1028,7 @@ namespace App.Widgets
 				case ScrollBarAttribute.Alignment:
 				{
 					// Verify the value.
-					return this.ArrangeMode.itp();
+					return this.ArrangeMode.IsEmpty();
 				}
 
 				case ScrollBarAttribute.DisplayMode:
@@ -1176,7 +1176,7 @@ namespace App.Widgets
 			// The thumb centre is the decrease button's length plus half the thumb plus the free
 			// track times the ratio. For example, a width of 200, buttons of 20, a thumb of 40 and
 			// a ratio of 0.5 give 20 + 20 + 60 = 100.
-			Geometry.Point a = Geometry.Point.iqw;
+			Geometry.Point a = Geometry.Point.Zero;
 
 			// Switch the orientation.
 			switch (this.PlacementSide)
@@ -1184,34 +1184,34 @@ namespace App.Widgets
 				case Side.Left:
 				{
 					// Calculate the position.
-					a.iqu = this.DecreaseButton.Width() + (this.ThumbButton.Width() >> 1) + (int)((this.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width() - this.ThumbButton.Width()) * this.Ratio);
-					a.iqv = this.Height() >> 1;
+					a.X = this.DecreaseButton.Width() + (this.ThumbButton.Width() >> 1) + (int)((this.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width() - this.ThumbButton.Width()) * this.Ratio);
+					a.Y = this.Height() >> 1;
 					break;
 				}
 
 				case Side.Bottom:
 				{
 					// Calculate the position.
-					a.iqu = this.Width() >> 1;
+					a.X = this.Width() >> 1;
 					// On Bottom and Right the ratio is inverted, so a ratio of zero puts the thumb
 					// at the far end from the decrease button.
-					a.iqv = this.DecreaseButton.Height() + (this.ThumbButton.Height() >> 1) + (int)((this.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height() - this.ThumbButton.Height()) * (1 - this.Ratio));
+					a.Y = this.DecreaseButton.Height() + (this.ThumbButton.Height() >> 1) + (int)((this.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height() - this.ThumbButton.Height()) * (1 - this.Ratio));
 					break;
 				}
 
 				case Side.Right:
 				{
 					// Calculate the position.
-					a.iqu = this.DecreaseButton.Width() + (this.ThumbButton.Width() >> 1) + (int)((this.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width() - this.ThumbButton.Width()) * (1 - this.Ratio));
-					a.iqv = this.Height() >> 1;
+					a.X = this.DecreaseButton.Width() + (this.ThumbButton.Width() >> 1) + (int)((this.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width() - this.ThumbButton.Width()) * (1 - this.Ratio));
+					a.Y = this.Height() >> 1;
 					break;
 				}
 
 				case Side.Top:
 				{
 					// Calculate the position.
-					a.iqu = this.Width() >> 1;
-					a.iqv = this.DecreaseButton.Height() + (this.ThumbButton.Height() >> 1) + (int)((this.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height() - this.ThumbButton.Height()) * this.Ratio);
+					a.X = this.Width() >> 1;
+					a.Y = this.DecreaseButton.Height() + (this.ThumbButton.Height() >> 1) + (int)((this.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height() - this.ThumbButton.Height()) * this.Ratio);
 					break;
 				}
 			}
@@ -1292,32 +1292,32 @@ namespace App.Widgets
 					case Side.Left:
 					{
 						// Adjust the region.
-						a.ikg(a.ikf() - (this.DecreaseButton.Width() + this.IncreaseButton.Width()));
-						a.ikc(a.ikb() + this.DecreaseButton.Width());
+						a.SetWidth(a.GetWidth() - (this.DecreaseButton.Width() + this.IncreaseButton.Width()));
+						a.SetLeft(a.GetLeft() + this.DecreaseButton.Width());
 						break;
 					}
 
 					case Side.Bottom:
 					{
 						// Adjust the region.
-						a.iki(a.ikh() - (this.DecreaseButton.Height() + this.IncreaseButton.Height()));
-						a.ike(a.ikd() + this.IncreaseButton.Height());
+						a.SetHeight(a.GetHeight() - (this.DecreaseButton.Height() + this.IncreaseButton.Height()));
+						a.SetTop(a.GetTop() + this.IncreaseButton.Height());
 						break;
 					}
 
 					case Side.Right:
 					{
 						// Adjust the region.
-						a.ikg(a.ikf() - (this.DecreaseButton.Width() + this.IncreaseButton.Width()));
-						a.ikc(a.ikb() + this.IncreaseButton.Width());
+						a.SetWidth(a.GetWidth() - (this.DecreaseButton.Width() + this.IncreaseButton.Width()));
+						a.SetLeft(a.GetLeft() + this.IncreaseButton.Width());
 						break;
 					}
 
 					case Side.Top:
 					{
 						// Adjust the region.
-						a.iki(a.ikh() - (this.DecreaseButton.Height() + this.IncreaseButton.Height()));
-						a.ike(a.ikd() + this.DecreaseButton.Height());
+						a.SetHeight(a.GetHeight() - (this.DecreaseButton.Height() + this.IncreaseButton.Height()));
+						a.SetTop(a.GetTop() + this.DecreaseButton.Height());
 						break;
 					}
 				}
@@ -1560,7 +1560,7 @@ namespace App.Widgets
 				case Side.Left:
 				{
 					// Calculate the value.
-					value = ((a.iqu - this.DragOffset.iqu - (this.ThumbButton.Width() >> 1) - this.DecreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
+					value = ((a.X - this.DragOffset.X - (this.ThumbButton.Width() >> 1) - this.DecreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
 
 					break;
 				}
@@ -1568,7 +1568,7 @@ namespace App.Widgets
 				case Side.Bottom:
 				{
 					// Calculate the value.
-					value = ((this.Height() - a.iqv - this.DragOffset.iqv - (this.ThumbButton.Height() >> 1) - this.IncreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
+					value = ((this.Height() - a.Y - this.DragOffset.Y - (this.ThumbButton.Height() >> 1) - this.IncreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
 
 					break;
 				}
@@ -1576,7 +1576,7 @@ namespace App.Widgets
 				case Side.Right:
 				{
 					// Calculate the value.
-					value = ((this.Width() - a.iqu - this.DragOffset.iqu - (this.ThumbButton.Width() >> 1) - this.IncreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
+					value = ((this.Width() - a.X - this.DragOffset.X - (this.ThumbButton.Width() >> 1) - this.IncreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
 
 					break;
 				}
@@ -1584,7 +1584,7 @@ namespace App.Widgets
 				case Side.Top:
 				{
 					// Calculate the value.
-					value = ((a.iqv - this.DragOffset.iqv - (this.ThumbButton.Height() >> 1) - this.DecreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
+					value = ((a.Y - this.DragOffset.Y - (this.ThumbButton.Height() >> 1) - this.DecreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
 
 					break;
 				}

@@ -60,28 +60,28 @@ namespace App.Widgets
             bool flag = position == SlidePosition.CenterLeft1;
             if (flag)
             {
-                move.SetFromPosition((Vector22)new Point(-bounds.Width(), bounds.Location.Y));
+                move.SetFromPosition((Vector22)new Point(-bounds.GetWidth(), bounds.Min.Y));
             }
             else
             {
                 bool flag2 = position == SlidePosition.CenterRight1;
                 if (flag2)
                 {
-                    move.SetFromPosition((Vector22)new Point(currentScreenSize.Width(), bounds.Location.Y));
+                    move.SetFromPosition((Vector22)new Point(currentScreenSize.GetX(), bounds.Min.Y));
                 }
                 else
                 {
                     bool flag3 = position == SlidePosition.TopCenter1;
                     if (flag3)
                     {
-                        move.SetFromPosition((Vector22)new Point(bounds.Location.X, -bounds.Height()));
+                        move.SetFromPosition((Vector22)new Point(bounds.Min.X, -bounds.GetHeight()));
                     }
                     else
                     {
                         bool flag4 = position == SlidePosition.BottomCenter1;
                         if (flag4)
                         {
-                            move.SetFromPosition((Vector22)new Point(bounds.Location.X, currentScreenSize.Height()));
+                            move.SetFromPosition((Vector22)new Point(bounds.Min.X, currentScreenSize.GetY()));
                         }
                     }
                 }

@@ -56,7 +56,7 @@ namespace App.Widgets
 			Bootstrap.Bootstrap.pbr();
 
 			// Initialize the attributes.
-			this.DragOrigin = Geometry.Point.iqw;
+			this.DragOrigin = Geometry.Point.Zero;
 		}
 
 		/// <summary>
@@ -415,34 +415,34 @@ namespace App.Widgets
 				case SliderOrientation.LeftToRight:
 				{
 					// Calculate the position.
-					this.FillRect.iqu = (int)Math.Round((this.Width() - this.Thumb.Width()) * (double)this.Value) + (this.Thumb.Width() >> 1);
-					this.FillRect.iqv = this.Height() >> 1;
+					this.FillRect.X = (int)Math.Round((this.Width() - this.Thumb.Width()) * (double)this.Value) + (this.Thumb.Width() >> 1);
+					this.FillRect.Y = this.Height() >> 1;
 					break;
 				}
 
 				case SliderOrientation.BottomToTop:
 				{
 					// Calculate the position.
-					this.FillRect.iqu = this.Width() >> 1;
+					this.FillRect.X = this.Width() >> 1;
 					// BottomToTop and RightToLeft use one minus the value, so a value of zero puts
 					// the thumb at the bottom or right.
-					this.FillRect.iqv = (int)Math.Round((this.Height() - this.Thumb.Height()) * (double)(1 - this.Value)) + (this.Thumb.Height() >> 1);
+					this.FillRect.Y = (int)Math.Round((this.Height() - this.Thumb.Height()) * (double)(1 - this.Value)) + (this.Thumb.Height() >> 1);
 					break;
 				}
 
 				case SliderOrientation.RightToLeft:
 				{
 					// Calculate the position.
-					this.FillRect.iqu = (int)Math.Round((this.Width() - this.Thumb.Width()) * (double)(1 - this.Value)) + (this.Thumb.Width() >> 1);
-					this.FillRect.iqv = this.Height() >> 1;
+					this.FillRect.X = (int)Math.Round((this.Width() - this.Thumb.Width()) * (double)(1 - this.Value)) + (this.Thumb.Width() >> 1);
+					this.FillRect.Y = this.Height() >> 1;
 					break;
 				}
 
 				case SliderOrientation.TopToBottom:
 				{
 					// Calculate the position.
-					this.FillRect.iqu = this.Width() >> 1;
-					this.FillRect.iqv = (int)Math.Round((this.Height() - this.Thumb.Height()) * (double)this.Value) + (this.Thumb.Height() >> 1);
+					this.FillRect.X = this.Width() >> 1;
+					this.FillRect.Y = (int)Math.Round((this.Height() - this.Thumb.Height()) * (double)this.Value) + (this.Thumb.Height() >> 1);
 					break;
 				}
 			}
@@ -539,28 +539,28 @@ namespace App.Widgets
 				case SliderOrientation.LeftToRight:
 				{
 					// Calculate the value.
-					value = (float)(a.iqu - this.DragOrigin.iqu - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
+					value = (float)(a.X - this.DragOrigin.X - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
 					break;
 				}
 
 				case SliderOrientation.BottomToTop:
 				{
 					// Calculate the value.
-					value = (float)(this.Height() - a.iqv - this.DragOrigin.iqv - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
+					value = (float)(this.Height() - a.Y - this.DragOrigin.Y - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
 					break;
 				}
 
 				case SliderOrientation.RightToLeft:
 				{
 					// Calculate the value.
-					value = (float)(this.Width() - a.iqu - this.DragOrigin.iqu - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
+					value = (float)(this.Width() - a.X - this.DragOrigin.X - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
 					break;
 				}
 
 				case SliderOrientation.TopToBottom:
 				{
 					// Calculate the value.
-					value = (float)(a.iqv - this.DragOrigin.iqv - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
+					value = (float)(a.Y - this.DragOrigin.Y - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
 					break;
 				}
 			}

@@ -385,8 +385,8 @@ namespace App.Widgets
 					Rect2 local = this.LocalBounds();
 					// Centers the icon in the local bounds; for example 100 wide with a 40 wide
 					// icon gives an offset of left + 30.
-					offset.X = local.TopLeft.X + (local.GetWidth() - this.contentLayout.GetWidth()) / 2;
-					offset.Y = local.TopLeft.Y + (local.GetHeight() - this.contentLayout.GetHeight()) / 2;
+					offset.X = local.Min.X + (local.GetWidth() - this.contentLayout.GetWidth()) / 2;
+					offset.Y = local.Min.Y + (local.GetHeight() - this.contentLayout.GetHeight()) / 2;
 					this.contentLayout.Offset(offset);
 				}
 				else

@@ -93,7 +93,7 @@ namespace App.Widgets
             textColor = Color2.iuq;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
-            padding = Defaults.inn;
+            padding = Defaults.Empty;
             wrap = true;
             glyphs = new ReusableList<ClipRegion>();
             drawCommands = new ReusableList<ClipRegion>();
@@ -254,7 +254,7 @@ namespace App.Widgets
             textColor = Color2.iuq;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
-            padding = Defaults.inn;
+            padding = Defaults.Empty;
             maxLines = 0;
             wrap = true;
         }
@@ -335,7 +335,7 @@ namespace App.Widgets
                 case TextBlockAttribute.text_layout_set: SetTextColor(ReaderExtensions.ReadAkvValue(reader)); return true;
                 case TextBlockAttribute.layout_set: SetAlignment((Core2.Alignment)ReaderExtensions.ReadInt32(reader)); return true;
                 case TextBlockAttribute.align_set: SetVerticalAlignment((VerticalAlignment)ReaderExtensions.ReadInt32(reader)); return true;
-                case TextBlockAttribute.font_size_set: SetPadding(Defaults.iom(reader)); return true;
+                case TextBlockAttribute.font_size_set: SetPadding(Defaults.ReadCorners(reader)); return true;
                 case TextBlockAttribute.line_space_set: SetMaxLines(ReaderExtensions.ReadInt32(reader)); return true;
                 case TextBlockAttribute.is_wrap_set: SetWrap(ReaderExtensions.ReadBool(reader)); return true;
                 default: return base.SetAttribute(index, reader);
@@ -351,7 +351,7 @@ namespace App.Widgets
                 case TextBlockAttribute.text_layout_set: writer.Write(textColor); return true;
                 case TextBlockAttribute.layout_set: writer.Write((int)alignment); return true;
                 case TextBlockAttribute.align_set: writer.Write((int)verticalAlignment); return true;
-                case TextBlockAttribute.font_size_set: Defaults.iol(writer, padding); return true;
+                case TextBlockAttribute.font_size_set: Defaults.WriteCorners(writer, padding); return true;
                 case TextBlockAttribute.line_space_set: writer.Write(maxLines); return true;
                 case TextBlockAttribute.is_wrap_set: writer.Write(wrap); return true;
                 default: return base.GetAttribute(index, writer);
@@ -367,7 +367,7 @@ namespace App.Widgets
                 case TextBlockAttribute.text_layout_set: return textColor == Color2.iuq;
                 case TextBlockAttribute.layout_set: return alignment == Core2.Alignment.iup;
                 case TextBlockAttribute.align_set: return verticalAlignment == VerticalAlignment.ius;
-                case TextBlockAttribute.font_size_set: return padding.ioe();
+                case TextBlockAttribute.font_size_set: return padding.IsZero();
                 case TextBlockAttribute.line_space_set: return maxLines == 0;
                 case TextBlockAttribute.is_wrap_set: return wrap == true;
             }
@@ -394,14 +394,14 @@ namespace App.Widgets
 
         /// <summary>
         /// Padding is taken off the available width and added back to the result. For example, a
-        /// width of 200 with a padding iny of 10 measures at 190 and adds 10 back to the size.
+        /// width of 200 with a padding SumX of 10 measures at 190 and adds 10 back to the size.
         /// </summary>
         public virtual Size GetPreferredSize(int width)
         {
             UpdateState();
-            var m = TextLayoutEngine.MeasureText(displayText, font, maxLines, width - padding.iny(), wrap);
-            m.ipq += padding.iny();
-            m.ipr += padding.inx();
+            var m = TextLayoutEngine.MeasureText(displayText, font, maxLines, width - padding.SumX(), wrap);
+            m.X += padding.SumX();
+            m.Y += padding.SumY();
             return m;
         }
 
@@ -611,9 +611,9 @@ namespace App.Widgets
         public override Size GetPreferredSize(int width)
         {
             UpdateState();
-            var m = TextLayoutEngine.MeasureRichText(renderedText, font, maxLines, width - padding.iny(), wrap);
-            m.ipq += padding.iny();
-            m.ipr += padding.inx();
+            var m = TextLayoutEngine.MeasureRichText(renderedText, font, maxLines, width - padding.SumX(), wrap);
+            m.X += padding.SumX();
+            m.Y += padding.SumY();
             return m;
         }
 

@@ -28,7 +28,7 @@ namespace App.Widgets
         protected string text = string.Empty;
         protected Alignment horizontalAlign = Alignment.H_UNDEFINED;
         protected VerticalAlignment verticalAlign;
-        protected Defaults padding = Defaults.inn;
+        protected Defaults padding = Defaults.Empty;
         protected int maxLength;
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace App.Widgets
         protected int caretOffset;
 
         protected bool cursorVisible;
-        protected Rect2 layoutCache = Rect2.ijm;  /* actual text restricted area */
+        protected Rect2 layoutCache = Rect2.Empty;  /* actual text restricted area */
         protected float blinkTimer;
         /// <summary>
         /// The caret shows for one interval and hides for the next, so the full blink cycle is 0.5
@@ -240,12 +240,12 @@ namespace App.Widgets
             text = string.Empty;
             horizontalAlign = Alignment.H_UNDEFINED;
             verticalAlign = VerticalAlignment.CENTER;
-            padding = Defaults.inn;
+            padding = Defaults.Empty;
             maxLength = 0;
 
             blinkTimer = 0;
             blinkInterval = 0.25f;
-            layoutCache = Rect2.ijm;
+            layoutCache = Rect2.Empty;
             caretPosition = 0;
             caretOffset = 0;
             cursorVisible = false;
@@ -279,10 +279,10 @@ namespace App.Widgets
             UpdateState();
 
             var result = TextLayoutEngine.MeasureText(text, font, maxLength, int.MaxValue, false);
-            result.ipq = Width();
+            result.X = Width();
             // Width always follows the widget; an empty measure (height 0) falls back to the
             // widget height, otherwise padding is added to the text height.
-            result.ipr = result.ipr == 0 ? Height() : padding.inx() + result.ipr;
+            result.Y = result.Y == 0 ? Height() : padding.SumY() + result.Y;
             return result;
         }
 
@@ -440,7 +440,7 @@ namespace App.Widgets
                     return true;
 
                 case TextAttribute.Padding:
-                    Padding = Defaults.iom(from);
+                    Padding = Defaults.ReadCorners(from);
                     return true;
 
                 case TextAttribute.MaxLength:
@@ -472,7 +472,7 @@ namespace App.Widgets
                     return true;
 
                 case TextAttribute.Padding:
-                    Defaults.iol(to, padding);
+                    Defaults.WriteCorners(to, padding);
                     return true;
 
                 case TextAttribute.MaxLength:
@@ -501,7 +501,7 @@ namespace App.Widgets
                     return verticalAlign == VerticalAlignment.CENTER;
 
                 case TextAttribute.Padding:
-                    return padding.ioe();
+                    return padding.IsZero();
 
                 case TextAttribute.MaxLength:
                     return maxLength == 0;
@@ -555,16 +555,16 @@ namespace App.Widgets
                 CollectCarppostion();
 
                 // Setup the default value for the caret shape.
-                cursorShape.SetCorners(new Rect2(caretOffset, 0, 1, layoutCache.ikh()));
+                cursorShape.SetCorners(new Rect2(caretOffset, 0, 1, layoutCache.GetHeight()));
                 cursorShape.SetBlendMode(Color2.iuq);
                 cursorShape.SetViewport(null);
-                cursorShape.SetBox(global::Geometry.Bounds.ilm);
+                cursorShape.SetBox(global::Geometry.Bounds.Empty);
             }
 
             if (IsDirty(36737u))
             {
                 selectionRects.Clear();
-                TextLayoutEngine.AppendShiftedOptional(selectionRects, textGlyphs, AbsolutePosition() + layoutCache.ijk, false);
+                TextLayoutEngine.AppendShiftedOptional(selectionRects, textGlyphs, AbsolutePosition() + layoutCache.Min, false);
                 TextLayoutEngine.ClipAll(selectionRects, ContentBounds());
             }
 
@@ -577,7 +577,7 @@ namespace App.Widgets
             if (IsDirty(167809u))
             {
                 cursorDrawable.CopyFrom(cursorShape);
-                cursorDrawable.Offset(AbsolutePosition() + layoutCache.ijk);
+                cursorDrawable.Offset(AbsolutePosition() + layoutCache.Min);
                 cursorDrawable.ClipTo(ContentBounds());
             }
 
@@ -646,44 +646,44 @@ namespace App.Widgets
         private void CollectCarppostion()
         {
             if (font == null) {
-                layoutCache = Rect2.ijm;
+                layoutCache = Rect2.Empty;
                 return;   // invalid font
             }
 
             var textRect = LocalBounds() - padding;
-            layoutCache.ijz(font.iyc(text, maxLength, 0, false));
-            layoutCache.ijx(CalculateTextViewportPos());
+            layoutCache.SetSize(font.iyc(text, maxLength, 0, false));
+            layoutCache.SetTopLeft(CalculateTextViewportPos());
 
             // Adjust the text area.
-            if (layoutCache.ikf() > textRect.ikf()) {
+            if (layoutCache.GetWidth() > textRect.GetWidth()) {
                 // Caret past the right edge: shift the text left so the caret lands at the edge,
                 // then pull up to half the area width more so text after the caret shows.
-                if (layoutCache.ijk.iqu + caretOffset >= Width() - padding.inl - 1) {
-                    var dst = new Point(Width() - padding.inl - 1 - caretOffset, layoutCache.ijk.iqv);
-                    int dt = layoutCache.ikf() - caretOffset;
+                if (layoutCache.Min.X + caretOffset >= Width() - padding.X2 - 1) {
+                    var dst = new Point(Width() - padding.X2 - 1 - caretOffset, layoutCache.Min.Y);
+                    int dt = layoutCache.GetWidth() - caretOffset;
                     if (dt > 0) {
-                        if (dt > (textRect.ikf() >> 1))
-                            dt = textRect.ikf() >> 1;
+                        if (dt > (textRect.GetWidth() >> 1))
+                            dt = textRect.GetWidth() >> 1;
 
-                        dst.iqu -= dt;
+                        dst.X -= dt;
                     }
 
-                    layoutCache.ijx(dst);
-                } else if (caretOffset + layoutCache.ijk.iqu <= padding.inj) {
-                    var dst = new Point(padding.inj - caretOffset, layoutCache.ijk.iqv);
+                    layoutCache.SetTopLeft(dst);
+                } else if (caretOffset + layoutCache.Min.X <= padding.X1) {
+                    var dst = new Point(padding.X1 - caretOffset, layoutCache.Min.Y);
                     int dt = caretOffset;
                     if (dt > 0) {
-                        if (dt > (textRect.ikf() >> 1))
-                            dt = textRect.ikf() >> 1;
+                        if (dt > (textRect.GetWidth() >> 1))
+                            dt = textRect.GetWidth() >> 1;
 
-                        dst.iqu += dt;
+                        dst.X += dt;
                     }
 
-                    layoutCache.ijx(dst);
-                } else if (layoutCache.ijk.iqu >= padding.inj) {
-                    layoutCache.ijx(new Point(padding.inj, layoutCache.ijk.iqv));
-                } else if (layoutCache.ijl.iqu <= Width() - padding.inl - 1) {
-                    layoutCache.ijx(new Point(Width() - padding.inl - 1 - layoutCache.ikf(), layoutCache.ijk.iqv));
+                    layoutCache.SetTopLeft(dst);
+                } else if (layoutCache.Min.X >= padding.X1) {
+                    layoutCache.SetTopLeft(new Point(padding.X1, layoutCache.Min.Y));
+                } else if (layoutCache.Max.X <= Width() - padding.X2 - 1) {
+                    layoutCache.SetTopLeft(new Point(Width() - padding.X2 - 1 - layoutCache.GetWidth(), layoutCache.Min.Y));
                 }
             }
         }
@@ -691,21 +691,21 @@ namespace App.Widgets
         private Point CalculateTextViewportPos()
         {
             if (font == null) {
-                return Point.iqw;
+                return Point.Zero;
             }
 
             var textRegion = LocalBounds() - padding;
-            var dst = textRegion.ijk;
+            var dst = textRegion.Min;
 
             switch (horizontalAlign) {
                 case Alignment.H_CENTER:
                     // Centered text gets half the spare width; >> 1 rounds down, e.g. a spare of 9
                     // px gives 4.
-                    dst.iqu += ((textRegion.ikf() - layoutCache.ikf()) >> 1);
+                    dst.X += ((textRegion.GetWidth() - layoutCache.GetWidth()) >> 1);
                     break;
 
                 case Alignment.H_RIGHT:
-                    dst.iqu += (textRegion.ikf() - layoutCache.ikf());
+                    dst.X += (textRegion.GetWidth() - layoutCache.GetWidth());
                     break;
 
                 case Alignment.H_UNDEFINED:
@@ -716,11 +716,11 @@ namespace App.Widgets
             /* vvv Vertical line alignment vvv */
             switch (verticalAlign) {
                 case VerticalAlignment.CENTER:
-                    dst.iqv += ((textRegion.ikh() - layoutCache.ikh()) >> 1);
+                    dst.Y += ((textRegion.GetHeight() - layoutCache.GetHeight()) >> 1);
                     break;
 
                 case VerticalAlignment.DOWN:
-                    dst.iqv += (textRegion.ikh() - layoutCache.ikh());
+                    dst.Y += (textRegion.GetHeight() - layoutCache.GetHeight());
                     break;
 
                 case VerticalAlignment.UNDEFINED:
@@ -738,17 +738,17 @@ namespace App.Widgets
             }
 
             // Makes the x position relative to where the text starts after scrolling.
-            vec.iqu -= layoutCache.ijk.iqu;
+            vec.X -= layoutCache.Min.X;
             int result = 0;
             int prev = 0;
             int strLen = text.Length;
             for (int i = 0; i < strLen; i++) {
                 prev = font.iyb(text[i]).iwo();
                 result += prev;
-                if (result >= vec.iqu) {
+                if (result >= vec.X) {
                     // A click in the left half of a glyph puts the caret before it, the right half
                     // after it; with a 10-px glyph, x = 4 gives i and x = 6 gives i + 1.
-                    if ((result - (prev >> 1)) > vec.iqu)
+                    if ((result - (prev >> 1)) > vec.X)
                         return i;
                     else
                         return i + 1;

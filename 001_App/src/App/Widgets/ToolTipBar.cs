@@ -99,7 +99,7 @@ namespace App.Widgets
                 // placement size is used.
                 return Content.Extent();
             }
-            return placement2.ijy();
+            return placement2.GetSize();
         }
 
         public override bool CanHitAt(Point point)
@@ -181,16 +181,16 @@ namespace App.Widgets
             // reaches this check on the next state update.
             if (IsDirty(36737u) && element != null && Source != null)
             {
-                cfs(Point.iqw);
-                cgc(element.GetDisplayMode().ipu());
+                cfs(Point.Zero);
+                cgc(element.GetDisplayMode().GetX());
                 // The text is copied only when it differs, so the resize and the preorder extent
                 // pass below run only on a real change, not on every dirty update.
                 if (Content != null && Content.Text != Source.GetCaption().Text)
                 {
                     Content.Text = Source.GetCaption().Text;
                     Content.UpdateState();
-                    cge(Content.GetPreferredSize(Width()).ipw());
-                    cgc(element.GetDisplayMode().ipu());
+                    cge(Content.GetPreferredSize(Width()).GetY());
+                    cgc(element.GetDisplayMode().GetX());
                     // After the resize, every node in the subtree, preorder, gets the bar's new
                     // extent, so children match the re-measured text.
                     ForEachNodePreorder<Widget>(ApplyExtent);

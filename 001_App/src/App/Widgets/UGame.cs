@@ -427,7 +427,7 @@ namespace App.Widgets
             clickable = false;
             state = 0u;
             // The press offset resets to (1,1), which IsDefaultAttribute treats as the default.
-            Offset2.Set(1, 1);
+            Offset2.SetXY(1, 1);
             HitTestEnabled = false;
             // Every state colour resets to the default colour; the number of states is unchanged.
             for (int a = 0; a < ImageStates.Count; a++)
@@ -1070,7 +1070,7 @@ namespace App.Widgets
                     case Core2.Alignment.Left:
                     case Core2.Alignment.Right:
                         {
-                            a.SetWidth(a.GetWidth() + b.GetWidth());
+                            a.SetX(a.GetX() + b.GetWidth());
                             break;
                         }
                     case Core2.Alignment.Center:
@@ -1079,7 +1079,7 @@ namespace App.Widgets
                             case Core2.VerticalAlignment.Top:
                             case Core2.VerticalAlignment.Bottom:
                             {
-                                a.SetHeight(a.GetHeight() + b.GetHeight());
+                                a.SetY(a.GetY() + b.GetHeight());
                                 break;
                             }
                         }
@@ -1087,14 +1087,14 @@ namespace App.Widgets
                         break;
                 }
 
-                if (b.GetHeight() > a.GetHeight())
+                if (b.GetHeight() > a.GetY())
                 {
-                    a.SetHeight(b.GetHeight());
+                    a.SetY(b.GetHeight());
                 }
 
-                if (b.GetWidth() > a.GetWidth())
+                if (b.GetWidth() > a.GetX())
                 {
-                    a.SetWidth(b.GetWidth());
+                    a.SetX(b.GetWidth());
                 }
             }
 
@@ -1211,7 +1211,7 @@ namespace App.Widgets
 
                 case CheckBoxAttribute.Padding:
                     {
-                        SetPadding(Geometry.Defaults.Read(b));
+                        SetPadding(Geometry.Defaults.ReadCorners(b));
                         return true;
                     }
 
@@ -1276,7 +1276,7 @@ namespace App.Widgets
 
                 case CheckBoxAttribute.Padding:
                     {
-                        Geometry.Defaults.Write(b, GetPadding());
+                        Geometry.Defaults.WriteCorners(b, GetPadding());
                         return true;
                     }
 

@@ -85,7 +85,7 @@ namespace App.Widgets {
         public void SetBounds(Geometry.Rect2 value) {
             // Position and size are compared separately so that each gets its own dirty bit (128
             // for moved, 256 for resized). Listeners can then tell a move apart from a resize.
-            if ((this.placement2.Position != value.Position)) {
+            if ((this.placement2.Min != value.Min)) {
                 this.MarkDirty(128u);
                 this.MarkLayoutDirty();
             }
@@ -98,13 +98,13 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public Geometry.Point Position() {
-            return this.placement2.Position;
+            return this.placement2.Min;
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public void SetPosition(Geometry.Point value) {
-            if ((this.placement2.Position != value)) {
-                this.placement2.SetPosition(value);
+            if ((this.placement2.Min != value)) {
+                this.placement2.SetTopLeft(value);
                 this.MarkDirty(128u);
                 this.MarkLayoutDirty();
             }
@@ -140,13 +140,13 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public int X() {
-            return this.placement2.Position.X;
+            return this.placement2.Min.X;
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public void SetX(int value) {
-            if ((this.placement2.Position.X != value)) {
-                this.placement2.SetX(value);
+            if ((this.placement2.Min.X != value)) {
+                this.placement2.SetLeft(value);
                 this.MarkDirty(128u);
                 this.MarkLayoutDirty();
             }
@@ -154,13 +154,13 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public int Y() {
-            return this.placement2.Position.Y;
+            return this.placement2.Min.Y;
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public void SetY(int value) {
-            if ((this.placement2.Position.Y != value)) {
-                this.placement2.SetY(value);
+            if ((this.placement2.Min.Y != value)) {
+                this.placement2.SetTop(value);
                 this.MarkDirty(128u);
                 this.MarkLayoutDirty();
             }
@@ -168,12 +168,12 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public int Width() {
-            return this.placement2.Width();
+            return this.placement2.GetWidth();
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public void SetWidth(int value) {
-            if ((this.placement2.Width() != value)) {
+            if ((this.placement2.GetWidth() != value)) {
                 this.placement2.SetWidth(value);
                 this.MarkDirty(256u);
                 this.MarkLayoutDirty();
@@ -182,12 +182,12 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public int Height() {
-            return this.placement2.Height();
+            return this.placement2.GetHeight();
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public void SetHeight(int value) {
-            if ((this.placement2.Height() != value)) {
+            if ((this.placement2.GetHeight() != value)) {
                 this.placement2.SetHeight(value);
                 this.MarkDirty(256u);
                 this.MarkLayoutDirty();
@@ -312,7 +312,7 @@ namespace App.Widgets {
         public Geometry.Rect2 LocalBounds() {
             // The same size as the placement, anchored at the origin. Children use it as the area
             // they lay out within.
-            return new Geometry.Rect2(0, 0, this.placement2.Width(), this.placement2.Height());
+            return new Geometry.Rect2(0, 0, this.placement2.GetWidth(), this.placement2.GetHeight());
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
@@ -329,14 +329,14 @@ namespace App.Widgets {
         
         [System.Runtime.CompilerServices.SpecialName()]
         public Geometry.Point AbsolutePosition() {
-            return this.absoluteBounds.Position;
+            return this.absoluteBounds.Min;
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
         public Geometry.Point OffsetPosition() {
             // The absolute position plus the scroll offset, used as the origin for the children's
             // placement.
-            return (this.absoluteBounds.Position + this.offset);
+            return (this.absoluteBounds.Min + this.offset);
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
@@ -389,14 +389,14 @@ namespace App.Widgets {
         /// </summary>
         public override void Expose() {
             base.Expose();
-            this.SetBounds(Geometry.Rect2.Default);
+            this.SetBounds(Geometry.Rect2.Empty);
             this.SetOffset(Geometry.Point.Zero);
             this.SetClickable(true);
             this.SetEnabled(true);
             this.SetSelectable(true);
             this.SetSolid(false);
             this.SetName(string.Empty);
-            this.SetMargin(Geometry.Defaults.Zero);
+            this.SetMargin(Geometry.Defaults.Empty);
             this.SetWireColor(Core2.Color2.Default);
             // Derived state is assigned directly, bypassing the setters, because it is recomputed
             // on the next state update.
@@ -611,7 +611,7 @@ namespace App.Widgets {
             CommonAttribute attribute = ((CommonAttribute)(index));
             switch (attribute) {
                 case CommonAttribute.Bounds:
-                    this.SetBounds(Geometry.Rect2.Read(reader));
+                    this.SetBounds(Geometry.Rect2.Deserialize3(reader));
                     return true;
                 case CommonAttribute.Enabled:
                     this.SetEnabled(Serialization.ReaderExtensions.ReadBool(reader));
@@ -629,7 +629,7 @@ namespace App.Widgets {
                     this.SetSolid(Serialization.ReaderExtensions.ReadBool(reader));
                     return true;
                 case CommonAttribute.Margin:
-                    this.SetMargin(Geometry.Defaults.Read(reader));
+                    this.SetMargin(Geometry.Defaults.ReadCorners(reader));
                     return true;
                 case CommonAttribute.WireColor:
                     this.SetWireColor(Serialization.ReaderExtensions.ReadAkvValue(reader));
@@ -643,7 +643,7 @@ namespace App.Widgets {
             CommonAttribute attribute = ((CommonAttribute)(index));
             switch (attribute) {
                 case CommonAttribute.Bounds:
-                    Geometry.Rect2.Write(writer, this.placement2);
+                    Geometry.Rect2.Serialize2(writer, this.placement2);
                     return true;
                 case CommonAttribute.Enabled:
                     writer.Write(this.enabled);
@@ -658,7 +658,7 @@ namespace App.Widgets {
                     writer.Write(this.name2);
                     return true;
                 case CommonAttribute.Margin:
-                    Geometry.Defaults.Write(writer, this.margin);
+                    Geometry.Defaults.WriteCorners(writer, this.margin);
                     return true;
                 case CommonAttribute.Solid:
                     writer.Write(this.solid);
@@ -680,7 +680,7 @@ namespace App.Widgets {
             CommonAttribute attribute = ((CommonAttribute)(index));
             switch (attribute) {
                 case CommonAttribute.Bounds:
-                    return (this.placement2 == Geometry.Rect2.Default);
+                    return (this.placement2 == Geometry.Rect2.Empty);
                 case CommonAttribute.Clickable:
                     return this.clickable;
                 case CommonAttribute.Enabled:
@@ -692,7 +692,7 @@ namespace App.Widgets {
                 case CommonAttribute.Solid:
                     return !(this.solid);
                 case CommonAttribute.Margin:
-                    return (this.margin == Geometry.Defaults.Zero);
+                    return (this.margin == Geometry.Defaults.Empty);
                 case CommonAttribute.WireColor:
                     return (this.wireColor == Core2.Color2.Default);
                 default:
@@ -703,11 +703,11 @@ namespace App.Widgets {
         Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int index) {
             // The four corners of the placement rectangle, in its own coordinate space (not
             // absolute).
-            return ((Geometry.Vector22)(this.placement2.GetCorner(index)));
+            return ((Geometry.Vector22)(this.placement2[index]));
         }
 
         void Geometry.ICornerPoints.SetElementAt(int index, Geometry.Vector22 value) {
-            this.placement2.SetCorner(index, ((Geometry.Point)(value)));
+            this.placement2[index] = ((Geometry.Point)(value));
         }
 
         int Geometry.ICornerPoints.GetCount() {
@@ -775,7 +775,7 @@ namespace App.Widgets {
                 }
                 // Children recompute their own bounds from this one, so moves, resizes and clip
                 // changes are pushed down as dirty bits instead of being applied here.
-                if ((this.absoluteBounds.Position != oldAbsolute.Position)) {
+                if ((this.absoluteBounds.Min != oldAbsolute.Min)) {
                     this.MarkChildrenDirty(128u);
                 }
                 if ((this.absoluteBounds.GetSize() != oldAbsolute.GetSize())) {
@@ -901,7 +901,7 @@ namespace App.Widgets {
                     this.aBound = theWidget.Bounds();
                     return;
                 }
-                this.aBound.Union(theWidget.Bounds());
+                this.aBound.Include(theWidget.Bounds());
             }
         }
     }

@@ -301,7 +301,7 @@ namespace App.Windows
 					if (DetailLabel != null)
 					{
 						DetailLabel.SetTextFormat(CurrentNodes.GetTooltip());
-						DetailLabel.cge(DetailLabel.GetPreferredSize().ipw());
+						DetailLabel.cge(DetailLabel.GetPreferredSize().GetY());
 					}
 
 					if (ItemTemplate != null && ListBox != null)
@@ -325,11 +325,11 @@ namespace App.Windows
 									// Content is measured against the list width less its
 									// horizontal margin; the button grows to fit but never shrinks
 									// below its own height.
-									Size size = item.GetContentObject().GetPreferredSize(ListBox.Width() - ListBox.GetMargin().iny());
-									item.cgc(size.ipu());
-									if (item.Height() < size.ipw())
+									Size size = item.GetContentObject().GetPreferredSize(ListBox.Width() - ListBox.GetMargin().SumX());
+									item.cgc(size.GetX());
+									if (item.Height() < size.GetY())
 									{
-										item.cge(size.ipw());
+										item.cge(size.GetY());
 									}
 
 									ListBox.AddChild(item);
@@ -348,7 +348,7 @@ namespace App.Windows
 							bool.TryParse(value, out isAutoHide);
 						}
 
-						ListBox.cge(isOptionAdded || !isAutoHide ? ListBox.GetPreferredSize().ipw() : 0);
+						ListBox.cge(isOptionAdded || !isAutoHide ? ListBox.GetPreferredSize().GetY() : 0);
 					}
 				}
 			}
@@ -365,7 +365,7 @@ namespace App.Windows
 					Int32.TryParse(textHeight, NumberStyles.Any, CultureInfo.InvariantCulture, out adjust);
 				}
 
-				CountBox.cge(CountBox.GetPreferredSize().ipw());
+				CountBox.cge(CountBox.GetPreferredSize().GetY());
 
 				if (InfoPanel != null)
 				{

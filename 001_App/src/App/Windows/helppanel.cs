@@ -152,7 +152,7 @@ namespace App.Windows
             // Runs only after SetTextAndFade has raised flag 16384 and a text block exists.
             if (IsDirty(16384u) && null != Content)
             {
-                Content.cge(Content.GetPreferredSize().ipw());
+                Content.cge(Content.GetPreferredSize().GetY());
                 // The panel takes the text's height and then passes its own height to every child,
                 // so all children match the text.
                 cge(Content.Height());
@@ -199,7 +199,7 @@ namespace App.Windows
             if (null != parentObj)
             {
                 var parentOS = parentObj.GetAnchorPosition();
-                instance.cga(parentOS.ipw() + parentObj.Margin().inm + instance.Margin().ink);
+                instance.cga(parentOS.GetY() + parentObj.Margin().Y2 + instance.Margin().Y1);
             }
             
             instance.SetTextAndFade(text, duration);

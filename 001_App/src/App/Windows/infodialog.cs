@@ -172,11 +172,11 @@ namespace App.Windows
             {
                 if (null != Content)
                 {
-                    Content.cge(Content.GetPreferredSize().ipw());
+                    Content.cge(Content.GetPreferredSize().GetY());
                 }
                 if (null != Layout)
                 {
-                    Layout.cge(Layout.GetPreferredSize().ipw());
+                    Layout.cge(Layout.GetPreferredSize().GetY());
                     // The header height follows the layout's, so it is set only after the layout
                     // has been resized.
                     if (null != Header)

@@ -172,7 +172,7 @@ namespace App.Windows
         {
             if (null != Anchor)
                 return Anchor.Extent();
-            return Size.ips;
+            return Size.Zero;
         }
 
         /// <summary>

@@ -230,15 +230,15 @@ namespace Camera.Motion {
                 return false;
             }
             Bounds bounds = outline.Bounds();
-            Vector22 target = bounds.Center();
+            Vector22 target = bounds.GetCenter();
             // Fewer than three points or empty bounds keep the center as the target.
             bool sampleInside = outline.Count >= 3 && !bounds.IsEmpty();
             if (sampleInside) {
                 // Retries random points in the bounds until the object accepts one; this only ends
                 // once a point is accepted.
                 do {
-                    Vector22 left = Vector22.Lerp(bounds.TopLeft(), bounds.BottomLeft(), RandomUtil.NextFloatBetween(0f, 1f));
-                    Vector22 right = Vector22.Lerp(bounds.TopRight(), bounds.BottomRight(), RandomUtil.NextFloatBetween(0f, 1f));
+                    Vector22 left = Vector22.Lerp(bounds.GetTopLeft(), bounds.GetBottomLeft(), RandomUtil.NextFloatBetween(0f, 1f));
+                    Vector22 right = Vector22.Lerp(bounds.GetTopRight(), bounds.GetMax(), RandomUtil.NextFloatBetween(0f, 1f));
                     target = Vector22.Lerp(left, right, RandomUtil.NextFloatBetween(0f, 1f));
                 } while (!sceneObject.AcceptsPoint(target));
             }
@@ -260,7 +260,7 @@ namespace Camera.Motion {
             if (cornerCount != 0) {
                 points.Resize(cornerCount);
                 for (int i = 0; i < cornerCount; i++) {
-                    points.SetPoint(i, corners.GetElementAt(i));
+                    points[i] = corners.GetElementAt(i);
                 }
             } else {
                 points.CopyFrom(sceneObject.GetBounds());

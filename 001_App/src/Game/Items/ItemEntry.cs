@@ -47,7 +47,7 @@ namespace Game.Items
             localizedIcon = string.Empty;
             // A stack size of 1 is the default that IsDefaultAttribute checks for.
             quantity = 1;
-            kind = Point.Default;
+            kind = Point.Zero;
             notes = string.Empty;
         }
 
@@ -200,7 +200,7 @@ namespace Game.Items
             icon = String.Empty;
             localizedIcon = String.Empty;
             quantity = 1;
-            kind = Point.Default;
+            kind = Point.Zero;
             notes = string.Empty;
         }
         /// <summary>
@@ -346,7 +346,7 @@ namespace Game.Items
                 case ItemAttribute.StackSize:
                     return (quantity == 1);
                 case ItemAttribute.ItemType:
-                    return (kind == Point.Default);
+                    return (kind == Point.Zero);
                 case ItemAttribute.Description:
                     return (string.IsNullOrEmpty(notes));
             }

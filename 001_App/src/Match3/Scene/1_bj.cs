@@ -269,7 +269,7 @@ namespace Match3.Scene
 			switch((BoardAttribute)a)
 			{
 			case BoardAttribute.Position:
-				SetTint(Geometry.Rect2.Read(b));
+				SetTint(Geometry.Rect2.Deserialize3(b));
 				return true;
 			case BoardAttribute.Scale:
 				SetStartEventName(Serialization.ReaderExtensions.ReadString(b));
@@ -290,7 +290,7 @@ namespace Match3.Scene
 			switch((BoardAttribute)a)
 			{
 			case BoardAttribute.Position:
-				Geometry.Rect2.Write(b, tint);
+				Geometry.Rect2.Serialize2(b, tint);
 				return true;
 			case BoardAttribute.Scale:
 				b.Write(startEventName);
@@ -352,16 +352,16 @@ namespace Match3.Scene
 
 		Geometry.Vector22 Geometry.ICornerPoints.GetElementAt(int a)
 		{
-			return (Geometry.Vector22)tint.GetCorner(a);
+			return (Geometry.Vector22)tint[a];
 		}
 
 		void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
 		{
 			// Corner writes go through the tint rectangle and mark the same dirty bit 256 as
 			// SetTint, so corner edits and attribute writes both trigger RefreshTint.
-			if(tint.GetCorner(a) != (Geometry.Point)b)
+			if(tint[a] != (Geometry.Point)b)
 			{
-				tint.SetCorner(a, (Geometry.Point)b);
+				tint[a] = (Geometry.Point)b;
 				MarkDirty(256u);
 			}
 		}

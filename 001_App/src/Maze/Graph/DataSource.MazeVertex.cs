@@ -128,7 +128,7 @@ namespace Maze.Graph
     {
       switch ((VertexAttribute) a) {
         case VertexAttribute.Position:
-          this.Position = Vector22.isv(b);
+          this.Position = Vector22.Read(b);
           return true;
         case VertexAttribute.IsActive:
           this.IsActive = ReaderExtensions.ReadBool(b);
@@ -145,7 +145,7 @@ namespace Maze.Graph
     {
       switch ((VertexAttribute) a) {
         case VertexAttribute.Position:
-          Vector22.isu(b, this.Position);
+          Vector22.Write(b, this.Position);
           return true;
         case VertexAttribute.IsActive:
           b.Write(this.IsActive);
@@ -162,7 +162,7 @@ namespace Maze.Graph
     {
       switch ((VertexAttribute) a) {
         case VertexAttribute.Position:
-          return this.Position == Vector22.irv;
+          return this.Position == Vector22.Zero;
         case VertexAttribute.IsActive:
           // The default is true, so a true value is not saved; only inactive vertices write this
           // attribute.
@@ -209,20 +209,20 @@ namespace Maze.Graph
     {
       // Overwrites the position of the given vertex in place and returns that same object, not a
       // copy.
-      Vector22.isl(out a.Position, (Matrix2) b, ref point);
+      Vector22.Transform(out a.Position, (Matrix2) b, ref point);
       return a;
     }
 
     public static Vertex Transform(Vertex a, Matrix3x3 b, ref Vector22 point)
     {
-      Vector22.isl(out a.Position, (Matrix2) b, ref point);
+      Vector22.Transform(out a.Position, (Matrix2) b, ref point);
       return a;
     }
 
     public Vertex()
     {
       bq.Bootstrap.pbr();
-      this.Position = Vector22.irv;
+      this.Position = Vector22.Zero;
       this.IsActive = true;
       this.Connections = new ResizableArray<int>();
     }

@@ -69,7 +69,7 @@ namespace Maze.Graph
             Bounds fe = new Bounds((Vector22)Items[0], (Vector22)Items[0]);
             for (int i = 0; i < Count; i++)
             {
-                fe.Encapsulate((Vector22)Items[i]);
+                fe.Include((Vector22)Items[i]);
             }
             return fe;
         }
