@@ -181,7 +181,7 @@ namespace Game.Tests
 			grid.SetEnabledOverride(false);
 			root.UpdateState();
 			grid.OnEngaged(default, new Vector22(-50, -50));
-			Assert.NotEqual(0, grid.GetCells().GetVertex(0, 0).Style.ium);
+			Assert.NotEqual(0, grid.GetCells().GetVertex(0, 0).Style.AlphaByte);
 
 			grid.SetEnabledOverride(true);
 			root.UpdateState();

@@ -237,7 +237,7 @@ namespace Beams
 				// once. Dragging over other vertices only restyles them.
 				if (WorkingCells.TryFindNearestCorner(b, out num, out num2))
 				{
-					Cells.GetVertex(num, num2).SetStyle(Color2.iuw);
+					Cells.GetVertex(num, num2).SetStyle(Color2.Transparent);
 					Pressed = true;
 					ScriptModuleObject.RunScript(this, OnPressAction, new object[0]);
 					MarkDirty(256u);
@@ -254,7 +254,7 @@ namespace Beams
 				int num2;
 				if (WorkingCells.TryFindNearestCorner(a, out num, out num2))
 				{
-					Cells.GetVertex(num, num2).SetStyle(Color2.iuw);
+					Cells.GetVertex(num, num2).SetStyle(Color2.Transparent);
 					MarkDirty(256u);
 				}
 			}
@@ -373,7 +373,7 @@ namespace Beams
 				{
 					// Only a cell with at least one corner whose style component is non-zero takes
 					// the point, so cells that are fully cleared let input pass through.
-					if (WorkingCells.GetCellCorner(num, num2, i).Style.ium != 0)
+					if (WorkingCells.GetCellCorner(num, num2, i).Style.AlphaByte != 0)
 					{
 						return true;
 					}
@@ -434,7 +434,7 @@ namespace Beams
 			{
 				return Cells.GetBorderPolyline().ily();
 			}
-			return (Size2)Material.izd(0u).ijy();
+			return (Size2)Material.CellPixelBounds(0u).ijy();
 		}
 		
 		public void RebuildCellVisuals()
@@ -515,7 +515,7 @@ namespace Beams
 			{
 				int num9 = WorkingCells.LastRowIndex();
 				int num10 = WorkingCells.LastColumnIndex();
-				Geometry.Bounds affineRect = (Material != null) ? Material.izc(Frame) : Geometry.Bounds.ilm;
+				Geometry.Bounds affineRect = (Material != null) ? Material.CellBounds(Frame) : Geometry.Bounds.ilm;
 				float num11 = affineRect.imf() / num10;
 				float num12 = affineRect.imh() / num9;
 				int num13 = 0;

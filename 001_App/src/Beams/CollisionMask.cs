@@ -246,10 +246,10 @@ namespace Beams
         /// </summary>
         public bool IsWithinForceField(Vector22 point)
         {
-            if (ImageTexture == null || ImageTexture.GetContent() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
                 return false;
 
-            Interpolator field = ImageTexture.GetContent() as Interpolator;
+            Interpolator field = ImageTexture.Image() as Interpolator;
             if (field == null)
                 return false;
 

@@ -201,7 +201,7 @@ namespace Beams
       if (this.texture != null) {
         // The x scale stretches the texture across the gap. A 256-unit gap with a 128-unit texture
         // gives a scale of 2.
-        this.SetScale(new Vector22(delta.ise() / this.texture.iyv(), 1f));
+        this.SetScale(new Vector22(delta.ise() / this.texture.CellWidth(), 1f));
       }
       this.ChildSet.ForEachKey<PivotRotation>((System.Action<PivotRotation>) (rotation =>
       {
@@ -220,20 +220,20 @@ namespace Beams
       uint toIndex = 1U;
       if (this.IsWorldEnabled()) {
         if (this.KindValue == NeuronKind.Neutral) {
-          fromIndex = this.texture.izb(0U, 0U);
-          toIndex = this.texture.izb(0U, 1U);
+          fromIndex = this.texture.ToIndex(0U, 0U);
+          toIndex = this.texture.ToIndex(0U, 1U);
         } else if (this.KindValue == NeuronKind.Excitatory) {
-          fromIndex = this.texture.izb(1U, 0U);
+          fromIndex = this.texture.ToIndex(1U, 0U);
           // Flipped chooses column 1, otherwise column 2; the neutral row always uses column 1.
-          toIndex = this.texture.izb(1U, this.FlippedValue ? 1U : 2U);
+          toIndex = this.texture.ToIndex(1U, this.FlippedValue ? 1U : 2U);
         } else if (this.KindValue == NeuronKind.Inhibitory) {
-          fromIndex = this.texture.izb(2U, 0U);
-          toIndex = this.texture.izb(2U, this.FlippedValue ? 1U : 2U);
+          fromIndex = this.texture.ToIndex(2U, 0U);
+          toIndex = this.texture.ToIndex(2U, this.FlippedValue ? 1U : 2U);
         }
       } else {
         // Row 3 is used whenever the link is disabled in the world, whatever its kind.
-        fromIndex = this.texture.izb(3U, 0U);
-        toIndex = this.texture.izb(3U, 1U);
+        fromIndex = this.texture.ToIndex(3U, 0U);
+        toIndex = this.texture.ToIndex(3U, 1U);
       }
       this.SetFromIndex(fromIndex);
       this.SetToIndex(toIndex);

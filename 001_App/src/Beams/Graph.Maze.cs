@@ -313,7 +313,7 @@ namespace Beams
       float speed = this.Speed;
       // Speed is used as the radius: each grid cell within Speed of the position gets the lit
       // style.
-      cells.ForEachWithin(position, speed, cell => cell.SetStyle(Color2.iuw));
+      cells.ForEachWithin(position, speed, cell => cell.SetStyle(Color2.Transparent));
       grid.ForEachChild();
       grid.MarkDirty(256U);
     }

@@ -236,12 +236,12 @@ namespace Beams
 		
 		public bool IsNearSurface(Vector22 p)
 		{
-			if (ImageTexture == null || ImageTexture.GetSampler() == null)
+			if (ImageTexture == null || ImageTexture.Image() == null)
 			{
 				return false;
 			}
 			
-			var sampler = ImageTexture.GetSampler() as Interpolator;
+			var sampler = ImageTexture.Image() as Interpolator;
 			
 			if (sampler == null)
 			{
@@ -249,7 +249,7 @@ namespace Beams
 			}
 			
 			// Pixels with alpha of 0.05 or below count as transparent and take no input.
-			return sampler.ComputeFromPoint(p).GetAlpha() > 0.05f;
+			return sampler.ComputeFromPoint(p).AlphaFraction() > 0.05f;
 		}
 	}
 }

@@ -513,12 +513,12 @@ namespace Beams
 				// When the image is wider or taller than the area, the area grows by half the
 				// excess on each side so it stays centred. An image 300 wide in a 256-wide area
 				// adds 22 on each side.
-				int idx							= image.GetWidth() - (int)area.GetWidth();
+				int idx							= image.PixelWidth() - (int)area.GetWidth();
 				if (idx > 0)
 				{
 					area.Inflate(idx >> 1, 0f);
 				}
-				idx								= image.GetHeight() - (int)area.GetHeight();
+				idx								= image.PixelHeight() - (int)area.GetHeight();
 				if (idx > 0)
 				{
 					area.Inflate(0f, idx >> 1);
@@ -967,7 +967,7 @@ namespace Beams
 				Bounds								= boardSize.GetBounds();
 				if (image != null)
 				{
-					scaledSize						= (Matrix2)WorldMatrix * new Geometry.Quad(image.GetWidth(), image.GetHeight());
+					scaledSize						= (Matrix2)WorldMatrix * new Geometry.Quad(image.PixelWidth(), image.PixelHeight());
 				}
 			}
 			// A change marked with 512 rebuilds the grid and scatters again, so any progress on
@@ -1019,10 +1019,10 @@ namespace Beams
 				return false;
 			}
 			WarpGrid grid				= new WarpGrid();
-			float offsetX				= image.GetWidth() / (float)columns;
-			float offsetY				= image.GetHeight() / (float)rows;
+			float offsetX				= image.PixelWidth() / (float)columns;
+			float offsetY				= image.PixelHeight() / (float)rows;
 			grid.Resize((int)rows + 1, (int)columns + 1);
-			grid.Fit(new Geometry.Quad(image.GetWidth(), image.GetHeight()));
+			grid.Fit(new Geometry.Quad(image.PixelWidth(), image.PixelHeight()));
 			// Only interior grid points are jittered; the outer ring stays on the image edge so
 			// the assembled picture keeps its rectangular outline.
 			for (int y = 1; y < rows; y++)
@@ -1057,10 +1057,10 @@ namespace Beams
 					bloc.aQuad				= element.GetShape();
 					// The grid is centred on the origin, so the cell quad is shifted by half the
 					// image size before mapping it to texture coordinates.
-					bloc.aQuad.Offset(image.GetWidth() >> 1, image.GetHeight() >> 1);
+					bloc.aQuad.Offset(image.PixelWidth() >> 1, image.PixelHeight() >> 1);
 					for (i = 0; i < 4; i++)
 					{
-						bloc.aPos			= image.MapPoint((Point)bloc.aQuad.GetPoint(i));
+						bloc.aPos			= image.ToTexturePoint((Point)bloc.aQuad.GetPoint(i));
 						bloc.aQuad.SetPoint(i, bloc.aPos);
 					}
 					element.SetKey(string.Format(StringTable.Get(77466), y, x));

@@ -357,7 +357,7 @@ namespace Beams
 			{
 				return Shape.ijb().ily();
 			}
-			return (Size2)BaseImage.izd(0U).ijy();
+			return (Size2)BaseImage.CellPixelBounds(0U).ijy();
 		}
 
 		/// <summary>
@@ -395,10 +395,10 @@ namespace Beams
 					// Region edges are measured in overlay widths, centred on the anchor. Example:
 					// bounds x 0 to 200, anchor x 50, width 100 gives min -(50-0-50)/100 = 0 and
 					// max (200-50+50)/100 = 2.
-					Region.ilk.irt=-(Anchor.irt-bounds.ilk.irt-OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.ill.irt=(bounds.ill.irt-Anchor.irt+OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.ilk.iru=-(Anchor.iru-bounds.ilk.iru-OverlayImage.iyu()/2f)/OverlayImage.iyu();
-					Region.ill.iru=(bounds.ill.iru-Anchor.iru+OverlayImage.iyu()/2f)/OverlayImage.iyu();
+					Region.ilk.irt=-(Anchor.irt-bounds.ilk.irt-OverlayImage.PixelWidth()/2f)/OverlayImage.PixelWidth();
+					Region.ill.irt=(bounds.ill.irt-Anchor.irt+OverlayImage.PixelWidth()/2f)/OverlayImage.PixelWidth();
+					Region.ilk.iru=-(Anchor.iru-bounds.ilk.iru-OverlayImage.PixelHeight()/2f)/OverlayImage.PixelHeight();
+					Region.ill.iru=(bounds.ill.iru-Anchor.iru+OverlayImage.PixelHeight()/2f)/OverlayImage.PixelHeight();
 					Renderer.ApplyQuadAccessScales(Region);
 				}
 				else
@@ -415,7 +415,7 @@ namespace Beams
 				{
 					// Applies the offsets for FrameIndex; FrameIndex is used as given, with no
 					// range check.
-					Renderer.ApplyQuadAccessOffsets(BaseImage.izc(FrameIndex));
+					Renderer.ApplyQuadAccessOffsets(BaseImage.CellBounds(FrameIndex));
 				}
 			}
 			if(IsDirty(2048U))

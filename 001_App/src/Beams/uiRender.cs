@@ -375,14 +375,14 @@ namespace Beams
         }
         public bool IsWithinReach(Geometry.Vector22 point)
         {
-            if (ImageTexture == null || ImageTexture.GetSource() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
                 return false;
-            Core2.Interpolator sampler = ImageTexture.GetSource() as Core2.Interpolator;
+            Core2.Interpolator sampler = ImageTexture.Image() as Core2.Interpolator;
             if (sampler == null)
                 return false;
             // Only pixels with alpha above 0.05 count as a hit, so clicks on nearly transparent
             // parts pass through.
-            return sampler.ComputeFromPoint(point).GetAlpha() > 0.05f;
+            return sampler.ComputeFromPoint(point).AlphaFraction() > 0.05f;
         }
         /// <summary>
         /// Name order here fixes indices 10 to 15 in GetAttributeIndex and GetAttributeName.

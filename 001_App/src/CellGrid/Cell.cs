@@ -401,12 +401,12 @@ namespace CellGrid {
             if((dirtyFlags & (1 | 8)) != 0 && Board() != null) {
                 Core2.Texture2 image = Board().GetSkin4Image();
                 if(image != null) {
-                    Geometry.Rect2 frame = image.GetFrameRect(0);
+                    Geometry.Rect2 frame = image.CellPixelBounds(0);
                     oneBounds = new Geometry.Quad(frame.Min, frame.Max);
                     oneSprite.SetContext(image);
                     // The first layer's counter is a frame index used directly. The other two
                     // layers use count - 1 because 0 means the layer is empty.
-                    oneSprite.SetSecondPointsFromRect(image.GetFrameBounds(stockOne));
+                    oneSprite.SetSecondPointsFromRect(image.CellBounds(stockOne));
                 }
             }
             if((dirtyFlags & (16 | 1)) != 0 && Board() != null) {
@@ -416,10 +416,10 @@ namespace CellGrid {
                 } else {
                     Core2.Texture2 image = Board().GetSkin6Image();
                     if(image != null) {
-                        Geometry.Rect2 frame = image.GetFrameRect(0);
+                        Geometry.Rect2 frame = image.CellPixelBounds(0);
                         twoBounds = new Geometry.Quad(frame.Min, frame.Max);
                         twoSprite.SetContext(image);
-                        twoSprite.SetSecondPointsFromRect(image.GetFrameBounds(stockTwo - 1));
+                        twoSprite.SetSecondPointsFromRect(image.CellBounds(stockTwo - 1));
                     }
                 }
             }
@@ -430,20 +430,20 @@ namespace CellGrid {
                 } else {
                     Core2.Texture2 image = Board().GetSkin5Image();
                     if(image != null) {
-                        Geometry.Rect2 frame = image.GetFrameRect(0);
+                        Geometry.Rect2 frame = image.CellPixelBounds(0);
                         threeBounds = new Geometry.Quad(frame.Min, frame.Max);
                         threeSprite.SetContext(image);
-                        threeSprite.SetSecondPointsFromRect(image.GetFrameBounds(stockThree - 1));
+                        threeSprite.SetSecondPointsFromRect(image.CellBounds(stockThree - 1));
                     }
                 }
             }
             if((dirtyFlags & (256 | 1)) != 0 && Board() != null) {
                 Core2.Texture2 image = Board().GetSkin7Image();
                 if(image != null) {
-                    Geometry.Rect2 frame = image.GetFrameRect(1);
+                    Geometry.Rect2 frame = image.CellPixelBounds(1);
                     overlayBounds = new Geometry.Quad(frame.Min, frame.Max);
                     overlaySprite.SetContext(image);
-                    overlaySprite.SetSecondPointsFromRect(image.GetFrameBounds(1));
+                    overlaySprite.SetSecondPointsFromRect(image.CellBounds(1));
                 }
             }
             if((dirtyFlags & 2) != 0) {

@@ -24,7 +24,7 @@ namespace CellGrid
         {
             position = (Vector22)Point.iqw;
             scale = 1f;
-            anchor = Color2.iuq;
+            anchor = Color2.White;
         }
 
         public Vector22 GetPosition()
@@ -86,7 +86,7 @@ namespace CellGrid
             position = Vector22.irv;
             scale = 1f;
             angleRadians = 0f;
-            anchor = Color2.iuq;
+            anchor = Color2.White;
         }
 
         public override ICopyable Copy(ICopyable arg)
@@ -118,7 +118,7 @@ namespace CellGrid
                 SetScale(EasingMath.idv(a.scale, b.scale, t));
                 SetAngleRadians(EasingMath.idv(a.angleRadians, b.angleRadians, t));
                 // The anchor is blended in place into the field through ref arguments.
-                Color2.ivq(out anchor, ref a.anchor, ref b.anchor, t);
+                Color2.Lerp(out anchor, ref a.anchor, ref b.anchor, t);
             }
             return base.Lerp(from, to, t);
         }
@@ -200,7 +200,7 @@ namespace CellGrid
                 case CellStyleAttribute.Angle:
                     return angleRadians.Equals(0f);
                 case CellStyleAttribute.Anchor:
-                    return anchor == Color2.iuq;
+                    return anchor == Color2.White;
             }
             return base.IsDefaultAttribute(index);
         }

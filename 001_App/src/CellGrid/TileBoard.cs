@@ -44,7 +44,7 @@ namespace CellGrid
 			BaseTransform = Geometry.Quad.iid;
 			CurrentTransform = Geometry.Quad.iid;
 			Highlight = new Geometry2.Quad();
-			DrawMode = Color2.iuq;
+			DrawMode = Color2.White;
 		}
 
 		public override void Dispose() {
@@ -61,7 +61,7 @@ namespace CellGrid
 			Highlight.ResetVertices();
 			LoadStandardPatterns();
 			BaseTransform = Geometry.Quad.iid;
-			DrawMode = Color2.iuq;
+			DrawMode = Color2.White;
 		}
 
 		public override int GetAttributeIndex(string a) {
@@ -143,10 +143,10 @@ namespace CellGrid
 			if ((DirtyFlags & 128u) != 0u) {
 				Texture2 texture = Skin8.GetLoadedAsset();
 				if (texture != null) {
-					Rect2 bounds = texture.izd(0u);
+					Rect2 bounds = texture.CellPixelBounds(0u);
 					BaseTransform = new Geometry.Quad(bounds.ikf(), bounds.ikh());
 					Highlight.SetContext((Element)texture);
-					Highlight.SetSecondPointsFromRect(texture.izc(0u));
+					Highlight.SetSecondPointsFromRect(texture.CellBounds(0u));
 				}
 			}
 			// Bits 64 and 128 both move the highlight: 64 is set when a new hint pair is chosen,

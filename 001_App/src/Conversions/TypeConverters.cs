@@ -16,7 +16,7 @@ namespace Conversions
 		}
 		public static Color ToUnityColor(Core2.Color2 color)
 		{
-			return new UnityEngine.Color(color.GetR(), color.GetG(), color.GetB(), color.GetA());
+			return new UnityEngine.Color(color.RedFraction(), color.GreenFraction(), color.BlueFraction(), color.AlphaFraction());
 		}
 		public static Core2.Color2 FromUnityColor(UnityEngine.Color color)
 		{

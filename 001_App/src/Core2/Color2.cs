@@ -35,37 +35,8 @@ namespace Core2
         public static readonly Color2 Blue;
         public static readonly Color2 Transparent;
 
-        // Other names the callers use for the members below.
-        public static Color2 iuq => White;
-        public static Color2 Default => White;
-        public static Color2 DEFAULT => White;
-        public static Color2 iur => Black;
-        public static Color2 iut => Red;
-        public static Color2 iuw => Transparent;
-        public static Color2 Empty => Transparent;
-        public static Color2 Clear => Transparent;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref byte ium => ref AlphaByte;
-        [System.Diagnostics.CodeAnalysis.UnscopedRef] public ref byte Alpha => ref AlphaByte;
-        public float GetR() => RedFraction();
-        public float GetG() => GreenFraction();
-        public float GetB() => BlueFraction();
-        public float GetA() => AlphaFraction();
-        public float ivd() => AlphaFraction();
-        public void ive(float value) => AlphaFraction(value);
-        public float GetAlpha() => AlphaFraction();
+        // Another name a caller uses for AlphaFraction below.
         public float Magnitude() => AlphaFraction();
-        public void SetR(float value) => RedFraction(value);
-        public void SetG(float value) => GreenFraction(value);
-        public void SetB(float value) => BlueFraction(value);
-        public void SetA(float value) => AlphaFraction(value);
-        public void SetAlpha(float value) => AlphaFraction(value);
-        public uint ToInt() => ToPacked();
-        public static Color2 FromInt(uint packed) => FromPacked(packed);
-        public static void ivq(out Color2 result, ref Color2 from, ref Color2 to, float amount) => Lerp(out result, ref from, ref to, amount);
-        public static bool ivr(string text, IFormatProvider provider, out Color2 color) => TryParseHex(text, provider, out color);
-        public static bool TryParse(string text, IFormatProvider provider, out Color2 color) => TryParseHex(text, provider, out color);
-        public static bool FromString(string text, IFormatProvider provider, out Color2 color) => TryParseHex(text, provider, out color);
-        public static Color2 Parse(string text, IFormatProvider provider) => ParseHex(text, provider);
 
         public Color2(byte red, byte green, byte blue)
         {

@@ -373,13 +373,5 @@ namespace Core2
             }
             return font.ImageSource;
         }
-
-        // Other names the callers use for the members above. Lines are Size apart, and the
-        // Descent below the last baseline is what the layout takes off the total height.
-        public Glyph iyb(char character) => FindEntry(character);
-        public Glyph GetGlyph(char character) => FindEntry(character);
-        public Size iyc(string text, int width, int height, bool wrap) => CreateFill(text, width, height, wrap);
-        public int GetLineHeight() => Size();
-        public int GetBaseline() => Descent();
     }
 }

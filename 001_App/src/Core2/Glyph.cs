@@ -123,13 +123,6 @@ namespace Core2
             KeyValue = key;
         }
 
-        // Other names the callers use for the members above.
-        public Bounds GetUV() => Bounds2();
-        public Size GetSize() => Fill2();
-        public Point GetOffset() => Offset2();
-        public int GetXAdvance() => Advance2();
-        public int iwo() => Advance2();
-
         public override ICopyable Copy(ICopyable source)
         {
             Glyph other = source as Glyph;

@@ -178,12 +178,8 @@ namespace Core2
             return Image != null && Image.IsValid;
         }
 
-        // Other names the resources use: the resource key is kept as Path, and unloading by tags
-        // releases the tagged tiles first and then asks whether any tile is still in use.
-        public void SetKey(string key) => SetPath(key);
-        public Texture2 ezi(string id) => GetTile(id);
+        // The name the resources use when unloading by tags, which releases the tagged tiles.
         public bool MatchesTags(params string[] theTags) => RemoveTags(theTags);
-        public int ReferenceCount => ActiveCount;
     }
 
     /// <summary>

@@ -44,13 +44,6 @@ namespace Core2
 		{
 			SetHandle(value);
 		}
-		// Other names the callers use for the members above.
-		public int GetWidth() => Width();
-		public int GetHeight() => Height();
-		public int cvt() => Width();
-		public int cvu() => Height();
-		public object GetRaw() => GetHandle();
-		public void cvs(Holder value) => SetOwner(value);
 	}
 	public abstract class MovieClip:Element
 	{
@@ -227,16 +220,7 @@ namespace Core2
 			return ResumePlayback();
 		}
 		// Other names the callers use for the members above.
-		public void cwb(object value) => SetUserData(value);
-		public ClipHandler cwc() => GetHandler();
-		public void cwd(ClipHandler value) => SetHandler(value);
 		public bool cwe() => Start();
-		public bool cwe(bool value) => Start(value);
-		public bool cwf() => Stop();
-		public bool cwg() => Pause();
-		public bool cwh() => Resume();
-		public bool __n03be85e4ad5583afe16d8a75() => IsPlaying();
-		public float __n2a1e411e1f0ebeae3415399d() => Duration();
 	}
 	
 }

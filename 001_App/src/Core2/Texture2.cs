@@ -375,42 +375,7 @@ namespace Core2
             return texture.ImageSource;
         }
 
-        // Other names the callers use for the members above.
-        public void iym(string label) => Label(label);
-        public Element iyn() => Image();
-        public Element GetContent() => Image();
-        public Element GetSampler() => Image();
-        public Element GetSource() => Image();
-        public Element GetTexture() => Image();
-        public void iyq(uint columns) => Columns(columns);
-        public void iys(uint rows) => Rows(rows);
-        public uint GetColumns() => Columns();
-        public uint GetRows() => Rows();
-        public int iyt() => PixelWidth();
-        public int iyu() => PixelHeight();
-        public int GetWidth() => PixelWidth();
-        public int GetHeight() => PixelHeight();
-        public int iyv() => CellWidth();
-        public int iyw() => CellHeight();
-        public bool iyx() => HasImage();
-        public bool HasFrames() => HasImage();
-        public bool IsValid() => HasImage();
-        public bool iza(uint index) => IsInRange(index);
-        public bool HasFrame(uint index) => IsInRange(index);
-        public uint izb(uint column, uint row) => ToIndex(column, row);
-        public Bounds izc(uint index) => CellBounds(index);
-        public Bounds GetBounds(uint index) => CellBounds(index);
-        public Bounds GetFrameBounds(uint index) => CellBounds(index);
-        public Bounds GetFrameBox(uint index) => CellBounds(index);
-        public Bounds GetRegion(uint index) => CellBounds(index);
-        public Bounds GetTileRect(uint index) => CellBounds(index);
-        public Bounds GetUvRect(uint index) => CellBounds(index);
-        public Rect2 izd(uint index) => CellPixelBounds(index);
-        public Rect2 GetFrameRect(uint index) => CellPixelBounds(index);
-        public Rect2 GetFrame(uint index) => CellPixelBounds(index);
+        // Another name a caller uses for CellPixelBounds above.
         public Rect2 GetMipLevel(uint index) => CellPixelBounds(index);
-        public Bounds ize(Bounds bounds) => MapToParent(bounds);
-        public Rect2 izh(Bounds bounds) => ToPixels(bounds);
-        public Vector22 MapPoint(Point point) => ToTexturePoint(point);
     }
 }

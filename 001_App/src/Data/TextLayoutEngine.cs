@@ -41,7 +41,7 @@ namespace Data
 		public static void AddAlignedElement(ReusableList<ClipRegion> theSequence, Rect2 rect, Element element, Bounds bounds, Core2.Alignment align, VerticalAlignment verticalAlign)
 		{
 			ClipRegion region = theSequence.AddNew();
-			region.SetCorners(new Rect2(0, 0, (int)(bounds.GetWidth() * element.GetWidth()), (int)(bounds.GetHeight() * element.GetHeight())));
+			region.SetCorners(new Rect2(0, 0, (int)(bounds.GetWidth() * element.Width()), (int)(bounds.GetHeight() * element.Height())));
 			region.SetBox(bounds);
 			region.SetViewport(element);
 			Point offset = Point.ZERO;
@@ -103,7 +103,7 @@ namespace Data
 				Bounds outerBounds = bounds;
 				Bounds innerBounds = outerBounds - border * bounds.GetTexelSize();
 				Rect2 outerRect = rect;
-				Rect2 innerRect = outerRect - (Defaults)(border * new Size2(element.GetWidth() * bounds.GetWidth(), element.GetHeight() * bounds.GetHeight()));
+				Rect2 innerRect = outerRect - (Defaults)(border * new Size2(element.Width() * bounds.GetWidth(), element.Height() * bounds.GetHeight()));
 
 				var xs = new[] { outerRect.upperLeft.x, innerRect.upperLeft.x, innerRect.lowerRight.x, outerRect.lowerRight.x };
 				var ys = new[] { outerRect.upperLeft.y, innerRect.upperLeft.y, innerRect.lowerRight.y, outerRect.lowerRight.y };
@@ -118,14 +118,14 @@ namespace Data
 						ClipRegion slice = theMeshes.AddNew();
 						slice.SetViewport(element);
 						slice.SetBlendMode(color);
-						slice.GetStartState().x = xs[column];
-						slice.GetStartState().y = ys[row];
-						slice.GetStartState().u = us[column];
-						slice.GetStartState().v = vs[row];
-						slice.GetEndState().x = xs[column + 1];
-						slice.GetEndState().y = ys[row + 1];
-						slice.GetEndState().u = us[column + 1];
-						slice.GetEndState().v = vs[row + 1];
+						slice.GetStartState().PixelX = xs[column];
+						slice.GetStartState().PixelY = ys[row];
+						slice.GetStartState().ExactX = us[column];
+						slice.GetStartState().ExactY = vs[row];
+						slice.GetEndState().PixelX = xs[column + 1];
+						slice.GetEndState().PixelY = ys[row + 1];
+						slice.GetEndState().ExactX = us[column + 1];
+						slice.GetEndState().ExactY = vs[row + 1];
 					}
 				}
 				return;
@@ -318,7 +318,7 @@ namespace Data
 			BlockSequence.Clear();
 			WordSequence.Clear();
 			Point cursor = new Point(0, 0);
-			cursor.y = cursor.y + font.GetLineHeight();
+			cursor.y = cursor.y + font.Size();
 			LineSequence.Clear();
 			Point word = new Point(0, 0);
 			char previous = '\0';
@@ -343,16 +343,16 @@ namespace Data
 					{
 						AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.x, align);
 					}
-					cursor.y = cursor.y + (font.GetLineHeight() + leading);
+					cursor.y = cursor.y + (font.Size() + leading);
 					cursor.x = 0;
 					spacing = 0;
 				}
 				else
 				{
-					glyph = font.GetGlyph(current);
+					glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.GetXAdvance() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.Advance2() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
 						{
 							// If the first word overflows while the line is still empty, it is
 							// committed to this line before the break, so an over-long word
@@ -367,7 +367,7 @@ namespace Data
 							{
 								AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.x, align);
 							}
-							cursor.y = cursor.y + (font.GetLineHeight() + leading);
+							cursor.y = cursor.y + (font.Size() + leading);
 							cursor.x = 0;
 							spacing = 0;
 						}
@@ -384,7 +384,7 @@ namespace Data
 							// Runs of whitespace add up as pending spacing and are only placed
 							// before the next word. Trailing spaces at a line break are therefore
 							// dropped from the line width.
-							spacing += glyph.GetXAdvance();
+							spacing += glyph.Advance2();
 						}
 						else
 						{
@@ -393,17 +393,17 @@ namespace Data
 							mesh.SetBlendMode(color);
 							// Glyph y is word.y minus the glyph's vertical offset, so a positive
 							// offset raises the glyph relative to the word baseline.
-							mesh.GetStartState().x = word.x + glyph.GetOffset().x;
-							mesh.GetStartState().y = word.y - glyph.GetOffset().y;
-							mesh.GetStartState().u = glyph.GetUV().min.u;
-							mesh.GetStartState().v = glyph.GetUV().min.v;
-							mesh.GetEndState().x = mesh.GetStartState().x + glyph.GetSize().GetWidth();
-							mesh.GetEndState().y = mesh.GetStartState().y + glyph.GetSize().GetHeight();
-							mesh.GetEndState().u = glyph.GetUV().max.u;
-							mesh.GetEndState().v = glyph.GetUV().max.v;
+							mesh.GetStartState().PixelX = word.x + glyph.Offset2().x;
+							mesh.GetStartState().PixelY = word.y - glyph.Offset2().y;
+							mesh.GetStartState().ExactX = glyph.Bounds2().min.u;
+							mesh.GetStartState().ExactY = glyph.Bounds2().min.v;
+							mesh.GetEndState().PixelX = mesh.GetStartState().PixelX + glyph.Fill2().GetWidth();
+							mesh.GetEndState().PixelY = mesh.GetStartState().PixelY + glyph.Fill2().GetHeight();
+							mesh.GetEndState().ExactX = glyph.Bounds2().max.u;
+							mesh.GetEndState().ExactY = glyph.Bounds2().max.v;
 							// The pen advances by XAdvance, not by glyph width, so kerning space
 							// and side bearings come from the font.
-							word.x = word.x + glyph.GetXAdvance();
+							word.x = word.x + glyph.Advance2();
 						}
 					}
 				}
@@ -433,7 +433,7 @@ namespace Data
 			{
 				// The total height is the sum of line heights and leading, minus the baseline.
 				// Example: 3 lines, line height 20, leading 4, baseline 5 gives 20+24+24-5 = 63.
-				cursor.y = cursor.y - font.GetBaseline();
+				cursor.y = cursor.y - font.Descent();
 				Point shift = new Point(0, 0);
 				switch (verticalAlign)
 				{
@@ -466,13 +466,13 @@ namespace Data
 			}
 			// For empty text the height is line height plus baseline. For non-empty text it is
 			// line height minus baseline, because of the final subtraction below.
-			Size size = new Size(0, font.GetLineHeight() + font.GetBaseline());
+			Size size = new Size(0, font.Size() + font.Descent());
 			if (string.IsNullOrEmpty(text))
 			{
 				return size;
 			}
 			Point cursor = new Point(0, 0);
-			cursor.y = cursor.y + font.GetLineHeight();
+			cursor.y = cursor.y + font.Size();
 			Point word = new Point(0, 0);
 			char previous = '\0';
 			char current = '\0';
@@ -493,16 +493,16 @@ namespace Data
 					{
 						size.width = cursor.x;
 					}
-					cursor.y = cursor.y + (font.GetLineHeight() + leading);
+					cursor.y = cursor.y + (font.Size() + leading);
 					cursor.x = 0;
 					spacing = 0;
 				}
 				else
 				{
-					Glyph glyph = font.GetGlyph(current);
+					Glyph glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.GetXAdvance() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.x > 0 || word.x > 0) && cursor.x + word.x + glyph.Advance2() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
 						{
 							// This mirrors the layout rule: an over-long first word is counted on
 							// its own line before the break.
@@ -515,7 +515,7 @@ namespace Data
 							{
 								size.width = cursor.x;
 							}
-							cursor.y = cursor.y + (font.GetLineHeight() + leading);
+							cursor.y = cursor.y + (font.Size() + leading);
 							cursor.x = 0;
 							spacing = 0;
 						}
@@ -532,11 +532,11 @@ namespace Data
 						}
 						if (char.IsWhiteSpace(current))
 						{
-							spacing += glyph.GetXAdvance();
+							spacing += glyph.Advance2();
 						}
 						else
 						{
-							word.x = word.x + glyph.GetXAdvance();
+							word.x = word.x + glyph.Advance2();
 						}
 					}
 				}
@@ -563,7 +563,7 @@ namespace Data
 					size.width = cursor.x;
 				}
 			}
-			size.height = cursor.y - font.GetBaseline();
+			size.height = cursor.y - font.Descent();
 			return size;
 		}
 		
@@ -626,7 +626,7 @@ namespace Data
 					{
 						if (pair.Length > 1)
 						{
-							state.SetWeight(Color2.Parse(pair[1], CultureInfo.InvariantCulture));
+							state.SetWeight(Color2.ParseHex(pair[1], CultureInfo.InvariantCulture));
 						}
 						state.SetName(name);
 						theStateStack.Push(state);
@@ -728,7 +728,7 @@ namespace Data
 						int offsetY = 0;
 						uint frame = 0u;
 						VerticalAlignment imageAlign = VerticalAlignment.VERTICAL_TOP;
-						Color2 tint = Color2.DEFAULT;
+						Color2 tint = Color2.White;
 						Size imageSize = Size.ZERO;
 						bool fitLine = false;
 						if (parts.Length > 1)
@@ -749,7 +749,7 @@ namespace Data
 								}
 								else if (key == StringTable.Get(42568))
 								{
-									tint = Color2.Parse(attribute[1], CultureInfo.InvariantCulture);
+									tint = Color2.ParseHex(attribute[1], CultureInfo.InvariantCulture);
 								}
 								else if (key == StringTable.Get(42582))
 								{
@@ -773,14 +773,14 @@ namespace Data
 						if (image != null)
 						{
 							ClipRegion imageMesh = cursor.GetBuffer();
-							Bounds region = image.GetRegion(frame);
+							Bounds region = image.CellBounds(frame);
 							if (imageSize.width == 0)
 							{
-								imageSize.width = image.GetWidth();
+								imageSize.width = image.PixelWidth();
 							}
 							if (imageSize.height == 0)
 							{
-								imageSize.height = image.GetHeight();
+								imageSize.height = image.PixelHeight();
 							}
 							switch (imageAlign)
 							{
@@ -788,11 +788,11 @@ namespace Data
 									// Middle and bottom shift the image against the current font's
 									// line height. Example: image 32 high, line 20 gives offsetY
 									// += 6 for middle and 12 for bottom.
-									offsetY += (imageSize.height - state.GetFrame().GetLineHeight()) >> 1;
+									offsetY += (imageSize.height - state.GetFrame().Size()) >> 1;
 									break;
 
 								case VerticalAlignment.VERTICAL_BOTTOM:
-									offsetY += imageSize.height - state.GetFrame().GetLineHeight();
+									offsetY += imageSize.height - state.GetFrame().Size();
 									break;
 							}
 							imageMesh.SetViewport(image);
@@ -805,7 +805,7 @@ namespace Data
 							// The reported height is either one line, when the fit flag is set, or
 							// the image height less the offset. This height is used for line
 							// height.
-							imageSize.height = fitLine ? state.GetFrame().GetLineHeight() : imageSize.height - offsetY;
+							imageSize.height = fitLine ? state.GetFrame().Size() : imageSize.height - offsetY;
 							cursor.SetKind(imageSize);
 						}
 						state.SetName(name);
@@ -815,23 +815,23 @@ namespace Data
 					return end - offset + 1;
 				}
 			}
-			Glyph glyph = state.GetFrame().GetGlyph(letter);
+			Glyph glyph = state.GetFrame().FindEntry(letter);
 			if (glyph != null)
 			{
 				ClipRegion glyphMesh = cursor.GetBuffer();
 				glyphMesh.SetViewport(state.GetFrame());
 				glyphMesh.SetBlendMode(state.GetWeight());
-				glyphMesh.GetStartState().x = glyph.GetOffset().x;
-				glyphMesh.GetStartState().y = -glyph.GetOffset().y;
-				glyphMesh.GetStartState().u = glyph.GetUV().min.u;
-				glyphMesh.GetStartState().v = glyph.GetUV().min.v;
-				glyphMesh.GetEndState().x = glyphMesh.GetStartState().x + glyph.GetSize().GetWidth();
-				glyphMesh.GetEndState().y = glyphMesh.GetStartState().y + glyph.GetSize().GetHeight();
-				glyphMesh.GetEndState().u = glyph.GetUV().max.u;
-				glyphMesh.GetEndState().v = glyph.GetUV().max.v;
+				glyphMesh.GetStartState().PixelX = glyph.Offset2().x;
+				glyphMesh.GetStartState().PixelY = -glyph.Offset2().y;
+				glyphMesh.GetStartState().ExactX = glyph.Bounds2().min.u;
+				glyphMesh.GetStartState().ExactY = glyph.Bounds2().min.v;
+				glyphMesh.GetEndState().PixelX = glyphMesh.GetStartState().PixelX + glyph.Fill2().GetWidth();
+				glyphMesh.GetEndState().PixelY = glyphMesh.GetStartState().PixelY + glyph.Fill2().GetHeight();
+				glyphMesh.GetEndState().ExactX = glyph.Bounds2().max.u;
+				glyphMesh.GetEndState().ExactY = glyph.Bounds2().max.v;
 				// Glyphs report advance and font line height. Unknown characters report nothing,
 				// so the caller skips them.
-				cursor.SetKind(new Size(glyph.GetXAdvance(), state.GetFrame().GetLineHeight()));
+				cursor.SetKind(new Size(glyph.Advance2(), state.GetFrame().Size()));
 			}
 			return 1;
 		}
@@ -899,7 +899,7 @@ namespace Data
 					else
 					{
 						// An empty line advances by the current font's line height plus leading.
-						block.y = block.y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.y = block.y + (state.GetFrame().Size() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
@@ -987,7 +987,7 @@ namespace Data
 			}
 			if (BlockSequence.GetCount() > 0)
 			{
-				block.y = block.y - state.GetFrame().GetBaseline();
+				block.y = block.y - state.GetFrame().Descent();
 				Point shift = new Point(0, 0);
 				// Vertical alignment comes from the state of the last line, not from the
 				// verticalAlign argument, except through the root state.
@@ -1016,13 +1016,13 @@ namespace Data
 			{
 				return Size.ZERO;
 			}
-			Size size = new Size(0, font.GetLineHeight() + font.GetBaseline());
+			Size size = new Size(0, font.Size() + font.Descent());
 			if (string.IsNullOrEmpty(text))
 			{
 				return size;
 			}
 			Stack<ItemRecord> stack = new Stack<ItemRecord>();
-			ItemRecord state = new ItemRecord(StringTable.Get(42650), font, Color2.DEFAULT, Core2.Alignment.HORIZONTAL_LEFT, VerticalAlignment.VERTICAL_TOP, leading, wrap);
+			ItemRecord state = new ItemRecord(StringTable.Get(42650), font, Color2.White, Core2.Alignment.HORIZONTAL_LEFT, VerticalAlignment.VERTICAL_TOP, leading, wrap);
 			ItemRecord lineState = state;
 			stack.Push(state);
 			Point word = Point.ZERO;
@@ -1070,7 +1070,7 @@ namespace Data
 					}
 					else
 					{
-						block.y = block.y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.y = block.y + (state.GetFrame().Size() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
@@ -1156,7 +1156,7 @@ namespace Data
 					size.width = line.x;
 				}
 			}
-			size.height = block.y - font.GetBaseline();
+			size.height = block.y - font.Descent();
 			if (size.GetWidth() > maxWidth)
 			{
 				// The recursive call gets a limit equal to the measured width, so it no longer

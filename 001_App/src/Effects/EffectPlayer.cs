@@ -83,7 +83,7 @@ namespace Effects
 				Sprite = a;
 				if (Sprite != null)
 				{
-					Orientation.iiq(Sprite.iyv(), Sprite.iyw());
+					Orientation.iiq(Sprite.CellWidth(), Sprite.CellHeight());
 					return;
 				}
 
@@ -194,7 +194,7 @@ namespace Effects
 			Scale = 1f;
 			Rotation = 0f;
 			RotationSpeed = 0f;
-			Interpolation = Color2.iuq;
+			Interpolation = Color2.White;
 			Label = string.Empty;
 			RenderState.ResetVertices();
 			Orientation = Geometry.Quad.iid;
@@ -326,7 +326,7 @@ namespace Effects
 			{
 				RenderState.SetStyle(Interpolation);
 				RenderState.SetContext((Core2.Element)Sprite);
-				RenderState.SetSecondPointsFromRect(Sprite.izc(Index));
+				RenderState.SetSecondPointsFromRect(Sprite.CellBounds(Index));
 			}
 
 			if (Target != null)

@@ -28,7 +28,7 @@ namespace Effects2
             GreenValue = 1f;
             BlueValue = 1f;
             AlphaValue = 1f;
-            ColorModeValue = Color2.Default;
+            ColorModeValue = Color2.White;
             IndexValue = 1;
         }
 
@@ -116,7 +116,7 @@ namespace Effects2
             GreenValue = 1f;
             BlueValue = 1f;
             AlphaValue = 1f;
-            ColorModeValue = Color2.Default;
+            ColorModeValue = Color2.White;
             IndexValue = 0;
 
             #endregion
@@ -304,7 +304,7 @@ namespace Effects2
                 case ColorAttribute.Alpha:
                     return AlphaValue.Equals(1f);
                 case ColorAttribute.ColorMode:
-                    return ColorModeValue.Equals(Color2.Default);
+                    return ColorModeValue.Equals(Color2.White);
                 case ColorAttribute.Index:
                     return IndexValue == 0;
             }

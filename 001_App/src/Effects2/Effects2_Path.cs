@@ -1254,7 +1254,7 @@ namespace Effects2
                 bool flag2 = this.track != null;
                 if ( flag2 )
                 {
-                    this.basis.iiq( this.track.iyv(), this.track.iyw() );
+                    this.basis.iiq( this.track.CellWidth(), this.track.CellHeight() );
                 }
                 else
                 {
@@ -1322,7 +1322,7 @@ namespace Effects2
             this.acceleration = 0f;
             this.momentum = 0f;
             this.force = 0f;
-            this.intensity = Color2.iuq;
+            this.intensity = Color2.White;
             this.seed = 0u;
             this.bias = 1f;
             this.multiplier = 1f;
@@ -1417,7 +1417,7 @@ namespace Effects2
             {
                 this.bones.SetStyle( this.intensity * this.source.GetWorldTint() );
                 this.bones.SetContext( this.track );
-                this.bones.SetSecondPointsFromRect( this.track.izc( this.seed ) );
+                this.bones.SetSecondPointsFromRect( this.track.CellBounds( this.seed ) );
             }
         }
         public void Render( ShapeRenderer a )

@@ -38,7 +38,7 @@ namespace Effects2
 			Origin = Geometry.Vector22.irv;
 			Offset = Geometry.Vector22.irv;
 			Direction = Geometry.Vector22.irw;
-			Color = Core2.Color2.iuq;
+			Color = Core2.Color2.White;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -121,7 +121,7 @@ namespace Effects2
 			Offset = Geometry.Vector22.irv;
 			Direction = Geometry.Vector22.irw;
 			Angle = 0f;
-			Color = Core2.Color2.iuq;
+			Color = Core2.Color2.White;
 		}
 
 		public override Data2.ICopyable Copy(Data2.ICopyable a)
@@ -158,7 +158,7 @@ namespace Effects2
 				// The angle is blended as a plain number, so it does not take the shorter way
 				// around. Blending 6 radians to 0.2 radians sweeps back through π.
 				Angle = Components.EasingMath.idv(source.Angle, target.Angle, g);
-				Core2.Color2.ivq(out Color, ref source.Color, ref target.Color, g);
+				Core2.Color2.Lerp(out Color, ref source.Color, ref target.Color, g);
 			}
 			return base.Lerp(a, b, g);
 		}
@@ -292,7 +292,7 @@ namespace Effects2
 			}
 			case Effects2.EmitterPlacementAttribute.Color:
 			{
-				return Color == Core2.Color2.iuq;
+				return Color == Core2.Color2.White;
 			}
 			default:
 			{

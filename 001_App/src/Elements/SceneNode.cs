@@ -265,7 +265,7 @@ namespace Elements
 			this.Visible = true;
 			this.isLocked = false;
 			// This is the placement value that IsDefaultAttribute treats as default.
-			this.placement = Core2.Color2.iuq;
+			this.placement = Core2.Color2.White;
 		}
 
 		/// <summary>
@@ -458,7 +458,7 @@ namespace Elements
 					// The default is visible, so this reports true only while visible.
 					return this.Visible;
 				case EntityAttribute.Placement:
-					return this.placement == Core2.Color2.iuq;
+					return this.placement == Core2.Color2.White;
 				default:
 					return base.IsDefaultAttribute(index);
 			}

@@ -92,9 +92,9 @@ namespace Forms
         public HoGameController()
         {
             GroupsByKey = new Dictionary<string, NamedItemList>();
-            NormalStyle = Color2.iuq;
-            ActiveStyle = Color2.iut;
-            EmptyStyle = Color2.iur;
+            NormalStyle = Color2.White;
+            ActiveStyle = Color2.Red;
+            EmptyStyle = Color2.Black;
         }
 
         public override string GetFormSubtype()
@@ -123,9 +123,9 @@ namespace Forms
         public override void Expose()
         {
             base.Expose();
-            NormalStyle = Color2.iuq;
-            ActiveStyle = Color2.iut;
-            EmptyStyle = Color2.iur;
+            NormalStyle = Color2.White;
+            ActiveStyle = Color2.Red;
+            EmptyStyle = Color2.Black;
         }
 
         /// <summary xml:lang="en">
@@ -377,11 +377,11 @@ namespace Forms
                 case eAttr.NormalStyle:
                     // An attribute is default while it still equals the colour set in the
                     // constructor and in Expose. These must stay in step with those two places.
-                    return NormalStyle == Color2.iuq;
+                    return NormalStyle == Color2.White;
                 case eAttr.ActiveStyle:
-                    return ActiveStyle == Color2.iut;
+                    return ActiveStyle == Color2.Red;
                 case eAttr.EmptyStyle:
-                    return EmptyStyle == Color2.iur;
+                    return EmptyStyle == Color2.Black;
                 default:
                     return base.IsDefaultAttribute(a);
             }

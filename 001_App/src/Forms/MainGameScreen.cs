@@ -922,7 +922,7 @@ namespace Forms
 				// At a value of 0 the selector is at MaxPosition and transparent; at 1 it is at
 				// MinPosition and fully white.
 				TargetSelector.SetPosition((Point)Point.Lerp(MaxPosition, MinPosition, a.Value));
-				TargetSelector.SetWireColor(Color2.Lerp(Color2.Clear, Color2.White, a.Value));
+				TargetSelector.SetWireColor(Color2.Lerp(Color2.Transparent, Color2.White, a.Value));
 			}
 		}
 		

@@ -570,11 +570,11 @@ namespace Forms
 		{
 			if (TargetSprite != null)
 			{
-				Rect2 frame = TargetSprite.GetFrameRect(0u);
+				Rect2 frame = TargetSprite.CellPixelBounds(0u);
 				Geometry.Quad corners = new Geometry.Quad((float)frame.GetWidth(), (float)frame.GetHeight(), false);
 				corners.Offset((float)(-frame.GetWidth()), (float)(-frame.GetHeight() >> 1));
 				SpriteBatch.SetFirstPoints(corners);
-				SpriteBatch.SetSecondPointsFromRect(TargetSprite.GetFrameBounds(0u));
+				SpriteBatch.SetSecondPointsFromRect(TargetSprite.CellBounds(0u));
 				SpriteBatch.SetContext(TargetSprite);
 				SpriteBatch.SetStyle(Color2.White);
 				float angle = Vector22.Angle(CameraState.End - CameraState.Start);

@@ -13,7 +13,7 @@ namespace Geometry2
         {
             StartCorner = new TexturedPoint();
             EndCorner = new TexturedPoint();
-            BlendMode = Core2.Color2.Default;
+            BlendMode = Core2.Color2.White;
         }
         public Core2.Element GetViewport()
         {
@@ -29,22 +29,22 @@ namespace Geometry2
         }
         public void SetCorners(Geometry.Rect2 a)
         {
-            StartCorner.X = a.Min.X;
-            StartCorner.Y = a.Min.Y;
-            EndCorner.X = a.Max.X;
-            EndCorner.Y = a.Max.Y;
+            StartCorner.PixelX = a.Min.X;
+            StartCorner.PixelY = a.Min.Y;
+            EndCorner.PixelX = a.Max.X;
+            EndCorner.PixelY = a.Max.Y;
         }
         public Geometry.Bounds GetBox()
         {
             // Texture box is built as origin plus extent, whereas SetBox reads Min and Max.
-            return new Geometry.Bounds(StartCorner.U, StartCorner.V, EndCorner.U - StartCorner.U, EndCorner.V - StartCorner.V);
+            return new Geometry.Bounds(StartCorner.ExactX, StartCorner.ExactY, EndCorner.ExactX - StartCorner.ExactX, EndCorner.ExactY - StartCorner.ExactY);
         }
         public void SetBox(Geometry.Bounds a)
         {
-            StartCorner.U = a.Min.X;
-            StartCorner.V = a.Min.Y;
-            EndCorner.U = a.Max.X;
-            EndCorner.V = a.Max.Y;
+            StartCorner.ExactX = a.Min.X;
+            StartCorner.ExactY = a.Min.Y;
+            EndCorner.ExactX = a.Max.X;
+            EndCorner.ExactY = a.Max.Y;
         }
         public Geometry.Point GetStartCorner()
         {
@@ -54,16 +54,16 @@ namespace Geometry2
         {
             // Moves the end corner by the same delta first so the size is kept; reading
             // StartCorner after SetPosition would give a zero delta.
-            EndCorner.Offset(a - (Geometry.Point)StartCorner);
-            StartCorner.SetPosition(a);
+            EndCorner.Translate(a - (Geometry.Point)StartCorner);
+            StartCorner.SetPixelPosition(a);
         }
         public Geometry.Size GetSize()
         {
-            return new Geometry.Size(EndCorner.X - StartCorner.X, EndCorner.Y - StartCorner.Y);
+            return new Geometry.Size(EndCorner.PixelX - StartCorner.PixelX, EndCorner.PixelY - StartCorner.PixelY);
         }
         public void SetSize(Geometry.Size a)
         {
-            EndCorner.SetPosition((Geometry.Point)StartCorner + new Geometry.Point(a));
+            EndCorner.SetPixelPosition((Geometry.Point)StartCorner + new Geometry.Point(a));
         }
         public Core2.Color2 GetBlendMode()
         {
@@ -95,70 +95,70 @@ namespace Geometry2
         /// </summary>
         public void CopyStatesMixedA(TexturedPoint a)
         {
-            EndCorner.X = a.X;
-            StartCorner.Y = a.Y;
-            EndCorner.U = a.U;
-            StartCorner.V = a.V;
+            EndCorner.PixelX = a.PixelX;
+            StartCorner.PixelY = a.PixelY;
+            EndCorner.ExactX = a.ExactX;
+            StartCorner.ExactY = a.ExactY;
         }
         /// <summary>
         /// Mirror of CopyStatesMixedA, matching the bottom-left pairing.
         /// </summary>
         public void CopyStatesMixedB(TexturedPoint a)
         {
-            StartCorner.X = a.X;
-            EndCorner.Y = a.Y;
-            StartCorner.U = a.U;
-            EndCorner.V = a.V;
+            StartCorner.PixelX = a.PixelX;
+            EndCorner.PixelY = a.PixelY;
+            StartCorner.ExactX = a.ExactX;
+            EndCorner.ExactY = a.ExactY;
         }
         public Geometry.Point GetTopRight()
         {
-            return new Geometry.Point(EndCorner.X, StartCorner.Y);
+            return new Geometry.Point(EndCorner.PixelX, StartCorner.PixelY);
         }
         public void SetTopRight(Geometry.Point a)
         {
-            EndCorner.X = a.X;
-            StartCorner.Y = a.Y;
+            EndCorner.PixelX = a.X;
+            StartCorner.PixelY = a.Y;
         }
         public Geometry.Point GetBottomLeft()
         {
-            return new Geometry.Point(StartCorner.X, EndCorner.Y);
+            return new Geometry.Point(StartCorner.PixelX, EndCorner.PixelY);
         }
         public void SetBottomLeft(Geometry.Point a)
         {
-            StartCorner.X = a.X;
-            EndCorner.Y = a.Y;
+            StartCorner.PixelX = a.X;
+            EndCorner.PixelY = a.Y;
         }
         public int GetWidth()
         {
-            return EndCorner.X - StartCorner.X;
+            return EndCorner.PixelX - StartCorner.PixelX;
         }
         public void SetWidth(int a)
         {
-            EndCorner.X = StartCorner.X + a;
+            EndCorner.PixelX = StartCorner.PixelX + a;
         }
         public int GetHeight()
         {
-            return EndCorner.Y - StartCorner.Y;
+            return EndCorner.PixelY - StartCorner.PixelY;
         }
         public void SetHeight(int a)
         {
-            EndCorner.Y = StartCorner.Y + a;
+            EndCorner.PixelY = StartCorner.PixelY + a;
         }
         public float GetFloatWidth()
         {
-            return EndCorner.U - StartCorner.U;
+            return EndCorner.ExactX - StartCorner.ExactX;
         }
         public void SetFloatWidth(float a)
         {
-            EndCorner.U = StartCorner.U + a;
+            EndCorner.ExactX = StartCorner.ExactX + a;
         }
         public float GetFloatHeight()
         {
-            return EndCorner.V - StartCorner.V;
+            return EndCorner.ExactY - StartCorner.ExactY;
         }
         public void SetFloatHeight(float a)
         {
-            EndCorner.V = StartCorner.V + a;
+            EndCorner.ExactY = StartCorner.ExactY + a;
         }
         /// <summary>
         /// Empty when either pixel dimension is zero; negative sizes do not count as empty.
@@ -169,7 +169,7 @@ namespace Geometry2
         }
         public override string ToString()
         {
-            return string.Format(db.StringTable.Get(42210), StartCorner.X, StartCorner.Y, GetWidth(), GetHeight(), StartCorner.U, StartCorner.V, GetFloatWidth(), GetFloatHeight());
+            return string.Format(db.StringTable.Get(42210), StartCorner.PixelX, StartCorner.PixelY, GetWidth(), GetHeight(), StartCorner.ExactX, StartCorner.ExactY, GetFloatWidth(), GetFloatHeight());
         }
         public override bool Equals(object a)
         {
@@ -188,7 +188,7 @@ namespace Geometry2
             StartCorner.Reset();
             EndCorner.Reset();
             Viewport = null;
-            BlendMode = Core2.Color2.Default;
+            BlendMode = Core2.Color2.White;
         }
         /// <summary>
         /// Viewport is shared by reference, not duplicated.
@@ -207,11 +207,11 @@ namespace Geometry2
         }
         public bool Intersects(Geometry.Rect2 a)
         {
-            int b = a.Max.X - StartCorner.X;
+            int b = a.Max.X - StartCorner.PixelX;
             int g;
-            int o = a.Max.Y - StartCorner.Y;
-            g = EndCorner.X - a.Min.X;
-            int r = EndCorner.Y - a.Min.Y;
+            int o = a.Max.Y - StartCorner.PixelY;
+            g = EndCorner.PixelX - a.Min.X;
+            int r = EndCorner.PixelY - a.Min.Y;
             // Strict comparisons, so rectangles that only touch along an edge do not count as
             // intersecting.
             return b > 0 && o > 0 && g > 0 && r > 0;
@@ -227,34 +227,34 @@ namespace Geometry2
                 return false;
             }
             float b = 0.0f;
-            if (a.Min.X > StartCorner.X)
+            if (a.Min.X > StartCorner.PixelX)
             {
                 // The clip ratio is the share of the pixel span being cut away; U moves by the
                 // same share so texture stays aligned. Example: X 0..100, U 0..1, clip Min.X 25
                 // gives b 0.25, U 0.25.
-                b = (float)(a.Min.X - StartCorner.X) / (float)(EndCorner.X - StartCorner.X);
-                StartCorner.U = StartCorner.U + (EndCorner.U - StartCorner.U) * b;
-                StartCorner.X = a.Min.X;
+                b = (float)(a.Min.X - StartCorner.PixelX) / (float)(EndCorner.PixelX - StartCorner.PixelX);
+                StartCorner.ExactX = StartCorner.ExactX + (EndCorner.ExactX - StartCorner.ExactX) * b;
+                StartCorner.PixelX = a.Min.X;
             }
-            if (a.Min.Y > StartCorner.Y)
+            if (a.Min.Y > StartCorner.PixelY)
             {
-                b = (float)(a.Min.Y - StartCorner.Y) / (float)(EndCorner.Y - StartCorner.Y);
-                StartCorner.V = StartCorner.V + (EndCorner.V - StartCorner.V) * b;
-                StartCorner.Y = a.Min.Y;
+                b = (float)(a.Min.Y - StartCorner.PixelY) / (float)(EndCorner.PixelY - StartCorner.PixelY);
+                StartCorner.ExactY = StartCorner.ExactY + (EndCorner.ExactY - StartCorner.ExactY) * b;
+                StartCorner.PixelY = a.Min.Y;
             }
-            if (a.Max.X < EndCorner.X)
+            if (a.Max.X < EndCorner.PixelX)
             {
                 // The ratio is taken against the span after any left clip above, so the left and
                 // top edges must be clipped before the right and bottom ones.
-                b = (float)(a.Max.X - StartCorner.X) / (float)(EndCorner.X - StartCorner.X);
-                EndCorner.U = StartCorner.U + (EndCorner.U - StartCorner.U) * b;
-                EndCorner.X = a.Max.X;
+                b = (float)(a.Max.X - StartCorner.PixelX) / (float)(EndCorner.PixelX - StartCorner.PixelX);
+                EndCorner.ExactX = StartCorner.ExactX + (EndCorner.ExactX - StartCorner.ExactX) * b;
+                EndCorner.PixelX = a.Max.X;
             }
-            if (a.Max.Y < EndCorner.Y)
+            if (a.Max.Y < EndCorner.PixelY)
             {
-                b = (float)(a.Max.Y - StartCorner.Y) / (float)(EndCorner.Y - StartCorner.Y);
-                EndCorner.V = StartCorner.V + (EndCorner.V - StartCorner.V) * b;
-                EndCorner.Y = a.Max.Y;
+                b = (float)(a.Max.Y - StartCorner.PixelY) / (float)(EndCorner.PixelY - StartCorner.PixelY);
+                EndCorner.ExactY = StartCorner.ExactY + (EndCorner.ExactY - StartCorner.ExactY) * b;
+                EndCorner.PixelY = a.Max.Y;
             }
             return true;
         }
@@ -266,26 +266,26 @@ namespace Geometry2
             }
             // Divides texture coordinates by the viewport's dimensions; without a viewport nothing
             // changes and false is returned.
-            StartCorner.U /= Viewport.GetWidth();
-            StartCorner.V /= Viewport.GetHeight();
-            EndCorner.U /= Viewport.GetWidth();
-            EndCorner.V /= Viewport.GetHeight();
+            StartCorner.ExactX /= Viewport.Width();
+            StartCorner.ExactY /= Viewport.Height();
+            EndCorner.ExactX /= Viewport.Width();
+            EndCorner.ExactY /= Viewport.Height();
             return true;
         }
         public void Offset(int a, int b)
         {
-            StartCorner.Offset(a, b);
-            EndCorner.Offset(a, b);
+            StartCorner.Translate(a, b);
+            EndCorner.Translate(a, b);
         }
         public void Offset(Geometry.Point a)
         {
-            StartCorner.Offset(a);
-            EndCorner.Offset(a);
+            StartCorner.Translate(a);
+            EndCorner.Translate(a);
         }
         public void Offset(Geometry.Size a)
         {
-            StartCorner.Offset(a.GetWidth(), a.GetHeight());
-            EndCorner.Offset(a.GetWidth(), a.GetHeight());
+            StartCorner.Translate(a.GetWidth(), a.GetHeight());
+            EndCorner.Translate(a.GetWidth(), a.GetHeight());
         }
         public static implicit operator Geometry.Rect2(ClipRegion a)
         {
@@ -326,11 +326,11 @@ namespace Geometry2
             // The quad is reset first so no state from an earlier export survives.
             a.Reset();
             Geometry.Vector22 o;
-            Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.StartCorner.GetPosition());
+            Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.StartCorner.GetPixelPosition());
             a.GetVertex0().SetPosition(o);
             Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.GetTopRight());
             a.GetVertex1().SetPosition(o);
-            Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.EndCorner.GetPosition());
+            Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.EndCorner.GetPixelPosition());
             a.GetVertex2().SetPosition(o);
             Geometry.Vector22.Transform(out o, b, (Geometry.Vector22)g.GetBottomLeft());
             a.GetVertex3().SetPosition(o);

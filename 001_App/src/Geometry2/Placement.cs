@@ -44,7 +44,7 @@ namespace Geometry2
 		public Placement()
 		{
 			// A new placement takes the same default tint that Reset restores.
-			Tint = Core2.Color2.iuq;
+			Tint = Core2.Color2.White;
 		}
 		
 		/// <summary>
@@ -109,15 +109,6 @@ namespace Geometry2
 				Tint = value;
 			}
 		}
-
-		// Other names the renderers read: the position, and the texture coordinates that Size
-		// (primary texture) and Origin (secondary texture) carry for each corner of a CornerQuad.
-		public float X => PositionX;
-		public float Y => PositionY;
-		public float U0 => SizeX;
-		public float V0 => SizeY;
-		public float U1 => OriginX;
-		public float V1 => OriginY;
 		
 		/// <summary>
 		/// 判断对象是否相同
@@ -194,7 +185,7 @@ namespace Geometry2
 			SizeY = 0f;
 			OriginX = 0f;
 			OriginY = 0f;
-			Tint = Core2.Color2.iuq;
+			Tint = Core2.Color2.White;
 		}
 		
 		/// <summary>

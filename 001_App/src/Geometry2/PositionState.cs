@@ -14,21 +14,6 @@ namespace Geometry2 {
         {
         }
 
-        // The pixel position as X/Y and the exact one as U/V, as ClipRegion and the text layout
-        // use its corners.
-        public int X { get => PixelX; set => PixelX = value; }
-        public int Y { get => PixelY; set => PixelY = value; }
-        public float U { get => ExactX; set => ExactX = value; }
-        public float V { get => ExactY; set => ExactY = value; }
-        public int x { get => PixelX; set => PixelX = value; }
-        public int y { get => PixelY; set => PixelY = value; }
-        public float u { get => ExactX; set => ExactX = value; }
-        public float v { get => ExactY; set => ExactY = value; }
-        public void Offset(int dx, int dy) => Translate(dx, dy);
-        public void Offset(Geometry.Point offset) => Translate(offset);
-        public Geometry.Point GetPosition() => GetPixelPosition();
-        public void SetPosition(Geometry.Point position) => SetPixelPosition(position);
-
         [System.Runtime.CompilerServices.SpecialName]
         public Geometry.Point GetPixelPosition()
         {

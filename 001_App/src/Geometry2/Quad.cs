@@ -384,12 +384,5 @@ namespace Geometry2
             Vertex.Interpolate(target.Vertex2, from.Vertex2, to.Vertex2, amount);
             Vertex.Interpolate(target.Vertex3, from.Vertex3, to.Vertex3, amount);
         }
-
-        // Other names the callers use for the members above.
-        public Vertex hni() => GetVertex0();
-        public Vertex hnk() => GetVertex1();
-        public Vertex hno() => GetVertex3();
-        public Vertex hnq(int index) => this[index];
-        public Vertex GetVertex(int index) => this[index];
     }
 }

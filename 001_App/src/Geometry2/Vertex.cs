@@ -18,17 +18,6 @@ namespace Geometry2
         public float ExtentY;
         public Color2 Style;
 
-        // Other names the callers use for the members below.
-        public float X { get => PosX; set => PosX = value; }
-        public float Y { get => PosY; set => PosY = value; }
-        public float U { get => ExtentX; set => ExtentX = value; }
-        public float V { get => ExtentY; set => ExtentY = value; }
-        public Color2 Color { get => Style; set => Style = value; }
-        public Vector22 hor() => AsPoint();
-        public void hos(Vector22 value) => SetPosition(value);
-        public Vector22 hot() => GetExtent();
-        public void hou(Vector22 value) => SetExtent(value);
-
         /// <summary>
         /// White is the default colour, and Reset restores it too, so a reset vertex matches a new
         /// one.

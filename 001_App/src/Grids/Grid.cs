@@ -772,7 +772,7 @@ namespace Grids
 				    {
 					    return false;
 				    }
-				    if (false == Color2.TryParse(words[i + 2], provider, out v.Tint))
+				    if (false == Color2.TryParseHex(words[i + 2], provider, out v.Tint))
 				    {
 					    return false;
 				    }
@@ -807,7 +807,7 @@ namespace Grids
 			    {
                     v.Location.X = float.Parse(words[i], NumberStyles.Float, provider);
 					v.Location.Y = float.Parse(words[i + 1], NumberStyles.Float, provider);
-					v.Color = Color2.Parse(words[i + 2], provider);
+					v.Color = Color2.ParseHex(words[i + 2], provider);
 					result.SetCell(n, m, v);
 			    }
 		    }

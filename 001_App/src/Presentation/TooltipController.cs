@@ -194,8 +194,8 @@ namespace Presentation
             Bounds bounds = Bounds.Empty;
             if (texture != null)
             {
-                frame = texture.GetFrameRect(0u);
-                bounds = texture.GetFrameBounds(0u);
+                frame = texture.CellPixelBounds(0u);
+                bounds = texture.CellBounds(0u);
             }
             return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetLocation());
         }
@@ -206,8 +206,8 @@ namespace Presentation
             Bounds bounds = Bounds.Empty;
             if (texture != null)
             {
-                frame = texture.GetFrameRect(0u);
-                bounds = texture.GetFrameBounds(0u);
+                frame = texture.CellPixelBounds(0u);
+                bounds = texture.CellBounds(0u);
             }
             return Show(host, placement, texture, bounds, frame.GetSize(), hotspot);
         }
@@ -217,7 +217,7 @@ namespace Presentation
             Bounds bounds = Bounds.Empty;
             if (texture != null)
             {
-                bounds = texture.GetFrameBounds(0u);
+                bounds = texture.CellBounds(0u);
             }
             // The hotspot is half the size, using integer halving, for example 31 by 20 gives 15
             // by 10.
@@ -229,7 +229,7 @@ namespace Presentation
             Rect2 frame = Rect2.Empty;
             if (texture != null)
             {
-                frame = texture.GetFrameRect(0u);
+                frame = texture.CellPixelBounds(0u);
             }
             return Show(host, placement, texture, bounds, frame.GetSize(), frame.GetCenter() - frame.GetLocation());
         }
@@ -239,7 +239,7 @@ namespace Presentation
             Rect2 frame = Rect2.Empty;
             if (texture != null)
             {
-                frame = texture.GetFrameRect(0u);
+                frame = texture.CellPixelBounds(0u);
             }
             return Show(host, placement, texture, bounds, frame.GetSize(), hotspot);
         }

@@ -67,7 +67,7 @@ namespace Resources
             }
 
             AtlasValue = aAtlas;
-            aAtlas.SetKey(key);
+            aAtlas.SetPath(key);
 
             return true;
         }
@@ -102,7 +102,7 @@ namespace Resources
                 return false;
             }
 
-            if (!AtlasValue.MatchesTags(theTags) || AtlasValue.ReferenceCount != 0)
+            if (!AtlasValue.MatchesTags(theTags) || AtlasValue.GetActiveCount() != 0)
             {
                 return false;
             }

@@ -64,9 +64,9 @@ public class ImageResource : Resource
 		this.Format = format;
 		if (this.LoadedImage != null)
 		{
-			if (this.LoadedImage.iyx())
+			if (this.LoadedImage.HasImage())
 			{
-				this.LoadedImage.iyn().cvs(this.Format);
+				this.LoadedImage.Image().SetOwner(this.Format);
 			}
 		}
 	}
@@ -95,7 +95,7 @@ public class ImageResource : Resource
 		this.Width = width;
 		if (this.LoadedImage != null)
 		{
-			this.LoadedImage.iys(width);
+			this.LoadedImage.Rows(width);
 		}
 	}
 
@@ -109,7 +109,7 @@ public class ImageResource : Resource
 		this.Height = height;
 		if (this.LoadedImage != null)
 		{
-			this.LoadedImage.iyq(height);
+			this.LoadedImage.Columns(height);
 		}
 	}
 
@@ -117,7 +117,7 @@ public class ImageResource : Resource
 	{
 		if (this.LoadedImage != null)
 		{
-			return this.LoadedImage.iyt();
+			return this.LoadedImage.PixelWidth();
 		}
 		return 0;
 	}
@@ -126,7 +126,7 @@ public class ImageResource : Resource
 	{
 		if (this.LoadedImage != null)
 		{
-			return this.LoadedImage.iyu();
+			return this.LoadedImage.PixelHeight();
 		}
 		return 0;
 	}
@@ -158,9 +158,9 @@ public class ImageResource : Resource
 		}
 		// The format goes onto the element before the texture is built from it, and the texture is
 		// tagged with the resource key.
-		element.cvs(this.Format);
+		element.SetOwner(this.Format);
 		Core2.Texture2 texture = new Core2.Texture2(element, Geometry.Bounds.iln, this.Height, this.Width, false);
-		texture.iym(this.key);
+		texture.Label(this.key);
 		this.LoadedImage = texture;
 		return true;
 	}

@@ -267,7 +267,7 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 							atlasResource.GetGroup()
 						});
 					} else {
-						Texture2 texture = atlasResource.Atlas().ezi(name);
+						Texture2 texture = atlasResource.Atlas().GetTile(name);
 						if (texture != null) {
 							return texture;
 						}

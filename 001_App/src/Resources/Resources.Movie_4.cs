@@ -56,7 +56,7 @@ namespace Resources
             {
                 return 0;
             }
-            return this.movieData.cvt( );
+            return this.movieData.Width( );
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Resources
             {
                 return 0;
             }
-            return this.movieData.cvu( );
+            return this.movieData.Height( );
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Resources
             {
                 return 0f;
             }
-            return this.movieData.__n2a1e411e1f0ebeae3415399d( );
+            return this.movieData.Duration( );
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Resources
             }
             this.movieData = clip;
             // The clip is passed the resource's key after it is stored.
-            this.movieData.cwb( this.key );
+            this.movieData.SetUserData( this.key );
             return true;
         }
 

@@ -522,10 +522,10 @@ namespace Serialization
             uint num;
             if (!this.Read(out num))
             {
-                value = Color2.Empty;
+                value = Color2.Transparent;
                 return false;
             }
-            value = Color2.FromInt(num);
+            value = Color2.FromPacked(num);
             return true;
         }
 
@@ -701,7 +701,7 @@ namespace Serialization
 
         public bool Write(Color2 value)
         {
-            this.Write(value.ToInt());
+            this.Write(value.ToPacked());
             return true;
         }
 

@@ -835,11 +835,11 @@ namespace Serialization
         {
             if (readIndex >= count)
             {
-                value = Color2.iuq;
+                value = Color2.White;
                 return false;
             }
             else
-                return Color2.ivr(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
+                return Color2.TryParseHex(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
         }
 
         public Boolean Read(out Distance value)

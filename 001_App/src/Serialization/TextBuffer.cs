@@ -519,16 +519,16 @@ namespace Serialization
         {
             if (this.ReadIndex >= this.FieldCount)
             {
-                value = Color2.Empty;
+                value = Color2.Transparent;
                 return false;
             }
             DataValue p0 = this.Fields[this.ReadIndex++];
             if (!p0.CanChangeKind(ValueKind.String))
             {
-                value = Color2.Empty;
+                value = Color2.Transparent;
                 return false;
             }
-            return Color2.FromString(p0.ToString(), CultureInfo.InvariantCulture, out value);
+            return Color2.TryParseHex(p0.ToString(), CultureInfo.InvariantCulture, out value);
         }
 
         public bool Read(out Distance value)

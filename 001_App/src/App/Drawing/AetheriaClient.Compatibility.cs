@@ -183,7 +183,7 @@ namespace App.Drawing
             // Brings the texture up to date before its first region's size is read.
             UpdateState();
             // Falls back to the shape's size when no texture is loaded.
-            return (texture == null) ? Shape.ijb().ily() : (Geometry.Size2)texture.izd(0).ijy();
+            return (texture == null) ? Shape.ijb().ily() : (Geometry.Size2)texture.CellPixelBounds(0).ijy();
         }
 
         public void RebuildVertices()
@@ -204,7 +204,7 @@ namespace App.Drawing
                 UpdateTint();
                 workBatch.Clear();
 
-                if (texture != null && texture.iyx())
+                if (texture != null && texture.HasImage())
                 {
                     // Same split position as UpdateTint, so the tint and the dividing edge agree.
                     float t = leadRatio + value * (1 - leadRatio - tailRatio);
@@ -219,37 +219,37 @@ namespace App.Drawing
                                 // At t == 1 the first quad would have zero width, so it is
                                 // skipped; it is also skipped when the texture has no region at
                                 // fromIndex.
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex3().SetPosition(second);
+                                    quad.GetVertex1().SetPosition(Shape.iia); quad.GetVertex2().SetPosition(Shape.iib);
 
                                     // Texture coordinates are split at the same t as the
                                     // positions, so the region is cropped rather than squashed.
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ilu(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ils(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex3().SetExtent(uvSecond);
+                                    quad.GetVertex1().SetExtent(bounds.ilu()); quad.GetVertex2().SetExtent(bounds.ilq());
                                     quad.SetStyle(Tint);
                                 }
 
                                 // At t == 0 the second quad would have zero width, so only the
                                 // first quad is emitted.
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz); quad.GetVertex3().hos(Shape.iic);
-                                    quad.GetVertex1().hos(first); quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.ihz); quad.GetVertex3().SetPosition(Shape.iic);
+                                    quad.GetVertex1().SetPosition(first); quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ilu(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ils(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(bounds.ilo()); quad.GetVertex3().hou(bounds.ils());
-                                    quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.ilo()); quad.GetVertex3().SetExtent(bounds.ils());
+                                    quad.GetVertex1().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -261,38 +261,38 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.isk(Shape.ihz, Shape.iic, t);
                                 Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iia, Shape.iib, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first);
-                                    quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.iic); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex0().SetPosition(first);
+                                    quad.GetVertex1().SetPosition(second);
+                                    quad.GetVertex3().SetPosition(Shape.iic); quad.GetVertex2().SetPosition(Shape.iib);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ils(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilu(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(uvFirst);
-                                    quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.ils()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex0().SetExtent(uvFirst);
+                                    quad.GetVertex1().SetExtent(uvSecond);
+                                    quad.GetVertex3().SetExtent(bounds.ils()); quad.GetVertex2().SetExtent(bounds.ilq());
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz);
-                                    quad.GetVertex1().hos(Shape.iia);
-                                    quad.GetVertex3().hos(first);
-                                    quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.ihz);
+                                    quad.GetVertex1().SetPosition(Shape.iia);
+                                    quad.GetVertex3().SetPosition(first);
+                                    quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilo(), bounds.ils(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilu(), bounds.ilq(), t);
-                                    quad.GetVertex0().hou(bounds.ilo());
-                                    quad.GetVertex1().hou(bounds.ilu());
-                                    quad.GetVertex3().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.ilo());
+                                    quad.GetVertex1().SetExtent(bounds.ilu());
+                                    quad.GetVertex3().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -304,36 +304,36 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.isk(Shape.iia, Shape.ihz, t);
                                 Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iib, Shape.iic, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz);
-                                    quad.GetVertex3().hos(Shape.iic);
-                                    quad.GetVertex1().hos(first);
-                                    quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.ihz);
+                                    quad.GetVertex3().SetPosition(Shape.iic);
+                                    quad.GetVertex1().SetPosition(first);
+                                    quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilu(), bounds.ilo(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ils(), t);
-                                    quad.GetVertex0().hou(bounds.ilo());
-                                    quad.GetVertex3().hou(bounds.ils());
-                                    quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.ilo());
+                                    quad.GetVertex3().SetExtent(bounds.ils());
+                                    quad.GetVertex1().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex3().SetPosition(second);
+                                    quad.GetVertex1().SetPosition(Shape.iia); quad.GetVertex2().SetPosition(Shape.iib);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ilu(), bounds.ilo(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ils(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex3().SetExtent(uvSecond);
+                                    quad.GetVertex1().SetExtent(bounds.ilu()); quad.GetVertex2().SetExtent(bounds.ilq());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -345,33 +345,33 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.isk(Shape.iic, Shape.ihz, t);
                                 Geometry.Vector22 second = Geometry.Vector22.isk(Shape.iib, Shape.iia, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.ihz); quad.GetVertex3().hos(first);
-                                    quad.GetVertex1().hos(Shape.iia); quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.ihz); quad.GetVertex3().SetPosition(first);
+                                    quad.GetVertex1().SetPosition(Shape.iia); quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ils(), bounds.ilo(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ilu(), t);
-                                    quad.GetVertex0().hou(bounds.ilo()); quad.GetVertex3().hou(uvFirst);
-                                    quad.GetVertex1().hou(bounds.ilu()); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.ilo()); quad.GetVertex3().SetExtent(uvFirst);
+                                    quad.GetVertex1().SetExtent(bounds.ilu()); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.iic); quad.GetVertex2().hos(Shape.iib);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex1().SetPosition(second);
+                                    quad.GetVertex3().SetPosition(Shape.iic); quad.GetVertex2().SetPosition(Shape.iib);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.isk(bounds.ils(), bounds.ilo(), t);
                                     var uvSecond = Geometry.Vector22.isk(bounds.ilq(), bounds.ilu(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.ils()); quad.GetVertex2().hou(bounds.ilq());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex1().SetExtent(uvSecond);
+                                    quad.GetVertex3().SetExtent(bounds.ils()); quad.GetVertex2().SetExtent(bounds.ilq());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -511,7 +511,7 @@ namespace App.Drawing
 
         Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.ijb().ily();
         void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.iqj(), size.iql()));
-        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.ijb().ily() : (Geometry.Size2)font.izd(0).ijy();
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.ijb().ily() : (Geometry.Size2)font.CellPixelBounds(0).ijy();
 
         protected void UpdateGeometry()
         {
@@ -530,11 +530,11 @@ namespace App.Drawing
             // and right alpha 0.25, while the middle keeps the plain world tint.
             if (IsDirty(1 | 4 | 1024))
             {
-                var color = Core2.Color2.iuq;
-                color.ive(1 - blendAmount);
+                var color = Core2.Color2.White;
+                color.AlphaFraction(1 - blendAmount);
                 leftPart.SetStyle(WorldTint * color);
                 middlePart.SetAllTints(WorldTint);
-                color.ive(blendAmount);
+                color.AlphaFraction(blendAmount);
                 rightPart.SetStyle(WorldTint * color);
             }
 
@@ -547,8 +547,8 @@ namespace App.Drawing
                 {
                     // The start region feeds the left part and the middle offsets; the end region
                     // feeds the right part and the middle scales.
-                    var startBounds = font.izc(startIndex);
-                    var endBounds = font.izc(endIndex);
+                    var startBounds = font.CellBounds(startIndex);
+                    var endBounds = font.CellBounds(endIndex);
                     leftPart.SetSecondPointsFromRect(startBounds);
                     middlePart.ApplyQuadAccessOffsets(startBounds); middlePart.ApplyQuadAccessScales(endBounds);
                     rightPart.SetSecondPointsFromRect(endBounds);

@@ -27,14 +27,14 @@ namespace App.Drawing {
             // The parameter is ignored. ParentTrack must be set, because a null track throws here.
             MovieElement movie = ParentTrack.GetParent() as MovieElement;
             if (movie != null && movie.GetClip() != null) {
-                this.Size.iiq(movie.GetClip().cvt(), movie.GetClip().cvu());
+                this.Size.iiq(movie.GetClip().Width(), movie.GetClip().Height());
             }
         }
         [System.Runtime.CompilerServices.SpecialName]
         public bool IsSizeMatchingMovie() {
             MovieElement movie = ParentTrack.GetParent() as MovieElement;
             // True only when a clip is loaded and Size equals its dimensions exactly.
-            return movie != null && movie.GetClip() != null && this.Size == new Geometry.Quad(movie.GetClip().cvt(), movie.GetClip().cvu());
+            return movie != null && movie.GetClip() != null && this.Size == new Geometry.Quad(movie.GetClip().Width(), movie.GetClip().Height());
         }
         public override void Expose() {
             base.Expose();

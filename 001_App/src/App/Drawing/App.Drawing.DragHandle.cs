@@ -409,9 +409,9 @@ namespace App.Drawing
 				};
 			Geometry.Vector22[] textureCorners = new Geometry.Vector22[]
 				{
-					this.Renderer.hni().hot(),
-					this.Renderer.hno().hot(),
-					this.Renderer.hnk().hot()
+					this.Renderer.GetVertex0().GetExtent(),
+					this.Renderer.GetVertex3().GetExtent(),
+					this.Renderer.GetVertex1().GetExtent()
 				};
 			bool result = false;
 			if (Geometry.AffineSolver.ComputeAffine(matrix, corners, textureCorners))
@@ -425,18 +425,18 @@ namespace App.Drawing
 
 		public bool IsNearPath(Geometry.Vector22 point)
 		{
-			if (this.ImageTexture == null || this.ImageTexture.iyn() == null)
+			if (this.ImageTexture == null || this.ImageTexture.Image() == null)
 			{
 				return false;
 			}
-			Core2.Interpolator interpolator = this.ImageTexture.iyn() as Core2.Interpolator;
+			Core2.Interpolator interpolator = this.ImageTexture.Image() as Core2.Interpolator;
 			if (interpolator == null)
 			{
 				return false;
 			}
 			// The point counts as a hit only where the value sampled from the image is above 0.05,
 			// so areas at or below that level let the press fall through.
-			return interpolator.ComputeFromPoint(point).ivd() > 0.05f;
+			return interpolator.ComputeFromPoint(point).AlphaFraction() > 0.05f;
 		}
 
 		static DragHandle()

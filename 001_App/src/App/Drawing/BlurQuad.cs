@@ -161,7 +161,7 @@ namespace App.Drawing
             UpdateState();
             if (Image == null)
                 return Shape.GetBounds().GetSize();
-            return new global::Geometry.Size2(Image.GetWidth(), Image.GetHeight());
+            return new global::Geometry.Size2(Image.Width(), Image.Height());
         }
 
         protected void UpdateBlur()

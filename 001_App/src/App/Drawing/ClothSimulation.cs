@@ -330,7 +330,7 @@ namespace App.Drawing
 				return Points.GetBorderPolyline().ily();
 			}
 			// With no texture, falls back to the grid's border size.
-			return (Size2)Texture.izd(0u).ijy();
+			return (Size2)Texture.CellPixelBounds(0u).ijy();
 		}
 
 		public void UpdateCloth()
@@ -367,7 +367,7 @@ namespace App.Drawing
 							{
 								Vector2Value corner = Solved.GetCellCorner(j, num3, k);
 								// Corners 0..3 of each cell go to the matching quad vertices.
-								quad.hnq(k).hos(corner.Coordinates);
+								quad[k].SetPosition(corner.Coordinates);
 							}
 							num3++;
 							i++;
@@ -397,7 +397,7 @@ namespace App.Drawing
 			{
 				int num6 = Solved.LastRowIndex();
 				int num7 = Solved.LastColumnIndex();
-				Bounds region = (Texture != null) ? Texture.izc(Region) : global::Geometry.Bounds.ilm;
+				Bounds region = (Texture != null) ? Texture.CellBounds(Region) : global::Geometry.Bounds.ilm;
 				// Splits the texture region evenly; e.g. width 100 across 4 columns gives 25 per
 				// cell.
 				float num8 = region.imf() / (float)num7;

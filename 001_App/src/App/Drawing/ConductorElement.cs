@@ -450,17 +450,17 @@ namespace App.Drawing
                 {
                     Geometry.Quad source = Quads[k];
                     Geometry2.Quad node = Nodes.GetAt(k);
-                    node.GetVertex0().hos(WorldMatrix * source.iie());
-                    node.GetVertex3().hos(WorldMatrix * source.iik());
-                    node.GetVertex1().hos(WorldMatrix * source.iig());
-                    node.GetVertex2().hos(WorldMatrix * source.iii());
+                    node.GetVertex0().SetPosition(WorldMatrix * source.iie());
+                    node.GetVertex3().SetPosition(WorldMatrix * source.iik());
+                    node.GetVertex1().SetPosition(WorldMatrix * source.iig());
+                    node.GetVertex2().SetPosition(WorldMatrix * source.iii());
                 }
             }
             // Texture coordinates and the texture context are reapplied whenever the geometry, the
             // world transform or the texture (512) changes.
             if (IsDirty(1985u))
             {
-                Geometry.Bounds frame = (Texture != null) ? Texture.izc(TextureFrame) : Geometry.Bounds.ilm;
+                Geometry.Bounds frame = (Texture != null) ? Texture.CellBounds(TextureFrame) : Geometry.Bounds.ilm;
                 for (int l = 0; l < Quads.Count; l++)
                 {
                     Geometry2.Quad node = Nodes.GetAt(l);

@@ -47,7 +47,7 @@ namespace App.Drawing
 		public EasedKeyframe()
 			: base()
 		{
-			Interpolation = Color2.Default;
+			Interpolation = Color2.White;
 			Enabled = true;
 		}
 
@@ -98,7 +98,7 @@ namespace App.Drawing
 		{
 			base.Expose();
 
-			Interpolation = Color2.Default;
+			Interpolation = Color2.White;
 			Enabled = true;
 		}
 
@@ -247,7 +247,7 @@ namespace App.Drawing
 			switch ((EasedAttribute)Index)
 			{
 				case EasedAttribute.Interpolation:
-					return Interpolation == Color2.Default;
+					return Interpolation == Color2.White;
 				case EasedAttribute.Enabled:
 					// The default is true, matching the constructor and Expose.
 					return Enabled;

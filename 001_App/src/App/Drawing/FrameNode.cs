@@ -412,7 +412,7 @@ namespace App.Drawing
                 return this.Shape.ijb().ily();
             }
             // This always uses region 0, not ItemIndex.
-            return (Geometry.Size2)this.target.izd(0u).ijy();
+            return (Geometry.Size2)this.target.CellPixelBounds(0u).ijy();
         }
 
         /// <summary>
@@ -444,12 +444,12 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetFirstPoints(this.Shape);
                         quad.SetStyle(this.Tint);
-                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.izc(this.itemIndex) : Geometry.Bounds.iln);
+                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.CellBounds(this.itemIndex) : Geometry.Bounds.iln);
                     }
                     else if (!this.Flipped)
                     {
-                        Geometry.Bounds region = this.target.izc(this.itemIndex);
-                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds region = this.target.CellBounds(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.ToPixels(region);
                         Geometry.Bounds uv = region;
                         // These are the unit edge directions from corner 0 to 1, 1 to 2, 2 to 3
                         // and 3 to 0. A shape with a zero-length edge divides by zero here.
@@ -487,10 +487,10 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.iie());
-                        quad.GetVertex1().hos(leftLine.ioo);
-                        quad.GetVertex2().hos(inner.ihz);
-                        quad.GetVertex3().hos(topLine.ion);
+                        quad.GetVertex0().SetPosition(this.Shape.iie());
+                        quad.GetVertex1().SetPosition(leftLine.ioo);
+                        quad.GetVertex2().SetPosition(inner.ihz);
+                        quad.GetVertex3().SetPosition(topLine.ion);
                         // The corner UV runs from the region's corner inward by a margin fraction
                         // of the region's size. For example, margin 0.1 on a region 0.5 wide gives
                         // 0.05.
@@ -501,10 +501,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.ion);
-                        quad.GetVertex1().hos(this.Shape.iig());
-                        quad.GetVertex2().hos(topLine.ioo);
-                        quad.GetVertex3().hos(inner.iia);
+                        quad.GetVertex0().SetPosition(rightLine.ion);
+                        quad.GetVertex1().SetPosition(this.Shape.iig());
+                        quad.GetVertex2().SetPosition(topLine.ioo);
+                        quad.GetVertex3().SetPosition(inner.iia);
                         uv.ill = (uv.ilk = region.ilu());
                         uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
                         uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
@@ -512,10 +512,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.iib);
-                        quad.GetVertex1().hos(bottomLine.ion);
-                        quad.GetVertex2().hos(this.Shape.iii());
-                        quad.GetVertex3().hos(rightLine.ioo);
+                        quad.GetVertex0().SetPosition(inner.iib);
+                        quad.GetVertex1().SetPosition(bottomLine.ion);
+                        quad.GetVertex2().SetPosition(this.Shape.iii());
+                        quad.GetVertex3().SetPosition(rightLine.ioo);
                         uv.ill = (uv.ilk = region.ill);
                         uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
                         uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
@@ -523,10 +523,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.ioo);
-                        quad.GetVertex1().hos(inner.iic);
-                        quad.GetVertex2().hos(leftLine.ion);
-                        quad.GetVertex3().hos(this.Shape.iik());
+                        quad.GetVertex0().SetPosition(bottomLine.ioo);
+                        quad.GetVertex1().SetPosition(inner.iic);
+                        quad.GetVertex2().SetPosition(leftLine.ion);
+                        quad.GetVertex3().SetPosition(this.Shape.iik());
                         uv.ill = (uv.ilk = region.ils());
                         uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
                         uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
@@ -572,8 +572,8 @@ namespace App.Drawing
                     }
                     else
                     {
-                        Geometry.Bounds region = this.target.izc(this.itemIndex);
-                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds region = this.target.CellBounds(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.ToPixels(region);
                         Geometry.Bounds uv = region;
                         // Here the directions are normalised by a library call, not by dividing by
                         // their own length.
@@ -604,10 +604,10 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.iie());
-                        quad.GetVertex1().hos(leftLine.ioo);
-                        quad.GetVertex2().hos(inner.ihz);
-                        quad.GetVertex3().hos(topLine.ion);
+                        quad.GetVertex0().SetPosition(this.Shape.iie());
+                        quad.GetVertex1().SetPosition(leftLine.ioo);
+                        quad.GetVertex2().SetPosition(inner.ihz);
+                        quad.GetVertex3().SetPosition(topLine.ion);
                         uv.ilk = (uv.ill = region.ilk);
                         uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
                         uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
@@ -615,10 +615,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.ion);
-                        quad.GetVertex1().hos(this.Shape.iig());
-                        quad.GetVertex2().hos(topLine.ioo);
-                        quad.GetVertex3().hos(inner.iia);
+                        quad.GetVertex0().SetPosition(rightLine.ion);
+                        quad.GetVertex1().SetPosition(this.Shape.iig());
+                        quad.GetVertex2().SetPosition(topLine.ioo);
+                        quad.GetVertex3().SetPosition(inner.iia);
                         uv.ill = (uv.ilk = region.ilu());
                         uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
                         uv.ill.iru = uv.ill.iru + this.margins.isx * region.imh();
@@ -626,10 +626,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.iib);
-                        quad.GetVertex1().hos(bottomLine.ion);
-                        quad.GetVertex2().hos(this.Shape.iii());
-                        quad.GetVertex3().hos(rightLine.ioo);
+                        quad.GetVertex0().SetPosition(inner.iib);
+                        quad.GetVertex1().SetPosition(bottomLine.ion);
+                        quad.GetVertex2().SetPosition(this.Shape.iii());
+                        quad.GetVertex3().SetPosition(rightLine.ioo);
                         uv.ill = (uv.ilk = region.ill);
                         uv.ilk.irt = uv.ilk.irt - this.margins.isy * region.imf();
                         uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
@@ -637,10 +637,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.ioo);
-                        quad.GetVertex1().hos(inner.iic);
-                        quad.GetVertex2().hos(leftLine.ion);
-                        quad.GetVertex3().hos(this.Shape.iik());
+                        quad.GetVertex0().SetPosition(bottomLine.ioo);
+                        quad.GetVertex1().SetPosition(inner.iic);
+                        quad.GetVertex2().SetPosition(leftLine.ion);
+                        quad.GetVertex3().SetPosition(this.Shape.iik());
                         uv.ill = (uv.ilk = region.ils());
                         uv.ill.irt = uv.ill.irt + this.margins.isw * region.imf();
                         uv.ilk.iru = uv.ilk.iru - this.margins.isz * region.imh();
@@ -653,8 +653,8 @@ namespace App.Drawing
                         // tileSize is the width of the middle strip in UV units, so one full tile
                         // shows the whole strip once.
                         float tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
-                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex0().hor()).ise();
-                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().AsPoint() - this.RenderItems.GetAt(1).GetVertex0().AsPoint()).ise();
+                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().AsPoint() - this.RenderItems.GetAt(1).GetVertex3().AsPoint()).ise();
                         float longest = Math.Max(lengthA, lengthB);
                         // The step of each tile is scaled by span divided by the longer side. The
                         // outer and inner rows then each take the same number of steps and reach
@@ -662,8 +662,8 @@ namespace App.Drawing
                         float ratio = span / longest;
                         Geometry.Vector22 pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex1();
                         Geometry.Vector22 pointB = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
-                        Geometry.Vector22 uv0 = this.RenderItems.GetAt(0).GetVertex1().hot();
-                        Geometry.Vector22 uv3 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        Geometry.Vector22 uv0 = this.RenderItems.GetAt(0).GetVertex1().GetExtent();
+                        Geometry.Vector22 uv3 = this.RenderItems.GetAt(0).GetVertex2().GetExtent();
                         Geometry.Vector22 uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                         Geometry.Vector22 uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
                         // Only whole tiles are placed here. For example, a length of 100 with a
@@ -675,22 +675,22 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
                             pointA += dir01 * lengthA * ratio;
                             pointB += innerDir01 * lengthB * ratio;
-                            quad.GetVertex1().hos(pointA);
-                            quad.GetVertex2().hos(pointB);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex1().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointB);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
                         // This reads as a squared length. Its inverse square root is taken below,
                         // and the partial tile's UV is cut down in proportion to the gap that
                         // remains.
-                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().hor() - pointA).isg();
-                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().hor() - pointB).isg();
+                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().AsPoint() - pointA).isg();
+                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().AsPoint() - pointB).isg();
                         longest = Math.Max(lengthA, lengthB);
                         // If the gap is nearly zero, no sliver quad is added, so no tile of zero
                         // width is produced.
@@ -703,27 +703,27 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
-                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
+                            quad.GetVertex1().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         // tileSize is reset because the partial-tile branch above may have shrunk
                         // it.
                         tileSize = region.imf() * (1f - this.margins.isw - this.margins.isy);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - this.RenderItems.GetAt(3).GetVertex2().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(3).GetVertex1().hor()).ise();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().AsPoint() - this.RenderItems.GetAt(3).GetVertex2().AsPoint()).ise();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - this.RenderItems.GetAt(3).GetVertex1().AsPoint()).ise();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1();
                         pointB = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(3).GetVertex1().hot();
-                        uv3 = this.RenderItems.GetAt(3).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(3).GetVertex1().GetExtent();
+                        uv3 = this.RenderItems.GetAt(3).GetVertex2().GetExtent();
                         uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                         uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
                         count = (int)(longest / span);
@@ -732,21 +732,21 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
                             // The bottom edge is tiled from the bottom-left corner toward the
                             // bottom-right, so the points move back along the 2 to 3 directions.
                             pointA -= innerDir23 * lengthB * ratio;
                             pointB -= dir23 * lengthA * ratio;
-                            quad.GetVertex1().hos(pointA);
-                            quad.GetVertex2().hos(pointB);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex1().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointB);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - pointB).isg();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().AsPoint() - pointB).isg();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - pointA).isg();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -757,28 +757,28 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
-                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex3());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
+                            quad.GetVertex1().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex3());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         // The vertical edges use the region's middle height in the same way as the
                         // horizontal edges use its middle width. The tiles advance in V, not U.
                         span = rect.ikh() - topMargin - bottomMargin;
                         tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - this.RenderItems.GetAt(0).GetVertex3().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - this.RenderItems.GetAt(0).GetVertex2().hor()).ise();
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().AsPoint() - this.RenderItems.GetAt(0).GetVertex3().AsPoint()).ise();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().AsPoint() - this.RenderItems.GetAt(0).GetVertex2().AsPoint()).ise();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex3();
                         Geometry.Vector22 pointC = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(0).GetVertex3().hot();
-                        uv1 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(0).GetVertex3().GetExtent();
+                        uv1 = this.RenderItems.GetAt(0).GetVertex2().GetExtent();
                         uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                         uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
                         count = (int)(longest / span);
@@ -787,19 +787,19 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
                             pointA -= dir30 * lengthA * ratio;
                             pointC -= innerDir30 * lengthB * ratio;
-                            quad.GetVertex3().hos(pointA);
-                            quad.GetVertex2().hos(pointC);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex3().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointC);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - pointA).isg();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - pointC).isg();
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().AsPoint() - pointA).isg();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().AsPoint() - pointC).isg();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -810,25 +810,25 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
-                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
+                            quad.GetVertex3().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         tileSize = region.imh() * (1f - this.margins.isx - this.margins.isz);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex2().hor()).ise();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).ise();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().AsPoint() - this.RenderItems.GetAt(1).GetVertex2().AsPoint()).ise();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - this.RenderItems.GetAt(1).GetVertex3().AsPoint()).ise();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3();
                         pointC = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(1).GetVertex3().hot();
-                        uv1 = this.RenderItems.GetAt(1).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(1).GetVertex3().GetExtent();
+                        uv1 = this.RenderItems.GetAt(1).GetVertex2().GetExtent();
                         uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                         uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
                         count = (int)(longest / span);
@@ -837,19 +837,19 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
                             pointA += innerDir12 * lengthB * ratio;
                             pointC += dir12 * lengthA * ratio;
-                            quad.GetVertex3().hos(pointA);
-                            quad.GetVertex2().hos(pointC);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex3().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointC);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - pointC).isg();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).isg();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().AsPoint() - pointC).isg();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - pointA).isg();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -860,14 +860,14 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
-                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex1());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
+                            quad.GetVertex3().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex1());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
                         // The centre is added last and, even when tiling, stays one stretched quad
                         // over the inner corners.

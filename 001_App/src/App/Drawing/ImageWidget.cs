@@ -393,9 +393,9 @@ namespace App.Drawing
                 // that index.
                 if (ItemIndex != uint.MaxValue)
                 {
-                    return ImageTexture.izc(ItemIndex);
+                    return ImageTexture.CellBounds(ItemIndex);
                 }
-                return ImageTexture.ize(AlignmentMode);
+                return ImageTexture.MapToParent(AlignmentMode);
             }
             // With no texture the default area is used.
             return Geometry.Bounds.ilm;
@@ -431,7 +431,7 @@ namespace App.Drawing
                 return Shape.ijb().ily();
             }
             // The size of item 0 of the texture is taken as its natural size.
-            return (Geometry.Size2)ImageTexture.izd(0u).ijy();
+            return (Geometry.Size2)ImageTexture.CellPixelBounds(0u).ijy();
         }
         /// <summary>
         /// Update the render geometry from the texture and the widget state.

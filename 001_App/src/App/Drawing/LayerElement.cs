@@ -259,7 +259,7 @@ namespace App.Drawing {
             }
             // The size is taken from frame 0 of the primary image, whatever the current
             // PrimaryFrame is.
-            return (Size2)PrimaryAnimation.izd(0u).ijy();
+            return (Size2)PrimaryAnimation.CellPixelBounds(0u).ijy();
         }
         protected void ApplyChanges() {
             // On bit 2, each non-empty name is blanked and set again. This gets past the setter's
@@ -288,10 +288,10 @@ namespace App.Drawing {
                 Renderer.SetPrimary(PrimaryAnimation);
                 Renderer.SetSecondary(SecondaryAnimation);
                 if (PrimaryAnimation != null) {
-                    Renderer.ApplyQuadAccessOffsets(PrimaryAnimation.izc(PrimaryFrame));
+                    Renderer.ApplyQuadAccessOffsets(PrimaryAnimation.CellBounds(PrimaryFrame));
                 }
                 if (SecondaryAnimation != null) {
-                    Renderer.ApplyQuadAccessScales(SecondaryAnimation.izc(SecondaryFrame));
+                    Renderer.ApplyQuadAccessScales(SecondaryAnimation.CellBounds(SecondaryFrame));
                 }
             }
         }

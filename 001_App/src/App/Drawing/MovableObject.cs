@@ -427,9 +427,9 @@ namespace App.Drawing
             };
             Vector22[] vecTmpB = new Vector22[]
             {
-                Renderer.hni().hot(),
-                Renderer.hno().hot(),
-                Renderer.hnk().hot()
+                Renderer.GetVertex0().GetExtent(),
+                Renderer.GetVertex3().GetExtent(),
+                Renderer.GetVertex1().GetExtent()
             };
 
             bool bRet = false;
@@ -446,18 +446,18 @@ namespace App.Drawing
 
         public bool HasSolidAt(Vector22 vecPos)
         {
-            if (ImageTexture == null || ImageTexture.iyn() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
             {
                 return false;
             }
-            Interpolator image = ImageTexture.iyn() as Interpolator;
+            Interpolator image = ImageTexture.Image() as Interpolator;
             if (image == null)
             {
                 return false;
             }
             // A pixel counts as solid when the sampled value is above 0.05, so almost fully clear
             // pixels let touches through.
-            return (image.ComputeFromPoint(vecPos).ivd() > 0.05f);
+            return (image.ComputeFromPoint(vecPos).AlphaFraction() > 0.05f);
         }
 
         /// <summary>

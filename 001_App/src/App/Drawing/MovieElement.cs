@@ -49,11 +49,11 @@ namespace App.Drawing {
                 if (Clip != null) {
                     // Unhook from the old clip first, so a dispose event from it cannot clear the
                     // new Clip.
-                    Clip.cwd((ClipHandler)Delegate.Remove(Clip.cwc(), new ClipHandler(this.OnClipStateChanged)));
+                    Clip.SetHandler((ClipHandler)Delegate.Remove(Clip.GetHandler(), new ClipHandler(this.OnClipStateChanged)));
                 }
                 Clip = value;
                 if (Clip != null) {
-                    Clip.cwd((ClipHandler)Delegate.Combine(Clip.cwc(), new ClipHandler(this.OnClipStateChanged)));
+                    Clip.SetHandler((ClipHandler)Delegate.Combine(Clip.GetHandler(), new ClipHandler(this.OnClipStateChanged)));
                 }
                 // Bit 512 makes ApplyChanges rebind the renderer context and second points to the
                 // new clip.
@@ -78,7 +78,7 @@ namespace App.Drawing {
         }
         [System.Runtime.CompilerServices.SpecialName]
         public bool HasPlayingClip() {
-            return Clip != null && Clip.__n03be85e4ad5583afe16d8a75();
+            return Clip != null && Clip.IsPlaying();
         }
         public override string GetTypeName() {
             return db.StringTable.pae(8732);
@@ -265,7 +265,7 @@ namespace App.Drawing {
             // before its size is read.
             this.UpdateState();
             if (Clip != null) {
-                return new Size2((float)Clip.cvt(), (float)Clip.cvu());
+                return new Size2((float)Clip.Width(), (float)Clip.Height());
             }
             return Shape.ijb().ily();
         }
@@ -279,7 +279,7 @@ namespace App.Drawing {
             }
             // The handler unhooks itself and clears the field directly, skipping SetClip. No 512
             // mark is set, so the renderer context is not rebound here.
-            Clip.cwd((ClipHandler)Delegate.Remove(Clip.cwc(), new ClipHandler(this.OnClipStateChanged)));
+            Clip.SetHandler((ClipHandler)Delegate.Remove(Clip.GetHandler(), new ClipHandler(this.OnClipStateChanged)));
             Clip = null;
         }
         protected void ApplyChanges() {
@@ -314,25 +314,25 @@ namespace App.Drawing {
             if (Clip == null) {
                 return false;
             }
-            return Clip.cwe(IsLooping);
+            return Clip.Start(IsLooping);
         }
         public bool TryStopFrame() {
             if (Clip == null) {
                 return false;
             }
-            return Clip.cwf();
+            return Clip.Stop();
         }
         public bool TryPauseFrame() {
             if (Clip == null) {
                 return false;
             }
-            return Clip.cwg();
+            return Clip.Pause();
         }
         public bool TryAdvanceFrame() {
             if (Clip == null) {
                 return false;
             }
-            return Clip.cwh();
+            return Clip.Resume();
         }
     }
 }

@@ -315,7 +315,7 @@ namespace App.Drawing
 
 		protected override void OnDraw(ShapeRenderer a)
 		{
-			if (Texture == null || !Texture.iyx())
+			if (Texture == null || !Texture.HasImage())
 			{
 				return;
 			}

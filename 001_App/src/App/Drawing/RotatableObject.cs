@@ -390,9 +390,9 @@ namespace App.Drawing
             };
             Vector22[] vecTmpB = new Vector22[]
             {
-                Renderer.hni().hot(),
-                Renderer.hno().hot(),
-                Renderer.hnk().hot()
+                Renderer.GetVertex0().GetExtent(),
+                Renderer.GetVertex3().GetExtent(),
+                Renderer.GetVertex1().GetExtent()
             };
 
             bool bRet = false;
@@ -405,16 +405,16 @@ namespace App.Drawing
         }
         protected bool HasSolidAt(Vector22 vecPos)
         {
-            if (ImageTexture == null || ImageTexture.iyn() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
             {
                 return false;
             }
-            Interpolator image = ImageTexture.iyn() as Interpolator;
+            Interpolator image = ImageTexture.Image() as Interpolator;
             if (image == null)
             {
                 return false;
             }
-            return (image.ComputeFromPoint(vecPos).ivd() > 0.05f);
+            return (image.ComputeFromPoint(vecPos).AlphaFraction() > 0.05f);
         }
         /// <summary>
         /// 靠近目标点

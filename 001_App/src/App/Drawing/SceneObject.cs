@@ -1394,7 +1394,7 @@ namespace App.Drawing
             // Defaults go through the setters so the matching dirty bits are marked. The world
             // values are assigned directly to their resting values, so the first update sees no
             // change and does not cascade.
-            this.SetTint(Core2.Color2.iuq);
+            this.SetTint(Core2.Color2.White);
             this.SetLocalEnabled(true);
             this.SetEnabled(true);
             this.SetLocked2(true);
@@ -1402,7 +1402,7 @@ namespace App.Drawing
             this.SetInheritState(true);
             this.SetLayer(default(Core2.BlendState));
             this.SetLabel(string.Empty);
-            this.WorldTint = Core2.Color2.iuq;
+            this.WorldTint = Core2.Color2.White;
             this.WorldVisibility = true;
             this.WorldEnabled = true;
             this.IsEngaged = false;

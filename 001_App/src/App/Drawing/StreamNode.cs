@@ -472,7 +472,7 @@ namespace App.Drawing
 
 				if (source != null)
 				{
-					renderer.ApplyQuadAccessScales(source.GetBounds(0));
+					renderer.ApplyQuadAccessScales(source.CellBounds(0));
 				}
 			}
 
@@ -493,7 +493,7 @@ namespace App.Drawing
 				return;
 			}
 
-			renderer.SetSize(source.GetWidth(), source.GetHeight());
+			renderer.SetSize(source.PixelWidth(), source.PixelHeight());
 		}
 
 		static StreamNode()

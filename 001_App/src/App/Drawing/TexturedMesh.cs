@@ -352,7 +352,7 @@ namespace App.Drawing
         {
             UpdateState();
             if (Texture != null)
-                return (global::Geometry.Size2)Texture.GetFrame(0).GetSize();
+                return (global::Geometry.Size2)Texture.CellPixelBounds(0).GetSize();
             return PointGrid.GetBorderPolyline().GetSize();
         }
 
@@ -396,9 +396,9 @@ namespace App.Drawing
                             for (int ni = 0; ni < 4; ++ni)
                             {
                                 App.Geometry.Vector2Value p = CellGrid.GetCellCorner(x, y, ni);
-                                Geometry2.Vertex av = baseQuad.GetVertex(ni);
+                                Geometry2.Vertex av = baseQuad[ni];
                                 av.SetPosition(p.GetCoordinates());
-                                av = blendQuad.GetVertex(ni);
+                                av = blendQuad[ni];
                                 av.SetPosition(p.GetCoordinates());
                                 Geometry2.Placement corner = mainQuad.GetCorner(ni);
                                 corner.Position = p.GetCoordinates();
@@ -428,9 +428,9 @@ namespace App.Drawing
                 Core2.Color2 blendTint = Core2.Color2.White;
                 // The base and blend alphas add up to 1. For example, a blend of 0.25 gives the
                 // base 0.75 alpha and the blend layer 0.25, before WorldTint is multiplied in.
-                baseTint.SetAlpha(1 - Blend);
+                baseTint.AlphaFraction(1 - Blend);
                 baseTint = WorldTint * baseTint;
-                blendTint.SetAlpha(Blend);
+                blendTint.AlphaFraction(Blend);
                 blendTint = WorldTint * blendTint;
                 int count = PointGrid.CellCount();
                 for (int i = 0; i < count; ++i)
@@ -447,7 +447,7 @@ namespace App.Drawing
             {
                 int rows = CellGrid.LastRowIndex();
                 int columns = CellGrid.LastColumnIndex();
-                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(HorizontalTile) : global::Geometry.Bounds.Default;
+                global::Geometry.Bounds tileRect = Texture != null ? Texture.CellBounds(HorizontalTile) : global::Geometry.Bounds.Default;
                 // The tile rectangle is split evenly over the cells. For example, a tile 120 wide
                 // over 3 columns gives cells 40 wide.
                 float cellWidth = tileRect.GetWidth() / columns;
@@ -478,7 +478,7 @@ namespace App.Drawing
             {
                 int rows = CellGrid.LastRowIndex();
                 int columns = CellGrid.LastColumnIndex();
-                global::Geometry.Bounds tileRect = Texture != null ? Texture.GetTileRect(VerticalTile) : global::Geometry.Bounds.Default;
+                global::Geometry.Bounds tileRect = Texture != null ? Texture.CellBounds(VerticalTile) : global::Geometry.Bounds.Default;
                 float cellWidth = tileRect.GetWidth() / columns;
                 float cellHeight = tileRect.GetHeight() / rows;
                 int index = 0;

@@ -361,7 +361,7 @@ namespace App.Drawing
 				return Shape.GetBounds().GetSize();
 			}
 			// The size of the first frame stands for the whole texture.
-			return (Size2)texture.GetFrame(0u).GetSize();
+			return (Size2)texture.CellPixelBounds(0u).GetSize();
 		}
 	}
 

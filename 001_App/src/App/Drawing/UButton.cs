@@ -337,10 +337,10 @@ namespace App.Drawing
                 {
                     // An item index not accepted by iza falls back to item 0, so each button state
                     // can address an item the texture may lack.
-                    if (!this.ImageTexture.iza(this.ItemIndex)) return this.ImageTexture.izc(0u);
-                    return this.ImageTexture.izc(this.ItemIndex);
+                    if (!this.ImageTexture.IsInRange(this.ItemIndex)) return this.ImageTexture.CellBounds(0u);
+                    return this.ImageTexture.CellBounds(this.ItemIndex);
                 }
-                return this.ImageTexture.ize(this.AlignmentMode);
+                return this.ImageTexture.MapToParent(this.AlignmentMode);
             }
             return Geometry.Bounds.ilm;
         }

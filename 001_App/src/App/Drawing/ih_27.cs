@@ -340,7 +340,7 @@ namespace App.Drawing
             ResourceKey = string.Empty; 
             Format = string.Empty; 
             Content = string.Empty; 
-            Alignment = Core2.Color2.iuq; 
+            Alignment = Core2.Color2.White; 
             Overflow = Core2.Alignment.his; 
             VerticalAlignment = Core2.VerticalAlignment.him; 
             Insets = Geometry.Defaults.inn; 
@@ -738,7 +738,7 @@ namespace App.Drawing
             SetResourceKey(string.Empty);
             SetFormat(string.Empty); 
             Text = string.Empty; 
-            SetAlignment(Core2.Color2.iuq); 
+            SetAlignment(Core2.Color2.White); 
             SetOverflow(Core2.Alignment.his); 
             SetVerticalAlignment(Core2.VerticalAlignment.him); 
             SetInsets(Geometry.Defaults.inn); 
@@ -905,7 +905,7 @@ namespace App.Drawing
                 case 13:
                     return VerticalAlignment == Core2.VerticalAlignment.him;
                 case 14:
-                    return Alignment == Core2.Color2.iuq;
+                    return Alignment == Core2.Color2.White;
                 case 15:
                     return Insets.ioe(); 
                 case 18:

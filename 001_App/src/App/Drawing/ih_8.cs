@@ -58,7 +58,7 @@ namespace App.Drawing
             ImageWidget b = ParentTrack.GetParent() as ImageWidget;
             if (b != null && b.GetTexture() != null)
             {
-                Geometry.Rect2 g = b.GetTexture().izd(0u);
+                Geometry.Rect2 g = b.GetTexture().CellPixelBounds(0u);
                 Size.iiq(g.ikf(), g.ikh());
             }
         }
@@ -73,7 +73,7 @@ namespace App.Drawing
             ImageWidget a = ParentTrack.GetParent() as ImageWidget;
             if (a != null && a.GetTexture() != null)
             {
-                Geometry.Rect2 b = a.GetTexture().izd(0u);
+                Geometry.Rect2 b = a.GetTexture().CellPixelBounds(0u);
                 return (Size == (new Geometry.Quad(b.ikf(), b.ikh())));
             }
             return false;

@@ -107,7 +107,7 @@ namespace App.Geometry
 				return false;
 			
             // style color
-            if (!Color2.TryParse(chArray[i++], formatProvider, out this.Style))
+            if (!Color2.TryParseHex(chArray[i++], formatProvider, out this.Style))
 				return false;
 			
 			// end point

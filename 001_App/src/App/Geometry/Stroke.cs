@@ -102,7 +102,7 @@ namespace App.Geometry
 			if (!System.Single.TryParse(chArray[i++], System.Globalization.NumberStyles.Float,
 					formatProvider, out this.Coordinates.Y))
 				return false;
-			if (!Color2.TryParse(chArray[i++], formatProvider, out this.Style))
+			if (!Color2.TryParseHex(chArray[i++], formatProvider, out this.Style))
 				return false;
 			if (!System.Single.TryParse(chArray[i++], System.Globalization.NumberStyles.Float,
 					formatProvider, out this.EndPoint.X))

@@ -28,14 +28,14 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Tagged()
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 		}
 		/// <summary>
 		/// Конструктор по копии
 		/// </summary>
 		public Vector2Tagged(Vector2Tagged a) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 			Style = a.Style;
 		}
 		/// <summary>
@@ -43,14 +43,14 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Tagged(Vector22 a) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 		}
 		/// <summary>
 		/// Конструктор по исходным данным
 		/// </summary>
 		public Vector2Tagged(Vector22 a, Color2 b) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 			Style = b;
 		}
 		/// <summary>
@@ -114,7 +114,7 @@ namespace App.Geometry
 			{
 				return false;
 			}
-			if (!Color2.ivr(array[num++], b, out Style))
+			if (!Color2.TryParseHex(array[num++], b, out Style))
 			{
 				return false;
 			}
@@ -157,7 +157,7 @@ namespace App.Geometry
 			if (ln != null && ln2 != null)
 			{
 				Vector22.isk(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
-				Color2.ivq(out Style, ref ln.Style, ref ln2.Style, g);
+				Color2.Lerp(out Style, ref ln.Style, ref ln2.Style, g);
 			}
 			return this;
 		}
@@ -232,7 +232,7 @@ namespace App.Geometry
 			StyleAttr b = (StyleAttr)a;
 			if (b == StyleAttr.Style)
 			{
-				return Style == Color2.iuq;
+				return Style == Color2.White;
 			}
 			return base.IsDefaultAttribute(a);
 		}

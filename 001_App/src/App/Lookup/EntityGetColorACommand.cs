@@ -34,7 +34,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue(entity.GetTint().GetA());
+                    argumentList.PushResult().SetValue(entity.GetTint().AlphaFraction());
                 }
                 return true;
             }

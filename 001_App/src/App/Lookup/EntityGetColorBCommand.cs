@@ -34,7 +34,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue(entity.GetTint().GetB());
+                    argumentList.PushResult().SetValue(entity.GetTint().BlueFraction());
                 }
                 return true;
             }

@@ -34,7 +34,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue(entity.GetTint().GetG());
+                    argumentList.PushResult().SetValue(entity.GetTint().GreenFraction());
                 }
                 return true;
             }

@@ -34,7 +34,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue(entity.GetTint().GetR());
+                    argumentList.PushResult().SetValue(entity.GetTint().RedFraction());
                 }
                 return true;
             }

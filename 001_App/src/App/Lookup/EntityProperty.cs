@@ -447,10 +447,10 @@ namespace App.Lookup
             Core2.Color2 color = Core2.Color2.White;
             // Each channel is clamped to the range 0 to 1, so for example 1.5 becomes 1 and -0.2
             // becomes 0.
-            color.SetR(System.Math.Max(System.Math.Min(runtime.GetArgument(0).GetFloat(), 1.0f), 0.0f));
-            color.SetG(System.Math.Max(System.Math.Min(runtime.GetArgument(1).GetFloat(), 1.0f), 0.0f));
-            color.SetB(System.Math.Max(System.Math.Min(runtime.GetArgument(2).GetFloat(), 1.0f), 0.0f));
-            color.SetA(System.Math.Max(System.Math.Min(runtime.GetArgument(3).GetFloat(), 1.0f), 0.0f));
+            color.RedFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(0).GetFloat(), 1.0f), 0.0f));
+            color.GreenFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(1).GetFloat(), 1.0f), 0.0f));
+            color.BlueFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(2).GetFloat(), 1.0f), 0.0f));
+            color.AlphaFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(3).GetFloat(), 1.0f), 0.0f));
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SceneObject image = null;

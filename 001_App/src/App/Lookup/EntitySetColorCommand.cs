@@ -33,10 +33,10 @@ namespace App.Lookup
             }
             // White is only the starting value; all four channels are overwritten below.
             Color2 color = Color2.White;
-            color.SetR(System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f));
-            color.SetG(System.Math.Max(System.Math.Min(argumentList.GetArgument(2).GetAsFloat(), 1f), 0f));
-            color.SetB(System.Math.Max(System.Math.Min(argumentList.GetArgument(3).GetAsFloat(), 1f), 0f));
-            color.SetA(System.Math.Max(System.Math.Min(argumentList.GetArgument(4).GetAsFloat(), 1f), 0f));
+            color.RedFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f));
+            color.GreenFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(2).GetAsFloat(), 1f), 0f));
+            color.BlueFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(3).GetAsFloat(), 1f), 0f));
+            color.AlphaFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(4).GetAsFloat(), 1f), 0f));
             entity.SetTint(color);
             // The new tint goes to the children first, and the state is updated after, which keeps
             // them in step with the entity.

@@ -29,7 +29,7 @@ namespace App.Lookup
             }
             float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f);
             Color2 color = entity.GetTint();
-            color.SetR(value);
+            color.RedFraction(value);
             entity.SetTint(color);
             // The children are refreshed before the state update, the same order as the full
             // colour set.

@@ -37,7 +37,7 @@ namespace App.Lookup
                 {
                     return false;
                 }
-                argumentList.PushResult().SetValue(child.GetTint().GetA());
+                argumentList.PushResult().SetValue(child.GetTint().AlphaFraction());
             }
             return true;
         }

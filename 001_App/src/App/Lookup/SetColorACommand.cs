@@ -43,7 +43,7 @@ namespace App.Lookup
                     // The child's own tint is read first, so the white starting value is never
                     // applied.
                     color = child.GetTint();
-                    color.SetA(value);
+                    color.AlphaFraction(value);
                     child.SetTint(color);
                     child.ForEachChild();
                     child.UpdateState();

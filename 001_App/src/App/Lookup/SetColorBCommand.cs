@@ -41,7 +41,7 @@ namespace App.Lookup
                 {
                     // The child's own tint is read first, so its R, G and A stay as they were.
                     color = child.GetTint();
-                    color.SetB(value);
+                    color.BlueFraction(value);
                     child.SetTint(color);
                     child.ForEachChild();
                     child.UpdateState();

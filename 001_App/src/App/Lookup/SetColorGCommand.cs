@@ -41,7 +41,7 @@ namespace App.Lookup
                 {
                     // The child's own tint is read first, so its R, B and A stay as they were.
                     color = child.GetTint();
-                    color.SetG(value);
+                    color.GreenFraction(value);
                     child.SetTint(color);
                     child.ForEachChild();
                     child.UpdateState();

@@ -41,7 +41,7 @@ namespace App.Lookup
                 {
                     // The child's own tint is read first, so its G, B and A stay as they were.
                     color = child.GetTint();
-                    color.SetR(value);
+                    color.RedFraction(value);
                     child.SetTint(color);
                     child.ForEachChild();
                     child.UpdateState();

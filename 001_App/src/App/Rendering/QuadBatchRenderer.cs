@@ -259,32 +259,32 @@ namespace App.Rendering {
 			// The corners are built from the start and end states as an axis-aligned rectangle, in
 			// order TL, TR, BR, BL.
 			Vertices.AddNew( ).Set(
-				(float)a.GetStartState( ).X,
-				(float)a.GetStartState( ).Y,
+				(float)a.GetStartState( ).PixelX,
+				(float)a.GetStartState( ).PixelY,
 				a.GetBlendMode( ),
-				a.GetStartState( ).U,
-				1.0f - a.GetStartState( ).V
+				a.GetStartState( ).ExactX,
+				1.0f - a.GetStartState( ).ExactY
 			);
 			Vertices.AddNew( ).Set(
-				(float)a.GetEndState( ).X,
-				(float)a.GetStartState( ).Y,
+				(float)a.GetEndState( ).PixelX,
+				(float)a.GetStartState( ).PixelY,
 				a.GetBlendMode( ),
-				a.GetEndState( ).U,
-				1.0f - a.GetStartState( ).V
+				a.GetEndState( ).ExactX,
+				1.0f - a.GetStartState( ).ExactY
 			);
 			Vertices.AddNew( ).Set(
-				(float)a.GetEndState( ).X,
-				(float)a.GetEndState( ).Y,
+				(float)a.GetEndState( ).PixelX,
+				(float)a.GetEndState( ).PixelY,
 				a.GetBlendMode( ),
-				a.GetEndState( ).U,
-				1.0f - a.GetEndState( ).V
+				a.GetEndState( ).ExactX,
+				1.0f - a.GetEndState( ).ExactY
 			);
 			Vertices.AddNew( ).Set(
-				(float)a.GetStartState( ).X,
-				(float)a.GetEndState( ).Y,
+				(float)a.GetStartState( ).PixelX,
+				(float)a.GetEndState( ).PixelY,
 				a.GetBlendMode( ),
-				a.GetStartState( ).U,
-				1.0f - a.GetEndState( ).V
+				a.GetStartState( ).ExactX,
+				1.0f - a.GetEndState( ).ExactY
 			);
 		}
 
@@ -298,32 +298,32 @@ namespace App.Rendering {
 			}
 
 			Vertices.AddNew( ).Set(
-				a.GetVertex0( ).X,
-				a.GetVertex0( ).Y,
-				a.GetVertex0( ).Color,
-				a.GetVertex0( ).U,
-				1.0f - a.GetVertex0( ).V
+				a.GetVertex0( ).PosX,
+				a.GetVertex0( ).PosY,
+				a.GetVertex0( ).Style,
+				a.GetVertex0( ).ExtentX,
+				1.0f - a.GetVertex0( ).ExtentY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetVertex1( ).X,
-				a.GetVertex1( ).Y,
-				a.GetVertex1( ).Color,
-				a.GetVertex1( ).U,
-				1.0f - a.GetVertex1( ).V
+				a.GetVertex1( ).PosX,
+				a.GetVertex1( ).PosY,
+				a.GetVertex1( ).Style,
+				a.GetVertex1( ).ExtentX,
+				1.0f - a.GetVertex1( ).ExtentY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetVertex2( ).X,
-				a.GetVertex2( ).Y,
-				a.GetVertex2( ).Color,
-				a.GetVertex2( ).U,
-				1.0f - a.GetVertex2( ).V
+				a.GetVertex2( ).PosX,
+				a.GetVertex2( ).PosY,
+				a.GetVertex2( ).Style,
+				a.GetVertex2( ).ExtentX,
+				1.0f - a.GetVertex2( ).ExtentY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetVertex3( ).X,
-				a.GetVertex3( ).Y,
-				a.GetVertex3( ).Color,
-				a.GetVertex3( ).U,
-				1.0f - a.GetVertex3( ).V
+				a.GetVertex3( ).PosX,
+				a.GetVertex3( ).PosY,
+				a.GetVertex3( ).Style,
+				a.GetVertex3( ).ExtentX,
+				1.0f - a.GetVertex3( ).ExtentY
 			);
 
 		}
@@ -340,40 +340,40 @@ namespace App.Rendering {
 			// The order here is TL, TR, BL, BR, unlike the other quad paths. With QUADS this order
 			// draws a crossed shape unless the corners are arranged to suit it.
 			Vertices.AddNew( ).Set(
-				a.GetTopLeft( ).X,
-				a.GetTopLeft( ).Y,
+				a.GetTopLeft( ).PositionX,
+				a.GetTopLeft( ).PositionY,
 				a.GetTopLeft( ).Color,
-				a.GetTopLeft( ).U0,
-				1.0f - a.GetTopLeft( ).V0,
-				a.GetTopLeft( ).U1,
-				1.0f - a.GetTopLeft( ).V1
+				a.GetTopLeft( ).SizeX,
+				1.0f - a.GetTopLeft( ).SizeY,
+				a.GetTopLeft( ).OriginX,
+				1.0f - a.GetTopLeft( ).OriginY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetTopRight( ).X,
-				a.GetTopRight( ).Y,
+				a.GetTopRight( ).PositionX,
+				a.GetTopRight( ).PositionY,
 				a.GetTopRight( ).Color,
-				a.GetTopRight( ).U0,
-				1.0f - a.GetTopRight( ).V0,
-				a.GetTopRight( ).U1,
-				1.0f - a.GetTopRight( ).V1
+				a.GetTopRight( ).SizeX,
+				1.0f - a.GetTopRight( ).SizeY,
+				a.GetTopRight( ).OriginX,
+				1.0f - a.GetTopRight( ).OriginY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetBottomLeft( ).X,
-				a.GetBottomLeft( ).Y,
+				a.GetBottomLeft( ).PositionX,
+				a.GetBottomLeft( ).PositionY,
 				a.GetBottomLeft( ).Color,
-				a.GetBottomLeft( ).U0,
-				1.0f - a.GetBottomLeft( ).V0,
-				a.GetBottomLeft( ).U1,
-				1.0f - a.GetBottomLeft( ).V1
+				a.GetBottomLeft( ).SizeX,
+				1.0f - a.GetBottomLeft( ).SizeY,
+				a.GetBottomLeft( ).OriginX,
+				1.0f - a.GetBottomLeft( ).OriginY
 			);
 			Vertices.AddNew( ).Set(
-				a.GetBottomRight( ).X,
-				a.GetBottomRight( ).Y,
+				a.GetBottomRight( ).PositionX,
+				a.GetBottomRight( ).PositionY,
 				a.GetBottomRight( ).Color,
-				a.GetBottomRight( ).U0,
-				1.0f - a.GetBottomRight( ).V0,
-				a.GetBottomRight( ).U1,
-				1.0f - a.GetBottomRight( ).V1
+				a.GetBottomRight( ).SizeX,
+				1.0f - a.GetBottomRight( ).SizeY,
+				a.GetBottomRight( ).OriginX,
+				1.0f - a.GetBottomRight( ).OriginY
 			);
 		}
 
@@ -503,10 +503,10 @@ namespace App.Rendering {
 				curr=Vertices.GetAt( i );
 
 				// Color is a struct, so assigning all four fields leaves it fully set before use.
-				color.r=curr.Color.GetR( );
-				color.g=curr.Color.GetG( );
-				color.b=curr.Color.GetB( );
-				color.a=curr.Color.GetA( );
+				color.r=curr.Color.RedFraction( );
+				color.g=curr.Color.GreenFraction( );
+				color.b=curr.Color.BlueFraction( );
+				color.a=curr.Color.AlphaFraction( );
 
 				GL.Color( color );
 				// Both texture units are always sent. Untextured vertices carry zero coordinates,
@@ -543,7 +543,7 @@ namespace App.Rendering {
 
 		protected bool BindTarget(Core2.ContextBase target)
 		{
-			RenderTexture rt=( target==null ) ? null : ( target.GetRaw( ) as RenderTexture );
+			RenderTexture rt=( target==null ) ? null : ( target.GetHandle( ) as RenderTexture );
 
 			// A null target makes the screen active again. The viewport and matrix are recomputed
 			// for whichever target is now active.

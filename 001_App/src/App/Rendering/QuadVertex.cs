@@ -40,7 +40,7 @@ namespace App.Rendering {
 			X=0.0f;
 			Y=0.0f;
 
-			Color=Core2.Color2.Default;
+			Color=Core2.Color2.White;
 
 			U0=0.0f;
 			V0=0.0f;
@@ -155,7 +155,7 @@ namespace App.Rendering {
 			X=0.0f;
 			Y=0.0f;
 			
-			Color=Core2.Color2.Default;
+			Color=Core2.Color2.White;
 			
 			U0=0.0f;
 			V0=0.0f;

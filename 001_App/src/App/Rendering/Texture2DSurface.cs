@@ -66,7 +66,7 @@ namespace App.Rendering {
 		public override Core2.Color2 ComputeFromExtent( Geometry.Point pixel )
 		{
 			return Texture==null 
-				? Core2.Color2.Default 
+				? Core2.Color2.White 
 					: Conversions.TypeConverters.FromUnityColor(
 						Texture.GetPixel( Texture.width-pixel.X,Texture.height-pixel.Y )
 					);
@@ -86,7 +86,7 @@ namespace App.Rendering {
 		public override Core2.Color2 ComputeFromPoint( Geometry.Vector22 coordinate )
 		{
 			return Texture==null
-				? Core2.Color2.Default
+				? Core2.Color2.White
 					: Conversions.TypeConverters.FromUnityColor(
 						Texture.GetPixelBilinear( coordinate.X,1-coordinate.Y )
 					);
@@ -117,7 +117,7 @@ namespace App.Rendering {
 		//*********************************************************
 		public static implicit operator UnityEngine.Texture( Texture2DSurface texture )
 		{
-            return texture == null ? null : texture.GetRaw( ) as UnityEngine.Texture;
+            return texture == null ? null : texture.GetHandle( ) as UnityEngine.Texture;
 		}
 
 		#endregion

@@ -607,9 +607,9 @@ namespace App.Widgets
             // The state is updated first so a changed Source is loaded before the image size is
             // read; the size comes from frame 0.
             UpdateState();
-            if (Resource != null && Resource.iyx())
+            if (Resource != null && Resource.HasImage())
             {
-                return Resource.izd(0u).ijy();
+                return Resource.CellPixelBounds(0u).ijy();
             }
             return placement2.ijy();
         }
@@ -711,9 +711,9 @@ namespace App.Widgets
                 InputItems.Clear();
                 // With no image, or one for which iyx is false, the input list stays empty, so
                 // nothing is drawn.
-                if (Resource != null && Resource.iyx())
+                if (Resource != null && Resource.HasImage())
                 {
-                    TextLayoutEngine.AddNineSliceMeshes(InputItems, LocalBounds(), (Core2.Element)Resource, Resource.izc(Index), Alignment, wireColor);
+                    TextLayoutEngine.AddNineSliceMeshes(InputItems, LocalBounds(), (Core2.Element)Resource, Resource.CellBounds(Index), Alignment, wireColor);
                 }
             }
 
@@ -1042,7 +1042,7 @@ namespace App.Widgets
                 case lb.VAlign:
                     return GetVerticalAlign() == VerticalAlignment.Top;
                 case lb.ColorPixelShader:
-                    return GetColor() == Color2.iuq;
+                    return GetColor() == Color2.White;
                 case lb.Overflow:
                     return GetMargin().ioe();
                 case lb.MaxLineCount:

@@ -207,7 +207,7 @@ namespace App.Widgets
 
             this.BindStampForm(module);
             // The stamp starts clear and fades in to StampScale.
-            this.SetWireColor(Core2.Color2.Clear);
+            this.SetWireColor(Core2.Color2.Transparent);
             this.UpdateState();
 
             this.StampFader.SnapOff();

@@ -154,7 +154,7 @@ namespace App.Widgets
         {
             // Alpha starts at zero, and the fade itself is deferred to the scheduler rather than
             // started inside this call.
-            this.ShadowColor.Alpha = 0;
+            this.ShadowColor.AlphaByte = 0;
             Components.ActionScheduler.Instance.Schedule(new System.Action(this.StartFadeIn));
             return base.TryOpenCurtain();
         }
@@ -162,7 +162,7 @@ namespace App.Widgets
         public override bool TryPauseCurtain()
         {
             // Pausing starts the shadow fully opaque, then fades it out.
-            this.ShadowColor.Alpha = 255;
+            this.ShadowColor.AlphaByte = 255;
             Components.ActionScheduler.Instance.Schedule(new System.Action(this.StartFadeOut));
             return base.TryPauseCurtain();
         }
@@ -174,12 +174,12 @@ namespace App.Widgets
                 case CurtainState.Opening:
                     // On completion the alpha snaps to its end value, so the last progress step
                     // does not leave a partial alpha.
-                    this.ShadowColor.Alpha = 255;
+                    this.ShadowColor.AlphaByte = 255;
                     this.CloseCurtain();
                     break;
 
                 case CurtainState.Closing:
-                    this.ShadowColor.Alpha = 0;
+                    this.ShadowColor.AlphaByte = 0;
                     this.ResetCurtain();
                     break;
             }
@@ -192,11 +192,11 @@ namespace App.Widgets
                 case CurtainState.Opening:
                     // Progress maps to alpha directly when opening and inverted when closing, so
                     // 0.25 gives 0.25 and 0.75 respectively.
-                    this.ShadowColor.SetAlpha(a.GetProgress());
+                    this.ShadowColor.AlphaFraction(a.GetProgress());
                     break;
 
                 case CurtainState.Closing:
-                    this.ShadowColor.SetAlpha(1.0f - a.GetProgress());
+                    this.ShadowColor.AlphaFraction(1.0f - a.GetProgress());
                     break;
             }
         }

@@ -161,11 +161,11 @@ namespace App.Widgets
             //更新背景组件几何信息
             if (IsDirty(82176u))
             {
-                if (imageSource != null && imageSource.iyx())
+                if (imageSource != null && imageSource.HasImage())
                 {
                     // The icon is sized to the current frame. The widget's own bounds are used
                     // only for alignment.
-                    Geometry.Rect2 orgLayout = imageSource.izd(frameIndex);
+                    Geometry.Rect2 orgLayout = imageSource.CellPixelBounds(frameIndex);
                     layoutState.SetCorners(new Geometry.Rect2(Geometry.Point.iqw, orgLayout.ijy()));
                     Geometry.Point pos = Geometry.Point.iqw;
                     Geometry.Rect2 parentLayout = LocalBounds();
@@ -216,7 +216,7 @@ namespace App.Widgets
             {
                 // Unlike ImageWidget, this test does not check iyx(), so izc is called on any
                 // texture that is not null.
-                layoutState.SetBox(imageSource != null ? imageSource.izc(frameIndex) : Geometry.Bounds.ilm);
+                layoutState.SetBox(imageSource != null ? imageSource.CellBounds(frameIndex) : Geometry.Bounds.ilm);
                 drawState.SetBox(layoutState.GetBox());
             }
 

@@ -131,7 +131,7 @@ namespace App.Widgets
             UpdateState();
             // Uses the size of frame 0, not of FrameIndex. Without a usable texture it falls back
             // to placement2.
-            return imageSource != null && imageSource.iyx() ? imageSource.izd(0).ijy() : placement2.ijy();
+            return imageSource != null && imageSource.HasImage() ? imageSource.CellPixelBounds(0).ijy() : placement2.ijy();
         }
 
         public override int GetAttributeIndex(string a)
@@ -222,7 +222,7 @@ namespace App.Widgets
             //更新纹理帧数据
             if (IsDirty(49152u))
             {
-                layoutState.SetBox(imageSource != null && imageSource.iyx() ? imageSource.izc(frameIndex) : Geometry.Bounds.ilm);
+                layoutState.SetBox(imageSource != null && imageSource.HasImage() ? imageSource.CellBounds(frameIndex) : Geometry.Bounds.ilm);
                 drawState.SetBox(layoutState.GetBox());
             }
 

@@ -91,7 +91,7 @@ namespace App.Widgets
         {
             fontName = string.Empty;
             alignment = Core2.Alignment.iup;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             padding = Defaults.inn;
             enabled2 = true;
             imagePath = string.Empty;
@@ -284,7 +284,7 @@ namespace App.Widgets
             fontName = string.Empty;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.iut;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             padding = Defaults.inn;
             enabled2 = true;
             imagePath = string.Empty;
@@ -418,7 +418,7 @@ namespace App.Widgets
                 case ListBoxAttribute.items_set: return fontName == string.Empty;
                 case ListBoxAttribute.layout_set: return alignment == Core2.Alignment.iup;
                 case ListBoxAttribute.align_set: return verticalAlignment == VerticalAlignment.iut;
-                case ListBoxAttribute.select_set: return textColor == Color2.iuq;
+                case ListBoxAttribute.select_set: return textColor == Color2.White;
                 case ListBoxAttribute.item_layout_set: return padding.ioe();
                 // The default for this attribute is true, so the stored value itself is the
                 // answer.

@@ -274,10 +274,10 @@ namespace App.Widgets
 			UpdateState();
 
 			// 检测合法
-			if (FillImage != null && FillImage.iyx())
+			if (FillImage != null && FillImage.HasImage())
 			{
 				// The natural size is the size of tile 0 of the image.
-				return FillImage.izd(0).ijy();
+				return FillImage.CellPixelBounds(0).ijy();
 			}
 
 			// 返回默认
@@ -557,7 +557,7 @@ namespace App.Widgets
 				FillSprites.Clear();
 
 				// 检测编剧
-				if (FillImage != null && FillImage.iyx())
+				if (FillImage != null && FillImage.HasImage())
 				{
 					// 计算矩形
 					var r = Geometry.Rect2.ijm;
@@ -588,23 +588,23 @@ namespace App.Widgets
 					}
 
 					// 获取区块
-					if (!r1.ikl() && FillImage.iza(ImageIndex))
+					if (!r1.ikl() && FillImage.IsInRange(ImageIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);
 						i.SetCorners(LocalBounds());
-						i.SetBox(FillImage.izc(ImageIndex));
+						i.SetBox(FillImage.CellBounds(ImageIndex));
 						i.SetBlendMode(wireColor);
 						i.ClipTo(r1);
 					}
 
 					// 获取区块
-					if (!r.ikl() && FillImage.iza(OverlayIndex))
+					if (!r.ikl() && FillImage.IsInRange(OverlayIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);
 						i.SetCorners(LocalBounds());
-						i.SetBox(FillImage.izc(OverlayIndex));
+						i.SetBox(FillImage.CellBounds(OverlayIndex));
 						i.SetBlendMode(wireColor);
 						i.ClipTo(r);
 					}

@@ -1119,10 +1119,10 @@ namespace App.Widgets
 				this.ThumbDrawList.Clear();
 
 				// Check the image.
-				if (this.ImageHandle != null && this.ImageHandle.iyx())
+				if (this.ImageHandle != null && this.ImageHandle.HasImage())
 				{
 					// Build the shape.
-					Data.TextLayoutEngine.AddNineSliceMeshes(this.ThumbDrawList, this.GetTrackBounds(), this.ImageHandle, this.ImageHandle.izc(0), this.ArrangeMode, Core2.Color2.iuq);
+					Data.TextLayoutEngine.AddNineSliceMeshes(this.ThumbDrawList, this.GetTrackBounds(), this.ImageHandle, this.ImageHandle.CellBounds(0), this.ArrangeMode, Core2.Color2.White);
 				}
 			}
 

@@ -349,16 +349,16 @@ namespace App.Widgets
 		private Bounds GetFrameBounds(uint frameState)
 		{
 			// With no icon, or an invalid one, the box is empty.
-			if (this.icon == null || !this.icon.IsValid())
+			if (this.icon == null || !this.icon.HasImage())
 			{
 				return global::Geometry.Bounds.Empty;
 			}
-			Bounds bounds = this.icon.GetFrameBox(frameState);
+			Bounds bounds = this.icon.CellBounds(frameState);
 			if (bounds.IsEmpty())
 			{
 				// Falls back to frame 0 when the icon has no frame for this state, so every state
 				// shows something.
-				return this.icon.GetFrameBox(0u);
+				return this.icon.CellBounds(0u);
 			}
 			return bounds;
 		}
@@ -377,9 +377,9 @@ namespace App.Widgets
 			}
 			if (this.IsDirty(1048832u))
 			{
-				if (this.icon != null && this.icon.IsValid())
+				if (this.icon != null && this.icon.HasImage())
 				{
-					Rect2 frame = this.icon.GetFrameRect(0u);
+					Rect2 frame = this.icon.CellPixelBounds(0u);
 					this.contentLayout.SetCorners(new Rect2(Point.Zero, frame.GetSize()));
 					Point offset = Point.Zero;
 					Rect2 local = this.LocalBounds();

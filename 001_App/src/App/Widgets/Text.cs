@@ -90,7 +90,7 @@ namespace App.Widgets
             fontName = string.Empty;
             textFormat = string.Empty;
             displayText = string.Empty;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
             padding = Defaults.inn;
@@ -251,7 +251,7 @@ namespace App.Widgets
             fontName = string.Empty;
             textFormat = string.Empty;
             displayText = string.Empty;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
             padding = Defaults.inn;
@@ -364,7 +364,7 @@ namespace App.Widgets
             {
                 case TextBlockAttribute.items_set: return fontName == string.Empty;
                 case TextBlockAttribute.show_set: return textFormat == string.Empty;
-                case TextBlockAttribute.text_layout_set: return textColor == Color2.iuq;
+                case TextBlockAttribute.text_layout_set: return textColor == Color2.White;
                 case TextBlockAttribute.layout_set: return alignment == Core2.Alignment.iup;
                 case TextBlockAttribute.align_set: return verticalAlignment == VerticalAlignment.ius;
                 case TextBlockAttribute.font_size_set: return padding.ioe();

@@ -544,7 +544,7 @@ namespace App.Widgets
                     textGlyphs.SetCapacity(text.Length);
                 }
 
-                TextLayoutEngine.LayoutWrappedText(textGlyphs, LocalBounds(), text, font, Color2.iuq, Alignment.H_UNDEFINED, VerticalAlignment.UNDEFINED, 0, false);
+                TextLayoutEngine.LayoutWrappedText(textGlyphs, LocalBounds(), text, font, Color2.White, Alignment.H_UNDEFINED, VerticalAlignment.UNDEFINED, 0, false);
                 MarkDirty(4u);
             }
 
@@ -556,7 +556,7 @@ namespace App.Widgets
 
                 // Setup the default value for the caret shape.
                 cursorShape.SetCorners(new Rect2(caretOffset, 0, 1, layoutCache.ikh()));
-                cursorShape.SetBlendMode(Color2.iuq);
+                cursorShape.SetBlendMode(Color2.White);
                 cursorShape.SetViewport(null);
                 cursorShape.SetBox(global::Geometry.Bounds.ilm);
             }
@@ -638,7 +638,7 @@ namespace App.Widgets
                 // Caret pixel offset is the sum of the advances of the characters before it; e.g.
                 // three 8-px glyphs give 24.
                 for (int i = 0; i < caretPosition; i++) {
-                    caretOffset += font.iyb(text[i]).iwo();
+                    caretOffset += font.FindEntry(text[i]).Advance2();
                 }
             }
         }
@@ -651,7 +651,7 @@ namespace App.Widgets
             }
 
             var textRect = LocalBounds() - padding;
-            layoutCache.ijz(font.iyc(text, maxLength, 0, false));
+            layoutCache.ijz(font.CreateFill(text, maxLength, 0, false));
             layoutCache.ijx(CalculateTextViewportPos());
 
             // Adjust the text area.
@@ -743,7 +743,7 @@ namespace App.Widgets
             int prev = 0;
             int strLen = text.Length;
             for (int i = 0; i < strLen; i++) {
-                prev = font.iyb(text[i]).iwo();
+                prev = font.FindEntry(text[i]).Advance2();
                 result += prev;
                 if (result >= vec.iqu) {
                     // A click in the left half of a glyph puts the caret before it, the right half

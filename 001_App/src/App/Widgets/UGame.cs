@@ -41,11 +41,11 @@ namespace App.Widgets
         /// <summary>the current animation time scale</summary>
         public float GetProgress()
         {
-            if (imageSource != null && imageSource.HasFrames())
+            if (imageSource != null && imageSource.HasImage())
             {
                 // Progress is the frame index over the last index (rows*columns - 1), so the first
                 // frame reads 0 and the last reads 1. With 4x4 frames, frame 5 gives 5/15 = 0.333.
-                return (float)frameIndex / (float)(imageSource.GetRows() * imageSource.GetColumns() - 1u);
+                return (float)frameIndex / (float)(imageSource.Rows() * imageSource.Columns() - 1u);
             }
 
             return 0f;
@@ -59,7 +59,7 @@ namespace App.Widgets
             // Progress is clamped to 0..1 above, then scaled by the last index and truncated. With
             // 4x4 frames, 0.5 gives 7.5, truncated to frame 7. Without an image source the frame
             // is 0.
-            uint g = (uint)(imageSource != null ? (int)(uint)(b * (float)(imageSource.GetRows() * imageSource.GetColumns() - 1u)) : 0);
+            uint g = (uint)(imageSource != null ? (int)(uint)(b * (float)(imageSource.Rows() * imageSource.Columns() - 1u)) : 0);
             // The frame is set only when it changes, so repeated calls with the same progress
             // leave it alone.
             if (g != frameIndex)
@@ -133,12 +133,12 @@ namespace App.Widgets
 
         protected virtual void OnClockSampled(Components.Fader a)
         {
-            if (imageSource != null && imageSource.HasFrames())
+            if (imageSource != null && imageSource.HasImage())
             {
                 // Frame count times clock progress picks the frame; the 0.9999 factor keeps a
                 // progress of exactly 1 on the last frame instead of one past it. With 4x4 frames:
                 // 16 * 1.0 * 0.9999 = 15.998, truncated to 15.
-                FrameIndex = (uint)((float)(imageSource.GetRows() * imageSource.GetColumns()) * a.GetProgress() * 0.9999f);
+                FrameIndex = (uint)((float)(imageSource.Rows() * imageSource.Columns()) * a.GetProgress() * 0.9999f);
             }
         }
 
@@ -230,7 +230,7 @@ namespace App.Widgets
         {
             // Returns false without touching the clock when there are no frames or the frequency
             // is 0.
-            if (imageSource == null || !imageSource.HasFrames() || Speed.Equals(0f))
+            if (imageSource == null || !imageSource.HasImage() || Speed.Equals(0f))
             {
                 return false;
             }
@@ -240,7 +240,7 @@ namespace App.Widgets
             Clock.SetLooping(a);
             // Clock length in seconds is frame count over frequency. 16 frames at 60 gives 0.267 s
             // per pass. The frequency is checked for 0 above, so this never divides by zero.
-            Clock.Start((float)(imageSource.GetColumns() * imageSource.GetRows()) / Speed);
+            Clock.Start((float)(imageSource.Columns() * imageSource.Rows()) / Speed);
             return true;
         }
 
@@ -432,7 +432,7 @@ namespace App.Widgets
             // Every state colour resets to the default colour; the number of states is unchanged.
             for (int a = 0; a < ImageStates.Count; a++)
             {
-                ImageStates[a] = Core2.Color2.Default;
+                ImageStates[a] = Core2.Color2.White;
             }
         }
 
@@ -701,15 +701,15 @@ namespace App.Widgets
         {
             // Returns empty bounds when there is no resource or it has no frames. A state whose
             // frame is empty falls back to frame 0.
-            if (Resource == null || !Resource.HasFrames())
+            if (Resource == null || !Resource.HasImage())
             {
                 return Geometry.Bounds.Empty;
             }
 
-            Geometry.Bounds b = Resource.GetFrameBounds(a);
+            Geometry.Bounds b = Resource.CellBounds(a);
             if (b.IsEmpty())
             {
-                return Resource.GetFrameBounds(0u);
+                return Resource.CellBounds(0u);
             }
 
             return b;
@@ -768,7 +768,7 @@ namespace App.Widgets
             }
 
             // Only frame 0 is sampled, whatever the current state frame is.
-            Geometry.Bounds b = Resource.GetFrameBounds(0u);
+            Geometry.Bounds b = Resource.CellBounds(0u);
             // The screen point becomes a position relative to the widget, is scaled to 0..1 by the
             // widget size, then mapped into frame 0 of the resource. A point at the centre of a
             // 100x50 button, with a frame at (10,10) sized 20x20, samples (20,20).
@@ -780,12 +780,12 @@ namespace App.Widgets
 
         public bool IsOpaqueAt(Geometry.Vector22 a)
         {
-            if (Resource == null || Resource.GetTexture() == null)
+            if (Resource == null || Resource.Image() == null)
             {
                 return false;
             }
 
-            Core2.Interpolator b = Resource.GetTexture() as Core2.Interpolator;
+            Core2.Interpolator b = Resource.Image() as Core2.Interpolator;
             if (b == null)
             {
                 return false;
@@ -793,7 +793,7 @@ namespace App.Widgets
 
             // A pixel counts as a hit only when its alpha is above 0.05. With no texture, or a
             // texture that is not an interpolator, the result is a miss.
-            return b.ComputeFromPoint(a).GetAlpha() > 0.05f;
+            return b.ComputeFromPoint(a).AlphaFraction() > 0.05f;
         }
         private void OffsetChild(Widget a)
         {
@@ -1059,9 +1059,9 @@ namespace App.Widgets
             UpdateState();
             Geometry.Size a = Label.GetPreferredSize();
             //adjust width and height based on media size
-            if (imageSource != null && imageSource.HasFrames())
+            if (imageSource != null && imageSource.HasImage())
             {
-                Geometry.Rect2 b = imageSource.GetFrameRect(0u);
+                Geometry.Rect2 b = imageSource.CellPixelBounds(0u);
                 // Left or Right placement adds the icon width. Center with Top or Bottom adds the
                 // icon height. Then each side is at least the icon's size. A 50x12 label with a
                 // 16x16 icon on the left gives 66x16.
@@ -1331,7 +1331,7 @@ namespace App.Widgets
 
                 case CheckBoxAttribute.Color:
                     {
-                        return GetState() == Core2.Color2.Default;
+                        return GetState() == Core2.Color2.White;
                     }
 
                 case CheckBoxAttribute.Padding:
@@ -1410,7 +1410,7 @@ namespace App.Widgets
 
             // When that frame is missing, it falls back to frame 0 or 1 so that the checked look
             // is kept. Without an image source, the computed index is used as is.
-            if (imageSource != null && !imageSource.HasFrame(b))
+            if (imageSource != null && !imageSource.IsInRange(b))
             {
                 //clamp to state 0 or 1
                 b = (uint)(Checked ? 1 : 0);
@@ -1426,7 +1426,7 @@ namespace App.Widgets
             // the label bounds are not changed.
             if (IsDirty(82176u))
             {
-                Geometry.Rect2 a = imageSource != null ? imageSource.GetFrameRect(0u) : Geometry.Rect2.Empty;
+                Geometry.Rect2 a = imageSource != null ? imageSource.CellPixelBounds(0u) : Geometry.Rect2.Empty;
                 switch (horizontalPlacement)
                 {
                     case Core2.Alignment.Left:

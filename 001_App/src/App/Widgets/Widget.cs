@@ -397,7 +397,7 @@ namespace App.Widgets {
             this.SetSolid(false);
             this.SetName(string.Empty);
             this.SetMargin(Geometry.Defaults.Zero);
-            this.SetWireColor(Core2.Color2.Default);
+            this.SetWireColor(Core2.Color2.White);
             // Derived state is assigned directly, bypassing the setters, because it is recomputed
             // on the next state update.
             this.contentBounds = Geometry.Rect2.Empty;
@@ -694,7 +694,7 @@ namespace App.Widgets {
                 case CommonAttribute.Margin:
                     return (this.margin == Geometry.Defaults.Zero);
                 case CommonAttribute.WireColor:
-                    return (this.wireColor == Core2.Color2.Default);
+                    return (this.wireColor == Core2.Color2.White);
                 default:
                     return base.IsDefaultAttribute(index);
             }

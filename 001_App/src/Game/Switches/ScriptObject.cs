@@ -386,9 +386,9 @@ namespace Game.Switches
 				Beams.AxisVectors.UnitX
 			};
             Vector22[] targetPoints = new Vector22[3];
-            targetPoints[0] = Renderer.hni().hot();
-            targetPoints[1] = Renderer.hno().hot();
-            targetPoints[2] = Renderer.hnk().hot();
+            targetPoints[0] = Renderer.GetVertex0().GetExtent();
+            targetPoints[1] = Renderer.GetVertex3().GetExtent();
+            targetPoints[2] = Renderer.GetVertex1().GetExtent();
             bool result;
             // If no affine map can be computed from the three point pairs, the point is rejected.
             if (!AffineSolver.ComputeAffine(matrix, sourcePoints, targetPoints))
@@ -410,11 +410,11 @@ namespace Game.Switches
         public bool IsNearby(Vector22 actor)
         {
             // Without an image or its source the point is rejected.
-            if (null == this.ImageTexture || null == this.ImageTexture.iyn())
+            if (null == this.ImageTexture || null == this.ImageTexture.Image())
             {
                 return false;
             }
-            Interpolator interpolator = this.ImageTexture.iyn() as Interpolator;
+            Interpolator interpolator = this.ImageTexture.Image() as Interpolator;
             if (null == interpolator)
             {
                 return false;
@@ -422,7 +422,7 @@ namespace Game.Switches
             var effectVariationValues = interpolator.ComputeFromPoint(actor);
             // The point counts only when the value there is above 0.05, so 0.05 itself is
             // rejected.
-            return effectVariationValues.ivd() > 0.05f;
+            return effectVariationValues.AlphaFraction() > 0.05f;
         }
         /// <summary>
         /// 行動の実行

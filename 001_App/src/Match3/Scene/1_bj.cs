@@ -875,10 +875,10 @@ namespace CellGrid
 			if((dirtyFlags & 17u) != 0u && ownerScene != null)
 			{
 				Core2.Texture2 texture = layerIndex != ushort.MaxValue ? ownerScene.Board().GetSkinByFacing(kind) : null;
-				Geometry.Rect2 frame = texture != null ? texture.GetFrameRect(layerIndex) : Geometry.Rect2.Empty;
+				Geometry.Rect2 frame = texture != null ? texture.CellPixelBounds(layerIndex) : Geometry.Rect2.Empty;
 				localBounds = new Geometry.Quad(frame.GetMin(), frame.GetMax());
 				renderer.SetContext(texture);
-				renderer.SetSecondPointsFromRect(texture != null ? texture.GetUvRect(layerIndex) : Geometry.Bounds.Empty);
+				renderer.SetSecondPointsFromRect(texture != null ? texture.CellBounds(layerIndex) : Geometry.Bounds.Empty);
 			}
 			// Bit 4 rebuilds the local transform from rotation and then translation.
 			if((dirtyFlags & 4u) != 0u)
