@@ -703,16 +703,16 @@ namespace Animation
 				case EaseKind.Linear:
 					return Rate;
 				case EaseKind.OneParameter:
-					return EasingMath.EaseOne(Rate, A1);
+					return EasingMath.QuadraticCurve(Rate, A1);
 
 				case EaseKind.TwoParameters:
-					return EasingMath.EaseTwo(Rate, A1, A2);
+					return EasingMath.CubicCurve(Rate, A1, A2);
 
 				case EaseKind.ThreeParameters:
-					return EasingMath.EaseThree(Rate, A1, A2, A3);
+					return EasingMath.QuarticCurve(Rate, A1, A2, A3);
 
 				case EaseKind.FourParameters:
-					return EasingMath.EaseFour(Rate, A1, A2, A3, AA);
+					return EasingMath.QuinticCurve(Rate, A1, A2, A3, AA);
 
 				default:
 					return 0f;
@@ -742,19 +742,19 @@ namespace Animation
 					return true;
 
 				case EaseKind.OneParameter:
-					Frame.Lerp(Left, Right, EasingMath.EaseOne(Rate, A1));
+					Frame.Lerp(Left, Right, EasingMath.QuadraticCurve(Rate, A1));
 					return true;
 
 				case EaseKind.TwoParameters:
-					Frame.Lerp(Left, Right, EasingMath.EaseTwo(Rate, A1, A2));
+					Frame.Lerp(Left, Right, EasingMath.CubicCurve(Rate, A1, A2));
 					return true;
 
 				case EaseKind.ThreeParameters:
-					Frame.Lerp(Left, Right, EasingMath.EaseThree(Rate, A1, A2, A3));
+					Frame.Lerp(Left, Right, EasingMath.QuarticCurve(Rate, A1, A2, A3));
 					return true;
 
 				case EaseKind.FourParameters:
-					Frame.Lerp(Left, Right, EasingMath.EaseFour(Rate, A1, A2, A3, A));
+					Frame.Lerp(Left, Right, EasingMath.QuinticCurve(Rate, A1, A2, A3, A));
 					return true;
 
 				default:

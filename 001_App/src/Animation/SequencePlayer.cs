@@ -324,17 +324,6 @@ namespace Animation
 			return currentKey;
 		}
 
-		// Other names that callers use for the current key and the position.
-		public Keyframe GetCursor()
-		{
-			return currentKey;
-		}
-
-		public TimePoint kju()
-		{
-			return position;
-		}
-
 		/// <summary>
 		/// 状態を初期化する。
 		/// </summary>
@@ -383,9 +372,9 @@ namespace Animation
 			// subscribes each clock callback twice.
 			clock.Expose();
 			clock.Updated += new ClockHandler(OnClockUpdated);
-			clock.Stepped += new ClockHandler(OnClockStepped);
-			clock.Expired += new ClockHandler(OnClockExpired);
-			clock.Completed += new ClockHandler(OnClockCompleted);
+			clock.TimeChanged += new ClockHandler(OnClockStepped);
+			clock.Ended += new ClockHandler(OnClockExpired);
+			clock.Stopped += new ClockHandler(OnClockCompleted);
 
 			position = TimePoint.Zero;
 			offset = TimePoint.Zero;
@@ -402,13 +391,13 @@ namespace Animation
 			// Time only advances while playing and not paused.
 			if (playFlags.GetBit(0) && !playFlags.GetBit(1))
 			{
-				clock.Update(deltaFrame);
+				clock.UpdateBySeconds(deltaFrame);
 			}
 		}
 
 		private void OnClockUpdated(PlaybackClock sender)
 		{
-			float ratio = sender.GetRatio();
+			float ratio = sender.GetProgress();
 
 			// Reversed playback blends from toKey back to fromKey with 1 - ratio and uses toKey's
 			// easing, so a segment reads the same in both directions.
@@ -448,7 +437,7 @@ namespace Animation
 
 		private void OnClockStepped(PlaybackClock sender)
 		{
-			float ratio = sender.GetRatio();
+			float ratio = sender.GetProgress();
 
 			// Constant easing is skipped on step so a held value is not blended partway through.
 			if (playFlags.GetBit(2))
@@ -486,12 +475,12 @@ namespace Animation
 			if (playFlags.GetBit(2))
 			{
 				// offset moves by one whole segment span before the next pair of keys is chosen.
-				offset -= sender.GetSpan();
+				offset -= sender.GetDuration();
 				nextKey = track.GetPreviousKey(toKey);
 			}
 			else
 			{
-				offset += clock.GetSpan();
+				offset += clock.GetDuration();
 				nextKey = track.GetNextKey(toKey);
 			}
 
@@ -558,7 +547,7 @@ namespace Animation
 			// The new segment length comes from the key frames OnBegin or OnEnd just set. Example:
 			// frames 10 and 4 at frame duration d give 6 * d.
 			TimePoint totalTime = new TimePoint(Math.Abs((int)(toKey.Frame - fromKey.Frame))) * track.GetFrameDuration();
-			TimePoint overrun = clock.GetOverrun();
+			TimePoint overrun = clock.GetOverflow();
 
 			// Leftover time beyond one segment is wrapped so a large step cannot skip past the new
 			// segment.
@@ -567,7 +556,7 @@ namespace Animation
 				overrun %= totalTime;
 			}
 
-			clock.Start(totalTime, overrun);
+			clock.PlayFrom(totalTime, overrun);
 		}
 
 		public virtual void OnStart()
@@ -719,7 +708,7 @@ namespace Animation
 		public bool PlayForward()
 		{
 			// Playback cannot restart while running; callers use Halt first.
-			if (clock.IsRunning() || track == null)
+			if (clock.GetIsPlaying() || track == null)
 			{
 				return false;
 			}
@@ -771,7 +760,7 @@ namespace Animation
 			playFlags.ClearAll();
 			playFlags.SetBit(0);
 
-			clock.Start(totalTime);
+			clock.Play(totalTime);
 
 			return true;
 		}
@@ -781,7 +770,7 @@ namespace Animation
 		/// </summary>
 		public bool PlayBackward()
 		{
-			if (clock.IsRunning() || track == null)
+			if (clock.GetIsPlaying() || track == null)
 			{
 				return false;
 			}
@@ -834,7 +823,7 @@ namespace Animation
 			playFlags.SetBit(0);
 			playFlags.SetBit(2);
 
-			clock.Start(totalTime);
+			clock.Play(totalTime);
 
 			return true;
 		}
@@ -844,7 +833,7 @@ namespace Animation
 		/// </summary>
 		public bool SeekTo(TimePoint time)
 		{
-			if (clock.IsRunning())
+			if (clock.GetIsPlaying())
 			{
 				return false;
 			}
@@ -923,7 +912,7 @@ namespace Animation
 				playFlags.ClearAll();
 				playFlags.SetBit(0);
 
-				clock.Start(totalTime, localTime);
+				clock.PlayFrom(totalTime, localTime);
 
 				return true;
 			}
@@ -936,7 +925,7 @@ namespace Animation
 		/// </summary>
 		public bool SeekBackTo(TimePoint time)
 		{
-			if (clock.IsRunning())
+			if (clock.GetIsPlaying())
 			{
 				return false;
 			}
@@ -1008,7 +997,7 @@ namespace Animation
 				playFlags.SetBit(0);
 				playFlags.SetBit(2);
 
-				clock.Start(totalTime, localTime);
+				clock.PlayFrom(totalTime, localTime);
 
 				return true;
 			}
@@ -1143,7 +1132,7 @@ namespace Animation
 		/// </summary>
 		public bool SetTime(TimePoint time)
 		{
-			if (clock.IsRunning())
+			if (clock.GetIsPlaying())
 			{
 				return false;
 			}

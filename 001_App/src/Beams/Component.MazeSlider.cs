@@ -52,8 +52,8 @@ namespace Beams
         this.MarkDirty(4096U);
         if (this.GetParent() is MazeNetwork) {
           MazeNetwork neuronetMazeGraph = this.GetParent() as MazeNetwork;
-          Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.iea);
-          Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.ieb);
+          Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.Start);
+          Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.End);
           // Step is a fixed travel of 10 units as a fraction of the link's length. On a 200-unit
           // link, Step is 10/200 = 0.05, so the handle covers 5% of the link per fixed update.
           this.Step = 10f / Vector22.ism(neuronetMazeVertex1.GetPosition(), neuronetMazeVertex2.GetPosition());
@@ -88,7 +88,7 @@ namespace Beams
     {
       base.Expose();
       // Setting Range here also recomputes Step whenever the parent is already a maze.
-      this.SetRange(IndexPair.iec);
+      this.SetRange(IndexPair.Empty);
       this.SetPosition(0.0f);
     }
 
@@ -119,20 +119,20 @@ namespace Beams
       if (this.Position.Equals(this.TargetPosition)) {
         this.IsMoving = false;
         if (this.Position.Equals(1f)) {
-          this.ActiveIndex = this.Range.ieb;
+          this.ActiveIndex = this.Range.End;
           if (neuronetMazeGraph != null)
-            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.iea);
+            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.Start);
           this.SnapToNearest();
         } else if (this.Position.Equals(0f)) {
-          this.ActiveIndex = this.Range.iea;
+          this.ActiveIndex = this.Range.Start;
           if (neuronetMazeGraph != null)
-            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.iea);
+            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.Start);
           this.SnapToNearest();
         } else {
           if (this.ActiveIndex < 0)
             return;
           if (neuronetMazeGraph != null)
-            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.ieb);
+            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.End);
           // Disarms the handle so the mid-link report is not sent again on later frames.
           this.ActiveIndex = int.MinValue;
         }
@@ -155,7 +155,7 @@ namespace Beams
         if (this.ActiveIndex < 0 || this.Position.Equals(1f) || this.Position.Equals(0f))
           return;
         if (neuronetMazeGraph != null)
-          neuronetMazeGraph.CallSecondHandler(this.ActiveIndex, this.Range.ieb);
+          neuronetMazeGraph.CallSecondHandler(this.ActiveIndex, this.Range.End);
         this.ActiveIndex = int.MinValue;
       }
     }
@@ -190,8 +190,8 @@ namespace Beams
         return;
 
       MazeNetwork neuronetMazeGraph = this.GetParent() as MazeNetwork;
-      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.iea);
-      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.ieb);
+      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.Start);
+      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.End);
       if (neuronetMazeVertex1 == (Vertex) null || neuronetMazeVertex2 == (Vertex) null)
         return;
 
@@ -235,7 +235,7 @@ namespace Beams
     {
       switch ((SliderAttribute2) a) {
         case SliderAttribute2.Range:
-          this.SetRange(IndexPair.iev(b));
+          this.SetRange(IndexPair.ReadRange(b));
           return true;
         case SliderAttribute2.Position:
           this.SetPosition(ReaderExtensions.ReadSingle(b));
@@ -249,7 +249,7 @@ namespace Beams
     {
       switch ((SliderAttribute2) a) {
         case SliderAttribute2.Range:
-          IndexPair.ieu(b, this.Range);
+          IndexPair.WriteRange(b, this.Range);
           return true;
         case SliderAttribute2.Position:
           b.Write(this.Position);
@@ -263,7 +263,7 @@ namespace Beams
     {
       switch ((SliderAttribute2) a) {
         case SliderAttribute2.Range:
-          return this.Range == IndexPair.iec;
+          return this.Range == IndexPair.Empty;
         case SliderAttribute2.Position:
           return this.Position.Equals(0f);
         default:
@@ -287,13 +287,13 @@ namespace Beams
       if (neuronetMazeGraph == null)
         return false;
 
-      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.iea);
-      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.ieb);
+      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.Start);
+      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.End);
       if (neuronetMazeVertex1 == (Vertex) null || neuronetMazeVertex2 == (Vertex) null)
         return false;
 
       // Only links leaving the armed end are candidates, and the current link is left out of them.
-      Vertex neuronetMazeVertex3 = this.ActiveIndex == this.Range.iea ? neuronetMazeVertex1 : neuronetMazeVertex2;
+      Vertex neuronetMazeVertex3 = this.ActiveIndex == this.Range.Start ? neuronetMazeVertex1 : neuronetMazeVertex2;
       LineSegment neuronetLink = new LineSegment((Vector22) neuronetMazeVertex1, (Vector22) neuronetMazeVertex2);
       // The current link's distance is the value to beat, so the handle turns only when another
       // link lies strictly closer to the drag point.
@@ -304,7 +304,7 @@ namespace Beams
         neuronetMazeVertex3.GetConnections().GetFastEnumerator()) {
         while (enumerator.MoveNext()) {
           int current = enumerator.Current;
-          if (this.Range.iea != current && this.Range.ieb != current) {
+          if (this.Range.Start != current && this.Range.End != current) {
             Vertex neuronetMazeVertex4 =
               neuronetMazeGraph.GetVertices().GetPoint(current);
             // Inactive vertices are skipped, which blocks links into them.
@@ -345,8 +345,8 @@ namespace Beams
       if (neuronetMazeGraph == null)
         return;
 
-      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.iea);
-      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.ieb);
+      Vertex neuronetMazeVertex1 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.Start);
+      Vertex neuronetMazeVertex2 = neuronetMazeGraph.GetVertices().GetPoint(this.Range.End);
       if (neuronetMazeVertex1 == (Vertex) null ||
           neuronetMazeVertex2 == (Vertex) null)
         return;
@@ -365,7 +365,7 @@ namespace Beams
     public MazeSlider()
     {
       bq.Bootstrap.pbr();
-      this.Range = IndexPair.iec;
+      this.Range = IndexPair.Empty;
       this.SliderTransform = new Matrix3x3(true);
       this.DragOffset = Vector22.irv;
       this.DragPoint = Vector22.irv;

@@ -120,7 +120,7 @@ namespace CellGrid
             // its size.
             if (sheet != null && sheet.GetMover() != null)
             {
-                item.SetCellSize((Vector22)sheet.GetMover().__nc1d3f604b9654e2b8a71525e(item.Location));
+                item.SetCellSize((Vector22)sheet.GetMover().CellToPixel(item.Location));
             }
         }
 

@@ -115,8 +115,8 @@ namespace CellGrid
             if (a != null && b != null)
             {
                 SetPosition(Vector22.isk(a.position, b.position, t));
-                SetScale(EasingMath.idv(a.scale, b.scale, t));
-                SetAngleRadians(EasingMath.idv(a.angleRadians, b.angleRadians, t));
+                SetScale(EasingMath.Lerp(a.scale, b.scale, t));
+                SetAngleRadians(EasingMath.Lerp(a.angleRadians, b.angleRadians, t));
                 // The anchor is blended in place into the field through ref arguments.
                 Color2.Lerp(out anchor, ref a.anchor, ref b.anchor, t);
             }

@@ -287,7 +287,7 @@ namespace CellGrid
                         Mover = new HexBoard(Speed);
                         break;
                 }
-                Mover.__n8453debabe9ffab029f9c778(Speed);
+                Mover.SetHalfSize(Speed);
                 MarkDirty(16u);
             }
         }
@@ -301,7 +301,7 @@ namespace CellGrid
                 Speed = a;
                 if (Mover != null)
                 {
-                    Mover.__n8453debabe9ffab029f9c778(Speed);
+                    Mover.SetHalfSize(Speed);
                 }
                 MarkDirty(8u);
             }
@@ -928,7 +928,7 @@ namespace CellGrid
         {
             // The tapped pixel is turned into a cell address by the mover, and its two parts are
             // passed as row and column.
-            Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)a);
+            Point location = Mover.PixelToCell((Point)a);
             Cell cell = Cells.krp(location.iqv, location.iqu);
             // Only a plain visible piece without stock or flag one reacts, and only when it is not
             // already animating.

@@ -183,7 +183,7 @@ namespace CellGrid
 		public override void OnCellChanging(PointerEvent pointer, Vector22 position) {
 			base.OnCellChanging(pointer, position);
 
-			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
+			Point location = Mover.PixelToCell((Point)position);
 			Cell clicked = Cells.krp(location.iqv, location.iqu);
 			if (clicked == null || clicked.IsFlagOneSet() || clicked.HasStockTwo()
 				|| clicked.HasStockThree() || clicked.IsFlagFourSet()) {
@@ -203,7 +203,7 @@ namespace CellGrid
 				selected.SetFlagTwo(false);
 				selected.SetFlagFour(false);
 				OnCellSkipped(selected);
-				if (Mover.__nac191e16586ecb20e195957e(selected.Location, clicked.Location)
+				if (Mover.AreNeighbours(selected.Location, clicked.Location)
 					&& TrySwapTiles(selected, clicked, true)) {
 					return;
 				}
@@ -220,7 +220,7 @@ namespace CellGrid
 			if (FirstTile == null) {
 				return;
 			}
-			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
+			Point location = Mover.PixelToCell((Point)position);
 			Cell target = Cells.krp(location.iqv, location.iqu);
 			if (target == null || target.IsFlagOneSet() || target.HasStockTwo()
 				|| target.HasStockThree()) {
@@ -235,7 +235,7 @@ namespace CellGrid
 			// Drag release: the first move onto a neighbour swaps; moving back onto the first tile
 			// swaps them back, undoing the drag swap.
 			if (SecondTile == null && !object.ReferenceEquals(FirstTile, target)
-				&& Mover.__nac191e16586ecb20e195957e(FirstTile.Location, target.Location)
+				&& Mover.AreNeighbours(FirstTile.Location, target.Location)
 				&& TrySwapTiles(FirstTile, target, true)) {
 				SecondTile = target;
 				SecondTile.SetFlagTwo(true);
@@ -471,9 +471,9 @@ namespace CellGrid
 			bool found = false;
 			// Unsettled pieces scan only half of the directions; with the opposite direction
 			// counted in CountChainLength, half still covers every line.
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77() >> 1;
+			int directions = Mover.DirectionCount() >> 1;
 			if (cell.Visual() != null && cell.Visual().IsSettled()) {
-				directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+				directions = Mover.DirectionCount();
 			}
 			// A direction from the full set is folded into the half set, so a recursive scan skips
 			// the line it came from.
@@ -511,23 +511,23 @@ namespace CellGrid
 			Point position = start;
 			uint kind = 65535u;
 			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 				length++;
 			}
 			if (length == 0) {
 				return 0;
 			}
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+			int directions = Mover.DirectionCount();
 			// Adding half the direction count gives the opposite direction, e.g. 6 directions: 1
 			// becomes 4.
 			direction += directions >> 1;
 			direction %= directions;
-			position = Mover.__n7b473886e43e3067c49a2989(start,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+			position = Mover.Step(start,
+				Mover.GetDirection(direction), 1);
 			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 				length++;
 			}
 			return length;
@@ -545,14 +545,14 @@ namespace CellGrid
 				// the full run length for the special piece.
 				theChain.Append(cell.IsFlagEightSet() ? null : cell);
 				cell.SetFlagEight(true);
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 			}
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+			int directions = Mover.DirectionCount();
 			direction += directions >> 1;
 			direction %= directions;
-			position = Mover.__n7b473886e43e3067c49a2989(start,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+			position = Mover.Step(start,
+				Mover.GetDirection(direction), 1);
 			while (true) {
 				Cell cell = Cells.krp(position.iqv, position.iqu);
 				if (!CanChainContinue(cell, ref kind)) {
@@ -560,8 +560,8 @@ namespace CellGrid
 				}
 				theChain.Append(cell.IsFlagEightSet() ? null : cell);
 				cell.SetFlagEight(true);
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 			}
 			return theChain.Count != 0;
 		}
@@ -675,7 +675,7 @@ namespace CellGrid
 		}
 
 		protected bool HasMatchAt(Point position) {
-			for (int directions = Mover.__n492a4ea1351e69c5bc5d8c77() >> 1, direction = 0;
+			for (int directions = Mover.DirectionCount() >> 1, direction = 0;
 				direction < directions; direction++) {
 				// The first matching pattern wins and becomes the hint pair, so pattern order sets
 				// which hint is shown.
@@ -694,12 +694,12 @@ namespace CellGrid
 			int bit = 0;
 			// A pattern covers 2 lines of 4 cells along direction; bit = line * 4 + position.
 			for (int column = 0; column < 2; column++) {
-				Point current = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), column);
+				Point current = Mover.Step(position,
+					Mover.GetDirection(direction + 1), column);
 				for (int row = 0; row < 4; row++, bit++) {
 					Cell cell = Cells.krp(current.iqv, current.iqu);
-					current = Mover.__n7b473886e43e3067c49a2989(current,
-						Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+					current = Mover.Step(current,
+						Mover.GetDirection(direction), 1);
 					if (!MatchesCell(cell, pattern, bit, ref kind)) {
 						return false;
 					}
@@ -741,17 +741,17 @@ namespace CellGrid
 
 		protected void ApplyPatternMatch(Point position, MatchPattern pattern, int direction) {
 			Point current = position;
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
 			ActivePair.SetFirst(Cells.krp(current.iqv, current.iqu));
 
 			current = position;
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
 			ActivePair.SetSecond(Cells.krp(current.iqv, current.iqu));
 
 			// Bit 64 makes OnStateUpdate recompute the highlight transform.

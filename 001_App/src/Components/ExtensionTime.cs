@@ -470,18 +470,6 @@ namespace Components
 			overflow = Distance.Zero;
 			OnTime();
 		}
-
-		// Other names that callers use for the members above.
-		public event TweenEventHandler Stepped { add { TimeChanged += value; } remove { TimeChanged -= value; } }
-		public event TweenEventHandler Expired { add { Ended += value; } remove { Ended -= value; } }
-		public event TweenEventHandler Completed { add { Stopped += value; } remove { Stopped -= value; } }
-		public bool Start( Distance a ) { return Play( a ); }
-		public bool Start( Distance a , Distance b ) { return PlayFrom( a , b ); }
-		public bool IsRunning() { return GetIsPlaying(); }
-		public void Update( float a ) { UpdateBySeconds( a ); }
-		public float GetRatio() { return GetProgress(); }
-		public Distance GetSpan() { return GetDuration(); }
-		public Distance GetOverrun() { return GetOverflow(); }
 	}
 
 	/// <summary>
@@ -942,47 +930,10 @@ namespace Components
 			OnBegin();
 			OnTime();
 		}
-
-
-		// Other names that callers use for the members above.
-		public event FaderHandler Tick { add { TimeChanged += value; } remove { TimeChanged -= value; } }
-		public event FaderHandler Sampled { add { TimeChanged += value; } remove { TimeChanged -= value; } }
-		public event FaderHandler Elapsed { add { Stopped += value; } remove { Stopped -= value; } }
-		public event FaderHandler Completed { add { Stopped += value; } remove { Stopped -= value; } }
-		public bool Start( float a ) { return Play( a ); }
-		public bool Start( float a , float b ) { return PlayFrom( a , b ); }
-		public bool IsRunning() { return GetIsPlaying(); }
-		public float GetInterval() { return GetDuration(); }
-		public void SetLooping( bool a ) { SetLoop( a ); }
-		public event FaderHandler pfe { add { Started += value; } remove { Started -= value; } }
-		public event FaderHandler pff { add { Stopped += value; } remove { Stopped -= value; } }
-		public event FaderHandler pfg { add { Began += value; } remove { Began -= value; } }
-		public event FaderHandler pfh { add { Ended += value; } remove { Ended -= value; } }
-		public event FaderHandler pfi { add { Updated += value; } remove { Updated -= value; } }
-		public event FaderHandler pfj { add { TimeChanged += value; } remove { TimeChanged -= value; } }
-		public float icp() { return GetElapsed(); }
-		public float icq() { return GetDuration(); }
-		public void icr( float a ) { SetDuration( a ); }
-		public bool ics() { return GetIsPlaying(); }
-		public bool icu() { return IsActive(); }
-		public float idn() { return GetProgress(); }
-		public float ido() { return GetOverflow(); }
-		public bool idp( float a ) { return Play( a ); }
-		public bool idp( float a , float b ) { return PlayFrom( a , b ); }
-		public void idq() { Stop(); }
-		public void idr() { Pause(); }
-		public void idt() { Complete(); }
-		public void idu() { Rewind(); }
 	}
 
 	public class EasingMath
 	{
-		public static float idv( float a , float b , float g ) { return Lerp( a , b , g ); }
-		public static float EaseOne( float a , float b ) { return QuadraticCurve( a , b ); }
-		public static float EaseTwo( float a , float b , float g ) { return CubicCurve( a , b , g ); }
-		public static float EaseThree( float a , float b , float g , float o ) { return QuarticCurve( a , b , g , o ); }
-		public static float EaseFour( float a , float b , float g , float o , float r ) { return QuinticCurve( a , b , g , o , r ); }
-
 		/// <summary>
 		/// The product truncates toward zero: Lerp(0, 10, 0.25) gives 2 (from 2.5), and Lerp(10, 0,
 		/// 0.25) gives 8 (from -2.5). A g outside 0–1 extrapolates.

@@ -310,10 +310,6 @@ namespace Components
         {
             return (float)INNER_SCELTON / (float)FX_FLOAT_SCALE;
         }
-        public float buk()
-        {
-            return ToSingle();
-        }
         public double ToDouble()
         {
             return (double)INNER_SCELTON / (double)FX_FLOAT_SCALE;

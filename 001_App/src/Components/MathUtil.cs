@@ -58,7 +58,7 @@ namespace Components
 			{
 				num &= 511;
 			}
-			return EasingMath.idv(MathUtil.SinTable[num], MathUtil.SinTable[num + 1], num2);
+			return EasingMath.Lerp(MathUtil.SinTable[num], MathUtil.SinTable[num + 1], num2);
 		}
 
 		public static float Cos(float theRadians)
@@ -74,7 +74,7 @@ namespace Components
 			{
 				num &= 511;
 			}
-			return EasingMath.idv(MathUtil.CosTable[num], MathUtil.CosTable[num + 1], num2);
+			return EasingMath.Lerp(MathUtil.CosTable[num], MathUtil.CosTable[num + 1], num2);
 		}
 
 		public static float DegreesToRadians(float theDegrees)

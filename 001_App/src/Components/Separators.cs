@@ -18,13 +18,6 @@ namespace Components
 		public const char Separator = ';';
 		public static readonly char[] Separators2 = { Separator , ',' , ' ' , '\r' , '\n' };
 
-		// Other names that callers use for the separators and methods below.
-		public static readonly char[] Default = Separators2;
-		public static readonly char[] hzw = Separators2;
-		public static string Join<TItem>( ICollection<TItem> theCollection ) { return ToText( theCollection ); }
-		public static string hzx<TItem>( ICollection<TItem> theCollection , IFormatProvider a ) { return ToText( theCollection , a ); }
-		public static bool hzz<TItem>( string a , IFormatProvider b , ICollection<TItem> theCollection ) { return ParseList( a , b , theCollection ); }
-
 		/// <summary>
 		/// Defaults to the invariant culture so that the text written here reads back with
 		/// ParseList's own invariant-culture default.

@@ -76,11 +76,11 @@ namespace Components
 		{
 			get
 			{
-				return driver.icq();
+				return driver.GetDuration();
 			}
 			set
 			{
-				driver.icr( value );
+				driver.SetDuration( value );
 			}
 		}
 		
@@ -165,9 +165,9 @@ namespace Components
 		public void Initialize()
 		{
 			driver.Expose();
-			driver.pfg += OnDriverStarted;
-			driver.pfj += OnDriverChanged;
-			driver.pfh += OnDriverFinished;
+			driver.Began += OnDriverStarted;
+			driver.TimeChanged += OnDriverChanged;
+			driver.Ended += OnDriverFinished;
 			currentValue = 0f;
 			state = TimelineState.Off;
 		}
@@ -207,15 +207,15 @@ namespace Components
 			}
 			//计算偏差
 			float b = 0f;
-			if( driver.icu() )
+			if( driver.IsActive() )
 			{
 				//正在断开
 				if( state == TimelineState.TurningOff )
 				{
-					driver.idq();
+					driver.Stop();
 					// Reversing in the middle of a fade passes the elapsed-versus-total offset, so
 					// the new fade continues from the current level instead of jumping.
-					b = driver.icq() - driver.icp();
+					b = driver.GetDuration() - driver.GetElapsed();
 				}
 				else
 				{
@@ -227,7 +227,7 @@ namespace Components
 			state = TimelineState.TurningOn;
 			// If the driver will not start, the switch is put straight into its end state, but
 			// false is still returned.
-			if( !driver.idp( driver.icq(), b ) )
+			if( !driver.PlayFrom( driver.GetDuration(), b ) )
 			{
 				state = TimelineState.On;
 				return false;
@@ -259,13 +259,13 @@ namespace Components
 			}
 			//计算偏差
 			float b = 0f;
-			if( driver.icu() )
+			if( driver.IsActive() )
 			{
 				//正在接通
 				if( state == TimelineState.TurningOn )
 				{
-					driver.idq();
-					b = driver.icq() - driver.icp();
+					driver.Stop();
+					b = driver.GetDuration() - driver.GetElapsed();
 				}
 				else
 				{
@@ -273,7 +273,7 @@ namespace Components
 				}
 			}
 			state = TimelineState.TurningOff;
-			if( !driver.idp( driver.icq(), b ) )
+			if( !driver.PlayFrom( driver.GetDuration(), b ) )
 			{
 				state = TimelineState.Off;
 				return false;
@@ -305,11 +305,11 @@ namespace Components
 			switch( state )
 			{
 			case TimelineState.TurningOn:
-				b = a.idn();
+				b = a.GetProgress();
 				break;
 			case TimelineState.TurningOff:
 				// While turning off, the value runs from 1 down to 0 as the driver's ratio rises.
-				b = 1f - a.idn();
+				b = 1f - a.GetProgress();
 				break;
 			case TimelineState.On:
 				b = 1f;
@@ -364,7 +364,7 @@ namespace Components
 			state = TimelineState.On;
 			// Snapping changes only the state and the driver; currentValue keeps its old value
 			// until the driver next reports a change.
-			driver.idt();
+			driver.Complete();
 		}
 		
 		/// <summary>
@@ -374,7 +374,7 @@ namespace Components
 		public void SnapOff()
 		{
 			state = TimelineState.Off;
-			driver.idu();
+			driver.Rewind();
 		}
 	}
 }

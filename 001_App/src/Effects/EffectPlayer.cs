@@ -243,7 +243,7 @@ namespace Effects
 				// motion begins.
 				if (!HasStartTime && HasStartTime != style.GetHidden())
 				{
-					StartTime = Data.FrameToTime(a.Frame).buk();
+					StartTime = Data.FrameToTime(a.Frame).ToSingle();
 					HasStartTime = true;
 				}
 			}
@@ -288,7 +288,7 @@ namespace Effects
 				// Progress runs from the start time to the track end, capped at 1 and squared to
 				// ease in. Example: start 0, duration 2, position 1 gives t 0.5, then 0.25, so the
 				// point is 0.5625 start, 0.375 control, 0.0625 end.
-				float t = (float)(position.buk() - StartTime) / (float)(Data.GetDuration().buk() - StartTime);
+				float t = (float)(position.ToSingle() - StartTime) / (float)(Data.GetDuration().ToSingle() - StartTime);
 				t = Math.Min(t, 1f);
 				t *= t;
 				float inverse = 1f - t;

@@ -370,19 +370,19 @@ namespace Effects2
                 // The blend mode is discrete, so it keeps the first keyframe's value until g
                 // reaches 1.
                 this.blendMode = ( ( g < 1 ) ? o.blendMode : o2.blendMode );
-                this.Opacity = EasingMath.idv( o.Opacity, o2.Opacity, g );
-                this.Brightness = EasingMath.idv( o.Brightness, o2.Brightness, g );
-                this.Contrast = EasingMath.idv( o.Contrast, o2.Contrast, g );
-                this.Rate = EasingMath.idv( o.Rate, o2.Rate, g );
-                this.Offset3 = EasingMath.idv( o.Offset3, o2.Offset3, g );
-                this.Spread = EasingMath.idv( o.Spread, o2.Spread, g );
-                this.Hue = EasingMath.idv( o.Hue, o2.Hue, g );
-                this.Saturation = EasingMath.idv( o.Saturation, o2.Saturation, g );
-                this.Lightness = EasingMath.idv( o.Lightness, o2.Lightness, g );
-                this.Tint = EasingMath.idv( o.Tint, o2.Tint, g );
-                this.Scale = EasingMath.idv( o.Scale, o2.Scale, g );
-                this.Skew = EasingMath.idv( o.Skew, o2.Skew, g );
-                this.Twist = EasingMath.idv( o.Twist, o2.Twist, g );
+                this.Opacity = EasingMath.Lerp( o.Opacity, o2.Opacity, g );
+                this.Brightness = EasingMath.Lerp( o.Brightness, o2.Brightness, g );
+                this.Contrast = EasingMath.Lerp( o.Contrast, o2.Contrast, g );
+                this.Rate = EasingMath.Lerp( o.Rate, o2.Rate, g );
+                this.Offset3 = EasingMath.Lerp( o.Offset3, o2.Offset3, g );
+                this.Spread = EasingMath.Lerp( o.Spread, o2.Spread, g );
+                this.Hue = EasingMath.Lerp( o.Hue, o2.Hue, g );
+                this.Saturation = EasingMath.Lerp( o.Saturation, o2.Saturation, g );
+                this.Lightness = EasingMath.Lerp( o.Lightness, o2.Lightness, g );
+                this.Tint = EasingMath.Lerp( o.Tint, o2.Tint, g );
+                this.Scale = EasingMath.Lerp( o.Scale, o2.Scale, g );
+                this.Skew = EasingMath.Lerp( o.Skew, o2.Skew, g );
+                this.Twist = EasingMath.Lerp( o.Twist, o2.Twist, g );
             }
             return base.Lerp( a, b, g );
         }

@@ -157,7 +157,7 @@ namespace Effects2
 				Geometry.Vector22.isk(out Direction, ref source.Direction, ref target.Direction, g);
 				// The angle is blended as a plain number, so it does not take the shorter way
 				// around. Blending 6 radians to 0.2 radians sweeps back through π.
-				Angle = Components.EasingMath.idv(source.Angle, target.Angle, g);
+				Angle = Components.EasingMath.Lerp(source.Angle, target.Angle, g);
 				Core2.Color2.Lerp(out Color, ref source.Color, ref target.Color, g);
 			}
 			return base.Lerp(a, b, g);

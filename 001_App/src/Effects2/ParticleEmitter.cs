@@ -262,7 +262,7 @@ namespace Effects2
 			EmitTimer.Expose();
 
 			EmitTimer.Started += EmitBurst;
-			EmitTimer.Elapsed += EmitOverTime;
+			EmitTimer.Stopped += EmitOverTime;
 
 			SetRotationMin(0.0f);
 
@@ -508,11 +508,11 @@ namespace Effects2
 						{
 							IsActive = true;
 
-							if (!EmitTimer.IsRunning())
+							if (!EmitTimer.GetIsPlaying())
 							{
 								// The timer period is EmitInterval times EmitCount. For example,
 								// 0.1 × 5 gives one period of 0.5.
-								ActionScheduler.Instance.Schedule(() => EmitTimer.Start(EmitInterval * EmitCount));
+								ActionScheduler.Instance.Schedule(() => EmitTimer.Play(EmitInterval * EmitCount));
 							}
 
 							break;
@@ -795,7 +795,7 @@ namespace Effects2
 				// One particle is spawned per whole interval elapsed. The leftover time carries
 				// into the next period, so a late frame is caught up without drift. For example,
 				// 0.25 elapsed with a 0.1 interval spawns 2 and carries 0.05.
-				int count = (int)(timer.GetElapsed() / timer.GetInterval());
+				int count = (int)(timer.GetElapsed() / timer.GetDuration());
 
 				int i;
 
@@ -804,9 +804,9 @@ namespace Effects2
 					SpawnParticle();
 				}
 
-				var remainder = timer.GetElapsed() - timer.GetInterval() * count;
+				var remainder = timer.GetElapsed() - timer.GetDuration() * count;
 
-				timer.Start(EmitInterval * EmitCount, remainder);
+				timer.PlayFrom(EmitInterval * EmitCount, remainder);
 			}
 		}
 

@@ -142,8 +142,8 @@ namespace Effects2
 				// the loop never ends. Thin polygons need many tries.
 				do
 				{
-					a.irt = Components.EasingMath.idv(Shape.ilk.irt, Shape.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
-					a.iru = Components.EasingMath.idv(Shape.ilk.iru, Shape.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+					a.irt = Components.EasingMath.Lerp(Shape.ilk.irt, Shape.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
+					a.iru = Components.EasingMath.Lerp(Shape.ilk.iru, Shape.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
 				}
 				while (!Border.Contains(a));
 				base.ComputeEmitVelocity(ref b);

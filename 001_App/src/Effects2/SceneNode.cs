@@ -761,7 +761,7 @@ namespace Effects2
 		{
 			// Children are searched from last to first, so the child added last wins the hit. A
 			// hit in a child comes before this node.
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -802,7 +802,7 @@ namespace Effects2
 		/// </summary>
 		public void Advance()
 		{
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -819,7 +819,7 @@ namespace Effects2
 
 		public void Advance(Distance time)
 		{
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -841,7 +841,7 @@ namespace Effects2
 
 		public void Pause()
 		{
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -858,7 +858,7 @@ namespace Effects2
 
 		public void Stop()
 		{
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -878,7 +878,7 @@ namespace Effects2
 		/// </summary>
 		public void Restart()
 		{
-			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+			for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 			{
 				var child = node.Value as SceneNode;
 
@@ -902,7 +902,7 @@ namespace Effects2
 		{
 			if (recursive)
 			{
-				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 				{
 					var child = node.Value as SceneNode;
 
@@ -927,7 +927,7 @@ namespace Effects2
 		{
 			if (recursive)
 			{
-				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 				{
 					var child = node.Value as SceneNode;
 
@@ -953,7 +953,7 @@ namespace Effects2
 			{
 				Distance time = (int)frame * Slots.GetFrameDuration();
 
-				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 				{
 					var child = node.Value as SceneNode;
 
@@ -978,7 +978,7 @@ namespace Effects2
 		{
 			if (recursive)
 			{
-				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLast(); node != null; node = node.Previous)
+				for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = children2.GetLastNode(); node != null; node = node.Previous)
 				{
 					var child = node.Value as SceneNode;
 

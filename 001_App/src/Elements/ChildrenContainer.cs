@@ -293,12 +293,6 @@ namespace Elements
 		{
 		}
 
-		// Other names the callers use for the list's ends and for Contains.
-		public LinkedListNode<SceneNode> GetLast() => this.GetLastNode();
-		public LinkedListNode<SceneNode> cqm() => this.GetLastNode();
-		public LinkedListNode<SceneNode> cql() => this.GetFirstNode();
-		public bool cqp(SceneNode theItem) => this.Contains(theItem);
-
 		protected SceneNode OwnerNode;
 	}
 }

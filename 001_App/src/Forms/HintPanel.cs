@@ -129,8 +129,8 @@ namespace Forms {
       // The countdown's update callback drives the display and the game time scale, and its end
       // callback restores the buttons; both are wired here, not in the constructors, so they are
       // hooked only after the widget is exposed.
-      Countdown.pfj += HandleCountdownExpired;
-      Countdown.pff += ResetHintState;
+      Countdown.TimeChanged += HandleCountdownExpired;
+      Countdown.Stopped += ResetHintState;
     }
 
     // 可视克隆。
@@ -362,7 +362,7 @@ namespace Forms {
       UpdateHintProgress();
       // The countdown's current value is also applied as the session time scale, so game time
       // stays slowed for as long as the cooldown runs.
-      Sessions.Session.Instance.TimeScale2 = fader.idn();
+      Sessions.Session.Instance.TimeScale2 = fader.GetProgress();
     }
 
     //
@@ -376,7 +376,7 @@ namespace Forms {
         float limit = Game.Saves.SaveManager.Instance.GetCurrentProfile().GetTimeLimit();
         // The countdown covers the profile's time limit, starting from limit × ratio; for example,
         // a limit of 60 and a ratio of 0.25 start it at 15.
-        Countdown.idp(limit, limit * ratio);
+        Countdown.PlayFrom(limit, limit * ratio);
         if (PulseAnimation != null)
           PulseAnimation.Visible = true;
         if (PrimaryButton != null) {
@@ -398,7 +398,7 @@ namespace Forms {
     // 停止冷却。
     //
     public void FinishHint() {
-      Countdown.idq();
+      Countdown.Stop();
       // Stopping the countdown by hand does not raise its end callback here, so the time scale is
       // set back to 1 directly.
       Sessions.Session.Instance.TimeScale2 = 1f;
@@ -408,7 +408,7 @@ namespace Forms {
     // 更新显示。
     //
     protected void UpdateHintProgress() {
-      float progress = Countdown.idn();
+      float progress = Countdown.GetProgress();
       if (PulseAnimation != null)
         PulseAnimation.SetProgress(progress);
       if (FadeAnimation != null)

@@ -296,7 +296,7 @@ namespace Forms
                     UpdateGroupDisplay(group);
                     if (dispatcher != null && group.GetOwner() != null)
                     {
-                        dispatcher.fnk(group.GetOwner().AbsoluteBounds().ikj(), StringTable.pae(59898));
+                        dispatcher.AddEffect(group.GetOwner().AbsoluteBounds().ikj(), StringTable.pae(59898));
                     }
                 }
             }
@@ -401,9 +401,9 @@ namespace Forms
 
             // When overlays are open, only the topmost one is searched. Its outro dialog comes
             // before any regular target.
-            if (Scene.Scene.hix() > 0)
+            if (Scene.Scene.GetItemCount() > 0)
             {
-                SceneObject aTopmost = Scene.Scene.hiy().Last.Value;
+                SceneObject aTopmost = Scene.Scene.GetItems().Last.Value;
                 SceneObject aFounded = aTopmost.FindDescendantMatching<SceneObject>(g_OuttroFinder);
                 if (aFounded != null)
                 {
@@ -411,9 +411,9 @@ namespace Forms
                     aTargetObject = aFounded;
                     effectTime = 0;
                 }
-                else if (FindTarget(Scene.Scene.hiy().Last.Value, out aTargetObject, theHintAnchors) == false)
+                else if (FindTarget(Scene.Scene.GetItems().Last.Value, out aTargetObject, theHintAnchors) == false)
                 {
-                    aFounded = Scene.Scene.hiy().Last.Value.FindDescendantMatching<SceneObject>(g_OuttroAlternativeChecker);
+                    aFounded = Scene.Scene.GetItems().Last.Value.FindDescendantMatching<SceneObject>(g_OuttroAlternativeChecker);
                     // The fallback outro target is used only when it is not locked and is enabled.
                     if (aFounded != null && aFounded.GetLockedOverride() == false && aFounded.GetEnabledOverride())
                     {
@@ -424,7 +424,7 @@ namespace Forms
             }
             else
             {
-                FindTarget(Scene.Scene.hiv(), out aTargetObject, theHintAnchors);
+                FindTarget(Scene.Scene.GetRoot(), out aTargetObject, theHintAnchors);
             }
 
             if (aTargetObject == null)
@@ -442,7 +442,7 @@ namespace Forms
                 {
                     if (dispatcher != null)
                     {
-                        dispatcher.fnk((Point)aAnchor, StringTable.pae(59974));
+                        dispatcher.AddEffect((Point)aAnchor, StringTable.pae(59974));
                     }
                     // The hint line keeps the anchor's y and takes x from the target. For example,
                     // anchor (10,50) with target (300,80) ends at (300,50).
@@ -456,7 +456,7 @@ namespace Forms
             }
             else if (dispatcher != null)
             {
-                dispatcher.fnk((Point)aTargetObject.GetWorldFacing(), StringTable.pae(60046));
+                dispatcher.AddEffect((Point)aTargetObject.GetWorldFacing(), StringTable.pae(60046));
             }
 
             if (CameraDirector.Instance.IsPlay)
@@ -511,7 +511,7 @@ namespace Forms
                     anEffect.SetLabel(StringTable.pae(60108));
                     if (dispatcher != null)
                     {
-                        dispatcher.fnk((Point)a.GetWorldFacing(), StringTable.pae(60120));
+                        dispatcher.AddEffect((Point)a.GetWorldFacing(), StringTable.pae(60120));
                     }
                 }
             }

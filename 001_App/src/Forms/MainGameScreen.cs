@@ -303,11 +303,11 @@ namespace Forms
 			}
 			// A press on empty space in the sub-scene closes it; a press on empty space in the
 			// main scene only plays a click effect.
-			if (SubSceneView == a && SubSceneView.Scene.GetPicked() == null)
+			if (SubSceneView == a && SubSceneView.Scene.GetCurrent() == null)
 			{
 				HideSubScene();
 			}
-			else if (Scene == a && Scene.Scene.GetPicked() == null)
+			else if (Scene == a && Scene.Scene.GetCurrent() == null)
 			{
 				ShowClickEffect((Vector22)g.bounds);
 			}
@@ -483,14 +483,14 @@ namespace Forms
 				}
 				if (dispatcher != null)
 				{
-					dispatcher.Spawn((Point)g.GetCurrentPosition(), StringTable.Get(53774));
+					dispatcher.AddEffect((Point)g.GetCurrentPosition(), StringTable.Get(53774));
 				}
 				AssetManager.Instance.GetAsset(StringTable.Get(53796), StringTable.Get(53806));
 				return;
 			}
 			if (dispatcher != null)
 			{
-				dispatcher.Spawn((Point)g.GetCurrentPosition(), StringTable.Get(53850));
+				dispatcher.AddEffect((Point)g.GetCurrentPosition(), StringTable.Get(53850));
 			}
 			text2 = StringTable.Get(53862);
 			string logFilter = StringTable.Get(53872);
@@ -501,7 +501,7 @@ namespace Forms
 		{
 			if (dispatcher != null)
 			{
-				dispatcher.Spawn((Point)a, StringTable.Get(53898));
+				dispatcher.AddEffect((Point)a, StringTable.Get(53898));
 			}
 		}
 		
@@ -526,7 +526,7 @@ namespace Forms
 				effect.SetLabel(StringTable.Get(53974));
 				if (dispatcher != null)
 				{
-					dispatcher.Spawn((Point)start, StringTable.Get(53986));
+					dispatcher.AddEffect((Point)start, StringTable.Get(53986));
 				}
 				if (SceneView != null)
 				{
@@ -744,10 +744,10 @@ namespace Forms
 				ObjectiveBar.Visible = true;
 				ObjectiveBar.Play(true);
 				PopupController.Reset();
-				PopupController.Completed += OnPopupClosed;
+				PopupController.Stopped += OnPopupClosed;
 				// The banner stays for a configurable time, 5 seconds by default, after which
 				// OnPopupClosed hides it.
-				PopupController.Start(GameConfig.Default.GetFloat(StringTable.Get(54074), 5f));
+				PopupController.Play(GameConfig.Default.GetFloat(StringTable.Get(54074), 5f));
 			}
 		}
 		
@@ -802,7 +802,7 @@ namespace Forms
 					{
 						target = a.AbsoluteBounds().Center();
 					}
-					dispatcher.Spawn(target, StringTable.Get(54230));
+					dispatcher.AddEffect(target, StringTable.Get(54230));
 					SlotState slot = InventoryContainer.Default.GetItem(1u, 0u);
 					if (slot != null)
 					{
@@ -865,7 +865,7 @@ namespace Forms
 			AssetManager.Instance.GetAsset(StringTable.Get(54384), StringTable.Get(54394));
 			if (dispatcher != null && CommandPanel != null)
 			{
-				dispatcher.Spawn(CommandPanel.AbsoluteBounds().Center(), StringTable.Get(54438));
+				dispatcher.AddEffect(CommandPanel.AbsoluteBounds().Center(), StringTable.Get(54438));
 			}
 		}
 		
@@ -929,7 +929,7 @@ namespace Forms
 		protected void OnPopupClosed(Fader a)
 		{
 			// Unsubscribing here matters because ShowObjective subscribes again each time it runs.
-			a.Completed -= OnPopupClosed;
+			a.Stopped -= OnPopupClosed;
 			ObjectiveBar.Stop();
 			ObjectiveBar.Visible = false;
 			Session.Instance.HasError2 = false;

@@ -260,7 +260,7 @@ public class MaskGameLevel : MainGameScreen
         Animation2 exhausted3;
         if (dispatcher != null)
         {
-            exhausted3 = dispatcher.fnk(exhausted.AbsoluteBounds().ikj(), StringTable.pae(54818));
+            exhausted3 = dispatcher.AddEffect(exhausted.AbsoluteBounds().ikj(), StringTable.pae(54818));
             if (exhausted3 != null)
             {
                 // OnPlaced is added to the existing callbacks rather than replacing them. It
@@ -352,9 +352,9 @@ public class MaskGameLevel : MainGameScreen
         List<Vector22> theHintAnchors = [];
         // When pages are stacked, only the topmost page is searched. Key items come first, then
         // FindTarget, then triggers.
-        if (Scene.Scene.hix() > 0)
+        if (Scene.Scene.GetItemCount() > 0)
         {
-            SceneObject theRootPage = Scene.Scene.hiy().Last.Value;
+            SceneObject theRootPage = Scene.Scene.GetItems().Last.Value;
             if (KeyItemFilter == null)
             {
                 KeyItemFilter = anItem => anItem.GetKey().EndsWith(StringTable.pae(55246), StringComparison.InvariantCultureIgnoreCase);
@@ -366,9 +366,9 @@ public class MaskGameLevel : MainGameScreen
                 theDrag = exhausted;
                 hintLevel = 0;
             }
-            else if (!FindTarget(Scene.Scene.hiy().Last.Value, out theDrag, theHintAnchors))
+            else if (!FindTarget(Scene.Scene.GetItems().Last.Value, out theDrag, theHintAnchors))
             {
-                SceneObject theRootPage2 = Scene.Scene.hiy().Last.Value;
+                SceneObject theRootPage2 = Scene.Scene.GetItems().Last.Value;
                 if (TriggerItemFilter == null)
                 {
                     TriggerItemFilter = anItem => anItem.GetTypeName() == StringTable.pae(55258) && anItem.GetKey().IndexOf(StringTable.pae(55274), StringComparison.InvariantCultureIgnoreCase) >= 0;
@@ -385,7 +385,7 @@ public class MaskGameLevel : MainGameScreen
         }
         else
         {
-            FindTarget(Scene.Scene.hiv(), out theDrag, theHintAnchors);
+            FindTarget(Scene.Scene.GetRoot(), out theDrag, theHintAnchors);
         }
         if (theDrag == null)
         {
@@ -403,7 +403,7 @@ public class MaskGameLevel : MainGameScreen
             {
                 if (dispatcher != null)
                 {
-                    dispatcher.fnk(theAnswerBox, StringTable.pae(54898));
+                    dispatcher.AddEffect(theAnswerBox, StringTable.pae(54898));
                 }
                 // The arrow ends at the target's x position and stays at the anchor's y position,
                 // so it moves horizontally.
@@ -417,7 +417,7 @@ public class MaskGameLevel : MainGameScreen
         }
         else if (dispatcher != null)
         {
-            dispatcher.fnk(theDrag.GetWorldFacing(), StringTable.pae(54992));
+            dispatcher.AddEffect(theDrag.GetWorldFacing(), StringTable.pae(54992));
         }
         if (CameraDirector.Instance.IsPlay)
         {
@@ -468,7 +468,7 @@ public class MaskGameLevel : MainGameScreen
             exhausted3.SetLabel(StringTable.pae(55054));
             if (dispatcher != null)
             {
-                dispatcher.fnk(mask.GetWorldFacing(), StringTable.pae(55066));
+                dispatcher.AddEffect(mask.GetWorldFacing(), StringTable.pae(55066));
             }
         }
     }

@@ -241,7 +241,7 @@ namespace Forms
                 if ( theWidget != null)
                 {   theWidget.Visible = true;
                     if ( dispatcher != null)
-                    {   dispatcher.PlayEffect(theWidget.AbsoluteBounds().GetCenter(), "slot_flash");
+                    {   dispatcher.AddEffect(theWidget.AbsoluteBounds().GetCenter(), "slot_flash");
                     }
                 }
                 AssetManager.Instance.GetAsset("sound", "item_land");
@@ -292,7 +292,7 @@ namespace Forms
             else if (thePack == true && theHintAnchors.Count > 1)
             {   for (int m = theHintAnchors.Count, n = 1; n < m; n ++)
                 {   if (dispatcher != null)
-                    {   dispatcher.PlayEffect ((Point)theHintAnchors [n], "popitem_idle");
+                    {   dispatcher.AddEffect ((Point)theHintAnchors [n], "popitem_idle");
                     }
                     if (layer != null)
                     {   Vector22 anLinkS = new Vector22(theHintAnchors [0].X, theHintAnchors [n].Y);
@@ -303,7 +303,7 @@ namespace Forms
                 }
             }
             else if (theHintAnchors.Count > 0 && dispatcher != null)
-            {   dispatcher.PlayEffect ((Point)theHintAnchors [0], "popitem_idle");
+            {   dispatcher.AddEffect ((Point)theHintAnchors [0], "popitem_idle");
             }
             // Task text is shown for the time set by "edit_info_tips", default 3 seconds.
             if (thePack == true && !string.IsNullOrEmpty(theTask.GetContent()))

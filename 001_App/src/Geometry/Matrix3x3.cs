@@ -956,7 +956,7 @@ namespace Geometry
         {
             string[] array;
             matrix.SetZero();
-            array = str.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+            array = str.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
             if(array.Length < 9)
             {
                 return false;
@@ -1009,7 +1009,7 @@ namespace Geometry
             string[] array;
             int num;
             Matrix3x3 matrix;
-            array = str.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+            array = str.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
             num = array.Length;
             if(num < 9)
             {

@@ -593,7 +593,7 @@ namespace Geometry
             int num;
             int num1;
             Vector22 num2;
-            array = str.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+            array = str.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
             num = array.Length >> 1;
             vertices.Resize(num);
             num2 = Vector22.Zero;
@@ -619,7 +619,7 @@ namespace Geometry
             PointList num1;
             int num2;
             Vector22 num3;
-            array = str.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+            array = str.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
             num = array.Length >> 1;
             num1 = new PointList(num);
             num3 = Vector22.Zero;

@@ -737,7 +737,7 @@ namespace Grids
 		    }
 
 		    // The text holds rows and columns, then three words per point: x, y and colour.
-		    string[] words = s.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+		    string[] words = s.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
 		    int wordLen = words.Length;
 		    if (wordLen < 2)
 		    {
@@ -784,7 +784,7 @@ namespace Grids
 
 	    public static Grid Parse(string s, IFormatProvider provider)
 	    {
-		    string[] words = s.Split(Separators.Default, StringSplitOptions.RemoveEmptyEntries);
+		    string[] words = s.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
 		    int wordLen = words.Length;
 		    if (wordLen < 2)
 		    {

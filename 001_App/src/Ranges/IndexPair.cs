@@ -352,12 +352,5 @@ namespace Ranges
 			ReadRange( a , out b );
 			return b;
 		}
-
-		// Other names the callers use for the members above.
-		public int iea => Start;
-		public int ieb => End;
-		public static IndexPair iec => Empty;
-		public static bool ieu( AttributeWriter a , IndexPair b ) => WriteRange( a , b );
-		public static IndexPair iev( AttributeReader a ) => ReadRange( a );
 	}
 }

@@ -36,7 +36,7 @@ namespace Resources
         {
             get
             {
-                return Separators.Join<string>(TagsValue);
+                return Separators.ToText<string>(TagsValue);
             }
         }
 

@@ -57,7 +57,7 @@ public class ImageResource : Resource
 	}
 
 	/// <summary>
-	/// The format is stored always, but reaches the loaded texture only when iyx() holds.
+	/// The format is stored always, but reaches the loaded texture only when HasImage() holds.
 	/// </summary>
 	public void Format2(Core2.Holder format)
 	{

@@ -177,7 +177,7 @@ namespace Resources
         {
             // Tags are written in invariant culture, so the text does not depend on the machine's
             // locale.
-            return Separators.hzx( this.tags, CultureInfo.InvariantCulture );
+            return Separators.ToText( this.tags, CultureInfo.InvariantCulture );
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Resources
         /// </summary>
         public void SetTagString( string value )
         {
-            if ( Separators.hzz( value, CultureInfo.InvariantCulture, this.tags ) )
+            if ( Separators.ParseList( value, CultureInfo.InvariantCulture, this.tags ) )
             {
                 // The list is sorted only when parsing succeeds. HasTag and IsTagIntersection
                 // depend on this sorted order for BinarySearch.

@@ -120,7 +120,7 @@ namespace Tweening
 		{
 			get
 			{
-				return driver.ics();
+				return driver.GetIsPlaying();
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace Tweening
 		{
 			get
 			{
-				return driver.icq();
+				return driver.GetDuration();
 			}
 		}
 		
@@ -250,9 +250,9 @@ namespace Tweening
 			driver.Expose();
 			// Expose subscribes again after Reset; it relies on Dispose having cleared the
 			// driver's handlers, otherwise each Reset would stack duplicates.
-			driver.pfe += OnDriverStarted;
-			driver.pfj += OnDriverChanged;
-			driver.pff += OnDriverFinished;
+			driver.Started += OnDriverStarted;
+			driver.TimeChanged += OnDriverChanged;
+			driver.Stopped += OnDriverFinished;
 			beginValue = default( TValue );
 			endValue = default( TValue );
 			currentValue = default( TValue );
@@ -291,11 +291,11 @@ namespace Tweening
 		{
 			// Without an interpolator the value jumps from the begin value to the end value only
 			// once the ratio reaches 1.
-			float b = a.idn();
+			float b = a.GetProgress();
 			TValue c;
 			if( interpolator != null )
 			{
-				c = interpolator( beginValue, endValue, driver.idn() );
+				c = interpolator( beginValue, endValue, driver.GetProgress() );
 			}
 			else if( b < 1f )
 			{
@@ -349,7 +349,7 @@ namespace Tweening
 			}
 			beginValue = theBegin;
 			endValue = theEnd;
-			if( !driver.idp( a ) )
+			if( !driver.Play( a ) )
 			{
 				return false;
 			}
@@ -369,7 +369,7 @@ namespace Tweening
 		/// <returns>无</returns>
 		public void Pause()
 		{
-			driver.idq();
+			driver.Stop();
 		}
 		
 		/// <summary>
@@ -378,7 +378,7 @@ namespace Tweening
 		/// <returns>无</returns>
 		public void Resume()
 		{
-			driver.idt();
+			driver.Complete();
 		}
 		
 		/// <summary>
@@ -387,7 +387,7 @@ namespace Tweening
 		/// <returns>无</returns>
 		public void Stop()
 		{
-			driver.idu();
+			driver.Rewind();
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace App.Animation
 			this.frameTimer = new Fader();
 			this.isDirty = true;
 			this.isPlaying = false;
-			this.frameTimer.Tick +=  new FaderHandler(this.OnTimerTick);
+			this.frameTimer.TimeChanged +=  new FaderHandler(this.OnTimerTick);
 			// Follows the position from ModuleHost so the frame is drawn relative to it.
 			ModuleHost.Instance.StateChanged +=  new StateChangedHandler(this.OnPositionChanged);
 		}
@@ -156,7 +156,7 @@ namespace App.Animation
 					if (!this.currentFrame.GetSpacing().Equals(0f))
 					{
 						this.frameTimer.Restart();
-						this.frameTimer.SetLooping(true);
+						this.frameTimer.SetLoop(true);
 						// One loop lasts all cells over the frame rate; for example 4 columns by 2
 						// rows at 8 fps gives 1 second.
 						this.frameTimer.SetDuration((float)(this.currentFrame.GetColumns() * this.currentFrame.GetRows()) / this.currentFrame.GetSpacing());

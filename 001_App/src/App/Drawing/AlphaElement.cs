@@ -42,7 +42,7 @@ namespace App.Drawing {
             if (start != null && end != null) {
                 // Blended only when both neighbouring keys are AlphaElement. Otherwise Alpha keeps
                 // its current value and only the base fields blend.
-                this.Alpha = EasingMath.idv(start.GetAlpha(), end.GetAlpha(), t);
+                this.Alpha = EasingMath.Lerp(start.GetAlpha(), end.GetAlpha(), t);
             }
             return base.Lerp(left, right, t);
         }

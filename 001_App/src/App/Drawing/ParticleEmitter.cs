@@ -190,8 +190,8 @@ namespace App.Drawing
 			base.Expose();
 			Timer.Expose();
 			// Burst and periodic timer events both end up calling EmitParticle.
-			Timer.pfe += this.OnBurst;
-			Timer.pff += this.OnPeriodic;
+			Timer.Started += this.OnBurst;
+			Timer.Stopped += this.OnPeriodic;
 			// Defaults here must match IsDefaultAttribute, otherwise saved files drop or keep the
 			// wrong values.
 			SetMinRadius(0f);
@@ -351,7 +351,7 @@ namespace App.Drawing
 			{
 			case BlendMode.Start:
 				isEmitting = true;
-				if (!Timer.ics())
+				if (!Timer.GetIsPlaying())
 				{
 					ActionScheduler scheduler = ActionScheduler.Instance;
 					if (scheduler != null)
@@ -365,7 +365,7 @@ namespace App.Drawing
 				break;
 			case BlendMode.Stop:
 				isEmitting = false;
-				Timer.idq();
+				Timer.Stop();
 				break;
 			}
 		}
@@ -373,13 +373,13 @@ namespace App.Drawing
 		protected override void OnHostStopped(SequencePlayer a)
 		{
 			base.OnHostStopped(a);
-			Timer.idq();
+			Timer.Stop();
 		}
 
 		protected override void OnHostEnded(SequencePlayer a)
 		{
 			base.OnHostEnded(a);
-			Timer.idr();
+			Timer.Pause();
 		}
 
 		protected override void OnHostRateChanged(SequencePlayer a)
@@ -531,14 +531,14 @@ namespace App.Drawing
 			{
 				// Emits as many whole intervals as have elapsed, then carries the remainder over;
 				// e.g. elapsed 0.25 with interval 0.1 gives 2 particles and 0.05 carried.
-				int num = (int)(a.ido() / a.icq());
+				int num = (int)(a.GetOverflow() / a.GetDuration());
 				for (int i = 0; i < num; i++)
 				{
 					EmitParticle();
 				}
-				float d = a.ido() - a.icq() * (float)num;
+				float d = a.GetOverflow() - a.GetDuration() * (float)num;
 				// Restarts the period as Rate * EmitCount; e.g. Rate 0.1 and count 3 gives 0.3.
-				a.idp(Rate * EmitCount, d);
+				a.PlayFrom(Rate * EmitCount, d);
 			}
 		}
 
@@ -607,7 +607,7 @@ namespace App.Drawing
 
 		private void StartTimer()
 		{
-			Timer.idp(Rate * EmitCount);
+			Timer.Play(Rate * EmitCount);
 		}
 
 		static ParticleEmitter()

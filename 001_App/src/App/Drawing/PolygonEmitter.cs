@@ -292,8 +292,8 @@ namespace App.Drawing
                     // falls inside the polygon. A polygon with no inner area never ends this loop.
                     do
                     {
-                        l.irt = EasingMath.idv(Bounds.ilk.irt, Bounds.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
-                        l.iru = EasingMath.idv(Bounds.ilk.iru, Bounds.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
+                        l.irt = EasingMath.Lerp(Bounds.ilk.irt, Bounds.ill.irt, RandomUtil.NextFloatBetween(0f, 1f));
+                        l.iru = EasingMath.Lerp(Bounds.ilk.iru, Bounds.ill.iru, RandomUtil.NextFloatBetween(0f, 1f));
                     } while (!WorldPolygon.Contains(l));
                     base.ComputeVelocity(ref v);
                     return true;

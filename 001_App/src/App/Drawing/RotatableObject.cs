@@ -249,7 +249,7 @@ namespace App.Drawing
 
                 // Smoothing blends from the start angle. Because the target is wrapped first, a
                 // drag across 0 can blend the long way round.
-                fDotRet = EasingMath.idv(StartAngle, fDotRet, Smoothing);
+                fDotRet = EasingMath.Lerp(StartAngle, fDotRet, Smoothing);
 
                 SetAngle(fDotRet);
             }

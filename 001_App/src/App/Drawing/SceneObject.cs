@@ -185,9 +185,9 @@ namespace App.Drawing
         /// </summary>
         public SceneObject FindHitObject(Vector22 point)
         {
-            // Walks from cqm() back through Previous. Children later in the list are therefore
+            // Walks from GetLastNode() back through Previous. Children later in the list are therefore
             // tested first, matching the topmost-drawn order.
-            for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+            for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
             {
                 SceneObject child = node.Value as SceneObject;
                 if(child != null)
@@ -218,7 +218,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -250,7 +250,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -277,7 +277,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -299,7 +299,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -326,7 +326,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -353,7 +353,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -375,7 +375,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -397,7 +397,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -425,7 +425,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -457,7 +457,7 @@ namespace App.Drawing
             if(recursive)
             {
                 Distance time = (int) frame * this.ChildSet.GetFrameDuration();
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -479,7 +479,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())

@@ -172,13 +172,6 @@ namespace App.Drawing
             return this.Items;
         }
 
-        // Other names the forms use: the root, the stacked pages and their count, and the item
-        // under the pointer.
-        public RootElement hiv() => GetRoot();
-        public int hix() => GetItemCount();
-        public LinkedList<SceneObject> hiy() => GetItems();
-        public SceneObject GetPicked() => GetCurrent();
-
         public override string GetTypeName()
         {
             return db.StringTable.Get(39224);

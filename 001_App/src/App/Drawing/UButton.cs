@@ -335,7 +335,7 @@ namespace App.Drawing
             {
                 if (this.ItemIndex != uint.MaxValue)
                 {
-                    // An item index not accepted by iza falls back to item 0, so each button state
+                    // An item index not accepted by IsInRange falls back to item 0, so each button state
                     // can address an item the texture may lack.
                     if (!this.ImageTexture.IsInRange(this.ItemIndex)) return this.ImageTexture.CellBounds(0u);
                     return this.ImageTexture.CellBounds(this.ItemIndex);
@@ -772,19 +772,19 @@ namespace App.Drawing
                 // The anchor cannot be interpolated; it keeps the start value until amount reaches
                 // 1, then takes the end value.
                 AnchorMode = ((amount < 1f) ? start.AnchorMode : end.AnchorMode);
-                LeftValue = Components.EasingMath.idv(start.LeftValue, end.LeftValue, amount);
-                TopValue = Components.EasingMath.idv(start.TopValue, end.TopValue, amount);
-                RightValue = Components.EasingMath.idv(start.RightValue, end.RightValue, amount);
-                ZoomValue = Components.EasingMath.idv(start.ZoomValue, end.ZoomValue, amount);
-                RotationValue = Components.EasingMath.idv(start.RotationValue, end.RotationValue, amount);
-                SkewValue = Components.EasingMath.idv(start.SkewValue, end.SkewValue, amount);
-                BottomValue = Components.EasingMath.idv(start.BottomValue, end.BottomValue, amount);
-                FrontValue = Components.EasingMath.idv(start.FrontValue, end.FrontValue, amount);
-                BackValue = Components.EasingMath.idv(start.BackValue, end.BackValue, amount);
-                TiltValue = Components.EasingMath.idv(start.TiltValue, end.TiltValue, amount);
-                OpacityValue = Components.EasingMath.idv(start.OpacityValue, end.OpacityValue, amount);
-                PanValue = Components.EasingMath.idv(start.PanValue, end.PanValue, amount);
-                ScaleValue = Components.EasingMath.idv(start.ScaleValue, end.ScaleValue, amount);
+                LeftValue = Components.EasingMath.Lerp(start.LeftValue, end.LeftValue, amount);
+                TopValue = Components.EasingMath.Lerp(start.TopValue, end.TopValue, amount);
+                RightValue = Components.EasingMath.Lerp(start.RightValue, end.RightValue, amount);
+                ZoomValue = Components.EasingMath.Lerp(start.ZoomValue, end.ZoomValue, amount);
+                RotationValue = Components.EasingMath.Lerp(start.RotationValue, end.RotationValue, amount);
+                SkewValue = Components.EasingMath.Lerp(start.SkewValue, end.SkewValue, amount);
+                BottomValue = Components.EasingMath.Lerp(start.BottomValue, end.BottomValue, amount);
+                FrontValue = Components.EasingMath.Lerp(start.FrontValue, end.FrontValue, amount);
+                BackValue = Components.EasingMath.Lerp(start.BackValue, end.BackValue, amount);
+                TiltValue = Components.EasingMath.Lerp(start.TiltValue, end.TiltValue, amount);
+                OpacityValue = Components.EasingMath.Lerp(start.OpacityValue, end.OpacityValue, amount);
+                PanValue = Components.EasingMath.Lerp(start.PanValue, end.PanValue, amount);
+                ScaleValue = Components.EasingMath.Lerp(start.ScaleValue, end.ScaleValue, amount);
             }
             return base.Lerp(first, second, amount);
         }

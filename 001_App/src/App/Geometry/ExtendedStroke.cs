@@ -89,7 +89,7 @@ namespace App.Geometry
 
 		public override bool TryParse(string value, System.IFormatProvider formatProvider)
 		{
-			string[] chArray = value.Split(Separators.Default, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] chArray = value.Split(Separators.Separators2, System.StringSplitOptions.RemoveEmptyEntries);
 			// Seven tokens are needed. The five Stroke tokens are parsed again here rather than
 			// through the base method.
 			if (chArray.Length < 7)

@@ -90,7 +90,7 @@ namespace App.Geometry
 
 		public override bool TryParse(string value, System.IFormatProvider formatProvider)
 		{
-			string[] chArray = value.Split(Separators.Default, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] chArray = value.Split(Separators.Separators2, System.StringSplitOptions.RemoveEmptyEntries);
 			// Five tokens are needed: X, Y, color, end X and end Y. Fields already parsed keep
 			// their new values when a later token fails.
 			if (chArray.Length < 5)

@@ -98,7 +98,7 @@ namespace App.Geometry
 		/// </summary>
 		public override bool TryParse(string a, IFormatProvider b)
 		{
-			string[] array = a.Split(Separators.hzw, StringSplitOptions.RemoveEmptyEntries);
+			string[] array = a.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
 			// Needs at least three fields: two coordinates and a colour. The coordinates may
 			// already be overwritten when the colour fails to parse.
 			if (array.Length < 3)

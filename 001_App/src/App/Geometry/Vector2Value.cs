@@ -102,7 +102,7 @@ namespace App.Geometry
 		{
 			// Extra fields after the first two are ignored; empty parts between separators are
 			// dropped before counting.
-			string[] array = a.Split(Separators.hzw, StringSplitOptions.RemoveEmptyEntries);
+			string[] array = a.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
 			if (array.Length < 2)
 			{
 				return false;

@@ -709,7 +709,7 @@ namespace App.Widgets
             if (IsDirty(213248u))
             {
                 InputItems.Clear();
-                // With no image, or one for which iyx is false, the input list stays empty, so
+                // With no image, or one for which HasImage is false, the input list stays empty, so
                 // nothing is drawn.
                 if (Resource != null && Resource.HasImage())
                 {
@@ -884,7 +884,7 @@ namespace App.Widgets
             SetVerticalAlign(VerticalAlignment.Top);
             // Expose can run more than once on the same frame, so the text block is added as a
             // child only if it is not already one.
-            if (!children2.cqp(Content))
+            if (!children2.Contains(Content))
             {
                 AddChild(Content);
             }

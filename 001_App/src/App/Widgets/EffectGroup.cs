@@ -126,11 +126,8 @@ namespace App.Widgets
             return effect;
         }
 
-        // Other names the screens call AddEffect by.
-        public Animation2 Spawn(Point position, string name) => AddEffect(position, name);
-        public Animation2 PlayEffect(Point position, string name) => AddEffect(position, name);
-        public Animation2 fnk(Point position, string name) => AddEffect(position, name);
-        public Animation2 fnk(Vector22 position, string name) => AddEffect((Point)position, name);
+        // The same for a position held as a Vector22, which is truncated to a Point.
+        public Animation2 AddEffect(Vector22 position, string name) => AddEffect((Point)position, name);
 
         public override bool SetAttribute(int index, AttributeReader reader)
         {

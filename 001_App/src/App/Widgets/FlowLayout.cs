@@ -329,7 +329,7 @@ namespace App.Widgets
                     // The first line starts at the corner of the inset area chosen by Direction.
                     chilrenBox.ijk = insetsArea.ikm((int)flowDirection);
                     chilrenBox.ijl = chilrenBox.ijk;
-                    for (LinkedListNode<Elements.SceneNode> node = children2.cql(); node != null; node = node.Next)
+                    for (LinkedListNode<Elements.SceneNode> node = children2.GetFirstNode(); node != null; node = node.Next)
                     {
                         Widget child = node.Value as Widget;
                         if (child == null) continue;
@@ -398,7 +398,7 @@ namespace App.Widgets
                 case Alignment.TopToBottomThenLeftToRight:
                     chilrenBox.ijk = insetsArea.ikm((int)flowDirection);
                     chilrenBox.ijl = chilrenBox.ijk;
-                    for (LinkedListNode<Elements.SceneNode> node = children2.cql(); node != null; node = node.Next)
+                    for (LinkedListNode<Elements.SceneNode> node = children2.GetFirstNode(); node != null; node = node.Next)
                     {
                         Widget child = node.Value as Widget;
                         if (child == null) continue;
@@ -451,7 +451,7 @@ namespace App.Widgets
                     break;
             }
             //设置绑定锚点
-            if (GetChildren().Count > 0) mBindingAnchors = ((Widget)GetChildren().cql().Value).GetMarginBounds();
+            if (GetChildren().Count > 0) mBindingAnchors = ((Widget)GetChildren().GetFirstNode().Value).GetMarginBounds();
             else mBindingAnchors = (Geometry.Rect2)Geometry.Bounds.ilm;
             this.ForEachChild<Widget>(delegate (Widget theWidget) { mBindingAnchors.ikt(theWidget.GetMarginBounds()); });
         }

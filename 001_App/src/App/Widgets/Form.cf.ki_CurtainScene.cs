@@ -152,7 +152,7 @@ namespace App.Widgets
         {
             // Reaching OpenEndFrame while opening closes the curtain; both checks use equality, so
             // a frame that is skipped never matches.
-            if (this.GetState() == CurtainState.Opening && a.GetPlayback().GetCursor().Frame == this.OpenEndFrame)
+            if (this.GetState() == CurtainState.Opening && a.GetPlayback().CurrentKey().Frame == this.OpenEndFrame)
             {
                 this.CurtainNode.Resume();
                 this.CloseCurtain();
@@ -160,7 +160,7 @@ namespace App.Widgets
 
             // This check runs after the one above, so a state change made there can let this block
             // fire in the same call.
-            if (this.GetState() == CurtainState.Closing && a.GetPlayback().GetCursor().Frame == this.CloseEndFrame)
+            if (this.GetState() == CurtainState.Closing && a.GetPlayback().CurrentKey().Frame == this.CloseEndFrame)
             {
                 this.CurtainNode.Resume();
                 this.ResetCurtain();
@@ -171,7 +171,7 @@ namespace App.Widgets
         {
             // The stop frame is passed to SetSceneSpeed, the same call used with a frame number
             // when the curtain opens or pauses.
-            this.CurtainNode.SetSceneSpeed(a.GetPlayback().GetCursor().Frame);
+            this.CurtainNode.SetSceneSpeed(a.GetPlayback().CurrentKey().Frame);
         }
 
         public override int GetAttributeIndex(string a)

@@ -60,7 +60,7 @@ namespace App.Widgets
             this.ShadowOpacity = 1.0f;
             // Handlers are added on every Expose call, with no check for earlier subscriptions.
             this.ShadowEffect.Updated += this.HandleShadowProgress;
-            this.ShadowEffect.Completed += this.HandleShadowFinished;
+            this.ShadowEffect.Stopped += this.HandleShadowFinished;
         }
 
         public override Data2.ICopyable Copy(Data2.ICopyable a)
@@ -205,12 +205,12 @@ namespace App.Widgets
         {
             // Both fade directions start the fader the same way, and the direction comes only from
             // the curtain state in HandleShadowProgress.
-            this.ShadowEffect.Start(this.ShadowOpacity);
+            this.ShadowEffect.Play(this.ShadowOpacity);
         }
 
         private void StartFadeOut()
         {
-            this.ShadowEffect.Start(this.ShadowOpacity);
+            this.ShadowEffect.Play(this.ShadowOpacity);
         }
     }
 }

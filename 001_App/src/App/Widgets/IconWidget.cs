@@ -214,7 +214,7 @@ namespace App.Widgets
             //更新纹理帧数据
             if (IsDirty(49152u))
             {
-                // Unlike ImageWidget, this test does not check iyx(), so izc is called on any
+                // Unlike ImageWidget, this test does not check HasImage(), so CellBounds is called on any
                 // texture that is not null.
                 layoutState.SetBox(imageSource != null ? imageSource.CellBounds(frameIndex) : Geometry.Bounds.ilm);
                 drawState.SetBox(layoutState.GetBox());

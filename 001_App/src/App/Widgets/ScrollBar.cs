@@ -602,7 +602,7 @@ namespace App.Widgets
 
 			// Expose can run more than once on the same instance, so each button is added as a
 			// child only if it is not already one.
-			if (!this.children2.cqp(this.DecreaseButton))
+			if (!this.children2.Contains(this.DecreaseButton))
 			{
 				// Add the button to the collection.
 				this.AddChild(this.DecreaseButton);
@@ -618,7 +618,7 @@ namespace App.Widgets
 			this.IncreaseButton.cgi(false);
 			this.IncreaseButton.SetKey(db.StringTable.pae(44110));
 
-			if (!this.children2.cqp(this.IncreaseButton))
+			if (!this.children2.Contains(this.IncreaseButton))
 			{
 				// Add the button to the collection.
 				this.AddChild(this.IncreaseButton);
@@ -634,7 +634,7 @@ namespace App.Widgets
 			this.ThumbButton.cgi(false);
 			this.ThumbButton.SetKey(db.StringTable.pae(44120));
 
-			if (!this.children2.cqp(this.ThumbButton))
+			if (!this.children2.Contains(this.ThumbButton))
 			{
 				// Add the button to the collection.
 				this.AddChild(this.ThumbButton);

@@ -140,7 +140,7 @@ namespace App.Widgets
 			this.clickable = false;
 
 			// Check the object.
-			if (!this.children2.cqp(this.Thumb))
+			if (!this.children2.Contains(this.Thumb))
 			{
 				// Add the thumb to the collection.
 				this.AddChild(this.Thumb);

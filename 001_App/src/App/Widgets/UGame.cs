@@ -35,7 +35,7 @@ namespace App.Widgets
         /// <summary>is playing</summary>
         public bool IsPlay
         {
-            get => Clock.IsRunning();
+            get => Clock.GetIsPlaying();
         }
 
         /// <summary>the current animation time scale</summary>
@@ -100,8 +100,8 @@ namespace App.Widgets
             base.Expose();
             // The clock handlers are attached here, not in the constructor, so the clock drives
             // frames only after Expose.
-            Clock.Sampled += OnClockSampled;
-            Clock.Completed += OnClockCompleted;
+            Clock.TimeChanged += OnClockSampled;
+            Clock.Stopped += OnClockCompleted;
             // Expose resets the frequency to 60, the same value IsDefaultAttribute treats as
             // default. Call Copy after Expose, or a copied frequency is overwritten.
             Speed = 60f;
@@ -237,10 +237,10 @@ namespace App.Widgets
 
             // Playback always restarts from the first frame, whatever the current progress is.
             FrameIndex = 0u;
-            Clock.SetLooping(a);
+            Clock.SetLoop(a);
             // Clock length in seconds is frame count over frequency. 16 frames at 60 gives 0.267 s
             // per pass. The frequency is checked for 0 above, so this never divides by zero.
-            Clock.Start((float)(imageSource.Columns() * imageSource.Rows()) / Speed);
+            Clock.Play((float)(imageSource.Columns() * imageSource.Rows()) / Speed);
             return true;
         }
 

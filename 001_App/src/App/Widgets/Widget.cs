@@ -823,7 +823,7 @@ namespace App.Widgets {
         public Widget FindWidgetAt(Geometry.Point point) {
             // Children are scanned last to first, so later-added (topmost drawn) children win the
             // hit test, and any descendant hit wins before the widget itself.
-            for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = this.children2.GetLast(); (node != null); node = node.Previous) {
+            for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); (node != null); node = node.Previous) {
                 Widget child = (node.Value as Widget);
                 if ((child != null)) {
                     child = child.FindWidgetAt(point);

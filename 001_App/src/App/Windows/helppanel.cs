@@ -49,7 +49,7 @@ namespace App.Windows
             // here removes it.
             Fader.Expose();
 
-            Fader.pff += OnFadeComplete;
+            Fader.Stopped += OnFadeComplete;
             #endregion
         }
 
@@ -169,7 +169,7 @@ namespace App.Windows
             }
             // The fade starts even when there is no text block, so the panel still closes after
             // the given duration.
-            Fader.idp(duration);
+            Fader.Play(duration);
         }
         
         protected void OnFadeComplete(Fader fader)

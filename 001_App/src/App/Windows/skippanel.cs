@@ -70,8 +70,8 @@ namespace App.Windows
             #region
             Fader.Expose();
 
-            Fader.pfi += OnFadeProgress;
-            Fader.pff += OnFadeFinished;
+            Fader.Updated += OnFadeProgress;
+            Fader.Stopped += OnFadeFinished;
             #endregion
         }
 
@@ -181,7 +181,7 @@ namespace App.Windows
         /// </summary>
         public void ResetPanel()
         {
-            Fader.idq();
+            Fader.Stop();
             if (null != Background)
             {
                 Background.AssignValue(1f);
@@ -222,7 +222,7 @@ namespace App.Windows
         
         protected void OnFadeProgress(Fader fader)
         {
-            float progress = fader.idn();
+            float progress = fader.GetProgress();
             
             if (null != Background)
             {
@@ -249,7 +249,7 @@ namespace App.Windows
             Actor = avatar as ScriptNode;
             if (null != Actor)
             {
-                float progress = Actor.GetPlayback().kju().buk();
+                float progress = Actor.GetPlayback().Position().ToSingle();
                 
                 if (null != Background)
                 {
@@ -257,7 +257,7 @@ namespace App.Windows
                     Background.Visible = progress < 1f;
                     // The fader starts already partly elapsed; for example time 4 and progress
                     // 0.25 start it at 1, leaving 3 to run.
-                    Fader.idp(time, progress * time);
+                    Fader.PlayFrom(time, progress * time);
                 }
 
                 if (null != SkipButton)
