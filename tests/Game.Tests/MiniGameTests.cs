@@ -306,33 +306,33 @@ namespace Game.Tests
 			ushort[] colours = { 0, 1, 0, 0, 2, 3, 2, 3 };
 			for (int c = 0; c < 8; c++)
 			{
-				CellGrid.Cell cell = board.GetCells().krp(c);
+				CellGrid.Cell cell = board.GetCells().ItemAt(c);
 				cell.SetEnabled(true);
 				board.AssignPiece(cell).SetLayerIndex(colours[c]);
 			}
 			root.AddChild(scene);
-			Action<int> tap = c => scene.OnEngaged(default, (Vector22)board.GetMover().CellToPixel(board.GetCells().krp(c).Location));
+			Action<int> tap = c => scene.OnEngaged(default, (Vector22)board.GetMover().CellToPixel(board.GetCells().ItemAt(c).Location));
 			Action settle = () => { for (int f = 0; f < 120; f++) { root.UpdateTree(1 / 30f); root.UpdateState(); } };
 
-			CellGrid.BoardElement kept = board.GetCells().krp(4).Visual();
+			CellGrid.BoardElement kept = board.GetCells().ItemAt(4).Visual();
 			tap(4); tap(6);		// not neighbours: no swap
-			Assert.Same(kept, board.GetCells().krp(4).Visual());
+			Assert.Same(kept, board.GetCells().ItemAt(4).Visual());
 			tap(4); tap(5);		// 2,3 -> 3,2: no line
-			Assert.Same(kept, board.GetCells().krp(5).Visual());
+			Assert.Same(kept, board.GetCells().ItemAt(5).Visual());
 			settle();
-			Assert.Same(kept, board.GetCells().krp(4).Visual());
+			Assert.Same(kept, board.GetCells().ItemAt(4).Visual());
 
-			CellGrid.BoardElement moved = board.GetCells().krp(1).Visual();
+			CellGrid.BoardElement moved = board.GetCells().ItemAt(1).Visual();
 			tap(0); tap(1);		// 0,1,0,0 -> 1,0,0,0: a line of three
-			Assert.Same(moved, board.GetCells().krp(0).Visual());
+			Assert.Same(moved, board.GetCells().ItemAt(0).Visual());
 			settle();
 			// The line went and new pieces (of random colours) fell into its cells; the board is
 			// idle again with no line left.
 			Assert.True(board.IsBusy());
 			for (int c = 0; c < 8; c++)
-				Assert.False(board.GetCells().krp(c).Visual().IsHighlighted());
-			Assert.False(board.GetCells().krp(1).Visual().GetLayerIndex() == board.GetCells().krp(2).Visual().GetLayerIndex()
-				&& board.GetCells().krp(2).Visual().GetLayerIndex() == board.GetCells().krp(3).Visual().GetLayerIndex());
+				Assert.False(board.GetCells().ItemAt(c).Visual().IsHighlighted());
+			Assert.False(board.GetCells().ItemAt(1).Visual().GetLayerIndex() == board.GetCells().ItemAt(2).Visual().GetLayerIndex()
+				&& board.GetCells().ItemAt(2).Visual().GetLayerIndex() == board.GetCells().ItemAt(3).Visual().GetLayerIndex());
 		}
 	}
 }

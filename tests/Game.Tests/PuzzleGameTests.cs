@@ -172,7 +172,7 @@ namespace Game.Tests
 		static Valve MakeValve(string key, SceneObject root, params string[] links)
 		{
 			Valve valve = Make<Valve>(key, root);
-			foreach (string link in links) valve.GetLinks().AddKey(link);
+			foreach (string link in links) valve.GetLinks().AddNamedItem(link);
 			return valve;
 		}
 

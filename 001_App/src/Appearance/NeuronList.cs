@@ -46,7 +46,7 @@ namespace Appearance {
 
 		#region Script
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)NeuronListAttribute.ClickHandler;
 			return base.GetAttributeIndex(a);
@@ -54,7 +54,7 @@ namespace Appearance {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)NeuronListAttribute.ClickHandler && a < (int)NeuronListAttribute.Last)
-				return attributeNames.kqq(a - (int)NeuronListAttribute.ClickHandler);
+				return attributeNames.GetName(a - (int)NeuronListAttribute.ClickHandler);
 			return base.GetAttributeName(a);
 		}
 

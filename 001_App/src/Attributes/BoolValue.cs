@@ -53,7 +53,7 @@ namespace Attributes
         {
             if (index >= 1 && index < 2)
             {
-                return AttributeNames.kqq(index - 1);
+                return AttributeNames.GetName(index - 1);
             }
 
             return base.GetAttributeName(index);
@@ -61,7 +61,7 @@ namespace Attributes
 
 		public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 return index + 1;

@@ -357,13 +357,6 @@ namespace Attributes
 			}
 			return _value.SetValue(value);
 		}
-		public bool cub(string key, out NamedItem value) { return TryGetItem(key, out value); }
-		public bool TryGetProperty(string key, out NamedItem value) { return TryGetItem(key, out value); }
-		public int GetInt(string key, int def) { return ReadIntOr(key, def); }
-		public float GetFloat(string key, float def) { return ReadFloatOr(key, def); }
-		public float cue(string key, float def) { return ReadFloatOr(key, def); }
-		public string GetString(string key, string def) { return ReadStringOr(key, def); }
-		public bool SetValue(string key, object value) { return AssignValue(key, value); }
 		public object ReadValue(string key)
 		{
 			NamedItem _value;

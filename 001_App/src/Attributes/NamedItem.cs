@@ -124,14 +124,14 @@ namespace Attributes
 		{
 			if (theIndex >= 0 && theIndex < 1)
 			{
-				return NamedItem.attributeNames.kqq(theIndex);
+				return NamedItem.attributeNames.GetName(theIndex);
 			}
 			return string.Empty;
 		}
 
 		public override int GetAttributeIndex(string theName)
 		{
-			int index = NamedItem.attributeNames.kqr(theName);
+			int index = NamedItem.attributeNames.IndexOf(theName);
 			if (index >= 0)
 			{
 				return index;

@@ -444,9 +444,9 @@ namespace Beams
             // Follows the same child slot down the links until a link is missing, points nowhere,
             // or reaches a pressed anchor.
             while (id < anchor.GetChildren2().Count &&
-                   anchor.GetChildren2().GetAt(id).LinkedEntity() != null)
+                   anchor.GetChildren2().ItemAt(id).LinkedEntity() != null)
             {
-                anchor = anchor.GetChildren2().GetAt(id).LinkedEntity();
+                anchor = anchor.GetChildren2().ItemAt(id).LinkedEntity();
                 if (anchor == null || anchor.GetPressed()) break;
 
                 anchor.SetEnabledOverride(true);
@@ -462,9 +462,9 @@ namespace Beams
         protected bool MarkPathTo(ConveyorAnchor a, ConveyorAnchor b, int id)
         {
             ConveyorAnchor x = a;
-            while (id < x.GetChildren2().Count && x.GetChildren2().GetAt(id).LinkedEntity() != null)
+            while (id < x.GetChildren2().Count && x.GetChildren2().ItemAt(id).LinkedEntity() != null)
             {
-                x = x.GetChildren2().GetAt(id).LinkedEntity();
+                x = x.GetChildren2().ItemAt(id).LinkedEntity();
                 // Reaching an already pressed anchor ends the walk with false, but anchors pressed
                 // before that stay pressed.
                 if (x == null || x.GetPressed()) return false;
@@ -720,7 +720,7 @@ namespace Beams
                 {
                     // Links are resolved against the parent, so linked anchors are found among
                     // siblings.
-                    children3.Refresh(pm);
+                    children3.SetOwnerOnItems(pm);
                 }
             }
         }

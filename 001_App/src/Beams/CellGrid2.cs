@@ -274,7 +274,7 @@ namespace Beams
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 10;
@@ -286,7 +286,7 @@ namespace Beams
 		{
 			if (a >= 10 && a < 14)
 			{
-				return AttributeNames.kqq(a - 10);
+				return AttributeNames.GetName(a - 10);
 			}
 			return base.GetAttributeName(a);
 		}

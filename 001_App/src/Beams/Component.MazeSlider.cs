@@ -212,7 +212,7 @@ namespace Beams
 
     public override int GetAttributeIndex(string a)
     {
-      int index = MazeSlider.AttributeNames.kqr(a);
+      int index = MazeSlider.AttributeNames.IndexOf(a);
       // Slider attributes occupy indices 17 and 18, after the base range.
       if (index >= 0)
         return index + 17;
@@ -222,7 +222,7 @@ namespace Beams
     public override string GetAttributeName(int a)
     {
       if (a >= 17 && a < 19)
-        return MazeSlider.AttributeNames.kqq(a - 17);
+        return MazeSlider.AttributeNames.GetName(a - 17);
       return base.GetAttributeName(a);
     }
 

@@ -129,7 +129,7 @@ namespace Beams
 
     public override int GetAttributeIndex(string a)
     {
-      int index = NeuronLink.AttributeNames.kqr(a);
+      int index = NeuronLink.AttributeNames.IndexOf(a);
       if (index >= 0)
         return index + 17;
       return base.GetAttributeIndex(a);
@@ -138,7 +138,7 @@ namespace Beams
     public override string GetAttributeName(int a)
     {
       if (a >= 17 && a < 19)
-        return NeuronLink.AttributeNames.kqq(a - 17);
+        return NeuronLink.AttributeNames.GetName(a - 17);
       return base.GetAttributeName(a);
     }
 

@@ -394,7 +394,7 @@ namespace Beams
 		public override string GetAttributeName(int id)
 		{
 			if (id >= 10 && id < 21)
-				return AttributeNames.NameAt(id - 10);
+				return AttributeNames.GetName(id - 10);
 			return base.GetAttributeName(id);
 		}
 		
@@ -913,7 +913,7 @@ namespace Beams
 		public override string GetAttributeName(int id)
 		{
 			if (id >= 10 && id < 12)
-				return AttributeNames.NameAt(id - 10);
+				return AttributeNames.GetName(id - 10);
 			return base.GetAttributeName(id);
 		}
 		
@@ -1115,8 +1115,8 @@ namespace Beams
 					// ways.
 					if (System.Math.Abs(valRiiR - valRi) < MeshTolerance)
 					{
-						gear.GetLinks().AddKey(walk.GetKey());
-						walk.GetLinks().AddKey(gear.GetKey());
+						gear.GetLinks().AddNamedItem(walk.GetKey());
+						walk.GetLinks().AddNamedItem(gear.GetKey());
 					}
 				}
 			}
@@ -1133,7 +1133,7 @@ namespace Beams
 				Gear targetGear = walk.LinkedEntity();
 				if (targetGear != null)
 				{
-					targetGear.GetLinks().RemoveKey(gear.GetKey());
+					targetGear.GetLinks().RemoveNamedItem(gear.GetKey());
 				}
 			}
 			

@@ -81,7 +81,7 @@ namespace Beams
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 10;
@@ -93,7 +93,7 @@ namespace Beams
 		{
 			if (a >= 10 && a < 11)
 			{
-				return AttributeNames.kqq(a - 10);
+				return AttributeNames.GetName(a - 10);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -149,8 +149,8 @@ namespace Beams
       // are drawn.
       int count = Math.Min(this.Vertices.Count, this.Links.Count);
       for (int i = 0; i < count; ++i) {
-        Vertex start = this.Links.kqv(i);
-        ResizableArray<int> connections = this.Vertices.kqv(i).GetConnections();
+        Vertex start = this.Links.GetItemAt(i);
+        ResizableArray<int> connections = this.Vertices.GetItemAt(i).GetConnections();
         using (ArrayEnumerator<int> enumerator = connections.GetFastEnumerator()) {
           while (enumerator.MoveNext()) {
             int current = enumerator.Current;
@@ -164,7 +164,7 @@ namespace Beams
       }
       FontAsset font = ResourceManager.Instance.LoadSprite(StringTable.pae(75516));
       for (int index = 0; index < count; ++index) {
-        Vertex label = this.Links.kqv(index);
+        Vertex label = this.Links.GetItemAt(index);
         a.DrawText(new Bounds((Vector22) label, new Size2(32f, 32f)), index.ToString(), font, b, (Alignment)(-1), (VerticalAlignment)(-1), false);
       }
     }
@@ -177,7 +177,7 @@ namespace Beams
 
     public override int GetAttributeIndex(string a)
     {
-      int index = MazeNetwork.AttributeNames.kqr(a);
+      int index = MazeNetwork.AttributeNames.IndexOf(a);
       // Maze attributes sit after the base range, at indices 10 to 13; the count of 14 must match
       // this offset plus the four names.
       if (index >= 0)
@@ -188,7 +188,7 @@ namespace Beams
     public override string GetAttributeName(int a)
     {
       if (a >= 10 && a < 14)
-        return MazeNetwork.AttributeNames.kqq(a - 10);
+        return MazeNetwork.AttributeNames.GetName(a - 10);
       return base.GetAttributeName(a);
     }
 
@@ -259,15 +259,15 @@ namespace Beams
 
     Vector22 ICornerPoints.GetElementAt(int a)
     {
-      return (Vector22) this.Vertices.kqv(a);
+      return (Vector22) this.Vertices.GetItemAt(a);
     }
 
     void ICornerPoints.SetElementAt(int a, Vector22 b)
     {
       // An unchanged position neither writes the point nor dirties the maze.
-      if (this.Vertices.kqv(a).GetPosition() == b)
+      if (this.Vertices.GetItemAt(a).GetPosition() == b)
         return;
-      this.Vertices.kqv(a).SetPosition(b);
+      this.Vertices.GetItemAt(a).SetPosition(b);
       this.MarkDirty(256U);
     }
 

@@ -134,7 +134,7 @@ namespace Beams
 		public override string GetAttributeName(int id)
 		{
 			if (id >= 10 && id < 13)
-				return AttributeNames.NameAt(id - 10);
+				return AttributeNames.GetName(id - 10);
 			return base.GetAttributeName(id);
 		}
 		

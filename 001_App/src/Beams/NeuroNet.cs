@@ -70,7 +70,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)NeuroNetAttribute.Script;
 			return base.GetAttributeIndex(a);
@@ -78,7 +78,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)NeuroNetAttribute.Script && a < (int)NeuroNetAttribute.Last)
-				return attributeNames.kqq(a - (int)NeuroNetAttribute.Script);
+				return attributeNames.GetName(a - (int)NeuroNetAttribute.Script);
 			return base.GetAttributeName(a);
 		}
 

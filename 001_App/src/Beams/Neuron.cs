@@ -126,7 +126,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			// Local names map to indices starting at NeuronValue, above the base class indices.
 			if (type >= 0)
 				return type + (int)NeuronAttribute.NeuronValue;
@@ -135,7 +135,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)NeuronAttribute.NeuronValue && a < (int)NeuronAttribute.Last)
-				return attributeNames.kqq(a - (int)NeuronAttribute.NeuronValue);
+				return attributeNames.GetName(a - (int)NeuronAttribute.NeuronValue);
 			return base.GetAttributeName(a);
 		}
 

@@ -304,7 +304,7 @@ namespace Beams
 		{
 			if (idx >= 9 && idx < 13)
 			{
-				return attributeNames.NameAt(idx - 9);
+				return attributeNames.GetName(idx - 9);
 			}
 			return base.GetAttributeName(idx);
 		}
@@ -803,7 +803,7 @@ namespace Beams
 		{
 			if (idx >= 10 && idx < 22)
 			{
-				return attributeNames.NameAt(idx - 10);
+				return attributeNames.GetName(idx - 10);
 			}
 			return base.GetAttributeName(idx);
 		}
@@ -1237,7 +1237,7 @@ namespace Beams
 		{
 			if (idx >= 22 && idx < 23)
 			{
-				return attributeNames.NameAt(idx - 22);
+				return attributeNames.GetName(idx - 22);
 			}
 			return base.GetAttributeName(idx);
 		}
@@ -1339,7 +1339,7 @@ namespace Beams
 		{
 			if (idx >= 18 && idx < 19)
 			{
-				return attributeNames.NameAt(idx - 18);
+				return attributeNames.GetName(idx - 18);
 			}
 			return base.GetAttributeName(idx);
 		}

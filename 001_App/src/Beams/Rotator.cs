@@ -128,7 +128,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)RotatorAttribute.StageName;
 			return base.GetAttributeIndex(a);
@@ -136,7 +136,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)RotatorAttribute.StageName && a < (int)RotatorAttribute.Last)
-				return attributeNames.kqq(a - (int)RotatorAttribute.StageName);
+				return attributeNames.GetName(a - (int)RotatorAttribute.StageName);
 			return base.GetAttributeName(a);
 		}
 

@@ -95,7 +95,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)RotatorCellAttribute.ModuleName;
 			return base.GetAttributeIndex(a);
@@ -103,7 +103,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)RotatorCellAttribute.ModuleName && a < (int)RotatorCellAttribute.Last)
-				return attributeNames.kqq(a - (int)RotatorCellAttribute.ModuleName);
+				return attributeNames.GetName(a - (int)RotatorCellAttribute.ModuleName);
 			return base.GetAttributeName(a);
 		}
 

@@ -66,7 +66,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)RotatorElementAttribute.Step;
 			return base.GetAttributeIndex(a);
@@ -74,7 +74,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)RotatorElementAttribute.Step && a < (int)RotatorElementAttribute.Last)
-				return attributeNames.kqq(a - (int)RotatorElementAttribute.Step);
+				return attributeNames.GetName(a - (int)RotatorElementAttribute.Step);
 			return base.GetAttributeName(a);
 		}
 

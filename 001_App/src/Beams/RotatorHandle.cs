@@ -99,7 +99,7 @@ namespace Beams {
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int type = attributeNames.kqr(a);
+			int type = attributeNames.IndexOf(a);
 			if (type >= 0)
 				return type + (int)RotatorHandleAttribute.Circular;
 			return base.GetAttributeIndex(a);
@@ -107,7 +107,7 @@ namespace Beams {
 
 		public override string GetAttributeName(int a) {
 			if (a >= (int)RotatorHandleAttribute.Circular && a < (int)RotatorHandleAttribute.Last)
-				return attributeNames.kqq(a - (int)RotatorHandleAttribute.Circular);
+				return attributeNames.GetName(a - (int)RotatorHandleAttribute.Circular);
 			return base.GetAttributeName(a);
 		}
 
@@ -152,14 +152,14 @@ namespace Beams {
 			if (IsDirty(256u)) {
 				SceneObject ithis = GetParent() as SceneObject;
 				if (ithis != null) {
-					Cells.eqo(ithis);
+					Cells.SetOwnerOnItems(ithis);
 				}
 			}
 		}
 
 		protected void RotateElements() {
 			for (int a = Cells.Count, i = 0; i < a; i++) {
-				RotatorCell a2 = Cells.eqh(i).LinkedEntity();
+				RotatorCell a2 = Cells.ItemAt(i).LinkedEntity();
 				if (a2 != null && a2.GetElement() != null) {
 					// Shift is the handle's facing minus the element's, so the element turns
 					// around the handle.
@@ -177,7 +177,7 @@ namespace Beams {
 			// Angles follow the handle only while the director is playing.
 			if (Director.IsPlay) {
 				for (int a = Cells.Count, i = 0; i < a; i++) {
-					RotatorCell a2 = Cells.eqh(i).LinkedEntity();
+					RotatorCell a2 = Cells.ItemAt(i).LinkedEntity();
 					if (a2 != null && a2.GetElement() != null) {
 						a2.GetElement().SetAngle(Angle);
 					}
@@ -199,33 +199,33 @@ namespace Beams {
 			if (IsForward) {
 				// Forward: each cell takes the name of the cell before it and the last name wraps
 				// to cell 0. With names A,B,C the result is C,A,B.
-				a2 = Cells.eqh(a - 1).LinkedEntity();
+				a2 = Cells.ItemAt(a - 1).LinkedEntity();
 				// Saved first because the loop overwrites the last cell before it is read.
 				text = ((a2 != null) ? a2.GetElementName() : string.Empty);
 				for (i = a - 1; i > 0; i--) {
-					b = Cells.eqh(i - 1).LinkedEntity();
-					c = Cells.eqh(i).LinkedEntity();
+					b = Cells.ItemAt(i - 1).LinkedEntity();
+					c = Cells.ItemAt(i).LinkedEntity();
 					if (c != null) {
 						c.SetElementName((b != null) ? b.GetElementName() : string.Empty);
 					}
 				}
-				a2 = Cells.eqh(0).LinkedEntity();
+				a2 = Cells.ItemAt(0).LinkedEntity();
 				if (a2 != null) {
 					a2.SetElementName(text);
 				}
 			} else {
 				// Backward: each cell takes the name of the cell after it and the first name wraps
 				// to the last cell. With A,B,C the result is B,C,A.
-				a3 = Cells.eqh(0).LinkedEntity();
+				a3 = Cells.ItemAt(0).LinkedEntity();
 				text2 = ((a3 != null) ? a3.GetElementName() : string.Empty);
 				for (j = 1; j < a; j++) {
-					b2 = Cells.eqh(j - 1).LinkedEntity();
-					a3 = Cells.eqh(j).LinkedEntity();
+					b2 = Cells.ItemAt(j - 1).LinkedEntity();
+					a3 = Cells.ItemAt(j).LinkedEntity();
 					if (b2 != null) {
 						b2.SetElementName((a3 != null) ? a3.GetElementName() : string.Empty);
 					}
 				}
-				a3 = Cells.eqh(a - 1).LinkedEntity();
+				a3 = Cells.ItemAt(a - 1).LinkedEntity();
 				if (a3 != null) {
 					a3.SetElementName(text2);
 				}

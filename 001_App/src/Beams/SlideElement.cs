@@ -253,7 +253,7 @@ namespace Beams
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				// Own attributes sit after the base ones, so name index 0 maps to 17.
@@ -267,7 +267,7 @@ namespace Beams
 		{
 			if(index>=17&&index<17+3)
 			{
-				return AttributeNames.kqq(index-17);
+				return AttributeNames.GetName(index-17);
 			}
 			return base.GetAttributeName(index);
 		}
@@ -568,7 +568,7 @@ namespace Beams
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				return (int)index+10;
@@ -580,7 +580,7 @@ namespace Beams
 		{
 			if(index>=10&&index<10+2)
 			{
-				return AttributeNames.kqq(index-10);
+				return AttributeNames.GetName(index-10);
 			}
 			return base.GetAttributeName(index);
 		}
@@ -677,7 +677,7 @@ namespace Beams
 				if(parent!=null)
 				{
 					// Link targets are re-resolved against the parent whenever bit 256 is dirty.
-					Connections.eqo(parent);
+					Connections.SetOwnerOnItems(parent);
 				}
 			}
 			if(IsDirty(257U)&&!IsLinkedToElement())
@@ -794,7 +794,7 @@ namespace Beams
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				return (int)index+10;
@@ -806,7 +806,7 @@ namespace Beams
 		{
 			if(index>=10&&index<10+1)
 			{
-				return AttributeNames.kqq(index-10);
+				return AttributeNames.GetName(index-10);
 			}
 			return base.GetAttributeName(index);
 		}
@@ -1007,7 +1007,7 @@ namespace Appearance
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				return (int)index+6;
@@ -1019,7 +1019,7 @@ namespace Appearance
 		{
 			if(index>=6&&index<6+1)
 			{
-				return AttributeNames.kqq(index-6);
+				return AttributeNames.GetName(index-6);
 			}
 			return base.GetAttributeName(index);
 		}

@@ -231,7 +231,7 @@ namespace Beams
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				return (int)index+9;
@@ -243,7 +243,7 @@ namespace Beams
 		{
 			if(index>=9&&index<9+3)
 			{
-				return AttributeNames.kqq(index-9);
+				return AttributeNames.GetName(index-9);
 			}
 			return base.GetAttributeName(index);
 		}

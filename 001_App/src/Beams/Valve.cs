@@ -146,7 +146,7 @@ namespace Beams
 				// extra links or extra slots are left unchanged.
 				for (int i = Math.Min(states.GetStates().Count, Links.Count), j = 0; j < i; j++)
 				{
-					states.GetStates()[j] = Links.eqh(j).GetActive() ? (byte)1 : (byte)0;
+					states.GetStates()[j] = Links.ItemAt(j).GetActive() ? (byte)1 : (byte)0;
 				}
 			}
 			base.WriteState(a);
@@ -180,7 +180,7 @@ namespace Beams
 			{
 				for (int i = Math.Min(states.GetStates().Count, Links.Count), j = 0; j < i; j++)
 				{
-					ValveLink g = Links.eqh(j);
+					ValveLink g = Links.ItemAt(j);
 					bool flag2 = states.GetStates()[j] != 0;
 					if (g.GetActive() != flag2)
 					{
@@ -203,7 +203,7 @@ namespace Beams
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// The local index is offset by 9 to skip the inherited attributes. For example,
@@ -217,7 +217,7 @@ namespace Beams
 		{
 			if (a >= 9 && a < 12)
 			{
-				return AttributeNames.kqq(a - 9);
+				return AttributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -295,7 +295,7 @@ namespace Beams
 		{
 			for (int i = Links.Count, j = 0; j < i; j++)
 			{
-				ValveLink g = Links.eqh(j);
+				ValveLink g = Links.ItemAt(j);
 				if (g.LinkedEntity() != null)
 				{
 					g.LinkedEntity().MarkDirty(256u);
@@ -312,7 +312,7 @@ namespace Beams
 				SceneObject pc = Root as SceneObject;
 				if (pc != null)
 				{
-					Links.eqo(pc);
+					Links.SetOwnerOnItems(pc);
 				}
 			}
 			if (IsDirty(256u))
@@ -352,11 +352,11 @@ namespace Beams
 			Valve result = null;
 			for (int i = a.GetLinks().Count, j = 0; j < i; j++)
 			{
-				ValveLink link = a.GetLinks().eqh(j);
+				ValveLink link = a.GetLinks().ItemAt(j);
 				Valve other = link.LinkedEntity();
 				if (link.GetActive() && other != null && visited.IndexOf(other) < 0)
 				{
-					ValveLink g = other.GetLinks().eqj(a.GetKey());
+					ValveLink g = other.GetLinks().FindItemByName(a.GetKey());
 					if (g != null && g.GetActive())
 					{
 						result = FindPoweredSource(other);

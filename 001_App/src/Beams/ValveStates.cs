@@ -79,7 +79,7 @@ namespace Beams
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 8;
@@ -91,7 +91,7 @@ namespace Beams
 		{
 			if (a >= 8 && a < 9)
 			{
-				return AttributeNames.kqq(a - 8);
+				return AttributeNames.GetName(a - 8);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -192,7 +192,7 @@ namespace Beams
         public override string GetAttributeName(int index)
         {
             if (index >= 10 && index < 16)
-                return AttributeNames.NameAt(index - 10);
+                return AttributeNames.GetName(index - 10);
             return base.GetAttributeName(index);
         }
         /// <summary>
@@ -530,7 +530,7 @@ namespace GameActions
             if (maze == null)
                 return false;
             int n = context.GetArgument(1).AsInt();
-            Maze.Graph.Vertex g = maze.GetVertices().GetAt(n);
+            Maze.Graph.Vertex g = maze.GetVertices().GetItemAt(n);
             if (g == null)
                 return false;
             context.PushResult().SetBool(g.GetIsActive());
@@ -561,7 +561,7 @@ namespace GameActions
             if (maze == null)
                 return false;
             int n = context.GetArgument(1).AsInt();
-            Maze.Graph.Vertex g = maze.GetVertices().GetAt(n);
+            Maze.Graph.Vertex g = maze.GetVertices().GetItemAt(n);
             if (g == null)
                 return false;
             g.SetIsActive(context.GetArgument(2).AsBool());
@@ -719,7 +719,7 @@ namespace Inventory2
         public override string GetAttributeName(int index)
         {
             if (index >= 0 && index < 1)
-                return AttributeNames.NameAt(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
         public override int GetAttributeCount()
@@ -1053,7 +1053,7 @@ namespace Inventory2
         public override string GetAttributeName(int index)
         {
             if (index >= 0 && index < 4)
-                return AttributeNames.NameAt(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
         public override int GetAttributeCount()

@@ -134,14 +134,14 @@ namespace Calls
             // name table and index 2 to entry 1. GetAttributeCount returns 3 to cover that offset.
             if (a >= 1 && a < 3)
             {
-                return AttributeNames.kqq(a - 1);
+                return AttributeNames.GetName(a - 1);
             }
 
             return string.Empty;
         }
         public override int GetAttributeIndex(string a)
         {
-            int val2 = AttributeNames.kqr(a);
+            int val2 = AttributeNames.IndexOf(a);
             if (val2 >= 0)
             {
                 // The reverse of GetAttributeName adds 1 back, so a name found at table entry 0
@@ -376,14 +376,14 @@ namespace Calls
             // Reference attributes start at index 0; the only valid index is 0.
             if (a >= 0 && a < 1)
             {
-                return AttributeNames.kqq(a);
+                return AttributeNames.GetName(a);
             }
 
             return string.Empty;
         }
         public override int GetAttributeIndex(string a)
         {
-            int val2 = AttributeNames.kqr(a);
+            int val2 = AttributeNames.IndexOf(a);
             if (val2 >= 0)
             {
                 return val2;
@@ -507,14 +507,14 @@ namespace Calls
             // includes the offset slot.
             if (a >= 1 && a < 2)
             {
-                return AttributeNames.kqq(a - 1);
+                return AttributeNames.GetName(a - 1);
             }
 
             return string.Empty;
         }
         public override int GetAttributeIndex(string a)
         {
-            int val2 = AttributeNames.kqr(a);
+            int val2 = AttributeNames.IndexOf(a);
             if (val2 >= 0)
             {
                 return val2 + 1;
@@ -835,14 +835,14 @@ namespace Calls
             // Case attributes start at index 0, unlike the statement nodes, which start at 1.
             if (a >= 0 && a < 1)
             {
-                return AttributeNames.kqq(a);
+                return AttributeNames.GetName(a);
             }
 
             return string.Empty;
         }
         public override int GetAttributeIndex(string a)
         {
-            int val2 = AttributeNames.kqr(a);
+            int val2 = AttributeNames.IndexOf(a);
             if (val2 >= 0)
             {
                 return val2;
@@ -1019,14 +1019,14 @@ namespace Calls
             // table entry 0.
             if (a >= 1 && a < 2)
             {
-                return AttributeNames.kqq(a - 1);
+                return AttributeNames.GetName(a - 1);
             }
 
             return string.Empty;
         }
         public override int GetAttributeIndex(string a)
         {
-            int val2 = AttributeNames.kqr(a);
+            int val2 = AttributeNames.IndexOf(a);
             if (val2 >= 0)
             {
                 return val2 + 1;

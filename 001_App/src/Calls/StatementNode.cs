@@ -68,13 +68,13 @@ namespace Calls {
         /// </summary>
         public override string GetAttributeName(Int32 attribute){
             if (attribute >= 0 && attribute < 1){
-                return attributeNames.kqq(attribute);
+                return attributeNames.GetName(attribute);
             }
             return base.GetAttributeName(attribute);
         }
 
         public override int GetAttributeIndex(string name){
-            int num = attributeNames.kqr(name);
+            int num = attributeNames.IndexOf(name);
             if (num >= 0){
                 return num;
             }

@@ -264,7 +264,7 @@ namespace CellGrid {
         }
         public override System.String GetAttributeName(System.Int32 index) {
             // The first four indices belong to this class; any other index goes to the base class.
-            if(index >= 0 && index < 4) { return attributeNames.NameAt(index); }
+            if(index >= 0 && index < 4) { return attributeNames.GetName(index); }
             return base.GetAttributeName(index);
         }
         public override System.Int32 GetAttributeCount() { return 4; }

@@ -45,10 +45,6 @@ namespace CellGrid
 
         public CellCollection() : base(CellsName) { }
 
-        public Cell krp(int row, int column) { return this[row, column]; }
-
-        public Cell krp(int index) { return ItemAt(index); }
-
         public override ICopyable Clone()
         {
             return new CellCollection().Copy(this);
@@ -56,7 +52,7 @@ namespace CellGrid
 
         public override int GetAttributeIndex(string attributeName)
         {
-            int index = attributeNames.kqr(attributeName);
+            int index = attributeNames.IndexOf(attributeName);
             if (index >= 0)
             {
                 // Own attributes start after the base's three, so index 3 maps to the first name
@@ -70,7 +66,7 @@ namespace CellGrid
         {
             if (attributeIndex >= 3 && attributeIndex < 4)
             {
-                return attributeNames.kqq(attributeIndex - 3);
+                return attributeNames.GetName(attributeIndex - 3);
             }
             return base.GetAttributeName(attributeIndex);
         }

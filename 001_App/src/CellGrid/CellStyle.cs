@@ -125,7 +125,7 @@ namespace CellGrid
 
         public override int GetAttributeIndex(string attributeName)
         {
-            int index = attributeNames.kqr(attributeName);
+            int index = attributeNames.IndexOf(attributeName);
             if (index >= 0)
             {
                 // Own attributes take indices 6–9, after the base's six.
@@ -138,7 +138,7 @@ namespace CellGrid
         {
             if (attributeIndex >= 6 && attributeIndex < 10)
             {
-                return attributeNames.kqq(attributeIndex - 6);
+                return attributeNames.GetName(attributeIndex - 6);
             }
             return base.GetAttributeName(attributeIndex);
         }

@@ -704,7 +704,7 @@ namespace CellGrid
         /// <returns>Index of the attribute.</returns>
         public override int GetAttributeIndex(string a)
         {
-            int index = AttributeNames.kqr(a);
+            int index = AttributeNames.IndexOf(a);
             if (index >= 0)
             {
                 return index;
@@ -720,7 +720,7 @@ namespace CellGrid
         public override string GetAttributeName(int a)
         {
             // 27 is the size of the name table and must agree with GetAttributeCount.
-            if (a >= 0 && a < 27) { return AttributeNames.kqq(a); }
+            if (a >= 0 && a < 27) { return AttributeNames.GetName(a); }
             return base.GetAttributeName(a);
         }
 
@@ -929,7 +929,7 @@ namespace CellGrid
             // The tapped pixel is turned into a cell address by the mover, and its two parts are
             // passed as row and column.
             Point location = Mover.PixelToCell((Point)a);
-            Cell cell = Cells.krp(location.iqv, location.iqu);
+            Cell cell = Cells[location.iqv, location.iqu];
             // Only a plain visible piece without stock or flag one reacts, and only when it is not
             // already animating.
             if (cell != null && cell.IsEnabled() && !cell.HasStockThree() && !cell.HasStockTwo() &&
@@ -1329,7 +1329,7 @@ namespace CellGrid
                 for (int column = 0; column < Cells.Columns; column++)
                 {
                     location.iqz(column);
-                    Cell cell = Cells.krp(row, column);
+                    Cell cell = Cells[row, column];
                     if (cell != null)
                     {
                         cell.SetCellSize((Vector22)Mover.CellToPixel(location));
@@ -1346,11 +1346,11 @@ namespace CellGrid
         {
             if (a.Location == new Point(4, 3))
             {
-                a.SetVisual(PiecePool.btq());
+                a.SetVisual(PiecePool.Take());
             }
             else
             {
-                a.SetVisual(PiecePool.btq());
+                a.SetVisual(PiecePool.Take());
             }
             return a.Visual();
         }
@@ -1364,7 +1364,7 @@ namespace CellGrid
             // Returns false for an empty cell, so it is harmless to call on every cell.
             if (piece == null) { return false; }
             a.SetVisual(null);
-            PiecePool.btr(piece);
+            PiecePool.Return(piece);
             return true;
         }
 
@@ -1386,7 +1386,7 @@ namespace CellGrid
                 // Row 0 is the top, so the first enabled row is the column's entry cell.
                 for (int row = 0; row < Cells.Rows; row++)
                 {
-                    Cell cell = Cells.krp(row, column);
+                    Cell cell = Cells[row, column];
                     if (cell != null && cell.IsEnabled())
                     {
                         PendingCells.Add(cell);
@@ -1422,7 +1422,7 @@ namespace CellGrid
                 {
                     gap++;
                     below = Mover.Step(below, Heading.Down, 1);
-                    cell = Cells.krp(below.iqv, below.iqu);
+                    cell = Cells[below.iqv, below.iqu];
                 }
                 // Spawn points step up from the top cell while the target steps back up from the
                 // first filled cell. With a gap of 3, the piece spawned one step above the top
@@ -1432,7 +1432,7 @@ namespace CellGrid
                 {
                     spawn = Mover.Step(spawn, Heading.Up, 1);
                     below = Mover.Step(below, Heading.Up, 1);
-                    cell = Cells.krp(below.iqv, below.iqu);
+                    cell = Cells[below.iqv, below.iqu];
                     BoardElement piece = null;
                     if (!drop.IsUnset())
                     {
@@ -1529,7 +1529,7 @@ namespace CellGrid
             if (HeldPieces <= 0) { return; }
             for (int i = 0; i < Cells.Count; i++)
             {
-                Cell cell = Cells.krp(i);
+                Cell cell = Cells.ItemAt(i);
                 if (cell != null && cell.Visual() != null && !cell.Visual().IsHighlighted() && cell.Visual().IsLocked())
                 {
                     switch (cell.Visual().GetAnimationState())
@@ -1609,7 +1609,7 @@ namespace CellGrid
         /// </summary>
         protected bool SettleCell(int a, int b)
         {
-            Cell cell = Cells.krp(a, b);
+            Cell cell = Cells[a, b];
             if (cell == null || !cell.IsEnabled() || cell.IsFlagTwoSet() || cell.HasStockThree() || cell.HasStockTwo())
             {
                 return false;
@@ -1632,7 +1632,7 @@ namespace CellGrid
                 if (direction >= 3 && direction <= 5)
                 {
                     Point next = Mover.Step(cell.Location, (Heading)direction, 1);
-                    target = Cells.krp(next.iqv, next.iqu);
+                    target = Cells[next.iqv, next.iqu];
                     if (target != null && target.IsEnabled() && target.HasNoVisual() && !target.IsFlagTwoSet())
                     {
                         // A move in direction 3 or 5 gives way when the cell above the target
@@ -1641,7 +1641,7 @@ namespace CellGrid
                         if (direction != 4)
                         {
                             Point above = Mover.Step(next, Heading.Up, 1);
-                            Cell aboveCell = Cells.krp(above.iqv, above.iqu);
+                            Cell aboveCell = Cells[above.iqv, above.iqu];
                             if (aboveCell != null && aboveCell.IsEnabled() && !aboveCell.IsFlagTwoSet() && !aboveCell.HasStockThree() && !aboveCell.HasStockTwo() && !aboveCell.HasNoVisual() && !aboveCell.Visual().IsDisabled()) { continue; }
                         }
                         moved = true;
@@ -1670,7 +1670,7 @@ namespace CellGrid
                     if (direction >= 3 && direction <= 5)
                     {
                         Point next = Mover.Step(cell.Location, (Heading)direction, 1);
-                        target = Cells.krp(next.iqv, next.iqu);
+                        target = Cells[next.iqv, next.iqu];
                         if (target != null && target.IsEnabled()) { alone = false; break; }
                     }
                 }
@@ -1735,7 +1735,7 @@ namespace CellGrid
             for (int i = 0; i < count; i++)
             {
                 Point location = Mover.Step(a.Location, Mover.GetDirection(i), 1);
-                Cell neighbour = Cells.krp(location.iqv, location.iqu);
+                Cell neighbour = Cells[location.iqv, location.iqu];
                 if (neighbour != null)
                 {
                     neighbour.TryTakeStockTwo();

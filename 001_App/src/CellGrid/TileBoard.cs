@@ -65,7 +65,7 @@ namespace CellGrid
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int index = AttributeNames.kqr(a);
+			int index = AttributeNames.IndexOf(a);
 			if (index >= 0) {
 				// The single name in AttributeNames is exposed at index 27, right after the base
 				// attributes, so the count below is 28.
@@ -76,7 +76,7 @@ namespace CellGrid
 
 		public override string GetAttributeName(int a) {
 			if (a >= 27 && a < 28) {
-				return AttributeNames.kqq(a - 27);
+				return AttributeNames.GetName(a - 27);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -184,7 +184,7 @@ namespace CellGrid
 			base.OnCellChanging(pointer, position);
 
 			Point location = Mover.PixelToCell((Point)position);
-			Cell clicked = Cells.krp(location.iqv, location.iqu);
+			Cell clicked = Cells[location.iqv, location.iqu];
 			if (clicked == null || clicked.IsFlagOneSet() || clicked.HasStockTwo()
 				|| clicked.HasStockThree() || clicked.IsFlagFourSet()) {
 				return;
@@ -221,7 +221,7 @@ namespace CellGrid
 				return;
 			}
 			Point location = Mover.PixelToCell((Point)position);
-			Cell target = Cells.krp(location.iqv, location.iqu);
+			Cell target = Cells[location.iqv, location.iqu];
 			if (target == null || target.IsFlagOneSet() || target.HasStockTwo()
 				|| target.HasStockThree()) {
 				return;
@@ -410,7 +410,7 @@ namespace CellGrid
 					&& !pair.Second().Visual().IsHighlighted()) {
 					PendingPairs.RemoveAt(pairNo);
 					ReleasePair(pair.First(), pair.Second(), pair.IsReversed2());
-					PairPool.btr(pair);
+					PairPool.Return(pair);
 				}
 			}
 		}
@@ -448,14 +448,14 @@ namespace CellGrid
 			second.Visual().BeginDisappear();
 			first.Visual().BeginDisappear();
 
-			PendingPairs.Add(PairPool.btq().Assign(first, second, reverse));
+			PendingPairs.Add(PairPool.Take().Assign(first, second, reverse));
 			return true;
 		}
 
 		protected bool ScanAllTiles() {
 			bool found = false;
 			for (int count = Cells.Count, cellNo = 0; cellNo < count; cellNo++) {
-				Cell cell = Cells.krp(cellNo);
+				Cell cell = Cells.ItemAt(cellNo);
 				if (cell.IsEnabled() && !cell.IsFlagOneSet() && !cell.HasStockTwo()
 					&& !cell.IsFlagEightSet()) {
 					found = ScanTileChains(cell, int.MinValue) || found;
@@ -486,7 +486,7 @@ namespace CellGrid
 				}
 				int length = CountChainLength(cell.Location, direction);
 				if (length >= 3) {
-					ResizableArray<Cell> chain = ChainPool.btq();
+					ResizableArray<Cell> chain = ChainPool.Take();
 					if (BuildChain(cell.Location, direction, chain)) {
 						Chains.Add(chain);
 						// Each cell of a found chain is scanned across, so crossing runs like an L
@@ -496,7 +496,7 @@ namespace CellGrid
 						}
 					}
 					else {
-						ChainPool.btr(chain);
+						ChainPool.Return(chain);
 					}
 					// Found is true once any run of 3 or more is seen, even when BuildChain added
 					// nothing.
@@ -510,7 +510,7 @@ namespace CellGrid
 			int length = 0;
 			Point position = start;
 			uint kind = 65535u;
-			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
+			while (CanChainContinue(Cells[position.iqv, position.iqu], ref kind)) {
 				position = Mover.Step(position,
 					Mover.GetDirection(direction), 1);
 				length++;
@@ -525,7 +525,7 @@ namespace CellGrid
 			direction %= directions;
 			position = Mover.Step(start,
 				Mover.GetDirection(direction), 1);
-			while (CanChainContinue(Cells.krp(position.iqv, position.iqu), ref kind)) {
+			while (CanChainContinue(Cells[position.iqv, position.iqu], ref kind)) {
 				position = Mover.Step(position,
 					Mover.GetDirection(direction), 1);
 				length++;
@@ -537,7 +537,7 @@ namespace CellGrid
 			Point position = start;
 			uint kind = 65535u;
 			while (true) {
-				Cell cell = Cells.krp(position.iqv, position.iqu);
+				Cell cell = Cells[position.iqv, position.iqu];
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
@@ -554,7 +554,7 @@ namespace CellGrid
 			position = Mover.Step(start,
 				Mover.GetDirection(direction), 1);
 			while (true) {
-				Cell cell = Cells.krp(position.iqv, position.iqu);
+				Cell cell = Cells[position.iqv, position.iqu];
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
@@ -618,7 +618,7 @@ namespace CellGrid
 			}
 			// All chains go back to the pool and the list is emptied so the next scan starts
 			// fresh.
-			Chains.ForEach(theChain => ChainPool.btr(theChain));
+			Chains.ForEach(theChain => ChainPool.Return(theChain));
 			Chains.Clear();
 			return true;
 		}
@@ -667,7 +667,7 @@ namespace CellGrid
 
 		protected bool HasAvailableMatch() {
 			for (int cellNo = Cells.Count - 1; cellNo >= 0; cellNo--) {
-				if (HasMatchAt(Cells.krp(cellNo).Location)) {
+				if (HasMatchAt(Cells.ItemAt(cellNo).Location)) {
 					return true;
 				}
 			}
@@ -697,7 +697,7 @@ namespace CellGrid
 				Point current = Mover.Step(position,
 					Mover.GetDirection(direction + 1), column);
 				for (int row = 0; row < 4; row++, bit++) {
-					Cell cell = Cells.krp(current.iqv, current.iqu);
+					Cell cell = Cells[current.iqv, current.iqu];
 					current = Mover.Step(current,
 						Mover.GetDirection(direction), 1);
 					if (!MatchesCell(cell, pattern, bit, ref kind)) {
@@ -745,14 +745,14 @@ namespace CellGrid
 				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
 			current = Mover.Step(current,
 				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
-			ActivePair.SetFirst(Cells.krp(current.iqv, current.iqu));
+			ActivePair.SetFirst(Cells[current.iqv, current.iqu]);
 
 			current = position;
 			current = Mover.Step(current,
 				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
 			current = Mover.Step(current,
 				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
-			ActivePair.SetSecond(Cells.krp(current.iqv, current.iqu));
+			ActivePair.SetSecond(Cells[current.iqv, current.iqu]);
 
 			// Bit 64 makes OnStateUpdate recompute the highlight transform.
 			MarkDirty(64u);

@@ -45,9 +45,6 @@ namespace Collections
             get { return this.items[a]; }
         }
 
-        public Lever llc(int a)
-        { return this[a]; }
-
         public void Reset()
         {
             this.name= String.Empty;

@@ -56,7 +56,7 @@ namespace Components
 					value.Dispose();
 					// The action is disposed before going back to the pool, so pooled objects hold
 					// no delegates or arguments.
-					this.actionPool.Release(value);
+					this.actionPool.Return(value);
 				}
 			}
 		}
@@ -71,7 +71,7 @@ namespace Components
 
 		public ScheduledAction Schedule(float delay, object arg1, object arg2, object arg3, Action<object, object, object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetThreeArgAction(action);
 			scheduled.SetArg1(arg1);
 			scheduled.SetArg2(arg2);
@@ -83,7 +83,7 @@ namespace Components
 
 		public ScheduledAction Schedule(object arg1, object arg2, object arg3, Action<object, object, object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetThreeArgAction(action);
 			scheduled.SetArg1(arg1);
 			scheduled.SetArg2(arg2);
@@ -94,7 +94,7 @@ namespace Components
 
 		public ScheduledAction Schedule(float delay, object arg1, object arg2, Action<object, object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetTwoArgAction(action);
 			scheduled.SetArg1(arg1);
 			scheduled.SetArg2(arg2);
@@ -105,7 +105,7 @@ namespace Components
 
 		public ScheduledAction Schedule(object arg1, object arg2, Action<object, object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetTwoArgAction(action);
 			scheduled.SetArg1(arg1);
 			scheduled.SetArg2(arg2);
@@ -115,7 +115,7 @@ namespace Components
 
 		public ScheduledAction Schedule(float delay, object arg1, Action<object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetOneArgAction(action);
 			scheduled.SetArg1(arg1);
 			scheduled.SetRemainingTime(delay);
@@ -125,7 +125,7 @@ namespace Components
 
 		public ScheduledAction Schedule(object arg1, Action<object> action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetOneArgAction(action);
 			scheduled.SetArg1(arg1);
 			this.actions.AddLast(scheduled);
@@ -134,7 +134,7 @@ namespace Components
 
 		public ScheduledAction Schedule(float delay, Action action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetNoArgAction(action);
 			scheduled.SetRemainingTime(delay);
 			this.actions.AddLast(scheduled);
@@ -143,7 +143,7 @@ namespace Components
 
 		public ScheduledAction Schedule(Action action)
 		{
-			ScheduledAction scheduled = this.actionPool.Acquire();
+			ScheduledAction scheduled = this.actionPool.Take();
 			scheduled.SetNoArgAction(action);
 			this.actions.AddLast(scheduled);
 			return scheduled;

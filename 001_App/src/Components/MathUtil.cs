@@ -89,7 +89,7 @@ namespace Components
 
 		public static float InvSqrtFast(float value)
 		{
-			ValueUnion union = MathUtil.UnionPool.btq();
+			ValueUnion union = MathUtil.UnionPool.Take();
 			union.SingleValue = value;
 			// Bit trick that gives a first estimate of 1/sqrt(value) from its float bits, refined
 			// by one Newton step below.
@@ -97,17 +97,17 @@ namespace Components
 			// The extra multiply by value turns the inverse root into about sqrt(value); for 4
 			// this gives about 2.
 			float result = value * union.SingleValue * (1.5f - 0.5f * value * union.SingleValue * union.SingleValue);
-			MathUtil.UnionPool.btr(union);
+			MathUtil.UnionPool.Return(union);
 			return result;
 		}
 
 		public static float InvSqrtFastAlt(float value)
 		{
-			ValueUnion union = MathUtil.UnionPool.btq();
+			ValueUnion union = MathUtil.UnionPool.Take();
 			union.SingleValue = value;
 			union.Int32Value = 1597463007 - (union.Int32Value >> 1);
 			float result = value * (1.5f - 0.5f * value * union.SingleValue * union.SingleValue);
-			MathUtil.UnionPool.btr(union);
+			MathUtil.UnionPool.Return(union);
 			return result;
 		}
 

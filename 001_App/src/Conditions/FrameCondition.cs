@@ -102,7 +102,7 @@ namespace Conditions
 		public override int GetAttributeIndex(string a)
 		{
 			// Local names take indices 1 and 2; index 0 and unknown names go to the base class.
-			int num = attributeNames.kqr(a);
+			int num = attributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 1;
@@ -115,7 +115,7 @@ namespace Conditions
 			// Only indices 1..2 are resolved locally, matching GetAttributeCount of 3.
 			if (a >= 1 && a < 3)
 			{
-				return attributeNames.kqq(a - 1);
+				return attributeNames.GetName(a - 1);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -55,7 +55,7 @@ namespace Connections
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 1;
@@ -67,7 +67,7 @@ namespace Connections
 		{
 			if (a >= 1 && a < 2)
 			{
-				return AttributeNames.kqq(a - 1);
+				return AttributeNames.GetName(a - 1);
 			}
 			return base.GetAttributeName(a);
 		}

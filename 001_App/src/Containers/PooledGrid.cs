@@ -45,7 +45,7 @@ namespace Containers
 		}
 		public override int GetAttributeIndex(string name)
 		{
-			int num = PooledGrid<TItem>.PooledAttributeNames.kqr(name);
+			int num = PooledGrid<TItem>.PooledAttributeNames.IndexOf(name);
 			if (num >= 0)
 				return num + 2;
 			return base.GetAttributeIndex(name);
@@ -53,7 +53,7 @@ namespace Containers
 		public override string GetAttributeName(int index)
 		{
 			if (index >= 2 && index < 3)
-				return PooledGrid<TItem>.PooledAttributeNames.kqq(index - 2);
+				return PooledGrid<TItem>.PooledAttributeNames.GetName(index - 2);
 			return base.GetAttributeName(index);
 		}
 		public override int GetAttributeCount()

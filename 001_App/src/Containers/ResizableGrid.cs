@@ -165,7 +165,7 @@ namespace Containers
 		}
 		public override int GetAttributeIndex(string name)
 		{
-			int num = ResizableGrid<TItem>.AttributeNames.kqr(name);
+			int num = ResizableGrid<TItem>.AttributeNames.IndexOf(name);
 			if (num >= 0)
 				return num;
 			return base.GetAttributeIndex(name);
@@ -173,7 +173,7 @@ namespace Containers
 		public override string GetAttributeName(int index)
 		{
 			if (index >= 0 && index < 2)
-				return ResizableGrid<TItem>.AttributeNames.kqq(index);
+				return ResizableGrid<TItem>.AttributeNames.GetName(index);
 			return base.GetAttributeName(index);
 		}
 		public override int GetAttributeCount()

@@ -200,14 +200,6 @@ namespace Containers
         {
             return this.Entries.TryGetValue(theKey, out item);
         }
-
-        public bool eyq(TItem theItem) { return AddItem(theItem); }
-        public bool eyr(TKey theKey) { return RemoveKey(theKey); }
-        public bool eys(TKey theKey) { return ContainsKey(theKey); }
-        public bool eyt(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
-        public bool TryGetValue(TKey theKey, out TItem item) { return TryGetItem(theKey, out item); }
-        public bool AddEntry(TItem theItem) { return AddItem(theItem); }
-        public bool Has(TKey theKey) { return ContainsKey(theKey); }
     }
 
     public class EntryCollection<TKey, TItem> : KeyedStore<TKey, TItem>, IAttributed, IContainer, IKeyedCollection, IEnumerable, IDisposable where TKey: IComparable<TKey> where TItem: class, IKeyed<TKey>, new()

@@ -16,14 +16,6 @@ namespace Data2
 		{
 			return Names[ index ];
 		}
-		public string kqq( int index ) { return GetName( index ); }
-		public string NameAt( int index ) { return GetName( index ); }
-		public string Name( int index ) { return GetName( index ); }
-		public string GetNameAt( int index ) { return GetName( index ); }
-		public int kqr( string name ) { return IndexOf( name ); }
-		public int GetIndex( string name ) { return IndexOf( name ); }
-		public int Index( string name ) { return IndexOf( name ); }
-		public int kqp() { return NameCount; }
 		/// <summary>
 		/// Returns -1 for an unknown name. A null name throws.
 		/// </summary>

@@ -68,7 +68,7 @@ namespace DialogData {
                         DialogCollection owner = this.Owner;
                         owner.Remove(this);
                         this.KeyValue = key;
-                        owner.AddEntry(this);
+                        owner.AddItem(this);
                         return;
                     }
                 }
@@ -110,7 +110,7 @@ namespace DialogData {
         }
         
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }
@@ -185,7 +185,7 @@ namespace DialogData {
             node = (base.Allocate(string.Empty) as DialogNode);
             if ((node != null)) {
                 node.SetKeyValue(key);
-                base.AddEntry(node);
+                base.AddItem(node);
             }
             return node;
         }

@@ -48,7 +48,7 @@ namespace DialogData {
             dialog = (base.Allocate(string.Empty) as Dialog);
             if ((dialog != null)) {
                 dialog.SetKeyValue(key);
-                base.AddEntry(dialog);
+                base.AddItem(dialog);
             }
             return dialog;
         }

@@ -70,7 +70,7 @@ namespace DialogData {
                         Dialog owner = this.Owner;
                         owner.Remove(this);
                         this.KeyValue = key;
-                        owner.AddEntry(this);
+                        owner.AddItem(this);
                         return;
                     }
                 }
@@ -111,7 +111,7 @@ namespace DialogData {
         }
         
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }

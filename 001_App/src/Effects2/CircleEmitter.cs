@@ -194,7 +194,7 @@ namespace Effects2
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.CircleEmitter.AttributeNames.kqr(a);
+			int index = Effects2.CircleEmitter.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				// Local attributes follow the nine inherited ones, so they map to indices 9 and
@@ -211,7 +211,7 @@ namespace Effects2
 		{
 			if (a >= 9 && a < 11)
 			{
-				return Effects2.CircleEmitter.AttributeNames.kqq(a - 9);
+				return Effects2.CircleEmitter.AttributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

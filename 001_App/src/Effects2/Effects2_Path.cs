@@ -389,7 +389,7 @@ namespace Effects2
 
         public override int GetAttributeIndex( string a )
         {
-            int num = Trajectory.attributeNames.kqr( a );
+            int num = Trajectory.attributeNames.IndexOf( a );
             if ( num >= 0 )
             {
                 return num + 11;
@@ -429,7 +429,7 @@ namespace Effects2
         {
             if ( a >= 11 && a < 25 )
             {
-                return Trajectory.attributeNames.kqq( a - 11 );
+                return Trajectory.attributeNames.GetName( a - 11 );
             }
             return base.GetAttributeName( a );
         }
@@ -1004,7 +1004,7 @@ namespace Effects2
 
         public override int GetAttributeIndex( string a )
         {
-            int num = Animation2.attributeNames.kqr( a );
+            int num = Animation2.attributeNames.IndexOf( a );
             if ( num >= 0 )
             {
                 return num + 1;
@@ -1015,7 +1015,7 @@ namespace Effects2
         {
             if ( a >= 1 && a < 2 )
             {
-                return Animation2.attributeNames.kqq( a - 1 );
+                return Animation2.attributeNames.GetName( a - 1 );
             }
             return base.GetAttributeName( a );
         }

@@ -165,7 +165,7 @@ namespace Effects2
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.EmitterPlacement.AttributeNames.kqr(a);
+			int index = Effects2.EmitterPlacement.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				// The five local attributes take indices 6 through 10. That leaves a count of 11,
@@ -185,7 +185,7 @@ namespace Effects2
 		{
 			if (a >= 6 && a < 11)
 			{
-				return Effects2.EmitterPlacement.AttributeNames.kqq(a - 6);
+				return Effects2.EmitterPlacement.AttributeNames.GetName(a - 6);
 			}
 			return base.GetAttributeName(a);
 		}

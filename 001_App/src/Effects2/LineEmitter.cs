@@ -161,7 +161,7 @@ namespace Effects2
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.LineEmitter.AttributeNames.kqr(a);
+			int index = Effects2.LineEmitter.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				return index + 9;
@@ -176,7 +176,7 @@ namespace Effects2
 		{
 			if (a >= 9 && a < 11)
 			{
-				return Effects2.LineEmitter.AttributeNames.kqq(a - 9);
+				return Effects2.LineEmitter.AttributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -197,7 +197,7 @@ namespace Effects2
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.PolygonEmitter.AttributeNames.kqr(a);
+			int index = Effects2.PolygonEmitter.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				return index + 9;
@@ -212,7 +212,7 @@ namespace Effects2
 		{
 			if (a >= 9 && a < 11)
 			{
-				return Effects2.PolygonEmitter.AttributeNames.kqq(a - 9);
+				return Effects2.PolygonEmitter.AttributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -341,7 +341,7 @@ namespace Elements
         public override int GetAttributeIndex(string name)
         {
             // exposed attributes
-            int thisIndex = attributeNames.Index(name);
+            int thisIndex = attributeNames.IndexOf(name);
             if (thisIndex >= 0) return(thisIndex);
             // "movestate" is an alias that resolves to the Text index.
             if (name == "movestate") return((int)AttributeIndex.Text);
@@ -356,7 +356,7 @@ namespace Elements
         {
             int arrayCount = 1;
             // Only index 0 is handled here; every other index is passed to the base.
-            if (index >= 0 && index < arrayCount) return(attributeNames.Name(index));
+            if (index >= 0 && index < arrayCount) return(attributeNames.GetName(index));
             return(base.GetAttributeName(index));
         }
 

@@ -387,7 +387,7 @@ namespace Elements
 		public override int GetAttributeIndex(string name)
 		{
 		    int index;
-			index = Elements.SceneNode.attributeNames.kqr(name);
+			index = Elements.SceneNode.attributeNames.IndexOf(name);
 			if(index >= 0)
 			{
 				return index;
@@ -402,7 +402,7 @@ namespace Elements
 		{
 			if(index >= 0 && index < 3)
 			{
-				return Elements.SceneNode.attributeNames.kqq(index);
+				return Elements.SceneNode.attributeNames.GetName(index);
 			}
 			return base.GetAttributeName(index);
 		}

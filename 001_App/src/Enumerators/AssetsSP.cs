@@ -153,13 +153,6 @@ namespace Enumerators
             return item;
         }
 
-        public TItem btq() { return Take(); }
-        public TItem Acquire() { return Take(); }
-        public TItem Alloc() { return Take(); }
-        public void btr(TItem theItem) { Return(theItem); }
-        public void Release(TItem theItem) { Return(theItem); }
-        public void Free(TItem theItem) { Return(theItem); }
-
         public void Return(TItem theItem)
         {
             if (theItem == null)

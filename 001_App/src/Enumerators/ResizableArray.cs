@@ -295,8 +295,6 @@ namespace Enumerators
 			}
 		}
 
-		public void crl(int theIndex, int theLength) { RemoveRange(theIndex, theLength); }
-
 		public void RemoveRange(int theIndex, int theLength)
 		{
 			// theLength is not checked against the end; a range past Count makes Resize get a

@@ -61,14 +61,14 @@ namespace Execution
 
         public void PushValue(DataValue source)
         {
-            DataValue item = this.evaluator.GetValues().btq();
+            DataValue item = this.evaluator.GetValues().Take();
             item.CopyFrom(source);
             this.values.Append(item);
         }
 
         public DataValue PushValue()
         {
-            DataValue item = this.evaluator.GetValues().btq();
+            DataValue item = this.evaluator.GetValues().Take();
             this.values.Append(item);
             return item;
         }
@@ -91,7 +91,7 @@ namespace Execution
         {
             DataValue item = this.values.LastItem();
             this.values.RemoveLast();
-            this.evaluator.GetValues().btr(item);
+            this.evaluator.GetValues().Return(item);
         }
 
         public void ClearValues()
@@ -104,14 +104,14 @@ namespace Execution
 
         public void PushResult(DataValue source)
         {
-            DataValue item = this.evaluator.GetValues().btq();
+            DataValue item = this.evaluator.GetValues().Take();
             item.CopyFrom(source);
             this.results.Append(item);
         }
 
         public DataValue PushResult()
         {
-            DataValue item = this.evaluator.GetValues().btq();
+            DataValue item = this.evaluator.GetValues().Take();
             this.results.Append(item);
             return item;
         }
@@ -120,7 +120,7 @@ namespace Execution
         {
             DataValue item = this.results.LastItem();
             this.results.RemoveLast();
-            this.evaluator.GetValues().btr(item);
+            this.evaluator.GetValues().Return(item);
         }
 
         public void ClearResults()
@@ -133,7 +133,7 @@ namespace Execution
 
         public ExecutionContext PushFrame(Procedure procedure)
         {
-            ExecutionContext item = this.evaluator.GetFrames().btq();
+            ExecutionContext item = this.evaluator.GetFrames().Take();
             item.Initialize(this, procedure);
             this.frames.Append(item);
             return item;
@@ -143,7 +143,7 @@ namespace Execution
         {
             ExecutionContext item = this.frames.LastItem();
             this.frames.RemoveLast();
-            this.evaluator.GetFrames().btr(item);
+            this.evaluator.GetFrames().Return(item);
         }
 
         public void ClearFrames()
@@ -156,7 +156,7 @@ namespace Execution
 
         public ItemCollection PushStatement()
         {
-            ItemCollection item = this.evaluator.GetArrays().btq();
+            ItemCollection item = this.evaluator.GetArrays().Take();
             item.SetFactory(this.evaluator.GetValues());
             this.statements.Append(item);
             return item;
@@ -167,7 +167,7 @@ namespace Execution
             while (this.statements.Count > 0)
             {
                 ItemCollection item = this.statements.LastItem();
-                this.evaluator.GetArrays().btr(item);
+                this.evaluator.GetArrays().Return(item);
                 this.statements.RemoveLast();
             }
         }
@@ -261,7 +261,7 @@ namespace Execution
             {
                 this.values.Append(this.results[(this.GetResultBase() + i) + 1]);
             }
-            this.results.crl(this.GetResultBase() + 1, count);
+            this.results.RemoveRange(this.GetResultBase() + 1, count);
             return count;
         }
 

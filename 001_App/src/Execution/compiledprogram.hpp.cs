@@ -113,7 +113,7 @@ namespace Execution
 		/// </summary>
 		public bool CallMethod(object target, Model.Procedure procedure, params object[] theArguments)
 		{
-			var context = Contexts.Acquire();
+			var context = Contexts.Take();
 			context.Attach(this);
 			// The frame must exist before parameters and variables are declared, because both are
 			// declared into it.
@@ -147,7 +147,7 @@ namespace Execution
 			context.EndScope();
 			context.PopFrame();
 
-			Contexts.Release(context);
+			Contexts.Return(context);
 
 			return result;
 		}
@@ -414,7 +414,7 @@ break;
 
 		public bool RunModuleStatement(ScriptContext context, Calls.CallStatement call)
 		{
-			Model.Procedure procedure = context.Module.FindProcedure(call.GetFunctionName());
+			Model.Procedure procedure = context.Module.FindScript(call.GetFunctionName());
 
 			if (procedure == null)
 			{
@@ -952,7 +952,7 @@ break;
 
 		public bool PushModuleReference(ScriptContext context, App.Logic.ProcedureRefExpression reference)
 		{
-			Model.Procedure procedure = context.Module.FindProcedure(reference.GetProcedureName());
+			Model.Procedure procedure = context.Module.FindScript(reference.GetProcedureName());
 
 			if (procedure == null)
 			{
@@ -997,7 +997,7 @@ break;
 
 		public bool RunModuleInvoke(ScriptContext context, App.Logic.CallNode call)
 		{
-			Model.Procedure procedure = context.Module.FindProcedure(call.GetFunctionName());
+			Model.Procedure procedure = context.Module.FindScript(call.GetFunctionName());
 
 			if (procedure == null)
 			{
@@ -1156,7 +1156,7 @@ break;
 			}
 
 			// A scratch value from the pool, returned after the scope is closed.
-			Components.DataValue value = Values.Acquire();
+			Components.DataValue value = Values.Take();
 
 			context.BeginScope();
 
@@ -1206,7 +1206,7 @@ break;
 
 			context.EndScope();
 
-			Values.Release(value);
+			Values.Return(value);
 
 			return result;
 		}
@@ -1222,7 +1222,7 @@ break;
 				return false;
 			}
 
-			Components.DataValue value = Values.Acquire();
+			Components.DataValue value = Values.Take();
 
 			context.BeginScope();
 
@@ -1283,7 +1283,7 @@ break;
 
 			context.EndScope();
 
-			Values.Release(value);
+			Values.Return(value);
 
 			return result;
 		}
@@ -1299,7 +1299,7 @@ break;
 				return false;
 			}
 
-			Components.DataValue value = Values.Acquire();
+			Components.DataValue value = Values.Take();
 
 			context.BeginScope();
 
@@ -1328,7 +1328,7 @@ break;
 
 			context.EndScope();
 
-			Values.Release(value);
+			Values.Return(value);
 
 			return result;
 		}

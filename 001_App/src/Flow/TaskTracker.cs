@@ -85,7 +85,7 @@ namespace Flow
 			TaskProgress task;
 			// A key is accepted when it already has a progress entry or is in the full task list;
 			// any other key is rejected and adds nothing.
-			if (!this.progress.eyt(key, out task) && !this.taskList.ContainsKey(key))
+			if (!this.progress.TryGetItem(key, out task) && !this.taskList.ContainsKey(key))
 			{
 				return false;
 			}
@@ -105,7 +105,7 @@ namespace Flow
 		{
 			TaskProgress task;
 			// A key with no progress entry counts as not completed.
-			if (!this.progress.eyt(key, out task))
+			if (!this.progress.TryGetItem(key, out task))
 			{
 				return false;
 			}

@@ -119,7 +119,7 @@ namespace Forms
         {
             // Only the single index awp.lxu is local; every other index goes to the base class.
             if (a >= (int)awp.lxu && a < (int)awp.lxu + 1)
-            { return AttributeNames.kqq(a - (int)awp.lxu); }
+            { return AttributeNames.GetName(a - (int)awp.lxu); }
 
             return base.GetAttributeName(a);
         }

@@ -235,7 +235,7 @@ namespace Forms {
     // 返回扩展属性索引。
     //
     public override int GetAttributeIndex(string name) {
-      int index = AttributeNames.kqr(name);
+      int index = AttributeNames.IndexOf(name);
       // Indices of this panel's own attributes start at 18, after the base attributes; with one
       // extra name the count becomes 19.
       if (index >= 0)
@@ -251,7 +251,7 @@ namespace Forms {
     //
     public override string GetAttributeName(int index) {
       if (index >= (int)(HintAttribute.gkv) && index < (int)(HintAttribute.bti))
-        return AttributeNames.kqq(index - (int)(HintAttribute.gkv));
+        return AttributeNames.GetName(index - (int)(HintAttribute.gkv));
       return base.GetAttributeName(index);
     }
 
@@ -336,12 +336,12 @@ namespace Forms {
       if (PrimaryButton != null) {
         // Ending the cooldown reverses every change that ShowHintCountdown made, then tells
         // subscribers that the hint is available again.
-        PrimaryButton.cgg(true);
+        PrimaryButton.SetEnabled(true);
         PrimaryButton.Visible = true;
       }
       if (SecondaryButton != null) {
-        SecondaryButton.cgg(true);
-        SecondaryButton.cgi(false);
+        SecondaryButton.SetEnabled(true);
+        SecondaryButton.SetClickable(false);
       }
       if (FadeAnimation != null)
         FadeAnimation.SetProgress(0f);
@@ -380,14 +380,14 @@ namespace Forms {
         if (PulseAnimation != null)
           PulseAnimation.Visible = true;
         if (PrimaryButton != null) {
-          PrimaryButton.cgg(false);
+          PrimaryButton.SetEnabled(false);
           PrimaryButton.Visible = false;
         }
         if (HiddenButton != null)
           HiddenButton.Visible = true;
         if (SecondaryButton != null) {
-          SecondaryButton.cgg(false);
-          SecondaryButton.cgi(true);
+          SecondaryButton.SetEnabled(false);
+          SecondaryButton.SetClickable(true);
         }
         if (Gauge != null)
           Gauge.Visible = true;

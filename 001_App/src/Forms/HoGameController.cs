@@ -255,7 +255,7 @@ namespace Forms
             AssetManager.Instance.GetAsset(StringTable.pae(59784), StringTable.pae(59794));
             if (ProgressBar != null)
             {
-                ProgressBar.AddValue(SaveManager.Instance.GetCurrentProfile().mak());
+                ProgressBar.AddValue(SaveManager.Instance.GetCurrentProfile().GetDamageScale());
                 // The bar is taken as full at 1.0. Increments that add up past 1 still show the
                 // panel, because the check is >= and not ==.
                 if (ProgressBar.GetValue() >= 1.0f)
@@ -310,7 +310,7 @@ namespace Forms
 
         public override int GetAttributeIndex(string a)
         {
-            int aAttrIndex = AttributeNames.kqr(a);
+            int aAttrIndex = AttributeNames.IndexOf(a);
             if (aAttrIndex >= 0)
             {
                 // The table index maps onto the enum range. For example, table entry 2 becomes 19
@@ -324,7 +324,7 @@ namespace Forms
         {
             if (a >= (int)eAttr.NormalStyle && a < (int)eAttr.MAX)
             {
-                return AttributeNames.kqq(a - (int)eAttr.NormalStyle);
+                return AttributeNames.GetName(a - (int)eAttr.NormalStyle);
             }
             return base.GetAttributeName(a);
         }
@@ -628,11 +628,11 @@ namespace Forms
             {
                 lColor = EmptyStyle;
             }
-            else if (a.llc(0).GetLockedOverride() == true)
+            else if (a[0].GetLockedOverride() == true)
             {
                 lColor = ActiveStyle;
             }
-            a.GetOwner().cgq(lColor);
+            a.GetOwner().SetWireColor(lColor);
         }
 
         /// <summary xml:lang="en">

@@ -106,7 +106,7 @@ public class JournalPanel : CustomWidget
   /// <returns>属性索引号，若小于0，说明属性名无效</returns>
   public override int GetAttributeIndex(string name)
   {
-    int num = AttributeNames.kqr(name);
+    int num = AttributeNames.IndexOf(name);
     // The one local attribute follows the base's 18, so it uses index 18.
     if (num >= 0) return num + 18;
     return base.GetAttributeIndex(name);
@@ -115,7 +115,7 @@ public class JournalPanel : CustomWidget
   /// <returns>属性名，若为空字符串，说明索引号无效</returns>
   public override string GetAttributeName(int index)
   {
-    if (index >= 18 && index < 18 + 1) return AttributeNames.kqq(index - 18);
+    if (index >= 18 && index < 18 + 1) return AttributeNames.GetName(index - 18);
     return base.GetAttributeName(index);
   }
 
@@ -207,7 +207,7 @@ public class JournalPanel : CustomWidget
       // When discovery ends, the journal button comes back. This assumes PrimaryView and
       // ResultView were both found in FlagChild.
       ResultView.Visible = false;
-      PrimaryView.cgg(true);
+      PrimaryView.SetEnabled(true);
       PrimaryView.Visible = true;
       if (StateHandler != null)
       {
@@ -223,7 +223,7 @@ public class JournalPanel : CustomWidget
     // ends.
     if (PrimaryView != null)
     {
-      PrimaryView.cgg(false);
+      PrimaryView.SetEnabled(false);
       PrimaryView.Visible = false;
     }
     if (SecondaryView != null)

@@ -557,7 +557,7 @@ namespace Forms
 		{
 			if (a >= 18 && a < 19)
 			{
-				return AttributeNames.NameAt(a - 18);
+				return AttributeNames.GetName(a - 18);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -747,7 +747,7 @@ namespace Forms
 				PopupController.Stopped += OnPopupClosed;
 				// The banner stays for a configurable time, 5 seconds by default, after which
 				// OnPopupClosed hides it.
-				PopupController.Play(GameConfig.Default.GetFloat(StringTable.Get(54074), 5f));
+				PopupController.Play(GameConfig.Default.ReadFloatOr(StringTable.Get(54074), 5f));
 			}
 		}
 		

@@ -288,7 +288,7 @@ namespace Forms
         public override string GetAttributeName(int att_index)
         {
             if ( att_index >= 18 && att_index < 19 )
-            {   return mAttributes.GetNameAt (att_index - 18);
+            {   return mAttributes.GetName (att_index - 18);
             }
             return base.GetAttributeName(att_index);
         }

@@ -106,7 +106,7 @@ namespace Forms {
               // A marker is visible only once its objective is completed, and the active
               // objective's own marker is disabled.
               marker.Visible = tracker.IsCompleted(point.GetKey());
-              marker.cgg(point.GetKey() != active.GetKey());
+              marker.SetEnabled(point.GetKey() != active.GetKey());
               marker.GetCaption().SetKey(point.GetDescription());
               // The map point is stored as the tag so that a click can load its scene.
               marker.SetTag(point);
@@ -127,8 +127,8 @@ namespace Forms {
               // this area; steps outside the area are skipped.
               if (markers.TryGetValue(step, out marker) && marker != null && marker.Visible) {
                 Overlay.Visible = marker.Visible;
-                Overlay.cgg(marker.Enabled());
-                Overlay.cfs(marker.Position());
+                Overlay.SetEnabled(marker.Enabled());
+                Overlay.SetPosition(marker.Position());
                 break;
               }
             }
@@ -197,7 +197,7 @@ namespace Forms {
     //
     public override string GetAttributeName(int index) {
       if (index >= (int)(MapScreenAttribute.gkv) && index < (int)(MapScreenAttribute.bti))
-        return AttributeNames.kqq(index - (int)(MapScreenAttribute.gkv));
+        return AttributeNames.GetName(index - (int)(MapScreenAttribute.gkv));
       return base.GetAttributeName(index);
     }
 

@@ -215,7 +215,7 @@ public class MaskGameLevel : MainGameScreen
         if (LoadingProgress != null)
         {
             // 设置地图掩盖参数
-            LoadingProgress.AddValue(SaveManager.Instance.GetCurrentProfile().mak());
+            LoadingProgress.AddValue(SaveManager.Instance.GetCurrentProfile().GetDamageScale());
             // The tween value is treated as a fraction. Once it reaches 1, the panel is shown and
             // restarted; its hiding is handled by OnProgressComplete.
             if (LoadingProgress.GetValue() >= 1f)
@@ -279,7 +279,7 @@ public class MaskGameLevel : MainGameScreen
     /// <returns>属性索引号，若小于0，说明属性名无效</returns>
     public override int GetAttributeIndex(string name)
     {
-        int num = AttributeNames.kqr(name);
+        int num = AttributeNames.IndexOf(name);
         // This class's own attributes follow the base ones: the base uses indices 0–18 and this
         // table starts at 19. For example, table entry 0 maps to index 19.
         if (num >= 0) return num + 19;
@@ -291,7 +291,7 @@ public class MaskGameLevel : MainGameScreen
     {
         // Only one local attribute exists, so only index 19 is accepted here. Any other index goes
         // to the base class.
-        if (index >= 19 && index < 19 + 1) return AttributeNames.kqq(index - 19);
+        if (index >= 19 && index < 19 + 1) return AttributeNames.GetName(index - 19);
         return base.GetAttributeName(index);
     }
 

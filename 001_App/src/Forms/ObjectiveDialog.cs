@@ -162,7 +162,7 @@ namespace Forms {
       // Only indices between the two enum bounds are mapped to this dialog's own names; all others
       // go to the base.
       if (index >= (int)(ObjectiveDialogAttribute.gkv) && index < (int)(ObjectiveDialogAttribute.bti))
-        return AttributeNames.kqq(index - (int)(ObjectiveDialogAttribute.gkv));
+        return AttributeNames.GetName(index - (int)(ObjectiveDialogAttribute.gkv));
       return base.GetAttributeName(index);
     }
 

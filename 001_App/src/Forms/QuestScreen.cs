@@ -175,7 +175,7 @@ namespace Forms
                     if ( theState != null)
                     {   theItemSlot.SetHighlighted(true);
                         theEntry = null;
-                        if ( ItemTable.Default.TryGetValue(theState.GetItemId(), out theEntry))
+                        if ( ItemTable.Default.TryGetItem(theState.GetItemId(), out theEntry))
                         {   if ( string.IsNullOrEmpty(theEntry.GetNotes()))
                             {   TooltipController.Instance.Show(theItemSlot, new ItemStack(theState.GetItemId(), theState.GetAmount()), theItemSlot.Icon, theEntry.GetKind());
                                 return;
@@ -308,7 +308,7 @@ namespace Forms
             // Task text is shown for the time set by "edit_info_tips", default 3 seconds.
             if (thePack == true && !string.IsNullOrEmpty(theTask.GetContent()))
             {   HelpPanel.Display (theTask.GetContent()
-                    , GameConfig.Default.GetFloat ("edit_info_tips", 3f));
+                    , GameConfig.Default.ReadFloatOr ("edit_info_tips", 3f));
             }
             Session.Instance.IsSaving2 = true;
             // The camera moves only when an anchor exists and the director is playing. With
@@ -589,7 +589,7 @@ namespace Forms
             theItemSlot.Visible = true;
             theItemSlot.SetEnabled(!theState.IsEmpty());
             ItemEntry theEntry = null;
-            if (ItemTable.Default.TryGetValue(theState.GetItemId(), out theEntry) && theState.GetAmount() > 0u)
+            if (ItemTable.Default.TryGetItem(theState.GetItemId(), out theEntry) && theState.GetAmount() > 0u)
             {   theItemSlot.SetAssetName(theEntry.GetName());
                 theItemSlot.Icon = Resources.ResourceManager.Instance.LoadImage(theEntry.GetIcon());
                 string theText = string.Empty;
@@ -603,7 +603,7 @@ namespace Forms
                 }
                 theItemSlot.Text = theText;
                 // Items with notes get the "tip_item_story" tooltip text.
-                theItemSlot.SetTooltip(string.IsNullOrEmpty(theEntry.GetNotes()) ? string.Empty : GameConfig.Default.GetString("tip_item_story", string.Empty));
+                theItemSlot.SetTooltip(string.IsNullOrEmpty(theEntry.GetNotes()) ? string.Empty : GameConfig.Default.ReadStringOr("tip_item_story", string.Empty));
                 return;
             }
             // A known state whose item is unknown, or whose amount is 0, stays visible but is
@@ -686,7 +686,7 @@ namespace Forms
         public override string GetAttributeName(int att_index)
         {
             if ( att_index >= 19 && att_index < 20 )
-            {   return mAttributes.GetNameAt (att_index - 19);
+            {   return mAttributes.GetName (att_index - 19);
             }
             return base.GetAttributeName(att_index);
         }

@@ -155,7 +155,7 @@ namespace Forms
             // The range covers exactly one index, so only awj.lxx maps into the local name table,
             // at offset zero; every other index goes to the base class.
             if (a >= (int) awj.lxx && a < (int) awj.lxx + 1)
-            { return AttributeNames.kqq(a - (int) awj.lxx); }
+            { return AttributeNames.GetName(a - (int) awj.lxx); }
 
             return base.GetAttributeName(a);
         }
@@ -243,15 +243,15 @@ namespace Forms
             // selection. Both buttons must be wired, since they are used without a null check.
             var visible_A= this.ProfileList != null && this.ProfileList.GetSelectedItem() != null;
 
-            this.DeleteButton.cgg(visible_A);
-            this.LoadButton.cgg(visible_A);
+            this.DeleteButton.SetEnabled(visible_A);
+            this.LoadButton.SetEnabled(visible_A);
         }
 
         protected void ShowNameDialog()
         {
             // The dialog may fail to open, in which case nothing is prefilled and no close handler
             // is attached.
-            var overlay_A= WindowManager.Instance.jfs<ProfileForm>(db.StringTable.pae(57578), true);
+            var overlay_A= WindowManager.Instance.OpenWindow<ProfileForm>(db.StringTable.pae(57578), true);
             if (overlay_A != null)
             {
                 var form_A= overlay_A.Form as ProfileForm;
@@ -266,7 +266,7 @@ namespace Forms
 
         protected void ShowRenameDialog()
         {
-            var overlay_A= WindowManager.Instance.jfs<YesNoDialogForm>(db.StringTable.pae(57646), true);
+            var overlay_A= WindowManager.Instance.OpenWindow<YesNoDialogForm>(db.StringTable.pae(57646), true);
             if (overlay_A != null)
             {
                 var form_A= overlay_A.Form as YesNoDialogForm;
@@ -317,7 +317,7 @@ namespace Forms
                     // the player has to open the name dialog again.
                     if (database_A.FindProfile(form_A.PlayerName) != null)
                     {
-                        var child_A= WindowManager.Instance.jfs<MessageDialog>(db.StringTable.pae(57774), true);
+                        var child_A= WindowManager.Instance.OpenWindow<MessageDialog>(db.StringTable.pae(57774), true);
                         if (child_A == null)
                         { return; }
 
@@ -415,7 +415,7 @@ namespace Forms
             // Exactly one local attribute, at awl.lqa; other indices fall through to the base
             // class.
             if (a >= (int) awl.lqa && a < (int) awl.lqa + 1)
-            { return AttributeNames.kqq(a - (int) awl.lqa); }
+            { return AttributeNames.GetName(a - (int) awl.lqa); }
 
             return base.GetAttributeName(a);
         }
@@ -741,7 +741,7 @@ namespace Forms
         public override String GetAttributeName(int a)
         {
             if (a >= (int) awn.lqf && a < (int) awn.lqf + 1)
-            { return AttributeNames.kqq(a - (int) awn.lqf); }
+            { return AttributeNames.GetName(a - (int) awn.lqf); }
 
             return base.GetAttributeName(a);
         }
@@ -823,7 +823,7 @@ namespace Forms
                 Attributes.NamedItem value_A= null;
                 // The language list comes from a config entry; if it is missing or of the wrong
                 // type, the dropdown stays empty.
-                if (Game.Configuration.GameConfig.Default.cub(db.StringTable.pae(58732), out value_A))
+                if (Game.Configuration.GameConfig.Default.TryGetItem(db.StringTable.pae(58732), out value_A))
                 {
                     var hash_A= value_A as Attributes.ItemContainer;
                     if (hash_A != null)
@@ -1016,7 +1016,7 @@ namespace Forms
         public override String GetAttributeName(int a)
         {
             if (a >= (int) awt.lyq && a < (int) awt.lyq + 1)
-            { return AttributeNames.kqq(a - (int) awt.lyq); }
+            { return AttributeNames.GetName(a - (int) awt.lyq); }
 
             return base.GetAttributeName(a);
         }
@@ -1104,10 +1104,10 @@ namespace Forms
         protected void UpdatePageButtons()
         {
             if (this.PreviousPageButton != null)
-            { this.PreviousPageButton.cgg(JournalBook.Default.PageSpread > 0); }
+            { this.PreviousPageButton.SetEnabled(JournalBook.Default.PageSpread > 0); }
                 
             if (this.NextPageButton != null)
-            { this.NextPageButton.cgg(JournalBook.Default.PageSpread < (JournalBook.Default.PageCount() - 1)); }
+            { this.NextPageButton.SetEnabled(JournalBook.Default.PageSpread < (JournalBook.Default.PageCount() - 1)); }
         }
     }
 }

@@ -22,7 +22,7 @@ namespace GameActions2
 		{
 			// Defaults to 3 seconds unless the config value overrides it. An optional second
 			// argument that converts to float takes priority over both.
-			float duration = GameConfig.Default.cue(StringTable.pae(65416), 3f);
+			float duration = GameConfig.Default.ReadFloatOr(StringTable.pae(65416), 3f);
 			if (context.GetArgumentCount() > 1)
 			{
 				DataValue value = context.GetArgument(1);

@@ -192,10 +192,10 @@ namespace GameHost
 			config.IsNameValid(StringTable.Get(60830));
 			// Configured sizes override the built-in defaults; missing keys fall back to 1024x768
 			// windowed and 1280x768 fullscreen.
-			DisplayViewport.Instance.SetWindowSize(new Size(config.GetInt(StringTable.Get(60854), 1024), config.GetInt(StringTable.Get(60880), 768)));
-			DisplayViewport.Instance.SetFullscreenSize(new Size(config.GetInt(StringTable.Get(60908), 1280), config.GetInt(StringTable.Get(60942), 768)));
-			manager.Version = config.GetString(StringTable.Get(60978), StringTable.Get(60996));
-			LogSinkRegistry.WriteFormatToDefault(StringTable.Get(61006), new object[] { config.GetString(StringTable.Get(61034), StringTable.Get(61052)) });
+			DisplayViewport.Instance.SetWindowSize(new Size(config.ReadIntOr(StringTable.Get(60854), 1024), config.ReadIntOr(StringTable.Get(60880), 768)));
+			DisplayViewport.Instance.SetFullscreenSize(new Size(config.ReadIntOr(StringTable.Get(60908), 1280), config.ReadIntOr(StringTable.Get(60942), 768)));
+			manager.Version = config.ReadStringOr(StringTable.Get(60978), StringTable.Get(60996));
+			LogSinkRegistry.WriteFormatToDefault(StringTable.Get(61006), new object[] { config.ReadStringOr(StringTable.Get(61034), StringTable.Get(61052)) });
 			ViewRegistry.Instance.IsKnownName(StringTable.Get(61070));
 			Resources.ResourceManager.Instance.DeleteResourceFile(StringTable.Get(61114));
 			ItemTable.Default.IsValidItemName(StringTable.Get(61166));
@@ -207,28 +207,28 @@ namespace GameHost
 			GlobalProcedures.Instance.EvaluateCondition(StringTable.Get(61446));
 			Resources.ResourceManager.Instance.LoadGroup(StringTable.Get(61494));
 			ResourcePool.Instance.LoadDirectory(StringTable.Get(61506));
-			TooltipController.Instance.SetTargetText(config.GetString(StringTable.Get(61528), StringTable.Get(61552)));
-			TooltipController.Instance.SetDefaultText(config.GetString(StringTable.Get(61586), StringTable.Get(61610)));
+			TooltipController.Instance.SetTargetText(config.ReadStringOr(StringTable.Get(61528), StringTable.Get(61552)));
+			TooltipController.Instance.SetDefaultText(config.ReadStringOr(StringTable.Get(61586), StringTable.Get(61610)));
 			// Each bundle's level is set only if the bundle exists. Missing bundles are skipped.
 			Assets.HintPanel panel = AssetManager.Instance.GetBundle(StringTable.Get(61644));
 			if (panel != null)
 			{
-				panel.SetVolume(config.GetFloat(StringTable.Get(61654), 0.7f));
+				panel.SetVolume(config.ReadFloatOr(StringTable.Get(61654), 0.7f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61694));
 			if (panel != null)
 			{
-				panel.SetVolume(config.GetFloat(StringTable.Get(61708), 0.2f));
+				panel.SetVolume(config.ReadFloatOr(StringTable.Get(61708), 0.2f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61748));
 			if (panel != null)
 			{
-				panel.SetVolume(config.GetFloat(StringTable.Get(61762), 0.7f));
+				panel.SetVolume(config.ReadFloatOr(StringTable.Get(61762), 0.7f));
 			}
 			panel = AssetManager.Instance.GetBundle(StringTable.Get(61802));
 			if (panel != null)
 			{
-				panel.SetVolume(config.GetFloat(StringTable.Get(61820), 0.7f));
+				panel.SetVolume(config.ReadFloatOr(StringTable.Get(61820), 0.7f));
 			}
 			SaveManager saves = SaveManager.Instance;
 			// Profiles are loaded before ResolveLanguage because it reads the language from the
@@ -238,7 +238,7 @@ namespace GameHost
 			string language = ResolveLanguage();
 			LogSinkRegistry.WriteFormatToDefault(StringTable.Get(61892), new object[] { language });
 			LocalizationCatalog.Instance.LoadLanguage(language);
-			string productKey = config.GetString(StringTable.Get(61924), StringTable.Get(61950));
+			string productKey = config.ReadStringOr(StringTable.Get(61924), StringTable.Get(61950));
 			// The product name is a localization key, so it is looked up only after the language
 			// is loaded.
 			manager.ProductName = LocalizationCatalog.Instance.LookupText(productKey);
@@ -418,7 +418,7 @@ namespace GameHost
 		{
 			ApplicationManager manager = ApplicationManager.Instance;
 			string language = string.Empty;
-			string configured = GameConfig.Default.GetString(StringTable.Get(62782), string.Empty).ToLowerInvariant();
+			string configured = GameConfig.Default.ReadStringOr(StringTable.Get(62782), string.Empty).ToLowerInvariant();
 			string moduleLanguage = ApplicationManager.Instance.GetModuleName().ToLowerInvariant();
 			string argument = manager.GetArguments() != null && manager.GetArguments().Length > 0 ? manager.GetArguments()[0].ToLowerInvariant() : string.Empty;
 			string saved = SaveManager.Instance.GetSettings().Language.ToLowerInvariant();
@@ -439,7 +439,7 @@ namespace GameHost
 				language = moduleLanguage;
 			}
 			NamedItem item = null;
-			if (GameConfig.Default.TryGetProperty(StringTable.Get(62802), out item))
+			if (GameConfig.Default.TryGetItem(StringTable.Get(62802), out item))
 			{
 				ItemContainer languages = item as ItemContainer;
 				// Keys are matched exactly, so the lowercased candidates need lowercase keys. If the

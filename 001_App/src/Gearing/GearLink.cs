@@ -49,7 +49,7 @@ namespace Gearing
 		public override string GetAttributeName(int id)
 		{
 			if (id >= 1 && id < 2)
-				return AttributeNames.NameAt(id - 1);
+				return AttributeNames.GetName(id - 1);
 			return base.GetAttributeName(id);
 		}
 		

@@ -20,12 +20,12 @@ namespace Geometry
 
         public static Matrix3x3 RentMatrix()
         {
-            return AffineSolver.MatrixPool.btq();
+            return AffineSolver.MatrixPool.Take();
         }
 
         public static void ReturnMatrix(Matrix3x3 matrix)
         {
-            AffineSolver.MatrixPool.btr(matrix);
+            AffineSolver.MatrixPool.Return(matrix);
         }
 
 		public static bool SolveCoefficients(float[] result, Matrix3x3 matrix, float[] column)

@@ -98,7 +98,7 @@ namespace Inventory
         /// <returns>インデックスがつかない場合は負を返す。</returns>
         public override int GetAttributeIndex(string a)
         {
-            int aAttrIndex = AttributeNames.kqr(a);
+            int aAttrIndex = AttributeNames.IndexOf(a);
             if (aAttrIndex >= 0)
             {
                 return (int)eAttr.Active + aAttrIndex;
@@ -112,7 +112,7 @@ namespace Inventory
         {
             if (a >= (int)eAttr.Active && a < (int)eAttr.MAX)
             {
-                return AttributeNames.kqq(a - (int)eAttr.Active);
+                return AttributeNames.GetName(a - (int)eAttr.Active);
             }
             return base.GetAttributeName(a);
         }

@@ -109,7 +109,7 @@ namespace Items
         {
             if (a >= 0 && a < (int)eAttr.MAX)
             {
-                return AttributeNames.kqq(a);
+                return AttributeNames.GetName(a);
             }
             // Unlike classes with a base attribute range, indices outside this range give an empty
             // string, not a fallback.
@@ -120,7 +120,7 @@ namespace Items
         /// <returns>indexがつかない場合は負を返す。</returns>
         public override int GetAttributeIndex(string a)
         {
-            int aAttrIndex = AttributeNames.kqr(a);
+            int aAttrIndex = AttributeNames.IndexOf(a);
             if (aAttrIndex >= 0)
             {
                 return aAttrIndex;

@@ -79,7 +79,7 @@ namespace Lessons {
                         TutorialCollection owner = this.Owner;
                         owner.Remove(this);
                         this.KeyValue = key;
-                        owner.AddEntry(this);
+                        owner.AddItem(this);
                         return;
                     }
                 }
@@ -145,7 +145,7 @@ namespace Lessons {
         }
         
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }

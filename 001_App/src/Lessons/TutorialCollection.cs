@@ -44,7 +44,7 @@ namespace Lessons
 		public bool TryGetTutorial(string key, out Lesson result)
 		{
 			// Looks up by key only; it never adds a tutorial.
-			return this.eyt(key, out result);
+			return this.TryGetItem(key, out result);
 		}
 		/// <summary>
 		/// 指定したキーのチュートリアルを取得する
@@ -61,7 +61,7 @@ namespace Lessons
 				return lesson;
 			}
 			lesson = new Lesson(a);
-			this.eyq(lesson);
+			this.AddItem(lesson);
 			return lesson;
 		}
 		/// <summary>

@@ -124,7 +124,7 @@ namespace Lessons2 {
         /// also return a negative index.
         /// </summary>
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }

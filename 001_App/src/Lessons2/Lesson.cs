@@ -144,7 +144,7 @@ namespace Lessons2
 		{
 			if (0 <= n && 2 > n)
 			{
-				return Lesson.attributeNames.kqq(n);
+				return Lesson.attributeNames.GetName(n);
 			}
 			return base.GetAttributeName(n);
 		}
@@ -155,7 +155,7 @@ namespace Lessons2
 		/// <returns>属性のインデックス</returns>
 		public override int GetAttributeIndex(string name)
 		{
-			int num = Lesson.attributeNames.kqr(name);
+			int num = Lesson.attributeNames.IndexOf(name);
 			if (0 <= num)
 			{
 				return num;

@@ -133,7 +133,7 @@ namespace Lessons2 {
         }
         
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }

@@ -483,15 +483,6 @@ namespace Links
         }
         #endregion
 
-        public TLink eqh(int index) { return this.ItemAt(index); }
-        public TLink GetAt(int index) { return this.ItemAt(index); }
-        public TLink GetChild(int index) { return this.ItemAt(index); }
-        public TLink eqj(string name) { return this.FindItemByName(name); }
-        public void AddKey(string name) { this.AddNamedItem(name); }
-        public void RemoveKey(string name) { this.RemoveNamedItem(name); }
-        public void eqo(SceneObject owner) { this.SetOwnerOnItems(owner); }
-        public void Refresh(SceneObject owner) { this.SetOwnerOnItems(owner); }
-
         #region 静态构造函数
         /// <summary>
         /// Runs once per closed generic type. A throwaway TLink is created only to read its type

@@ -23,7 +23,6 @@ namespace Model
             ScriptMapValue = new Dictionary<string, Procedure>();
         }
 
-
         #region Parent
 
         ICopyable IChildNode.Parent
@@ -286,10 +285,6 @@ namespace Model
             return aProcedure;
         }
 
-        public Procedure FindProcedure(string theLocalName) { return FindScript(theLocalName); }
-        public Procedure GetProcedure(string theLocalName) { return FindScript(theLocalName); }
-        public Procedure gks(string theLocalName) { return FindScript(theLocalName); }
-
         public bool HasScript(string theLocalName)
         {
             return ScriptMapValue.ContainsKey(theLocalName);
@@ -313,10 +308,6 @@ namespace Model
 
             return StandardEvaluator.Instance.CallMethod(theHostObject, aProcedure, theArgs);
         }
-
-        public bool gku(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
-        public bool Raise(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
-        public bool Call(object theHostObject, string theLocalName, params object[] theArgs) { return RunScript(theHostObject, theLocalName, theArgs); }
 
         /// <summary>
         /// The key is overwritten, so a later procedure with the same key replaces the earlier one

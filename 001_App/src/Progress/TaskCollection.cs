@@ -99,7 +99,7 @@ namespace Progress
 			}
 			// A new task is made under the key and added to this list before it is returned.
 			task = new TaskProgress(a);
-			this.eyq(task);
+			this.AddItem(task);
 			return task;
 		}
 		/// <summary>

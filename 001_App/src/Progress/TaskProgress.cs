@@ -114,14 +114,14 @@ namespace Progress
 				{
 					// Inside a list the key only changes when it is free there; otherwise the call
 					// has no effect.
-					if (!this.parentList.eys(a))
+					if (!this.parentList.ContainsKey(a))
 					{
 						TaskCollection list = this.parentList;
 						// The task is taken out under its old key, renamed, then added back, so
 						// the list's index always matches the key.
-						list.eyr(this.key);
+						list.RemoveKey(this.key);
 						this.key = a;
-						list.eyq(this);
+						list.AddItem(this);
 					}
 				}
 				else
@@ -237,7 +237,7 @@ namespace Progress
 			// Only indices 0 and 1, "key" and "complete", belong to this table.
 			if (0 <= n && 2 > n)
 			{
-				return TaskProgress.attributeNames.kqq(n);
+				return TaskProgress.attributeNames.GetName(n);
 			}
 			return base.GetAttributeName(n);
 		}
@@ -248,7 +248,7 @@ namespace Progress
 		/// <returns>属性のインデックス</returns>
 		public override int GetAttributeIndex(string name)
 		{
-			int num = TaskProgress.attributeNames.kqr(name);
+			int num = TaskProgress.attributeNames.IndexOf(name);
 			if (0 <= num)
 			{
 				return num;

@@ -219,7 +219,7 @@ public class ImageResource : Resource
 	/// </summary>
 	public override int GetAttributeIndex(string name)
 	{
-		int num1 = ImageResource.AttributeNames.kqr(name);
+		int num1 = ImageResource.AttributeNames.IndexOf(name);
 		if (num1 >= 0)
 		{
 			return num1 + 3;
@@ -235,7 +235,7 @@ public class ImageResource : Resource
 	{
 		if (index >= 3 && 7 > index)
 		{
-			return ImageResource.AttributeNames.kqq(index - 3);
+			return ImageResource.AttributeNames.GetName(index - 3);
 		}
 		return base.GetAttributeName(index);
 	}

@@ -148,7 +148,7 @@ namespace Resources
         /// </summary>
         public override int GetAttributeIndex( string theName )
         {
-            int num = Movie.attributeNames.kqr( theName );
+            int num = Movie.attributeNames.IndexOf( theName );
             if ( num >= 0 )
             {
                 // Movie attributes come after the three base attributes, so ExtendFrame has index
@@ -166,7 +166,7 @@ namespace Resources
             // Only index 3 belongs to Movie; it maps back to position 0 in the local name table.
             if ( theIndex >= 3 && theIndex < 4 )
             {
-                return Movie.attributeNames.kqq( theIndex - 3 );
+                return Movie.attributeNames.GetName( theIndex - 3 );
             }
             return base.GetAttributeName( theIndex );
         }

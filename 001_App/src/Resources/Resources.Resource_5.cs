@@ -374,7 +374,7 @@ namespace Resources
         /// </summary>
         public override int GetAttributeIndex( string theName )
         {
-            int num = Resource.attributeNames.kqr( theName );
+            int num = Resource.attributeNames.IndexOf( theName );
             if ( num >= 0 )
             {
                 return num;
@@ -391,7 +391,7 @@ namespace Resources
             // from 3.
             if ( theIndex >= 0 && theIndex < 3 )
             {
-                return Resource.attributeNames.kqq( theIndex );
+                return Resource.attributeNames.GetName( theIndex );
             }
             return base.GetAttributeName( theIndex );
         }

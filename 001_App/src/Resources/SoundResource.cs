@@ -164,7 +164,7 @@ public class SoundResource : Resource
 	/// </summary>
 	public override int GetAttributeIndex(string name)
 	{
-		int num = SoundResource.AttributeNames.kqr(name);
+		int num = SoundResource.AttributeNames.IndexOf(name);
 		if (num >= 0) {
 			return num + 3;
 		}
@@ -174,7 +174,7 @@ public class SoundResource : Resource
 	public override string GetAttributeName(int index)
 	{
 		if (index >= 3 && 6 > index) {
-			return SoundResource.AttributeNames.kqq(index - 3);
+			return SoundResource.AttributeNames.GetName(index - 3);
 		}
 		return base.GetAttributeName(index);
 	}

@@ -1323,7 +1323,7 @@ namespace Links
 
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0)
                 return index;
             return base.GetAttributeIndex(name);
@@ -1336,7 +1336,7 @@ namespace Links
         {
             if (index >= 0 && index < 1)
             {
-                return attributeNames.kqq(index);
+                return attributeNames.GetName(index);
             }
             return base.GetAttributeName(index);
         }

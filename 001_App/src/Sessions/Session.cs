@@ -227,16 +227,16 @@ namespace Sessions
 						case Difficulty.Easy:
 							// The config value is read as an int and cast to uint, so a negative
 							// value wraps to a very large amount.
-							slot.AddAmount(0u, (uint) GameConfig.Default.GetInt(StringTable.Get(68834), 0));
+							slot.AddAmount(0u, (uint) GameConfig.Default.ReadIntOr(StringTable.Get(68834), 0));
 							break;
 						case Difficulty.Normal:
-							slot.AddAmount(0u, (uint) GameConfig.Default.GetInt(StringTable.Get(68864), 0));
+							slot.AddAmount(0u, (uint) GameConfig.Default.ReadIntOr(StringTable.Get(68864), 0));
 							break;
 						case Difficulty.Hard:
-							slot.AddAmount(0u, (uint) GameConfig.Default.GetInt(StringTable.Get(68898), 0));
+							slot.AddAmount(0u, (uint) GameConfig.Default.ReadIntOr(StringTable.Get(68898), 0));
 							break;
 						case Difficulty.Expert:
-							slot.AddAmount(0u, (uint) GameConfig.Default.GetInt(StringTable.Get(68928), 0));
+							slot.AddAmount(0u, (uint) GameConfig.Default.ReadIntOr(StringTable.Get(68928), 0));
 							break;
 					}
 				}
@@ -255,7 +255,7 @@ namespace Sessions
 		public override int GetAttributeIndex(string a)
 		{
 			var
-				index = Session.attributeNames.GetIndex(a);
+				index = Session.attributeNames.IndexOf(a);
 			return index >= 0 ? index : base.GetAttributeIndex(a);
 		}
 
@@ -397,7 +397,7 @@ namespace Sessions
 		{
 			if (theSceneType == StringTable.Get(68968) && theSceneName == StringTable.Get(68990))
 			{
-				SurveyElement.Instance.SetValue(StringTable.Get(69006), true);
+				SurveyElement.Instance.AssignValue(StringTable.Get(69006), true);
 			}
 			var
 				title = theSceneType;

@@ -328,7 +328,7 @@ namespace Tasks
 		{
 			if (0 <= n && 6 > n)
 			{
-				return TaskEntry.attributeNames.kqq(n);
+				return TaskEntry.attributeNames.GetName(n);
 			}
 			// Unknown indices give an empty name instead of going to the base class.
 			return string.Empty;
@@ -340,7 +340,7 @@ namespace Tasks
 		/// <returns>属性のインデックス</returns>
 		public override int GetAttributeIndex(string name)
 		{
-			int num = TaskEntry.attributeNames.kqr(name);
+			int num = TaskEntry.attributeNames.IndexOf(name);
 			if (0 <= num)
 			{
 				return num;

@@ -55,14 +55,14 @@ namespace VariableModel
                 {
                     // A key that is taken or rejected by the table leaves the rename silently
                     // undone; callers cannot tell from the return.
-                    if ((!container.eys(value)) && container.IsValidKey(value))
+                    if ((!container.ContainsKey(value)) && container.IsValidKey(value))
                     {
                         VariableTable thisParent = container;
                         // The entry is removed under the old key before the key changes, otherwise
                         // the table would keep a stale mapping.
-                        thisParent.eyr(key);
+                        thisParent.RemoveKey(key);
                         key = value;
-                        thisParent.eyq(this);
+                        thisParent.AddItem(this);
                     }
                 }
                 else
@@ -177,14 +177,14 @@ namespace VariableModel
         {
             if (attributeIndex >= 0 && attributeIndex < 2)
             {
-                return attributeNames.kqq(attributeIndex);
+                return attributeNames.GetName(attributeIndex);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName)
         {
-            int index = attributeNames.kqr(attributeName);
+            int index = attributeNames.IndexOf(attributeName);
             if (index >= 0)
             {
                 return index;

@@ -188,14 +188,14 @@ namespace VariableTree
         {
             if (attributeIndex >= 0 && attributeIndex < 2)
             {
-                return attributeNames.kqq(attributeIndex);
+                return attributeNames.GetName(attributeIndex);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string attributeName)
         {
-            int index = attributeNames.kqr(attributeName);
+            int index = attributeNames.IndexOf(attributeName);
             if (index >= 0)
             {
                 return index;

@@ -125,7 +125,7 @@ namespace App.Cases
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 // Case attributes start at index 0; the type adds no offset over its base.
@@ -141,7 +141,7 @@ namespace App.Cases
         {
             if (attribIndex >= 0 && attribIndex < 2)
             {
-                return AttributeNames.kqq(attribIndex);
+                return AttributeNames.GetName(attribIndex);
             }
             return base.GetAttributeName(attribIndex);
         }

@@ -252,7 +252,7 @@ namespace App.Connections
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = CaseBranch.AttributeNames.kqr(name);
+			int index = CaseBranch.AttributeNames.IndexOf(name);
 			if (index >= 0)
 			{
 				return index;
@@ -264,7 +264,7 @@ namespace App.Connections
 		{
 			if (index >= 0 && index < 7)
 			{
-				return CaseBranch.AttributeNames.kqq(index);
+				return CaseBranch.AttributeNames.GetName(index);
 			}
 			return base.GetAttributeName(index);
 		}

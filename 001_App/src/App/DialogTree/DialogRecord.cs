@@ -176,7 +176,7 @@ namespace App.DialogTree {
         }
         
         public override int GetAttributeIndex(string name) {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if ((index >= 0)) {
                 return index;
             }

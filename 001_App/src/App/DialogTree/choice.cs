@@ -117,7 +117,7 @@ namespace App.DialogTree
         public override int GetAttributeIndex(string name)
         {
             // A name found in this class's table wins over one of the same name in the base class.
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
                 return index;
             return base.GetAttributeIndex(name);
@@ -128,7 +128,7 @@ namespace App.DialogTree
             // Indices 0 to 2 belong to this class, and the check must stay in step with
             // GetAttributeCount and the ChoiceAttribute cases.
             if (index >= 0 && index < 3)
-                return AttributeNames.kqq(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
 

@@ -177,7 +177,7 @@ namespace App.DialogTree
 
         public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
                 return index;
             return base.GetAttributeIndex(name);
@@ -188,7 +188,7 @@ namespace App.DialogTree
             // Indices 0 to 4 belong to this class and must match GetAttributeCount and the
             // NodeAttribute cases.
             if (index >= 0 && index < 5)
-                return AttributeNames.kqq(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
 

@@ -100,8 +100,8 @@ namespace App.Drawing
         /// through to the base.
         /// </summary>
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 10; }
-        public override string GetAttributeName(int index) => (index >= 10 && index < 17) ? attributeNames.kqq(index - 10) : base.GetAttributeName(index);
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 10; }
+        public override string GetAttributeName(int index) => (index >= 10 && index < 17) ? attributeNames.GetName(index - 10) : base.GetAttributeName(index);
         /// <summary>
         /// Must stay at 10 plus the seven names in the static table.
         /// </summary>
@@ -489,11 +489,11 @@ namespace App.Drawing
         protected override void OnStateUpdate() { base.OnStateUpdate(); UpdateGeometry(); }
 
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 9; }
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 9; }
         /// <summary>
         /// Only index 9 belongs to this class; 10 must match GetAttributeCount.
         /// </summary>
-        public override string GetAttributeName(int index) => (index >= 9 && index < 10) ? attributeNames.kqq(index - 9) : base.GetAttributeName(index);
+        public override string GetAttributeName(int index) => (index >= 9 && index < 10) ? attributeNames.GetName(index - 9) : base.GetAttributeName(index);
         public override bool SetAttribute(int index, Serialization.AttributeReader reader)
         { if ((TextLabelAttribute)index == TextLabelAttribute.Text) { SetText(Serialization.ReaderExtensions.ReadString(reader)); return true; } return base.SetAttribute(index, reader); }
         public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
@@ -596,8 +596,8 @@ namespace App.Drawing
         }
 
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 13; }
-        public override string GetAttributeName(int index) => (index >= 13 && index < 14) ? attributeNames.kqq(index - 13) : base.GetAttributeName(index);
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 13; }
+        public override string GetAttributeName(int index) => (index >= 13 && index < 14) ? attributeNames.GetName(index - 13) : base.GetAttributeName(index);
         public override int GetAttributeCount() => 14;
 
         /// <summary>
@@ -672,7 +672,7 @@ namespace Execution
         {
             // Every held value goes back to the pool before the array is cleared; a factory must
             // be set, or this call fails on any non-empty collection.
-            for (int i = 0; i < items.Count; i++) { factory.btr(items[i]); }
+            for (int i = 0; i < items.Count; i++) { factory.Return(items[i]); }
             items.Clear();
         }
 
@@ -680,30 +680,30 @@ namespace Execution
         {
             // Values past the new size are returned to the pool from the end down before the array
             // shrinks.
-            for (int i = items.Count - 1; i >= size; i--) { factory.btr(items[i]); }
+            for (int i = items.Count - 1; i >= size; i--) { factory.Return(items[i]); }
             int oldCount = items.Count;
             items.Resize(size);
             // New slots are filled from the pool, so after growing every index holds a value.
-            for (int i = oldCount; i < size; i++) { items[i] = factory.btq(); }
+            for (int i = oldCount; i < size; i++) { items[i] = factory.Take(); }
         }
 
         /// <summary>
         /// The value is copied into a pooled instance; the caller keeps its own object.
         /// </summary>
-        public void Add(Components.DataValue value) { var item = factory.btq(); item.CopyFrom(value); items.Append(item); }
-        public void InsertItem(int index, Components.DataValue value) { var item = factory.btq(); item.CopyFrom(value); items.Insert(index, item); }
+        public void Add(Components.DataValue value) { var item = factory.Take(); item.CopyFrom(value); items.Append(item); }
+        public void InsertItem(int index, Components.DataValue value) { var item = factory.Take(); item.CopyFrom(value); items.Insert(index, item); }
 
         public void RemoveItemAt(int index)
         {
             var item = items.GetAt(index);
             // A null slot is left in place and not removed.
             if (item == null) return;
-            factory.btr(item);
+            factory.Return(item);
             items.RemoveAt(index);
         }
 
         public void RemoveLast()
-        { var item = items.LastItem(); if (item != null) { factory.btr(item); items.RemoveLast(); } }
+        { var item = items.LastItem(); if (item != null) { factory.Return(item); items.RemoveLast(); } }
 
         public int IndexOf(Components.DataValue value)
         {

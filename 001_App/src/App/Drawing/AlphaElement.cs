@@ -49,7 +49,7 @@ namespace App.Drawing {
         public override int GetAttributeIndex(string name) {
             // Local names map to 13 and up. A name not in this table falls through to the base
             // lookup.
-            int num = AlphaElement.AttributeNames.kqr(name);
+            int num = AlphaElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 13;
             }
@@ -60,7 +60,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 14) {
-                return AlphaElement.AttributeNames.kqq(index - 13);
+                return AlphaElement.AttributeNames.GetName(index - 13);
             }
             return base.GetAttributeName(index);
         }

@@ -61,7 +61,7 @@ namespace App.Drawing {
             return base.Lerp(left, right, t);
         }
         public override int GetAttributeIndex(string name) {
-            int num = AnchorElement.AttributeNames.kqr(name);
+            int num = AnchorElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 13;
             }
@@ -72,7 +72,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 14) {
-                return AnchorElement.AttributeNames.kqq(index - 13);
+                return AnchorElement.AttributeNames.GetName(index - 13);
             }
             return base.GetAttributeName(index);
         }

@@ -198,7 +198,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = DragHandle.AttributeNames.kqr(name);
+			int index = DragHandle.AttributeNames.IndexOf(name);
 			if (index >= 0)
 			{
 				// Six own attributes follow the base's 16, at indices 16 to 21, so the count is
@@ -212,7 +212,7 @@ namespace App.Drawing
 		{
 			if (index >= 16 && index < 22)
 			{
-				return DragHandle.AttributeNames.kqq(index - 16);
+				return DragHandle.AttributeNames.GetName(index - 16);
 			}
 			return base.GetAttributeName(index);
 		}

@@ -162,7 +162,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = LineEmitter.AttributeNames.kqr(name);
+			int index = LineEmitter.AttributeNames.IndexOf(name);
 			if (index >= 0)
 			{
 				// Own attributes follow the base class's 13, so they use indices 13 and 14;
@@ -176,7 +176,7 @@ namespace App.Drawing
 		{
 			if (index >= 13 && index < 15)
 			{
-				return LineEmitter.AttributeNames.kqq(index - 13);
+				return LineEmitter.AttributeNames.GetName(index - 13);
 			}
 			return base.GetAttributeName(index);
 		}

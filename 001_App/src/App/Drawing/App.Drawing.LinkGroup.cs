@@ -53,7 +53,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = LinkGroup.AttributeNames.kqr(name);
+			int index = LinkGroup.AttributeNames.IndexOf(name);
 			if (index >= 0)
 			{
 				return index + 9;
@@ -65,7 +65,7 @@ namespace App.Drawing
 		{
 			if (index >= 9 && index < 10)
 			{
-				return LinkGroup.AttributeNames.kqq(index - 9);
+				return LinkGroup.AttributeNames.GetName(index - 9);
 			}
 			return base.GetAttributeName(index);
 		}

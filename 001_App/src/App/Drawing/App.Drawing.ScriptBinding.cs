@@ -67,7 +67,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = ScriptBinding.AttributeNames.kqr(name);
+			int index = ScriptBinding.AttributeNames.IndexOf(name);
 			if (index >= 0)
 			{
 				// The single own attribute comes after the base's 8, at index 8; the count of 9
@@ -81,7 +81,7 @@ namespace App.Drawing
 		{
 			if (index >= 8 && index < 9)
 			{
-				return ScriptBinding.AttributeNames.kqq(index - 8);
+				return ScriptBinding.AttributeNames.GetName(index - 8);
 			}
 			return base.GetAttributeName(index);
 		}

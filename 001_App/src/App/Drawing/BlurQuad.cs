@@ -99,7 +99,7 @@ namespace App.Drawing
         {
             if (index >= 9 &&
                 index < 10)
-                return AttributeNames.NameAt(index - 9);
+                return AttributeNames.GetName(index - 9);
             return base.GetAttributeName(index);
         }
 

@@ -69,7 +69,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 // Indices 0 to 11 belong to the base class; the rectangle is attribute 12 of 13.
@@ -83,7 +83,7 @@ namespace App.Drawing
         {
             if (index >= 12 && index < 13)
             {
-                return AttributeNames.kqq(index - 12);
+                return AttributeNames.GetName(index - 12);
             }
 
             return base.GetAttributeName(index);

@@ -144,7 +144,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string a)
 		{
-			int num = attributeNames.kqr(a);
+			int num = attributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// Circle attributes take indices 13 and 14, after the 13 emitter attributes.
@@ -157,7 +157,7 @@ namespace App.Drawing
 		{
 			if (a >= 13 && a < 15)
 			{
-				return attributeNames.kqq(a - 13);
+				return attributeNames.GetName(a - 13);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -217,7 +217,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string a)
 		{
-			int num = attributeNames.kqr(a);
+			int num = attributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 9;
@@ -234,7 +234,7 @@ namespace App.Drawing
 		{
 			if (a >= 9 && a < 10)
 			{
-				return attributeNames.kqq(a - 9);
+				return attributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -208,7 +208,7 @@ namespace App.Drawing
             bool aRet = true;
             for (int aDnStep = ConditionsValue.Count, anIndex = 0; anIndex < aDnStep; ++anIndex)
             {
-                aRet = aRet && ConditionsValue.GetAt(anIndex).IsPaused();
+                aRet = aRet && ConditionsValue.ItemAt(anIndex).IsPaused();
             }
             return aRet;
         }
@@ -219,7 +219,7 @@ namespace App.Drawing
             bool aRet = true;
             for (int aDnStep = ConditionsValue.Count, anIndex = 0; anIndex < aDnStep; ++anIndex)
             {
-                aRet = aRet && ConditionsValue.GetAt(anIndex).Evaluate();
+                aRet = aRet && ConditionsValue.ItemAt(anIndex).Evaluate();
             }
             return aRet;
         }
@@ -235,7 +235,7 @@ namespace App.Drawing
                 SceneObject aRoot = Root as SceneObject;
                 for (int aDnStep = ConditionsValue.Count, anIndex = 0; anIndex < aDnStep; ++anIndex)
                 {
-                    FrameCondition aCondition = ConditionsValue.GetAt(anIndex);
+                    FrameCondition aCondition = ConditionsValue.ItemAt(anIndex);
                     if (!aCondition.MatchesTarget())
                     {
                         if (aCondition.LinkedEntity() != null)

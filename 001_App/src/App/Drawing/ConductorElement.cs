@@ -198,7 +198,7 @@ namespace App.Drawing
         }
         public override int GetAttributeIndex(string name)
         {
-            int num = AttributeNames.kqr(name);
+            int num = AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 // Conductor attributes take indices 11 to 13, immediately after the 11 that
@@ -211,7 +211,7 @@ namespace App.Drawing
         {
             if (index >= 11 && index < 14)
             {
-                return AttributeNames.kqq(index - 11);
+                return AttributeNames.GetName(index - 11);
             }
             return base.GetAttributeName(index);
         }

@@ -93,7 +93,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 // This single attribute sits at index 17, after the base's 17, giving a count of
@@ -110,7 +110,7 @@ namespace App.Drawing
         {
             if (attribIndex >= 17 && attribIndex < 18)
             {
-                return AttributeNames.kqq(attribIndex - 17);
+                return AttributeNames.GetName(attribIndex - 17);
             }
             return base.GetAttributeName(attribIndex);
         }
@@ -217,7 +217,7 @@ namespace App.Drawing
                     {
                         // The callback receives the dragged owner's key as its only argument, even
                         // when the case matched through the fallback.
-                        ScriptModule.gku(this, kSwitchCase.GetCallbackName(), new object[] { dragged.GetOwner().GetKey() });
+                        ScriptModule.RunScript(this, kSwitchCase.GetCallbackName(), new object[] { dragged.GetOwner().GetKey() });
                     }
                 }
             }

@@ -71,7 +71,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return (index >= 14 && index < 15) ? attribute_object.NameAt(index - 14) : base.GetAttributeName(index);
+            return (index >= 14 && index < 15) ? attribute_object.GetName(index - 14) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

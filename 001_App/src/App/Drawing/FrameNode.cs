@@ -274,7 +274,7 @@ namespace App.Drawing
         {
             // The name table holds the four names of this class in the order of indices 9 to 12,
             // so a table position plus 9 gives the attribute index.
-            int num = FrameNode.AttributeNames.kqr(name);
+            int num = FrameNode.AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 return num + 9;
@@ -293,7 +293,7 @@ namespace App.Drawing
             // the base class.
             if (index >= 9 && index < 13)
             {
-                return FrameNode.AttributeNames.kqq(index - 9);
+                return FrameNode.AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }

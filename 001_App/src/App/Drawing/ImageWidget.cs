@@ -268,7 +268,7 @@ namespace App.Drawing
         /// <returns>Member variable index.</returns>
         public override int GetAttributeIndex(string key)
         {
-            int num = AttributeNames.kqr(key);
+            int num = AttributeNames.IndexOf(key);
             if (num >= 0)
             {
                 // Own attributes start at 9, after the attribute indices of the base type.
@@ -292,7 +292,7 @@ namespace App.Drawing
             // Only index 9 belongs to this type; GetAttributeCount returns 10 to match.
             if (index >= 9 && index < 10)
             {
-                return AttributeNames.kqq(index - 9);
+                return AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }

@@ -73,7 +73,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return (index >= 13 && index < 14) ? attribute_object.NameAt(index - 13) : base.GetAttributeName(index);
+            return (index >= 13 && index < 14) ? attribute_object.GetName(index - 13) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

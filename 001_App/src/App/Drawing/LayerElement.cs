@@ -174,7 +174,7 @@ namespace App.Drawing {
             this.ApplyChanges();
         }
         public override int GetAttributeIndex(string name) {
-            int num = LayerElement.AttributeNames.kqr(name);
+            int num = LayerElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 9;
             }
@@ -185,7 +185,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 12) {
-                return LayerElement.AttributeNames.kqq(index - 9);
+                return LayerElement.AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }

@@ -56,7 +56,7 @@ namespace App.Drawing {
             return base.Lerp(left, right, t);
         }
         public override int GetAttributeIndex(string name) {
-            int num = MatrixElement.AttributeNames.kqr(name);
+            int num = MatrixElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 12;
             }
@@ -67,7 +67,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 13) {
-                return MatrixElement.AttributeNames.kqq(index - 12);
+                return MatrixElement.AttributeNames.GetName(index - 12);
             }
             return base.GetAttributeName(index);
         }

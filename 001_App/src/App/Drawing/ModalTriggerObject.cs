@@ -71,7 +71,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return index >= 20 && index < 21 ? attribute_object.NameAt(index - 20) : base.GetAttributeName(index);
+            return index >= 20 && index < 21 ? attribute_object.GetName(index - 20) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

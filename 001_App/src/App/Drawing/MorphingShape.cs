@@ -86,7 +86,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return (index >= 12 && index < 13) ? attribute_object.NameAt(index - 12) : base.GetAttributeName(index);
+            return (index >= 12 && index < 13) ? attribute_object.GetName(index - 12) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

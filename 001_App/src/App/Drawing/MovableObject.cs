@@ -214,7 +214,7 @@ namespace App.Drawing
             // Names in AttributeNames take indices 16 to 21, after the base class's 16 attributes;
             // GetAttributeName and GetAttributeCount use the same 16 and 22 and must change with
             // them.
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 return fieldIdx + 16;
@@ -229,7 +229,7 @@ namespace App.Drawing
         {
             if (attribIndex >= 16 && attribIndex < 22)
             {
-                return AttributeNames.kqq(attribIndex - 16);
+                return AttributeNames.GetName(attribIndex - 16);
             }
             return base.GetAttributeName(attribIndex);
         }
@@ -338,7 +338,7 @@ namespace App.Drawing
             DragStart = (Matrix2)Transform * absPos;
             DragOffset = DragStart - GetOrigin();
             IsDragging = true;
-            Scripting.gku(this, GrabCallback, new object[0]);
+            Scripting.RunScript(this, GrabCallback, new object[0]);
 
         }
         public override void OnRedirected(Vector22 absPos)
@@ -390,7 +390,7 @@ namespace App.Drawing
                     // position.
                     SnapToNearestFrame();
                 }
-                Scripting.gku(this, ReleaseCallback, new object[0]);
+                Scripting.RunScript(this, ReleaseCallback, new object[0]);
             }
             base.OnDisengaged(touchInfo, absPos);
         }

@@ -182,7 +182,7 @@ namespace App.Drawing {
             this.TryAdvanceFrame();
         }
         public override int GetAttributeIndex(string name) {
-            int num = MovieElement.AttributeNames.kqr(name);
+            int num = MovieElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 9;
             }
@@ -193,7 +193,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 12) {
-                return MovieElement.AttributeNames.kqq(index - 9);
+                return MovieElement.AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }

@@ -57,7 +57,7 @@ namespace App.Drawing {
             return base.Lerp(left, right, t);
         }
         public override int GetAttributeIndex(string name) {
-            int num = OffsetElement.AttributeNames.kqr(name);
+            int num = OffsetElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 13;
             }
@@ -68,7 +68,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 15) {
-                return OffsetElement.AttributeNames.kqq(index - 13);
+                return OffsetElement.AttributeNames.GetName(index - 13);
             }
             return base.GetAttributeName(index);
         }

@@ -414,7 +414,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string a)
 		{
-			int num = attributeNames.kqr(a);
+			int num = attributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// Local names take indices 9..12, after the base attributes.
@@ -432,7 +432,7 @@ namespace App.Drawing
 		{
 			if (a >= 9 && a < 13)
 			{
-				return attributeNames.kqq(a - 9);
+				return attributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

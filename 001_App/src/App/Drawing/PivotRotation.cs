@@ -142,7 +142,7 @@ namespace App.Drawing
         {
             if (index >= 8 &&
                 index < 12)
-                return AttributeNames.NameAt(index - 8);
+                return AttributeNames.GetName(index - 8);
             return base.GetAttributeName(index);
         }
 
@@ -369,7 +369,7 @@ namespace App.Drawing
         {
             if (index >= 12 &&
                 index < 13)
-                return AttributeNames.NameAt(index - 12);
+                return AttributeNames.GetName(index - 12);
             return base.GetAttributeName(index);
         }
 

@@ -151,7 +151,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 // Attribute indices 13 and 14 follow the base's 13; the range in GetAttributeName
@@ -168,7 +168,7 @@ namespace App.Drawing
         {
             if (attribIndex >= 13 && attribIndex < 15)
             {
-                return AttributeNames.kqq(attribIndex - 13);
+                return AttributeNames.GetName(attribIndex - 13);
             }
             return base.GetAttributeName(attribIndex);
         }

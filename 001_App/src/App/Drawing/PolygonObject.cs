@@ -163,7 +163,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return index >= 10 && index < 11 ? attribute_object.NameAt(index - 10) : base.GetAttributeName(index);
+            return index >= 10 && index < 11 ? attribute_object.GetName(index - 10) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

@@ -120,7 +120,7 @@ namespace App.Drawing
         }
         public override int GetAttributeIndex(string name)
         {
-            int num = AttributeNames.kqr(name);
+            int num = AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 // Polyline attributes start at index 10, immediately after the 10 that
@@ -133,7 +133,7 @@ namespace App.Drawing
         {
             if (index >= 10 && index < 11)
             {
-                return AttributeNames.kqq(index - 10);
+                return AttributeNames.GetName(index - 10);
             }
             return base.GetAttributeName(index);
         }

@@ -164,7 +164,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 // Indices 17 and 18 follow the base's 17; the range in GetAttributeName and the
@@ -181,7 +181,7 @@ namespace App.Drawing
         {
             if (attribIndex >= 17 && attribIndex < 19)
             {
-                return AttributeNames.kqq(attribIndex - 17);
+                return AttributeNames.GetName(attribIndex - 17);
             }
             return base.GetAttributeName(attribIndex);
         }

@@ -213,7 +213,7 @@ namespace App.Drawing
 
             StartAngle = Angle;
             IsDragging = true;
-            Scripting.gku(this, GrabCallback, new object[0]);
+            Scripting.RunScript(this, GrabCallback, new object[0]);
 
         }
 
@@ -266,7 +266,7 @@ namespace App.Drawing
                 {
                     SnapToNearestFrame();
                 }
-                Scripting.gku(this, ReleaseCallback, new object[0]);
+                Scripting.RunScript(this, ReleaseCallback, new object[0]);
             }
             base.OnDisengaged(a, b);
         }
@@ -287,7 +287,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 return fieldIdx + 16;
@@ -303,7 +303,7 @@ namespace App.Drawing
             // The six names take indices 16 to 21; the first has no field of its own here.
             if (attribIndex >= 16 && attribIndex < 22)
             {
-                return AttributeNames.kqq(attribIndex - 16);
+                return AttributeNames.GetName(attribIndex - 16);
             }
             return base.GetAttributeName(attribIndex);
         }

@@ -1425,7 +1425,7 @@ namespace App.Drawing
         {
             // Name table index i maps to attribute i + 3. For example, table entry 0 is attribute
             // 3 (enabled) and entry 5 is attribute 8 (label).
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if(index >= 0)
             {
                 return (index + 3);
@@ -1444,7 +1444,7 @@ namespace App.Drawing
             // base.
             if((index >= 3) && (index < 9))
             {
-                return attributeNames.kqq(index - 3);
+                return attributeNames.GetName(index - 3);
             }
             return base.GetAttributeName(index);
         }

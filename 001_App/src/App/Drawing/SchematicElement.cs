@@ -305,7 +305,7 @@ namespace App.Drawing
         }
         public override int GetAttributeIndex(string name)
         {
-            int num = AttributeNames.kqr(name);
+            int num = AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 // Attribute index 9 is this class's single attribute, placed after the 9 that the
@@ -318,7 +318,7 @@ namespace App.Drawing
         {
             if (index >= 9 && index < 10)
             {
-                return AttributeNames.kqq(index - 9);
+                return AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }

@@ -243,7 +243,7 @@ namespace App.Drawing
         /// <returns>Member variable index.</returns>
         public override int GetAttributeIndex(string key)
         {
-            int num = AttributeNames.kqr(key);
+            int num = AttributeNames.IndexOf(key);
             if (num >= 0)
             {
                 return num + 10;
@@ -259,7 +259,7 @@ namespace App.Drawing
         {
             if (index >= 10 && index < 16)
             {
-                return AttributeNames.kqq(index - 10);
+                return AttributeNames.GetName(index - 10);
             }
             return base.GetAttributeName(index);
         }

@@ -234,7 +234,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return index >= 11 && index < 17 ? attribute_object.NameAt(index - 11) : base.GetAttributeName(index);
+            return index >= 11 && index < 17 ? attribute_object.GetName(index - 11) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

@@ -50,7 +50,7 @@ namespace App.Drawing {
             return base.Lerp(left, right, t);
         }
         public override int GetAttributeIndex(string name) {
-            int num = SizedElement.AttributeNames.kqr(name);
+            int num = SizedElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 12;
             }
@@ -61,7 +61,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 13) {
-                return SizedElement.AttributeNames.kqq(index - 12);
+                return SizedElement.AttributeNames.GetName(index - 12);
             }
             return base.GetAttributeName(index);
         }

@@ -59,7 +59,7 @@ namespace App.Drawing
 		/// </summary>
 		public override int GetAttributeIndex(string name)
 		{
-			int index = attributeNames.GetIndex(name);
+			int index = attributeNames.IndexOf(name);
 
 			// jump offsetを求める
 			if (index >= 0)

@@ -85,7 +85,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = attributeNames.GetIndex(name);
+			int index = attributeNames.IndexOf(name);
 
 			// jump offsetを求める
 			if (index >= 0)

@@ -279,7 +279,7 @@ namespace App.Drawing
         {
             if (index >= 10 &&
                 index < 11)
-                return AttributeNames.NameAt(index - 10);
+                return AttributeNames.GetName(index - 10);
             return base.GetAttributeName(index);
         }
 

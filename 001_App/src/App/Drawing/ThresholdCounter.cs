@@ -298,7 +298,7 @@ namespace App.Drawing
 
                 for (int i = 0; i < z1; i++)
                 {
-                    Pin z2 = this.Slots.GetChild(i);
+                    Pin z2 = this.Slots.ItemAt(i);
                     if (!z2.MatchesTarget())
                     {
                         // The handler is taken off the old object before relinking, so an object
@@ -336,7 +336,7 @@ namespace App.Drawing
 
             for (int i = 0; i < z1; i++)
             {
-                Pin z2 = this.Slots.GetChild(i);
+                Pin z2 = this.Slots.ItemAt(i);
                 // The unsigned frame is cast to int, so a frame above int.MaxValue becomes
                 // negative.
                 d1 += ((int)z2.GetFrame()) * (z2.GetState() == PinState.Add ? 1 : -1);

@@ -248,7 +248,7 @@ namespace App.Drawing
 
         public override string GetAttributeName(int index)
         {
-            return index >= 17 && index < 20 ? attribute_object.NameAt(index - 17) : base.GetAttributeName(index);
+            return index >= 17 && index < 20 ? attribute_object.GetName(index - 17) : base.GetAttributeName(index);
         }
 
         public override int GetAttributeCount()

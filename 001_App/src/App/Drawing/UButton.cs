@@ -236,7 +236,7 @@ namespace App.Drawing
         /// <returns>Member variable index.</returns>
         public override int GetAttributeIndex(string key)
         {
-            int index = AttributeNames.kqr(key);
+            int index = AttributeNames.IndexOf(key);
             if (index >= 0)
             {
                 // Own attributes start at 16, after the 16 of ScriptedWidget.
@@ -253,7 +253,7 @@ namespace App.Drawing
         {
             if (index >= 16 && index < 17)
             {
-                return AttributeNames.kqq(index - 16);
+                return AttributeNames.GetName(index - 16);
             }
             return base.GetAttributeName(index);
         }
@@ -790,7 +790,7 @@ namespace App.Drawing
         }
         public override int GetAttributeIndex(string key)
         {
-            int index = AttributeNames.kqr(key);
+            int index = AttributeNames.IndexOf(key);
             if (index >= 0)
             {
                 // The 14 own attributes occupy indices 12 to 25.
@@ -828,7 +828,7 @@ namespace App.Drawing
         {
             if (index >= 12 && index < 26)
             {
-                return AttributeNames.kqq(index - 12);
+                return AttributeNames.GetName(index - 12);
             }
             return base.GetAttributeName(index);
         }

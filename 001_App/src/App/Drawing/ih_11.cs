@@ -41,7 +41,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 return b + 14;
@@ -56,7 +56,7 @@ namespace App.Drawing
         {
             if (a >= 14 && a < 15)
             {
-                return AttributeNames.kqq(a - 14);
+                return AttributeNames.GetName(a - 14);
             }
             return base.GetAttributeName(a);
         }
@@ -162,7 +162,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 // Single local name maps to index 9; a placeholder that is read and written as
@@ -176,7 +176,7 @@ namespace App.Drawing
         {
             if (a >= 9 && a < 10)
             {
-                return AttributeNames.kqq(a - 9);
+                return AttributeNames.GetName(a - 9);
             }
             return base.GetAttributeName(a);
         }

@@ -796,7 +796,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 // Local names 0 to 8 map to indices 10 to 18 in table order, so names 7 and 8 pair
@@ -813,7 +813,7 @@ namespace App.Drawing
         {
             if (a >= 10 && a < 19)
             {
-                return AttributeNames.kqq(a - 10);
+                return AttributeNames.GetName(a - 10);
             }
             return base.GetAttributeName(a);
         }
@@ -1180,7 +1180,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 return b + 19;
@@ -1192,7 +1192,7 @@ namespace App.Drawing
         {
             if (a >= 19 && a < 20)
             {
-                return AttributeNames.kqq(a - 19);
+                return AttributeNames.GetName(a - 19);
             }
             return base.GetAttributeName(a);
         }

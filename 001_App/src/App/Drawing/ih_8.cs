@@ -126,7 +126,7 @@ namespace App.Drawing
         {
             // Local name index 0 maps to attribute 13 and 1 to 14; this offset, the range in
             // GetAttributeName and the count of 15 must move together.
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 return b + 13;
@@ -138,7 +138,7 @@ namespace App.Drawing
         {
             if (a >= 13 && a < 15)
             {
-                return AttributeNames.kqq(a - 13);
+                return AttributeNames.GetName(a - 13);
             }
             return base.GetAttributeName(a);
         }
@@ -261,7 +261,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 // Single local name maps to index 15; keep in step with the range check and the
@@ -275,7 +275,7 @@ namespace App.Drawing
         {
             if (a >= 15 && a < 16)
             {
-                return AttributeNames.kqq(a - 15);
+                return AttributeNames.GetName(a - 15);
             }
             return base.GetAttributeName(a);
         }

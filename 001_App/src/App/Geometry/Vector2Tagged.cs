@@ -167,7 +167,7 @@ namespace App.Geometry
 		/// </summary>
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// Index 0 belongs to the base coordinates, so the colour attribute takes index 1.
@@ -183,7 +183,7 @@ namespace App.Geometry
 		{
 			if (a >= 1 && a < 2)
 			{
-				return AttributeNames.kqq(a - 1);
+				return AttributeNames.GetName(a - 1);
 			}
 			return base.GetAttributeName(a);
 		}

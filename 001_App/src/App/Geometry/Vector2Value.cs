@@ -168,7 +168,7 @@ namespace App.Geometry
 		/// </summary>
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// The index is not offset, since this type's attributes start at 0.
@@ -184,7 +184,7 @@ namespace App.Geometry
 		{
 			if (a >= 0 && a < 1)
 			{
-				return AttributeNames.kqq(a);
+				return AttributeNames.GetName(a);
 			}
 			return base.GetAttributeName(a);
 		}

@@ -145,13 +145,13 @@ namespace App.Logic {
 
         public override string GetAttributeName(Int32 attribute){
             if (attribute >= 1 && attribute < 2){
-                return attributeNames.kqq(attribute - 1);
+                return attributeNames.GetName(attribute - 1);
             }
             return string.Empty;
         }
 
         public override int GetAttributeIndex(string name){
-            int num = attributeNames.kqr(name);
+            int num = attributeNames.IndexOf(name);
             if (num >= 0){
                 return num + 1;
             }

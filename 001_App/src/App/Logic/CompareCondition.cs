@@ -118,7 +118,7 @@ namespace App.Logic
 
         public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 return (index + 1);
@@ -132,7 +132,7 @@ namespace App.Logic
         {
             if ((index >= 1) && (index < 2))
             {
-                return AttributeNames.kqq(index - 1);
+                return AttributeNames.GetName(index - 1);
             }
             return string.Empty;
         }

@@ -93,7 +93,7 @@ namespace App.Logic
             // is mapped back to 0 in its own table.
             if (attrIdx >= 1 && attrIdx < 2)
             {
-                return attributeNames.Name(attrIdx - 1);
+                return attributeNames.GetName(attrIdx - 1);
             }
             else
             {
@@ -103,7 +103,7 @@ namespace App.Logic
 
         public override int GetAttributeIndex(string attrName)
         {
-            int idx = attributeNames.Index(attrName);
+            int idx = attributeNames.IndexOf(attrName);
             // Local index plus one gives the combined index, matching GetAttributeName.
             if (idx >= 0)
                 return idx + 1;

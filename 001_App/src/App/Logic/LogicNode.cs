@@ -140,14 +140,14 @@ namespace App.Logic
 			// and every other index has no name.
 			if (num >= 1 && num < 2)
 			{
-				return AttributeNames.kqq(num - 1);
+				return AttributeNames.GetName(num - 1);
 			}
 			return string.Empty;
 		}
 
 		public override int GetAttributeIndex(string attrName)
 		{
-			int num = AttributeNames.kqr(attrName);
+			int num = AttributeNames.IndexOf(attrName);
 			if (num >= 0)
 			{
 				// Reverse of GetAttributeName: table slot 0 becomes attribute index 1; an unknown

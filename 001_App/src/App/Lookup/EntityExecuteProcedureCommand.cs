@@ -38,7 +38,7 @@ namespace App.Lookup
             {
                 return false;
             }
-            Procedure procedure = scriptable.ScriptModule.GetProcedure(procedureName);
+            Procedure procedure = scriptable.ScriptModule.FindScript(procedureName);
             if (procedure == null)
             {
                 // The log line names both the procedure and the entity key to show which module

@@ -788,7 +788,7 @@ namespace App.Lookup
             if (string.IsNullOrEmpty(procedureName))
                 return false;
 
-            Model.Procedure proc = deployment.ScriptModule.FindProcedure(procedureName);
+            Model.Procedure proc = deployment.ScriptModule.FindScript(procedureName);
             if (proc == null)
             {
                 App.Logging2.LogSinkRegistry.WriteFormatToDefault(db.StringTable.SearchString(0x000041ec), new object[] { procedureName, entity.GetKey() });

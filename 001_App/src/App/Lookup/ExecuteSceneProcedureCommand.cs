@@ -35,7 +35,7 @@ namespace App.Lookup
             {
                 return false;
             }
-            Procedure procedure = scene.ScriptModule.GetProcedure(procedureName);
+            Procedure procedure = scene.ScriptModule.FindScript(procedureName);
             if (procedure == null)
             {
                 // A name not in the module is logged before the call fails.

@@ -415,7 +415,7 @@ namespace App.Logic
             // attributes after it.
             if (attrIdx >= 0 && attrIdx < 1)
             {
-                return attributeNames.Name(attrIdx);
+                return attributeNames.GetName(attrIdx);
             }
             else
             {
@@ -425,7 +425,7 @@ namespace App.Logic
 
         public override int GetAttributeIndex(string attrName)
         {
-            int idx = attributeNames.Index(attrName);
+            int idx = attributeNames.IndexOf(attrName);
             if (idx >= 0)
                 return idx;
 

@@ -105,7 +105,7 @@ namespace App.Widgets {
         public override string GetAttributeName(int index) {
             if (((index >= 11) 
                         && (index < 14))) {
-                return attributeNames.NameAt((index - 11));
+                return attributeNames.GetName((index - 11));
             }
             return base.GetAttributeName(index);
         }

@@ -173,7 +173,7 @@ namespace App.Widgets
             string name
             )
         {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 // Example: if Align is 20, "Listener" (local index 0) maps to 20. An unknown name

@@ -80,7 +80,7 @@ namespace App.Widgets
             string name
             )
         {
-            int index = AttributeNames.GetIndex(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 return index + (int)MoveAttribute.Status;

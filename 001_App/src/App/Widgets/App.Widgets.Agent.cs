@@ -565,8 +565,6 @@ namespace App.Widgets
             return OpenWindow<TForm>(name, false, locked, false, false);
         }
 
-        public PageModule jfs<TForm>(string name, bool locked) where TForm : FormWidget => OpenWindow<TForm>(name, locked);
-
         public PageModule OpenWindow<TForm>(
             string name,
             bool locked,

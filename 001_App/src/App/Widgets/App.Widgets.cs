@@ -409,7 +409,7 @@ namespace App.Widgets
         {
             ViewCollection spriteview = null;
             // If the id is not found, null is returned, assuming eyt leaves the out value null.
-            ViewsByName.eyt(id, out spriteview);
+            ViewsByName.TryGetItem(id, out spriteview);
             return spriteview;
         }
 
@@ -431,7 +431,7 @@ namespace App.Widgets
         public ViewCollection LookupView(string id)
         {
             ViewCollection spriteview = null;
-            ViewsByName.eyt(id, out spriteview);
+            ViewsByName.TryGetItem(id, out spriteview);
             return spriteview;
         }
 
@@ -616,7 +616,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string key)
         {
-            int index = TypeAttributeSignature.kqr(key);
+            int index = TypeAttributeSignature.IndexOf(key);
             if (index >= 0)
             {
                 // Frame attribute keys start at anh.Source; names outside the table go to the base
@@ -630,7 +630,7 @@ namespace App.Widgets
         {
             if ((int)anh.Source <= key && key < (int)anh.Length)
             {
-                return TypeAttributeSignature.kqq(key - (int)anh.Source);
+                return TypeAttributeSignature.GetName(key - (int)anh.Source);
             }
             return base.GetAttributeName(key);
         }
@@ -811,7 +811,7 @@ namespace App.Widgets
 
         public void SetColor(Color2 value)
         {
-            Content.cgq(value);
+            Content.SetWireColor(value);
         }
 
         public Core2.Alignment GetHorizontalAlign()
@@ -933,7 +933,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string key)
         {
-            int index = TypeAttributeSignature.kqr(key);
+            int index = TypeAttributeSignature.IndexOf(key);
             if (index >= 0)
             {
                 return index + (int)lb.BeginResource;
@@ -951,7 +951,7 @@ namespace App.Widgets
         {
             if ((int)lb.BeginResource <= key && key < (int)lb.Length)
             {
-                return TypeAttributeSignature.kqq(key - (int)lb.BeginResource);
+                return TypeAttributeSignature.GetName(key - (int)lb.BeginResource);
             }
             return base.GetAttributeName(key);
         }
@@ -1063,7 +1063,7 @@ namespace App.Widgets
             // follows the frame.
             if (IsDirty(256u))
             {
-                Content.cfu(Extent());
+                Content.SetExtent(Extent());
             }
         }
 

@@ -241,7 +241,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string attName)
         {
-            int idx = attributeNames.kqr(attName);
+            int idx = attributeNames.IndexOf(attName);
             if (idx >= 0)
                 return idx + 0x1E;
             else
@@ -252,7 +252,7 @@ namespace App.Widgets
         {
             if (attIdx >= 30 && attIdx < 32)
                 // ** Extra attributes' values begin from 30 to 32 **
-                return attributeNames.kqq(attIdx - 30);
+                return attributeNames.GetName(attIdx - 30);
             else
                 return base.GetAttributeName(attIdx);
         }
@@ -354,7 +354,7 @@ namespace App.Widgets
 
         public int AddItem(string text)
         {
-            var item = itemPool.btq();
+            var item = itemPool.Take();
             item.Text = text;
             items.Add(item);
             // The item was just appended, so this is the last index, items.Count - 1.
@@ -363,7 +363,7 @@ namespace App.Widgets
 
         public int AddItemWithValue(string text, object itemData)
         {
-            var item = itemPool.btq();
+            var item = itemPool.Take();
             item.Text = text;
             item.SetValue(itemData);
             items.Add(item);
@@ -372,7 +372,7 @@ namespace App.Widgets
 
         public int AddKeyedItem(string resKey)
         {
-            var item = itemPool.btq();
+            var item = itemPool.Take();
             item.SetKey(resKey);
             item.Text = LocalizationCatalog.Instance.TranslateText(resKey);
             items.Add(item);
@@ -381,7 +381,7 @@ namespace App.Widgets
 
         public int AddKeyedItemWithValue(string resKey, object itemData)
         {
-            var item = itemPool.btq();
+            var item = itemPool.Take();
             item.SetKey(resKey);
             item.Text = LocalizationCatalog.Instance.TranslateText(resKey);
             item.SetValue(itemData);
@@ -424,7 +424,7 @@ namespace App.Widgets
             // Reset before returning to the pool so a reused item carries no old text, key or
             // value.
             item.Reset();
-            itemPool.btr(item);
+            itemPool.Return(item);
         }
 
         public LabelData GetItem(int index)
@@ -456,7 +456,7 @@ namespace App.Widgets
             // Unlike RemoveItem, these items go back to the pool without Reset, and selectedIndex
             // is left as is.
             foreach (var item in items)
-                itemPool.btr(item);
+                itemPool.Return(item);
 
             items.Clear();
         }

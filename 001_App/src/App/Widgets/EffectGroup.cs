@@ -36,7 +36,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 return (index + 14);
@@ -48,7 +48,7 @@ namespace App.Widgets
         {
             if ((index >= 14) && (index < 15))
             {
-                return AttributeNames.kqq(index - 14);
+                return AttributeNames.GetName(index - 14);
             }
             return base.GetAttributeName(index);
         }

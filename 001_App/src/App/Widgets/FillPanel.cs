@@ -61,7 +61,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string attName)
         {
-            var idx = attributeNames.kqr(attName);
+            var idx = attributeNames.IndexOf(attName);
             if (idx >= 0)
                 return idx + 0xE;
             else
@@ -72,7 +72,7 @@ namespace App.Widgets
         {
             // The one own attribute is at index 14, after the 14 base attributes.
             if (attIdx >= 14 && attIdx < 15)
-                return attributeNames.kqq(attIdx - 0xE);
+                return attributeNames.GetName(attIdx - 0xE);
             else
                 return base.GetAttributeName(attIdx);
         }

@@ -206,7 +206,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             // Local names take indices 17 to 22, above the base class range; GetAttributeCount
             // must stay equal to 17 plus the six names.
             if (subIndex >= 0) return subIndex + 17;
@@ -217,7 +217,7 @@ namespace App.Widgets
         {
             // The upper bound 23 equals GetAttributeCount; a new name needs both numbers changed.
             if(a >= 17 && a < 23)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 17);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 17);
             return base.GetAttributeName(a);
         }
 
@@ -345,7 +345,7 @@ namespace App.Widgets
                                     // -50 for right-anchored directions.
                                     int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
                                     if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
+                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.SetX(theWidget.X() + offset); });
                                 }
                                 // The next row starts from the corner that sits across the
                                 // finished row, one vertical spacing further on.
@@ -359,9 +359,9 @@ namespace App.Widgets
                         // The child is positioned at the line corner, less its margin on that
                         // side. For right or bottom anchoring it is then shifted back by its own
                         // size.
-                        child.cfs(chilrenBox.ikm(constraints[(int)flowDirection]) - child.Margin().GetCorner((int)flowDirection));
-                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Bounds().ikf());
-                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Bounds().ikh());
+                        child.SetPosition(chilrenBox.ikm(constraints[(int)flowDirection]) - child.Margin().GetCorner((int)flowDirection));
+                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.SetX(child.X() - child.Bounds().ikf());
+                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.SetY(child.Y() - child.Bounds().ikh());
 
                         rowWidgets.Add(child);
                         // chilrenBox grows to enclose the placed child, and its extent is what the
@@ -379,7 +379,7 @@ namespace App.Widgets
                     {
                         int offset = (insetsArea.ikf() - chilrenBox.ikf()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + offset); });
+                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.SetX(theWidget.X() + offset); });
                     }
                     rowWidgets.Clear();
                     // Centers the whole block on the cross axis using the union of all margin
@@ -390,7 +390,7 @@ namespace App.Widgets
                         // moves by 50, or by -50 for bottom-anchored directions.
                         int fcoffset = (insetsArea.ikh() - mBindingAnchors.ikh()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
-                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + fcoffset); });
+                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.SetY(theWidget.Y() + fcoffset); });
                     }
                     break;
                 // This mirrors the row case with the axes swapped: columns fill downward and wrap
@@ -411,7 +411,7 @@ namespace App.Widgets
                                 {
                                     int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
                                     if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
+                                    rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.SetY(theWidget.Y() + offset); });
                                 }
                                 chilrenBox.ijk = chilrenBox.ikm(constraints[(int)flowDirection]);
                                 chilrenBox.ijk.iqu += flowDirection == FlowDirection.TopLeft || flowDirection == FlowDirection.BottomLeft ? spacing.ipq : -spacing.ipq;
@@ -421,9 +421,9 @@ namespace App.Widgets
                         }
                         // Here the column corner uses 3 - direction, and the wrap path uses the
                         // constraints table. This is the reverse of the row case.
-                        child.cfs(chilrenBox.ikm(3 - (int)flowDirection) - child.Margin().GetCorner((int)flowDirection));
-                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.cfy(child.X() - child.Width());
-                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.cga(child.Y() - child.Height());
+                        child.SetPosition(chilrenBox.ikm(3 - (int)flowDirection) - child.Margin().GetCorner((int)flowDirection));
+                        if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) child.SetX(child.X() - child.Width());
+                        if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) child.SetY(child.Y() - child.Height());
 
                         rowWidgets.Add(child);
                         chilrenBox.ikt(child.GetMarginBounds());
@@ -439,14 +439,14 @@ namespace App.Widgets
                     {
                         int offset = (insetsArea.ikh() - chilrenBox.ikh()) / 2;
                         if (flowDirection == FlowDirection.BottomLeft || flowDirection == FlowDirection.BottomRight) offset = -offset;
-                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.cga(theWidget.Y() + offset); });
+                        rowWidgets.ForEach(delegate (Widget theWidget) { theWidget.SetY(theWidget.Y() + offset); });
                     }
                     rowWidgets.Clear();
                     if (centerLastLine)
                     {
                         int fcoffset = (insetsArea.ikf() - mBindingAnchors.ikf()) / 2;
                         if (flowDirection == FlowDirection.TopRight || flowDirection == FlowDirection.BottomRight) fcoffset = -fcoffset;
-                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.cfy(theWidget.X() + fcoffset); });
+                        this.ForEachChild<Widget>(delegate (Widget theWidget) { theWidget.SetX(theWidget.X() + fcoffset); });
                     }
                     break;
             }

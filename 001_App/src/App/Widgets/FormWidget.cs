@@ -190,7 +190,7 @@ namespace App.Widgets {
             if ((page != null)) {
                 // The page's script is called with the page caption as the name and the button as
                 // the only argument. Without a page host no script runs.
-                page.ScriptModule.Call(this, page.GetCaption(), new object[] {
+                page.ScriptModule.RunScript(this, page.GetCaption(), new object[] {
                             button});
             }
         }
@@ -223,7 +223,7 @@ namespace App.Widgets {
         public override string GetAttributeName(int index) {
             if (((index >= 14) 
                         && (index < 16))) {
-                return attributeNames.NameAt((index - 14));
+                return attributeNames.GetName((index - 14));
             }
             return base.GetAttributeName(index);
         }

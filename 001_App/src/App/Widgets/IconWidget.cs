@@ -97,7 +97,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             if (subIndex >= 0) return subIndex + 16;
             return base.GetAttributeIndex(a);
         }
@@ -105,7 +105,7 @@ namespace App.Widgets
         public override string GetAttributeName(int a)
         {
             if (a >= 16 && a < 18)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 16);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 16);
             return base.GetAttributeName(a);
         }
 

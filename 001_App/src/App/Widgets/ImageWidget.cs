@@ -136,7 +136,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             if (subIndex >= 0) return subIndex + 14;
             return base.GetAttributeIndex(a);
         }
@@ -144,7 +144,7 @@ namespace App.Widgets
         public override string GetAttributeName(int a)
         {
             if (a >= 14 && a < 16)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 14);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 14);
             return base.GetAttributeName(a);
         }
 

@@ -136,7 +136,7 @@ namespace App.Widgets
 		/// </summary>
 		public override int GetAttributeIndex(string a)
 		{
-			int b = AttributeNames.kqr(a);
+			int b = AttributeNames.IndexOf(a);
 			if (b >= 0)
 			{
 				// Layout attributes follow the 17 indices used by the panel, so they take indices
@@ -153,7 +153,7 @@ namespace App.Widgets
 		{
 			if (a >= 17 && a < 21)
 			{
-				return AttributeNames.kqq(a - 17);
+				return AttributeNames.GetName(a - 17);
 			}
 			return base.GetAttributeName(a);
 		}

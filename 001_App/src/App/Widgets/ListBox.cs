@@ -355,7 +355,7 @@ namespace App.Widgets
         /// </summary>
         public override int GetAttributeIndex(string name)
         {
-            var index = attributeNames.kqr(name);
+            var index = attributeNames.IndexOf(name);
             if (index >= 0) return index + 23;
             return base.GetAttributeIndex(name);
         }
@@ -363,7 +363,7 @@ namespace App.Widgets
         public override string GetAttributeName(int index)
         {
             if (index >= 23 && index < 32)
-                return attributeNames.kqq(index - 23);
+                return attributeNames.GetName(index - 23);
             return base.GetAttributeName(index);
         }
 
@@ -478,7 +478,7 @@ namespace App.Widgets
                         item.SetVerticalAlign(verticalAlignment);
                         item.SetMargin(padding);
                         item.SetColor(textColor);
-                        item.cfu(itemSize);
+                        item.SetExtent(itemSize);
                         item.SetEnabled(enabled2);
                         item.SetAlignment(layout);
                     };
@@ -525,7 +525,7 @@ namespace App.Widgets
             created.SetVerticalAlign(verticalAlignment);
             created.SetMargin(padding);
             created.SetColor(textColor);
-            created.cfu(itemSize);
+            created.SetExtent(itemSize);
             created.SetEnabled(enabled2);
             created.SetAlignment(layout);
             item = created;
@@ -533,8 +533,8 @@ namespace App.Widgets
             // The size is measured after AddChild, with the item already in the list. The fit
             // flags then resize the item to that measured size.
             var size = item.GetPreferredSize();
-            if (fitWidth) item.cgc(size.ipu());
-            if (fitHeight) item.cge(size.ipw());
+            if (fitWidth) item.SetWidth(size.ipu());
+            if (fitHeight) item.SetHeight(size.ipw());
             // Without update, the new item's layout waits for the list's next state update.
             if (update) UpdateState();
             return item;
@@ -565,14 +565,14 @@ namespace App.Widgets
             created.SetVerticalAlign(verticalAlignment);
             created.SetMargin(padding);
             created.SetColor(textColor);
-            created.cfu(itemSize);
+            created.SetExtent(itemSize);
             created.SetEnabled(enabled2);
             created.SetAlignment(layout);
             item = created;
             AddChild(item);
             var size = item.GetPreferredSize();
-            if (fitWidth) item.cgc(size.ipu());
-            if (fitHeight) item.cge(size.ipw());
+            if (fitWidth) item.SetWidth(size.ipu());
+            if (fitHeight) item.SetHeight(size.ipw());
             if (update) UpdateState();
             return item;
         }
@@ -672,7 +672,7 @@ namespace App.Widgets
             });
             ForEachChild<ListItem>((theWidget) =>
             {
-                theWidget.cgc(aMaxWidth);
+                theWidget.SetWidth(aMaxWidth);
             });
         }
 
@@ -688,7 +688,7 @@ namespace App.Widgets
             var theItemSize = size;
             ForEachChild<ListItem>((theWidget) =>
             {
-                theWidget.cfu(theItemSize);
+                theWidget.SetExtent(theItemSize);
             });
         }
 

@@ -110,7 +110,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string attName)
         {
-            int idx = attributeNames.kqr(attName);
+            int idx = attributeNames.IndexOf(attName);
             if (idx >= 0)
                 return idx + 0x19;
             else
@@ -122,7 +122,7 @@ namespace App.Widgets
             // The one own attribute is at index 25, after the 25 base attributes.
             if (attIdx >= 25 && attIdx < 26)
                 // ** Extra attributes' values begin from 25 to 26 **
-                return attributeNames.kqq(attIdx - 0x19);
+                return attributeNames.GetName(attIdx - 0x19);
             else
                 return base.GetAttributeName(attIdx);
         }

@@ -182,7 +182,7 @@ public class ListView : FlowLayout
     {
         if(a >= 23 && a < 24)
         {
-            return (attributeNames.NameAt(a - 23));
+            return (attributeNames.GetName(a - 23));
         }
         return (base.GetAttributeName(a));
     }

@@ -87,7 +87,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             // The single name sits at index 22, which assumes the base classes use indices below
             // that.
             if (subIndex >= 0) return subIndex + 22;
@@ -97,7 +97,7 @@ namespace App.Widgets
         public override string GetAttributeName(int a)
         {
             if (a >= 22 && a < 23)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 22);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 22);
             return base.GetAttributeName(a);
         }
 

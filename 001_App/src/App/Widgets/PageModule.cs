@@ -255,7 +255,7 @@ namespace App.Widgets
 			if (Form != null)
 			{
 				// 设置参数
-				Form.cfs(a);
+				Form.SetPosition(a);
 			}
 		}
 
@@ -735,7 +735,7 @@ namespace App.Widgets
 		public override int GetAttributeIndex(string a)
 		{
 			// 查询特性
-			var b = AttributeNames.kqr(a);
+			var b = AttributeNames.IndexOf(a);
 
 			// 检测结果
 			if (b >= 0)
@@ -755,7 +755,7 @@ namespace App.Widgets
 			if (a >= EnterScriptAttribute && a < AttributeCount)
 			{
 				// 返回结果
-				return AttributeNames.kqq(a - 1);
+				return AttributeNames.GetName(a - 1);
 			}
 
 			// 返回结果

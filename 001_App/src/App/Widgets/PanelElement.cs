@@ -265,7 +265,7 @@ namespace App.Widgets
 		/// </summary>
 		public override int GetAttributeIndex(string a)
 		{
-			int b = AttributeNames.kqr(a);
+			int b = AttributeNames.IndexOf(a);
 			if (b >= 0)
 			{
 				// The panel's own attributes come after the 14 base ones, so indices 14 to 16 map
@@ -282,7 +282,7 @@ namespace App.Widgets
 		{
 			if (a >= 14 && a < 17)
 			{
-				return AttributeNames.kqq(a - 14);
+				return AttributeNames.GetName(a - 14);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -408,7 +408,7 @@ namespace App.Widgets
 				// Horizontal counterpart of the vertical case above, handling the right edge.
 				o.iqu = o.iqu - Math.Min(g.ijl.iqu - b.ijl.iqu, g.ijk.iqu);
 			}
-			cfw(o);
+			SetOffset(o);
 			return true;
 		}
 
@@ -482,11 +482,11 @@ namespace App.Widgets
 			// values are the negated offset, so 30 on the bar gives offset -30.
 			if (object.ReferenceEquals(a, PrimarySource) && offset.iqv != a.Value)
 			{
-				cfw(new c.Point(offset.iqu, -a.Value));
+				SetOffset(new c.Point(offset.iqu, -a.Value));
 			}
 			if (object.ReferenceEquals(a, SecondarySource) && offset.iqu != a.Value)
 			{
-				cfw(new c.Point(-a.Value, offset.iqv));
+				SetOffset(new c.Point(-a.Value, offset.iqv));
 			}
 		}
 
@@ -533,7 +533,7 @@ namespace App.Widgets
 					}
 				}
 			}
-			cfw(g);
+			SetOffset(g);
 		}
 
 		/// <summary>

@@ -311,7 +311,7 @@ namespace App.Widgets
 		public override int GetAttributeIndex(string a)
 		{
 			// 查询特性
-			var b = AttributeNames.kqr(a);
+			var b = AttributeNames.IndexOf(a);
 
 			// 检测结果
 			if (b >= 0)
@@ -331,7 +331,7 @@ namespace App.Widgets
 			if (a >= ImageNameAttribute && a < AttributeCount)
 			{
 				// 返回结果
-				return AttributeNames.kqq(a - ImageNameAttribute);
+				return AttributeNames.GetName(a - ImageNameAttribute);
 			}
 
 			// 返回结果

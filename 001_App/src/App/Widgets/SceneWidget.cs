@@ -400,7 +400,7 @@ public class SceneWidget : AnchoredWidget
     {
         if(a >= 14 && a < 20)
         {
-            return (attributeNames.NameAt(a - 14));
+            return (attributeNames.GetName(a - 14));
         }
         return (base.GetAttributeName(a));
     }

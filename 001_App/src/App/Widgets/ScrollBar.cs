@@ -597,7 +597,7 @@ namespace App.Widgets
 			// Initialize the decrease button.
 			this.DecreaseButton.Expose();
 			this.DecreaseButton.SetLocked(true);
-			this.DecreaseButton.cgi(false);
+			this.DecreaseButton.SetClickable(false);
 			this.DecreaseButton.SetKey(db.StringTable.pae(44100));
 
 			// Expose can run more than once on the same instance, so each button is added as a
@@ -615,7 +615,7 @@ namespace App.Widgets
 			// Initialize the increase button.
 			this.IncreaseButton.Expose();
 			this.IncreaseButton.SetLocked(true);
-			this.IncreaseButton.cgi(false);
+			this.IncreaseButton.SetClickable(false);
 			this.IncreaseButton.SetKey(db.StringTable.pae(44110));
 
 			if (!this.children2.Contains(this.IncreaseButton))
@@ -631,7 +631,7 @@ namespace App.Widgets
 			// Initialize the thumb.
 			this.ThumbButton.Expose();
 			this.ThumbButton.SetLocked(true);
-			this.ThumbButton.cgi(false);
+			this.ThumbButton.SetClickable(false);
 			this.ThumbButton.SetKey(db.StringTable.pae(44120));
 
 			if (!this.children2.Contains(this.ThumbButton))
@@ -804,7 +804,7 @@ namespace App.Widgets
 		public override int GetAttributeIndex(string a)
 		{
 			// Look up the attribute name.
-			int index = AttributeNames.kqr(a);
+			int index = AttributeNames.IndexOf(a);
 
 			// Check the value.
 			if (index >= 0)
@@ -832,7 +832,7 @@ namespace App.Widgets
 				// Indices 14 to 22 belong to this class's nine names, and every other index is
 				// passed to the base class. The 14 offset and the count of 9 have to match the
 				// table built in the static constructor.
-				return AttributeNames.kqq(a - 14);
+				return AttributeNames.GetName(a - 14);
 			}
 			else
 			{
@@ -1217,7 +1217,7 @@ namespace App.Widgets
 			}
 
 			// Set the position.
-			this.ThumbButton.cfs(a - new Geometry.Point(this.ThumbButton.Width() >> 1, this.ThumbButton.Height() >> 1));
+			this.ThumbButton.SetPosition(a - new Geometry.Point(this.ThumbButton.Width() >> 1, this.ThumbButton.Height() >> 1));
 		}
 
 		/// <summary>
@@ -1235,40 +1235,40 @@ namespace App.Widgets
 				case Side.Left:
 				{
 					// Calculate the view position.
-					this.DecreaseButton.cfs(new Geometry.Point(0, (this.Height() - this.DecreaseButton.Height()) >> 1));
+					this.DecreaseButton.SetPosition(new Geometry.Point(0, (this.Height() - this.DecreaseButton.Height()) >> 1));
 
 					// Calculate the view position.
-					this.IncreaseButton.cfs(new Geometry.Point(this.Width() - this.IncreaseButton.Width(), (this.Height() - this.IncreaseButton.Height()) >> 1));
+					this.IncreaseButton.SetPosition(new Geometry.Point(this.Width() - this.IncreaseButton.Width(), (this.Height() - this.IncreaseButton.Height()) >> 1));
 					break;
 				}
 
 				case Side.Bottom:
 				{
 					// Calculate the view position.
-					this.DecreaseButton.cfs(new Geometry.Point((this.Width() - this.DecreaseButton.Width()) >> 1, this.Height() - this.DecreaseButton.Height()));
+					this.DecreaseButton.SetPosition(new Geometry.Point((this.Width() - this.DecreaseButton.Width()) >> 1, this.Height() - this.DecreaseButton.Height()));
 
 					// Calculate the view position.
-					this.IncreaseButton.cfs(new Geometry.Point((this.Width() - this.IncreaseButton.Width()) >> 1, 0));
+					this.IncreaseButton.SetPosition(new Geometry.Point((this.Width() - this.IncreaseButton.Width()) >> 1, 0));
 					break;
 				}
 
 				case Side.Right:
 				{
 					// Calculate the view position.
-					this.DecreaseButton.cfs(new Geometry.Point(this.Width() - this.DecreaseButton.Width(), (this.Height() - this.DecreaseButton.Height()) >> 1));
+					this.DecreaseButton.SetPosition(new Geometry.Point(this.Width() - this.DecreaseButton.Width(), (this.Height() - this.DecreaseButton.Height()) >> 1));
 
 					// Calculate the view position.
-					this.IncreaseButton.cfs(new Geometry.Point(0, (this.Height() - this.IncreaseButton.Height()) >> 1));
+					this.IncreaseButton.SetPosition(new Geometry.Point(0, (this.Height() - this.IncreaseButton.Height()) >> 1));
 					break;
 				}
 
 				case Side.Top:
 				{
 					// Calculate the view position.
-					this.DecreaseButton.cfs(new Geometry.Point((this.Width() - this.DecreaseButton.Width()) >> 1, 0));
+					this.DecreaseButton.SetPosition(new Geometry.Point((this.Width() - this.DecreaseButton.Width()) >> 1, 0));
 
 					// Calculate the view position.
-					this.IncreaseButton.cfs(new Geometry.Point((this.Width() - this.IncreaseButton.Width()) >> 1, this.Height() - this.IncreaseButton.Height()));
+					this.IncreaseButton.SetPosition(new Geometry.Point((this.Width() - this.IncreaseButton.Width()) >> 1, this.Height() - this.IncreaseButton.Height()));
 					break;
 				}
 			}
@@ -1483,18 +1483,18 @@ namespace App.Widgets
 			if (this.MinimumValue == this.MaximumValue)
 			{
 				this.Visible = this.HideWhenFlat == false;
-				// With an empty range the thumb is hidden and both buttons have cgg set to false,
+				// With an empty range the thumb is hidden and both buttons have SetEnabled(false),
 				// whether or not the bar itself is hidden.
 				this.ThumbButton.Visible = false;
-				this.DecreaseButton.cgg(false);
-				this.IncreaseButton.cgg(false);
+				this.DecreaseButton.SetEnabled(false);
+				this.IncreaseButton.SetEnabled(false);
 			}
 			else
 			{
 				this.Visible = true;
 				this.ThumbButton.Visible = true;
-				this.DecreaseButton.cgg(true);
-				this.IncreaseButton.cgg(true);
+				this.DecreaseButton.SetEnabled(true);
+				this.IncreaseButton.SetEnabled(true);
 			}
 
 			// Update the slider.

@@ -44,7 +44,7 @@ namespace App.Widgets
             // The snapshot keeps the real page as its tag so the completion handler can show or
             // close it.
             page.SetTag(form);
-            SlideMove move = this.MovePool.Alloc();
+            SlideMove move = this.MovePool.Take();
             move.SetTag(page);
             move.SetToPosition((Vector22)page.Form.Position());
             // The value goes into the timeline position, so the move starts halfway along it.
@@ -207,7 +207,7 @@ namespace App.Widgets
             PageModule background = page.GetTag() as PageModule;
             WindowManager.Instance.CloseWindow(page);
             this.Moves.Remove(a);
-            this.MovePool.Free(a);
+            this.MovePool.Return(a);
             // The state is read after Free, so it relies on the pool not resetting the move on
             // release.
             Switch.TimelineState state = a.GetTimelineState();

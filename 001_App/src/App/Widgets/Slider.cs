@@ -148,10 +148,10 @@ namespace App.Widgets
 
 			// Initialize the thumb.
 			this.Thumb.Expose();
-			// The thumb is locked and has cgi set to false after Expose, because Expose resets it
+			// The thumb is locked and has SetClickable(false) after Expose, because Expose resets it
 			// first.
 			this.Thumb.SetLocked(true);
-			this.Thumb.cgi(false);
+			this.Thumb.SetClickable(false);
 
 			// Add the event handlers.
 			this.Thumb.StateChanged += this.OnThumbPointer;
@@ -254,7 +254,7 @@ namespace App.Widgets
 		public override int GetAttributeIndex(string a)
 		{
 			// Look up the attribute name.
-			int index = AttributeNames.kqr(a);
+			int index = AttributeNames.IndexOf(a);
 
 			// Check the value.
 			if (index >= 0)
@@ -281,7 +281,7 @@ namespace App.Widgets
 			{
 				// Index 21 is the slider's only own attribute; every other index is handled by
 				// ProgressBar.
-				return AttributeNames.kqq(a - 21);
+				return AttributeNames.GetName(a - 21);
 			}
 			else
 			{
@@ -448,7 +448,7 @@ namespace App.Widgets
 			}
 
 			// Set the position.
-			this.Thumb.cfs(this.FillRect - new Geometry.Point(this.Thumb.Width() >> 1, this.Thumb.Height() >> 1));
+			this.Thumb.SetPosition(this.FillRect - new Geometry.Point(this.Thumb.Width() >> 1, this.Thumb.Height() >> 1));
 		}
 
 		/// <summary>

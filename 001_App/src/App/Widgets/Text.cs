@@ -311,7 +311,7 @@ namespace App.Widgets
         /// </summary>
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0) return index + 14;
             if (name == StringTable.pae(43860)) return 19;//兼容旧属性名称
             return base.GetAttributeIndex(name);
@@ -320,7 +320,7 @@ namespace App.Widgets
         public override string GetAttributeName(int index)
         {
             if (index >= 14 && index < 22)
-                return attributeNames.kqq(index - 14);
+                return attributeNames.GetName(index - 14);
             return base.GetAttributeName(index);
         }
 
@@ -549,7 +549,7 @@ namespace App.Widgets
         /// </summary>
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0) return index + 22;
             return base.GetAttributeIndex(name);
         }
@@ -557,7 +557,7 @@ namespace App.Widgets
         public override string GetAttributeName(int index)
         {
             if (index >= 22 && index < 23)
-                return attributeNames.kqq(index - 22);
+                return attributeNames.GetName(index - 22);
             return base.GetAttributeName(index);
         }
 

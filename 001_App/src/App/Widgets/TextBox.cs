@@ -393,7 +393,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string attName)
         {
-            int idx = attributeNames.kqr(attName);
+            int idx = attributeNames.IndexOf(attName);
             if (idx >= 0)
                 return idx + 0xE;
 
@@ -410,7 +410,7 @@ namespace App.Widgets
             // Own attributes take indices 14 to 20, one for each of the seven names in the table.
             if (attIdx >= 14 && attIdx < 21)
                 // ** Extra attributes' values begin from 14 to 20 **
-                return attributeNames.kqq(attIdx - 0xE);
+                return attributeNames.GetName(attIdx - 0xE);
             else
                 return base.GetAttributeName(attIdx);
         }

@@ -109,7 +109,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string key)
         {
-            int index = TypeAttributeSignature.kqr(key);
+            int index = TypeAttributeSignature.IndexOf(key);
             if (index >= 0)
             {
                 // Own attribute names map to keys from kn.BeginResource up; a name not in the
@@ -125,7 +125,7 @@ namespace App.Widgets
             // key minus that offset.
             if ((int)kn.BeginResource <= key && key < (int)kn.Length)
             {
-                return TypeAttributeSignature.kqq(key - (int)kn.BeginResource);
+                return TypeAttributeSignature.GetName(key - (int)kn.BeginResource);
             }
             return base.GetAttributeName(key);
         }
@@ -181,16 +181,16 @@ namespace App.Widgets
             // reaches this check on the next state update.
             if (IsDirty(36737u) && element != null && Source != null)
             {
-                cfs(Point.iqw);
-                cgc(element.GetDisplayMode().ipu());
+                SetPosition(Point.iqw);
+                SetWidth(element.GetDisplayMode().ipu());
                 // The text is copied only when it differs, so the resize and the preorder extent
                 // pass below run only on a real change, not on every dirty update.
                 if (Content != null && Content.Text != Source.GetCaption().Text)
                 {
                     Content.Text = Source.GetCaption().Text;
                     Content.UpdateState();
-                    cge(Content.GetPreferredSize(Width()).ipw());
-                    cgc(element.GetDisplayMode().ipu());
+                    SetHeight(Content.GetPreferredSize(Width()).ipw());
+                    SetWidth(element.GetDisplayMode().ipu());
                     // After the resize, every node in the subtree, preorder, gets the bar's new
                     // extent, so children match the re-measured text.
                     ForEachNodePreorder<Widget>(ApplyExtent);
@@ -200,7 +200,7 @@ namespace App.Widgets
 
         private void ApplyExtent(Widget child)
         {
-            child.cfu(Extent());
+            child.SetExtent(Extent());
         }
 
         static ToolTipBar()

@@ -1431,13 +1431,13 @@ namespace App.Widgets
                 {
                     case Core2.Alignment.Left:
                     {
-                        Label.SetLocalBounds(LocalBounds() - new Geometry.Defaults(a.GetWidth(), 0, 0, 0));
+                        Label.SetBounds(LocalBounds() - new Geometry.Defaults(a.GetWidth(), 0, 0, 0));
                         break;
                     }
 
                     case Core2.Alignment.Right:
                     {
-                        Label.SetLocalBounds(LocalBounds() - new Geometry.Defaults(0, 0, a.GetWidth(), 0));
+                        Label.SetBounds(LocalBounds() - new Geometry.Defaults(0, 0, a.GetWidth(), 0));
                         break;
                     }
 
@@ -1447,13 +1447,13 @@ namespace App.Widgets
                         {
                             case Core2.VerticalAlignment.Top:
                             {
-                                Label.SetLocalBounds(LocalBounds() - new Geometry.Defaults(0, a.GetHeight(), 0, 0));
+                                Label.SetBounds(LocalBounds() - new Geometry.Defaults(0, a.GetHeight(), 0, 0));
                                 break;
                             }
 
                             case Core2.VerticalAlignment.Bottom:
                             {
-                                Label.SetLocalBounds(LocalBounds() - new Geometry.Defaults(0, 0, 0, a.GetHeight()));
+                                Label.SetBounds(LocalBounds() - new Geometry.Defaults(0, 0, 0, a.GetHeight()));
                                 break;
                             }
                         }

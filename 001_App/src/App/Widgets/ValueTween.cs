@@ -74,7 +74,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 // Names in this class's own table are offset past the base attributes. Index 0
@@ -93,7 +93,7 @@ namespace App.Widgets
         {
             if ((index >= 0x15) && (index < 0x16))
             {
-                return AttributeNames.kqq(index - 0x15);
+                return AttributeNames.GetName(index - 0x15);
             }
             return base.GetAttributeName(index);
         }

@@ -291,19 +291,6 @@ namespace App.Widgets {
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        // Short names of the setters above, as some callers use them.
-        public void cfs(Geometry.Point value) => SetPosition(value);
-        public void cfu(Geometry.Size value) => SetExtent(value);
-        public void cfw(Geometry.Point value) => SetOffset(value);
-        public void cfy(int value) => SetX(value);
-        public void cga(int value) => SetY(value);
-        public void cgc(int value) => SetWidth(value);
-        public void cge(int value) => SetHeight(value);
-        public void cgg(bool value) => SetEnabled(value);
-        public void cgi(bool value) => SetClickable(value);
-        public void cgq(Core2.Color2 value) => SetWireColor(value);
-        public void SetLocalBounds(Geometry.Rect2 value) => SetBounds(value);
-
         public Geometry.Rect2 ContentBounds() {
             return this.contentBounds;
         }
@@ -594,7 +581,7 @@ namespace App.Widgets {
         public override string GetAttributeName(int index) {
             if (((index >= 3) 
                         && (index < 11))) {
-                return attributeNames.NameAt((index - 3));
+                return attributeNames.GetName((index - 3));
             }
             return base.GetAttributeName(index);
         }

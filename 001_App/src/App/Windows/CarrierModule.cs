@@ -36,7 +36,7 @@ namespace App.Windows
 		protected LinkedList<Animation2> Overlays;
 		// The array holds one slot per name in the table; entries stay null until Expose fills
 		// them, so the slot accessors need Expose first.
-		protected NamedValueSlot[] Slots = new NamedValueSlot[SlotAttributeNames.kqp()];
+		protected NamedValueSlot[] Slots = new NamedValueSlot[SlotAttributeNames.NameCount];
 		protected CarrierItemHandler ItemChanged;
 		private static readonly AttributeNameTable SlotAttributeNames = new AttributeNameTable(new string[]
 		{
@@ -283,7 +283,7 @@ namespace App.Windows
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = SlotAttributeNames.kqr(a);
+			int index = SlotAttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				return index + (int)CarrierAttribute.Slot0;
@@ -302,7 +302,7 @@ namespace App.Windows
 		{
 			if (index >= (int)CarrierAttribute.Slot0 && index < AttributeCount)
 			{
-				return SlotAttributeNames.kqq(index - (int)CarrierAttribute.Slot0);
+				return SlotAttributeNames.GetName(index - (int)CarrierAttribute.Slot0);
 			}
 
 			return base.GetAttributeName(index);

@@ -223,7 +223,7 @@ namespace App.Windows
 			// indices go to the base.
 			if (index >= (int)CoreDialogFormAttribute.FormType && index < AttributeCount)
 			{
-				return AttributeNames.kqq(index - (int)CoreDialogFormAttribute.FormType);
+				return AttributeNames.GetName(index - (int)CoreDialogFormAttribute.FormType);
 			}
 
 			return base.GetAttributeName(index);
@@ -301,7 +301,7 @@ namespace App.Windows
 					if (DetailLabel != null)
 					{
 						DetailLabel.SetTextFormat(CurrentNodes.GetTooltip());
-						DetailLabel.cge(DetailLabel.GetPreferredSize().ipw());
+						DetailLabel.SetHeight(DetailLabel.GetPreferredSize().ipw());
 					}
 
 					if (ItemTemplate != null && ListBox != null)
@@ -326,10 +326,10 @@ namespace App.Windows
 									// horizontal margin; the button grows to fit but never shrinks
 									// below its own height.
 									Size size = item.GetContentObject().GetPreferredSize(ListBox.Width() - ListBox.GetMargin().iny());
-									item.cgc(size.ipu());
+									item.SetWidth(size.ipu());
 									if (item.Height() < size.ipw())
 									{
-										item.cge(size.ipw());
+										item.SetHeight(size.ipw());
 									}
 
 									ListBox.AddChild(item);
@@ -348,7 +348,7 @@ namespace App.Windows
 							bool.TryParse(value, out isAutoHide);
 						}
 
-						ListBox.cge(isOptionAdded || !isAutoHide ? ListBox.GetPreferredSize().ipw() : 0);
+						ListBox.SetHeight(isOptionAdded || !isAutoHide ? ListBox.GetPreferredSize().ipw() : 0);
 					}
 				}
 			}
@@ -365,16 +365,16 @@ namespace App.Windows
 					Int32.TryParse(textHeight, NumberStyles.Any, CultureInfo.InvariantCulture, out adjust);
 				}
 
-				CountBox.cge(CountBox.GetPreferredSize().ipw());
+				CountBox.SetHeight(CountBox.GetPreferredSize().ipw());
 
 				if (InfoPanel != null)
 				{
-					InfoPanel.cge(CountBox.Height() - adjust);
+					InfoPanel.SetHeight(CountBox.Height() - adjust);
 				}
 
 				// The form itself takes the count box height, so the count box drives the whole
 				// form's size.
-				cge(CountBox.Height());
+				SetHeight(CountBox.Height());
 			}
 		}
 
@@ -387,7 +387,7 @@ namespace App.Windows
 				return false;
 			}
 
-			Procedure procedure = Dialog.ScriptModule.gks(name);
+			Procedure procedure = Dialog.ScriptModule.FindScript(name);
 			if (procedure == null)
 			{
 				return false;

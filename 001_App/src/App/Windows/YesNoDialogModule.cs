@@ -163,7 +163,7 @@ namespace App.Windows
 		{
 			if (index >= (int)YesNoDialogAttribute.FormType && index < AttributeCount)
 			{
-				return AttributeNames.kqq(index - (int)YesNoDialogAttribute.FormType);
+				return AttributeNames.GetName(index - (int)YesNoDialogAttribute.FormType);
 			}
 
 			return base.GetAttributeName(index);

@@ -102,7 +102,7 @@ namespace App.Windows
         public override string GetAttributeName(int index)
         {
             if (index >= 16 && index < 17)
-                return AttributeNames.kqq(index - 16);
+                return AttributeNames.GetName(index - 16);
             return base.GetAttributeName(index);
         }
 
@@ -152,11 +152,11 @@ namespace App.Windows
             // Runs only after SetTextAndFade has raised flag 16384 and a text block exists.
             if (IsDirty(16384u) && null != Content)
             {
-                Content.cge(Content.GetPreferredSize().ipw());
+                Content.SetHeight(Content.GetPreferredSize().ipw());
                 // The panel takes the text's height and then passes its own height to every child,
                 // so all children match the text.
-                cge(Content.Height());
-                this.ForEachChild((Widget child) => { child.cge(Height()); });
+                SetHeight(Content.Height());
+                this.ForEachChild((Widget child) => { child.SetHeight(Height()); });
             }
         }
         
@@ -199,7 +199,7 @@ namespace App.Windows
             if (null != parentObj)
             {
                 var parentOS = parentObj.GetAnchorPosition();
-                instance.cga(parentOS.ipw() + parentObj.Margin().inm + instance.Margin().ink);
+                instance.SetY(parentOS.ipw() + parentObj.Margin().inm + instance.Margin().ink);
             }
             
             instance.SetTextAndFade(text, duration);

@@ -115,7 +115,7 @@ namespace App.Windows
         {
             // Index 16 is this class's only attribute; indices below 16 belong to the base form.
             if (index >= 16 && index < 17)
-                return AttributeNames.kqq(index - 16);
+                return AttributeNames.GetName(index - 16);
             return base.GetAttributeName(index);
         }
 
@@ -172,15 +172,15 @@ namespace App.Windows
             {
                 if (null != Content)
                 {
-                    Content.cge(Content.GetPreferredSize().ipw());
+                    Content.SetHeight(Content.GetPreferredSize().ipw());
                 }
                 if (null != Layout)
                 {
-                    Layout.cge(Layout.GetPreferredSize().ipw());
+                    Layout.SetHeight(Layout.GetPreferredSize().ipw());
                     // The header height follows the layout's, so it is set only after the layout
                     // has been resized.
                     if (null != Header)
-                        Header.cge(Layout.Height());
+                        Header.SetHeight(Layout.Height());
                 }
             }
         }

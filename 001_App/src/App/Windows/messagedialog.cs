@@ -115,7 +115,7 @@ namespace App.Windows
         {
             // Index 16 is this class's only attribute; lower indices belong to the base form.
             if (index >= 16 && index < 17)
-                return AttributeNames.kqq(index - 16);
+                return AttributeNames.GetName(index - 16);
             return base.GetAttributeName(index);
         }
 

@@ -123,7 +123,7 @@ namespace App.Windows
         public override string GetAttributeName(int index)
         {
             if (index >= 16 && index < 17)
-                return AttributeNames.kqq(index - 16);
+                return AttributeNames.GetName(index - 16);
             return base.GetAttributeName(index);
         }
 
@@ -204,7 +204,7 @@ namespace App.Windows
             {
                 if (null != Actor)
                 {
-                    Actor.ScriptModule.gku(Actor, StringTable.pae(73780), new object[0]);
+                    Actor.ScriptModule.RunScript(Actor, StringTable.pae(73780), new object[0]);
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace App.Windows
             {
                 if (null != Actor)
                 {
-                    Actor.ScriptModule.gku(Actor, StringTable.pae(73792), new object[0]);
+                    Actor.ScriptModule.RunScript(Actor, StringTable.pae(73792), new object[0]);
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace Game.Cases
         }
         public override int GetAttributeIndex(string aAttributeName)
         {
-            var index = attributeNames.GetIndex(aAttributeName);
+            var index = attributeNames.IndexOf(aAttributeName);
             if (index >= 0)
             {
                 return index;

@@ -253,7 +253,7 @@ namespace Game.Items
 
         public override int GetAttributeIndex(string aAttributeName)
         {
-            int index = attributeNames.GetIndex(aAttributeName);
+            int index = attributeNames.IndexOf(aAttributeName);
             if (index >= 0)
             {
                 return (index);

@@ -196,7 +196,7 @@ namespace Game.Maps
 		}
 		public override int GetAttributeIndex(string aAttributeName)
 		{
-			int index = MapPoint.attributeNames.GetIndex(aAttributeName);
+			int index = MapPoint.attributeNames.IndexOf(aAttributeName);
 			if (index >= 0)
 			{
 				return (index);

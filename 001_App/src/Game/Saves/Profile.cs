@@ -181,13 +181,13 @@ namespace Game.Saves
 			switch (this.Difficulty)
 			{
 				case Difficulty.Easy:
-					return GameConfig.Default.GetFloat(StringTable.Get(67678), 30f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67678), 30f);
 				case Difficulty.Normal:
-					return GameConfig.Default.GetFloat(StringTable.Get(67730), 45f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67730), 45f);
 				case Difficulty.Hard:
-					return GameConfig.Default.GetFloat(StringTable.Get(67786), 60f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67786), 60f);
 				case Difficulty.Expert:
-					return GameConfig.Default.GetFloat(StringTable.Get(67838), 60f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67838), 60f);
 				default:
 					return 60f;
 			}
@@ -202,13 +202,13 @@ namespace Game.Saves
 			switch (this.Difficulty)
 			{
 				case Difficulty.Easy:
-					return GameConfig.Default.GetFloat(StringTable.Get(67900), 30f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67900), 30f);
 				case Difficulty.Normal:
-					return GameConfig.Default.GetFloat(StringTable.Get(67936), 45f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67936), 45f);
 				case Difficulty.Hard:
-					return GameConfig.Default.GetFloat(StringTable.Get(67976), 60f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(67976), 60f);
 				case Difficulty.Expert:
-					return GameConfig.Default.GetFloat(StringTable.Get(68012), 60f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(68012), 60f);
 				default:
 					return 60f;
 			}
@@ -223,19 +223,17 @@ namespace Game.Saves
 			switch (this.Difficulty)
 			{
 				case Difficulty.Easy:
-					return GameConfig.Default.GetFloat(StringTable.Get(68058), 0.15f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(68058), 0.15f);
 				case Difficulty.Normal:
-					return GameConfig.Default.GetFloat(StringTable.Get(68100), 0.2f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(68100), 0.2f);
 				case Difficulty.Hard:
-					return GameConfig.Default.GetFloat(StringTable.Get(68146), 0.25f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(68146), 0.25f);
 				case Difficulty.Expert:
-					return GameConfig.Default.GetFloat(StringTable.Get(68188), 0.3f);
+					return GameConfig.Default.ReadFloatOr(StringTable.Get(68188), 0.3f);
 				default:
 					return 0.2f;
 			}
 		}
-
-		public float mak() { return GetDamageScale(); }
 
 		public override string ToString()
 		{
@@ -281,7 +279,7 @@ namespace Game.Saves
 		public override int GetAttributeIndex(string a)
 		{
 			var
-				index = attributeNames.GetIndex(a);
+				index = attributeNames.IndexOf(a);
 			// A name missing from this class's table falls through to the base class lookup.
 			return index >= 0 ? index : base.GetAttributeIndex(a);
 		}
@@ -438,7 +436,7 @@ namespace Game.Saves
 			{
 				index = (tmp = index + 1);
 			}
-			while (base.Has(tmp) == true);
+			while (base.ContainsKey(tmp) == true);
 			return index;
 		}
 

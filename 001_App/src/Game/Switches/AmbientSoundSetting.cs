@@ -42,7 +42,7 @@ namespace Game.Switches
 		public override int GetAttributeIndex(string name)
 		{
 			// For example, "processed" is at 0 in the local table, so it maps to 0 + 14 = 14.
-			int num = AmbientSoundSetting.s_Attributes.kqr(name);
+			int num = AmbientSoundSetting.s_Attributes.IndexOf(name);
 			if (num >= 0)
 			{
 				return num + 14;
@@ -61,7 +61,7 @@ namespace Game.Switches
 		{
 			if (index >= 14 && index < 15)
 			{
-				return AmbientSoundSetting.s_Attributes.kqq(index - 14);
+				return AmbientSoundSetting.s_Attributes.GetName(index - 14);
 			}
 			return base.GetAttributeName(index);
 		}

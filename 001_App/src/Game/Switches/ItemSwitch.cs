@@ -58,7 +58,7 @@ namespace Game.Switches
         }
         public override int GetAttributeIndex(string aAttributeName)
         {
-            int index = ItemSwitch.attributeNames.GetIndex(aAttributeName);
+            int index = ItemSwitch.attributeNames.IndexOf(aAttributeName);
             if (index >= 0)
             {
                 // Own attributes follow the base ones: local index 0 becomes the value of
@@ -173,7 +173,7 @@ namespace Game.Switches
                     return;
                 }
                 // Raises the label of the first matching case with no arguments.
-                ScriptModule2.Raise(this, cas.GetLabel(), new object[0]);
+                ScriptModule2.RunScript(this, cas.GetLabel(), new object[0]);
             }
         }
         /// <summary>

@@ -256,7 +256,7 @@ namespace Game.Switches
         {
             // Item attributes are numbered after the base ones: "text_color" is 10, "color_skill"
             // 11, "action" 12; names not in the table fall through to the base class.
-            int num = ScriptObject.attributeNames.kqr(name);
+            int num = ScriptObject.attributeNames.IndexOf(name);
             if (0 <= num)
             {
                 return 10 + num;
@@ -273,7 +273,7 @@ namespace Game.Switches
             // Only 10 to 12 map into this table; 10 becomes table entry 0, 12 becomes entry 2.
             if (n >= 10 && 13 > n)
             {
-                return ScriptObject.attributeNames.kqq(n - 10);
+                return ScriptObject.attributeNames.GetName(n - 10);
             }
             return base.GetAttributeName(n);
         }

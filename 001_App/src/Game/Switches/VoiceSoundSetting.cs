@@ -40,7 +40,7 @@ namespace Game.Switches
 		/// </summary>
 		public override int GetAttributeIndex(string name)
 		{
-			int num = VoiceSoundSetting.s_Attributes.kqr(name);
+			int num = VoiceSoundSetting.s_Attributes.IndexOf(name);
 			if (num >= 0)
 			{
 				return num + 14;
@@ -59,7 +59,7 @@ namespace Game.Switches
 		{
 			if (index >= 14 && index < 15)
 			{
-				return VoiceSoundSetting.s_Attributes.kqq(index - 14);
+				return VoiceSoundSetting.s_Attributes.GetName(index - 14);
 			}
 			return base.GetAttributeName(index);
 		}

@@ -64,7 +64,7 @@ namespace Maze.Graph
     public override string ToString()
     {
       return string.Format(StringTable.pae(75736),
-        (object) (this.Owner != (Polyline) null ? this.Owner.kqz(this) : -1),
+        (object) (this.Owner != (Polyline) null ? this.Owner.IndexOfItem(this) : -1),
         (object) this.Connections.ToString());
     }
 
@@ -106,7 +106,7 @@ namespace Maze.Graph
 
     public override int GetAttributeIndex(string a)
     {
-      int index = Vertex.AttributeNames.kqr(a);
+      int index = Vertex.AttributeNames.IndexOf(a);
       if (index >= 0)
         return index;
       return base.GetAttributeIndex(a);
@@ -115,7 +115,7 @@ namespace Maze.Graph
     public override string GetAttributeName(int a)
     {
       if (a >= 0 && a < 3)
-        return Vertex.AttributeNames.kqq(a);
+        return Vertex.AttributeNames.GetName(a);
       return base.GetAttributeName(a);
     }
 

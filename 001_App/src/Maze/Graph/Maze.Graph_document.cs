@@ -44,12 +44,6 @@ namespace Maze.Graph
         }
         public Polyline() : base(TypeId) { }
 
-        public Vertex GetAt(int index) { return GetItemAt(index); }
-
-        public Vertex kqv(int index) { return GetItemAt(index); }
-
-        public int kqz(Vertex vertex) { return IndexOfItem(vertex); }
-
         /// <summary>
         /// Clone this path.
         /// </summary>
@@ -95,7 +89,7 @@ namespace Maze.Graph
             {
                 // Points are compared with the Vertex operators, so equality depends on how Vertex
                 // defines them.
-                if (a.GetAt(q) != b.GetAt(q))
+                if (a.GetItemAt(q) != b.GetItemAt(q))
                     return false;
             }
             return true;
@@ -111,7 +105,7 @@ namespace Maze.Graph
             if (a.GetPointCount() != b.GetPointCount()) return true;
             for (int n = a.GetPointCount(), l = 0; l < n; l++)
             {
-                if (a.GetAt(l) != b.GetAt(l))
+                if (a.GetItemAt(l) != b.GetItemAt(l))
                     return true;
             }
             return false;
@@ -127,7 +121,7 @@ namespace Maze.Graph
             result.Copy(path);
             for (int v = 0; v < path.GetPointCount(); v++)
             {
-                Vertex.Transform(result.GetAt(v), matrix, (Vector22)path.GetAt(v));
+                Vertex.Transform(result.GetItemAt(v), matrix, (Vector22)path.GetItemAt(v));
             }
             return result;
         }
@@ -142,7 +136,7 @@ namespace Maze.Graph
 
             for (int i = 0; i < source.GetPointCount(); i++)
             {
-                Vertex.Transform(target.GetAt(i), matrix, (Vector22)source.GetAt(i));
+                Vertex.Transform(target.GetItemAt(i), matrix, (Vector22)source.GetItemAt(i));
             }
             return target;
         }

@@ -48,7 +48,7 @@ namespace Maze.Views
 
     public override int GetAttributeIndex(string a)
     {
-      int index = NeuronLinkView.AttributeNames.kqr(a);
+      int index = NeuronLinkView.AttributeNames.IndexOf(a);
       // The single style attribute sits at index 1, just after the base range.
       if (index >= 0)
         return index + 1;
@@ -58,7 +58,7 @@ namespace Maze.Views
     public override string GetAttributeName(int a)
     {
       if (a >= 1 && a < 2)
-        return NeuronLinkView.AttributeNames.kqq(a - 1);
+        return NeuronLinkView.AttributeNames.GetName(a - 1);
       return base.GetAttributeName(a);
     }
 
