@@ -237,7 +237,7 @@ namespace Beams
 				// once. Dragging over other vertices only restyles them.
 				if (WorkingCells.TryFindNearestCorner(b, out num, out num2))
 				{
-					Cells.GetVertex(num, num2).SetStyle(Color2.iuw);
+					Cells.GetVertex(num, num2).SetStyle(Color2.Transparent);
 					Pressed = true;
 					ScriptModuleObject.RunScript(this, OnPressAction, new object[0]);
 					MarkDirty(256u);
@@ -254,7 +254,7 @@ namespace Beams
 				int num2;
 				if (WorkingCells.TryFindNearestCorner(a, out num, out num2))
 				{
-					Cells.GetVertex(num, num2).SetStyle(Color2.iuw);
+					Cells.GetVertex(num, num2).SetStyle(Color2.Transparent);
 					MarkDirty(256u);
 				}
 			}
@@ -274,7 +274,7 @@ namespace Beams
 		
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 10;
@@ -286,7 +286,7 @@ namespace Beams
 		{
 			if (a >= 10 && a < 14)
 			{
-				return AttributeNames.kqq(a - 10);
+				return AttributeNames.GetName(a - 10);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -373,7 +373,7 @@ namespace Beams
 				{
 					// Only a cell with at least one corner whose style component is non-zero takes
 					// the point, so cells that are fully cleared let input pass through.
-					if (WorkingCells.GetCellCorner(num, num2, i).Style.ium != 0)
+					if (WorkingCells.GetCellCorner(num, num2, i).Style.AlphaByte != 0)
 					{
 						return true;
 					}
@@ -434,7 +434,7 @@ namespace Beams
 			{
 				return Cells.GetBorderPolyline().GetSize();
 			}
-			return (Size2)Material.izd(0u).GetSize();
+			return (Size2)Material.CellPixelBounds(0u).GetSize();
 		}
 		
 		public void RebuildCellVisuals()
@@ -515,7 +515,7 @@ namespace Beams
 			{
 				int num9 = WorkingCells.LastRowIndex();
 				int num10 = WorkingCells.LastColumnIndex();
-				Geometry.Bounds affineRect = (Material != null) ? Material.izc(Frame) : Geometry.Bounds.Empty;
+				Geometry.Bounds affineRect = (Material != null) ? Material.CellBounds(Frame) : Geometry.Bounds.Empty;
 				float num11 = affineRect.GetWidth() / num10;
 				float num12 = affineRect.GetHeight() / num9;
 				int num13 = 0;

@@ -134,7 +134,7 @@ namespace Beams
 		public override string GetAttributeName(int id)
 		{
 			if (id >= 10 && id < 13)
-				return AttributeNames.NameAt(id - 10);
+				return AttributeNames.GetName(id - 10);
 			return base.GetAttributeName(id);
 		}
 		
@@ -236,12 +236,12 @@ namespace Beams
 		
 		public bool IsNearSurface(Vector22 p)
 		{
-			if (ImageTexture == null || ImageTexture.GetSampler() == null)
+			if (ImageTexture == null || ImageTexture.Image() == null)
 			{
 				return false;
 			}
 			
-			var sampler = ImageTexture.GetSampler() as Interpolator;
+			var sampler = ImageTexture.Image() as Interpolator;
 			
 			if (sampler == null)
 			{
@@ -249,7 +249,7 @@ namespace Beams
 			}
 			
 			// Pixels with alpha of 0.05 or below count as transparent and take no input.
-			return sampler.ComputeFromPoint(p).GetAlpha() > 0.05f;
+			return sampler.ComputeFromPoint(p).AlphaFraction() > 0.05f;
 		}
 	}
 }

@@ -231,7 +231,7 @@ namespace Beams
 
 		public override int GetAttributeIndex(String name)
 		{
-			int index=AttributeNames.kqr(name);
+			int index=AttributeNames.IndexOf(name);
 			if(index>=0)
 			{
 				return (int)index+9;
@@ -243,7 +243,7 @@ namespace Beams
 		{
 			if(index>=9&&index<9+3)
 			{
-				return AttributeNames.kqq(index-9);
+				return AttributeNames.GetName(index-9);
 			}
 			return base.GetAttributeName(index);
 		}
@@ -357,7 +357,7 @@ namespace Beams
 			{
 				return Shape.GetBounds().GetSize();
 			}
-			return (Size2)BaseImage.izd(0U).GetSize();
+			return (Size2)BaseImage.CellPixelBounds(0U).GetSize();
 		}
 
 		/// <summary>
@@ -395,10 +395,10 @@ namespace Beams
 					// Region edges are measured in overlay widths, centred on the anchor. Example:
 					// bounds x 0 to 200, anchor x 50, width 100 gives min -(50-0-50)/100 = 0 and
 					// max (200-50+50)/100 = 2.
-					Region.Min.X=-(Anchor.X-bounds.Min.X-OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.Max.X=(bounds.Max.X-Anchor.X+OverlayImage.iyt()/2f)/OverlayImage.iyt();
-					Region.Min.Y=-(Anchor.Y-bounds.Min.Y-OverlayImage.iyu()/2f)/OverlayImage.iyu();
-					Region.Max.Y=(bounds.Max.Y-Anchor.Y+OverlayImage.iyu()/2f)/OverlayImage.iyu();
+					Region.Min.X=-(Anchor.X-bounds.Min.X-OverlayImage.PixelWidth()/2f)/OverlayImage.PixelWidth();
+					Region.Max.X=(bounds.Max.X-Anchor.X+OverlayImage.PixelWidth()/2f)/OverlayImage.PixelWidth();
+					Region.Min.Y=-(Anchor.Y-bounds.Min.Y-OverlayImage.PixelHeight()/2f)/OverlayImage.PixelHeight();
+					Region.Max.Y=(bounds.Max.Y-Anchor.Y+OverlayImage.PixelHeight()/2f)/OverlayImage.PixelHeight();
 					Renderer.ApplyQuadAccessScales(Region);
 				}
 				else
@@ -415,7 +415,7 @@ namespace Beams
 				{
 					// Applies the offsets for FrameIndex; FrameIndex is used as given, with no
 					// range check.
-					Renderer.ApplyQuadAccessOffsets(BaseImage.izc(FrameIndex));
+					Renderer.ApplyQuadAccessOffsets(BaseImage.CellBounds(FrameIndex));
 				}
 			}
 			if(IsDirty(2048U))

@@ -192,7 +192,7 @@ namespace Beams
         public override string GetAttributeName(int index)
         {
             if (index >= 10 && index < 16)
-                return AttributeNames.NameAt(index - 10);
+                return AttributeNames.GetName(index - 10);
             return base.GetAttributeName(index);
         }
         /// <summary>
@@ -375,14 +375,14 @@ namespace Beams
         }
         public bool IsWithinReach(Geometry.Vector22 point)
         {
-            if (ImageTexture == null || ImageTexture.GetSource() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
                 return false;
-            Core2.Interpolator sampler = ImageTexture.GetSource() as Core2.Interpolator;
+            Core2.Interpolator sampler = ImageTexture.Image() as Core2.Interpolator;
             if (sampler == null)
                 return false;
             // Only pixels with alpha above 0.05 count as a hit, so clicks on nearly transparent
             // parts pass through.
-            return sampler.ComputeFromPoint(point).GetAlpha() > 0.05f;
+            return sampler.ComputeFromPoint(point).AlphaFraction() > 0.05f;
         }
         /// <summary>
         /// Name order here fixes indices 10 to 15 in GetAttributeIndex and GetAttributeName.
@@ -530,7 +530,7 @@ namespace GameActions
             if (maze == null)
                 return false;
             int n = context.GetArgument(1).AsInt();
-            Maze.Graph.Vertex g = maze.GetVertices().GetAt(n);
+            Maze.Graph.Vertex g = maze.GetVertices().GetItemAt(n);
             if (g == null)
                 return false;
             context.PushResult().SetBool(g.GetIsActive());
@@ -561,7 +561,7 @@ namespace GameActions
             if (maze == null)
                 return false;
             int n = context.GetArgument(1).AsInt();
-            Maze.Graph.Vertex g = maze.GetVertices().GetAt(n);
+            Maze.Graph.Vertex g = maze.GetVertices().GetItemAt(n);
             if (g == null)
                 return false;
             g.SetIsActive(context.GetArgument(2).AsBool());
@@ -719,7 +719,7 @@ namespace Inventory2
         public override string GetAttributeName(int index)
         {
             if (index >= 0 && index < 1)
-                return AttributeNames.NameAt(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
         public override int GetAttributeCount()
@@ -1053,7 +1053,7 @@ namespace Inventory2
         public override string GetAttributeName(int index)
         {
             if (index >= 0 && index < 4)
-                return AttributeNames.NameAt(index);
+                return AttributeNames.GetName(index);
             return base.GetAttributeName(index);
         }
         public override int GetAttributeCount()

@@ -24,7 +24,7 @@ namespace CellGrid
         {
             position = (Vector22)Point.Zero;
             scale = 1f;
-            anchor = Color2.iuq;
+            anchor = Color2.White;
         }
 
         public Vector22 GetPosition()
@@ -86,7 +86,7 @@ namespace CellGrid
             position = Vector22.Zero;
             scale = 1f;
             angleRadians = 0f;
-            anchor = Color2.iuq;
+            anchor = Color2.White;
         }
 
         public override ICopyable Copy(ICopyable arg)
@@ -115,17 +115,17 @@ namespace CellGrid
             if (a != null && b != null)
             {
                 SetPosition(Vector22.Lerp(a.position, b.position, t));
-                SetScale(EasingMath.idv(a.scale, b.scale, t));
-                SetAngleRadians(EasingMath.idv(a.angleRadians, b.angleRadians, t));
+                SetScale(EasingMath.Lerp(a.scale, b.scale, t));
+                SetAngleRadians(EasingMath.Lerp(a.angleRadians, b.angleRadians, t));
                 // The anchor is blended in place into the field through ref arguments.
-                Color2.ivq(out anchor, ref a.anchor, ref b.anchor, t);
+                Color2.Lerp(out anchor, ref a.anchor, ref b.anchor, t);
             }
             return base.Lerp(from, to, t);
         }
 
         public override int GetAttributeIndex(string attributeName)
         {
-            int index = attributeNames.kqr(attributeName);
+            int index = attributeNames.IndexOf(attributeName);
             if (index >= 0)
             {
                 // Own attributes take indices 6–9, after the base's six.
@@ -138,7 +138,7 @@ namespace CellGrid
         {
             if (attributeIndex >= 6 && attributeIndex < 10)
             {
-                return attributeNames.kqq(attributeIndex - 6);
+                return attributeNames.GetName(attributeIndex - 6);
             }
             return base.GetAttributeName(attributeIndex);
         }
@@ -200,7 +200,7 @@ namespace CellGrid
                 case CellStyleAttribute.Angle:
                     return angleRadians.Equals(0f);
                 case CellStyleAttribute.Anchor:
-                    return anchor == Color2.iuq;
+                    return anchor == Color2.White;
             }
             return base.IsDefaultAttribute(index);
         }

@@ -44,7 +44,7 @@ namespace CellGrid
 			BaseTransform = Geometry.Quad.Empty;
 			CurrentTransform = Geometry.Quad.Empty;
 			Highlight = new Geometry2.Quad();
-			DrawMode = Color2.iuq;
+			DrawMode = Color2.White;
 		}
 
 		public override void Dispose() {
@@ -61,11 +61,11 @@ namespace CellGrid
 			Highlight.ResetVertices();
 			LoadStandardPatterns();
 			BaseTransform = Geometry.Quad.Empty;
-			DrawMode = Color2.iuq;
+			DrawMode = Color2.White;
 		}
 
 		public override int GetAttributeIndex(string a) {
-			int index = AttributeNames.kqr(a);
+			int index = AttributeNames.IndexOf(a);
 			if (index >= 0) {
 				// The single name in AttributeNames is exposed at index 27, right after the base
 				// attributes, so the count below is 28.
@@ -76,7 +76,7 @@ namespace CellGrid
 
 		public override string GetAttributeName(int a) {
 			if (a >= 27 && a < 28) {
-				return AttributeNames.kqq(a - 27);
+				return AttributeNames.GetName(a - 27);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -143,10 +143,10 @@ namespace CellGrid
 			if ((DirtyFlags & 128u) != 0u) {
 				Texture2 texture = Skin8.GetLoadedAsset();
 				if (texture != null) {
-					Rect2 bounds = texture.izd(0u);
+					Rect2 bounds = texture.CellPixelBounds(0u);
 					BaseTransform = new Geometry.Quad(bounds.GetWidth(), bounds.GetHeight());
 					Highlight.SetContext((Element)texture);
-					Highlight.SetSecondPointsFromRect(texture.izc(0u));
+					Highlight.SetSecondPointsFromRect(texture.CellBounds(0u));
 				}
 			}
 			// Bits 64 and 128 both move the highlight: 64 is set when a new hint pair is chosen,
@@ -183,8 +183,8 @@ namespace CellGrid
 		public override void OnCellChanging(PointerEvent pointer, Vector22 position) {
 			base.OnCellChanging(pointer, position);
 
-			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
-			Cell clicked = Cells.krp(location.Y, location.X);
+			Point location = Mover.PixelToCell((Point)position);
+			Cell clicked = Cells[location.Y, location.X];
 			if (clicked == null || clicked.IsFlagOneSet() || clicked.HasStockTwo()
 				|| clicked.HasStockThree() || clicked.IsFlagFourSet()) {
 				return;
@@ -203,7 +203,7 @@ namespace CellGrid
 				selected.SetFlagTwo(false);
 				selected.SetFlagFour(false);
 				OnCellSkipped(selected);
-				if (Mover.__nac191e16586ecb20e195957e(selected.Location, clicked.Location)
+				if (Mover.AreNeighbours(selected.Location, clicked.Location)
 					&& TrySwapTiles(selected, clicked, true)) {
 					return;
 				}
@@ -220,8 +220,8 @@ namespace CellGrid
 			if (FirstTile == null) {
 				return;
 			}
-			Point location = Mover.__n69effeec52e8f678bfbdd5a2((Point)position);
-			Cell target = Cells.krp(location.Y, location.X);
+			Point location = Mover.PixelToCell((Point)position);
+			Cell target = Cells[location.Y, location.X];
 			if (target == null || target.IsFlagOneSet() || target.HasStockTwo()
 				|| target.HasStockThree()) {
 				return;
@@ -235,7 +235,7 @@ namespace CellGrid
 			// Drag release: the first move onto a neighbour swaps; moving back onto the first tile
 			// swaps them back, undoing the drag swap.
 			if (SecondTile == null && !object.ReferenceEquals(FirstTile, target)
-				&& Mover.__nac191e16586ecb20e195957e(FirstTile.Location, target.Location)
+				&& Mover.AreNeighbours(FirstTile.Location, target.Location)
 				&& TrySwapTiles(FirstTile, target, true)) {
 				SecondTile = target;
 				SecondTile.SetFlagTwo(true);
@@ -410,7 +410,7 @@ namespace CellGrid
 					&& !pair.Second().Visual().IsHighlighted()) {
 					PendingPairs.RemoveAt(pairNo);
 					ReleasePair(pair.First(), pair.Second(), pair.IsReversed2());
-					PairPool.btr(pair);
+					PairPool.Return(pair);
 				}
 			}
 		}
@@ -448,14 +448,14 @@ namespace CellGrid
 			second.Visual().BeginDisappear();
 			first.Visual().BeginDisappear();
 
-			PendingPairs.Add(PairPool.btq().Assign(first, second, reverse));
+			PendingPairs.Add(PairPool.Take().Assign(first, second, reverse));
 			return true;
 		}
 
 		protected bool ScanAllTiles() {
 			bool found = false;
 			for (int count = Cells.Count, cellNo = 0; cellNo < count; cellNo++) {
-				Cell cell = Cells.krp(cellNo);
+				Cell cell = Cells.ItemAt(cellNo);
 				if (cell.IsEnabled() && !cell.IsFlagOneSet() && !cell.HasStockTwo()
 					&& !cell.IsFlagEightSet()) {
 					found = ScanTileChains(cell, int.MinValue) || found;
@@ -471,9 +471,9 @@ namespace CellGrid
 			bool found = false;
 			// Unsettled pieces scan only half of the directions; with the opposite direction
 			// counted in CountChainLength, half still covers every line.
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77() >> 1;
+			int directions = Mover.DirectionCount() >> 1;
 			if (cell.Visual() != null && cell.Visual().IsSettled()) {
-				directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+				directions = Mover.DirectionCount();
 			}
 			// A direction from the full set is folded into the half set, so a recursive scan skips
 			// the line it came from.
@@ -486,7 +486,7 @@ namespace CellGrid
 				}
 				int length = CountChainLength(cell.Location, direction);
 				if (length >= 3) {
-					ResizableArray<Cell> chain = ChainPool.btq();
+					ResizableArray<Cell> chain = ChainPool.Take();
 					if (BuildChain(cell.Location, direction, chain)) {
 						Chains.Add(chain);
 						// Each cell of a found chain is scanned across, so crossing runs like an L
@@ -496,7 +496,7 @@ namespace CellGrid
 						}
 					}
 					else {
-						ChainPool.btr(chain);
+						ChainPool.Return(chain);
 					}
 					// Found is true once any run of 3 or more is seen, even when BuildChain added
 					// nothing.
@@ -510,24 +510,24 @@ namespace CellGrid
 			int length = 0;
 			Point position = start;
 			uint kind = 65535u;
-			while (CanChainContinue(Cells.krp(position.Y, position.X), ref kind)) {
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+			while (CanChainContinue(Cells[position.Y, position.X], ref kind)) {
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 				length++;
 			}
 			if (length == 0) {
 				return 0;
 			}
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+			int directions = Mover.DirectionCount();
 			// Adding half the direction count gives the opposite direction, e.g. 6 directions: 1
 			// becomes 4.
 			direction += directions >> 1;
 			direction %= directions;
-			position = Mover.__n7b473886e43e3067c49a2989(start,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
-			while (CanChainContinue(Cells.krp(position.Y, position.X), ref kind)) {
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+			position = Mover.Step(start,
+				Mover.GetDirection(direction), 1);
+			while (CanChainContinue(Cells[position.Y, position.X], ref kind)) {
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 				length++;
 			}
 			return length;
@@ -537,7 +537,7 @@ namespace CellGrid
 			Point position = start;
 			uint kind = 65535u;
 			while (true) {
-				Cell cell = Cells.krp(position.Y, position.X);
+				Cell cell = Cells[position.Y, position.X];
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
@@ -545,23 +545,23 @@ namespace CellGrid
 				// the full run length for the special piece.
 				theChain.Append(cell.IsFlagEightSet() ? null : cell);
 				cell.SetFlagEight(true);
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 			}
-			int directions = Mover.__n492a4ea1351e69c5bc5d8c77();
+			int directions = Mover.DirectionCount();
 			direction += directions >> 1;
 			direction %= directions;
-			position = Mover.__n7b473886e43e3067c49a2989(start,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+			position = Mover.Step(start,
+				Mover.GetDirection(direction), 1);
 			while (true) {
-				Cell cell = Cells.krp(position.Y, position.X);
+				Cell cell = Cells[position.Y, position.X];
 				if (!CanChainContinue(cell, ref kind)) {
 					break;
 				}
 				theChain.Append(cell.IsFlagEightSet() ? null : cell);
 				cell.SetFlagEight(true);
-				position = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+				position = Mover.Step(position,
+					Mover.GetDirection(direction), 1);
 			}
 			return theChain.Count != 0;
 		}
@@ -618,7 +618,7 @@ namespace CellGrid
 			}
 			// All chains go back to the pool and the list is emptied so the next scan starts
 			// fresh.
-			Chains.ForEach(theChain => ChainPool.btr(theChain));
+			Chains.ForEach(theChain => ChainPool.Return(theChain));
 			Chains.Clear();
 			return true;
 		}
@@ -667,7 +667,7 @@ namespace CellGrid
 
 		protected bool HasAvailableMatch() {
 			for (int cellNo = Cells.Count - 1; cellNo >= 0; cellNo--) {
-				if (HasMatchAt(Cells.krp(cellNo).Location)) {
+				if (HasMatchAt(Cells.ItemAt(cellNo).Location)) {
 					return true;
 				}
 			}
@@ -675,7 +675,7 @@ namespace CellGrid
 		}
 
 		protected bool HasMatchAt(Point position) {
-			for (int directions = Mover.__n492a4ea1351e69c5bc5d8c77() >> 1, direction = 0;
+			for (int directions = Mover.DirectionCount() >> 1, direction = 0;
 				direction < directions; direction++) {
 				// The first matching pattern wins and becomes the hint pair, so pattern order sets
 				// which hint is shown.
@@ -694,12 +694,12 @@ namespace CellGrid
 			int bit = 0;
 			// A pattern covers 2 lines of 4 cells along direction; bit = line * 4 + position.
 			for (int column = 0; column < 2; column++) {
-				Point current = Mover.__n7b473886e43e3067c49a2989(position,
-					Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), column);
+				Point current = Mover.Step(position,
+					Mover.GetDirection(direction + 1), column);
 				for (int row = 0; row < 4; row++, bit++) {
-					Cell cell = Cells.krp(current.Y, current.X);
-					current = Mover.__n7b473886e43e3067c49a2989(current,
-						Mover.__n98d4cdb36c60b9f01f71f40c(direction), 1);
+					Cell cell = Cells[current.Y, current.X];
+					current = Mover.Step(current,
+						Mover.GetDirection(direction), 1);
 					if (!MatchesCell(cell, pattern, bit, ref kind)) {
 						return false;
 					}
@@ -741,18 +741,18 @@ namespace CellGrid
 
 		protected void ApplyPatternMatch(Point position, MatchPattern pattern, int direction) {
 			Point current = position;
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
-			ActivePair.SetFirst(Cells.krp(current.Y, current.X));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
+			ActivePair.SetFirst(Cells[current.Y, current.X]);
 
 			current = position;
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
-			current = Mover.__n7b473886e43e3067c49a2989(current,
-				Mover.__n98d4cdb36c60b9f01f71f40c(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
-			ActivePair.SetSecond(Cells.krp(current.Y, current.X));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
+			current = Mover.Step(current,
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
+			ActivePair.SetSecond(Cells[current.Y, current.X]);
 
 			// Bit 64 makes OnStateUpdate recompute the highlight transform.
 			MarkDirty(64u);

@@ -41,7 +41,7 @@ namespace Data
 		public static void AddAlignedElement(ReusableList<ClipRegion> theSequence, Rect2 rect, Element element, Bounds bounds, Core2.Alignment align, VerticalAlignment verticalAlign)
 		{
 			ClipRegion region = theSequence.AddNew();
-			region.SetCorners(new Rect2(0, 0, (int)(bounds.GetWidth() * element.GetWidth()), (int)(bounds.GetHeight() * element.GetHeight())));
+			region.SetCorners(new Rect2(0, 0, (int)(bounds.GetWidth() * element.Width()), (int)(bounds.GetHeight() * element.Height())));
 			region.SetBox(bounds);
 			region.SetViewport(element);
 			Point offset = Point.Zero;
@@ -103,7 +103,7 @@ namespace Data
 				Bounds outerBounds = bounds;
 				Bounds innerBounds = outerBounds - border * bounds.GetSize();
 				Rect2 outerRect = rect;
-				Rect2 innerRect = outerRect - (Defaults)(border * new Size2(element.GetWidth() * bounds.GetWidth(), element.GetHeight() * bounds.GetHeight()));
+				Rect2 innerRect = outerRect - (Defaults)(border * new Size2(element.Width() * bounds.GetWidth(), element.Height() * bounds.GetHeight()));
 
 				var xs = new[] { outerRect.Min.X, innerRect.Min.X, innerRect.Max.X, outerRect.Max.X };
 				var ys = new[] { outerRect.Min.Y, innerRect.Min.Y, innerRect.Max.Y, outerRect.Max.Y };
@@ -118,14 +118,14 @@ namespace Data
 						ClipRegion slice = theMeshes.AddNew();
 						slice.SetViewport(element);
 						slice.SetBlendMode(color);
-						slice.GetStartState().x = xs[column];
-						slice.GetStartState().y = ys[row];
-						slice.GetStartState().u = us[column];
-						slice.GetStartState().v = vs[row];
-						slice.GetEndState().x = xs[column + 1];
-						slice.GetEndState().y = ys[row + 1];
-						slice.GetEndState().u = us[column + 1];
-						slice.GetEndState().v = vs[row + 1];
+						slice.GetStartState().PixelX = xs[column];
+						slice.GetStartState().PixelY = ys[row];
+						slice.GetStartState().ExactX = us[column];
+						slice.GetStartState().ExactY = vs[row];
+						slice.GetEndState().PixelX = xs[column + 1];
+						slice.GetEndState().PixelY = ys[row + 1];
+						slice.GetEndState().ExactX = us[column + 1];
+						slice.GetEndState().ExactY = vs[row + 1];
 					}
 				}
 				return;
@@ -318,7 +318,7 @@ namespace Data
 			BlockSequence.Clear();
 			WordSequence.Clear();
 			Point cursor = new Point(0, 0);
-			cursor.Y = cursor.Y + font.GetLineHeight();
+			cursor.Y = cursor.Y + font.Size();
 			LineSequence.Clear();
 			Point word = new Point(0, 0);
 			char previous = '\0';
@@ -343,16 +343,16 @@ namespace Data
 					{
 						AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.X, align);
 					}
-					cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+					cursor.Y = cursor.Y + (font.Size() + leading);
 					cursor.X = 0;
 					spacing = 0;
 				}
 				else
 				{
-					glyph = font.GetGlyph(current);
+					glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetXAdvance() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.Advance2() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
 						{
 							// If the first word overflows while the line is still empty, it is
 							// committed to this line before the break, so an over-long word
@@ -367,7 +367,7 @@ namespace Data
 							{
 								AlignAndAppend(BlockSequence, LineSequence, rect.GetWidth(), cursor.X, align);
 							}
-							cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+							cursor.Y = cursor.Y + (font.Size() + leading);
 							cursor.X = 0;
 							spacing = 0;
 						}
@@ -384,7 +384,7 @@ namespace Data
 							// Runs of whitespace add up as pending spacing and are only placed
 							// before the next word. Trailing spaces at a line break are therefore
 							// dropped from the line width.
-							spacing += glyph.GetXAdvance();
+							spacing += glyph.Advance2();
 						}
 						else
 						{
@@ -393,17 +393,17 @@ namespace Data
 							mesh.SetBlendMode(color);
 							// Glyph y is word.y minus the glyph's vertical offset, so a positive
 							// offset raises the glyph relative to the word baseline.
-							mesh.GetStartState().x = word.X + glyph.GetOffset().X;
-							mesh.GetStartState().y = word.Y - glyph.GetOffset().Y;
-							mesh.GetStartState().u = glyph.GetUV().Min.X;
-							mesh.GetStartState().v = glyph.GetUV().Min.Y;
-							mesh.GetEndState().x = mesh.GetStartState().x + glyph.GetSize().GetX();
-							mesh.GetEndState().y = mesh.GetStartState().y + glyph.GetSize().GetY();
-							mesh.GetEndState().u = glyph.GetUV().Max.X;
-							mesh.GetEndState().v = glyph.GetUV().Max.Y;
+							mesh.GetStartState().PixelX = word.X + glyph.Offset2().X;
+							mesh.GetStartState().PixelY = word.Y - glyph.Offset2().Y;
+							mesh.GetStartState().ExactX = glyph.Bounds2().Min.X;
+							mesh.GetStartState().ExactY = glyph.Bounds2().Min.Y;
+							mesh.GetEndState().PixelX = mesh.GetStartState().PixelX + glyph.Fill2().GetX();
+							mesh.GetEndState().PixelY = mesh.GetStartState().PixelY + glyph.Fill2().GetY();
+							mesh.GetEndState().ExactX = glyph.Bounds2().Max.X;
+							mesh.GetEndState().ExactY = glyph.Bounds2().Max.Y;
 							// The pen advances by XAdvance, not by glyph width, so kerning space
 							// and side bearings come from the font.
-							word.X = word.X + glyph.GetXAdvance();
+							word.X = word.X + glyph.Advance2();
 						}
 					}
 				}
@@ -433,7 +433,7 @@ namespace Data
 			{
 				// The total height is the sum of line heights and leading, minus the baseline.
 				// Example: 3 lines, line height 20, leading 4, baseline 5 gives 20+24+24-5 = 63.
-				cursor.Y = cursor.Y - font.GetBaseline();
+				cursor.Y = cursor.Y - font.Descent();
 				Point shift = new Point(0, 0);
 				switch (verticalAlign)
 				{
@@ -466,13 +466,13 @@ namespace Data
 			}
 			// For empty text the height is line height plus baseline. For non-empty text it is
 			// line height minus baseline, because of the final subtraction below.
-			Size size = new Size(0, font.GetLineHeight() + font.GetBaseline());
+			Size size = new Size(0, font.Size() + font.Descent());
 			if (string.IsNullOrEmpty(text))
 			{
 				return size;
 			}
 			Point cursor = new Point(0, 0);
-			cursor.Y = cursor.Y + font.GetLineHeight();
+			cursor.Y = cursor.Y + font.Size();
 			Point word = new Point(0, 0);
 			char previous = '\0';
 			char current = '\0';
@@ -493,16 +493,16 @@ namespace Data
 					{
 						size.X = cursor.X;
 					}
-					cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+					cursor.Y = cursor.Y + (font.Size() + leading);
 					cursor.X = 0;
 					spacing = 0;
 				}
 				else
 				{
-					Glyph glyph = font.GetGlyph(current);
+					Glyph glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetXAdvance() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.Advance2() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
 						{
 							// This mirrors the layout rule: an over-long first word is counted on
 							// its own line before the break.
@@ -515,7 +515,7 @@ namespace Data
 							{
 								size.X = cursor.X;
 							}
-							cursor.Y = cursor.Y + (font.GetLineHeight() + leading);
+							cursor.Y = cursor.Y + (font.Size() + leading);
 							cursor.X = 0;
 							spacing = 0;
 						}
@@ -532,11 +532,11 @@ namespace Data
 						}
 						if (char.IsWhiteSpace(current))
 						{
-							spacing += glyph.GetXAdvance();
+							spacing += glyph.Advance2();
 						}
 						else
 						{
-							word.X = word.X + glyph.GetXAdvance();
+							word.X = word.X + glyph.Advance2();
 						}
 					}
 				}
@@ -563,7 +563,7 @@ namespace Data
 					size.X = cursor.X;
 				}
 			}
-			size.Y = cursor.Y - font.GetBaseline();
+			size.Y = cursor.Y - font.Descent();
 			return size;
 		}
 		
@@ -626,7 +626,7 @@ namespace Data
 					{
 						if (pair.Length > 1)
 						{
-							state.SetWeight(Color2.Parse(pair[1], CultureInfo.InvariantCulture));
+							state.SetWeight(Color2.ParseHex(pair[1], CultureInfo.InvariantCulture));
 						}
 						state.SetName(name);
 						theStateStack.Push(state);
@@ -728,7 +728,7 @@ namespace Data
 						int offsetY = 0;
 						uint frame = 0u;
 						VerticalAlignment imageAlign = VerticalAlignment.VERTICAL_TOP;
-						Color2 tint = Color2.DEFAULT;
+						Color2 tint = Color2.White;
 						Size imageSize = Size.Zero;
 						bool fitLine = false;
 						if (parts.Length > 1)
@@ -749,7 +749,7 @@ namespace Data
 								}
 								else if (key == StringTable.Get(42568))
 								{
-									tint = Color2.Parse(attribute[1], CultureInfo.InvariantCulture);
+									tint = Color2.ParseHex(attribute[1], CultureInfo.InvariantCulture);
 								}
 								else if (key == StringTable.Get(42582))
 								{
@@ -773,14 +773,14 @@ namespace Data
 						if (image != null)
 						{
 							ClipRegion imageMesh = cursor.GetBuffer();
-							Bounds region = image.GetRegion(frame);
+							Bounds region = image.CellBounds(frame);
 							if (imageSize.X == 0)
 							{
-								imageSize.X = image.GetWidth();
+								imageSize.X = image.PixelWidth();
 							}
 							if (imageSize.Y == 0)
 							{
-								imageSize.Y = image.GetHeight();
+								imageSize.Y = image.PixelHeight();
 							}
 							switch (imageAlign)
 							{
@@ -788,11 +788,11 @@ namespace Data
 									// Middle and bottom shift the image against the current font's
 									// line height. Example: image 32 high, line 20 gives offsetY
 									// += 6 for middle and 12 for bottom.
-									offsetY += (imageSize.Y - state.GetFrame().GetLineHeight()) >> 1;
+									offsetY += (imageSize.Y - state.GetFrame().Size()) >> 1;
 									break;
 
 								case VerticalAlignment.VERTICAL_BOTTOM:
-									offsetY += imageSize.Y - state.GetFrame().GetLineHeight();
+									offsetY += imageSize.Y - state.GetFrame().Size();
 									break;
 							}
 							imageMesh.SetViewport(image);
@@ -805,7 +805,7 @@ namespace Data
 							// The reported height is either one line, when the fit flag is set, or
 							// the image height less the offset. This height is used for line
 							// height.
-							imageSize.Y = fitLine ? state.GetFrame().GetLineHeight() : imageSize.Y - offsetY;
+							imageSize.Y = fitLine ? state.GetFrame().Size() : imageSize.Y - offsetY;
 							cursor.SetKind(imageSize);
 						}
 						state.SetName(name);
@@ -815,23 +815,23 @@ namespace Data
 					return end - offset + 1;
 				}
 			}
-			Glyph glyph = state.GetFrame().GetGlyph(letter);
+			Glyph glyph = state.GetFrame().FindEntry(letter);
 			if (glyph != null)
 			{
 				ClipRegion glyphMesh = cursor.GetBuffer();
 				glyphMesh.SetViewport(state.GetFrame());
 				glyphMesh.SetBlendMode(state.GetWeight());
-				glyphMesh.GetStartState().x = glyph.GetOffset().X;
-				glyphMesh.GetStartState().y = -glyph.GetOffset().Y;
-				glyphMesh.GetStartState().u = glyph.GetUV().Min.X;
-				glyphMesh.GetStartState().v = glyph.GetUV().Min.Y;
-				glyphMesh.GetEndState().x = glyphMesh.GetStartState().x + glyph.GetSize().GetX();
-				glyphMesh.GetEndState().y = glyphMesh.GetStartState().y + glyph.GetSize().GetY();
-				glyphMesh.GetEndState().u = glyph.GetUV().Max.X;
-				glyphMesh.GetEndState().v = glyph.GetUV().Max.Y;
+				glyphMesh.GetStartState().PixelX = glyph.Offset2().X;
+				glyphMesh.GetStartState().PixelY = -glyph.Offset2().Y;
+				glyphMesh.GetStartState().ExactX = glyph.Bounds2().Min.X;
+				glyphMesh.GetStartState().ExactY = glyph.Bounds2().Min.Y;
+				glyphMesh.GetEndState().PixelX = glyphMesh.GetStartState().PixelX + glyph.Fill2().GetX();
+				glyphMesh.GetEndState().PixelY = glyphMesh.GetStartState().PixelY + glyph.Fill2().GetY();
+				glyphMesh.GetEndState().ExactX = glyph.Bounds2().Max.X;
+				glyphMesh.GetEndState().ExactY = glyph.Bounds2().Max.Y;
 				// Glyphs report advance and font line height. Unknown characters report nothing,
 				// so the caller skips them.
-				cursor.SetKind(new Size(glyph.GetXAdvance(), state.GetFrame().GetLineHeight()));
+				cursor.SetKind(new Size(glyph.Advance2(), state.GetFrame().Size()));
 			}
 			return 1;
 		}
@@ -899,7 +899,7 @@ namespace Data
 					else
 					{
 						// An empty line advances by the current font's line height plus leading.
-						block.Y = block.Y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.Y = block.Y + (state.GetFrame().Size() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
@@ -987,7 +987,7 @@ namespace Data
 			}
 			if (BlockSequence.GetCount() > 0)
 			{
-				block.Y = block.Y - state.GetFrame().GetBaseline();
+				block.Y = block.Y - state.GetFrame().Descent();
 				Point shift = new Point(0, 0);
 				// Vertical alignment comes from the state of the last line, not from the
 				// verticalAlign argument, except through the root state.
@@ -1016,13 +1016,13 @@ namespace Data
 			{
 				return Size.Zero;
 			}
-			Size size = new Size(0, font.GetLineHeight() + font.GetBaseline());
+			Size size = new Size(0, font.Size() + font.Descent());
 			if (string.IsNullOrEmpty(text))
 			{
 				return size;
 			}
 			Stack<ItemRecord> stack = new Stack<ItemRecord>();
-			ItemRecord state = new ItemRecord(StringTable.Get(42650), font, Color2.DEFAULT, Core2.Alignment.HORIZONTAL_LEFT, VerticalAlignment.VERTICAL_TOP, leading, wrap);
+			ItemRecord state = new ItemRecord(StringTable.Get(42650), font, Color2.White, Core2.Alignment.HORIZONTAL_LEFT, VerticalAlignment.VERTICAL_TOP, leading, wrap);
 			ItemRecord lineState = state;
 			stack.Push(state);
 			Point word = Point.Zero;
@@ -1070,7 +1070,7 @@ namespace Data
 					}
 					else
 					{
-						block.Y = block.Y + (state.GetFrame().GetLineHeight() + state.GetIndex());
+						block.Y = block.Y + (state.GetFrame().Size() + state.GetIndex());
 					}
 				}
 				else if (!cursor.IsKindValid())
@@ -1156,7 +1156,7 @@ namespace Data
 					size.X = line.X;
 				}
 			}
-			size.Y = block.Y - font.GetBaseline();
+			size.Y = block.Y - font.Descent();
 			if (size.GetX() > maxWidth)
 			{
 				// The recursive call gets a limit equal to the measured width, so it no longer

@@ -370,26 +370,26 @@ namespace Effects2
                 // The blend mode is discrete, so it keeps the first keyframe's value until g
                 // reaches 1.
                 this.blendMode = ( ( g < 1 ) ? o.blendMode : o2.blendMode );
-                this.Opacity = EasingMath.idv( o.Opacity, o2.Opacity, g );
-                this.Brightness = EasingMath.idv( o.Brightness, o2.Brightness, g );
-                this.Contrast = EasingMath.idv( o.Contrast, o2.Contrast, g );
-                this.Rate = EasingMath.idv( o.Rate, o2.Rate, g );
-                this.Offset3 = EasingMath.idv( o.Offset3, o2.Offset3, g );
-                this.Spread = EasingMath.idv( o.Spread, o2.Spread, g );
-                this.Hue = EasingMath.idv( o.Hue, o2.Hue, g );
-                this.Saturation = EasingMath.idv( o.Saturation, o2.Saturation, g );
-                this.Lightness = EasingMath.idv( o.Lightness, o2.Lightness, g );
-                this.Tint = EasingMath.idv( o.Tint, o2.Tint, g );
-                this.Scale = EasingMath.idv( o.Scale, o2.Scale, g );
-                this.Skew = EasingMath.idv( o.Skew, o2.Skew, g );
-                this.Twist = EasingMath.idv( o.Twist, o2.Twist, g );
+                this.Opacity = EasingMath.Lerp( o.Opacity, o2.Opacity, g );
+                this.Brightness = EasingMath.Lerp( o.Brightness, o2.Brightness, g );
+                this.Contrast = EasingMath.Lerp( o.Contrast, o2.Contrast, g );
+                this.Rate = EasingMath.Lerp( o.Rate, o2.Rate, g );
+                this.Offset3 = EasingMath.Lerp( o.Offset3, o2.Offset3, g );
+                this.Spread = EasingMath.Lerp( o.Spread, o2.Spread, g );
+                this.Hue = EasingMath.Lerp( o.Hue, o2.Hue, g );
+                this.Saturation = EasingMath.Lerp( o.Saturation, o2.Saturation, g );
+                this.Lightness = EasingMath.Lerp( o.Lightness, o2.Lightness, g );
+                this.Tint = EasingMath.Lerp( o.Tint, o2.Tint, g );
+                this.Scale = EasingMath.Lerp( o.Scale, o2.Scale, g );
+                this.Skew = EasingMath.Lerp( o.Skew, o2.Skew, g );
+                this.Twist = EasingMath.Lerp( o.Twist, o2.Twist, g );
             }
             return base.Lerp( a, b, g );
         }
 
         public override int GetAttributeIndex( string a )
         {
-            int num = Trajectory.attributeNames.kqr( a );
+            int num = Trajectory.attributeNames.IndexOf( a );
             if ( num >= 0 )
             {
                 return num + 11;
@@ -429,7 +429,7 @@ namespace Effects2
         {
             if ( a >= 11 && a < 25 )
             {
-                return Trajectory.attributeNames.kqq( a - 11 );
+                return Trajectory.attributeNames.GetName( a - 11 );
             }
             return base.GetAttributeName( a );
         }
@@ -1004,7 +1004,7 @@ namespace Effects2
 
         public override int GetAttributeIndex( string a )
         {
-            int num = Animation2.attributeNames.kqr( a );
+            int num = Animation2.attributeNames.IndexOf( a );
             if ( num >= 0 )
             {
                 return num + 1;
@@ -1015,7 +1015,7 @@ namespace Effects2
         {
             if ( a >= 1 && a < 2 )
             {
-                return Animation2.attributeNames.kqq( a - 1 );
+                return Animation2.attributeNames.GetName( a - 1 );
             }
             return base.GetAttributeName( a );
         }
@@ -1254,7 +1254,7 @@ namespace Effects2
                 bool flag2 = this.track != null;
                 if ( flag2 )
                 {
-                    this.basis.Assign( this.track.iyv(), this.track.iyw() );
+                    this.basis.Assign( this.track.CellWidth(), this.track.CellHeight() );
                 }
                 else
                 {
@@ -1322,7 +1322,7 @@ namespace Effects2
             this.acceleration = 0f;
             this.momentum = 0f;
             this.force = 0f;
-            this.intensity = Color2.iuq;
+            this.intensity = Color2.White;
             this.seed = 0u;
             this.bias = 1f;
             this.multiplier = 1f;
@@ -1417,7 +1417,7 @@ namespace Effects2
             {
                 this.bones.SetStyle( this.intensity * this.source.GetWorldTint() );
                 this.bones.SetContext( this.track );
-                this.bones.SetSecondPointsFromRect( this.track.izc( this.seed ) );
+                this.bones.SetSecondPointsFromRect( this.track.CellBounds( this.seed ) );
             }
         }
         public void Render( ShapeRenderer a )

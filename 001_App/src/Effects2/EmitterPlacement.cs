@@ -38,7 +38,7 @@ namespace Effects2
 			Origin = Geometry.Vector22.Zero;
 			Offset = Geometry.Vector22.Zero;
 			Direction = Geometry.Vector22.One;
-			Color = Core2.Color2.iuq;
+			Color = Core2.Color2.White;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -121,7 +121,7 @@ namespace Effects2
 			Offset = Geometry.Vector22.Zero;
 			Direction = Geometry.Vector22.One;
 			Angle = 0f;
-			Color = Core2.Color2.iuq;
+			Color = Core2.Color2.White;
 		}
 
 		public override Data2.ICopyable Copy(Data2.ICopyable a)
@@ -157,15 +157,15 @@ namespace Effects2
 				Geometry.Vector22.Lerp(out Direction, ref source.Direction, ref target.Direction, g);
 				// The angle is blended as a plain number, so it does not take the shorter way
 				// around. Blending 6 radians to 0.2 radians sweeps back through π.
-				Angle = Components.EasingMath.idv(source.Angle, target.Angle, g);
-				Core2.Color2.ivq(out Color, ref source.Color, ref target.Color, g);
+				Angle = Components.EasingMath.Lerp(source.Angle, target.Angle, g);
+				Core2.Color2.Lerp(out Color, ref source.Color, ref target.Color, g);
 			}
 			return base.Lerp(a, b, g);
 		}
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.EmitterPlacement.AttributeNames.kqr(a);
+			int index = Effects2.EmitterPlacement.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				// The five local attributes take indices 6 through 10. That leaves a count of 11,
@@ -185,7 +185,7 @@ namespace Effects2
 		{
 			if (a >= 6 && a < 11)
 			{
-				return Effects2.EmitterPlacement.AttributeNames.kqq(a - 6);
+				return Effects2.EmitterPlacement.AttributeNames.GetName(a - 6);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -292,7 +292,7 @@ namespace Effects2
 			}
 			case Effects2.EmitterPlacementAttribute.Color:
 			{
-				return Color == Core2.Color2.iuq;
+				return Color == Core2.Color2.White;
 			}
 			default:
 			{

@@ -142,8 +142,8 @@ namespace Effects2
 				// the loop never ends. Thin polygons need many tries.
 				do
 				{
-					a.X = Components.EasingMath.idv(Shape.Min.X, Shape.Max.X, RandomUtil.NextFloatBetween(0f, 1f));
-					a.Y = Components.EasingMath.idv(Shape.Min.Y, Shape.Max.Y, RandomUtil.NextFloatBetween(0f, 1f));
+					a.X = Components.EasingMath.Lerp(Shape.Min.X, Shape.Max.X, RandomUtil.NextFloatBetween(0f, 1f));
+					a.Y = Components.EasingMath.Lerp(Shape.Min.Y, Shape.Max.Y, RandomUtil.NextFloatBetween(0f, 1f));
 				}
 				while (!Border.Contains(a));
 				base.ComputeEmitVelocity(ref b);
@@ -197,7 +197,7 @@ namespace Effects2
 
 		public override int GetAttributeIndex(string a)
 		{
-			int index = Effects2.PolygonEmitter.AttributeNames.kqr(a);
+			int index = Effects2.PolygonEmitter.AttributeNames.IndexOf(a);
 			if (index >= 0)
 			{
 				return index + 9;
@@ -212,7 +212,7 @@ namespace Effects2
 		{
 			if (a >= 9 && a < 11)
 			{
-				return Effects2.PolygonEmitter.AttributeNames.kqq(a - 9);
+				return Effects2.PolygonEmitter.AttributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}

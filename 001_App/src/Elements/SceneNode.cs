@@ -265,7 +265,7 @@ namespace Elements
 			this.Visible = true;
 			this.isLocked = false;
 			// This is the placement value that IsDefaultAttribute treats as default.
-			this.placement = Core2.Color2.iuq;
+			this.placement = Core2.Color2.White;
 		}
 
 		/// <summary>
@@ -387,7 +387,7 @@ namespace Elements
 		public override int GetAttributeIndex(string name)
 		{
 		    int index;
-			index = Elements.SceneNode.attributeNames.kqr(name);
+			index = Elements.SceneNode.attributeNames.IndexOf(name);
 			if(index >= 0)
 			{
 				return index;
@@ -402,7 +402,7 @@ namespace Elements
 		{
 			if(index >= 0 && index < 3)
 			{
-				return Elements.SceneNode.attributeNames.kqq(index);
+				return Elements.SceneNode.attributeNames.GetName(index);
 			}
 			return base.GetAttributeName(index);
 		}
@@ -458,7 +458,7 @@ namespace Elements
 					// The default is visible, so this reports true only while visible.
 					return this.Visible;
 				case EntityAttribute.Placement:
-					return this.placement == Core2.Color2.iuq;
+					return this.placement == Core2.Color2.White;
 				default:
 					return base.IsDefaultAttribute(index);
 			}

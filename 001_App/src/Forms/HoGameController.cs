@@ -92,9 +92,9 @@ namespace Forms
         public HoGameController()
         {
             GroupsByKey = new Dictionary<string, NamedItemList>();
-            NormalStyle = Color2.iuq;
-            ActiveStyle = Color2.iut;
-            EmptyStyle = Color2.iur;
+            NormalStyle = Color2.White;
+            ActiveStyle = Color2.Red;
+            EmptyStyle = Color2.Black;
         }
 
         public override string GetFormSubtype()
@@ -123,9 +123,9 @@ namespace Forms
         public override void Expose()
         {
             base.Expose();
-            NormalStyle = Color2.iuq;
-            ActiveStyle = Color2.iut;
-            EmptyStyle = Color2.iur;
+            NormalStyle = Color2.White;
+            ActiveStyle = Color2.Red;
+            EmptyStyle = Color2.Black;
         }
 
         /// <summary xml:lang="en">
@@ -255,7 +255,7 @@ namespace Forms
             AssetManager.Instance.GetAsset(StringTable.pae(59784), StringTable.pae(59794));
             if (ProgressBar != null)
             {
-                ProgressBar.AddValue(SaveManager.Instance.GetCurrentProfile().mak());
+                ProgressBar.AddValue(SaveManager.Instance.GetCurrentProfile().GetDamageScale());
                 // The bar is taken as full at 1.0. Increments that add up past 1 still show the
                 // panel, because the check is >= and not ==.
                 if (ProgressBar.GetValue() >= 1.0f)
@@ -296,7 +296,7 @@ namespace Forms
                     UpdateGroupDisplay(group);
                     if (dispatcher != null && group.GetOwner() != null)
                     {
-                        dispatcher.fnk(group.GetOwner().AbsoluteBounds().GetCenter(), StringTable.pae(59898));
+                        dispatcher.AddEffect(group.GetOwner().AbsoluteBounds().GetCenter(), StringTable.pae(59898));
                     }
                 }
             }
@@ -310,7 +310,7 @@ namespace Forms
 
         public override int GetAttributeIndex(string a)
         {
-            int aAttrIndex = AttributeNames.kqr(a);
+            int aAttrIndex = AttributeNames.IndexOf(a);
             if (aAttrIndex >= 0)
             {
                 // The table index maps onto the enum range. For example, table entry 2 becomes 19
@@ -324,7 +324,7 @@ namespace Forms
         {
             if (a >= (int)eAttr.NormalStyle && a < (int)eAttr.MAX)
             {
-                return AttributeNames.kqq(a - (int)eAttr.NormalStyle);
+                return AttributeNames.GetName(a - (int)eAttr.NormalStyle);
             }
             return base.GetAttributeName(a);
         }
@@ -377,11 +377,11 @@ namespace Forms
                 case eAttr.NormalStyle:
                     // An attribute is default while it still equals the colour set in the
                     // constructor and in Expose. These must stay in step with those two places.
-                    return NormalStyle == Color2.iuq;
+                    return NormalStyle == Color2.White;
                 case eAttr.ActiveStyle:
-                    return ActiveStyle == Color2.iut;
+                    return ActiveStyle == Color2.Red;
                 case eAttr.EmptyStyle:
-                    return EmptyStyle == Color2.iur;
+                    return EmptyStyle == Color2.Black;
                 default:
                     return base.IsDefaultAttribute(a);
             }
@@ -401,9 +401,9 @@ namespace Forms
 
             // When overlays are open, only the topmost one is searched. Its outro dialog comes
             // before any regular target.
-            if (Scene.Scene.hix() > 0)
+            if (Scene.Scene.GetItemCount() > 0)
             {
-                SceneObject aTopmost = Scene.Scene.hiy().Last.Value;
+                SceneObject aTopmost = Scene.Scene.GetItems().Last.Value;
                 SceneObject aFounded = aTopmost.FindDescendantMatching<SceneObject>(g_OuttroFinder);
                 if (aFounded != null)
                 {
@@ -411,9 +411,9 @@ namespace Forms
                     aTargetObject = aFounded;
                     effectTime = 0;
                 }
-                else if (FindTarget(Scene.Scene.hiy().Last.Value, out aTargetObject, theHintAnchors) == false)
+                else if (FindTarget(Scene.Scene.GetItems().Last.Value, out aTargetObject, theHintAnchors) == false)
                 {
-                    aFounded = Scene.Scene.hiy().Last.Value.FindDescendantMatching<SceneObject>(g_OuttroAlternativeChecker);
+                    aFounded = Scene.Scene.GetItems().Last.Value.FindDescendantMatching<SceneObject>(g_OuttroAlternativeChecker);
                     // The fallback outro target is used only when it is not locked and is enabled.
                     if (aFounded != null && aFounded.GetLockedOverride() == false && aFounded.GetEnabledOverride())
                     {
@@ -424,7 +424,7 @@ namespace Forms
             }
             else
             {
-                FindTarget(Scene.Scene.hiv(), out aTargetObject, theHintAnchors);
+                FindTarget(Scene.Scene.GetRoot(), out aTargetObject, theHintAnchors);
             }
 
             if (aTargetObject == null)
@@ -442,7 +442,7 @@ namespace Forms
                 {
                     if (dispatcher != null)
                     {
-                        dispatcher.fnk((Point)aAnchor, StringTable.pae(59974));
+                        dispatcher.AddEffect((Point)aAnchor, StringTable.pae(59974));
                     }
                     // The hint line keeps the anchor's y and takes x from the target. For example,
                     // anchor (10,50) with target (300,80) ends at (300,50).
@@ -456,7 +456,7 @@ namespace Forms
             }
             else if (dispatcher != null)
             {
-                dispatcher.fnk((Point)aTargetObject.GetWorldFacing(), StringTable.pae(60046));
+                dispatcher.AddEffect((Point)aTargetObject.GetWorldFacing(), StringTable.pae(60046));
             }
 
             if (CameraDirector.Instance.IsPlay)
@@ -511,7 +511,7 @@ namespace Forms
                     anEffect.SetLabel(StringTable.pae(60108));
                     if (dispatcher != null)
                     {
-                        dispatcher.fnk((Point)a.GetWorldFacing(), StringTable.pae(60120));
+                        dispatcher.AddEffect((Point)a.GetWorldFacing(), StringTable.pae(60120));
                     }
                 }
             }
@@ -628,11 +628,11 @@ namespace Forms
             {
                 lColor = EmptyStyle;
             }
-            else if (a.llc(0).GetLockedOverride() == true)
+            else if (a[0].GetLockedOverride() == true)
             {
                 lColor = ActiveStyle;
             }
-            a.GetOwner().cgq(lColor);
+            a.GetOwner().SetWireColor(lColor);
         }
 
         /// <summary xml:lang="en">

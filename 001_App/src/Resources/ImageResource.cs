@@ -57,16 +57,16 @@ public class ImageResource : Resource
 	}
 
 	/// <summary>
-	/// The format is stored always, but reaches the loaded texture only when iyx() holds.
+	/// The format is stored always, but reaches the loaded texture only when HasImage() holds.
 	/// </summary>
 	public void Format2(Core2.Holder format)
 	{
 		this.Format = format;
 		if (this.LoadedImage != null)
 		{
-			if (this.LoadedImage.iyx())
+			if (this.LoadedImage.HasImage())
 			{
-				this.LoadedImage.iyn().cvs(this.Format);
+				this.LoadedImage.Image().SetOwner(this.Format);
 			}
 		}
 	}
@@ -95,7 +95,7 @@ public class ImageResource : Resource
 		this.Width = width;
 		if (this.LoadedImage != null)
 		{
-			this.LoadedImage.iys(width);
+			this.LoadedImage.Rows(width);
 		}
 	}
 
@@ -109,7 +109,7 @@ public class ImageResource : Resource
 		this.Height = height;
 		if (this.LoadedImage != null)
 		{
-			this.LoadedImage.iyq(height);
+			this.LoadedImage.Columns(height);
 		}
 	}
 
@@ -117,7 +117,7 @@ public class ImageResource : Resource
 	{
 		if (this.LoadedImage != null)
 		{
-			return this.LoadedImage.iyt();
+			return this.LoadedImage.PixelWidth();
 		}
 		return 0;
 	}
@@ -126,7 +126,7 @@ public class ImageResource : Resource
 	{
 		if (this.LoadedImage != null)
 		{
-			return this.LoadedImage.iyu();
+			return this.LoadedImage.PixelHeight();
 		}
 		return 0;
 	}
@@ -158,9 +158,9 @@ public class ImageResource : Resource
 		}
 		// The format goes onto the element before the texture is built from it, and the texture is
 		// tagged with the resource key.
-		element.cvs(this.Format);
+		element.SetOwner(this.Format);
 		Core2.Texture2 texture = new Core2.Texture2(element, Geometry.Bounds.Unit, this.Height, this.Width, false);
-		texture.iym(this.key);
+		texture.Label(this.key);
 		this.LoadedImage = texture;
 		return true;
 	}
@@ -219,7 +219,7 @@ public class ImageResource : Resource
 	/// </summary>
 	public override int GetAttributeIndex(string name)
 	{
-		int num1 = ImageResource.AttributeNames.kqr(name);
+		int num1 = ImageResource.AttributeNames.IndexOf(name);
 		if (num1 >= 0)
 		{
 			return num1 + 3;
@@ -235,7 +235,7 @@ public class ImageResource : Resource
 	{
 		if (index >= 3 && 7 > index)
 		{
-			return ImageResource.AttributeNames.kqq(index - 3);
+			return ImageResource.AttributeNames.GetName(index - 3);
 		}
 		return base.GetAttributeName(index);
 	}

@@ -56,7 +56,7 @@ namespace Resources
             {
                 return 0;
             }
-            return this.movieData.cvt( );
+            return this.movieData.Width( );
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Resources
             {
                 return 0;
             }
-            return this.movieData.cvu( );
+            return this.movieData.Height( );
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Resources
             {
                 return 0f;
             }
-            return this.movieData.__n2a1e411e1f0ebeae3415399d( );
+            return this.movieData.Duration( );
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Resources
             }
             this.movieData = clip;
             // The clip is passed the resource's key after it is stored.
-            this.movieData.cwb( this.key );
+            this.movieData.SetUserData( this.key );
             return true;
         }
 
@@ -148,7 +148,7 @@ namespace Resources
         /// </summary>
         public override int GetAttributeIndex( string theName )
         {
-            int num = Movie.attributeNames.kqr( theName );
+            int num = Movie.attributeNames.IndexOf( theName );
             if ( num >= 0 )
             {
                 // Movie attributes come after the three base attributes, so ExtendFrame has index
@@ -166,7 +166,7 @@ namespace Resources
             // Only index 3 belongs to Movie; it maps back to position 0 in the local name table.
             if ( theIndex >= 3 && theIndex < 4 )
             {
-                return Movie.attributeNames.kqq( theIndex - 3 );
+                return Movie.attributeNames.GetName( theIndex - 3 );
             }
             return base.GetAttributeName( theIndex );
         }

@@ -177,7 +177,7 @@ namespace Resources
         {
             // Tags are written in invariant culture, so the text does not depend on the machine's
             // locale.
-            return Separators.hzx( this.tags, CultureInfo.InvariantCulture );
+            return Separators.ToText( this.tags, CultureInfo.InvariantCulture );
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Resources
         /// </summary>
         public void SetTagString( string value )
         {
-            if ( Separators.hzz( value, CultureInfo.InvariantCulture, this.tags ) )
+            if ( Separators.ParseList( value, CultureInfo.InvariantCulture, this.tags ) )
             {
                 // The list is sorted only when parsing succeeds. HasTag and IsTagIntersection
                 // depend on this sorted order for BinarySearch.
@@ -374,7 +374,7 @@ namespace Resources
         /// </summary>
         public override int GetAttributeIndex( string theName )
         {
-            int num = Resource.attributeNames.kqr( theName );
+            int num = Resource.attributeNames.IndexOf( theName );
             if ( num >= 0 )
             {
                 return num;
@@ -391,7 +391,7 @@ namespace Resources
             // from 3.
             if ( theIndex >= 0 && theIndex < 3 )
             {
-                return Resource.attributeNames.kqq( theIndex );
+                return Resource.attributeNames.GetName( theIndex );
             }
             return base.GetAttributeName( theIndex );
         }

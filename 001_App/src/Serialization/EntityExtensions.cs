@@ -835,11 +835,11 @@ namespace Serialization
         {
             if (readIndex >= count)
             {
-                value = Color2.iuq;
+                value = Color2.White;
                 return false;
             }
             else
-                return Color2.ivr(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
+                return Color2.TryParseHex(items[readIndex++], System.Globalization.CultureInfo.InvariantCulture, out value);
         }
 
         public Boolean Read(out Distance value)
@@ -1323,7 +1323,7 @@ namespace Links
 
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0)
                 return index;
             return base.GetAttributeIndex(name);
@@ -1336,7 +1336,7 @@ namespace Links
         {
             if (index >= 0 && index < 1)
             {
-                return attributeNames.kqq(index);
+                return attributeNames.GetName(index);
             }
             return base.GetAttributeName(index);
         }

@@ -100,8 +100,8 @@ namespace App.Drawing
         /// through to the base.
         /// </summary>
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 10; }
-        public override string GetAttributeName(int index) => (index >= 10 && index < 17) ? attributeNames.kqq(index - 10) : base.GetAttributeName(index);
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 10; }
+        public override string GetAttributeName(int index) => (index >= 10 && index < 17) ? attributeNames.GetName(index - 10) : base.GetAttributeName(index);
         /// <summary>
         /// Must stay at 10 plus the seven names in the static table.
         /// </summary>
@@ -183,7 +183,7 @@ namespace App.Drawing
             // Brings the texture up to date before its first region's size is read.
             UpdateState();
             // Falls back to the shape's size when no texture is loaded.
-            return (texture == null) ? Shape.GetBounds().GetSize() : (Geometry.Size2)texture.izd(0).GetSize();
+            return (texture == null) ? Shape.GetBounds().GetSize() : (Geometry.Size2)texture.CellPixelBounds(0).GetSize();
         }
 
         public void RebuildVertices()
@@ -204,7 +204,7 @@ namespace App.Drawing
                 UpdateTint();
                 workBatch.Clear();
 
-                if (texture != null && texture.iyx())
+                if (texture != null && texture.HasImage())
                 {
                     // Same split position as UpdateTint, so the tint and the dividing edge agree.
                     float t = leadRatio + value * (1 - leadRatio - tailRatio);
@@ -219,37 +219,37 @@ namespace App.Drawing
                                 // At t == 1 the first quad would have zero width, so it is
                                 // skipped; it is also skipped when the texture has no region at
                                 // fromIndex.
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(Shape.corner2);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex3().SetPosition(second);
+                                    quad.GetVertex1().SetPosition(Shape.corner1); quad.GetVertex2().SetPosition(Shape.corner2);
 
                                     // Texture coordinates are split at the same t as the
                                     // positions, so the region is cropped rather than squashed.
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetBottomLeft(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMax(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(bounds.GetMax());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex3().SetExtent(uvSecond);
+                                    quad.GetVertex1().SetExtent(bounds.GetBottomLeft()); quad.GetVertex2().SetExtent(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
 
                                 // At t == 0 the second quad would have zero width, so only the
                                 // first quad is emitted.
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.corner0); quad.GetVertex3().hos(Shape.corner3);
-                                    quad.GetVertex1().hos(first); quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.corner0); quad.GetVertex3().SetPosition(Shape.corner3);
+                                    quad.GetVertex1().SetPosition(first); quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetBottomLeft(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMax(), t);
-                                    quad.GetVertex0().hou(bounds.GetMin()); quad.GetVertex3().hou(bounds.GetTopRight());
-                                    quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.GetMin()); quad.GetVertex3().SetExtent(bounds.GetTopRight());
+                                    quad.GetVertex1().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -261,38 +261,38 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner0, Shape.corner3, t);
                                 Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner1, Shape.corner2, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first);
-                                    quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.corner3); quad.GetVertex2().hos(Shape.corner2);
+                                    quad.GetVertex0().SetPosition(first);
+                                    quad.GetVertex1().SetPosition(second);
+                                    quad.GetVertex3().SetPosition(Shape.corner3); quad.GetVertex2().SetPosition(Shape.corner2);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetTopRight(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMax(), t);
-                                    quad.GetVertex0().hou(uvFirst);
-                                    quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.GetTopRight()); quad.GetVertex2().hou(bounds.GetMax());
+                                    quad.GetVertex0().SetExtent(uvFirst);
+                                    quad.GetVertex1().SetExtent(uvSecond);
+                                    quad.GetVertex3().SetExtent(bounds.GetTopRight()); quad.GetVertex2().SetExtent(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.corner0);
-                                    quad.GetVertex1().hos(Shape.corner1);
-                                    quad.GetVertex3().hos(first);
-                                    quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.corner0);
+                                    quad.GetVertex1().SetPosition(Shape.corner1);
+                                    quad.GetVertex3().SetPosition(first);
+                                    quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetMin(), bounds.GetTopRight(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMax(), t);
-                                    quad.GetVertex0().hou(bounds.GetMin());
-                                    quad.GetVertex1().hou(bounds.GetBottomLeft());
-                                    quad.GetVertex3().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.GetMin());
+                                    quad.GetVertex1().SetExtent(bounds.GetBottomLeft());
+                                    quad.GetVertex3().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -304,36 +304,36 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner1, Shape.corner0, t);
                                 Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner2, Shape.corner3, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.corner0);
-                                    quad.GetVertex3().hos(Shape.corner3);
-                                    quad.GetVertex1().hos(first);
-                                    quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.corner0);
+                                    quad.GetVertex3().SetPosition(Shape.corner3);
+                                    quad.GetVertex1().SetPosition(first);
+                                    quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMin(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetTopRight(), t);
-                                    quad.GetVertex0().hou(bounds.GetMin());
-                                    quad.GetVertex3().hou(bounds.GetTopRight());
-                                    quad.GetVertex1().hou(uvFirst); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.GetMin());
+                                    quad.GetVertex3().SetExtent(bounds.GetTopRight());
+                                    quad.GetVertex1().SetExtent(uvFirst); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex3().hos(second);
-                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(Shape.corner2);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex3().SetPosition(second);
+                                    quad.GetVertex1().SetPosition(Shape.corner1); quad.GetVertex2().SetPosition(Shape.corner2);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetBottomLeft(), bounds.GetMin(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetTopRight(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex3().hou(uvSecond);
-                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(bounds.GetMax());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex3().SetExtent(uvSecond);
+                                    quad.GetVertex1().SetExtent(bounds.GetBottomLeft()); quad.GetVertex2().SetExtent(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -345,33 +345,33 @@ namespace App.Drawing
                                 Geometry.Vector22 first = Geometry.Vector22.Lerp(Shape.corner3, Shape.corner0, t);
                                 Geometry.Vector22 second = Geometry.Vector22.Lerp(Shape.corner2, Shape.corner1, t);
 
-                                if (!t.Equals(1) && texture.iza(fromIndex))
+                                if (!t.Equals(1) && texture.IsInRange(fromIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(Shape.corner0); quad.GetVertex3().hos(first);
-                                    quad.GetVertex1().hos(Shape.corner1); quad.GetVertex2().hos(second);
+                                    quad.GetVertex0().SetPosition(Shape.corner0); quad.GetVertex3().SetPosition(first);
+                                    quad.GetVertex1().SetPosition(Shape.corner1); quad.GetVertex2().SetPosition(second);
 
-                                    var bounds = texture.izc(fromIndex);
+                                    var bounds = texture.CellBounds(fromIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMin(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetBottomLeft(), t);
-                                    quad.GetVertex0().hou(bounds.GetMin()); quad.GetVertex3().hou(uvFirst);
-                                    quad.GetVertex1().hou(bounds.GetBottomLeft()); quad.GetVertex2().hou(uvSecond);
+                                    quad.GetVertex0().SetExtent(bounds.GetMin()); quad.GetVertex3().SetExtent(uvFirst);
+                                    quad.GetVertex1().SetExtent(bounds.GetBottomLeft()); quad.GetVertex2().SetExtent(uvSecond);
                                     quad.SetStyle(Tint);
                                 }
 
-                                if (!t.Equals(0) && texture.iza(toIndex))
+                                if (!t.Equals(0) && texture.IsInRange(toIndex))
                                 {
                                     var quad = workBatch.AddNew();
                                     quad.SetContext(texture);
-                                    quad.GetVertex0().hos(first); quad.GetVertex1().hos(second);
-                                    quad.GetVertex3().hos(Shape.corner3); quad.GetVertex2().hos(Shape.corner2);
+                                    quad.GetVertex0().SetPosition(first); quad.GetVertex1().SetPosition(second);
+                                    quad.GetVertex3().SetPosition(Shape.corner3); quad.GetVertex2().SetPosition(Shape.corner2);
 
-                                    var bounds = texture.izc(toIndex);
+                                    var bounds = texture.CellBounds(toIndex);
                                     var uvFirst = Geometry.Vector22.Lerp(bounds.GetTopRight(), bounds.GetMin(), t);
                                     var uvSecond = Geometry.Vector22.Lerp(bounds.GetMax(), bounds.GetBottomLeft(), t);
-                                    quad.GetVertex0().hou(uvFirst); quad.GetVertex1().hou(uvSecond);
-                                    quad.GetVertex3().hou(bounds.GetTopRight()); quad.GetVertex2().hou(bounds.GetMax());
+                                    quad.GetVertex0().SetExtent(uvFirst); quad.GetVertex1().SetExtent(uvSecond);
+                                    quad.GetVertex3().SetExtent(bounds.GetTopRight()); quad.GetVertex2().SetExtent(bounds.GetMax());
                                     quad.SetStyle(Tint);
                                 }
                             }
@@ -489,11 +489,11 @@ namespace App.Drawing
         protected override void OnStateUpdate() { base.OnStateUpdate(); UpdateGeometry(); }
 
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 9; }
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 9; }
         /// <summary>
         /// Only index 9 belongs to this class; 10 must match GetAttributeCount.
         /// </summary>
-        public override string GetAttributeName(int index) => (index >= 9 && index < 10) ? attributeNames.kqq(index - 9) : base.GetAttributeName(index);
+        public override string GetAttributeName(int index) => (index >= 9 && index < 10) ? attributeNames.GetName(index - 9) : base.GetAttributeName(index);
         public override bool SetAttribute(int index, Serialization.AttributeReader reader)
         { if ((TextLabelAttribute)index == TextLabelAttribute.Text) { SetText(Serialization.ReaderExtensions.ReadString(reader)); return true; } return base.SetAttribute(index, reader); }
         public override bool GetAttribute(int index, Serialization.AttributeWriter writer)
@@ -511,7 +511,7 @@ namespace App.Drawing
 
         Geometry.Size2 Elements.IClothAnchor.GetSize() => Shape.GetBounds().GetSize();
         void Elements.IClothAnchor.SetSize(Geometry.Size2 size) => SetShape(new Geometry.Quad(size.GetX(), size.GetY()));
-        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.GetBounds().GetSize() : (Geometry.Size2)font.izd(0).GetSize();
+        Geometry.Size2 Elements.IClothAnchor.GetNaturalSize() => font == null ? Shape.GetBounds().GetSize() : (Geometry.Size2)font.CellPixelBounds(0).GetSize();
 
         protected void UpdateGeometry()
         {
@@ -530,11 +530,11 @@ namespace App.Drawing
             // and right alpha 0.25, while the middle keeps the plain world tint.
             if (IsDirty(1 | 4 | 1024))
             {
-                var color = Core2.Color2.iuq;
-                color.ive(1 - blendAmount);
+                var color = Core2.Color2.White;
+                color.AlphaFraction(1 - blendAmount);
                 leftPart.SetStyle(WorldTint * color);
                 middlePart.SetAllTints(WorldTint);
-                color.ive(blendAmount);
+                color.AlphaFraction(blendAmount);
                 rightPart.SetStyle(WorldTint * color);
             }
 
@@ -547,8 +547,8 @@ namespace App.Drawing
                 {
                     // The start region feeds the left part and the middle offsets; the end region
                     // feeds the right part and the middle scales.
-                    var startBounds = font.izc(startIndex);
-                    var endBounds = font.izc(endIndex);
+                    var startBounds = font.CellBounds(startIndex);
+                    var endBounds = font.CellBounds(endIndex);
                     leftPart.SetSecondPointsFromRect(startBounds);
                     middlePart.ApplyQuadAccessOffsets(startBounds); middlePart.ApplyQuadAccessScales(endBounds);
                     rightPart.SetSecondPointsFromRect(endBounds);
@@ -596,8 +596,8 @@ namespace App.Drawing
         }
 
         public override int GetAttributeIndex(string name)
-        { int index = attributeNames.kqr(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 13; }
-        public override string GetAttributeName(int index) => (index >= 13 && index < 14) ? attributeNames.kqq(index - 13) : base.GetAttributeName(index);
+        { int index = attributeNames.IndexOf(name); return (index < 0) ? base.GetAttributeIndex(name) : index + 13; }
+        public override string GetAttributeName(int index) => (index >= 13 && index < 14) ? attributeNames.GetName(index - 13) : base.GetAttributeName(index);
         public override int GetAttributeCount() => 14;
 
         /// <summary>
@@ -672,7 +672,7 @@ namespace Execution
         {
             // Every held value goes back to the pool before the array is cleared; a factory must
             // be set, or this call fails on any non-empty collection.
-            for (int i = 0; i < items.Count; i++) { factory.btr(items[i]); }
+            for (int i = 0; i < items.Count; i++) { factory.Return(items[i]); }
             items.Clear();
         }
 
@@ -680,30 +680,30 @@ namespace Execution
         {
             // Values past the new size are returned to the pool from the end down before the array
             // shrinks.
-            for (int i = items.Count - 1; i >= size; i--) { factory.btr(items[i]); }
+            for (int i = items.Count - 1; i >= size; i--) { factory.Return(items[i]); }
             int oldCount = items.Count;
             items.Resize(size);
             // New slots are filled from the pool, so after growing every index holds a value.
-            for (int i = oldCount; i < size; i++) { items[i] = factory.btq(); }
+            for (int i = oldCount; i < size; i++) { items[i] = factory.Take(); }
         }
 
         /// <summary>
         /// The value is copied into a pooled instance; the caller keeps its own object.
         /// </summary>
-        public void Add(Components.DataValue value) { var item = factory.btq(); item.CopyFrom(value); items.Append(item); }
-        public void InsertItem(int index, Components.DataValue value) { var item = factory.btq(); item.CopyFrom(value); items.Insert(index, item); }
+        public void Add(Components.DataValue value) { var item = factory.Take(); item.CopyFrom(value); items.Append(item); }
+        public void InsertItem(int index, Components.DataValue value) { var item = factory.Take(); item.CopyFrom(value); items.Insert(index, item); }
 
         public void RemoveItemAt(int index)
         {
             var item = items.GetAt(index);
             // A null slot is left in place and not removed.
             if (item == null) return;
-            factory.btr(item);
+            factory.Return(item);
             items.RemoveAt(index);
         }
 
         public void RemoveLast()
-        { var item = items.LastItem(); if (item != null) { factory.btr(item); items.RemoveLast(); } }
+        { var item = items.LastItem(); if (item != null) { factory.Return(item); items.RemoveLast(); } }
 
         public int IndexOf(Components.DataValue value)
         {

@@ -27,14 +27,14 @@ namespace App.Drawing {
             // The parameter is ignored. ParentTrack must be set, because a null track throws here.
             MovieElement movie = ParentTrack.GetParent() as MovieElement;
             if (movie != null && movie.GetClip() != null) {
-                this.Size.Assign(movie.GetClip().cvt(), movie.GetClip().cvu());
+                this.Size.Assign(movie.GetClip().Width(), movie.GetClip().Height());
             }
         }
         [System.Runtime.CompilerServices.SpecialName]
         public bool IsSizeMatchingMovie() {
             MovieElement movie = ParentTrack.GetParent() as MovieElement;
             // True only when a clip is loaded and Size equals its dimensions exactly.
-            return movie != null && movie.GetClip() != null && this.Size == new Geometry.Quad(movie.GetClip().cvt(), movie.GetClip().cvu());
+            return movie != null && movie.GetClip() != null && this.Size == new Geometry.Quad(movie.GetClip().Width(), movie.GetClip().Height());
         }
         public override void Expose() {
             base.Expose();
@@ -61,7 +61,7 @@ namespace App.Drawing {
             return base.Lerp(left, right, t);
         }
         public override int GetAttributeIndex(string name) {
-            int num = AnchorElement.AttributeNames.kqr(name);
+            int num = AnchorElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 13;
             }
@@ -72,7 +72,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 14) {
-                return AnchorElement.AttributeNames.kqq(index - 13);
+                return AnchorElement.AttributeNames.GetName(index - 13);
             }
             return base.GetAttributeName(index);
         }

@@ -99,7 +99,7 @@ namespace App.Drawing
         {
             if (index >= 9 &&
                 index < 10)
-                return AttributeNames.NameAt(index - 9);
+                return AttributeNames.GetName(index - 9);
             return base.GetAttributeName(index);
         }
 
@@ -161,7 +161,7 @@ namespace App.Drawing
             UpdateState();
             if (Image == null)
                 return Shape.GetBounds().GetSize();
-            return new global::Geometry.Size2(Image.GetWidth(), Image.GetHeight());
+            return new global::Geometry.Size2(Image.Width(), Image.Height());
         }
 
         protected void UpdateBlur()

@@ -217,7 +217,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string a)
 		{
-			int num = attributeNames.kqr(a);
+			int num = attributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				return num + 9;
@@ -234,7 +234,7 @@ namespace App.Drawing
 		{
 			if (a >= 9 && a < 10)
 			{
-				return attributeNames.kqq(a - 9);
+				return attributeNames.GetName(a - 9);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -330,7 +330,7 @@ namespace App.Drawing
 				return Points.GetBorderPolyline().GetSize();
 			}
 			// With no texture, falls back to the grid's border size.
-			return (Size2)Texture.izd(0u).GetSize();
+			return (Size2)Texture.CellPixelBounds(0u).GetSize();
 		}
 
 		public void UpdateCloth()
@@ -367,7 +367,7 @@ namespace App.Drawing
 							{
 								Vector2Value corner = Solved.GetCellCorner(j, num3, k);
 								// Corners 0..3 of each cell go to the matching quad vertices.
-								quad.hnq(k).hos(corner.Coordinates);
+								quad[k].SetPosition(corner.Coordinates);
 							}
 							num3++;
 							i++;
@@ -397,7 +397,7 @@ namespace App.Drawing
 			{
 				int num6 = Solved.LastRowIndex();
 				int num7 = Solved.LastColumnIndex();
-				Bounds region = (Texture != null) ? Texture.izc(Region) : global::Geometry.Bounds.Empty;
+				Bounds region = (Texture != null) ? Texture.CellBounds(Region) : global::Geometry.Bounds.Empty;
 				// Splits the texture region evenly; e.g. width 100 across 4 columns gives 25 per
 				// cell.
 				float num8 = region.GetWidth() / (float)num7;

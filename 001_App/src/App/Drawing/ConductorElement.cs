@@ -198,7 +198,7 @@ namespace App.Drawing
         }
         public override int GetAttributeIndex(string name)
         {
-            int num = AttributeNames.kqr(name);
+            int num = AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 // Conductor attributes take indices 11 to 13, immediately after the 11 that
@@ -211,7 +211,7 @@ namespace App.Drawing
         {
             if (index >= 11 && index < 14)
             {
-                return AttributeNames.kqq(index - 11);
+                return AttributeNames.GetName(index - 11);
             }
             return base.GetAttributeName(index);
         }
@@ -450,17 +450,17 @@ namespace App.Drawing
                 {
                     Geometry.Quad source = Quads[k];
                     Geometry2.Quad node = Nodes.GetAt(k);
-                    node.GetVertex0().hos(WorldMatrix * source.GetCorner0());
-                    node.GetVertex3().hos(WorldMatrix * source.GetCorner3());
-                    node.GetVertex1().hos(WorldMatrix * source.GetCorner1());
-                    node.GetVertex2().hos(WorldMatrix * source.GetCorner2());
+                    node.GetVertex0().SetPosition(WorldMatrix * source.GetCorner0());
+                    node.GetVertex3().SetPosition(WorldMatrix * source.GetCorner3());
+                    node.GetVertex1().SetPosition(WorldMatrix * source.GetCorner1());
+                    node.GetVertex2().SetPosition(WorldMatrix * source.GetCorner2());
                 }
             }
             // Texture coordinates and the texture context are reapplied whenever the geometry, the
             // world transform or the texture (512) changes.
             if (IsDirty(1985u))
             {
-                Geometry.Bounds frame = (Texture != null) ? Texture.izc(TextureFrame) : Geometry.Bounds.Empty;
+                Geometry.Bounds frame = (Texture != null) ? Texture.CellBounds(TextureFrame) : Geometry.Bounds.Empty;
                 for (int l = 0; l < Quads.Count; l++)
                 {
                     Geometry2.Quad node = Nodes.GetAt(l);

@@ -274,7 +274,7 @@ namespace App.Drawing
         {
             // The name table holds the four names of this class in the order of indices 9 to 12,
             // so a table position plus 9 gives the attribute index.
-            int num = FrameNode.AttributeNames.kqr(name);
+            int num = FrameNode.AttributeNames.IndexOf(name);
             if (num >= 0)
             {
                 return num + 9;
@@ -293,7 +293,7 @@ namespace App.Drawing
             // the base class.
             if (index >= 9 && index < 13)
             {
-                return FrameNode.AttributeNames.kqq(index - 9);
+                return FrameNode.AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }
@@ -412,7 +412,7 @@ namespace App.Drawing
                 return this.Shape.GetBounds().GetSize();
             }
             // This always uses region 0, not ItemIndex.
-            return (Geometry.Size2)this.target.izd(0u).GetSize();
+            return (Geometry.Size2)this.target.CellPixelBounds(0u).GetSize();
         }
 
         /// <summary>
@@ -444,12 +444,12 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetFirstPoints(this.Shape);
                         quad.SetStyle(this.Tint);
-                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.izc(this.itemIndex) : Geometry.Bounds.Unit);
+                        quad.SetSecondPointsFromRect((this.target != null) ? this.target.CellBounds(this.itemIndex) : Geometry.Bounds.Unit);
                     }
                     else if (!this.Flipped)
                     {
-                        Geometry.Bounds region = this.target.izc(this.itemIndex);
-                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds region = this.target.CellBounds(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.ToPixels(region);
                         Geometry.Bounds uv = region;
                         // These are the unit edge directions from corner 0 to 1, 1 to 2, 2 to 3
                         // and 3 to 0. A shape with a zero-length edge divides by zero here.
@@ -487,10 +487,10 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.GetCorner0());
-                        quad.GetVertex1().hos(leftLine.End);
-                        quad.GetVertex2().hos(inner.corner0);
-                        quad.GetVertex3().hos(topLine.Start);
+                        quad.GetVertex0().SetPosition(this.Shape.GetCorner0());
+                        quad.GetVertex1().SetPosition(leftLine.End);
+                        quad.GetVertex2().SetPosition(inner.corner0);
+                        quad.GetVertex3().SetPosition(topLine.Start);
                         // The corner UV runs from the region's corner inward by a margin fraction
                         // of the region's size. For example, margin 0.1 on a region 0.5 wide gives
                         // 0.05.
@@ -501,10 +501,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.Start);
-                        quad.GetVertex1().hos(this.Shape.GetCorner1());
-                        quad.GetVertex2().hos(topLine.End);
-                        quad.GetVertex3().hos(inner.corner1);
+                        quad.GetVertex0().SetPosition(rightLine.Start);
+                        quad.GetVertex1().SetPosition(this.Shape.GetCorner1());
+                        quad.GetVertex2().SetPosition(topLine.End);
+                        quad.GetVertex3().SetPosition(inner.corner1);
                         uv.Max = (uv.Min = region.GetBottomLeft());
                         uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
                         uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
@@ -512,10 +512,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.corner2);
-                        quad.GetVertex1().hos(bottomLine.Start);
-                        quad.GetVertex2().hos(this.Shape.GetCorner2());
-                        quad.GetVertex3().hos(rightLine.End);
+                        quad.GetVertex0().SetPosition(inner.corner2);
+                        quad.GetVertex1().SetPosition(bottomLine.Start);
+                        quad.GetVertex2().SetPosition(this.Shape.GetCorner2());
+                        quad.GetVertex3().SetPosition(rightLine.End);
                         uv.Max = (uv.Min = region.Max);
                         uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
                         uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
@@ -523,10 +523,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.End);
-                        quad.GetVertex1().hos(inner.corner3);
-                        quad.GetVertex2().hos(leftLine.Start);
-                        quad.GetVertex3().hos(this.Shape.GetCorner3());
+                        quad.GetVertex0().SetPosition(bottomLine.End);
+                        quad.GetVertex1().SetPosition(inner.corner3);
+                        quad.GetVertex2().SetPosition(leftLine.Start);
+                        quad.GetVertex3().SetPosition(this.Shape.GetCorner3());
                         uv.Max = (uv.Min = region.GetTopRight());
                         uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
                         uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
@@ -572,8 +572,8 @@ namespace App.Drawing
                     }
                     else
                     {
-                        Geometry.Bounds region = this.target.izc(this.itemIndex);
-                        Geometry.Rect2 rect = this.target.izh(region);
+                        Geometry.Bounds region = this.target.CellBounds(this.itemIndex);
+                        Geometry.Rect2 rect = this.target.ToPixels(region);
                         Geometry.Bounds uv = region;
                         // Here the directions are normalised by a library call, not by dividing by
                         // their own length.
@@ -604,10 +604,10 @@ namespace App.Drawing
                         Geometry2.Quad quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(this.Shape.GetCorner0());
-                        quad.GetVertex1().hos(leftLine.End);
-                        quad.GetVertex2().hos(inner.corner0);
-                        quad.GetVertex3().hos(topLine.Start);
+                        quad.GetVertex0().SetPosition(this.Shape.GetCorner0());
+                        quad.GetVertex1().SetPosition(leftLine.End);
+                        quad.GetVertex2().SetPosition(inner.corner0);
+                        quad.GetVertex3().SetPosition(topLine.Start);
                         uv.Min = (uv.Max = region.Min);
                         uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
                         uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
@@ -615,10 +615,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(rightLine.Start);
-                        quad.GetVertex1().hos(this.Shape.GetCorner1());
-                        quad.GetVertex2().hos(topLine.End);
-                        quad.GetVertex3().hos(inner.corner1);
+                        quad.GetVertex0().SetPosition(rightLine.Start);
+                        quad.GetVertex1().SetPosition(this.Shape.GetCorner1());
+                        quad.GetVertex2().SetPosition(topLine.End);
+                        quad.GetVertex3().SetPosition(inner.corner1);
                         uv.Max = (uv.Min = region.GetBottomLeft());
                         uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
                         uv.Max.Y = uv.Max.Y + this.margins.Top * region.GetHeight();
@@ -626,10 +626,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(inner.corner2);
-                        quad.GetVertex1().hos(bottomLine.Start);
-                        quad.GetVertex2().hos(this.Shape.GetCorner2());
-                        quad.GetVertex3().hos(rightLine.End);
+                        quad.GetVertex0().SetPosition(inner.corner2);
+                        quad.GetVertex1().SetPosition(bottomLine.Start);
+                        quad.GetVertex2().SetPosition(this.Shape.GetCorner2());
+                        quad.GetVertex3().SetPosition(rightLine.End);
                         uv.Max = (uv.Min = region.Max);
                         uv.Min.X = uv.Min.X - this.margins.Width * region.GetWidth();
                         uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
@@ -637,10 +637,10 @@ namespace App.Drawing
                         quad = this.RenderItems.AddNew();
                         quad.SetContext((Core2.Element)this.target);
                         quad.SetStyle(this.Tint);
-                        quad.GetVertex0().hos(bottomLine.End);
-                        quad.GetVertex1().hos(inner.corner3);
-                        quad.GetVertex2().hos(leftLine.Start);
-                        quad.GetVertex3().hos(this.Shape.GetCorner3());
+                        quad.GetVertex0().SetPosition(bottomLine.End);
+                        quad.GetVertex1().SetPosition(inner.corner3);
+                        quad.GetVertex2().SetPosition(leftLine.Start);
+                        quad.GetVertex3().SetPosition(this.Shape.GetCorner3());
                         uv.Max = (uv.Min = region.GetTopRight());
                         uv.Max.X = uv.Max.X + this.margins.Left * region.GetWidth();
                         uv.Min.Y = uv.Min.Y - this.margins.Height * region.GetHeight();
@@ -653,8 +653,8 @@ namespace App.Drawing
                         // tileSize is the width of the middle strip in UV units, so one full tile
                         // shows the whole strip once.
                         float tileSize = region.GetWidth() * (1f - this.margins.Left - this.margins.Width);
-                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex0().hor()).Length();
-                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).Length();
+                        float lengthA = (this.RenderItems.GetAt(0).GetVertex1().AsPoint() - this.RenderItems.GetAt(1).GetVertex0().AsPoint()).Length();
+                        float lengthB = (this.RenderItems.GetAt(0).GetVertex2().AsPoint() - this.RenderItems.GetAt(1).GetVertex3().AsPoint()).Length();
                         float longest = Math.Max(lengthA, lengthB);
                         // The step of each tile is scaled by span divided by the longer side. The
                         // outer and inner rows then each take the same number of steps and reach
@@ -662,8 +662,8 @@ namespace App.Drawing
                         float ratio = span / longest;
                         Geometry.Vector22 pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex1();
                         Geometry.Vector22 pointB = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
-                        Geometry.Vector22 uv0 = this.RenderItems.GetAt(0).GetVertex1().hot();
-                        Geometry.Vector22 uv3 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        Geometry.Vector22 uv0 = this.RenderItems.GetAt(0).GetVertex1().GetExtent();
+                        Geometry.Vector22 uv3 = this.RenderItems.GetAt(0).GetVertex2().GetExtent();
                         Geometry.Vector22 uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                         Geometry.Vector22 uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
                         // Only whole tiles are placed here. For example, a length of 100 with a
@@ -675,22 +675,22 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
                             pointA += dir01 * lengthA * ratio;
                             pointB += innerDir01 * lengthB * ratio;
-                            quad.GetVertex1().hos(pointA);
-                            quad.GetVertex2().hos(pointB);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex1().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointB);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
                         // This reads as a squared length. Its inverse square root is taken below,
                         // and the partial tile's UV is cut down in proportion to the gap that
                         // remains.
-                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().hor() - pointA).LengthSquared();
-                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().hor() - pointB).LengthSquared();
+                        lengthA = (this.RenderItems.GetAt(1).GetVertex0().AsPoint() - pointA).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(1).GetVertex3().AsPoint() - pointB).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         // If the gap is nearly zero, no sliver quad is added, so no tile of zero
                         // width is produced.
@@ -703,27 +703,27 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
-                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
+                            quad.GetVertex1().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         // tileSize is reset because the partial-tile branch above may have shrunk
                         // it.
                         tileSize = region.GetWidth() * (1f - this.margins.Left - this.margins.Width);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - this.RenderItems.GetAt(3).GetVertex2().hor()).Length();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(3).GetVertex1().hor()).Length();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().AsPoint() - this.RenderItems.GetAt(3).GetVertex2().AsPoint()).Length();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - this.RenderItems.GetAt(3).GetVertex1().AsPoint()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1();
                         pointB = (Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(3).GetVertex1().hot();
-                        uv3 = this.RenderItems.GetAt(3).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(3).GetVertex1().GetExtent();
+                        uv3 = this.RenderItems.GetAt(3).GetVertex2().GetExtent();
                         uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                         uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
                         count = (int)(longest / span);
@@ -732,21 +732,21 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
                             // The bottom edge is tiled from the bottom-left corner toward the
                             // bottom-right, so the points move back along the 2 to 3 directions.
                             pointA -= innerDir23 * lengthB * ratio;
                             pointB -= dir23 * lengthA * ratio;
-                            quad.GetVertex1().hos(pointA);
-                            quad.GetVertex2().hos(pointB);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex1().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointB);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().hor() - pointB).LengthSquared();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).LengthSquared();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex3().AsPoint() - pointB).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - pointA).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -757,28 +757,28 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex3().hos(pointB);
-                            quad.GetVertex1().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex3());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex3().SetPosition(pointB);
+                            quad.GetVertex1().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex3());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         // The vertical edges use the region's middle height in the same way as the
                         // horizontal edges use its middle width. The tiles advance in V, not U.
                         span = rect.GetHeight() - topMargin - bottomMargin;
                         tileSize = region.GetHeight() * (1f - this.margins.Top - this.margins.Height);
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - this.RenderItems.GetAt(0).GetVertex3().hor()).Length();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - this.RenderItems.GetAt(0).GetVertex2().hor()).Length();
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().AsPoint() - this.RenderItems.GetAt(0).GetVertex3().AsPoint()).Length();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().AsPoint() - this.RenderItems.GetAt(0).GetVertex2().AsPoint()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex3();
                         Geometry.Vector22 pointC = (Geometry.Vector22)this.RenderItems.GetAt(0).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(0).GetVertex3().hot();
-                        uv1 = this.RenderItems.GetAt(0).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(0).GetVertex3().GetExtent();
+                        uv1 = this.RenderItems.GetAt(0).GetVertex2().GetExtent();
                         uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                         uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
                         count = (int)(longest / span);
@@ -787,19 +787,19 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
                             pointA -= dir30 * lengthA * ratio;
                             pointC -= innerDir30 * lengthB * ratio;
-                            quad.GetVertex3().hos(pointA);
-                            quad.GetVertex2().hos(pointC);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex3().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointC);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().hor() - pointA).LengthSquared();
-                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().hor() - pointC).LengthSquared();
+                        lengthA = (this.RenderItems.GetAt(3).GetVertex0().AsPoint() - pointA).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(3).GetVertex1().AsPoint() - pointC).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -810,25 +810,25 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
-                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
+                            quad.GetVertex3().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(3).GetVertex1());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
 
                         tileSize = region.GetHeight() * (1f - this.margins.Top - this.margins.Height);
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - this.RenderItems.GetAt(1).GetVertex2().hor()).Length();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - this.RenderItems.GetAt(1).GetVertex3().hor()).Length();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().AsPoint() - this.RenderItems.GetAt(1).GetVertex2().AsPoint()).Length();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - this.RenderItems.GetAt(1).GetVertex3().AsPoint()).Length();
                         longest = Math.Max(lengthA, lengthB);
                         ratio = span / longest;
                         pointA = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex3();
                         pointC = (Geometry.Vector22)this.RenderItems.GetAt(1).GetVertex2();
-                        uv0 = this.RenderItems.GetAt(1).GetVertex3().hot();
-                        uv1 = this.RenderItems.GetAt(1).GetVertex2().hot();
+                        uv0 = this.RenderItems.GetAt(1).GetVertex3().GetExtent();
+                        uv1 = this.RenderItems.GetAt(1).GetVertex2().GetExtent();
                         uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                         uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
                         count = (int)(longest / span);
@@ -837,19 +837,19 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
                             pointA += innerDir12 * lengthB * ratio;
                             pointC += dir12 * lengthA * ratio;
-                            quad.GetVertex3().hos(pointA);
-                            quad.GetVertex2().hos(pointC);
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex3().SetPosition(pointA);
+                            quad.GetVertex2().SetPosition(pointC);
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
-                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().hor() - pointC).LengthSquared();
-                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().hor() - pointA).LengthSquared();
+                        lengthA = (this.RenderItems.GetAt(2).GetVertex1().AsPoint() - pointC).LengthSquared();
+                        lengthB = (this.RenderItems.GetAt(2).GetVertex0().AsPoint() - pointA).LengthSquared();
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
@@ -860,14 +860,14 @@ namespace App.Drawing
                             quad = this.RenderItems.AddNew();
                             quad.SetContext((Core2.Element)this.target);
                             quad.SetStyle(this.Tint);
-                            quad.GetVertex0().hos(pointA);
-                            quad.GetVertex1().hos(pointC);
-                            quad.GetVertex3().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
-                            quad.GetVertex2().hos((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex1());
-                            quad.GetVertex0().hou(uv0);
-                            quad.GetVertex3().hou(uv3);
-                            quad.GetVertex1().hou(uv1);
-                            quad.GetVertex2().hou(uv2);
+                            quad.GetVertex0().SetPosition(pointA);
+                            quad.GetVertex1().SetPosition(pointC);
+                            quad.GetVertex3().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex0());
+                            quad.GetVertex2().SetPosition((Geometry.Vector22)this.RenderItems.GetAt(2).GetVertex1());
+                            quad.GetVertex0().SetExtent(uv0);
+                            quad.GetVertex3().SetExtent(uv3);
+                            quad.GetVertex1().SetExtent(uv1);
+                            quad.GetVertex2().SetExtent(uv2);
                         }
                         // The centre is added last and, even when tiling, stays one stretched quad
                         // over the inner corners.

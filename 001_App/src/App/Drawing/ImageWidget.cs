@@ -268,7 +268,7 @@ namespace App.Drawing
         /// <returns>Member variable index.</returns>
         public override int GetAttributeIndex(string key)
         {
-            int num = AttributeNames.kqr(key);
+            int num = AttributeNames.IndexOf(key);
             if (num >= 0)
             {
                 // Own attributes start at 9, after the attribute indices of the base type.
@@ -292,7 +292,7 @@ namespace App.Drawing
             // Only index 9 belongs to this type; GetAttributeCount returns 10 to match.
             if (index >= 9 && index < 10)
             {
-                return AttributeNames.kqq(index - 9);
+                return AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }
@@ -393,9 +393,9 @@ namespace App.Drawing
                 // that index.
                 if (ItemIndex != uint.MaxValue)
                 {
-                    return ImageTexture.izc(ItemIndex);
+                    return ImageTexture.CellBounds(ItemIndex);
                 }
-                return ImageTexture.ize(AlignmentMode);
+                return ImageTexture.MapToParent(AlignmentMode);
             }
             // With no texture the default area is used.
             return Geometry.Bounds.Empty;
@@ -431,7 +431,7 @@ namespace App.Drawing
                 return Shape.GetBounds().GetSize();
             }
             // The size of item 0 of the texture is taken as its natural size.
-            return (Geometry.Size2)ImageTexture.izd(0u).GetSize();
+            return (Geometry.Size2)ImageTexture.CellPixelBounds(0u).GetSize();
         }
         /// <summary>
         /// Update the render geometry from the texture and the widget state.

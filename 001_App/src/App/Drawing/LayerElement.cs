@@ -174,7 +174,7 @@ namespace App.Drawing {
             this.ApplyChanges();
         }
         public override int GetAttributeIndex(string name) {
-            int num = LayerElement.AttributeNames.kqr(name);
+            int num = LayerElement.AttributeNames.IndexOf(name);
             if (num >= 0) {
                 return num + 9;
             }
@@ -185,7 +185,7 @@ namespace App.Drawing {
                 return base.GetAttributeName(index);
             }
             if (index < 12) {
-                return LayerElement.AttributeNames.kqq(index - 9);
+                return LayerElement.AttributeNames.GetName(index - 9);
             }
             return base.GetAttributeName(index);
         }
@@ -259,7 +259,7 @@ namespace App.Drawing {
             }
             // The size is taken from frame 0 of the primary image, whatever the current
             // PrimaryFrame is.
-            return (Size2)PrimaryAnimation.izd(0u).GetSize();
+            return (Size2)PrimaryAnimation.CellPixelBounds(0u).GetSize();
         }
         protected void ApplyChanges() {
             // On bit 2, each non-empty name is blanked and set again. This gets past the setter's
@@ -288,10 +288,10 @@ namespace App.Drawing {
                 Renderer.SetPrimary(PrimaryAnimation);
                 Renderer.SetSecondary(SecondaryAnimation);
                 if (PrimaryAnimation != null) {
-                    Renderer.ApplyQuadAccessOffsets(PrimaryAnimation.izc(PrimaryFrame));
+                    Renderer.ApplyQuadAccessOffsets(PrimaryAnimation.CellBounds(PrimaryFrame));
                 }
                 if (SecondaryAnimation != null) {
-                    Renderer.ApplyQuadAccessScales(SecondaryAnimation.izc(SecondaryFrame));
+                    Renderer.ApplyQuadAccessScales(SecondaryAnimation.CellBounds(SecondaryFrame));
                 }
             }
         }

@@ -214,7 +214,7 @@ namespace App.Drawing
             // Names in AttributeNames take indices 16 to 21, after the base class's 16 attributes;
             // GetAttributeName and GetAttributeCount use the same 16 and 22 and must change with
             // them.
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 return fieldIdx + 16;
@@ -229,7 +229,7 @@ namespace App.Drawing
         {
             if (attribIndex >= 16 && attribIndex < 22)
             {
-                return AttributeNames.kqq(attribIndex - 16);
+                return AttributeNames.GetName(attribIndex - 16);
             }
             return base.GetAttributeName(attribIndex);
         }
@@ -338,7 +338,7 @@ namespace App.Drawing
             DragStart = (Matrix2)Transform * absPos;
             DragOffset = DragStart - GetOrigin();
             IsDragging = true;
-            Scripting.gku(this, GrabCallback, new object[0]);
+            Scripting.RunScript(this, GrabCallback, new object[0]);
 
         }
         public override void OnRedirected(Vector22 absPos)
@@ -390,7 +390,7 @@ namespace App.Drawing
                     // position.
                     SnapToNearestFrame();
                 }
-                Scripting.gku(this, ReleaseCallback, new object[0]);
+                Scripting.RunScript(this, ReleaseCallback, new object[0]);
             }
             base.OnDisengaged(touchInfo, absPos);
         }
@@ -427,9 +427,9 @@ namespace App.Drawing
             };
             Vector22[] vecTmpB = new Vector22[]
             {
-                Renderer.hni().hot(),
-                Renderer.hno().hot(),
-                Renderer.hnk().hot()
+                Renderer.GetVertex0().GetExtent(),
+                Renderer.GetVertex3().GetExtent(),
+                Renderer.GetVertex1().GetExtent()
             };
 
             bool bRet = false;
@@ -446,18 +446,18 @@ namespace App.Drawing
 
         public bool HasSolidAt(Vector22 vecPos)
         {
-            if (ImageTexture == null || ImageTexture.iyn() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
             {
                 return false;
             }
-            Interpolator image = ImageTexture.iyn() as Interpolator;
+            Interpolator image = ImageTexture.Image() as Interpolator;
             if (image == null)
             {
                 return false;
             }
             // A pixel counts as solid when the sampled value is above 0.05, so almost fully clear
             // pixels let touches through.
-            return (image.ComputeFromPoint(vecPos).ivd() > 0.05f);
+            return (image.ComputeFromPoint(vecPos).AlphaFraction() > 0.05f);
         }
 
         /// <summary>

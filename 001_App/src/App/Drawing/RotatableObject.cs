@@ -213,7 +213,7 @@ namespace App.Drawing
 
             StartAngle = Angle;
             IsDragging = true;
-            Scripting.gku(this, GrabCallback, new object[0]);
+            Scripting.RunScript(this, GrabCallback, new object[0]);
 
         }
 
@@ -249,7 +249,7 @@ namespace App.Drawing
 
                 // Smoothing blends from the start angle. Because the target is wrapped first, a
                 // drag across 0 can blend the long way round.
-                fDotRet = EasingMath.idv(StartAngle, fDotRet, Smoothing);
+                fDotRet = EasingMath.Lerp(StartAngle, fDotRet, Smoothing);
 
                 SetAngle(fDotRet);
             }
@@ -266,7 +266,7 @@ namespace App.Drawing
                 {
                     SnapToNearestFrame();
                 }
-                Scripting.gku(this, ReleaseCallback, new object[0]);
+                Scripting.RunScript(this, ReleaseCallback, new object[0]);
             }
             base.OnDisengaged(a, b);
         }
@@ -287,7 +287,7 @@ namespace App.Drawing
         /// </summary>
         public override int GetAttributeIndex(string attribName)
         {
-            int fieldIdx = AttributeNames.kqr(attribName);
+            int fieldIdx = AttributeNames.IndexOf(attribName);
             if (fieldIdx >= 0)
             {
                 return fieldIdx + 16;
@@ -303,7 +303,7 @@ namespace App.Drawing
             // The six names take indices 16 to 21; the first has no field of its own here.
             if (attribIndex >= 16 && attribIndex < 22)
             {
-                return AttributeNames.kqq(attribIndex - 16);
+                return AttributeNames.GetName(attribIndex - 16);
             }
             return base.GetAttributeName(attribIndex);
         }
@@ -390,9 +390,9 @@ namespace App.Drawing
             };
             Vector22[] vecTmpB = new Vector22[]
             {
-                Renderer.hni().hot(),
-                Renderer.hno().hot(),
-                Renderer.hnk().hot()
+                Renderer.GetVertex0().GetExtent(),
+                Renderer.GetVertex3().GetExtent(),
+                Renderer.GetVertex1().GetExtent()
             };
 
             bool bRet = false;
@@ -405,16 +405,16 @@ namespace App.Drawing
         }
         protected bool HasSolidAt(Vector22 vecPos)
         {
-            if (ImageTexture == null || ImageTexture.iyn() == null)
+            if (ImageTexture == null || ImageTexture.Image() == null)
             {
                 return false;
             }
-            Interpolator image = ImageTexture.iyn() as Interpolator;
+            Interpolator image = ImageTexture.Image() as Interpolator;
             if (image == null)
             {
                 return false;
             }
-            return (image.ComputeFromPoint(vecPos).ivd() > 0.05f);
+            return (image.ComputeFromPoint(vecPos).AlphaFraction() > 0.05f);
         }
         /// <summary>
         /// 靠近目标点

@@ -185,9 +185,9 @@ namespace App.Drawing
         /// </summary>
         public SceneObject FindHitObject(Vector22 point)
         {
-            // Walks from cqm() back through Previous. Children later in the list are therefore
+            // Walks from GetLastNode() back through Previous. Children later in the list are therefore
             // tested first, matching the topmost-drawn order.
-            for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+            for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
             {
                 SceneObject child = node.Value as SceneObject;
                 if(child != null)
@@ -218,7 +218,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -250,7 +250,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -277,7 +277,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -299,7 +299,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -326,7 +326,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -353,7 +353,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -375,7 +375,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -397,7 +397,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -425,7 +425,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -457,7 +457,7 @@ namespace App.Drawing
             if(recursive)
             {
                 Distance time = (int) frame * this.ChildSet.GetFrameDuration();
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -479,7 +479,7 @@ namespace App.Drawing
         {
             if(recursive)
             {
-                for(LinkedListNode<Elements.SceneNode> node = this.children2.cqm(); node != null; node = node.Previous)
+                for(LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); node != null; node = node.Previous)
                 {
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
@@ -1394,7 +1394,7 @@ namespace App.Drawing
             // Defaults go through the setters so the matching dirty bits are marked. The world
             // values are assigned directly to their resting values, so the first update sees no
             // change and does not cascade.
-            this.SetTint(Core2.Color2.iuq);
+            this.SetTint(Core2.Color2.White);
             this.SetLocalEnabled(true);
             this.SetEnabled(true);
             this.SetLocked2(true);
@@ -1402,7 +1402,7 @@ namespace App.Drawing
             this.SetInheritState(true);
             this.SetLayer(default(Core2.BlendState));
             this.SetLabel(string.Empty);
-            this.WorldTint = Core2.Color2.iuq;
+            this.WorldTint = Core2.Color2.White;
             this.WorldVisibility = true;
             this.WorldEnabled = true;
             this.IsEngaged = false;
@@ -1425,7 +1425,7 @@ namespace App.Drawing
         {
             // Name table index i maps to attribute i + 3. For example, table entry 0 is attribute
             // 3 (enabled) and entry 5 is attribute 8 (label).
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if(index >= 0)
             {
                 return (index + 3);
@@ -1444,7 +1444,7 @@ namespace App.Drawing
             // base.
             if((index >= 3) && (index < 9))
             {
-                return attributeNames.kqq(index - 3);
+                return attributeNames.GetName(index - 3);
             }
             return base.GetAttributeName(index);
         }

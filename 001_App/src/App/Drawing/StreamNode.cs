@@ -291,7 +291,7 @@ namespace App.Drawing
 
 		public override int GetAttributeIndex(string name)
 		{
-			int index = attributeNames.GetIndex(name);
+			int index = attributeNames.IndexOf(name);
 
 			// jump offsetを求める
 			if (index >= 0)
@@ -472,7 +472,7 @@ namespace App.Drawing
 
 				if (source != null)
 				{
-					renderer.ApplyQuadAccessScales(source.GetBounds(0));
+					renderer.ApplyQuadAccessScales(source.CellBounds(0));
 				}
 			}
 
@@ -493,7 +493,7 @@ namespace App.Drawing
 				return;
 			}
 
-			renderer.SetSize(source.GetWidth(), source.GetHeight());
+			renderer.SetSize(source.PixelWidth(), source.PixelHeight());
 		}
 
 		static StreamNode()

@@ -340,7 +340,7 @@ namespace App.Drawing
             ResourceKey = string.Empty; 
             Format = string.Empty; 
             Content = string.Empty; 
-            Alignment = Core2.Color2.iuq; 
+            Alignment = Core2.Color2.White; 
             Overflow = Core2.Alignment.his; 
             VerticalAlignment = Core2.VerticalAlignment.him; 
             Insets = Geometry.Defaults.Empty; 
@@ -738,7 +738,7 @@ namespace App.Drawing
             SetResourceKey(string.Empty);
             SetFormat(string.Empty); 
             Text = string.Empty; 
-            SetAlignment(Core2.Color2.iuq); 
+            SetAlignment(Core2.Color2.White); 
             SetOverflow(Core2.Alignment.his); 
             SetVerticalAlignment(Core2.VerticalAlignment.him); 
             SetInsets(Geometry.Defaults.Empty); 
@@ -796,7 +796,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 // Local names 0 to 8 map to indices 10 to 18 in table order, so names 7 and 8 pair
@@ -813,7 +813,7 @@ namespace App.Drawing
         {
             if (a >= 10 && a < 19)
             {
-                return AttributeNames.kqq(a - 10);
+                return AttributeNames.GetName(a - 10);
             }
             return base.GetAttributeName(a);
         }
@@ -905,7 +905,7 @@ namespace App.Drawing
                 case 13:
                     return VerticalAlignment == Core2.VerticalAlignment.him;
                 case 14:
-                    return Alignment == Core2.Color2.iuq;
+                    return Alignment == Core2.Color2.White;
                 case 15:
                     return Insets.IsZero(); 
                 case 18:
@@ -1180,7 +1180,7 @@ namespace App.Drawing
 
         public override int GetAttributeIndex(string a)
         {
-            int b = AttributeNames.kqr(a);
+            int b = AttributeNames.IndexOf(a);
             if (b >= 0)
             {
                 return b + 19;
@@ -1192,7 +1192,7 @@ namespace App.Drawing
         {
             if (a >= 19 && a < 20)
             {
-                return AttributeNames.kqq(a - 19);
+                return AttributeNames.GetName(a - 19);
             }
             return base.GetAttributeName(a);
         }

@@ -90,7 +90,7 @@ namespace App.Geometry
 
 		public override bool TryParse(string value, System.IFormatProvider formatProvider)
 		{
-			string[] chArray = value.Split(Separators.Default, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] chArray = value.Split(Separators.Separators2, System.StringSplitOptions.RemoveEmptyEntries);
 			// Five tokens are needed: X, Y, color, end X and end Y. Fields already parsed keep
 			// their new values when a later token fails.
 			if (chArray.Length < 5)
@@ -102,7 +102,7 @@ namespace App.Geometry
 			if (!System.Single.TryParse(chArray[i++], System.Globalization.NumberStyles.Float,
 					formatProvider, out this.Coordinates.Y))
 				return false;
-			if (!Color2.TryParse(chArray[i++], formatProvider, out this.Style))
+			if (!Color2.TryParseHex(chArray[i++], formatProvider, out this.Style))
 				return false;
 			if (!System.Single.TryParse(chArray[i++], System.Globalization.NumberStyles.Float,
 					formatProvider, out this.EndPoint.X))

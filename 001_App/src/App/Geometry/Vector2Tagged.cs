@@ -28,14 +28,14 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Tagged()
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 		}
 		/// <summary>
 		/// Конструктор по копии
 		/// </summary>
 		public Vector2Tagged(Vector2Tagged a) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 			Style = a.Style;
 		}
 		/// <summary>
@@ -43,14 +43,14 @@ namespace App.Geometry
 		/// </summary>
 		public Vector2Tagged(Vector22 a) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 		}
 		/// <summary>
 		/// Конструктор по исходным данным
 		/// </summary>
 		public Vector2Tagged(Vector22 a, Color2 b) : base(a)
 		{
-			Style = Color2.iuq;
+			Style = Color2.White;
 			Style = b;
 		}
 		/// <summary>
@@ -98,7 +98,7 @@ namespace App.Geometry
 		/// </summary>
 		public override bool TryParse(string a, IFormatProvider b)
 		{
-			string[] array = a.Split(Separators.hzw, StringSplitOptions.RemoveEmptyEntries);
+			string[] array = a.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
 			// Needs at least three fields: two coordinates and a colour. The coordinates may
 			// already be overwritten when the colour fails to parse.
 			if (array.Length < 3)
@@ -114,7 +114,7 @@ namespace App.Geometry
 			{
 				return false;
 			}
-			if (!Color2.ivr(array[num++], b, out Style))
+			if (!Color2.TryParseHex(array[num++], b, out Style))
 			{
 				return false;
 			}
@@ -157,7 +157,7 @@ namespace App.Geometry
 			if (ln != null && ln2 != null)
 			{
 				Vector22.Lerp(out Coordinates, ref a.Coordinates, ref b.Coordinates, g);
-				Color2.ivq(out Style, ref ln.Style, ref ln2.Style, g);
+				Color2.Lerp(out Style, ref ln.Style, ref ln2.Style, g);
 			}
 			return this;
 		}
@@ -167,7 +167,7 @@ namespace App.Geometry
 		/// </summary>
 		public override int GetAttributeIndex(string a)
 		{
-			int num = AttributeNames.kqr(a);
+			int num = AttributeNames.IndexOf(a);
 			if (num >= 0)
 			{
 				// Index 0 belongs to the base coordinates, so the colour attribute takes index 1.
@@ -183,7 +183,7 @@ namespace App.Geometry
 		{
 			if (a >= 1 && a < 2)
 			{
-				return AttributeNames.kqq(a - 1);
+				return AttributeNames.GetName(a - 1);
 			}
 			return base.GetAttributeName(a);
 		}
@@ -232,7 +232,7 @@ namespace App.Geometry
 			StyleAttr b = (StyleAttr)a;
 			if (b == StyleAttr.Style)
 			{
-				return Style == Color2.iuq;
+				return Style == Color2.White;
 			}
 			return base.IsDefaultAttribute(a);
 		}

@@ -409,7 +409,7 @@ namespace App.Widgets
         {
             ViewCollection spriteview = null;
             // If the id is not found, null is returned, assuming eyt leaves the out value null.
-            ViewsByName.eyt(id, out spriteview);
+            ViewsByName.TryGetItem(id, out spriteview);
             return spriteview;
         }
 
@@ -431,7 +431,7 @@ namespace App.Widgets
         public ViewCollection LookupView(string id)
         {
             ViewCollection spriteview = null;
-            ViewsByName.eyt(id, out spriteview);
+            ViewsByName.TryGetItem(id, out spriteview);
             return spriteview;
         }
 
@@ -607,16 +607,16 @@ namespace App.Widgets
             // The state is updated first so a changed Source is loaded before the image size is
             // read; the size comes from frame 0.
             UpdateState();
-            if (Resource != null && Resource.iyx())
+            if (Resource != null && Resource.HasImage())
             {
-                return Resource.izd(0u).GetSize();
+                return Resource.CellPixelBounds(0u).GetSize();
             }
             return placement2.GetSize();
         }
 
         public override int GetAttributeIndex(string key)
         {
-            int index = TypeAttributeSignature.kqr(key);
+            int index = TypeAttributeSignature.IndexOf(key);
             if (index >= 0)
             {
                 // Frame attribute keys start at anh.Source; names outside the table go to the base
@@ -630,7 +630,7 @@ namespace App.Widgets
         {
             if ((int)anh.Source <= key && key < (int)anh.Length)
             {
-                return TypeAttributeSignature.kqq(key - (int)anh.Source);
+                return TypeAttributeSignature.GetName(key - (int)anh.Source);
             }
             return base.GetAttributeName(key);
         }
@@ -709,11 +709,11 @@ namespace App.Widgets
             if (IsDirty(213248u))
             {
                 InputItems.Clear();
-                // With no image, or one for which iyx is false, the input list stays empty, so
+                // With no image, or one for which HasImage is false, the input list stays empty, so
                 // nothing is drawn.
-                if (Resource != null && Resource.iyx())
+                if (Resource != null && Resource.HasImage())
                 {
-                    TextLayoutEngine.AddNineSliceMeshes(InputItems, LocalBounds(), (Core2.Element)Resource, Resource.izc(Index), Alignment, wireColor);
+                    TextLayoutEngine.AddNineSliceMeshes(InputItems, LocalBounds(), (Core2.Element)Resource, Resource.CellBounds(Index), Alignment, wireColor);
                 }
             }
 
@@ -811,7 +811,7 @@ namespace App.Widgets
 
         public void SetColor(Color2 value)
         {
-            Content.cgq(value);
+            Content.SetWireColor(value);
         }
 
         public Core2.Alignment GetHorizontalAlign()
@@ -884,7 +884,7 @@ namespace App.Widgets
             SetVerticalAlign(VerticalAlignment.Top);
             // Expose can run more than once on the same frame, so the text block is added as a
             // child only if it is not already one.
-            if (!children2.cqp(Content))
+            if (!children2.Contains(Content))
             {
                 AddChild(Content);
             }
@@ -933,7 +933,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string key)
         {
-            int index = TypeAttributeSignature.kqr(key);
+            int index = TypeAttributeSignature.IndexOf(key);
             if (index >= 0)
             {
                 return index + (int)lb.BeginResource;
@@ -951,7 +951,7 @@ namespace App.Widgets
         {
             if ((int)lb.BeginResource <= key && key < (int)lb.Length)
             {
-                return TypeAttributeSignature.kqq(key - (int)lb.BeginResource);
+                return TypeAttributeSignature.GetName(key - (int)lb.BeginResource);
             }
             return base.GetAttributeName(key);
         }
@@ -1042,7 +1042,7 @@ namespace App.Widgets
                 case lb.VAlign:
                     return GetVerticalAlign() == VerticalAlignment.Top;
                 case lb.ColorPixelShader:
-                    return GetColor() == Color2.iuq;
+                    return GetColor() == Color2.White;
                 case lb.Overflow:
                     return GetMargin().IsZero();
                 case lb.MaxLineCount:
@@ -1063,7 +1063,7 @@ namespace App.Widgets
             // follows the frame.
             if (IsDirty(256u))
             {
-                Content.cfu(Extent());
+                Content.SetExtent(Extent());
             }
         }
 

@@ -36,7 +36,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string name)
         {
-            int index = AttributeNames.kqr(name);
+            int index = AttributeNames.IndexOf(name);
             if (index >= 0)
             {
                 return (index + 14);
@@ -48,7 +48,7 @@ namespace App.Widgets
         {
             if ((index >= 14) && (index < 15))
             {
-                return AttributeNames.kqq(index - 14);
+                return AttributeNames.GetName(index - 14);
             }
             return base.GetAttributeName(index);
         }
@@ -126,11 +126,8 @@ namespace App.Widgets
             return effect;
         }
 
-        // Other names the screens call AddEffect by.
-        public Animation2 Spawn(Point position, string name) => AddEffect(position, name);
-        public Animation2 PlayEffect(Point position, string name) => AddEffect(position, name);
-        public Animation2 fnk(Point position, string name) => AddEffect(position, name);
-        public Animation2 fnk(Vector22 position, string name) => AddEffect((Point)position, name);
+        // The same for a position held as a Vector22, which is truncated to a Point.
+        public Animation2 AddEffect(Vector22 position, string name) => AddEffect((Point)position, name);
 
         public override bool SetAttribute(int index, AttributeReader reader)
         {

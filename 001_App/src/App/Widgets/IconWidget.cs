@@ -97,7 +97,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             if (subIndex >= 0) return subIndex + 16;
             return base.GetAttributeIndex(a);
         }
@@ -105,7 +105,7 @@ namespace App.Widgets
         public override string GetAttributeName(int a)
         {
             if (a >= 16 && a < 18)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 16);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 16);
             return base.GetAttributeName(a);
         }
 
@@ -161,11 +161,11 @@ namespace App.Widgets
             //更新背景组件几何信息
             if (IsDirty(82176u))
             {
-                if (imageSource != null && imageSource.iyx())
+                if (imageSource != null && imageSource.HasImage())
                 {
                     // The icon is sized to the current frame. The widget's own bounds are used
                     // only for alignment.
-                    Geometry.Rect2 orgLayout = imageSource.izd(frameIndex);
+                    Geometry.Rect2 orgLayout = imageSource.CellPixelBounds(frameIndex);
                     layoutState.SetCorners(new Geometry.Rect2(Geometry.Point.Zero, orgLayout.GetSize()));
                     Geometry.Point pos = Geometry.Point.Zero;
                     Geometry.Rect2 parentLayout = LocalBounds();
@@ -214,9 +214,9 @@ namespace App.Widgets
             //更新纹理帧数据
             if (IsDirty(49152u))
             {
-                // Unlike ImageWidget, this test does not check iyx(), so izc is called on any
+                // Unlike ImageWidget, this test does not check HasImage(), so CellBounds is called on any
                 // texture that is not null.
-                layoutState.SetBox(imageSource != null ? imageSource.izc(frameIndex) : Geometry.Bounds.Empty);
+                layoutState.SetBox(imageSource != null ? imageSource.CellBounds(frameIndex) : Geometry.Bounds.Empty);
                 drawState.SetBox(layoutState.GetBox());
             }
 

@@ -131,12 +131,12 @@ namespace App.Widgets
             UpdateState();
             // Uses the size of frame 0, not of FrameIndex. Without a usable texture it falls back
             // to placement2.
-            return imageSource != null && imageSource.iyx() ? imageSource.izd(0).GetSize() : placement2.GetSize();
+            return imageSource != null && imageSource.HasImage() ? imageSource.CellPixelBounds(0).GetSize() : placement2.GetSize();
         }
 
         public override int GetAttributeIndex(string a)
         {
-            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.kqr(a);
+            int subIndex = HASH_ALL_ATTRIBUTE_NAMES.IndexOf(a);
             if (subIndex >= 0) return subIndex + 14;
             return base.GetAttributeIndex(a);
         }
@@ -144,7 +144,7 @@ namespace App.Widgets
         public override string GetAttributeName(int a)
         {
             if (a >= 14 && a < 16)
-                return HASH_ALL_ATTRIBUTE_NAMES.kqq(a - 14);
+                return HASH_ALL_ATTRIBUTE_NAMES.GetName(a - 14);
             return base.GetAttributeName(a);
         }
 
@@ -222,7 +222,7 @@ namespace App.Widgets
             //更新纹理帧数据
             if (IsDirty(49152u))
             {
-                layoutState.SetBox(imageSource != null && imageSource.iyx() ? imageSource.izc(frameIndex) : Geometry.Bounds.Empty);
+                layoutState.SetBox(imageSource != null && imageSource.HasImage() ? imageSource.CellBounds(frameIndex) : Geometry.Bounds.Empty);
                 drawState.SetBox(layoutState.GetBox());
             }
 

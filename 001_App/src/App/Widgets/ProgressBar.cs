@@ -274,10 +274,10 @@ namespace App.Widgets
 			UpdateState();
 
 			// 检测合法
-			if (FillImage != null && FillImage.iyx())
+			if (FillImage != null && FillImage.HasImage())
 			{
 				// The natural size is the size of tile 0 of the image.
-				return FillImage.izd(0).GetSize();
+				return FillImage.CellPixelBounds(0).GetSize();
 			}
 
 			// 返回默认
@@ -311,7 +311,7 @@ namespace App.Widgets
 		public override int GetAttributeIndex(string a)
 		{
 			// 查询特性
-			var b = AttributeNames.kqr(a);
+			var b = AttributeNames.IndexOf(a);
 
 			// 检测结果
 			if (b >= 0)
@@ -331,7 +331,7 @@ namespace App.Widgets
 			if (a >= ImageNameAttribute && a < AttributeCount)
 			{
 				// 返回结果
-				return AttributeNames.kqq(a - ImageNameAttribute);
+				return AttributeNames.GetName(a - ImageNameAttribute);
 			}
 
 			// 返回结果
@@ -557,7 +557,7 @@ namespace App.Widgets
 				FillSprites.Clear();
 
 				// 检测编剧
-				if (FillImage != null && FillImage.iyx())
+				if (FillImage != null && FillImage.HasImage())
 				{
 					// 计算矩形
 					var r = Geometry.Rect2.Empty;
@@ -588,23 +588,23 @@ namespace App.Widgets
 					}
 
 					// 获取区块
-					if (!r1.IsDegenerate() && FillImage.iza(ImageIndex))
+					if (!r1.IsDegenerate() && FillImage.IsInRange(ImageIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);
 						i.SetCorners(LocalBounds());
-						i.SetBox(FillImage.izc(ImageIndex));
+						i.SetBox(FillImage.CellBounds(ImageIndex));
 						i.SetBlendMode(wireColor);
 						i.ClipTo(r1);
 					}
 
 					// 获取区块
-					if (!r.IsDegenerate() && FillImage.iza(OverlayIndex))
+					if (!r.IsDegenerate() && FillImage.IsInRange(OverlayIndex))
 					{
 						var i = FillSprites.AddNew();
 						i.SetViewport(FillImage);
 						i.SetCorners(LocalBounds());
-						i.SetBox(FillImage.izc(OverlayIndex));
+						i.SetBox(FillImage.CellBounds(OverlayIndex));
 						i.SetBlendMode(wireColor);
 						i.ClipTo(r);
 					}

@@ -90,7 +90,7 @@ namespace App.Widgets
             fontName = string.Empty;
             textFormat = string.Empty;
             displayText = string.Empty;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
             padding = Defaults.Empty;
@@ -251,7 +251,7 @@ namespace App.Widgets
             fontName = string.Empty;
             textFormat = string.Empty;
             displayText = string.Empty;
-            textColor = Color2.iuq;
+            textColor = Color2.White;
             alignment = Core2.Alignment.iup;
             verticalAlignment = VerticalAlignment.ius;
             padding = Defaults.Empty;
@@ -311,7 +311,7 @@ namespace App.Widgets
         /// </summary>
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0) return index + 14;
             if (name == StringTable.pae(43860)) return 19;//兼容旧属性名称
             return base.GetAttributeIndex(name);
@@ -320,7 +320,7 @@ namespace App.Widgets
         public override string GetAttributeName(int index)
         {
             if (index >= 14 && index < 22)
-                return attributeNames.kqq(index - 14);
+                return attributeNames.GetName(index - 14);
             return base.GetAttributeName(index);
         }
 
@@ -364,7 +364,7 @@ namespace App.Widgets
             {
                 case TextBlockAttribute.items_set: return fontName == string.Empty;
                 case TextBlockAttribute.show_set: return textFormat == string.Empty;
-                case TextBlockAttribute.text_layout_set: return textColor == Color2.iuq;
+                case TextBlockAttribute.text_layout_set: return textColor == Color2.White;
                 case TextBlockAttribute.layout_set: return alignment == Core2.Alignment.iup;
                 case TextBlockAttribute.align_set: return verticalAlignment == VerticalAlignment.ius;
                 case TextBlockAttribute.font_size_set: return padding.IsZero();
@@ -549,7 +549,7 @@ namespace App.Widgets
         /// </summary>
         public override int GetAttributeIndex(string name)
         {
-            int index = attributeNames.kqr(name);
+            int index = attributeNames.IndexOf(name);
             if (index >= 0) return index + 22;
             return base.GetAttributeIndex(name);
         }
@@ -557,7 +557,7 @@ namespace App.Widgets
         public override string GetAttributeName(int index)
         {
             if (index >= 22 && index < 23)
-                return attributeNames.kqq(index - 22);
+                return attributeNames.GetName(index - 22);
             return base.GetAttributeName(index);
         }
 

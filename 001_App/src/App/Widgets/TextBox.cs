@@ -393,7 +393,7 @@ namespace App.Widgets
 
         public override int GetAttributeIndex(string attName)
         {
-            int idx = attributeNames.kqr(attName);
+            int idx = attributeNames.IndexOf(attName);
             if (idx >= 0)
                 return idx + 0xE;
 
@@ -410,7 +410,7 @@ namespace App.Widgets
             // Own attributes take indices 14 to 20, one for each of the seven names in the table.
             if (attIdx >= 14 && attIdx < 21)
                 // ** Extra attributes' values begin from 14 to 20 **
-                return attributeNames.kqq(attIdx - 0xE);
+                return attributeNames.GetName(attIdx - 0xE);
             else
                 return base.GetAttributeName(attIdx);
         }
@@ -544,7 +544,7 @@ namespace App.Widgets
                     textGlyphs.SetCapacity(text.Length);
                 }
 
-                TextLayoutEngine.LayoutWrappedText(textGlyphs, LocalBounds(), text, font, Color2.iuq, Alignment.H_UNDEFINED, VerticalAlignment.UNDEFINED, 0, false);
+                TextLayoutEngine.LayoutWrappedText(textGlyphs, LocalBounds(), text, font, Color2.White, Alignment.H_UNDEFINED, VerticalAlignment.UNDEFINED, 0, false);
                 MarkDirty(4u);
             }
 
@@ -556,7 +556,7 @@ namespace App.Widgets
 
                 // Setup the default value for the caret shape.
                 cursorShape.SetCorners(new Rect2(caretOffset, 0, 1, layoutCache.GetHeight()));
-                cursorShape.SetBlendMode(Color2.iuq);
+                cursorShape.SetBlendMode(Color2.White);
                 cursorShape.SetViewport(null);
                 cursorShape.SetBox(global::Geometry.Bounds.Empty);
             }
@@ -638,7 +638,7 @@ namespace App.Widgets
                 // Caret pixel offset is the sum of the advances of the characters before it; e.g.
                 // three 8-px glyphs give 24.
                 for (int i = 0; i < caretPosition; i++) {
-                    caretOffset += font.iyb(text[i]).iwo();
+                    caretOffset += font.FindEntry(text[i]).Advance2();
                 }
             }
         }
@@ -651,7 +651,7 @@ namespace App.Widgets
             }
 
             var textRect = LocalBounds() - padding;
-            layoutCache.SetSize(font.iyc(text, maxLength, 0, false));
+            layoutCache.SetSize(font.CreateFill(text, maxLength, 0, false));
             layoutCache.SetTopLeft(CalculateTextViewportPos());
 
             // Adjust the text area.
@@ -743,7 +743,7 @@ namespace App.Widgets
             int prev = 0;
             int strLen = text.Length;
             for (int i = 0; i < strLen; i++) {
-                prev = font.iyb(text[i]).iwo();
+                prev = font.FindEntry(text[i]).Advance2();
                 result += prev;
                 if (result >= vec.X) {
                     // A click in the left half of a glyph puts the caret before it, the right half

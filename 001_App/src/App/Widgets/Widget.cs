@@ -290,19 +290,6 @@ namespace App.Widgets {
             this.name2 = value;
         }
         
-        // Short names of the setters above, as some callers use them.
-        public void cfs(Geometry.Point value) => SetPosition(value);
-        public void cfu(Geometry.Size value) => SetExtent(value);
-        public void cfw(Geometry.Point value) => SetOffset(value);
-        public void cfy(int value) => SetX(value);
-        public void cga(int value) => SetY(value);
-        public void cgc(int value) => SetWidth(value);
-        public void cge(int value) => SetHeight(value);
-        public void cgg(bool value) => SetEnabled(value);
-        public void cgi(bool value) => SetClickable(value);
-        public void cgq(Core2.Color2 value) => SetWireColor(value);
-        public void SetLocalBounds(Geometry.Rect2 value) => SetBounds(value);
-
         [System.Runtime.CompilerServices.SpecialName()]
         public Geometry.Rect2 ContentBounds() {
             return this.contentBounds;
@@ -397,7 +384,7 @@ namespace App.Widgets {
             this.SetSolid(false);
             this.SetName(string.Empty);
             this.SetMargin(Geometry.Defaults.Empty);
-            this.SetWireColor(Core2.Color2.Default);
+            this.SetWireColor(Core2.Color2.White);
             // Derived state is assigned directly, bypassing the setters, because it is recomputed
             // on the next state update.
             this.contentBounds = Geometry.Rect2.Empty;
@@ -594,7 +581,7 @@ namespace App.Widgets {
         public override string GetAttributeName(int index) {
             if (((index >= 3) 
                         && (index < 11))) {
-                return attributeNames.NameAt((index - 3));
+                return attributeNames.GetName((index - 3));
             }
             return base.GetAttributeName(index);
         }
@@ -694,7 +681,7 @@ namespace App.Widgets {
                 case CommonAttribute.Margin:
                     return (this.margin == Geometry.Defaults.Empty);
                 case CommonAttribute.WireColor:
-                    return (this.wireColor == Core2.Color2.Default);
+                    return (this.wireColor == Core2.Color2.White);
                 default:
                     return base.IsDefaultAttribute(index);
             }
@@ -823,7 +810,7 @@ namespace App.Widgets {
         public Widget FindWidgetAt(Geometry.Point point) {
             // Children are scanned last to first, so later-added (topmost drawn) children win the
             // hit test, and any descendant hit wins before the widget itself.
-            for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = this.children2.GetLast(); (node != null); node = node.Previous) {
+            for (System.Collections.Generic.LinkedListNode<Elements.SceneNode> node = this.children2.GetLastNode(); (node != null); node = node.Previous) {
                 Widget child = (node.Value as Widget);
                 if ((child != null)) {
                     child = child.FindWidgetAt(point);
