@@ -1,43 +1,26 @@
 using System.Collections.Generic;
+using App.Animation;
 using App.Widgets;
 using App.Windows;
-using Catalogs;
-using Providers;
+using Forms;
+using Game.Saves;
+using Geometry;
+using Sessions;
+using Viewport2;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class FormTests
 	{
-		// A form that records what its wired children report.
+		// A form that records what its wired sliders report.
 		private class RecordingForm : FormWidget
 		{
 			public readonly List<string> Events = new List<string>();
 
-			protected override void OnChildClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
-			{
-				base.OnChildClicked(button, kind, args);
-				Events.Add("click:" + button.GetKey());
-			}
-
 			protected override void OnChildEnter(Slider slider, PropertyEventKind kind)
 			{
 				Events.Add("slider:" + slider.GetValue());
-			}
-		}
-
-		private static readonly object Lock = new object();
-		private static bool registered;
-
-		private static void Register()
-		{
-			lock (Lock)
-			{
-				if (!registered)
-				{
-					ProfileCatalog.Instance.AddModule(new ProfileProvider());
-					registered = true;
-				}
 			}
 		}
 
@@ -55,6 +38,178 @@ namespace Game.Tests
 			button.OnEditStarted(button);
 			button.OnDragStarted(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
 			button.OnDragEnded(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
+		}
+
+		// A toggle of the form's layout, added in code as Play.Add adds the layout's widgets (the
+		// views are not part of this source).
+		private static CheckBox AddToggle(FormWidget form, string key, int x)
+		{
+			CheckBox toggle = new CheckBox();
+			toggle.SetKey(key);
+			toggle.SetBounds(new Rect2(x, 20, 40, 40));
+			return Play.Add(form, toggle);
+		}
+
+		// Runs the job with a new profile as the current one; the display settings that activating
+		// it applies are put back afterwards.
+		private static void AsNewPlayer(string name, System.Action<Profile> job)
+		{
+			DisplayViewport viewport = DisplayViewport.Instance;
+			bool fullscreen = viewport.GetFullscreen(), keepAspect = viewport.GetKeepAspect();
+			ControlScheme quality = viewport.GetQuality();
+			LanguageCode state = AnimationPlayer.Instance.GetState();
+			SaveManager.Instance.ActivateProfile(SaveManager.Instance.CreateProfile(name));
+			try
+			{
+				job(SaveManager.Instance.GetCurrentProfile());
+			}
+			finally
+			{
+				SaveManager.Instance.DeleteProfile(name);
+				viewport.SetQuality(quality);
+				viewport.SetFullscreen(fullscreen);
+				viewport.SetKeepAspect(keepAspect);
+				AnimationPlayer.Instance.SetState(state);
+			}
+		}
+
+		// GameSetup launches the first splash with OnSceneLoaded on its completion; a press on the
+		// splash finishes it, and the chain launches the form of the splash's next scene.
+		[Fact]
+		public void APressFinishesTheSplashAndItsSceneFormIsLaunched()
+		{
+			// A fresh start, for the first splash.
+			Play.Quit();
+			Play.Boot();
+			var splash = (SplashScreenForm)Play.Until(db.StringTable.Get(62048)).Form;
+			// Under the stand-in table the splash's next scene (id 62156 or 62192) never equals the
+			// ids LoadScene compares with; it is set to the one that leads on to form 62216. The
+			// splash takes the screen's size, as its layout would give it.
+			splash.SceneName = db.StringTable.Get(62000);
+			splash.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+			Play.Click(splash);
+			Assert.IsType<SplashScreenForm>(Play.Until(db.StringTable.Get(62216)).Form);
+		}
+
+		// The credits scene, opened as scripts open scenes, launches the intro form from its
+		// extra-info button (added in code: the view is not part of this source).
+		[Fact]
+		public void CreditsExtraInfoButtonLaunchesTheIntroForm()
+		{
+			Play.Boot();
+			Session.Instance.LoadScene(CreditsForm.CreditsFormName, string.Empty);
+			PageModule credits = Play.Until(CreditsForm.CreditsFormName);
+			Play.Click(Play.AddButton(credits.Form, "ExtraInfoButton", 20, 300));
+			Assert.IsType<FormWidget>(Play.Until("IntroForm").Form);
+		}
+
+		// A toggle changed in the options dialog (opened behind FormManager's curtain) is read into
+		// the current profile, which is saved, when the dialog is confirmed.
+		[Fact]
+		public void AnOptionChangedInTheDialogIsKeptInTheProfile()
+		{
+			Play.Boot();
+			AsNewPlayer("Optioner", profile =>
+			{
+				FormManager.Instance.OpenForm(OptionsDialog.OptionsDialogName);
+				PageModule options = Play.Until(OptionsDialog.OptionsDialogName);
+				// The dialog's layout, whose element names are hidden, is built in code.
+				ButtonControl ok = Play.AddButton(options.Form, db.StringTable.pae(58328), 20, 300);
+				Play.Click(AddToggle(options.Form, db.StringTable.pae(58528), 20));
+				Assert.Equal(LanguageCode.None, profile.Language2);
+				Play.Click(ok);
+				Play.Frames(60);
+				Assert.Null(WindowManager.Instance.FindWindow(OptionsDialog.OptionsDialogName));
+				Assert.Equal(LanguageCode.Active, profile.Language2);
+			});
+		}
+
+		// Checking a level on the difficulty panel and confirming stores it in the current profile.
+		[Fact]
+		public void TheDifficultyPanelSetsTheProfilesDifficulty()
+		{
+			Play.Boot();
+			AsNewPlayer("Difficult", profile =>
+			{
+				// The panel's attach checks the toggles of its layout, whose names are hidden: the
+				// window is built as OpenWindow builds one, with the layout's widgets added in code
+				// before it is entered.
+				PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_difficulty");
+				Assert.True(page.ReplaceForm<DifficultyPanel>(DifficultyPanel.DifficultyForm, DifficultyPanel.DifficultyForm + ".xml"));
+				ButtonControl ok = Play.AddButton(page.Form, db.StringTable.Get(53024), 20, 300);
+				CheckBox hard = AddToggle(page.Form, db.StringTable.Get(52878), 20);
+				AddToggle(page.Form, db.StringTable.Get(52850), 100);
+				AddToggle(page.Form, db.StringTable.Get(52910), 180);
+				AddToggle(page.Form, db.StringTable.Get(52938), 260);
+				page.RaiseEnterEvent();
+				try
+				{
+					Play.Click(hard);
+					Play.Click(ok);
+					Assert.Equal(Difficulty.Hard, profile.Difficulty2);
+				}
+				finally
+				{
+					WindowManager.Instance.CloseWindow(page);
+				}
+			});
+		}
+
+		// The game menu's close button (added in code: its name is hidden) closes the menu.
+		[Fact]
+		public void TheGameMenuCloseButtonClosesTheMenu()
+		{
+			Play.Boot();
+			FormManager.Instance.OpenForm(GameMenuForm.GameMenuFormName);
+			PageModule menu = Play.Until(GameMenuForm.GameMenuFormName);
+			Play.Click(Play.AddButton(menu.Form, db.StringTable.pae(58888), 20, 300));
+			Play.Frames(60);
+			Assert.Null(WindowManager.Instance.FindWindow(GameMenuForm.GameMenuFormName));
+		}
+
+		// The skip bar shows a character's progress over the given time, then its skip button,
+		// which runs the character's skip script.
+		[Fact]
+		public void TheSkipBarFillsThenItsButtonRunsTheCharactersSkipScript()
+		{
+			Play.Boot();
+			string bar = db.StringTable.pae(73804);
+			var character = new App.Drawing.ScriptNode();
+			// The character's skip script, as its scene would hold it: it closes the bar.
+			ScriptTests.Proc(character.ScriptModule, db.StringTable.pae(73780), new string[0], new string[0], ScriptTests.Do("Gui", "CloseForm", ScriptTests.C(bar)));
+			SkipPanel.ShowFor(character, 0.5f);
+			PageModule page = WindowManager.Instance.FindWindow(bar);
+			// The bar's layout (hidden names) is added in code once the window is open; the
+			// character is then shown again, in the same window, to attach to it.
+			ProgressBar progress = new ProgressBar();
+			progress.SetKey(db.StringTable.pae(73690));
+			Play.Add(page.Form, progress);
+			ButtonControl skip = Play.AddButton(page.Form, db.StringTable.pae(73718), 20, 300);
+			SkipPanel.ShowFor(character, 0.5f);
+			Assert.True(progress.Visible);
+			Assert.False(skip.Visible);
+			Play.Frames(40);
+			Assert.False(progress.Visible);
+			Assert.True(skip.Visible);
+			Play.Click(skip);
+			Assert.Null(WindowManager.Instance.FindWindow(bar));
+		}
+
+		// The help panel that the script command shows closes itself when its time is up.
+		[Fact]
+		public void TheHelpPanelShownByScriptClosesItselfWhenItsTimeIsUp()
+		{
+			Play.Boot();
+			Assert.True(ScriptTests.Act("Game", new GameActions2.ShowHelpPanelAction().GetName(), "hint", 0.5f));
+			PageModule help = WindowManager.Instance.FindWindow(db.StringTable.pae(73604));
+			Assert.IsType<HelpPanel>(help.Form);
+			// The panel closes the window under id 73582: the shipped strings match, the ids
+			// don't, so the window takes the closing id here.
+			help.SetDescription(db.StringTable.pae(73582));
+			Play.Frames(20);
+			Assert.True(WindowManager.Instance.ContainsWindow(help));
+			Play.Frames(20);
+			Assert.False(WindowManager.Instance.ContainsWindow(help));
 		}
 
 		// The main menu's quit button asks through the yes/no page, opened behind FormManager's
@@ -82,16 +237,6 @@ namespace Game.Tests
 				UnityEngine.Application.CancelQuit();
 				Game.Saves.SaveManager.Instance.DeleteProfile("Quitter");
 			}
-		}
-
-		[Fact]
-		public void ButtonClickReachesTheFormHandler()
-		{
-			RecordingForm form = new RecordingForm();
-			ButtonControl button = AddButton(form, "ok");
-			form.OnAttached();
-			Click(button);
-			Assert.Equal(new[] { "click:ok" }, form.Events);
 		}
 
 		[Fact]

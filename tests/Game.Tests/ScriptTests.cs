@@ -35,7 +35,7 @@ namespace Game.Tests
 			Catalogs.ProfileCatalog.Instance.AddModule(new Providers.ProfileProvider());
 		}
 
-		static ExpressionNode C(object value)
+		internal static ExpressionNode C(object value)
 		{
 			var node = new Const();
 			node.GetValue().SetFromObject(value);
@@ -66,7 +66,7 @@ namespace Game.Tests
 			return With(node, node.GetArguments(), args);
 		}
 
-		static StatementNode Do(string library, string function, params ExpressionNode[] args)
+		internal static StatementNode Do(string library, string function, params ExpressionNode[] args)
 		{
 			var node = new Method();
 			node.Target = library;
@@ -133,7 +133,7 @@ namespace Game.Tests
 			return node;
 		}
 
-		static Procedure Proc(ScriptContainer module, string name, string[] parameters, string[] locals, params StatementNode[] body)
+		internal static Procedure Proc(ScriptContainer module, string name, string[] parameters, string[] locals, params StatementNode[] body)
 		{
 			var procedure = new Procedure();
 			procedure.SetKey(name);
