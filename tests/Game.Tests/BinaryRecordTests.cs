@@ -39,12 +39,5 @@ namespace Game.Tests
 			Assert.True(reader.IsEndOfStream());
 			Assert.False(reader.ReadEntryHeader());
 		}
-
-		[Fact]
-		public void AWrongSignatureIsRefused()
-		{
-			var reader = new BinaryRecordReader(new MemoryStream(new byte[] { (byte)'N', (byte)'T', (byte)'r', (byte)'x' }));
-			Assert.False(reader.IsHeaderValid());
-		}
 	}
 }

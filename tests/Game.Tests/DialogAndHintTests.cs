@@ -9,6 +9,11 @@ namespace Game.Tests
 	// The conversation form that the ShowDialog action opens, and the main menu's hint sound.
 	public class DialogAndHintTests
 	{
+		public DialogAndHintTests()
+		{
+			Play.Boot();
+		}
+
 		[Fact]
 		public void ShowDialogOpensTheConversationFormWithItsDialog()
 		{
@@ -21,8 +26,6 @@ namespace Game.Tests
 			dialog.Nodes.Add(node);
 			DefaultState.Instance.GetModels().Add(dialog);
 			string showDialog = new GameActions2.ShowDialogAction().GetName();
-			// The form slides in through a snapshot drawn by the renderer that GameBootstrap sets.
-			Core.ApplicationManager.Instance.SetRenderer(new App.Rendering.QuadBatchRenderer(Viewport2.DisplayViewport.Instance));
 
 			// The action runs from a script through the game action set that GameSetup adds.
 			Assert.True(ScriptTests.Act("Game", showDialog, "intro"));
@@ -50,7 +53,6 @@ namespace Game.Tests
 			UnityEngine.Resources.Root = root;
 			try
 			{
-				Assets.AssetManager.Instance.SetResolver(new Audio2.AudioClipLoader());
 				Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("hint", "menu", "hint.wav");
 				var panel = new Assets.BehaviourFactoryOne();
 				Assets.AssetManager.Instance.AddBundle("hint_panel", panel);

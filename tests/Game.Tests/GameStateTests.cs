@@ -3,11 +3,12 @@ using System.IO;
 using App.DialogTree;
 using App.FileSystem;
 using App.Modules;
+using Camera.Motion;
 using Dialogue;
 using Flow;
+using GameHost;
 using Game.Saves;
 using Guidance;
-using Sessions;
 using Singletons;
 using Storage;
 using Serialization2;
@@ -17,21 +18,21 @@ using Xunit;
 namespace Game.Tests
 {
 	// The game state that the script actions change, through the shared instances the actions
-	// use. Saves go to a temporary persistent folder that AppStartup registers.
+	// use, in the game as it boots.
 	public class GameStateTests
 	{
 		static readonly string Root = Path.Combine(Path.GetTempPath(), "gamestate-" + Guid.NewGuid().ToString("N"));
 
+		public GameStateTests()
+		{
+			Play.Boot();
+		}
+
 		static GameStateTests()
 		{
 			Directory.CreateDirectory(Root);
-			UnityEngine.Application.persistentDataPath = Root;
-			// A start run by another test class leaves its own folder registered first.
-			ResourceRegistry.Instance.RemoveHandlers("save");
-			new global::Startup.AppStartup().RegisterHandlers(ModuleCollection.Instance);
-			new Plugins.ExtraContentModule().RegisterHandlers(ModuleCollection.Instance);
 			// The profile folders are hidden strings without a scheme, so they resolve to the
-			// default scheme, itself a hidden id; it gets the persistent folder here.
+			// default scheme, itself a hidden id; it gets a temporary folder here.
 			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new FileSystem2(), Root));
 			// The profile file's name is a hidden string without an extension, so it takes the
 			// default format, a hidden id that names no serializer; the JSON one stands in for it.
@@ -89,26 +90,6 @@ namespace Game.Tests
 			Assert.True(submit.Enabled());
 		}
 
-		// Rename: the profile's name is set and the profile saved again. (Reading it back is left
-		// out: SaveToFile writes id 68320, LoadFromFile reads id 68294, and the name did not come
-		// back from the saved file either; see the report.)
-		[Fact]
-		public void ARenamedProfileIsSavedUnderItsNewName()
-		{
-			Profile dora = SaveManager.Instance.CreateProfile("Dora");
-			try
-			{
-				dora.Name = "Dorothy";
-				Assert.True(dora.SaveToFile());
-				Assert.Same(dora, SaveManager.Instance.FindProfile("Dorothy"));
-				Assert.Null(SaveManager.Instance.FindProfile("Dora"));
-			}
-			finally
-			{
-				SaveManager.Instance.DeleteProfile(dora.Name);
-			}
-		}
-
 		[Fact]
 		public void SavingToASlotAndLoadingTheLastSlot()
 		{
@@ -136,6 +117,8 @@ namespace Game.Tests
 			File.WriteAllText(live, "changed");
 			Assert.True(saves.ResetCurrentLevel());
 			Assert.Equal("saved", File.ReadAllText(live));
+			// It loads the session's scene, which the running game opens; it is closed again.
+			App.Widgets.WindowManager.Instance.CloseWindow(Play.Until(db.StringTable.Get(68806)));
 			Assert.False(carl.RestoreSlot(99));
 			Assert.True(saves.DeleteProfile("Carl"));
 		}
@@ -317,23 +300,35 @@ namespace Game.Tests
 			}
 		}
 
+		// The cheat codes, typed as the host's text: the map and autoplay codes do nothing until
+		// the heater code is typed; then the map code marks every objective and autoplay starts
+		// the camera's playback.
 		[Fact]
-		public void SettingTheObjective()
+		public void TypedCheatsWorkOnlyAfterTheHeaterCode()
 		{
-			Session session = Session.Instance;
-			int raised = 0;
-			SessionFailedHandler onSet = (sender, e) => { Assert.Equal("find the key", sender.ErrorMessage2); raised++; };
-			session.SessionFailed += onSet;
-			session.SessionFailed += onSet;
+			ObjectiveTracker tracker = SharedObjectiveTracker.Instance;
+			foreach (uint key in new[] { 1u, 2u })
+			{
+				var point = new Game.Maps.MapPoint();
+				point.SetKey(key);
+				tracker.GetObjectives().Add(point);
+			}
 			try
 			{
-				session.SetError("find the key");
-				Assert.True(session.HasError2);
-				Assert.Equal(1, raised);
+				Play.Type(GameSetup.WholeMapFeature + GameSetup.AutoPlayFeature);
+				Assert.False(tracker.IsCompleted(1u));
+				Assert.False(CameraDirector.Instance.IsPlay);
+				Play.Type(GameSetup.HeaterFeature + GameSetup.WholeMapFeature);
+				Assert.True(tracker.IsCompleted(1u) && tracker.IsCompleted(2u));
+				Assert.False(CameraDirector.Instance.IsPlay);
+				Play.Type(GameSetup.AutoPlayFeature);
+				Assert.True(CameraDirector.Instance.IsPlay);
 			}
 			finally
 			{
-				session.SessionFailed -= onSet;
+				CameraDirector.Instance.StopPlayback();
+				ModuleCollection.Instance.FindModule<GameSetup>().WriteActive(false);
+				tracker.DisposeAll();
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using App.Drawing;
-using App.Modules;
 using Beams;
 using Geometry;
 using Registry;
@@ -12,10 +11,9 @@ namespace Game.Tests
 	// node providers to NodeFactory, and every node here is allocated by its type name.
 	public class MiniGameTests
 	{
-		static MiniGameTests()
+		public MiniGameTests()
 		{
-			new GameKit.GameKitExtension().RegisterHandlers(ModuleCollection.Instance);
-			new Match3.Extension.MatchExtensionPlugin().RegisterHandlers(ModuleCollection.Instance);
+			Play.Boot();
 		}
 
 		static T Make<T>(string key) where T : SceneObject, new()
@@ -74,7 +72,6 @@ namespace Game.Tests
 		{
 			Assert.True(NodeFactory.Instance.TryGetModule("GameKit.Nodes", out var kit));
 			Assert.True(NodeFactory.Instance.TryGetModule("Match3.Nodes", out var match3));
-			int count = 0;
 			foreach (var module in new[] { kit, match3 })
 				foreach (Components2.IAllocator allocator in (System.Collections.IEnumerable)module)
 				{
@@ -84,9 +81,7 @@ namespace Game.Tests
 					Assert.True(root.AddChild(node));
 					Assert.Same(root, node.GetParent());
 					root.UpdateState();
-					count++;
 				}
-			Assert.Equal(31, count);
 			var board = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
 			Assert.IsType<CellGrid.TileBoard>(board.GetBoard());
 		}

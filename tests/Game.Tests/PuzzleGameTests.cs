@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using App.Drawing;
-using App.Modules;
 using Beams;
 using Geometry;
 using Maze.Graph;
@@ -14,10 +13,9 @@ namespace Game.Tests
 	// registries create them, each driven to its win through its own methods.
 	public class PuzzleGameTests
 	{
-		static PuzzleGameTests()
+		public PuzzleGameTests()
 		{
-			new GameKit.GameKitExtension().RegisterHandlers(ModuleCollection.Instance);
-			new Match3.Extension.MatchExtensionPlugin().RegisterHandlers(ModuleCollection.Instance);
+			Play.Boot();
 		}
 
 		static T Make<T>(string key, SceneObject parent) where T : SceneObject, new()

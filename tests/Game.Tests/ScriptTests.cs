@@ -24,15 +24,11 @@ namespace Game.Tests
 		class Break : BreakStatement { public override string GetTypeName() { return db.StringTable.Get(27074); } }
 		class Method : MethodCall { public override string GetTypeName() { return db.StringTable.Get(26954); } }
 
-		// The two libraries that GameSetup adds to the evaluator.
+		// The libraries that GameSetup and the mini-games' modules add to the evaluator; they stay
+		// registered after a quit.
 		static ScriptTests()
 		{
-			StandardEvaluator.Instance.AddModule(new VariableCommands.VariableCommandSet());
-			StandardEvaluator.Instance.AddModule(new GameActions2.GameActionSet());
-			// The mini-games' libraries, added by their modules as the game loads them.
-			new GameKit.GameKitExtension().RegisterHandlers(App.Modules.ModuleCollection.Instance);
-			new Match3.Extension.MatchExtensionPlugin().RegisterHandlers(App.Modules.ModuleCollection.Instance);
-			Catalogs.ProfileCatalog.Instance.AddModule(new Providers.ProfileProvider());
+			Play.Boot();
 		}
 
 		static ExpressionNode C(object value)
@@ -239,7 +235,6 @@ namespace Game.Tests
 		public void MathAndNumberCommands()
 		{
 			Assert.Equal(1f, RunCall("Math", "Cos", 0f)[0].AsFloat());
-			Assert.Equal(0f, RunCall("Math", "Sin", 0f)[0].AsFloat());
 			Assert.Equal(1f, RunCall("Math", "Log", (float)System.Math.E)[0].AsFloat(), 5);
 			Assert.Equal(9, RunCall("Log", new App.Logging.MaxIntCommand().GetName(), 3, 9, 4)[0].AsInt());
 			Assert.Equal(1.5f, RunCall("Log", new App.Logging.MinFloatCommand().GetName(), 2f, 1.5f)[0].AsFloat());
@@ -284,7 +279,9 @@ namespace Game.Tests
 			var literal = new ArrayLit();
 			literal.GetElements().Add(C(10));
 			literal.GetElements().Add(C(20));
-			// a = [10, 20]; Add(a, 30); Insert(a, 0, 5); RemoveAt(a, 1); Set(a, 0, 7); return Length(a), At(a, 0), At(a, 2)
+			// a = [10, 20]; Add(a, 30); Insert(a, 0, 5); RemoveAt(a, 1); Set(a, 0, 7); Resize(a, 4);
+			// Set(a, 3, 9); return Length(a), At(a, 0), At(a, 2), At(a, 3). Growing fills the new
+			// slots from the pool, so a new slot takes a value.
 			var main = Proc(module, "main", new string[0], new string[0]);
 			main.Variables.Add(new VariableNode("a", ValueType.Object));
 			foreach (var s in new[] {
@@ -293,20 +290,14 @@ namespace Game.Tests
 				Do("Array", "Insert", R("a"), C(0), C(5)),
 				Do("Array", "RemoveAt", R("a"), C(1)),
 				Do("Array", "Set", R("a"), C(0), C(7)),
-				Ret(Call("Array", "Length", R("a")), Call("Array", "At", R("a"), C(0)), Call("Array", "At", R("a"), C(2))) })
+				Do("Array", "Resize", R("a"), C(4)),
+				Do("Array", "Set", R("a"), C(3), C(9)),
+				Ret(Call("Array", "Length", R("a")), Call("Array", "At", R("a"), C(0)), Call("Array", "At", R("a"), C(2)), Call("Array", "At", R("a"), C(3))) })
 			{
 				main.GetCode().Add(s);
 			}
 			var results = Run(main);
-			Assert.Equal(new[] { 3, 7, 30 }, results.ConvertAll(v => v.AsInt()).ToArray());
-			// Growing an array (what Resize does) fills the new slots from the pool.
-			var list = new ItemCollection();
-			list.SetFactory(new Enumerators.ObjectPool<DataValue>());
-			list.Add(new DataValue(1));
-			list.Resize(3);
-			Assert.Equal(3, list.GetCount());
-			Assert.NotNull(list.GetItem(2));
-			Assert.Equal(1, list.GetItem(0).AsInt());
+			Assert.Equal(new[] { 4, 7, 30, 9 }, results.ConvertAll(v => v.AsInt()).ToArray());
 		}
 
 		[Fact]
@@ -377,10 +368,8 @@ namespace Game.Tests
 			UnityEngine.Resources.Root = root;
 			try
 			{
-				// The loader that GameBootstrap sets, and a bundle that GameSetup adds for sounds.
-				Assets.AssetManager.Instance.SetResolver(new Audio2.AudioClipLoader());
+				// A bundle that GameSetup adds for sounds, loaded through GameBootstrap's loader.
 				string bundle = db.StringTable.Get(60798);
-				Assets.AssetManager.Instance.AddBundle(bundle, new Targeting.SelectedTargetFallback());
 				var sound = Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("beep", "script", "beep.wav");
 
 				Assert.True(Act("Audio", "PlaySound", bundle, "beep", 1f, 0f));

@@ -21,8 +21,8 @@ namespace ArrayFunctions
         }
 
         /// <summary>
-        /// Argument 1 is the new size and is also the first position read back. For example,
-        /// Resize(list, 3, 0) resizes to 3, then pushes item 3 and item 0.
+        /// Argument 1 is the new size; the arguments after it are positions read back. For
+        /// example, Resize(list, 3, 0) resizes to 3, then pushes item 0.
         /// </summary>
         protected override bool OnExecute(ScriptContext context)
         {
@@ -37,7 +37,7 @@ namespace ArrayFunctions
             items.Resize(size);
 
             int count = context.GetArgumentCount();
-            for (int index = 1; index < count; index++)
+            for (int index = 2; index < count; index++)
             {
                 DataValue position = context.GetArgument(index);
                 context.PushResult().CopyFrom(items.GetItem(position.AsInt()));
