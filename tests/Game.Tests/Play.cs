@@ -97,6 +97,9 @@ namespace Game.Tests
 			// A frame first lays the widget out, as a drawn frame would before the player clicks.
 			Frames(1);
 			Point centre = widget.AbsoluteBounds().GetCenter();
+			// The pointer moves onto the widget, so the host reports a new position even where an
+			// earlier click left it.
+			Frame(() => UnityEngine.Input.SetMousePosition(centre.X + 1, UnityEngine.Screen.height - centre.Y));
 			Frame(() => UnityEngine.Input.SetMousePosition(centre.X, UnityEngine.Screen.height - centre.Y));
 			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
 			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
@@ -119,7 +122,7 @@ namespace Game.Tests
 			form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
 			ButtonControl button = new ButtonControl();
 			button.SetKey(key);
-			button.SetBounds(new Rect2(x, y, x + 100, y + 40));
+			button.SetBounds(new Rect2(x, y, 100, 40));
 			return Add(form, button);
 		}
 
