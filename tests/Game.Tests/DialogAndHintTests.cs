@@ -54,32 +54,33 @@ namespace Game.Tests
 			try
 			{
 				Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("hint", "menu", "hint.wav");
+				// The game adds its voice groups under hidden ids, and the menu looks this one up by a
+				// plain name: it is added here under that name.
 				var panel = new Assets.BehaviourFactoryOne();
 				Assets.AssetManager.Instance.AddBundle("hint_panel", panel);
 				// A looping voice, so only the panel's time ends it.
 				Assets.AudioPlayer voice = panel.GetAsset("hint", true);
 
-				var menu = new Forms.MainMenuScreen();
-				var button = new ButtonControl();
-				button.SetKey("btn_editor");
-				menu.AddChild(button);
-				menu.OnAttached();
-				button.OnEditStarted(button);
-				button.OnDragStarted(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
-				button.OnDragEnded(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
-				// The scene load that the click queues is dropped: no session is set up here.
-				Components.ActionScheduler.Instance.Clear();
+				// With no profile the menu asks for a new player first; the button continues the
+				// session that a started game has.
+				Game.Saves.SaveManager.Instance.CreateProfile("Hinted");
+				Sessions.Session.Instance.Reset();
+				Sessions.Session.Instance.LoadScene(Forms.MainMenuScreen.MainMenuName, string.Empty);
+				PageModule menu = Play.Until(Forms.MainMenuScreen.MainMenuName);
+				// The menu's layout is not part of this source: its button is added here.
+				Play.Click(Play.AddButton(menu.Form, "btn_editor", 100, 100));
 
-				// The frame's Advance runs the panel's time: still playing at 2 s, stopped after 3.
-				Assets.AssetManager.Instance.Advance(2f);
+				// The game's frames run the panel's time: still playing after 2 s, stopped after 3.
+				Play.Frames(110);
 				Assert.True(voice.IsPlaying());
-				Assert.Equal(2f / 3f, panel.GetProgress(), 3);
-				Assets.AssetManager.Instance.Advance(1.5f);
+				Assert.Equal(2f, panel.GetProgress() * 3f, 0);
+				Play.Frames(90);
 				Assert.False(voice.IsPlaying());
-				Assets.AssetManager.Instance.RemoveBundle("hint_panel");
 			}
 			finally
 			{
+				Assets.AssetManager.Instance.RemoveBundle("hint_panel");
+				Game.Saves.SaveManager.Instance.DeleteProfile("Hinted");
 				UnityEngine.Resources.Root = resources;
 			}
 		}

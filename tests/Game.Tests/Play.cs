@@ -96,11 +96,17 @@ namespace Game.Tests
 		{
 			// A frame first lays the widget out, as a drawn frame would before the player clicks.
 			Frames(1);
+			// The widget's centre on the canvas, mapped back to the window as DisplayViewport maps
+			// window points onto the canvas.
 			Point centre = widget.AbsoluteBounds().GetCenter();
+			Rect2 canvas = Viewport2.DisplayViewport.Instance.GetCanvas();
+			Size window = Viewport2.DisplayViewport.Instance.GetCurrentSize();
+			float x = canvas.Min.X + centre.X * canvas.GetWidth() / (float)window.X;
+			float y = UnityEngine.Screen.height - (canvas.Min.Y + centre.Y * canvas.GetHeight() / (float)window.Y);
 			// The pointer moves onto the widget, so the host reports a new position even where an
 			// earlier click left it.
-			Frame(() => UnityEngine.Input.SetMousePosition(centre.X + 1, UnityEngine.Screen.height - centre.Y));
-			Frame(() => UnityEngine.Input.SetMousePosition(centre.X, UnityEngine.Screen.height - centre.Y));
+			Frame(() => UnityEngine.Input.SetMousePosition(x + 1, y));
+			Frame(() => UnityEngine.Input.SetMousePosition(x, y));
 			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
 			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
 			// The click counts once the double-click window after the release has run.

@@ -371,8 +371,10 @@ namespace Animation
 			// Handlers are added after Expose; calling Initialize twice without ClearState
 			// subscribes each clock callback twice.
 			clock.Expose();
-			clock.Updated += new ClockHandler(OnClockUpdated);
-			clock.TimeChanged += new ClockHandler(OnClockStepped);
+			// The clock reports its time as it starts and after every step (TimeChanged), so a
+			// player reports Started as soon as it plays; each step itself is Updated.
+			clock.TimeChanged += new ClockHandler(OnClockUpdated);
+			clock.Updated += new ClockHandler(OnClockStepped);
 			clock.Ended += new ClockHandler(OnClockExpired);
 			clock.Stopped += new ClockHandler(OnClockCompleted);
 

@@ -430,8 +430,8 @@ namespace App.Windows
 		public EffectPlayer StartItem(int slot, Vector22 start, Vector22 end, Vector22 control, Texture2 sprite, string overlay)
 		{
 			EffectPlayer item = RentItem();
-			// Hooked before Play. The player reports Started on its first clock update, which the
-			// zero step below gives it, so the item joins the active list that OnUpdate advances.
+			// Hooked before Play, since starting can report Started at once and add the item to
+			// the active list.
 			item.SetStateChanged((EffectPlayerStateHandler)Delegate.Combine(item.GetStateChanged(), new EffectPlayerStateHandler(OnItemStateChanged)));
 			item.SetStartPosition(start);
 			item.SetEndPosition(end);
@@ -440,7 +440,6 @@ namespace App.Windows
 			item.SetData(Slots[slot].GetData());
 			item.SetTarget(LoadOverlay(overlay));
 			item.Play();
-			item.Advance(0f);
 			return item;
 		}
 
