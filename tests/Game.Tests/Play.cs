@@ -23,6 +23,8 @@ namespace Game.Tests
 		{
 			if (kernel != null)
 			{
+				// A transition that another test started ends before this one plays.
+				Settle();
 				return;
 			}
 			string root = Path.Combine(Path.GetTempPath(), "play-" + Path.GetRandomFileName());
@@ -43,6 +45,7 @@ namespace Game.Tests
 		{
 			if (kernel != null)
 			{
+				Settle();
 				UnityEngine.Application.Quit();
 				Send("OnApplicationQuit");
 				kernel = null;
@@ -72,9 +75,19 @@ namespace Game.Tests
 			Send("OnGUI");
 		}
 
-		// Runs frames until the window is open and no curtain covers it.
+		static void Settle()
+		{
+			for (int i = 0; i < 300 && WindowManager.Instance.FindForm<CurtainForm>() != null; i++)
+			{
+				Frames(1);
+			}
+		}
+
+		// Runs frames until the window is open and no curtain covers it. The first frames run the
+		// requests the game has queued, such as a scene to launch.
 		public static PageModule Until(string window)
 		{
+			Frames(2);
 			for (int i = 0; i < 300; i++)
 			{
 				PageModule page = WindowManager.Instance.FindWindow(window);
