@@ -104,6 +104,23 @@ namespace Game.Tests
 			Frames(10);
 		}
 
+		// Presses the left button over the widget's centre, moves the pointer with it held to the
+		// point in ten steps and lets go there, as the host feeds a drag.
+		public static void Drag(Widget widget, Point to)
+		{
+			Frames(1);
+			Point from = widget.AbsoluteBounds().GetCenter();
+			Frame(() => UnityEngine.Input.SetMousePosition(from.X, UnityEngine.Screen.height - from.Y));
+			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
+			for (int i = 1; i <= 10; i++)
+			{
+				Point at = from + (to - from) * i / 10;
+				Frame(() => UnityEngine.Input.SetMousePosition(at.X, UnityEngine.Screen.height - at.Y));
+			}
+			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
+			Frames(10);
+		}
+
 		public static void Type(string text)
 		{
 			foreach (char c in text)

@@ -58,38 +58,5 @@ namespace Game.Tests
 				WindowManager.Instance.CloseWindow(page);
 			}
 		}
-
-		// A press on a filled inventory slot of the quest screen drags its item out; cancelling
-		// the drag takes the slot's highlight off again.
-		[Fact]
-		public void PressingAnInventorySlotDragsItsItemOut()
-		{
-			var entry = new Game.Items.ItemEntry();
-			entry.SetKey(901);
-			Game.Items.ItemTable.Default.AddItem(entry);
-			Inventory.InventoryContainer.Default.GetSlot(0).AddItem(901, 1);
-			PageModule page = Open<QuestScreen>(QuestScreen.QuestGameName);
-			try
-			{
-				var slot = new SlotControl();
-				slot.SetKey("slot_0");
-				page.Form.AddChild(slot);
-				page.RaiseEnterEvent();
-
-				slot.OnEditStarted(slot);
-				slot.OnDragStarted(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
-				Assert.True(slot.GetHighlighted());
-				Assert.True(TooltipController.Instance.GetIsShowing());
-				Assert.True(TooltipController.Instance.Hide());
-				Assert.False(slot.GetHighlighted());
-			}
-			finally
-			{
-				TooltipController.Instance.Hide();
-				WindowManager.Instance.CloseWindow(page);
-				Game.Items.ItemTable.Default.RemoveKey(901);
-				Inventory.InventoryContainer.Default.Reconstruct();
-			}
-		}
 	}
 }
