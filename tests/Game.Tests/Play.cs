@@ -23,6 +23,13 @@ namespace Game.Tests
 		{
 			if (kernel != null)
 			{
+				// FormLauncher takes one launch at a time: one that another test queued without
+				// playing frames (a saved slot's scene, say) runs out before the caller's own.
+				do
+				{
+					Frames(1);
+				}
+				while (WindowManager.Instance.FindForm<CurtainForm>() != null);
 				return;
 			}
 			string root = Path.Combine(Path.GetTempPath(), "play-" + Path.GetRandomFileName());
@@ -90,14 +97,26 @@ namespace Game.Tests
 			return null;
 		}
 
-		// Presses and releases the left button over the widget's centre, as the host feeds a click
-		// (Unity's screen origin is the bottom left).
+		// Puts the pointer over a point of the canvas that the widgets are laid out on: the screen
+		// shows the canvas scaled into the viewport's canvas rectangle (letterboxed when the game's
+		// size and the screen's differ, as after a second boot), and Unity's origin is the bottom
+		// left.
+		static void PointAt(Point point)
+		{
+			Viewport2.DisplayViewport viewport = Viewport2.DisplayViewport.Instance;
+			Rect2 area = viewport.GetCanvas();
+			float x = area.Min.X + point.X * (float)area.GetWidth() / viewport.GetCurrentSize().GetWidth();
+			float y = area.Min.Y + point.Y * (float)area.GetHeight() / viewport.GetCurrentSize().GetHeight();
+			UnityEngine.Input.SetMousePosition(x, UnityEngine.Screen.height - y);
+		}
+
+		// Presses and releases the left button over the widget's centre, as the host feeds a click.
 		public static void Click(Widget widget)
 		{
 			// A frame first lays the widget out, as a drawn frame would before the player clicks.
 			Frames(1);
 			Point centre = widget.AbsoluteBounds().GetCenter();
-			Frame(() => UnityEngine.Input.SetMousePosition(centre.X, UnityEngine.Screen.height - centre.Y));
+			Frame(() => PointAt(centre));
 			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
 			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
 			// The click counts once the double-click window after the release has run.
@@ -110,12 +129,12 @@ namespace Game.Tests
 		{
 			Frames(1);
 			Point from = widget.AbsoluteBounds().GetCenter();
-			Frame(() => UnityEngine.Input.SetMousePosition(from.X, UnityEngine.Screen.height - from.Y));
+			Frame(() => PointAt(from));
 			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
 			for (int i = 1; i <= 10; i++)
 			{
 				Point at = from + (to - from) * i / 10;
-				Frame(() => UnityEngine.Input.SetMousePosition(at.X, UnityEngine.Screen.height - at.Y));
+				Frame(() => PointAt(at));
 			}
 			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
 			Frames(10);
