@@ -23,7 +23,8 @@ namespace Game.Tests
 		{
 			if (kernel != null)
 			{
-				// A transition that another test started ends before this one plays.
+				// FormLauncher takes one launch at a time: one that another test started ends before
+				// this one plays.
 				Settle();
 				return;
 			}
@@ -75,12 +76,16 @@ namespace Game.Tests
 			Send("OnGUI");
 		}
 
+		// Plays a frame, which runs what the game has queued (a scene another test launched
+		// without playing on, say), then frames until no curtain is left.
 		static void Settle()
 		{
-			for (int i = 0; i < 300 && WindowManager.Instance.FindForm<CurtainForm>() != null; i++)
+			int i = 0;
+			do
 			{
 				Frames(1);
 			}
+			while (WindowManager.Instance.FindForm<CurtainForm>() != null && ++i < 300);
 		}
 
 		// Runs frames until the window is open and no curtain covers it. The first frames run the
@@ -103,26 +108,49 @@ namespace Game.Tests
 			return null;
 		}
 
-		// Presses and releases the left button over the widget's centre, as the host feeds a click
-		// (Unity's screen origin is the bottom left).
+		// Puts the pointer over a point of the canvas that the widgets are laid out on: the screen
+		// shows the canvas scaled into the viewport's canvas rectangle (letterboxed when the game's
+		// size and the screen's differ, as after a second boot), and Unity's origin is the bottom
+		// left.
+		static void PointAt(Point point)
+		{
+			Viewport2.DisplayViewport viewport = Viewport2.DisplayViewport.Instance;
+			Rect2 area = viewport.GetCanvas();
+			float x = area.Min.X + point.X * (float)area.GetWidth() / viewport.GetCurrentSize().X;
+			float y = area.Min.Y + point.Y * (float)area.GetHeight() / viewport.GetCurrentSize().Y;
+			UnityEngine.Input.SetMousePosition(x, UnityEngine.Screen.height - y);
+		}
+
+		// Presses and releases the left button over the widget's centre, as the host feeds a click.
 		public static void Click(Widget widget)
 		{
 			// A frame first lays the widget out, as a drawn frame would before the player clicks.
 			Frames(1);
-			// The widget's centre on the canvas, mapped back to the window as DisplayViewport maps
-			// window points onto the canvas.
 			Point centre = widget.AbsoluteBounds().GetCenter();
-			Rect2 canvas = Viewport2.DisplayViewport.Instance.GetCanvas();
-			Size window = Viewport2.DisplayViewport.Instance.GetCurrentSize();
-			float x = canvas.Min.X + centre.X * canvas.GetWidth() / (float)window.X;
-			float y = UnityEngine.Screen.height - (canvas.Min.Y + centre.Y * canvas.GetHeight() / (float)window.Y);
 			// The pointer moves onto the widget, so the host reports a new position even where an
 			// earlier click left it.
-			Frame(() => UnityEngine.Input.SetMousePosition(x + 1, y));
-			Frame(() => UnityEngine.Input.SetMousePosition(x, y));
+			Frame(() => PointAt(centre + new Point(1, 0)));
+			Frame(() => PointAt(centre));
 			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
 			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
 			// The click counts once the double-click window after the release has run.
+			Frames(10);
+		}
+
+		// Presses the left button over the widget's centre, moves the pointer with it held to the
+		// point in ten steps and lets go there, as the host feeds a drag.
+		public static void Drag(Widget widget, Point to)
+		{
+			Frames(1);
+			Point from = widget.AbsoluteBounds().GetCenter();
+			Frame(() => PointAt(from));
+			Frame(() => UnityEngine.Input.PressKey(UnityEngine.KeyCode.Mouse0));
+			for (int i = 1; i <= 10; i++)
+			{
+				Point at = from + (to - from) * i / 10;
+				Frame(() => PointAt(at));
+			}
+			Frame(() => UnityEngine.Input.ReleaseKey(UnityEngine.KeyCode.Mouse0));
 			Frames(10);
 		}
 
