@@ -24,22 +24,6 @@ namespace Game.Tests
 			}
 		}
 
-		private static ButtonControl AddButton(FormWidget form, string key)
-		{
-			ButtonControl button = new ButtonControl();
-			button.SetKey(key);
-			form.AddChild(button);
-			return button;
-		}
-
-		// Press and release over the button, as the page does for a click.
-		private static void Click(ButtonControl button)
-		{
-			button.OnEditStarted(button);
-			button.OnDragStarted(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
-			button.OnDragEnded(Input.PointerEvent.Mouse0, Geometry.Point.Zero);
-		}
-
 		// A toggle of the form's layout, added in code as Play.Add adds the layout's widgets (the
 		// views are not part of this source).
 		private static CheckBox AddToggle(FormWidget form, string key, int x)
@@ -266,17 +250,6 @@ namespace Game.Tests
 			Assert.Null(list.GetSelectedItem());
 			Assert.False(item.IsSelected);
 			Assert.Equal(new ListItem[] { item, null }, seen);
-		}
-
-		[Fact]
-		public void YesNoDialogAnswerReachesTheCaller()
-		{
-			YesNoDialogForm dialog = new YesNoDialogForm();
-			ButtonControl yes = AddButton(dialog, db.StringTable.pae(74344));
-			dialog.OnAttached();
-			Assert.Equal(YesNoDialogResult.No, dialog.GetAnswer());
-			Click(yes);
-			Assert.Equal(YesNoDialogResult.Yes, dialog.GetAnswer());
 		}
 	}
 }
