@@ -33,6 +33,10 @@ namespace Game.Tests
 			var form = Assert.IsType<CoreDialogForm>(page.Form);
 			Assert.Same(dialog, form.GetDialog());
 			Assert.Same(DefaultState.Instance, form.GetCore());
+			// The form slides in and stays shown once its slide has ended, for its replies to be clicked.
+			Play.Frames(60);
+			Assert.Same(page, WindowManager.Instance.FindWindow(db.StringTable.pae(66294)));
+			Assert.True(page.GetFormVisible());
 			WindowManager.Instance.CloseWindow(page);
 
 			// An unknown dialog, or one whose title names no node, opens nothing.

@@ -200,6 +200,10 @@ namespace Game.Tests
 			Assert.Equal(2, results.Count);
 			Assert.Equal(6, results[0].AsInt());
 			Assert.Equal(3, results[1].AsInt());
+			// A second run starts its locals afresh.
+			results = Run(main, 1);
+			Assert.Equal(2, results[0].AsInt());
+			Assert.Equal(1, results[1].AsInt());
 			// The module runs it by name, with a host object, as the scene scripts do.
 			Assert.True(module.RunScript(new object(), "main", 4));
 		}

@@ -10,7 +10,7 @@ namespace Components
     /// Represents a variable, can be integer, floating, string, and even custom objects.
     /// </summary>
     [StructLayout(LayoutKind.Explicit)]
-    public class DataValue : IDisposable, Serialization.IPersistable
+    public class DataValue : BaseObject, IDisposable, Serialization.IPersistable
     {
         /// <summary>
         /// IntValue and FloatValue overlap at offset 4, so they share the same four bytes. Writing
@@ -193,7 +193,7 @@ namespace Components
         {
             ObjectValue = null;
         }
-        public void Reset()
+        public override void Reset()
         {
             Dispose();
             Kind = ValueKind.Null;

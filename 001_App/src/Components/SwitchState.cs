@@ -12,10 +12,10 @@ namespace Components
 			On = 2,
 			TurningOff = 3,
 
-			// Names that callers use for the rest states: a slide that ends on moved out, a
-			// curtain that ends shown.
-			Left = Off,
-			Right = On,
+			// Names that callers use for the rest states: a slide-in ends on, a slide-out ends off;
+			// a curtain ends shown on, hidden off.
+			Left = On,
+			Right = Off,
 			value_invisible = Off,
 			value_visible = On,
 		}

@@ -26,8 +26,9 @@ namespace Effects2
 
 	/// <summary>
 	/// Direction a line, circle or polygon emitter gives its particles; Default keeps the
-	/// emitter's own velocity. App/Drawing's circle emitter also spawns inside its disk (Area), and
-	/// its polygon emitter inside the polygon, along its edges either way or both ways at random.
+	/// emitter's own velocity. App/Drawing's emitters store the mode as the same numbers: 0 spawns
+	/// inside the circle's disk (Area) or the polygon (INSIDE), 1 and 2 along the polygon's edges
+	/// one way or the other, 3 both ways at random.
 	/// </summary>
 	public enum EmitterMode
 	{
@@ -35,14 +36,14 @@ namespace Effects2
 		Inward,
 		Outward,
 		Both,
-		Area,
-		INSIDE,
-		PERIMETER,
-		PERIMETER2,
-		CORNERS,
 
 		Forward = Inward,
 		Backward = Outward,
+		Area = Default,
+		INSIDE = Default,
+		PERIMETER = Inward,
+		PERIMETER2 = Outward,
+		CORNERS = Both,
 	}
 
 	/// <summary>
