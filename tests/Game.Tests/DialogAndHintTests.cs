@@ -63,7 +63,7 @@ namespace Game.Tests
 				var panel = new Assets.BehaviourFactoryOne();
 				Assets.AssetManager.Instance.AddBundle("hint_panel", panel);
 				// A looping voice, so only the panel's time ends it.
-				Assets.AudioPlayer voice = panel.GetAsset("hint", true);
+				Assets.AudioPlayer voice = panel.PlayWithVolumeAndPan("hint", true);
 
 				// With no profile the menu asks for a new player first; the button continues the
 				// session that a started game has.

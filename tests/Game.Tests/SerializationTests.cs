@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.True(FormatRegistry.Load(new MemoryStream(data), BinarySerializer.FileExtension, loaded));
 			AssertSameTree(original, loaded);
 			// The root indexes variables at any depth, including those read inside the folder.
-			Assert.Equal(42, loaded.FindVariable("speed").GetData().GetInt());
+			Assert.Equal(42, loaded.FindVariable("speed").GetData().AsInt());
 			Assert.NotNull(loaded.FindVariable("volume"));
 		}
 

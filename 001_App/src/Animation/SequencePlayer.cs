@@ -30,7 +30,7 @@ namespace Animation
 		protected Keyframe currentKey;
 
 		/// <summary>
-		/// Drives interpolation; its Updated, Stepped, Expired and Completed callbacks are wired in
+		/// Drives interpolation; its TimeChanged, Updated, Ended and Stopped callbacks are wired in
 		/// Initialize and carry all playback progress.
 		/// </summary>
 		protected PlaybackClock clock;

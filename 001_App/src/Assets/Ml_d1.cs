@@ -92,25 +92,12 @@ namespace Assets
             bus = theBus;
         }
 
-        // The names AssetManager, AudioTrack and the main menu use for this group's members.
-        public void SetOwner(AssetManager theBus) { SetBus(theBus); }
-        public void Invalidate(uint theFlags) { MarkDirty(theFlags); }
-        public void Advance(float deltaTime) { UpdateAll(deltaTime); }
-        public void Flush() { FlushChanges(); }
-        public void Release() { ReleaseAll(); }
-        public void Activate() { ResumeAll(); }
-        public void Deactivate() { PauseAll(); }
         public void SetSpeed(float value) { speed = value; }
-        public AudioPlayer CreatePlayer(Sound theSound) { return Play(theSound); }
         // ShowFor keeps the voices playing for the time, then stops them; StartAfterDelay pauses
         // them and resumes them once the time has run. GetProgress is the part of the span run.
         public void ShowFor(float time) { spanLength = time; spanElapsed = 0f; spanShows = true; }
         public void StartAfterDelay(float time) { PauseAll(); spanLength = time; spanElapsed = 0f; spanShows = false; }
         public float GetProgress() { return spanLength > 0f ? spanElapsed / spanLength : 0f; }
-        public AudioPlayer GetAsset(string path) { return Play(path); }
-        public AudioPlayer GetAsset(string path, bool loops) { return PlayWithVolumeAndPan(path, loops); }
-        public AudioPlayer GetAsset(string path, bool loops, float vol, float pan) { return PlayWithVolumeAndPan(path, loops, vol, pan); }
-        public AudioPlayer GetAsset(Sound theSound, bool loops, float vol, float pan) { return PlayWithVolumeAndPan(theSound, loops, vol, pan); }
 
         public void ReleaseAll()
         {

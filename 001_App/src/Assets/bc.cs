@@ -106,7 +106,7 @@ namespace Assets
             {
                 scale = theScale;
                 foreach (var i in bundles.Values)
-                    i.Invalidate(1);
+                    i.MarkDirty(1);
             }
         }
 
@@ -131,7 +131,7 @@ namespace Assets
             // one is set.
             resolver = null;
             foreach (var i in bundles.Values)
-                i.Release();
+                i.ReleaseAll();
             // Bundles are released without clearing their owner, unlike RemoveBundle.
             bundles.Clear();
         }
@@ -146,9 +146,9 @@ namespace Assets
         {
             // Every bundle advances before any flushes, so flushes see the whole frame's progress.
             foreach (var i in bundles.Values)
-                i.Advance(theUrgency);
+                i.UpdateAll(theUrgency);
             foreach (var i in bundles.Values)
-                i.Flush();
+                i.FlushChanges();
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Assets
             if (bundles.ContainsKey(theTypeName))
                 return false;
             bundles.Add(theTypeName, theLoader);
-            theLoader.SetOwner(this);
+            theLoader.SetBus(this);
             return true;
         }
 
@@ -232,7 +232,7 @@ namespace Assets
             {
                 // The owner is cleared before removal so the bundle no longer points back to this
                 // manager.
-                i.SetOwner(null);
+                i.SetBus(null);
                 bundles.Remove(theTypeName);
                 return true;
             }
@@ -269,7 +269,7 @@ namespace Assets
         {
             HintPanel i = null;
             if (bundles.TryGetValue(theTypeName, out i))
-                return i.GetAsset(theKey);
+                return i.Play(theKey);
             return null;
         }
 
@@ -288,7 +288,7 @@ namespace Assets
         {
             HintPanel i = null;
             if (bundles.TryGetValue(theTypeName, out i))
-                return i.GetAsset(theKey, isUniqued);
+                return i.PlayWithVolumeAndPan(theKey, isUniqued);
             return null;
         }
 
@@ -309,7 +309,7 @@ namespace Assets
         {
             HintPanel k = null;
             if (bundles.TryGetValue(theTypeName, out k))
-                return k.GetAsset(theKey, isUniqued, inv, iscale);
+                return k.PlayWithVolumeAndPan(theKey, isUniqued, inv, iscale);
             return null;
         }
 
@@ -331,7 +331,7 @@ namespace Assets
         {
             HintPanel i = null;
             if (bundles.TryGetValue(theTypeName, out i))
-                return i.GetAsset(obj, false, 1, 0);
+                return i.PlayWithVolumeAndPan(obj, false, 1, 0);
             return null;
         }
 
@@ -354,7 +354,7 @@ namespace Assets
         {
             HintPanel k = null;
             if (bundles.TryGetValue(theTypeName, out k))
-                return k.GetAsset(obj, isUniqued, 1, 0);
+                return k.PlayWithVolumeAndPan(obj, isUniqued, 1, 0);
             return null;
         }
 
@@ -379,7 +379,7 @@ namespace Assets
         {
             HintPanel j = null;
             if (bundles.TryGetValue(theTypeName, out j))
-                return j.GetAsset(obj, isUniqued, inv, iscale);
+                return j.PlayWithVolumeAndPan(obj, isUniqued, inv, iscale);
             return null;
         }
 
@@ -437,7 +437,7 @@ namespace Assets
         public void ActivateAll()
         {
             foreach (var i in bundles.Values)
-                i.Activate();
+                i.ResumeAll();
         }
 
         /// <summary>
@@ -446,7 +446,7 @@ namespace Assets
         public void DeactivateAll()
         {
             foreach (var i in bundles.Values)
-                i.Deactivate();
+                i.PauseAll();
         }
 
         /// <summary>

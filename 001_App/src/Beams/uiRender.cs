@@ -1185,7 +1185,7 @@ namespace VariableScopes
         public VariableModel.VariableLeaf GetOrCreateVariable(string name)
         {
             VariableModel.VariableLeaf nd;
-            if (variableTable.TryGet(name, out nd))
+            if (variableTable.TryGetItem(name, out nd))
                 return nd;
 
             VariableTree.Variable source;
@@ -1194,7 +1194,7 @@ namespace VariableScopes
             nd = nu;
             if (scopeStore.TryFindVariable(name, out source))
                 nd.GetData().CopyFrom(source.GetData());
-            if (!variableTable.TryAdd(nd))
+            if (!variableTable.AddItem(nd))
             {
                 nd.Dispose();
                 return null;
@@ -1208,7 +1208,7 @@ namespace VariableScopes
         public bool TryGetValue(string name, out Components.DataValue value)
         {
             VariableModel.VariableLeaf rv;
-            if (variableTable.TryGet(name, out rv))
+            if (variableTable.TryGetItem(name, out rv))
             {
                 value = rv.GetData();
                 return true;
@@ -1224,7 +1224,7 @@ namespace VariableScopes
             g_sh1.SetKey(name);
             rv = g_sh1;
             rv.GetData().CopyFrom(source.GetData());
-            if (!variableTable.TryAdd(rv))
+            if (!variableTable.AddItem(rv))
             {
                 rv.Dispose();
                 value = null;
@@ -1292,7 +1292,7 @@ namespace VariableScopes
             foreach (Data2.IKeyed<string> filterItem in scopeStore)
             {
                 filter = filterItem as VariableTree.Variable;
-                if (filter != null && !variableTable.Contains(filter.GetName())
+                if (filter != null && !variableTable.ContainsKey(filter.GetName())
                     && thePredicate.Invoke(filter.GetName()))
                 {
                     if (target.IsEmpty())
@@ -1338,10 +1338,6 @@ namespace VariableModel
         public static readonly VariableTable Empty;
         public VariableTable() : base(VariablesKey) { }
         protected System.Collections.Generic.Dictionary<string, VariableLeaf> Map { get { return Entries; } }
-        public bool TryGet(string name, out VariableLeaf var) { return TryGetItem(name, out var); }
-        public bool TryAdd(VariableLeaf var) { return AddItem(var); }
-        public bool Contains(string name) { return ContainsKey(name); }
-        public bool Remove(string name) { return RemoveKey(name); }
         public override Data2.ICopyable Clone()
         {
             return new VariableTable().Copy(this);
@@ -1354,12 +1350,12 @@ namespace VariableModel
         //! NamedVariable query
         public bool TryGetEntry(string name, out VariableLeaf var)
         {
-            return TryGet(name, out var);
+            return TryGetItem(name, out var);
         }
         //! Remove NamedVariable
         public bool RemoveEntry(string name)
         {
-            bool rt = Remove(name);
+            bool rt = RemoveKey(name);
             modified = true;
             return rt;
         }
@@ -1367,7 +1363,7 @@ namespace VariableModel
         public bool TryGetValue(string name, out Components.DataValue value)
         {
             VariableLeaf doc;
-            if (!TryGet(name, out doc))
+            if (!TryGetItem(name, out doc))
             {
                 value = null;
                 return false;

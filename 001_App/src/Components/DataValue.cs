@@ -1083,23 +1083,6 @@ namespace Components
             }
         }
         #endregion
-        #region Other Names
-        // Names that callers use for the setters and readers above.
-        public void SetValue(bool val) { SetBool(val); }
-        public void SetValue(float val) { SetFloat(val); }
-        public void SetValue(string val) { SetString(val); }
-        public void SetValue(object val) { SetObject(val); }
-        public void Set(int val) { SetInt(val); }
-        public void Set(float val) { SetFloat(val); }
-        public void Set(object val) { SetObject(val); }
-        public bool GetBool() { return AsBool(); }
-        public int GetInt() { return AsInt(); }
-        public float GetFloat() { return AsFloat(); }
-        public object GetObject() { return AsObject(); }
-        public int GetAsInt() { return AsInt(); }
-        public float GetAsFloat() { return AsFloat(); }
-        public object GetAsObject() { return AsObject(); }
-        #endregion
         #region Static Methods
         /// <summary>
         /// This returns false only for null. Every other input yields a value: "true" or "false" in

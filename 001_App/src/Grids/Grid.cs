@@ -821,7 +821,7 @@ namespace Grids
 		    writer.Write(value.GetColumns());
             foreach(GridVertex vtx in value)
             {
-                GridVertex.Write(writer, vtx);
+                GridVertex.WriteVertex(writer, vtx);
             }
 		    return true;
 	    }
@@ -846,7 +846,7 @@ namespace Grids
 		    int n = result.GetCount(); GridVertex v;
 		    for (int i = 0; i < n; ++i)
 		    {
-                GridVertex.Read(reader, out v);
+                GridVertex.ReadVertex(reader, out v);
                 result.SetCellByIndex(i, v);
 		    }
 		    return true;

@@ -120,8 +120,6 @@ namespace Grids
 			result.Tint = Color2.ParseHex( array[num++], provider );
 			return result;
 		}
-		public static bool Write( AttributeWriter writer, Vertex vertex ) => WriteVertex( writer, vertex );
-		public static bool Read( AttributeReader reader, out Vertex vertex ) => ReadVertex( reader, out vertex );
 		public static bool WriteVertex( AttributeWriter writer, Vertex vertex )
 		{
 			return Vector22.Write( writer, vertex.Location ) && writer.Write( vertex.Tint );

@@ -77,14 +77,12 @@ namespace Providers
 			RegisterType<ProfileForm>(ProfileForm.ProfileFormName);
 			RegisterType<ProfileForm>("frm_newplayer");
 			RegisterType<ProfileForm>(StringTable.pae(57578));
-			RegisterType<ProfilesForm>(ProfilesForm.ProfilesFormName);
 			RegisterType<ProfilesForm>(StringTable.pae(57384));
 			RegisterType<OptionsDialog>(OptionsDialog.OptionsDialogName);
 			RegisterType<JournalForm>(JournalForm.JournalFormName);
 			RegisterType<HoCompleteForm>(HoCompleteForm.HoCompleteFormName);
 			RegisterType<HoCompleteForm>(StringTable.pae(55160));
 			RegisterType<HoCompleteForm>(StringTable.pae(60312));
-			RegisterType<CutSceneForm>(CutSceneForm.CutSceneFormName);
 			RegisterType<CutSceneForm>(StringTable.pae(57872));
 		}
 	}

@@ -667,7 +667,7 @@ namespace App.Drawing
 					return false;
 				}
 
-				ActivePlayer = source.CreatePlayer(Resource);
+				ActivePlayer = source.Play(Resource);
 				if (ActivePlayer == null)
 				{
 					return false;
@@ -761,7 +761,7 @@ namespace App.Drawing
 					return false;
 				}
 
-				ActivePlayer = source.CreatePlayer(Resource);
+				ActivePlayer = source.Play(Resource);
 				if (ActivePlayer == null)
 				{
 					return false;

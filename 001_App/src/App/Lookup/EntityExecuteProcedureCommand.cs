@@ -25,7 +25,7 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             // A null entity, one that does not implement IScriptable, or one with no module all
             // fail here.
             IScriptable scriptable = entity as IScriptable;

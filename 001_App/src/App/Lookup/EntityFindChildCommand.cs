@@ -29,7 +29,7 @@ namespace App.Lookup
             {
                 return false;
             }
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
@@ -44,7 +44,7 @@ namespace App.Lookup
                 {
                     break;
                 }
-                argumentList.PushResult().SetValue((object)child);
+                argumentList.PushResult().SetObject((object)child);
             }
             return true;
         }

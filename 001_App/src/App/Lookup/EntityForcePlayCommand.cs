@@ -26,7 +26,7 @@ namespace App.Lookup
             {
                 return false;
             }
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
@@ -36,7 +36,7 @@ namespace App.Lookup
             if (count > 1)
             {
                 // A negative int wraps on the cast to uint, for example -1 becomes 4294967295.
-                frame = (uint)argumentList.GetArgument(1).GetAsInt();
+                frame = (uint)argumentList.GetArgument(1).AsInt();
             }
             // Pausing first keeps Play from acting on an animation that is still running.
             if (entity.IsPlay)

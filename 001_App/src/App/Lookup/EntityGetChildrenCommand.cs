@@ -28,7 +28,7 @@ namespace App.Lookup
             {
                 for (int i = 0; i < count; ++i)
                 {
-                    SceneObject entity = argumentList.GetArgument(i).GetAsObject() as SceneObject;
+                    SceneObject entity = argumentList.GetArgument(i).AsObject() as SceneObject;
                     if (entity == null)
                     {
                         // A non-entity argument is logged with its text form before the call
@@ -39,7 +39,7 @@ namespace App.Lookup
                         });
                         return false;
                     }
-                    argumentList.PushResult().SetValue((object)entity.GetChildren());
+                    argumentList.PushResult().SetObject((object)entity.GetChildren());
                 }
                 return true;
             }

@@ -25,7 +25,7 @@ namespace App.Lookup
         {
             argumentList.GetArgumentCount();
             // A non-SceneObject argument fails the call instead of pushing a null result.
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
@@ -33,10 +33,10 @@ namespace App.Lookup
             // No first child is still success: script code receives null, not a failure.
             if (entity.GetFirstChildNode() == null)
             {
-                argumentList.PushResult().SetValue((object)null);
+                argumentList.PushResult().SetObject((object)null);
                 return true;
             }
-            argumentList.PushResult().SetValue(entity.GetFirstChildNode().Value);
+            argumentList.PushResult().SetObject(entity.GetFirstChildNode().Value);
             return true;
         }
     }

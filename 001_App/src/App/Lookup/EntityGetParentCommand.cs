@@ -27,14 +27,14 @@ namespace App.Lookup
             {
                 for (int i = 0; i < count; ++i)
                 {
-                    SceneObject entity = argumentList.GetArgument(i).GetAsObject() as SceneObject;
+                    SceneObject entity = argumentList.GetArgument(i).AsObject() as SceneObject;
                     // A non-entity argument fails the call after results for earlier arguments are
                     // already pushed.
                     if (entity == null)
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue((object)entity.GetParent());
+                    argumentList.PushResult().SetObject((object)entity.GetParent());
                 }
                 return true;
             }

@@ -28,14 +28,14 @@ namespace App.Lookup
             {
                 for (int i = 0; i < count; ++i)
                 {
-                    SchematicElement element = argumentList.GetArgument(i).GetAsObject() as SchematicElement;
+                    SchematicElement element = argumentList.GetArgument(i).AsObject() as SchematicElement;
                     // Fails on the first argument of another type, after the earlier results are
                     // pushed.
                     if (element == null)
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue(element.GetOrigin().X);
+                    argumentList.PushResult().SetFloat(element.GetOrigin().X);
                 }
                 return true;
             }

@@ -27,12 +27,12 @@ namespace App.Lookup
             {
                 for (int i = 0; i < count; ++i)
                 {
-                    SceneObject entity = argumentList.GetArgument(i).GetAsObject() as SceneObject;
+                    SceneObject entity = argumentList.GetArgument(i).AsObject() as SceneObject;
                     if (entity == null)
                     {
                         return false;
                     }
-                    argumentList.PushResult().SetValue((object)entity.Root);
+                    argumentList.PushResult().SetObject((object)entity.Root);
                 }
                 return true;
             }

@@ -39,7 +39,7 @@ namespace App.Lookup
                 return false;
 
             Geometry.Vector22 size;
-            size.X = runtime.GetArgument(0).GetFloat();
+            size.X = runtime.GetArgument(0).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -99,7 +99,7 @@ namespace App.Lookup
                 return false;
 
             Geometry.Vector22 position;
-            position.Y = runtime.GetArgument(0).GetFloat();
+            position.Y = runtime.GetArgument(0).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -157,7 +157,7 @@ namespace App.Lookup
                 return false;
 
             Geometry.Vector22 position;
-            position.X = runtime.GetArgument(0).GetFloat();
+            position.X = runtime.GetArgument(0).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -220,7 +220,7 @@ namespace App.Lookup
                 if (widget == null)
                     return false;
 
-                runtime.PushResult().SetValue(widget.GetScale().X);
+                runtime.PushResult().SetFloat(widget.GetScale().X);
             }
 
             return true;
@@ -263,7 +263,7 @@ namespace App.Lookup
                 if (widget == null)
                     return false;
 
-                runtime.PushResult().SetValue(widget.GetScale().Y);
+                runtime.PushResult().SetFloat(widget.GetScale().Y);
             }
 
             return true;
@@ -309,7 +309,7 @@ namespace App.Lookup
                 if (widget == null)
                     return false;
 
-                runtime.PushResult().SetValue(widget.GetOrigin().Y);
+                runtime.PushResult().SetFloat(widget.GetOrigin().Y);
             }
 
             return true;
@@ -355,7 +355,7 @@ namespace App.Lookup
                 if (widget == null)
                     return false;
 
-                runtime.PushResult().SetValue(widget.GetOrigin().X);
+                runtime.PushResult().SetFloat(widget.GetOrigin().X);
             }
 
             return true;
@@ -401,7 +401,7 @@ namespace App.Lookup
                 if (widget == null)
                     return false;
 
-                runtime.PushResult().SetValue(widget.GetAngle());
+                runtime.PushResult().SetFloat(widget.GetAngle());
             }
 
             return true;
@@ -447,10 +447,10 @@ namespace App.Lookup
             Core2.Color2 color = Core2.Color2.White;
             // Each channel is clamped to the range 0 to 1, so for example 1.5 becomes 1 and -0.2
             // becomes 0.
-            color.RedFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(0).GetFloat(), 1.0f), 0.0f));
-            color.GreenFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(1).GetFloat(), 1.0f), 0.0f));
-            color.BlueFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(2).GetFloat(), 1.0f), 0.0f));
-            color.AlphaFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(3).GetFloat(), 1.0f), 0.0f));
+            color.RedFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(0).AsFloat(), 1.0f), 0.0f));
+            color.GreenFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(1).AsFloat(), 1.0f), 0.0f));
+            color.BlueFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(2).AsFloat(), 1.0f), 0.0f));
+            color.AlphaFraction(System.Math.Max(System.Math.Min(runtime.GetArgument(3).AsFloat(), 1.0f), 0.0f));
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SceneObject image = null;
@@ -507,7 +507,7 @@ namespace App.Lookup
             if (entity == null)
                 return false;
 
-            float angle = runtime.GetArgument(0).GetFloat();
+            float angle = runtime.GetArgument(0).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -564,8 +564,8 @@ namespace App.Lookup
                 return false;
 
             Geometry.Vector22 size;
-            size.X = runtime.GetArgument(0).GetFloat();
-            size.Y = runtime.GetArgument(1).GetFloat();
+            size.X = runtime.GetArgument(0).AsFloat();
+            size.Y = runtime.GetArgument(1).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -622,8 +622,8 @@ namespace App.Lookup
                 return false;
 
             Geometry.Vector22 position;
-            position.X = runtime.GetArgument(0).GetFloat();
-            position.Y = runtime.GetArgument(1).GetFloat();
+            position.X = runtime.GetArgument(0).AsFloat();
+            position.Y = runtime.GetArgument(1).AsFloat();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SchematicElement widget = null;
@@ -677,11 +677,11 @@ namespace App.Lookup
             {
                 for (int i = 0; i < paramCount; ++i)
                 {
-                    App.Drawing.SceneObject entity = runtime.GetArgument(i).GetObject() as App.Drawing.SceneObject;
+                    App.Drawing.SceneObject entity = runtime.GetArgument(i).AsObject() as App.Drawing.SceneObject;
                     if (entity == null)
                         return false;
 
-                    runtime.PushResult().SetValue(entity.IsPlay);
+                    runtime.PushResult().SetBool(entity.IsPlay);
                 }
 
                 return true;
@@ -732,7 +732,7 @@ namespace App.Lookup
                 if (ent == null)
                     return false;
 
-                runtime.PushResult().SetValue(ent.IsPlay);
+                runtime.PushResult().SetBool(ent.IsPlay);
             }
 
             return true;
@@ -860,7 +860,7 @@ namespace App.Lookup
                 return false;
 
             // A negative script integer wraps to a very large unsigned index when cast.
-            uint playIndex = (uint)runtime.GetArgument(0).GetInt();
+            uint playIndex = (uint)runtime.GetArgument(0).AsInt();
 
             int paramCount = runtime.GetArgumentCount();
             App.Drawing.SceneObject ent = null;
@@ -952,7 +952,7 @@ namespace App.Lookup
         protected override bool OnExecute(Execution.ScriptContext runtime)
         {
             // Only the first argument is used, even though the command accepts more.
-            App.Drawing.SceneObject entity = runtime.GetArgument(0).GetObject() as App.Drawing.SceneObject;
+            App.Drawing.SceneObject entity = runtime.GetArgument(0).AsObject() as App.Drawing.SceneObject;
             if (entity == null)
                 return false;
 
@@ -986,11 +986,11 @@ namespace App.Lookup
 
         protected override bool OnExecute(Execution.ScriptContext runtime)
         {
-            App.Drawing.SchematicElement widget = runtime.GetArgument(0).GetObject() as App.Drawing.SchematicElement;
+            App.Drawing.SchematicElement widget = runtime.GetArgument(0).AsObject() as App.Drawing.SchematicElement;
             if (widget == null)
                 return false;
 
-            widget.SetAngle(runtime.GetArgument(1).GetFloat());
+            widget.SetAngle(runtime.GetArgument(1).AsFloat());
             widget.ForEachChild();
             // Unlike the name-based SetAngle, this refreshes state with false.
             widget.UpdateState(false);
@@ -1033,11 +1033,11 @@ namespace App.Lookup
             {
                 for (int i = 0; i < paramCount; ++i)
                 {
-                    App.Drawing.SchematicElement widget = runtime.GetArgument(i).GetObject() as App.Drawing.SchematicElement;
+                    App.Drawing.SchematicElement widget = runtime.GetArgument(i).AsObject() as App.Drawing.SchematicElement;
                     if (widget == null)
                         return false;
 
-                    runtime.PushResult().SetValue(widget.GetAngle());
+                    runtime.PushResult().SetFloat(widget.GetAngle());
                 }
                 return true;
             }

@@ -28,7 +28,7 @@ namespace App.Lookup
                 {
                     // The first argument that is not a SceneObject stops the loop with failure,
                     // leaving the earlier entities already reversed.
-                    SceneObject entity = argumentList.GetArgument(i).GetAsObject() as SceneObject;
+                    SceneObject entity = argumentList.GetArgument(i).AsObject() as SceneObject;
                     if (entity == null)
                     {
                         return false;

@@ -21,14 +21,14 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
             }
             // A negative frame argument wraps on the cast to uint, for example -2 becomes
             // 4294967294.
-            uint frame = (uint)argumentList.GetArgument(1).GetAsInt();
+            uint frame = (uint)argumentList.GetArgument(1).AsInt();
             entity.ApplyFlow(frame);
             return true;
         }

@@ -22,12 +22,12 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
             }
-            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f);
+            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(1).AsFloat(), 1f), 0f);
             Color2 color = entity.GetTint();
             color.AlphaFraction(value);
             entity.SetTint(color);

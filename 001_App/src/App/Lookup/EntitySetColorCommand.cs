@@ -26,17 +26,17 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SceneObject entity = argumentList.GetArgument(0).GetAsObject() as SceneObject;
+            SceneObject entity = argumentList.GetArgument(0).AsObject() as SceneObject;
             if (entity == null)
             {
                 return false;
             }
             // White is only the starting value; all four channels are overwritten below.
             Color2 color = Color2.White;
-            color.RedFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(1).GetAsFloat(), 1f), 0f));
-            color.GreenFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(2).GetAsFloat(), 1f), 0f));
-            color.BlueFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(3).GetAsFloat(), 1f), 0f));
-            color.AlphaFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(4).GetAsFloat(), 1f), 0f));
+            color.RedFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(1).AsFloat(), 1f), 0f));
+            color.GreenFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(2).AsFloat(), 1f), 0f));
+            color.BlueFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(3).AsFloat(), 1f), 0f));
+            color.AlphaFraction(System.Math.Max(System.Math.Min(argumentList.GetArgument(4).AsFloat(), 1f), 0f));
             entity.SetTint(color);
             // The new tint goes to the children first, and the state is updated after, which keeps
             // them in step with the entity.

@@ -24,7 +24,7 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
@@ -32,8 +32,8 @@ namespace App.Lookup
             // Both fields are assigned before the struct is used, as C# definite assignment
             // requires.
             Vector22 position;
-            position.X = argumentList.GetArgument(1).GetAsFloat();
-            position.Y = argumentList.GetArgument(2).GetAsFloat();
+            position.X = argumentList.GetArgument(1).AsFloat();
+            position.Y = argumentList.GetArgument(2).AsFloat();
             element.SetOrigin(position);
             element.ForEachChild();
             element.UpdateState();

@@ -22,13 +22,13 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
             }
             Vector22 position;
-            position.X = argumentList.GetArgument(1).GetAsFloat();
+            position.X = argumentList.GetArgument(1).AsFloat();
             // Y is copied from the current origin so it stays the same.
             position.Y = element.GetOrigin().Y;
             element.SetOrigin(position);

@@ -22,7 +22,7 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
@@ -30,7 +30,7 @@ namespace App.Lookup
             Vector22 position;
             // X is copied from the current origin so it stays the same.
             position.X = element.GetOrigin().X;
-            position.Y = argumentList.GetArgument(1).GetAsFloat();
+            position.Y = argumentList.GetArgument(1).AsFloat();
             element.SetOrigin(position);
             element.ForEachChild();
             element.UpdateState();

@@ -24,14 +24,14 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
             }
             Vector22 scale;
-            scale.X = argumentList.GetArgument(1).GetAsFloat();
-            scale.Y = argumentList.GetArgument(2).GetAsFloat();
+            scale.X = argumentList.GetArgument(1).AsFloat();
+            scale.Y = argumentList.GetArgument(2).AsFloat();
             element.SetScale(scale);
             // The children are refreshed and then the state is updated, the same order as the
             // position setters.

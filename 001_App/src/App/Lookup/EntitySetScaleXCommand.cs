@@ -22,13 +22,13 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
             }
             Vector22 scale;
-            scale.X = argumentList.GetArgument(1).GetAsFloat();
+            scale.X = argumentList.GetArgument(1).AsFloat();
             // Y is copied from the current scale so it stays the same.
             scale.Y = element.GetScale().Y;
             element.SetScale(scale);

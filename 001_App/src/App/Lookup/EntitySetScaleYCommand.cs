@@ -22,7 +22,7 @@ namespace App.Lookup
         }
         protected override bool OnExecute(ScriptContext argumentList)
         {
-            SchematicElement element = argumentList.GetArgument(0).GetAsObject() as SchematicElement;
+            SchematicElement element = argumentList.GetArgument(0).AsObject() as SchematicElement;
             if (element == null)
             {
                 return false;
@@ -30,7 +30,7 @@ namespace App.Lookup
             Vector22 scale;
             // X is copied from the current scale so it stays the same.
             scale.X = element.GetScale().X;
-            scale.Y = argumentList.GetArgument(1).GetAsFloat();
+            scale.Y = argumentList.GetArgument(1).AsFloat();
             element.SetScale(scale);
             element.ForEachChild();
             element.UpdateState();

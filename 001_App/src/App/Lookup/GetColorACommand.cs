@@ -37,7 +37,7 @@ namespace App.Lookup
                 {
                     return false;
                 }
-                argumentList.PushResult().SetValue(child.GetTint().AlphaFraction());
+                argumentList.PushResult().SetFloat(child.GetTint().AlphaFraction());
             }
             return true;
         }

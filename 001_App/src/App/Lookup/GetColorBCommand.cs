@@ -37,7 +37,7 @@ namespace App.Lookup
                 {
                     return false;
                 }
-                argumentList.PushResult().SetValue(child.GetTint().BlueFraction());
+                argumentList.PushResult().SetFloat(child.GetTint().BlueFraction());
             }
             return true;
         }

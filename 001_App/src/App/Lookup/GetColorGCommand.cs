@@ -37,7 +37,7 @@ namespace App.Lookup
                 {
                     return false;
                 }
-                argumentList.PushResult().SetValue(child.GetTint().GreenFraction());
+                argumentList.PushResult().SetFloat(child.GetTint().GreenFraction());
             }
             return true;
         }

@@ -37,7 +37,7 @@ namespace App.Lookup
                 {
                     return false;
                 }
-                argumentList.PushResult().SetValue(child.GetTint().RedFraction());
+                argumentList.PushResult().SetFloat(child.GetTint().RedFraction());
             }
             return true;
         }

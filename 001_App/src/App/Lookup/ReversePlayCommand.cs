@@ -28,7 +28,7 @@ namespace App.Lookup
                 return false;
             }
             // A negative frame wraps on the cast to uint, for example -1 becomes 4294967295.
-            uint frame = (uint)argumentList.GetArgument(0).GetAsInt();
+            uint frame = (uint)argumentList.GetArgument(0).AsInt();
             int count = argumentList.GetArgumentCount();
             SceneObject child = null;
             // Argument 1 is where the names begin; names with no match are skipped.

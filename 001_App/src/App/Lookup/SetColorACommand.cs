@@ -30,7 +30,7 @@ namespace App.Lookup
                 return false;
             }
             Color2 color = Color2.White;
-            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(0).GetAsFloat(), 1f), 0f);
+            float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(0).AsFloat(), 1f), 0f);
             int count = argumentList.GetArgumentCount();
             SceneObject child = null;
             // Names start at index 2, so argument 1 is never used as a name; names with no match

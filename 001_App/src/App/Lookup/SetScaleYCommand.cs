@@ -31,7 +31,7 @@ namespace App.Lookup
             }
             Vector22 scale;
             // Only Y is shared; X is filled in from each element before it is applied.
-            scale.Y = argumentList.GetArgument(0).GetAsFloat();
+            scale.Y = argumentList.GetArgument(0).AsFloat();
             int count = argumentList.GetArgumentCount();
             SchematicElement element = null;
             // Names start at index 2, so argument 1 is never used as a name; names with no match

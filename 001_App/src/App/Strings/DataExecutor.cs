@@ -51,7 +51,7 @@ namespace App.Strings
             string[] results = source.Split(splitChs, StringSplitOptions.RemoveEmptyEntries);
             foreach (string part in results)
             {
-                runtime.PushResult().SetValue(part);
+                runtime.PushResult().SetString(part);
             }
 
             return true;
@@ -99,19 +99,19 @@ namespace App.Strings
                 switch (runtime.GetArgument(i).GetKind())
                 {
                     case Components.ValueKind.WVT_BOOLEAN:
-                        paramObj[i - 1] = runtime.GetArgument(i).GetBool();
+                        paramObj[i - 1] = runtime.GetArgument(i).AsBool();
                         break;
                     case Components.ValueKind.WVT_INT:
-                        paramObj[i - 1] = runtime.GetArgument(i).GetInt();
+                        paramObj[i - 1] = runtime.GetArgument(i).AsInt();
                         break;
                     case Components.ValueKind.WVT_FLOAT:
-                        paramObj[i - 1] = runtime.GetArgument(i).GetFloat();
+                        paramObj[i - 1] = runtime.GetArgument(i).AsFloat();
                         break;
                     case Components.ValueKind.WVT_STRING:
                         paramObj[i - 1] = runtime.GetArgument(i).ToString();
                         break;
                     case Components.ValueKind.WVT_OBJECT:
-                        paramObj[i - 1] = runtime.GetArgument(i).GetObject();
+                        paramObj[i - 1] = runtime.GetArgument(i).AsObject();
                         break;
                     // Values of any other kind stay null in the array and format as empty text.
                     default:
@@ -119,7 +119,7 @@ namespace App.Strings
                 }
             }
 
-            runtime.PushResult().SetValue(string.Format(template, paramObj));
+            runtime.PushResult().SetString(string.Format(template, paramObj));
 
             paramCount = paramObj.Length;
 
@@ -174,7 +174,7 @@ namespace App.Strings
                 result.Append(runtime.GetArgument(i).ToString());
             }
 
-            runtime.PushResult().SetValue(result.ToString());
+            runtime.PushResult().SetString(result.ToString());
 
             return true;
         }
@@ -279,7 +279,7 @@ namespace App.Attributes
             // and the command fails.
             if (paramCount > 1)
             {
-                Data2.AttributeHolder2 obj = runtime.GetArgument(0).GetObject() as Data2.AttributeHolder2;
+                Data2.AttributeHolder2 obj = runtime.GetArgument(0).AsObject() as Data2.AttributeHolder2;
                 if (obj != null)
                 {
                     string queryResult = string.Empty;
@@ -288,7 +288,7 @@ namespace App.Attributes
                     {
                         if (obj.TryGetUserAttribute(runtime.GetArgument(i).ToString(), out queryResult))
                         {
-                            runtime.PushResult().SetValue(queryResult);
+                            runtime.PushResult().SetString(queryResult);
                         }
                         else
                         {
@@ -345,7 +345,7 @@ namespace App.Attributes
             if (Core.ApplicationManager.Instance.IsPaused())
                 return true;
 
-            Data2.AttributeHolder2 obj = runtime.GetArgument(0).GetObject() as Data2.AttributeHolder2;
+            Data2.AttributeHolder2 obj = runtime.GetArgument(0).AsObject() as Data2.AttributeHolder2;
 
             if (obj != null)
                 obj.SetUserAttribute(runtime.GetArgument(1).ToString(), runtime.GetArgument(2).ToString());

@@ -51,8 +51,6 @@ namespace App.Widgets
             return FormatArgs;
         }
 
-        public Hierarchy.FormatSpec GetValueTable() => GetFormatArgs();
-
         public void SetFormatArgs(Hierarchy.FormatSpec formatArgs)
         {
             FormatArgs = formatArgs;

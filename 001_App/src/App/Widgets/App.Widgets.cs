@@ -408,7 +408,7 @@ namespace App.Widgets
         public ViewCollection GetView(string id)
         {
             ViewCollection spriteview = null;
-            // If the id is not found, null is returned, assuming eyt leaves the out value null.
+            // If the id is not found, null is returned: TryGetItem leaves the out value null.
             ViewsByName.TryGetItem(id, out spriteview);
             return spriteview;
         }

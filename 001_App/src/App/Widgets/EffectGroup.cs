@@ -126,9 +126,6 @@ namespace App.Widgets
             return effect;
         }
 
-        // The same for a position held as a Vector22, which is truncated to a Point.
-        public Animation2 AddEffect(Vector22 position, string name) => AddEffect((Point)position, name);
-
         public override bool SetAttribute(int index, AttributeReader reader)
         {
             if (((EmitterAttribute3) index) == EmitterAttribute3.Class)

@@ -258,11 +258,11 @@ namespace App.Widgets
 		/// </summary>
 		public override bool TryTranslate(string key, ref string message)
 		{
-			if (this.attachedModule == null || this.attachedModule.GetCaption().GetValueTable() == null)
+			if (this.attachedModule == null || this.attachedModule.GetCaption().GetFormatArgs() == null)
 			{
 				return false;
 			}
-			return this.attachedModule.GetCaption().GetValueTable().TryTranslate(key, ref message);
+			return this.attachedModule.GetCaption().GetFormatArgs().TryTranslate(key, ref message);
 		}
 		/// <summary>
 		/// Align is index 17, after ToolForm's 0 to 16, for a count of 18.

@@ -1229,7 +1229,7 @@ namespace Match3.ElementActions
 			}
 			Core2.Texture2 s = field.GetSkinByFacing(target.GetKind());
 			// GetSkinByFacing's result is not checked for null before Slice is called.
-			a.PushResult().Set(s.Slice(target.GetLayerIndex()));
+			a.PushResult().SetObject(s.Slice(target.GetLayerIndex()));
 			return true;
 		}
 
@@ -1258,8 +1258,8 @@ namespace Match3.ElementActions
 			}
 			// X and Y are pushed as two separate float results, in the order declared in the
 			// constructor.
-			a.PushResult().Set(target.GetWorldPosition().X);
-			a.PushResult().Set(target.GetWorldPosition().Y);
+			a.PushResult().SetFloat(target.GetWorldPosition().X);
+			a.PushResult().SetFloat(target.GetWorldPosition().Y);
 			return true;
 		}
 
@@ -1291,7 +1291,7 @@ namespace Match3.Plates
 			{
 				return false;
 			}
-			a.PushResult().Set(actor.GetBoard());
+			a.PushResult().SetObject(actor.GetBoard());
 			return true;
 		}
 
@@ -1318,7 +1318,7 @@ namespace Match3.Plates
 			{
 				return false;
 			}
-			a.PushResult().Set(actor.GetBoard().GetClearedCount());
+			a.PushResult().SetInt(actor.GetBoard().GetClearedCount());
 			return true;
 		}
 
@@ -1345,7 +1345,7 @@ namespace Match3.Plates
 			{
 				return false;
 			}
-			a.PushResult().Set(actor.GetBoard().GetSettledCount());
+			a.PushResult().SetInt(actor.GetBoard().GetSettledCount());
 			return true;
 		}
 
