@@ -21,9 +21,20 @@ namespace Game.Tests
 			var dialog = new DialogRecord();
 			dialog.SetKeyValue("intro");
 			dialog.SetSpeaker("start");
-			var node = new DialogNode();
-			node.SetKey("start");
-			dialog.Nodes.Add(node);
+			// Its first node offers two replies, each naming the node it leads to.
+			foreach (string key in new[] { "start", "ask", "bribe" })
+			{
+				var node = new DialogNode();
+				node.SetKey(key);
+				dialog.Nodes.Add(node);
+			}
+			foreach (string key in new[] { "ask", "bribe" })
+			{
+				var choice = new Choice();
+				choice.SetTitle(key);
+				choice.SetValue(key);
+				dialog.Nodes.Find("start").Add(choice);
+			}
 			DefaultState.Instance.GetModels().Add(dialog);
 			string showDialog = new GameActions2.ShowDialogAction().GetName();
 
@@ -33,10 +44,35 @@ namespace Game.Tests
 			var form = Assert.IsType<CoreDialogForm>(page.Form);
 			Assert.Same(dialog, form.GetDialog());
 			Assert.Same(DefaultState.Instance, form.GetCore());
+			// The form's layout is not part of this source: its reply list and its reply template,
+			// with the font the layout names, are added here. The replies' texts are hidden ids,
+			// which read as digits.
+			var font = new Core2.FontAsset();
+			font.Size(40);
+			for (char c = '0'; c <= '9'; c++)
+			{
+				var glyph = new Core2.Glyph();
+				glyph.Key(c);
+				glyph.Advance2(8);
+				font.AddItem(glyph);
+			}
+			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("reply", "fonts", "reply.fnt").SetFontAsset(font);
+			var list = new FlowLayout();
+			list.SetKey(db.StringTable.pae(74064));
+			list.SetBounds(new Geometry.Rect2(0, 0, 400, 100));
+			Play.Add(form, list);
+			Play.AddButton(form, db.StringTable.pae(74098), 0, 600).SetTitle("reply");
+			// The layout comes before the dialog as the form opens: the dialog is set again on it.
+			form.SetDialog(null);
+			form.SetDialog(dialog);
 			// The form slides in and stays shown once its slide has ended, for its replies to be clicked.
 			Play.Frames(60);
 			Assert.Same(page, WindowManager.Instance.FindWindow(db.StringTable.pae(66294)));
 			Assert.True(page.GetFormVisible());
+			// A click on a reply, measured in the template's font, moves the dialog to its node,
+			// which offers no replies.
+			Play.Click(list.FindChild<ButtonControl>("bribe"));
+			Assert.Equal(0, list.GetChildCount());
 			WindowManager.Instance.CloseWindow(page);
 
 			// An unknown dialog, or one whose title names no node, opens nothing.

@@ -10,6 +10,18 @@ namespace Game.Tests
 		{
 			public Renderer() : base(Viewport2.DisplayViewport.Instance) { }
 			public static string[][] Shaders { get { return ShaderNames; } }
+
+			// The batched vertices in order, each as its position and texture coordinate.
+			public string Batched()
+			{
+				var corners = new System.Text.StringBuilder();
+				for (int i = 0; i < Vertices.GetCount(); i++)
+				{
+					App.Rendering.QuadVertex v = Vertices.GetAt(i);
+					corners.AppendFormat("({0},{1} {2},{3}) ", v.X, v.Y, v.U0, v.V0);
+				}
+				return corners.ToString();
+			}
 		}
 
 		/// <summary>Draws two filled rectangles and a line, then ends the frame; returns the GL counts.</summary>
@@ -57,6 +69,29 @@ namespace Game.Tests
 		public void BatchWithoutShaderIsDropped()
 		{
 			Assert.Equal(new[] { 0, 0 }, DrawFrame(false));
+		}
+
+		/// <summary>Draws a 100 x 50 element as the scene draws it; returns the vertices it batched.</summary>
+		private static string Draw(App.Drawing.Quad element)
+		{
+			element.SetShape(new Geometry.Quad(100f, 50f));
+			element.UpdateState();
+			var renderer = new Renderer();
+			element.DrawTree(renderer);
+			return renderer.Batched();
+		}
+
+		[Fact]
+		public void LayerIsDrawnInTheOutlineOrderOfAPlainImage()
+		{
+			// A layer and a plain image of one picture batch the same corners, in the same order,
+			// with the same texture coordinates.
+			var picture = new Core2.Texture2(new App.Rendering.Texture2DSurface(4, 4), Geometry.Bounds.Unit, 1, 1, false);
+			var layer = new App.Drawing.LayerElement();
+			layer.SetPrimaryAnimation(picture);
+			var image = new App.Drawing.ImageWidget();
+			image.SetTexture(picture);
+			Assert.Equal(Draw(image), Draw(layer));
 		}
 	}
 }

@@ -16,8 +16,6 @@ namespace Geometry
         public static readonly Size Zero = new Size(0, 0);
         public static readonly Size One = new Size(1, 1);
 
-        public bool IsValid() => !IsZero();
-
         /* constructor */
         public Size(int x, int y)
         {

@@ -135,8 +135,8 @@ namespace Geometry2
         {
             TopLeft.Position = quad.corner0;
             TopRight.Position = quad.corner1;
-            BottomLeft.Position = quad.corner3;
-            BottomRight.Position = quad.corner2;
+            BottomLeft.Position = quad.corner2;
+            BottomRight.Position = quad.corner3;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -144,8 +144,8 @@ namespace Geometry2
         {
             TopLeft.Position = bounds.GetTopLeft();
             TopRight.Position = bounds.GetTopRight();
-            BottomLeft.Position = bounds.GetBottomLeft();
-            BottomRight.Position = bounds.GetMax();
+            BottomLeft.Position = bounds.GetMax();
+            BottomRight.Position = bounds.GetBottomLeft();
         }
 
         /// <summary>
@@ -162,8 +162,8 @@ namespace Geometry2
         {
             TopLeft.Size = quad.corner0;
             TopRight.Size = quad.corner1;
-            BottomLeft.Size = quad.corner3;
-            BottomRight.Size = quad.corner2;
+            BottomLeft.Size = quad.corner2;
+            BottomRight.Size = quad.corner3;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -171,8 +171,8 @@ namespace Geometry2
         {
             TopLeft.Size = bounds.GetTopLeft();
             TopRight.Size = bounds.GetTopRight();
-            BottomLeft.Size = bounds.GetBottomLeft();
-            BottomRight.Size = bounds.GetMax();
+            BottomLeft.Size = bounds.GetMax();
+            BottomRight.Size = bounds.GetBottomLeft();
         }
 
         /// <summary>
@@ -189,8 +189,8 @@ namespace Geometry2
         {
             TopLeft.Origin = quad.corner0;
             TopRight.Origin = quad.corner1;
-            BottomLeft.Origin = quad.corner3;
-            BottomRight.Origin = quad.corner2;
+            BottomLeft.Origin = quad.corner2;
+            BottomRight.Origin = quad.corner3;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -198,8 +198,8 @@ namespace Geometry2
         {
             TopLeft.Origin = bounds.GetTopLeft();
             TopRight.Origin = bounds.GetTopRight();
-            BottomLeft.Origin = bounds.GetBottomLeft();
-            BottomRight.Origin = bounds.GetMax();
+            BottomLeft.Origin = bounds.GetMax();
+            BottomRight.Origin = bounds.GetBottomLeft();
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -918,7 +918,7 @@ namespace Data
         [System.Runtime.CompilerServices.SpecialName]
         public bool IsKindValid()
         {
-            return kind.IsValid();
+            return kind.IsZero();
         }
 
         /// <summary>
