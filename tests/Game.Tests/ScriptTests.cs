@@ -23,6 +23,8 @@ namespace Game.Tests
 		class While : WhileStatement { public override string GetTypeName() { return db.StringTable.Get(27032); } }
 		class Break : BreakStatement { public override string GetTypeName() { return db.StringTable.Get(27074); } }
 		class Method : MethodCall { public override string GetTypeName() { return db.StringTable.Get(26954); } }
+		class For : ForStatement { public override string GetTypeName() { return db.StringTable.Get(27046); } }
+		class Cast : CastExpression { public override string GetTypeName() { return db.StringTable.Get(27322); } }
 
 		// The libraries that GameSetup and the mini-games' modules add to the evaluator; they stay
 		// registered after a quit.
@@ -206,6 +208,33 @@ namespace Game.Tests
 			Assert.Equal(1, results[1].AsInt());
 			// The module runs it by name, with a host object, as the scene scripts do.
 			Assert.True(module.RunScript(new object(), "main", 4));
+		}
+
+		[Fact]
+		public void ForLoopOfTheDefaultTypeRunsItsBody()
+		{
+			// for i = 0, 4, 1 { n = n + 1 } return i, n
+			var loop = new For();
+			loop.SetVariableName("i");
+			foreach (var e in new[] { C(0), C(4), C(1) }) loop.Children().Add(e);
+			loop.Body().Add(Set("n", Op(ArithmeticOp.Add, R("n"), C(1))));
+			var results = Run(Proc(new ScriptContainer(), "main", new string[0], new[] { "i", "n" }, loop, Ret(R("i"), R("n"))));
+			Assert.Equal(new[] { 3, 4 }, results.ConvertAll(v => v.AsInt()).ToArray());
+		}
+
+		[Fact]
+		public void BoolCastReadBackFromAFileStaysBool()
+		{
+			var cast = new Cast();
+			cast.SetCastKind(ValueKind.Bool);
+			var stream = new System.IO.MemoryStream();
+			Assert.True(Serialization2.FormatRegistry.Save(stream, Serialization2.BinarySerializer.FileExtension, cast));
+			var loaded = new Cast();
+			Assert.True(Serialization2.FormatRegistry.Load(new System.IO.MemoryStream(stream.ToArray()), Serialization2.BinarySerializer.FileExtension, loaded));
+			loaded.GetOperands().Add(C(5));
+			var result = Run(Proc(new ScriptContainer(), "main", new string[0], new string[0], Ret(loaded)))[0];
+			Assert.Equal(ValueKind.Bool, result.GetKind());
+			Assert.True(result.AsBool());
 		}
 
 		[Fact]

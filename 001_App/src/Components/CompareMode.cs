@@ -1,8 +1,8 @@
 namespace Components
 {
 	/// <summary>
-	/// How two values are compared. ForStatement keeps its loop variable type in the same field,
-	/// so the type names follow the comparisons.
+	/// How two values are compared. ForStatement keeps its loop variable type in the same field
+	/// and runs while the comparison holds, so the type names are names of the comparisons.
 	/// </summary>
 	public enum CompareMode
 	{
@@ -13,12 +13,12 @@ namespace Components
 		Less = 4,
 		LessOrEqual = 5,
 
-		Boolean = 6,
-		Int32 = 7,
-		Single = 8,
-		Double = 9,
-		String = 10,
-		Dynamic = 11,
+		Boolean = Equal,
+		Int32 = NotEqual,
+		Single = Greater,
+		Double = GreaterOrEqual,
+		String = Less,
+		Dynamic = LessOrEqual,
 
 		GreaterEqual = GreaterOrEqual,
 		LessEqual = LessOrEqual,

@@ -1,8 +1,8 @@
 namespace Components
 {
 	/// <summary>
-	/// The platform the game runs on. Any stands for every platform where a setting applies to
-	/// all of them.
+	/// The platform the game runs on. Any is Unknown (0), the default: a setting for Any applies
+	/// to every platform.
 	/// </summary>
 	public enum PlatformType
 	{
@@ -13,7 +13,7 @@ namespace Components
 		IOS = 4,
 		Android = 5,
 		Web = 6,
-		Any = 7,
+		Any = Unknown,
 
 		// The names ValueKindConverter reads and writes, in the same order; unknown text is Any.
 		Frozen = Windows, Value = MacOS, Weak = Linux, Strong = IOS, Max = Android, Zero = Web, Dev = Any,

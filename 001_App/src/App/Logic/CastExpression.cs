@@ -26,6 +26,7 @@ namespace App.Logic{
 
         public CastExpression() : base(KindName)
         {
+            this.castKind = ValueKind.Bool;
             this.operands = new ArgumentList();
             this.Add(this.operands);
         }
