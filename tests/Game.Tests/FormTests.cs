@@ -223,6 +223,75 @@ namespace Game.Tests
 			}
 		}
 
+		// A flow panel in an open window lays its children out from the corner its direction
+		// names: from the bottom left, side by side along the panel's bottom edge.
+		[Fact]
+		public void AFlowLayoutStartedFromABottomCornerKeepsItsChildrenInThePanel()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_flow");
+			try
+			{
+				FlowLayout flow = Play.Add(page.Form, new FlowLayout());
+				flow.SetBounds(new Rect2(0, 0, 300, 200));
+				flow.Direction = FlowDirection.BottomLeft;
+				Widget first = new Widget(), second = new Widget();
+				first.SetBounds(new Rect2(0, 0, 50, 20));
+				second.SetBounds(new Rect2(0, 0, 50, 20));
+				flow.AddChild(first);
+				flow.AddChild(second);
+				Play.Frames(1);
+				Assert.Equal(new[] { 0, 180, 50, 180 }, new[] { first.X(), first.Y(), second.X(), second.Y() });
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
+		// A press on a combo box of plain items opens its picker below it, listing the items keyed
+		// by their index. The picker's list (its layout's, whose view is not part of this source)
+		// is added as the window opens.
+		[Fact]
+		public void AComboBoxOfPlainItemsOpensItsPickerBelowItListingThem()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_combo");
+			WindowChangedHandler changed = WindowManager.Instance.GetChangedHandler();
+			WindowManager.Instance.SetChangedHandler(changed + ((sender, kind) =>
+			{
+				PageModule opened = sender.FindWindow(PickerForm.PickerFormName);
+				if (kind == WindowEvent.Opened && opened != null && opened.Form.GetChildCount() == 0)
+				{
+					ListBox list = new ListBox();
+					list.SetKey("AutoTipLabel");
+					list.SetBounds(new Rect2(0, 0, 120, 60));
+					opened.Form.AddChild(list);
+				}
+			}));
+			try
+			{
+				page.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				ComboBox combo = Play.Add(page.Form, new ComboBox());
+				combo.SetBounds(new Rect2(100, 100, 150, 30));
+				combo.AddItem("Apple");
+				combo.AddItem("Pear");
+				Play.Click(combo);
+				PickerForm picker = (PickerForm)WindowManager.Instance.FindWindow(PickerForm.PickerFormName).Form;
+				Rect2 bounds = picker.AbsoluteBounds();
+				Assert.Equal(new[] { 100, 130, 220, 190 }, new[] { bounds.Min.X, bounds.Min.Y, bounds.Max.X, bounds.Max.Y });
+				var items = new List<string>();
+				picker.ForEachChild<ListBox>(list => list.ForEachChild<ListItem>(item => items.Add("[" + item.GetKey() + ":" + item.Text + "]")));
+				Assert.Equal("[0:Apple][1:Pear]", string.Concat(items));
+			}
+			finally
+			{
+				WindowManager.Instance.SetChangedHandler(changed);
+				WindowManager.Instance.CloseWindow(PickerForm.PickerFormName);
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		[Fact]
 		public void SliderChangeReachesTheFormOnlyWhenTheValueMoves()
 		{

@@ -277,9 +277,9 @@ namespace App.Widgets
             {
                 Geometry.Rect2 anchorBounds = ParentWidget.ContentBounds();
                 Geometry.Size preferredSize = GetPreferredSize();
-                // Starts at the anchor point with the list's preferred size, then moves left or
-                // right and up from there.
-                Geometry.Rect2 bounds = new Geometry.Rect2(anchorBounds.GetTopLeft(), preferredSize);
+                // Starts below the anchor, at its (Min.X, Max.Y) corner, with the list's preferred
+                // size, then moves left or right and up from there.
+                Geometry.Rect2 bounds = new Geometry.Rect2(anchorBounds.GetTopRight(), preferredSize);
                 PageModule module = Module as PageModule;
                 if (module != null && Scroller != null)
                 {
@@ -364,9 +364,9 @@ namespace App.Widgets
             {
                 return;
             }
-            // Finds the item by its text and sets its key, which is read back as the selected
+            // Adds an item with the text and sets its key, which is read back as the selected
             // index.
-            ListItem item = ItemList.FindItem(text);
+            ListItem item = ItemList.AddItem(text, false);
             item.SetKey(value);
             MarkDirty(32768u);
         }

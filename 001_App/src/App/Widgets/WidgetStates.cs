@@ -6,8 +6,8 @@ namespace App.Widgets
     public enum SliderOrientation
     {
         LeftToRight,
-        RightToLeft,
         TopToBottom,
+        RightToLeft,
         BottomToTop,
     }
 
@@ -18,8 +18,8 @@ namespace App.Widgets
     {
         TopLeft,
         TopRight,
-        BottomLeft,
         BottomRight,
+        BottomLeft,
     }
 
     /// <summary>
