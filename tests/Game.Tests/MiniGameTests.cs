@@ -3,6 +3,7 @@ using App.Drawing;
 using Beams;
 using Geometry;
 using Registry;
+using Serialization2;
 using Xunit;
 
 namespace Game.Tests
@@ -84,6 +85,24 @@ namespace Game.Tests
 				}
 			var board = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
 			Assert.IsType<CellGrid.TileBoard>(board.GetBoard());
+		}
+
+		// A board scene saved with its cells enabled, which the writer skips as the default, and
+		// read back as a scene's nodes are: its cells are enabled again.
+		[Fact]
+		public void AMatch3BoardReadBackKeepsItsEnabledCells()
+		{
+			string name = new Match3.Scene.BoardScene().GetTypeName();
+			var board = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(name);
+			board.GetBoard().GetCells().Resize(3, 3);
+			board.GetBoard().GetCells().ForEachItem(cell => cell.SetEnabled(true));
+			var data = new System.IO.MemoryStream();
+			Assert.True(FormatRegistry.Save(data, BinarySerializer.FileExtension, board));
+			var loaded = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(name);
+			Assert.True(FormatRegistry.Load(new System.IO.MemoryStream(data.ToArray()), BinarySerializer.FileExtension, loaded));
+			int enabled = 0;
+			loaded.GetBoard().GetCells().ForEachItem(cell => enabled += cell.IsEnabled() ? 1 : 0);
+			Assert.Equal("9 of 9", enabled + " of " + loaded.GetBoard().GetCells().Count);
 		}
 
 		// Press-in-order belt: only the anchor the last press enabled can be pressed next; pressing

@@ -247,6 +247,7 @@ namespace CellGrid {
             oneSprite = new Geometry2.Quad(); twoSprite = new Geometry2.Quad(); threeSprite = new Geometry2.Quad();
             overlaySprite = new Geometry2.Quad(); flashSprite = new Geometry2.Quad();
             oneTint = twoTint = threeTint = overlayTint = flashTint = Core2.Color2.White;
+            enabledFlag = true;
             Expose();
         }
         public override Data2.ICopyable Clone() { return new Cell().Copy(this); }

@@ -66,6 +66,8 @@ namespace Game.Saves
 
 		public Profile() : base(ProfileFolderName)
 		{
+			this.MusicVolumeDefault = 0.2f;
+			this.SoundVolumeDefault = this.EffectsVolumeDefault = this.AmbientVolumeDefault = 0.7f;
 		}
 
 		#endregion
