@@ -1,6 +1,7 @@
 // A stand-in for the Unity engine: textures, shaders, materials and GL. There is no renderer;
 // GL and Material only count what would have been drawn, in counters a test can read.
 using System;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -66,34 +67,20 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        /// <summary>Reads the PNG's size from its IHDR chunk and resizes the pixel array (pixels are not decoded).</summary>
+        /// <summary>Decodes a PNG or JPG (with StbImageSharp) into the pixels, bottom row first as in Unity; false for data it cannot decode.</summary>
         public bool LoadImage(byte[] data)
         {
-            int pw, ph;
-            if (!Png.TryReadSize(data, out pw, out ph)) return false;
-            Resize(pw, ph);
+            ImageResult image;
+            try { image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { return false; }
+            Resize(image.Width, image.Height);
+            byte[] d = image.Data;
+            for (int i = 0; i < w * h; i++)
+                pixels[(h - 1 - i / w) * w + i % w] = new Color(d[4 * i] / 255f, d[4 * i + 1] / 255f, d[4 * i + 2] / 255f, d[4 * i + 3] / 255f);
             return true;
         }
 
         public void Apply() { }
-    }
-
-    internal static class Png
-    {
-        private static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-
-        internal static bool TryReadSize(byte[] data, out int width, out int height)
-        {
-            width = height = 0;
-            if (data == null || data.Length < 24) return false;
-            for (int i = 0; i < 8; i++) if (data[i] != Signature[i]) return false;
-            if (data[12] != (byte)'I' || data[13] != (byte)'H' || data[14] != (byte)'D' || data[15] != (byte)'R') return false;
-            width = BigEndian(data, 16);
-            height = BigEndian(data, 20);
-            return width > 0 && height > 0;
-        }
-
-        private static int BigEndian(byte[] d, int o) { return (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3]; }
     }
 
     public class RenderTexture : Texture
