@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using App.Drawing;
 using Geometry;
 using Input;
@@ -37,39 +34,7 @@ namespace Game.Tests
 		}
 
 		// A 4 x 4 PNG whose top two rows are opaque red and bottom two rows clear.
-		static byte[] HalfOpaquePng()
-		{
-			var rows = new byte[4 * 17];
-			for (int i = 0; i < 2 * 17; i++) rows[i] = (byte)(i % 17 > 0 && i % 17 % 4 < 2 ? 255 : 0);
-			var idat = new MemoryStream();
-			using (var z = new ZLibStream(idat, CompressionLevel.Optimal, true)) z.Write(rows);
-			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			Chunk(png, "IHDR", new byte[] { 0, 0, 0, 4, 0, 0, 0, 4, 8, 6, 0, 0, 0 });
-			Chunk(png, "IDAT", idat.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void Chunk(Stream png, string type, byte[] data)
-		{
-			var body = new List<byte>(Encoding.ASCII.GetBytes(type));
-			body.AddRange(data);
-			uint crc = ~0u;
-			foreach (byte b in body)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (0u - (crc & 1)));
-			}
-			png.Write(BigEndian((uint)data.Length));
-			png.Write(body.ToArray());
-			png.Write(BigEndian(~crc));
-		}
-
-		static byte[] BigEndian(uint v)
-		{
-			return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-		}
+		const string HalfOpaquePng = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAYAAACp8Z5+AAAAE0lEQVR42mP4z8DwHxkzYAgQBAAtQQ/xPkfGEgAAAABJRU5ErkJggg==";
 
 		// A handle takes a press only where its image is opaque: the image is a PNG in the
 		// resources folder, loaded by name as the game loads it, and sizes the handle.
@@ -79,7 +44,7 @@ namespace Game.Tests
 			Play.Boot();
 			string folder = Path.Combine(Path.GetTempPath(), "drag-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			File.WriteAllBytes(Path.Combine(folder, "half.png"), HalfOpaquePng());
+			File.WriteAllBytes(Path.Combine(folder, "half.png"), Convert.FromBase64String(HalfOpaquePng));
 			string resources = UnityEngine.Resources.Root;
 			UnityEngine.Resources.Root = folder;
 			try
