@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using App.Drawing;
 using Geometry;
 using Input;
@@ -42,12 +41,7 @@ namespace Game.Tests
 		public void DragHandleIsPickedOnlyOnTheOpaqueHalfOfItsImage()
 		{
 			Play.Boot();
-			string folder = Path.Combine(Path.GetTempPath(), "drag-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllBytes(Path.Combine(folder, "half.png"), Convert.FromBase64String(HalfOpaquePng));
-			string resources = UnityEngine.Resources.Root;
-			UnityEngine.Resources.Root = folder;
-			try
+			Play.WithResourceFile("half.png", Convert.FromBase64String(HalfOpaquePng), () =>
 			{
 				Resources.ResourceManager.Instance.CreateResource<Resources.ImageResource>("half", "drag", "half.png");
 				SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
@@ -61,11 +55,7 @@ namespace Game.Tests
 				// bottom-right quarter the clear half.
 				Assert.Same(handle, root.FindHitObject(new Vector22(-1, -1)));
 				Assert.Null(root.FindHitObject(new Vector22(1, 1)));
-			}
-			finally
-			{
-				UnityEngine.Resources.Root = resources;
-			}
+			});
 		}
 	}
 }

@@ -173,6 +173,24 @@ namespace Game.Tests
 			return Add(form, button);
 		}
 
+		// Runs the body while UnityEngine.Resources reads a new folder that holds the one file.
+		public static void WithResourceFile(string name, byte[] data, System.Action body)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "resources-" + Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, name), data);
+			string resources = UnityEngine.Resources.Root;
+			UnityEngine.Resources.Root = folder;
+			try
+			{
+				body();
+			}
+			finally
+			{
+				UnityEngine.Resources.Root = resources;
+			}
+		}
+
 		// A widget of the form's layout, wired to the form as its attach wires the layout's.
 		public static TWidget Add<TWidget>(FormWidget form, TWidget widget) where TWidget : Widget
 		{

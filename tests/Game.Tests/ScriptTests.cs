@@ -394,12 +394,7 @@ namespace Game.Tests
 		[Fact]
 		public void AudioCommandPlaysASoundResourceOnABundle()
 		{
-			string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "script-audio-" + System.Guid.NewGuid().ToString("N"));
-			System.IO.Directory.CreateDirectory(root);
-			System.IO.File.WriteAllBytes(System.IO.Path.Combine(root, "beep.wav"), new byte[64]);
-			string resources = UnityEngine.Resources.Root;
-			UnityEngine.Resources.Root = root;
-			try
+			Play.WithResourceFile("beep.wav", new byte[64], () =>
 			{
 				// A bundle that GameSetup adds for sounds, loaded through GameBootstrap's loader.
 				string bundle = db.StringTable.Get(60798);
@@ -410,11 +405,7 @@ namespace Game.Tests
 				// An unknown bundle plays nothing, and the command still succeeds.
 				Assert.True(Act("Audio", "PlaySound", "nobundle", "beep", 1f, 0f));
 				Assert.Equal(1, sound.LoadedSound2().GetPlayerCount());
-			}
-			finally
-			{
-				UnityEngine.Resources.Root = resources;
-			}
+			});
 		}
 
 		[Fact]
