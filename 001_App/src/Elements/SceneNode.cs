@@ -510,6 +510,17 @@ namespace Elements
 			}
 		}
 
+		/// <summary>
+		/// Draws this node alone, as DrawTree does before its children.
+		/// </summary>
+		public void DrawNode(Core2.ShapeRenderer renderer)
+		{
+			if(this.WorldVisible)
+			{
+				this.OnDraw(renderer);
+			}
+		}
+
 		public void DrawWire(Core2.ShapeRenderer renderer, Core2.Color2 color)
 		{
 			renderer.OnFillChanged(Core2.BlendState.None);

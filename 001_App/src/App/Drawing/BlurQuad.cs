@@ -213,7 +213,7 @@ namespace App.Drawing
             {
                 renderer.SetUseTransform(true);
                 renderer.GetTransform().Scale(0.2f, 0.2f);
-                Root.DrawTree(renderer);
+                DrawHierarchy(renderer, Root as SceneObject);
                 renderer.OnBeginDraw();
                 renderer.SetUseTransform(false);
             }
@@ -228,8 +228,8 @@ namespace App.Drawing
             // so the element is never drawn into its own snapshot.
             if (ReferenceEquals(this, node) || node == null)
                 return false;
-            node.DrawTree(renderer);
-            LinkedListNode<Elements.SceneNode> current = children2.GetFirstNode();
+            node.DrawNode(renderer);
+            LinkedListNode<Elements.SceneNode> current = node.GetFirstChildNode();
             while (current != null)
             {
                 SceneObject child = current.Value as SceneObject;
