@@ -220,11 +220,12 @@ namespace App.Drawing
             StyledElement styled = widgetComponent as StyledElement;
             if (styled != null)
             {
-                // In alignment mode the tint is written as 0 and the shadow area is left as it
-                // was.
+                // In alignment mode the tint is written as 0 and the shadow area is set to the
+                // alignment.
                 if (ItemIndex == uint.MaxValue)
                 {
                     styled.SetTint(0u);
+                    styled.SetShadow(AlignmentMode);
                 }
                 else
                 {
