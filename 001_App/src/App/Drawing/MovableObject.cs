@@ -335,8 +335,8 @@ namespace App.Drawing
             // DragOffset is the gap between the touch point and the origin. Moves keep that gap so
             // the object does not jump under the finger. For example, a touch at (110, 50) on an
             // origin of (100, 40) gives an offset of (10, 10).
-            DragStart = (Matrix2)Transform * absPos;
-            DragOffset = DragStart - GetOrigin();
+            DragOffset = (Matrix2)Transform * absPos - GetOrigin();
+            DragStart = GetOrigin();
             IsDragging = true;
             Scripting.RunScript(this, GrabCallback, new object[0]);
 
