@@ -361,6 +361,7 @@ namespace App.Drawing
 						scheduler.Schedule(new Action(this.StartTimer));
 						return;
 					}
+					StartTimer();
 				}
 				break;
 			case BlendMode.Stop:
