@@ -207,9 +207,9 @@ namespace App.Drawing
             {
                 Transform.SetIdentity();
             }
-            // The touch point is not passed through Transform, so the parent's inverse matrix
-            // computed above is not used on this path.
-            DragOffset = b - GetLocalFacing();
+            // The touch point and the pivot are passed through Transform, so both are measured in
+            // the parent's space.
+            DragOffset = (Matrix2)Transform * b - (Matrix2)Transform * GetLocalFacing();
 
             StartAngle = Angle;
             IsDragging = true;
@@ -223,7 +223,7 @@ namespace App.Drawing
 
             if (IsDragging)
             {
-                Vector22 absTouchPos = a - GetLocalFacing();
+                Vector22 absTouchPos = (Matrix2)Transform * a - (Matrix2)Transform * GetLocalFacing();
                 float length0 = absTouchPos.Length();
                 float length1 = DragOffset.Length();
                 // A touch exactly on the pivot has no direction, so the move is ignored rather
