@@ -364,7 +364,6 @@ namespace App.Drawing
                 // only multiplies onto it.
                 LocalMatrix.SetIdentity();
                 UpdateLocalMatrix();
-                RaiseResized();
             }
             // Flag 193 covers the local change flag (128) along with flags 1 and 64, the latter
             // being set on children by a parent's RaiseMoved.
@@ -381,6 +380,10 @@ namespace App.Drawing
                 else
                 {
                     WorldMatrix.CopyFrom(LocalMatrix);
+                }
+                if (IsDirty(128u))
+                {
+                    RaiseResized();
                 }
                 if (previous != WorldMatrix)
                 {
