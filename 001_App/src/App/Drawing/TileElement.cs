@@ -293,8 +293,8 @@ namespace App.Drawing
 			switch ((AttributeId4)i)
 			{
 				case AttributeId4.TextureName:	SetTextureName(reader.ReadString()); return true;
-				// The field is assigned directly, so reading the scale raises no dirty flag.
-				case AttributeId4.Scale:	scale = (Size2)Vector22.Read(reader); return true;
+				// The scale goes through its setter, so a changed value raises flag 512.
+				case AttributeId4.Scale:	SetScale((Size2)Vector22.Read(reader)); return true;
 
 				default:		return base.SetAttribute(i, reader);
 			}
