@@ -370,7 +370,8 @@ namespace App.Drawing
             {
                 // The state is used directly as the item index, so textures for buttons hold their
                 // state items in order 0 to 3.
-                this.SetItemIndex(this.ComputeState());
+                this.PressState = this.ComputeState();
+                this.SetItemIndex(this.PressState);
             }
         }
 
