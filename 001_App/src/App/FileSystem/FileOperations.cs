@@ -181,32 +181,32 @@ namespace App.FileSystem
         }
 
         /// <summary>
-        /// Opens the destination before the source, so a missing source can leave an empty or
-        /// truncated destination behind.
+        /// Opens the source before the destination, so a missing source leaves the destination
+        /// untouched.
         /// </summary>
         public static bool CopyFile(string src_path, string dest_path)
         {
-            var stream = FileOperations.OpenWrite(dest_path);
-            bool flag = stream == null;
+            var stream2 = FileOperations.OpenRead(src_path);
+            bool flag = stream2 == null;
             bool result;
             if (flag)
             {
-                LogSinkRegistry.WriteFormatToDefault("CopyFile: Could not copy dest path(path:{0}).", new object[]
+                LogSinkRegistry.WriteFormatToDefault("CopyFile: Could not copy source path(path:{0}).", new object[]
                 {
-                    dest_path
+                    src_path
                 });
                 result = false;
             }
             else
             {
-                var stream2 = FileOperations.OpenRead(src_path);
-                bool flag2 = stream2 == null;
+                var stream = FileOperations.OpenWrite(dest_path);
+                bool flag2 = stream == null;
                 if (flag2)
                 {
-                    stream.Dispose();
-                    LogSinkRegistry.WriteFormatToDefault("CopyFile: Could not copy source path(path:{0}).", new object[]
+                    stream2.Dispose();
+                    LogSinkRegistry.WriteFormatToDefault("CopyFile: Could not copy dest path(path:{0}).", new object[]
                     {
-                        src_path
+                        dest_path
                     });
                     result = false;
                 }
@@ -215,7 +215,7 @@ namespace App.FileSystem
                     // The buffer is the smaller of the file length and 512 KiB, e.g. a 1000-byte
                     // file gets a 1000-byte buffer.
                     long length = stream2.Length;
-                    int num = Math.Min((int)length, BufferSize);
+                    int num = (int)Math.Min(length, (long)BufferSize);
                     byte[] array = new byte[num];
                     long num2 = 0L;
                     // A read of zero or less ends the loop early so a stream shorter than its
