@@ -218,6 +218,10 @@ namespace App.FileSystem
                                 return true;
                             }
                             this.Containers.Pop();
+                            if (this.Containers.Count > 0)
+                            {
+                                this.Properties.Clear();
+                            }
                             this.IsContainerOpen = true;
                             break;
                         case ']':
@@ -233,6 +237,8 @@ namespace App.FileSystem
                             if (!string.IsNullOrEmpty(this.Token))
                             {
                                 this.CurrentValue = this.Token.Trim();
+                                this.Token = string.Empty;
+                                return true;
                             }
                             this.CurrentKey = string.Empty;
                             this.Token = string.Empty;
@@ -257,10 +263,10 @@ namespace App.FileSystem
                             }
                             break;
                         case '\\':
-                            // The escaped character is read from the same buffer, so an escape
-                            // split across two buffer fills reads past the current data.
+                            // The escaped character is read from the buffer, refilling it when the
+                            // escape is split across two buffer fills.
                             this.BufferIndex++;
-                            if (this.InQuotes)
+                            if (this.InQuotes && this.EnsureBuffer())
                             {
                                 char escaped = this.Buffer[this.BufferIndex];
                                 switch (escaped)
@@ -281,9 +287,17 @@ namespace App.FileSystem
                                         this.Token += '\t';
                                         break;
                                     case 'u':
-                                        string text = new string(this.Buffer, this.BufferIndex + 1, 4);
+                                        string text = string.Empty;
+                                        for (int i = 0; i < 4; i++)
+                                        {
+                                            this.BufferIndex++;
+                                            if (!this.EnsureBuffer())
+                                            {
+                                                break;
+                                            }
+                                            text += this.Buffer[this.BufferIndex];
+                                        }
                                         this.Token += (char)int.Parse(text, NumberStyles.AllowHexSpecifier);
-                                        this.BufferIndex += 4;
                                         break;
                                     default:
                                         this.Token += escaped;
