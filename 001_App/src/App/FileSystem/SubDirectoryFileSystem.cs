@@ -81,7 +81,7 @@ namespace App.FileSystem
                 string text = PathUtil.GetRootPrefix(path);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    array[i] = PathUtil.CombineNormalized(text, array[i].Substring(this.RootPath.Length + 1));
+                    array[i] = PathUtil.CombineNormalized(text, array[i].Substring(string.IsNullOrEmpty(this.RootPath) ? 0 : this.RootPath.Length + 1));
                 }
                 result = array;
             }
@@ -103,7 +103,7 @@ namespace App.FileSystem
                 string text = PathUtil.GetRootPrefix(path);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    array[i] = PathUtil.CombineNormalized(text, array[i].Substring(this.RootPath.Length + 1));
+                    array[i] = PathUtil.CombineNormalized(text, array[i].Substring(string.IsNullOrEmpty(this.RootPath) ? 0 : this.RootPath.Length + 1));
                 }
                 result = array;
             }
