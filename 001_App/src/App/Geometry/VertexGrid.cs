@@ -141,9 +141,8 @@ namespace App.Geometry
 		{
 			if (rows == 0 || columns == 0)
 				return default(TVertex);
-			// This returns index rows*(columns-1), which points at the bottom-left vertex only
-			// when rows equals columns.
-			return vertices[rows * (columns - 1)];
+			// This returns index (rows-1)*columns, the start of the bottom row.
+			return vertices[(rows - 1) * columns];
 		}
 
 		public override string ToString()
@@ -231,7 +230,7 @@ namespace App.Geometry
 
 		public override bool CanContain(string typeName)
 		{
-			return typeName == "ColumnItem";
+			return typeName == "RowItem";
 		}
 
 		public override void Clear()
@@ -494,10 +493,10 @@ namespace App.Geometry
 		{
 			if (rows == 0 || columns == 0)
 				return;
-			// A single row or column gives a zero divisor, so the step becomes infinite. For 3
+			// A single row or column uses a zero step, so its samples sit at the start. For 3
 			// columns, the step is 0.5, putting the samples at 0, 0.5 and 1.
-			float cStep = 1.0f / (float)(this.columns - 1);
-			float rStep = 1.0f / (float)(this.rows - 1);
+			float cStep = this.columns > 1 ? 1.0f / (float)(this.columns - 1) : 0.0f;
+			float rStep = this.rows > 1 ? 1.0f / (float)(this.rows - 1) : 0.0f;
 			int n = 0;
 			for (int i = 0; i < this.rows; i++)
 			{
@@ -635,6 +634,7 @@ namespace App.Geometry
 			{
 				min = diff;
 				theRow = row + 1;
+				theColumn = column;
 			}
 			diff = (thePoint - (Vector22)(Vector2Value)this.vertices[(row + 1) * columns + column + 1]).LengthSquared();
 			if (min > diff)
