@@ -54,14 +54,17 @@ namespace App.Logic
 				break;
 			case NodeMode.test:
 				value = StringTable.pae(23472);
-				// Test mode prints only the first input, whatever Inputs holds.
-				num = 1;
+				// Test mode prints only the first input, when there is one.
+				if (num > 1)
+				{
+					num = 1;
+				}
 				break;
 			}
 			stringBuilder.Append(StringTable.pae(23482));
 			if (Mode == NodeMode.test)
 			{
-				// Unreachable while test mode forces num to 1.
+				// Reached when test mode has no inputs.
 				if (num == 0)
 				{
 					stringBuilder.AppendFormat(StringTable.pae(23488), value);
