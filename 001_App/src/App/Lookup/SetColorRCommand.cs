@@ -32,9 +32,9 @@ namespace App.Lookup
             float value = System.Math.Max(System.Math.Min(argumentList.GetArgument(0).AsFloat(), 1f), 0f);
             int count = argumentList.GetArgumentCount();
             SceneObject child = null;
-            // Names start at index 2, so argument 1 is never used as a name; names with no match
+            // Names start at index 1; names with no match
             // are skipped.
-            for (int i = 2; i < count; ++i)
+            for (int i = 1; i < count; ++i)
             {
                 child = entity.FindDescendantByName<SceneObject>(argumentList.GetArgument(i).ToString());
                 if (child != null)

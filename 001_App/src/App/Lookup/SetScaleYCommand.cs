@@ -34,9 +34,9 @@ namespace App.Lookup
             scale.Y = argumentList.GetArgument(0).AsFloat();
             int count = argumentList.GetArgumentCount();
             SchematicElement element = null;
-            // Names start at index 2, so argument 1 is never used as a name; names with no match
+            // Names start at index 1; names with no match
             // are skipped.
-            for (int i = 2; i < count; ++i)
+            for (int i = 1; i < count; ++i)
             {
                 element = entity.FindDescendantByName<SchematicElement>(argumentList.GetArgument(i).ToString());
                 if (element != null)
