@@ -68,7 +68,7 @@ namespace App.Rendering {
 			return Texture==null 
 				? Core2.Color2.White 
 					: Conversions.TypeConverters.FromUnityColor(
-						Texture.GetPixel( Texture.width-pixel.X,Texture.height-pixel.Y )
+						Texture.GetPixel( pixel.X,Texture.height-1-pixel.Y )
 					);
 		}
 
@@ -79,7 +79,7 @@ namespace App.Rendering {
 				return;
 			}
 
-			Texture.SetPixel( pixel.X,Texture.height-pixel.Y,Conversions.TypeConverters.ToUnityColor( color ) );
+			Texture.SetPixel( pixel.X,Texture.height-1-pixel.Y,Conversions.TypeConverters.ToUnityColor( color ) );
 		}
 
 		//**********************************************
