@@ -101,6 +101,7 @@ namespace App.Rendering {
 			// The restart flag doubles as the movie's loop setting, so a clip started with
 			// restartIfOn true plays in a loop.
 			Movie.loop=restartIfOn;
+			Paused=false;
 			Movie.Play( );
 
 			return base.StartPlayback( restartIfOn );
