@@ -142,6 +142,7 @@ namespace App.Widgets
 			// 检测合法
 			if (a == null)
 			{
+				PendingFormName = string.Empty;
 				return false;
 			}
 
@@ -158,6 +159,7 @@ namespace App.Widgets
 			// 检测结果
 			if (CurrentForm == null)
 			{
+				PendingFormName = string.Empty;
 				return false;
 			}
 
