@@ -221,7 +221,7 @@ namespace App.Widgets
             }
 
             //更新裁剪组件渲染参数
-            if (IsDirty(53121u))
+            if (IsDirty(53121u | 65536u))
             {
                 drawState.CopyFrom(layoutState);
                 drawState.Offset(AbsolutePosition());
