@@ -193,6 +193,7 @@ namespace App.Widgets
                 a.Draw(renderer);
                 renderer.OnBeginDraw();
             }
+            renderer.GetTransform().Translate((Vector22)a.Form.Position());
             renderer.SetUseTransform(flag);
             // Marking 16384 makes the next state update attach the new presentation to both clip
             // regions.
