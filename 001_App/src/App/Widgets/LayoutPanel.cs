@@ -151,7 +151,7 @@ namespace App.Widgets
 		/// </summary>
 		public override string GetAttributeName(int a)
 		{
-			if (a >= 17 && a < 21)
+			if (a >= 17 && a < 19)
 			{
 				return AttributeNames.GetName(a - 17);
 			}
@@ -164,7 +164,7 @@ namespace App.Widgets
 		public override int GetAttributeCount()
 		{
 			// 17 inherited attributes plus those of this class.
-			return 21;
+			return 19;
 		}
 
 		/// <summary>
