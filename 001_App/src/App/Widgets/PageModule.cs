@@ -515,7 +515,7 @@ namespace App.Widgets
 		public virtual void OnPointerLeave()
 		{
 			// 设置状态
-			IsInactive = true;
+			IsInactive = false;
 
 			// 检测控件
 			if (PressedWidget != null)
@@ -1005,7 +1005,8 @@ namespace App.Widgets
 			if (PressedWidget == a)
 			{
 				// 清空鼠标控件
-				SetPressedWidget(null);
+				PressedWidget.OnMouseExited();
+				PressedWidget = null;
 			}
 		}
 
