@@ -196,8 +196,10 @@ namespace App.Widgets
 			PanelElement b = a as PanelElement;
 			if (b != null)
 			{
-				// Only the margin is copied; the source names and the resolved scroll bars stay as
-				// they are on the target.
+				// The margin and the source names are copied; the scroll bars are resolved again
+				// by name on the target.
+				SetPrimarySourceName(b.PrimarySourceName);
+				SetSecondarySourceName(b.SecondarySourceName);
 				SetMargin(b.Margin2);
 			}
 			return base.Copy(a);
