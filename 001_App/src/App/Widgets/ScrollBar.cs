@@ -660,6 +660,7 @@ namespace App.Widgets
 
 			// The value is written directly here, so no change event is raised during a reset.
 			this.CurrentValue = 0;
+			this.SyncRatio();
 			this.RepeatDelayTicks = 25;
 			this.SmallStep = 1;
 			this.WheelScaleFactor = 100;
@@ -920,7 +921,7 @@ namespace App.Widgets
 				case ScrollBarAttribute.HideOnSingleValue:
 				{
 					// Restore the state.
-					this.HideWhenFlat = Serialization.ReaderExtensions.ReadBool(b);
+					this.HideOnSingleValue = Serialization.ReaderExtensions.ReadBool(b);
 					return true;
 				}
 			}
@@ -1046,7 +1047,7 @@ namespace App.Widgets
 				case ScrollBarAttribute.Range:
 				{
 					// Verify the value.
-					return this.Ratio.Equals(0.0f);
+					return this.MinimumValue == 0 && this.MaximumValue == 100;
 				}
 
 				case ScrollBarAttribute.DecreaseButtonCaption:
