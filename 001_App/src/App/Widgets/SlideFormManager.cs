@@ -16,14 +16,16 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Moves that complete remove themselves from the list, so the next node is read only after
-        /// Advance has run.
+        /// Moves that complete remove themselves from the list, so the next node is read before
+        /// Advance runs.
         /// </summary>
         public void AdvanceMoves(float interval)
         {
-            for (LinkedListNode<SlideMove> linkedListNode = this.Moves.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
+            for (LinkedListNode<SlideMove> linkedListNode = this.Moves.First; linkedListNode != null; )
             {
+                LinkedListNode<SlideMove> nextNode = linkedListNode.Next;
                 linkedListNode.Value.Advance(interval);
+                linkedListNode = nextNode;
             }
         }
 
