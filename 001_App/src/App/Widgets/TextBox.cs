@@ -115,7 +115,10 @@ namespace App.Widgets
                     // 约束光标位置
                     int t = Math.Min(caretPosition, text.Length);
                     if (t != caretPosition)
+                    {
+                        caretPosition = t;
                         MarkDirty(131072u);
+                    }
 
                     if (editEvent != null)
                     {
