@@ -1125,7 +1125,7 @@ namespace App.Widgets
             // The dirty bit is set before toggling, so the frame is recomputed with the new
             // checked value on the next update.
             MarkDirty(131072u);
-            if (textEditing && enabled)
+            if (textEditing && effectiveEnabled)
             {
                 // Checked is toggled here directly, bypassing SetChecked, and only when the
                 // release happens over the box while it is enabled. The Toggled event fires after
