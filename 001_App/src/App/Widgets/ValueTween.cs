@@ -174,8 +174,9 @@ namespace App.Widgets
             ValueTween other = source as ValueTween;
             if (other != null)
             {
-                // Only Duration is copied at this level. TargetValue is left at its current value.
+                // Duration and TargetValue are copied at this level, before the base copies Value.
                 this.SetDuration(other.Duration);
+                this.TargetValue = other.TargetValue;
             }
             return base.Copy(source);
         }
