@@ -356,7 +356,7 @@ namespace App.Widgets
 							}
 							if (rect.Min.Y<client.Min.Y)
 							{
-								rect.SetTop(0);
+								rect.SetTop(client.Min.Y);
 							}
 							if (rect.Max.X>client.Max.X&&anchorRect.GetCenter().X>client.GetCenter().X)
 							{
@@ -373,7 +373,7 @@ namespace App.Widgets
 							}
 							if (rect.Min.X<client.Min.X)
 							{
-								rect.SetLeft(0);
+								rect.SetLeft(client.Min.X);
 							}
 							if (rect.Min.Y<client.Min.Y&&anchorRect.GetCenter().Y<client.GetCenter().Y)
 							{
