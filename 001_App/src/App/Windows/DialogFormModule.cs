@@ -79,6 +79,7 @@ namespace App.Windows
 			if (Dialog != a)
 			{
 				Dialog = a;
+				SelectedNodeName = string.Empty;
 				MarkDirty(DialogDirtyFlag);
 			}
 		}
