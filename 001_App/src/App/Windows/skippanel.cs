@@ -193,9 +193,9 @@ namespace App.Windows
                 SkipButton.Visible = true;
             }
             
-            // Actor is not null-checked here, so this needs a ScriptNode attached through
-            // AttachActor.
-            Actor.OffsetChildren(1f, false);
+            // The character is offset only when a ScriptNode is attached through AttachActor.
+            if (null != Actor)
+                Actor.OffsetChildren(1f, false);
         }
         
         protected void OnSkipClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
@@ -229,9 +229,9 @@ namespace App.Windows
                 Background.AssignValue(progress);
             }
             
-            // The character is offset by the same progress the bar shows; Actor must be set before
-            // the fader runs.
-            Actor.OffsetChildren(progress, false);
+            // The character, when attached, is offset by the same progress the bar shows.
+            if (null != Actor)
+                Actor.OffsetChildren(progress, false);
         }
         
         protected void OnFadeFinished(Fader fader)
