@@ -198,6 +198,7 @@ namespace Assets
             if (!thePlayer.FadeIn(loops, fadeTime))
             {
                 thePlayer.StateChanged -= OnVoiceEvent;
+                voices.Remove(thePlayer);
                 thePlayer.Release();
                 return null;
             }
