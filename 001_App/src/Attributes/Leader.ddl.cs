@@ -17,7 +17,7 @@ namespace Attributes
 		protected Dictionary<string, NamedItem> mBodies = new Dictionary<string, NamedItem>();
 		public ItemContainer():base()
 		{
-			this.typeName = "leader";
+			this.typeName = ContainerTag;
 		}
 		public ItemContainer(string typeName):base()
 		{
