@@ -67,12 +67,13 @@ namespace Audio2
 		public GameObject Rent()
 		{
 			GameObject result = null;
-			if (this.freeCount > 0) {
+			while (result == null && this.freeCount > 0) {
 				// Takes the last free entry and clears its slot so the pool no longer refers to a
 				// rented object.
 				result = this.objects[(this.freeCount = this.freeCount - 1)];
 				this.objects[this.freeCount] = null;
-			} else {
+			}
+			if (result == null) {
 				result = new GameObject(db.StringTable.Get(47268));
 				result.AddComponent<AudioSource>();
 			}
