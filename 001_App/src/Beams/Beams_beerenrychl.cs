@@ -614,10 +614,6 @@ namespace Beams
                                 // A disabled block still counts as hit, so it gets enter and exit
                                 // callbacks even though the beam stops there.
                                 currentHits[next] = 1;
-                                // Enter runs for every block struck on every trace, and again
-                                // below for blocks that were not hit last time, so a newly hit
-                                // block gets its enter script twice.
-                                next.RaiseEnter(this);
                             }
                             // A miss on reflection still counts toward the limit, which keeps the
                             // loop from spinning on a block it can intersect but not reflect from.
