@@ -776,9 +776,9 @@ namespace Beams
 				Script.RunScript(this, IsEngaged2 ? OnEngaged2 : OnReleased, new object[0]);
 			}
 			
-			// Started fires when a reachable driver is playing; Stopped fires when no driver can
-			// be reached any more.
-			if (IsSpinning && driven == null || !IsSpinning && driven != null && IsSpinning != driven.IsPlay)
+			// Started fires when the driver found is playing; Stopped fires when it stops playing
+			// or can be reached no more.
+			if (IsSpinning != (driven != null && driven.IsPlay))
 			{
 				IsSpinning = driven != null && driven.IsPlay;
 				Script.RunScript(this, IsSpinning ? OnStarted : OnStopped, new object[0]);
