@@ -134,6 +134,7 @@ namespace Beams
         this.SetActivationScriptName(other.ActivationScriptName);
         this.SetFirstHandlerName(other.FirstHandlerName);
         this.SetSecondHandlerName(other.SecondHandlerName);
+        this.SetSpeed(other.Speed);
       }
       return base.Copy(a);
     }
