@@ -1126,13 +1126,18 @@ namespace Beams
 		{
 			Geometry.Quad rectigon;
 			RandomPlacement placement		= new RandomPlacement();
-			do
+			Geometry.Bounds extent			= theEntity.GetShape().GetBounds();
+			placement.aPos					= theEntity.GetPosition();
+			if (extent.GetWidth() < area.GetWidth() && extent.GetHeight() < area.GetHeight())
 			{
-				placement.aPos	= RandomPointInArea(area);
-				rectigon		= theEntity.GetShape();
-				rectigon.Offset(placement.aPos);
+				do
+				{
+					placement.aPos	= RandomPointInArea(area);
+					rectigon		= theEntity.GetShape();
+					rectigon.Offset(placement.aPos);
+				}
+				while (!area.Contains(rectigon));
 			}
-			while (!area.Contains(rectigon));
 			theEntity.SetOrigin(placement.aPos);
 			theEntity.GetChildSet().ForEachKey<SizedElement>(placement.ApplyPosition);
 			// With more than two keys a random key frame is chosen; Next's upper bound is
