@@ -114,9 +114,10 @@ namespace Calls
             ForStatement item1 = (a as ForStatement);
             if (item1 != null)
             {
-                // Only the variable name is copied here; everything else comes from base.Copy,
+                // The variable name and mode are copied here; everything else comes from base.Copy,
                 // which this returns.
                 SetVariableName(item1.Name);
+                SetMode(item1.Kind);
             }
             return base.Copy(a);
         }
@@ -181,17 +182,17 @@ namespace Calls
                 int i;
                 App.Logic.ConstantNode aab;
                 // The three expression slots must exist before one can be addressed by position,
-                // so a short list is seeded with three Int32 constants set to 0. They are inserted
-                // at index 0 ahead of any existing children, so children already present end up
-                // after the seeded ones.
+                // so a short list is padded with Int32 constants set to 0 up to three entries. They
+                // are appended after any existing children, so children already present keep their
+                // positions.
                 if (ChildNodes.Count < 3)
                 {
-                    for (i = 0; i < 3; i++)
+                    for (i = ChildNodes.Count; i < 3; i++)
                     {
                         aab = ((ChildNodes.Allocate(db.StringTable.pae(19458)) as App.Logic.ConstantNode));
                         aab.SetValueType(Components.ValueKind.Int32);
                         aab.GetValue().TryAssignInt((0));
-                        ChildNodes.Insert(0, aab);
+                        ChildNodes.Insert(ChildNodes.Count, aab);
                     }
                 }
 
@@ -273,9 +274,9 @@ namespace Calls
                     }
                 case ForAttribute.Type:
                     {
-                        // Only Dynamic counts as the default type, so the initial Int32 mode is
-                        // still written out.
-                        return (Components.CompareMode.Dynamic == Kind);
+                        // Only the initial Int32 mode counts as the default type, so any other
+                        // mode is written out.
+                        return (Components.CompareMode.Int32 == Kind);
                     }
                 default:
                     {
