@@ -1408,7 +1408,7 @@ namespace CellGrid
             // created. Every other piece is plain with a random colour.
             if (DropQueue.Count > 0)
             {
-                drop = DropQueue.Dequeue();
+                drop = DropQueue.Peek();
             }
             List<BoardElement> created = new List<BoardElement>();
             foreach (Cell top in PendingCells)
@@ -1440,6 +1440,7 @@ namespace CellGrid
                         // and colour.
                         piece = CreatePieceAt(cell, spawn, drop.GetRow(), drop.GetColumn());
                         drop = CellAddress.Unset;
+                        DropQueue.Dequeue();
                     }
                     else
                     {
@@ -1779,8 +1780,8 @@ namespace CellGrid
         /// </summary>
         protected uint FindDominantKind()
         {
-            // Counts plain pieces per colour. Colours must lie in 0..6 to index this array.
-            int[] counts = new int[7];
+            // Counts plain pieces per colour. The array covers at least the configured colours.
+            int[] counts = new int[Math.Max(ColorCount, 7)];
             foreach (Cell cell in Cells)
             {
                 if (cell.IsEnabled() && !cell.HasNoVisual() && !cell.HasStockTwo() && !cell.HasStockThree() && cell.Visual().GetKind() == ElementKind.Plain)
@@ -1791,7 +1792,7 @@ namespace CellGrid
             {
                 int best = 0;
                 int n = counts[best];
-                for (int i = 1; i < 7; i++)
+                for (int i = 1; i < counts.Length; i++)
                 {
                     // Strict less-than, so a tie goes to the lowest colour. An empty field returns
                     // 0.
