@@ -1814,7 +1814,7 @@ namespace Components
                         switch (b.GetKind())
                         {
                             case ValueKind.Null:
-                                return true;
+                                return false;
                             case ValueKind.Bool:
                             case ValueKind.Int:
                             case ValueKind.Float:
@@ -2016,7 +2016,7 @@ namespace Components
                         switch (b.GetKind())
                         {
                             case ValueKind.Null:
-                                return true;
+                                return false;
                             case ValueKind.Bool:
                             case ValueKind.Int:
                             case ValueKind.Float:
