@@ -215,11 +215,11 @@ namespace Components
 
         public Distance(float fx)
         {
-            INNER_SCELTON = (Int64)(FX_FLOAT_SCALE * fx);
+            INNER_SCELTON = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
         }
         public Distance(double fx)
         {
-            INNER_SCELTON = (Int64)(FX_FLOAT_SCALE * fx);
+            INNER_SCELTON = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
         }
         public Distance(Int32 ix)
         {
