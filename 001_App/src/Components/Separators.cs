@@ -144,7 +144,9 @@ namespace Components
 				{
 					myResult.Append( Separator );
 				}
-				myResult.Append( element.ToString( a ) );
+				// Floats are always written in the invariant culture so the decimal mark is
+				// never one of the Separators2 characters.
+				myResult.Append( element.ToString( CultureInfo.InvariantCulture ) );
 			}
 			return myResult.ToString();
 		}
@@ -332,8 +334,8 @@ namespace Components
 			{
 				float myTemp;
 				// NumberStyles.Float allows a decimal point and an exponent, but not group
-				// separators.
-				if( float.TryParse( myStringList[index] , NumberStyles.Float , b , out myTemp ) )
+				// separators. Floats are always read in the invariant culture, matching ToText.
+				if( float.TryParse( myStringList[index] , NumberStyles.Float , CultureInfo.InvariantCulture , out myTemp ) )
 				{
 					theCollection.Add( myTemp );
 				}
