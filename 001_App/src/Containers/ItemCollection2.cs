@@ -102,11 +102,12 @@ namespace Containers
 				return false;
 			}
 			int num = IndexOfItem( tItem );
-			if( num != ItemCount - 1 )
+			if( num < 0 )
 			{
 				return false;
 			}
-			Items[ num ] = default( TItem );
+			Array.Copy( Items, num + 1, Items, num, ItemCount - num - 1 );
+			Items[ ItemCount - 1 ] = default( TItem );
 			ItemCount--;
 			return base.Remove( item );
 		}
