@@ -39,13 +39,15 @@ namespace Containers
 
         public override bool Add(ICopyable obj)
         {
+            TItem item = obj as TItem;
+
+            // A duplicate key throws before the base list is changed, so both stay in step.
+            if (item != null && itemsByKey.ContainsKey(item.Key))
+                throw new System.ArgumentException("An item with the same key has already been added.");
+
             if (!base.Add(obj))
                 return false;
 
-            TItem item = obj as TItem;
-
-            // Dictionary.Add throws on a duplicate key, and by then the item is already in the
-            // base list.
             if (item != null)
                 itemsByKey.Add(item.Key, item);
 
