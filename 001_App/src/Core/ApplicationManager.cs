@@ -486,8 +486,9 @@ namespace Core
         {
             if (!CanExit())
                 return false;
-            // Returns false when there is no main module, even though no handler cancelled.
-            return TryUnloadModule();
+            // Exit is allowed whether or not there is a main module to unload.
+            TryUnloadModule();
+            return true;
         }
 
         /// <summary>
