@@ -261,7 +261,11 @@ namespace Core2
 
         public override void Dispose()
         {
-		    Instance = null;
+		    if (Instance != null)
+		    {
+			    Instance.Dispose();
+			    Instance = null;
+		    }
             Tags.Clear();
             base.Dispose();
         }
