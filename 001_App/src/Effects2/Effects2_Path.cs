@@ -732,9 +732,9 @@ namespace Effects2
             animation.SetTag( key );
             Stack<Animation2> stack = new Stack<Animation2>();
             stack.Push( animation );
-            // Dictionary.Add throws on a duplicate key. Two files whose base names differ only by
-            // case or extension collide here.
-            this.pools.Add( key, stack );
+            // Two files whose base names differ only by case or extension share a key, and the
+            // later one replaces the earlier entry.
+            this.pools[ key ] = stack;
             return true;
         }
         public Animation2 Acquire( string a )
@@ -1395,7 +1395,7 @@ namespace Effects2
             bool flag3 = this.pivot != Vector22.Zero;
             if ( flag3 )
             {
-                Matrix3x3.MakeTranslation( this.matrix, -this.pivot );
+                this.matrix.Translate( -this.pivot );
             }
             bool flag4 = !this.angle.Equals( 0f );
             if ( flag4 )
