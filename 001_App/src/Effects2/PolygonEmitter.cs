@@ -42,9 +42,9 @@ namespace Effects2
 		public void SetPoints(Geometry.PointList a)
 		{
 			// This copies the contents into the owned list instead of keeping the caller's list.
-			// It sets no dirty flag, so Border and Shape keep the old outline until a flagged
-			// update.
+			// Flag 128 makes the next UpdateGeometry rebuild Border and Shape.
 			Points.CopyFrom(a);
+			MarkDirty(128u);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
