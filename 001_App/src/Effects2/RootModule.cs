@@ -162,7 +162,7 @@ namespace Effects2
                 }
                 else
                 {
-                    WorldMatrix = LocalMatrix;
+                    WorldMatrix.CopyFrom(LocalMatrix);
                 }
                 Shape.Assign(GetWorldPosition(), (Size2)GetWorldPosition());
                 // Children are re-marked only on an actual change, which avoids cascading updates
