@@ -143,11 +143,11 @@ namespace Enumerators
 
 		bool ICollection<TItem>.Remove(TItem theItem)
 		{
-			// Only the last item is ever removed this way; a match elsewhere returns false, and an
-			// empty array throws.
-			if (this.items[this.ItemCount - 1].Equals(theItem))
+			// Removes the first matching item, if any.
+			int num = this.IndexOf(theItem);
+			if (num >= 0)
 			{
-				this.RemoveLast();
+				this.RemoveAt(num);
 				return true;
 			}
 			return false;
@@ -297,10 +297,10 @@ namespace Enumerators
 
 		public void RemoveRange(int theIndex, int theLength)
 		{
-			// theLength is not checked against the end; a range past Count makes Resize get a
-			// smaller or negative count, and a negative count leaves Count unchanged.
+			// theLength is clamped to the end, so a range past Count removes up to the end.
 			if (theIndex >= 0 && theIndex < this.ItemCount)
 			{
+				theLength = Math.Min(theLength, this.ItemCount - theIndex);
 				for (int i = theIndex + theLength; i < this.ItemCount; i++)
 				{
 					this.items[i - theLength] = this.items[i];
