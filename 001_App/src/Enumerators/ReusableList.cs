@@ -234,8 +234,8 @@ namespace Enumerators
 				}
 				return true;
 			}
-			// Persistable items take priority; text is the fallback for writing, while reading
-			// checks text first.
+			// Persistable items take priority; text is the fallback for writing and for
+			// reading.
 			if (TypeCompatibility.instance.AreCompatible(typeFromHandle, typeof(ITextParsable)))
 			{
 				foreach (ITextParsable parsable in theTrain)
@@ -251,7 +251,7 @@ namespace Enumerators
 		public static bool DeserializeItems(AttributeReader theSerializer, ReusableList<TItem> theTrain)
 		{
 			Type typeFromHandle = typeof(TItem);
-			if (TypeCompatibility.instance.AreCompatible(typeFromHandle, typeof(ITextParsable)))
+			if (TypeCompatibility.instance.AreCompatible(typeFromHandle, typeof(ITextParsable)) && !TypeCompatibility.instance.AreCompatible(typeFromHandle, typeof(IPersistable)))
 			{
 				theTrain.Clear();
 				string strLocal;
