@@ -608,7 +608,7 @@ break;
 					}
 
 					// A lock raised inside a case also suppresses the default body.
-					if (!matched && !context.GetCurrentFrame().IsLocked())
+					if (result && !matched && !context.GetCurrentFrame().IsLocked())
 					{
 						result = RunBody(context, statement.Body());
 					}
