@@ -301,7 +301,7 @@ namespace Forms
                 }
             }
             // Completion is checked once the last flight lands, not when the item is clicked.
-            if (layer.GetItemCount() == 0)
+            if (CountEntities() == 0)
             {
                 TryCompleteIfEmpty();
             }

@@ -490,9 +490,9 @@ public class MaskGameLevel : MainGameScreen
         // The pool is refilled before the completion check, so the check counts any newly assigned
         // covers.
         FillPool();
-        // Completion is only checked once no fly-out effects remain on the layer. TryFinish also
-        // needs the pool and the pending list to be empty.
-        if (layer.GetItemCount() == 0)
+        // Completion is checked once the last cover is placed: the pool and the pending list are
+        // empty.
+        if (GetTotalCount() == 0)
         {
             TryFinish();
         }
