@@ -89,7 +89,7 @@ namespace Forms
             base.WireChildEvents(com);
             // Slot widgets start disabled. ApplySlotItem enables them only when their state is not
             // empty.
-            if ( com.GetKey().StartsWith("slot_") && com is SlotControl )
+            if ( com.GetKey() != null && com.GetKey().StartsWith("slot_") && com is SlotControl )
             {   Slots.Add(com as SlotControl);
                 com.SetEnabled(false);
                 return;
@@ -405,7 +405,7 @@ namespace Forms
                 foreach (ConditionCase anItem in theSwitch.GetCaseTable())
                 {   DragHandle theHandle = theRoot.FindDescendantMatching<DragHandle>((DragHandle theEntity) =>
                         !theEntity.GetLockedOverride() && theEntity.WorldVisible && theEntity.GetEnabledOverride()
-                        && theEntity.GetKey() == anItem.GetLabel() || theEntity.GetTargetName() == anItem.GetLabel());
+                        && (theEntity.GetKey() == anItem.GetLabel() || theEntity.GetTargetName() == anItem.GetLabel()));
                     if (theHandle != null)
                     {   theFound = anItem;
                         break;
