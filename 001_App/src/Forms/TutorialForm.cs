@@ -1219,6 +1219,7 @@ namespace Forms
 					OptionThreeControl.SetChecked(!OptionFourControl.IsChecked());
 					SyncSelectedOption();
 				}
+				UpdateSubmitState();
 			}
 		}
 		
