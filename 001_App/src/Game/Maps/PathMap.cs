@@ -38,7 +38,7 @@ namespace Game.Maps
 			var e = Items.GetEnumerator();
 			while (e.MoveNext())
 			{
-				if (e.Current.GetName().Equals(locationName,StringComparison.InvariantCultureIgnoreCase) && e.Current.SceneName.Equals(sceneName, StringComparison.InvariantCultureIgnoreCase))
+				if (String.Equals(e.Current.GetName(), locationName, StringComparison.InvariantCultureIgnoreCase) && String.Equals(e.Current.SceneName, sceneName, StringComparison.InvariantCultureIgnoreCase))
 				{
 					return e.Current;
 				}
@@ -90,13 +90,13 @@ namespace Game.Maps
 
 			List<MapPoint> waveFront = new List<MapPoint>(8);
 			int step = 0;
-			// The start gets distance 0 and first-ring neighbours also get 0, because step is only
-			// incremented after the first expansion.
+			// The start gets distance 0 and each expansion marks newly reached points with step + 1,
+			// so first-ring neighbours get 1.
 			fromLocation.SetDistance(step);
 			fromLocation.SetSearchState(SearchState.WaveFront);
 			waveFront.Add(fromLocation);
 
-			while (ExpandWavefront(waveFront, toLocation, step) == false)
+			while (ExpandWavefront(waveFront, toLocation, step + 1) == false)
 			{
 				step++;
 				// An empty wave means every reachable point was visited without finding the
