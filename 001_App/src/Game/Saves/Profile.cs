@@ -535,7 +535,8 @@ namespace Game.Saves
 		/// An existing slot with the same display text is overwritten and gets a new save time.
 		/// Otherwise a new slot is created. The old slot folder is deleted before copying so no
 		/// stale files survive. EnsureFolders then recreates it, along with the slot 0 source
-		/// folder if that is missing.
+		/// folder if that is missing. Slot 0 is that source folder, so it is neither deleted nor
+		/// copied.
 		/// </summary>
 		public bool SaveToSlot(string displayText)
 		{
@@ -553,6 +554,11 @@ namespace Game.Saves
 			{
 				slot.WriteSavedAt(DateTime.Now);
 			}
+			if (slot.ReadIndex() == 0)
+			{
+				this.EnsureFolders();
+				return true;
+			}
 			if (FileSystemHelper.DirectoryExists(slot.ReadDescription()) == true)
 			{
 				FileSystemHelper.DeleteDirectory(slot.ReadDescription());
@@ -562,8 +568,8 @@ namespace Game.Saves
 		}
 
 		/// <summary>
-		/// An unknown index returns false before anything on disk is touched. Otherwise the slot 0
-		/// folder is wiped and refilled from the chosen slot's folder.
+		/// An unknown index returns false before anything on disk is touched. Slot 0 is left as it
+		/// is; otherwise the slot 0 folder is wiped and refilled from the chosen slot's folder.
 		/// </summary>
 		public bool RestoreSlot(int index)
 		{
@@ -572,6 +578,10 @@ namespace Game.Saves
 			if (this.TryGetItem(index, out slot) == false)
 			{
 				return false;
+			}
+			if (index == 0)
+			{
+				return true;
 			}
 			if (FileSystemHelper.DirectoryExists(this.SlotPath) == true)
 			{
