@@ -17,7 +17,7 @@ namespace Game.Switches
 
 		public override string GetTypeName()
 		{
-			return "animation";
+			return AmbientSoundSetting.SettingName;
 		}
 
 		public override ICopyable Copy(ICopyable source)
