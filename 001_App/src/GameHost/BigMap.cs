@@ -861,7 +861,7 @@ namespace Game.Maps
 		#region datatable
 		public override string GetAttributeName(int index)
 		{
-			if (index >= 0 && index < 5)
+			if (index >= 0 && index < 1)
 			{
 				return attributeNames.GetName(index);
 			}
@@ -872,7 +872,7 @@ namespace Game.Maps
 			var idx = attributeNames.IndexOf(name);
 			return idx >= 0 ? idx : -1;
 		}
-		public override int GetAttributeCount() { return 5; }
+		public override int GetAttributeCount() { return 1; }
 
 		public override bool SetAttribute(int index, AttributeReader data)
 		{
