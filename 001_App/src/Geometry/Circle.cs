@@ -105,8 +105,8 @@ namespace Geometry
 
                 #endregion
 
-                nThis.X = Radius * (float)Math.Cos(num2);
-                nThis.Y = Radius * (float)Math.Sin(num2);
+                nThis.X = Center.X + Radius * (float)Math.Cos(num2);
+                nThis.Y = Center.Y + Radius * (float)Math.Sin(num2);
                 result[i] = nThis;
             }
             return result;
