@@ -162,7 +162,7 @@ namespace Geometry
 
         public string ToString(IFormatProvider provider)
         {
-            return string.Format(provider, "{0},{2}{1},{2}{3},{2}{4}{5}", X1, Y1, X2, Y2, ';');
+            return string.Format(provider, "{0}{4}{1}{4}{2}{4}{3}", X1, Y1, X2, Y2, ';');
         }
 
         /// <summary>
