@@ -122,7 +122,7 @@ namespace Geometry
 
         public string ToString(IFormatProvider provider)
         {
-            return string.Format("{0:{3}{0:0.000}{3}, {1:0.000}{3}{3} {4}{2:{3}{2:0.000}{3}, {3}{3}{4}{5}", Start.ToString(provider), ';', End.ToString(provider));
+            return string.Format("{0}{1} {2}", Start.ToString(provider), ';', End.ToString(provider));
         }
 
         /* source copy */
@@ -301,7 +301,7 @@ namespace Geometry
 
         public static Vector22 UnitDirection(LineSegment segment)
         {
-            return Vector22.Perpendicular(segment.End - segment.Start);
+            return Vector22.Normalized(segment.End - segment.Start);
         }
 
         /// <summary>
