@@ -341,11 +341,11 @@ namespace Geometry
 			Vector22 tmpv = Vector22.Zero;
 			for (int i = 0; i < len; ++i)
 			{
-				if (!float.TryParse(arr[i << 1], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out tmpv.X))
+				if (!float.TryParse(arr[i << 1], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out tmpv.X))
 				{
 					return false;
 				}
-				if (!float.TryParse(arr[(i << 1) + 1], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out tmpv.Y))
+				if (!float.TryParse(arr[(i << 1) + 1], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out tmpv.Y))
 				{
 					return false;
 				}

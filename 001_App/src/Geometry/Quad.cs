@@ -600,35 +600,35 @@ namespace Geometry
 				return false;
 			}
 			int i = 0;
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner0.X))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner0.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner0.Y))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner0.Y))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner1.X))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner1.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner1.Y))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner1.Y))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner2.X))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner2.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner2.Y))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner2.Y))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner3.X))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner3.X))
 			{
 				return false;
 			}
-			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands, b, out c.corner3.Y))
+			if (!float.TryParse(arr[i++], NumberStyles.AllowCurrencySymbol | NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands | NumberStyles.AllowExponent, b, out c.corner3.Y))
 			{
 				return false;
 			}
@@ -641,8 +641,7 @@ namespace Geometry
 			if (arr.Length < 8)
 			{
 				// Throws when there are too few tokens. float.Parse(string, IFormatProvider) uses
-				// NumberStyles.Float | AllowThousands, so it accepts exponents, which
-				// TryParseInto's style set does not, and it rejects currency symbols, which
+				// NumberStyles.Float | AllowThousands, so it rejects currency symbols, which
 				// TryParseInto accepts.
 				throw new InvalidCastException(string.Format(db.StringTable.Get(40984), a, typeof(Quad)));
 			}
