@@ -159,7 +159,7 @@ namespace Geometry
 			if(Rows==0 || Columns==0) {
 				return Vector22.Zero;
 			}
-			return Cells[Rows*(Columns-1)];
+			return Cells[(Rows-1)*Columns];
 		}
 
 		public PointGrid Clone()
@@ -263,9 +263,9 @@ namespace Geometry
 			// Row t goes from corner0 toward corner3 on the left and from corner1 toward corner2
 			// on the right. Each row is then split evenly across the columns; 3 rows give t = 0,
 			// 0.5 and 1.
-			float num=((float)1)/((float)Columns-1);
+			float num=(Columns>1)?((float)1)/((float)Columns-1):((float)0);
 			int num2=0;
-			for(float num3=((float)1)/((float)Rows-1), num4=((float)0); num4<((float)Rows); num4++) {
+			for(float num3=(Rows>1)?((float)1)/((float)Rows-1):((float)0), num4=((float)0); num4<((float)Rows); num4++) {
 				Vector22 start;
 				Vector22.Lerp(out start, ref a.corner0, ref a.corner3, num3*num4);
 				Vector22 end;
@@ -560,9 +560,10 @@ namespace Geometry
 				num=num2;
 				b=b+1;
 			}
-			num2=(a-Cells[b*Columns+g-1]).LengthSquared();
+			num2=(a-Cells[(row+1)*Columns+(2*column+1-g)]).LengthSquared();
 			if(num>num2) {
-				b=b-1;
+				b=row+1;
+				g=2*column+1-g;
 			}
 			return true;
 		}
