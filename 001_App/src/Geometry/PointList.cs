@@ -65,8 +65,8 @@ namespace Geometry
 
         /// <summary>
         /// The index wraps, so an index equal to Count reads point 0 and GetSegment can close the
-        /// polygon. An empty list reads Vector22.Zero. A negative index keeps a negative remainder
-        /// and recurses, so it does not wrap to the end.
+        /// polygon. An empty list reads Vector22.Zero. A negative index wraps to the end, so -1
+        /// reads the last point.
         /// </summary>
         public Vector22 this[int vertexId]
         {
@@ -78,7 +78,7 @@ namespace Geometry
                 }
                 if(Count > 0)
                 {
-                    return this[vertexId % Count];
+                    return this[(vertexId % Count + Count) % Count];
                 }
                 return Vector22.Zero;
             }
