@@ -91,7 +91,7 @@ namespace Geometry
         public bool IsParallel(SweepState other)
         {
             float cross = Vector22.Cross(this.End, other.End);
-            return !(cross.Equals(0f));
+            return cross.Equals(0f);
         }
 
         public bool Intersects(EdgeRef line)
