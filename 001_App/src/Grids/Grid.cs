@@ -224,7 +224,7 @@ namespace Grids
 		    {
 			    return GridVertex.PositiveInfinity;
 		    }
-		    return this.cells[this.rows * (this.columns - 1)];
+		    return this.cells[(this.rows - 1) * this.columns];
 	    }
 
 	    public override string ToString()
@@ -451,8 +451,8 @@ namespace Grids
 
 		    // The steps are fractions of the span: 3 columns give 0.5, which places the points at
 		    // 0, 0.5 and 1.
-		    float colStep = 1f / (this.columns - 1);
-		    float rowStep = 1f / (this.rows - 1);
+		    float colStep = this.columns > 1 ? 1f / (this.columns - 1) : 0f;
+		    float rowStep = this.rows > 1 ? 1f / (this.rows - 1) : 0f;
 
 		    int count = 0;
 
@@ -629,10 +629,12 @@ namespace Grids
 			    dist1 = dist2;
 			    ++rowIndex;
 		    }
-		    dist2 = (value - (Vector22)this.cells[rowIndex * this.columns + colIndex - 1]).Length();
+		    int otherCol = (colIndex == j) ? j + 1 : j;
+		    dist2 = (value - (Vector22)this.cells[(i + 1) * this.columns + otherCol]).Length();
 		    if (dist1 > dist2)
 		    {
-			    --rowIndex;
+			    rowIndex = i + 1;
+			    colIndex = otherCol;
 		    }
 
 		    return true;
@@ -744,8 +746,12 @@ namespace Grids
 			    result.Clear();
 			    return false;
 		    }
-		    int r = Convert.ToInt32(words[0]);
-		    int c = Convert.ToInt32(words[1]);
+		    if (!int.TryParse(words[0], NumberStyles.Integer, CultureInfo.CurrentCulture, out int r)
+			    || !int.TryParse(words[1], NumberStyles.Integer, CultureInfo.CurrentCulture, out int c))
+		    {
+			    result.Clear();
+			    return false;
+		    }
 		    // Negative sizes, and sizes whose product exceeds int.MaxValue, are rejected.
 		    if (!IsValidSize(r, c))
 		    {
