@@ -276,7 +276,7 @@ public class JsonFile
                         // rootObject still points at it, so the last value lands in the closing
                         // container.
                         jsonHierarchy.Pop();
-                        if(strBuffer != string.Empty)
+                        if(strBuffer != string.Empty || isString == true)
                         {
                             strName = strName.Trim();
                             AddValue(rootObject, CreateObject(strBuffer, isString), strName.Trim());
@@ -331,9 +331,9 @@ public class JsonFile
                     }
                     else
                     {
-                        // An empty buffer emits nothing, so a trailing comma or a value after a
-                        // nested container adds no extra node.
-                        if(strBuffer != string.Empty) AddValue(rootObject, CreateObject(strBuffer, isString), strName.Trim());
+                        // An empty unquoted buffer emits nothing, so a trailing comma or a value
+                        // after a nested container adds no extra node.
+                        if(strBuffer != string.Empty || isString == true) AddValue(rootObject, CreateObject(strBuffer, isString), strName.Trim());
                         strName = string.Empty;
                         strBuffer = string.Empty;
                         isString = false;
