@@ -85,7 +85,7 @@ namespace Lessons2 {
         }
         
         /// <summary>
-        /// Copies the four strings but sets Kind to None instead of taking it from the source. A
+        /// Copies the four strings and Kind from the source. A
         /// non-ItemSettings source changes no fields here and still goes to the base.
         /// </summary>
         public override ICopyable Copy(ICopyable source) {
@@ -95,14 +95,14 @@ namespace Lessons2 {
                 this.Summary = other.Summary;
                 this.SceneLabel = other.SceneLabel;
                 this.Hint = other.Hint;
-                this.Kind = SceneKind.None;
+                this.Kind = other.Kind;
             }
             return base.Copy(source);
         }
         
         /// <summary>
         /// A clone copies from this into a fresh instance, so it follows the Copy rules above,
-        /// including the reset of Kind.
+        /// including Kind.
         /// </summary>
         public override ICopyable Clone() {
             return new ItemSettings().Copy(this);
