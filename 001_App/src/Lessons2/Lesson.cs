@@ -120,9 +120,8 @@ namespace Lessons2
 			if (other != null)
 			{
 				this.name = other.name;
-				// The duration is set to 0 instead of being copied, so copies and clones have no
-				// time limit and never start the retry timer.
-				this.duration = 0f;
+				// The duration is copied as well, so copies and clones keep the time limit.
+				this.duration = other.duration;
 			}
 			return base.Copy(source);
 		}
@@ -160,13 +159,13 @@ namespace Lessons2
 			{
 				return num;
 			}
-			// The name "lesson_key" is taken as attribute 1, the same as "max_seconds".
+			// The name "lesson_key" is taken as attribute 0, the same as "key".
 			if (!(name == "lesson_key"))
 			{
 				return base.GetAttributeIndex(name);
 			}
-			// The same index means a value under "lesson_key" is read as the duration.
-			return 1;
+			// The same index means a value under "lesson_key" is read as the name.
+			return 0;
 		}
 
 		/// <summary>
