@@ -202,16 +202,20 @@ namespace Links
         /// <returns>已经添加返回false, 否则返回true</returns>
         public override bool Add(ICopyable child)
         {
-            // A value that is not a TLink is rejected with no side effects. Otherwise the link is
-            // appended to Items and the owner is invalidated before the base container records it.
+            // A value that is not a TLink is rejected with no side effects. Otherwise the base
+            // container must accept the link before it is appended to Items and the owner invalidated.
             TLink tLink = child as TLink;
             if (tLink == null)
             {
                 return false;
             }
+            if (!base.Add(child))
+            {
+                return false;
+            }
             this.Items.Add(tLink);
             this.Invalidate();
-            return base.Add(child);
+            return true;
         }
         #endregion
         #region 方法 - Remove 移除子元素
