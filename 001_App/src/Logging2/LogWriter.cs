@@ -91,11 +91,13 @@ namespace Logging2
                 return;
 
             isWriting = true;
+            try
+            {
             if (writer == null)
             {
                 // The file is opened lazily on the first write and kept open; with an empty
                 // directory the name resolves against the current working directory. If the open
-                // throws, the flag stays set and later writes are skipped.
+                // throws, the flag is still cleared so later writes try again.
                 Stream f = File.Open(Path.Combine(logDirectory, logFileName), FileMode.Append, FileAccess.Write, FileShare.Read);
                 if (f != null)
                     writer = new StreamWriter(f, Encoding.UTF8, 1024) { AutoFlush = true };
@@ -103,9 +105,11 @@ namespace Logging2
 
             if(writer!=null)
                writer.WriteLine("[{0}] {1}", DateTime.Now, theObject);
-
-
-            isWriting = false;
+            }
+            finally
+            {
+                isWriting = false;
+            }
         }
 
         #region IDisposable Members
