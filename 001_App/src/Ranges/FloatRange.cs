@@ -82,7 +82,7 @@ namespace Ranges
 		}
 		public string ToString(IFormatProvider provider)
 		{
-			return string.Format(provider, "{0}, {1}", new object[]{min, ';', max});
+			return string.Format(provider, "{0}{1} {2}", new object[]{min, ';', max});
 		}
 		public bool TryParse(string s, IFormatProvider provider)
 		{
