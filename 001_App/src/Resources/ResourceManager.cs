@@ -378,8 +378,8 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 	}
 
 	/// <summary>
-	/// Only the parent collection decides whether the new name is valid; the name index keeps the
-	/// old key.
+	/// The new name must be unused in the name index and, when there is a parent collection, valid
+	/// for it; the name index moves to the new key.
 	/// </summary>
 	public bool RenameResource(string oldName, string newName)
 	{
@@ -387,10 +387,15 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 		if (resource == null) {
 			return false;
 		}
-		if (!resource.GetParentCollection().IsValidKey(newName)) {
+		if (newName != oldName && this.ResourcesByName.ContainsKey(newName)) {
+			return false;
+		}
+		if (resource.GetParentCollection() != null && !resource.GetParentCollection().IsValidKey(newName)) {
 			return false;
 		}
 		resource.SetKey(newName);
+		this.ResourcesByName.Remove(oldName);
+		this.ResourcesByName[newName] = resource;
 		this.MarkDirty(1u);
 		return true;
 	}
@@ -675,15 +680,23 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 
 	/// <summary>
 	/// Widens the name with more folder levels until it is unused. Once depth passes the folder
-	/// count the name stops changing and the loop never ends.
+	/// count a numeric suffix is appended instead.
 	/// </summary>
 	public string GenerateUniqueName(string path)
 	{
 		string theName = string.Empty;
+		string baseName = null;
 		int n = 1;
+		int suffix = 2;
 		do
 		{
-			theName = this.BuildNameFromPath(path, n++);
+			string built = this.BuildNameFromPath(path, n++);
+			if (built == baseName) {
+				theName = built + "-" + (suffix++);
+			} else {
+				baseName = built;
+				theName = built;
+			}
 		}
 		while (this.FindResource(theName) != null);
 		return theName;
