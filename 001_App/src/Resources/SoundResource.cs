@@ -141,7 +141,7 @@ public class SoundResource : Resource
 	}
 
 	/// <summary>
-	/// Streaming is not copied, so a clone always starts without streaming. Fields are set
+	/// Streaming is copied along with volume and pan. Fields are set
 	/// directly, so a loaded sound on this copy keeps its old volume and pan.
 	/// </summary>
 	public override Data2.ICopyable Copy(Data2.ICopyable source)
@@ -150,6 +150,7 @@ public class SoundResource : Resource
 		if (soundResource != null) {
 			this.Volume = soundResource.Volume;
 			this.Pan = soundResource.Pan;
+			this.Streaming = soundResource.Streaming;
 		}
 		return base.Copy(source);
 	}
