@@ -367,10 +367,9 @@ namespace Serialization
                 return false;
             }
             int numBytes = 0;
-            // The loop stops after at most 9 bytes even when the 9th still has its high bit set.
-            // Nine groups give 63 bits, so the 64th bit of a ulong written with WriteVarint cannot
-            // come back.
-            while ((this.Bytes[this.ReadPosition + numBytes++] & 0x80) != 0 && numBytes < 9)
+            // The loop stops after at most 10 bytes, enough groups for all 64 bits of a ulong
+            // written with WriteVarint.
+            while ((this.Bytes[this.ReadPosition + numBytes++] & 0x80) != 0 && numBytes < 10)
             {
                 // A truncated varint returns false without consuming anything. Unlike the
                 // fixed-width reads, ReadPosition stays where it was.
