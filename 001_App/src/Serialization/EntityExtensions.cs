@@ -694,7 +694,7 @@ namespace Serialization
                 return false;
             }
             else
-                return Byte.TryParse(items[readIndex++], System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value);
+                return Byte.TryParse(items[readIndex++], System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out value);
         }
 
         public Boolean Read(out Int16 value)
@@ -1133,9 +1133,9 @@ namespace Serialization
             else
             if (itemType == typeof(float))
                 return WriteBoolCollection(writer, theCollection as ICollection<float>);
-            var persistables = theCollection as ICollection<IPersistable>;
+            var persistables = theCollection as IEnumerable<IPersistable>;
             if (persistables != null)
-                return WriteBoolCollection(writer, persistables);
+                return WriteBoolCollection(writer, new List<IPersistable>(persistables));
             else
                 throw new NotImplementedException("No /Write support for ICollection<" + itemType + ">");
         }
