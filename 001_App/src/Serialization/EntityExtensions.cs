@@ -940,8 +940,8 @@ namespace Serialization
 
         public Boolean Write(System.DateTime value)
         {
-            // Written with the invariant culture's default DateTime format.
-            AddItem(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            // Written in the round-trip format, which keeps fractional seconds and Kind.
+            AddItem(value.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
             return true;
         }
 

@@ -636,7 +636,7 @@ namespace Serialization
 
         public bool Write(DateTime value)
         {
-            this.AppendField().SetString(value.ToString(CultureInfo.InvariantCulture));
+            this.AppendField().SetString(value.ToString("o", CultureInfo.InvariantCulture));
             return true;
         }
 
