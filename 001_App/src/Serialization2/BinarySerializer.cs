@@ -185,7 +185,10 @@ namespace Serialization2
 					if (num > binaryReader.GetEntryType())
 						break;
 					if (num < binaryReader.GetEntryType())
+					{
+						binaryReader.ReadEntryHeader();
 						continue;
+					}
 				}
 				ICopyable element = theList.Allocate(binaryReader.GetEntryName());
 				if (element != null && ReadElement(binaryReader, theList, element, filterAction, rootPostFilterAction))
@@ -212,7 +215,10 @@ namespace Serialization2
 					if (num > binaryReader.GetEntryType())
 						break;
 					if (num < binaryReader.GetEntryType())
+					{
+						binaryReader.ReadEntryHeader();
 						continue;
+					}
 				}
 				ICopyable element = theList.Get(binaryReader.GetEntryName());
 				if (element != null && ReadElement(binaryReader, theList, element, filterAction, rootPostFilterAction))
