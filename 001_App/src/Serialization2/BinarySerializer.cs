@@ -269,6 +269,12 @@ namespace Serialization2
 			}
 			return true;
 		}
+		private static void DisposeUnlessMapped(ICopyable parent, ICopyable serializable)
+		{
+			IElementMap owner = parent as IElementMap;
+			if (owner == null || owner.Get(serializable.GetTypeName()) != serializable)
+				serializable.Dispose();
+		}
 		public static bool ReadElement(BinaryRecordReader binaryReader, ICopyable parent, ICopyable serializable, ElementFilter filterAction, ElementFilter rootPostFilterAction)
 		{
 			if (serializable == null || binaryReader.GetEntryName() != serializable.GetTypeName())
@@ -280,7 +286,7 @@ namespace Serialization2
 			{
 				if (!filterAction(parent, serializable))
 				{
-					serializable.Dispose();
+					DisposeUnlessMapped(parent, serializable);
 					return false;
 				}
 			}
@@ -293,7 +299,7 @@ namespace Serialization2
 			{
 				if (!rootPostFilterAction(parent, serializable))
 				{
-					serializable.Dispose();
+					DisposeUnlessMapped(parent, serializable);
 					return false;
 				}
 			}

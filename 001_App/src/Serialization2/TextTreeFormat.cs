@@ -106,6 +106,9 @@ namespace Serialization2
 					if (filter != null && !filter(null, child)) {
 						continue;
 					}
+					if (!WritesContent(parent, child, filter)) {
+						continue;
+					}
 					writer.BeginElement();
 					WriteNode(writer, parent, child, filter);
 				}
@@ -210,11 +213,17 @@ namespace Serialization2
 					continue;
 				}
 				if (!ReadNode(reader, map, node, beforeFilter, afterFilter)) {
-					node.Dispose();
 					continue;
 				}
 			} while (reader.ReadNext());
 			return true;
+		}
+		private static void DisposeUnlessMapped(ICopyable parent, ICopyable node)
+		{
+			IElementMap owner = parent as IElementMap;
+			if (owner == null || owner.Get(node.GetTypeName()) != node) {
+				node.Dispose();
+			}
 		}
 		/// <summary>
 		/// The node must be an object whose type-name property matches the node's own type,
@@ -232,9 +241,9 @@ namespace Serialization2
 			int depth = reader.GetDepth();
 			ReadAttributes(reader, node);
 			// The before filter sees the node with its attributes already applied; on rejection
-			// the node is disposed and false is returned.
+			// the node is disposed unless its parent map holds it, and false is returned.
 			if (beforeFilter != null && !beforeFilter(parent, node)) {
-				node.Dispose();
+				DisposeUnlessMapped(parent, node);
 				return false;
 			}
 			while (reader.ReadNext()) {
@@ -251,7 +260,7 @@ namespace Serialization2
 				ReadNamedChildren(reader, node as IElementMap, beforeFilter, afterFilter);
 			}
 			if (afterFilter != null && !afterFilter(parent, node)) {
-				node.Dispose();
+				DisposeUnlessMapped(parent, node);
 				return false;
 			}
 			return true;
@@ -325,7 +334,6 @@ namespace Serialization2
 					continue;
 				}
 				if (!ReadNode(reader, map, node, beforeFilter, afterFilter)) {
-					node.Dispose();
 					continue;
 				}
 				if (depth < 0) {
@@ -403,6 +411,9 @@ namespace Serialization2
 			writer.BeginMember(StringTable.Get(47088));
 			writer.BeginArray();
 			foreach (ICopyable child in container) {
+				if (!WritesContent(container, child, filter)) {
+					continue;
+				}
 				writer.BeginElement();
 				WriteNode(writer, container, child, filter);
 			}
@@ -420,11 +431,28 @@ namespace Serialization2
 			writer.BeginMember(StringTable.Get(47110));
 			writer.BeginArray();
 			foreach (ICopyable child in map) {
+				if (!WritesContent(map, child, filter)) {
+					continue;
+				}
 				writer.BeginElement();
 				WriteNode(writer, map, child, filter);
 			}
 			writer.EndArray();
 			return true;
+		}
+		private static bool WritesContent(ICopyable parent, ICopyable node, ElementFilter filter)
+		{
+			if (node == null || (filter != null && !filter(parent, node))) {
+				return false;
+			}
+			AttributeHolder2 holder = node as AttributeHolder2;
+			IContainer container = node as IContainer;
+			IElementMap map = node as IElementMap;
+			int total = node.GetAttributeCount();
+			total += holder != null ? holder.GetUserAttributeCount() : 0;
+			total += container != null ? container.Count : 0;
+			total += map != null ? map.Count : 0;
+			return total > 0;
 		}
 		public static bool WriteNode(JsonWriter writer, ICopyable parent, ICopyable node, ElementFilter filter)
 		{
@@ -441,6 +469,8 @@ namespace Serialization2
 			int total = node.GetAttributeCount();
 			total += holder != null ? holder.GetUserAttributeCount() : 0;
 			total += container != null ? container.Count : 0;
+			IElementMap elementMap = node as IElementMap;
+			total += elementMap != null ? elementMap.Count : 0;
 			if (total <= 0) {
 				return true;
 			}
