@@ -393,8 +393,8 @@ namespace Serialization3
                     if (null == child)
                         continue;
                 }
-                if (!ReadElement(reader, theSignature, child, theReaderCase, theRWCase))
-                    child.Dispose();
+                // The entry stays owned by the map, so a rejected one is left in place.
+                ReadElement(reader, theSignature, child, theReaderCase, theRWCase);
             }
 
             return true;
@@ -501,9 +501,8 @@ namespace Serialization3
 					if (null == child)
 						continue;
 				}
-				if(!ReadElement(reader, theSignature, child, theReaderCase, theRWCase))
-					child.Dispose();
-				else
+				// The entry stays owned by the map, so a rejected one is left in place.
+				if(ReadElement(reader, theSignature, child, theReaderCase, theRWCase))
 				{
 					if( depth < 0)
 						depth = reader.Depth;
