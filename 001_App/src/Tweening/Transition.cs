@@ -197,9 +197,8 @@ namespace Tweening
 		{
 			currentValue = 0f;
 			endValue = 0f;
-			// Initialize writes the fields directly and leaves stepRate at 0 with duration 1, so
-			// Advance makes no progress until Duration is set through the property.
-			stepRate = 0f;
+			// Initialize writes the fields directly, keeping stepRate at 1 to match duration 1.
+			stepRate = 1f;
 			duration = 1f;
 			isRunning = false;
 			isForward = true;
