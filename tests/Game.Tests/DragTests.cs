@@ -57,5 +57,53 @@ namespace Game.Tests
 				Assert.Null(root.FindHitObject(new Vector22(1, 1)));
 			});
 		}
+
+		// A movable object with a smoothing below 1, pressed away from its origin through the scene
+		// as the pointer input does: while the pointer stays put the object stays put, and a move
+		// carries it the smoothed part of the way.
+		[Fact]
+		public void DampedMovableObjectStaysUnderAStillPointer()
+		{
+			var scene = new Sequence();
+			var movable = (MovableObject)NodeFactory.Instance.Allocate(new MovableObject().GetTypeName());
+			Assert.True(scene.GetRoot().AddChild(movable));
+			movable.SetShape(new Geometry.Quad(40, 40));
+			movable.SetOrigin(new Vector22(100, 100));
+			movable.SetSmoothing(0.5f);
+			scene.GetRoot().UpdateState();
+
+			scene.BeginAt(PointerEvent.Mouse0, new Point(110, 110));
+			Assert.Same(movable, scene.GetCurrent());
+			scene.UpdatePosition(new Point(110, 110));
+			Assert.Equal(new Vector22(100, 100), movable.GetOrigin());
+			scene.UpdatePosition(new Point(130, 110));
+			Assert.Equal(new Vector22(110, 100), movable.GetOrigin());
+			scene.Detach(PointerEvent.Mouse0, new Point(130, 110));
+		}
+
+		// A dial inside a parent that is moved and stretched twice as wide: turned through the scene,
+		// it turns by the angle the pointer sweeps in the parent's space, so the point grabbed
+		// stays under the pointer.
+		[Fact]
+		public void RotatableObjectInAMovedStretchedParentFollowsThePointer()
+		{
+			var scene = new Sequence();
+			var parent = (SchematicElement)NodeFactory.Instance.Allocate(new SchematicElement().GetTypeName());
+			Assert.True(scene.GetRoot().AddChild(parent));
+			parent.SetOrigin(new Vector22(200, 100));
+			parent.SetScale(new Vector22(2, 1));
+			var dial = (RotatableObject)NodeFactory.Instance.Allocate(new RotatableObject().GetTypeName());
+			Assert.True(parent.AddChild(dial));
+			dial.SetShape(new Geometry.Quad(40, 40));
+			scene.GetRoot().UpdateState();
+
+			// The dial's pivot is at (200, 100) on screen; (220, 100) is 10 to its right in the
+			// parent's space and (220, 120) is (10, 20).
+			scene.BeginAt(PointerEvent.Mouse0, new Point(220, 100));
+			Assert.Same(dial, scene.GetCurrent());
+			scene.UpdatePosition(new Point(220, 120));
+			Assert.Equal(Math.Atan2(20, 10), dial.GetAngle(), 3);
+			scene.Detach(PointerEvent.Mouse0, new Point(220, 120));
+		}
 	}
 }
