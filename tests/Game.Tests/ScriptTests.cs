@@ -362,6 +362,42 @@ namespace Game.Tests
 			Assert.False(Act("Scene", new App.Lookup.EntitySetPositionXCommand().GetName(), new object(), 5f));
 		}
 
+		// The Scene commands that take a value and then names act on every named object under the
+		// root of the host's scene, the first name included.
+		[Fact]
+		public void SceneValueCommandsSetTheFirstNamedObjectToo()
+		{
+			var scene = new App.Drawing.Sequence();
+			var lamp = new App.Drawing.SchematicElement();
+			lamp.SetKey("lamp");
+			scene.GetRoot().AddChild(lamp);
+			var module = new ScriptContainer();
+			Proc(module, "dim", new string[0], new string[0],
+				Do("Scene", new App.Lookup.SetColorRCommand().GetName(), C(0.25f), C("lamp")),
+				Do("Scene", new App.Lookup.SetScaleYCommand().GetName(), C(2f), C("lamp")));
+			Assert.True(module.RunScript(scene, "dim"));
+			Assert.Equal(0.25f, lamp.GetTint().RedFraction(), 2);
+			Assert.Equal(2f, lamp.GetScale().Y);
+		}
+
+		// The Complete action resets an open skip bar, also one shown for an object that has no
+		// script of its own.
+		[Fact]
+		public void CompleteResetsASkipBarShownForAPlainObject()
+		{
+			string bar = db.StringTable.pae(73804);
+			App.Windows.SkipPanel.ShowFor(new App.Drawing.SceneObject(), 0.5f);
+			Assert.NotNull(App.Widgets.WindowManager.Instance.FindWindow(bar));
+			try
+			{
+				Assert.True(Act("Game", new GameActions2.CompleteAction().GetName()));
+			}
+			finally
+			{
+				App.Widgets.WindowManager.Instance.CloseWindow(bar);
+			}
+		}
+
 		[Fact]
 		public void GuiCommandsOpenAndCloseAForm()
 		{
