@@ -83,6 +83,67 @@ namespace Game.Tests
 			DefaultState.Instance.GetModels().Remove(dialog);
 		}
 
+		// A dialog whose speaker names its first node, which offers one reply leading to a node
+		// with none.
+		static DialogRecord AddDialog(string key, string first, string reply)
+		{
+			var dialog = new DialogRecord();
+			dialog.SetKeyValue(key);
+			dialog.SetSpeaker(first);
+			foreach (string nodeKey in new[] { first, reply })
+			{
+				var node = new DialogNode();
+				node.SetKey(nodeKey);
+				dialog.Nodes.Add(node);
+			}
+			var choice = new Choice();
+			choice.SetTitle(reply);
+			choice.SetValue(reply);
+			dialog.Nodes.Find(first).Add(choice);
+			DefaultState.Instance.GetModels().Add(dialog);
+			return dialog;
+		}
+
+		// The conversation form, once a reply was picked in one dialog, shows the next dialog set
+		// on it from that dialog's first node.
+		[Fact]
+		public void TheNextDialogOnTheFormStartsAtItsFirstNode()
+		{
+			DialogRecord porter = AddDialog("porter", "gate", "pass");
+			DialogRecord smith = AddDialog("smith", "forge", "buy");
+			Assert.True(ScriptTests.Act("Game", new GameActions2.ShowDialogAction().GetName(), "porter"));
+			PageModule page = WindowManager.Instance.FindWindow(db.StringTable.pae(66294));
+			var form = (CoreDialogForm)page.Form;
+			// The form's reply list and reply template, with their font, as its layout gives them.
+			var font = new Core2.FontAsset();
+			font.Size(40);
+			for (char c = '0'; c <= '9'; c++)
+			{
+				var glyph = new Core2.Glyph();
+				glyph.Key(c);
+				glyph.Advance2(8);
+				font.AddItem(glyph);
+			}
+			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("answer", "fonts", "answer.fnt").SetFontAsset(font);
+			var list = new FlowLayout();
+			list.SetKey(db.StringTable.pae(74064));
+			list.SetBounds(new Geometry.Rect2(0, 0, 400, 100));
+			Play.Add(form, list);
+			Play.AddButton(form, db.StringTable.pae(74098), 0, 600).SetTitle("answer");
+			form.SetDialog(null);
+			form.SetDialog(porter);
+			Play.Frames(60);
+			Play.Click(list.FindChild<ButtonControl>("pass"));
+			Assert.Equal(0, list.GetChildCount());
+
+			form.SetDialog(smith);
+			Play.Frames(2);
+			Assert.NotNull(list.FindChild<ButtonControl>("buy"));
+			WindowManager.Instance.CloseWindow(page);
+			DefaultState.Instance.GetModels().Remove(porter);
+			DefaultState.Instance.GetModels().Remove(smith);
+		}
+
 		[Fact]
 		public void EditorButtonPlaysTheHintPanelForThreeSecondsThenStopsIt()
 		{
