@@ -292,6 +292,55 @@ namespace Game.Tests
 			}
 		}
 
+		// A window that closes behind the one in front (a panel whose time is up, say) leaves the
+		// keyboard with the front window: typing still reaches the text box clicked there.
+		[Fact]
+		public void ClosingAWindowBehindLeavesTheKeyboardWithTheFrontWindow()
+		{
+			Play.Boot();
+			PageModule behind = WindowManager.Instance.OpenWindow<FormWidget>("job_behind");
+			PageModule front = WindowManager.Instance.OpenWindow<FormWidget>("job_front");
+			try
+			{
+				front.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				TextBox box = Play.Add(front.Form, new TextBox());
+				box.SetBounds(new Rect2(100, 100, 200, 30));
+				Play.Click(box);
+				WindowManager.Instance.CloseWindow(behind);
+				Play.Type("ab");
+				Assert.Equal("ab", box.Text);
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(front);
+				WindowManager.Instance.CloseWindow(behind);
+			}
+		}
+
+		// A text box whose text is set shorter than where its caret stood (a typed name cleared,
+		// say) takes typing again.
+		[Fact]
+		public void ATextBoxSetShorterThanItsCaretTakesTypingAgain()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_text");
+			try
+			{
+				page.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				TextBox box = Play.Add(page.Form, new TextBox());
+				box.SetBounds(new Rect2(100, 100, 200, 30));
+				Play.Click(box);
+				Play.Type("Anna");
+				box.Text = string.Empty;
+				Play.Type("Bo");
+				Assert.Equal("Bo", box.Text);
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		[Fact]
 		public void SliderChangeReachesTheFormOnlyWhenTheValueMoves()
 		{
