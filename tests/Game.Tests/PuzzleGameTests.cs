@@ -88,6 +88,26 @@ namespace Game.Tests
 			Assert.Equal(1, done.Runs);
 		}
 
+		// A grid rebuilt after the area was shrunk below every piece still lays its pieces out: a
+		// piece that fits nowhere in the area stays at its home.
+		[Fact]
+		public void JigsawRebuiltInAnAreaSmallerThanItsPiecesKeepsThemHome()
+		{
+			SceneObject root = Root();
+			PuzzleBoard board = Make<PuzzleBoard>("puzzle", root);
+			board.SetBoardImage(new Core2.Texture2(new Picture(), Bounds.Unit, 1, 1, false));
+			root.UpdateState();
+			board.SetArea(new Bounds(-20, -20, 40, 40));
+			board.SetRows(3);
+			// The update runs on its own thread, so a layout that never ends fails the test.
+			Assert.True(System.Threading.Tasks.Task.Run(() => root.UpdateState()).Wait(10000));
+			var pieces = new List<PuzzleElement>();
+			foreach (SceneObject child in board.GetChildren()) pieces.Add((PuzzleElement)child);
+			Assert.Equal(6, pieces.Count);
+			foreach (PuzzleElement piece in pieces)
+				Assert.Equal(piece.GetPosition(), piece.GetOrigin());
+		}
+
 		static void Drag(PuzzleElement piece, Vector22 to)
 		{
 			piece.OnEngaged(Input.PointerEvent.MouseDown, piece.GetOrigin());
@@ -165,6 +185,29 @@ namespace Game.Tests
 			mirror.SetEnabled3(false);
 			root.UpdateState();
 			Assert.Equal(1, dark.Runs);
+		}
+
+		// The target runs its enter script once as the beam first strikes it, not again on each
+		// trace while the beam stays on it.
+		[Fact]
+		public void LitTargetRunsItsEnterScriptOnce()
+		{
+			SceneObject root = Root();
+			BeamField field = (BeamField)NodeFactory.Instance.Allocate(new BeamField().GetTypeName());
+			BeamSource source = Make<BeamSource>("source", field);
+			source.SetOrigin(new Vector22(0, -5));
+			BeamBlock mirror = Make<BeamBlock>("mirror", field), target = Make<BeamBlock>("target", field);
+			mirror.SetOrigin(new Vector22(100, 0));
+			mirror.SetShape(Shape(0, -16, 16, 0, 0, 16, -16, 0));
+			target.SetOrigin(new Vector22(89, -90));
+			Probe lit = Handler(target.ScriptModule, "lit");
+			target.SetEnterFunction("lit");
+			Assert.True(root.AddChild(field));
+			root.UpdateState();
+			root.UpdateState();
+			source.SetOrigin(new Vector22(0, -4));
+			root.UpdateState();
+			Assert.Equal(1, lit.Runs);
 		}
 
 		static Valve MakeValve(string key, SceneObject root, params string[] links)
