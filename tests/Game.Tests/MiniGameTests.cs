@@ -348,5 +348,32 @@ namespace Game.Tests
 			Assert.False(board.GetCells().ItemAt(1).Visual().GetLayerIndex() == board.GetCells().ItemAt(2).Visual().GetLayerIndex()
 				&& board.GetCells().ItemAt(2).Visual().GetLayerIndex() == board.GetCells().ItemAt(3).Visual().GetLayerIndex());
 		}
+
+		// A match-3 field of nine colours that waits for a match clears its commonest colour,
+		// here the ninth.
+		[Fact]
+		public void Match3FieldOfNineColoursClearsItsCommonestColourWhileWaiting()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			var scene = (Match3.Scene.BoardScene)NodeFactory.Instance.Allocate(new Match3.Scene.BoardScene().GetTypeName());
+			CellGrid.FieldGrid board = scene.GetBoard();
+			board.SetColorCount(9);
+			board.GetCells().Resize(2, 4);
+			board.RefreshCellMap();
+			ushort[] colours = { 8, 1, 8, 2, 3, 8, 4, 5 };
+			for (int c = 0; c < 8; c++)
+			{
+				CellGrid.Cell cell = board.GetCells().ItemAt(c);
+				cell.SetEnabled(true);
+				board.AssignPiece(cell).SetLayerIndex(colours[c]);
+			}
+			root.AddChild(scene);
+			board.SetFlag(CellGrid.FieldFlag.AwaitingMatch, true);
+			root.UpdateTree(1 / 30f);
+			root.UpdateState();
+			// The pieces of the ninth colour, and only they, start to clear.
+			for (int c = 0; c < 8; c++)
+				Assert.Equal(colours[c] == 8, board.GetCells().ItemAt(c).Visual().IsBusy());
+		}
 	}
 }
