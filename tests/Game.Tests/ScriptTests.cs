@@ -542,5 +542,24 @@ namespace Game.Tests
 			// With no main game screen open the HUD action fails, and the failure is reported.
 			Assert.False(Act("Game", new GameActions2.SetHudVisibilityAction().GetName(), true));
 		}
+
+		class Switch : SwitchStatement { public override string GetTypeName() { return db.StringTable.Get(27016); } }
+
+		[Fact]
+		public void SwitchWhoseMatchingCaseFailsDoesNotRunTheDefault()
+		{
+			// switch (v) { case 1: Math.NoSuchFunction() default: a = 2 } return a
+			var statement = new Switch();
+			statement.Expressions().Add(R("v"));
+			var one = new CaseNode();
+			one.CaseValue().SetInt(1);
+			one.Add(Do("Math", "NoSuchFunction"));
+			statement.Cases().Add(one);
+			statement.Body().Add(Set("a", C(2)));
+			var main = Proc(new ScriptContainer(), "main", new[] { "v" }, new[] { "a" }, statement, Ret(R("a")));
+			Assert.Equal(2, Run(main, 5)[0].AsInt());
+			// The failing case fails the script; the default does not cover it up.
+			Assert.Null(Run(main, 1));
+		}
 	}
 }
