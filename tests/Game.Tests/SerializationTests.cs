@@ -99,6 +99,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AVariableUnderATakenNameIsRefusedAndTheTreeStillRoundTrips()
+		{
+			VariableCollection root = BuildTree();
+			Assert.Throws<System.ArgumentException>(() => root.Add(MakeVariable("speed", new DataValue(7))));
+			Assert.Equal(3, root.Count);
+
+			var loaded = new VariableCollection();
+			Assert.True(FormatRegistry.Load(new MemoryStream(Save(BinarySerializer.FileExtension, root)), BinarySerializer.FileExtension, loaded));
+			AssertSameTree(root, loaded);
+			Assert.Equal(42, loaded.FindVariable("speed").GetData().AsInt());
+		}
+
+		[Fact]
 		public void TheRegistryPicksTheSerializerByExtension()
 		{
 			FormatRegistry registry = FormatRegistry.Instance;
