@@ -123,6 +123,26 @@ namespace Game.Tests
 			Assert.True(saves.DeleteProfile("Carl"));
 		}
 
+		// Slot 0 is the live folder itself: saving under its text, or loading it as the last slot,
+		// leaves the live state as it is.
+		[Fact]
+		public void SavingOrLoadingSlotZeroKeepsTheLiveState()
+		{
+			SaveManager saves = SaveManager.Instance;
+			Profile erin = saves.CreateProfile("Erin");
+			Assert.True(saves.ActivateProfile(erin));
+			Assert.True(erin.TryGetItem(0, out SaveSlot live));
+			string scene = Path.Combine(Root, erin.SlotPath, "scene.txt");
+			File.WriteAllText(scene, "saved");
+
+			Assert.True(saves.SaveProfileAs(live.ReadDisplayText()));
+			Assert.Equal("saved", File.ReadAllText(scene));
+			Assert.True(saves.ResetCurrentLevel());
+			App.Widgets.WindowManager.Instance.CloseWindow(Play.Until(db.StringTable.Get(68806)));
+			Assert.Equal("saved", File.ReadAllText(scene));
+			Assert.True(saves.DeleteProfile("Erin"));
+		}
+
 		// The writer skips a volume at its default, so a profile read back must start from the
 		// defaults. The profile file is written under one hidden name and read under another, and
 		// the text format writes the type key under one id (47132) and matches it under another
