@@ -144,6 +144,43 @@ namespace Game.Tests
 			}
 		}
 
+		// A hint asked for while the last item flies points from the scene's drag handle to its
+		// switch with a line on the carrier's second track, which outlasts the flight; the level
+		// still completes as the item lands.
+		[Fact]
+		public void TheLastItemLandingFinishesTheLevelWhileAHintLinePlays()
+		{
+			PageModule level = OpenHoLevel();
+			var hoGame = (HoGameController)level.Form;
+			var layer = hoGame.FindChild<CarrierModule>();
+			var line = layer.GetSlot1Data();
+			line.AddKeyAtFrame(0);
+			line.AddKeyAtFrame(300);
+			line.SetWrapMode(TrackMode.Once);
+			var slot = new App.Drawing.DragSwitch();
+			slot.GetCaseTable().Add(new App.Cases.ConditionCase("plate", null));
+			var plate = Keyed(new App.Drawing.DragHandle(), "plate");
+			plate.SetLockedOverride(false);
+			slot.SetLockedOverride(false);
+			var view = hoGame.FindChild<SceneWidget>();
+			view.Scene.GetRoot().AddChild(slot);
+			view.Scene.GetRoot().AddChild(plate);
+			string command = GameActions2.HoFindObjectAction.ActionName;
+			try
+			{
+				Find(command, "cup0");
+				Assert.True(ScriptTests.Act("Game", command, "cup1"));
+				Assert.True(hoGame.TryUseHint(out _));
+				Play.Frames(20);
+				Assert.IsType<HoCompleteForm>(WindowManager.Instance.FindWindow(S.pae(60312)).Form);
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(S.pae(60312));
+				WindowManager.Instance.CloseWindow(level);
+			}
+		}
+
 		// The mask command finds the open mask level and uncovers the cover of that name: the cover
 		// flies to the icon that lists it, and the two are parted once it lands.
 		[Fact]
