@@ -279,6 +279,42 @@ namespace Game.Tests
 			}
 		}
 
+		// The quest hint's route on the map, from the current scene to the task's scene. The hall
+		// leads to the garden and the yard, which lead to each other; only the yard leads on to the
+		// cellar.
+		[Fact]
+		public void TheMapRouteGoesThroughTheNeighbourThatLeadsOn()
+		{
+			ObjectiveTracker tracker = SharedObjectiveTracker.Instance;
+			string[] names = { "map_from", "garden", "yard", "map_to" };
+			string[] scenes = { "hall", "garden", "yard", "cellar" };
+			uint[][] links = { new uint[] { 2, 3 }, new uint[] { 3, 1 }, new uint[] { 2, 1, 4 }, new uint[] { 3 } };
+			for (int i = 0; i < 4; i++)
+			{
+				var point = new Game.Maps.MapPoint();
+				point.SetKey((uint)i + 1);
+				point.SetName(names[i]);
+				point.SceneName = scenes[i];
+				foreach (uint target in links[i])
+				{
+					var link = new Game.Maps.MapLink();
+					link.WriteTargetId(target);
+					point.Add(link);
+				}
+				tracker.GetObjectives().Add(point);
+			}
+			try
+			{
+				var route = tracker.FindObjectives("map_from", "hall", "map_to", "cellar");
+				Assert.NotNull(route);
+				Assert.Equal(new[] { "cellar", "yard", "hall" }, route.ConvertAll(point => point.SceneName));
+			}
+			finally
+			{
+				tracker.DisposeAll();
+			}
+		}
+
 		[Fact]
 		public void EnablingADialogNodeAndChoosingIt()
 		{
