@@ -31,5 +31,19 @@ namespace Game.Tests
 			Play.Quit();
 			Assert.Empty((List<ModuleBase>)field.GetValue(ModuleCollection.Instance));
 		}
+
+		// The trace file is opened on the first write; when its folder is missing that write fails,
+		// and once the folder exists the next message reaches the file.
+		[Fact]
+		public void TheTraceLogWritesOnceItsFolderExists()
+		{
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "trace-" + System.IO.Path.GetRandomFileName());
+			var log = new Logging2.LogWriter(folder);
+			Assert.ThrowsAny<System.IO.IOException>(() => log.Write("lost"));
+			System.IO.Directory.CreateDirectory(folder);
+			log.Write("kept");
+			log.Dispose();
+			Assert.Contains("kept", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "TRACE.txt")));
+		}
 	}
 }
