@@ -407,5 +407,28 @@ namespace Game.Tests
 				tracker.DisposeAll();
 			}
 		}
+
+		// A tutorial file that names a lesson's key "lesson_key" (the older name of "key") loads the
+		// lesson with that key and its time limit.
+		[Fact]
+		public void ALessonStoredUnderTheOlderKeyNameLoadsItsKey()
+		{
+			var tutorial = new Lessons2.Tutorial();
+			tutorial.SetKeyValue("intro");
+			var lesson = new Lessons2.Lesson();
+			lesson.SetName("intro_1");
+			lesson.SetDuration(2f);
+			tutorial.Add(lesson);
+			var stream = new MemoryStream();
+			Assert.True(FormatRegistry.Save(stream, TextTreeFormat.FileExtension, tutorial));
+			string text = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Replace("\"key\"", "\"lesson_key\"");
+			// The stand-in StringTable's type-name keys, as in SerializationTests.
+			text = System.Text.RegularExpressions.Regex.Replace(text, "\"47132\"\\s*:\\s*(\"[^\"]*\")", "\"46988\":$1,\"47028\":$1");
+
+			var loaded = new Lessons2.Tutorial();
+			Assert.True(FormatRegistry.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)), TextTreeFormat.FileExtension, loaded));
+			Assert.Equal("intro_1", loaded.GetItem(0).GetName());
+			Assert.Equal(2f, loaded.GetItem(0).GetDuration());
+		}
 	}
 }
