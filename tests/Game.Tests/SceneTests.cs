@@ -121,5 +121,20 @@ namespace Game.Tests
 			door.GotoAndStop(5);
 			Assert.Equal(new Vector22(60, 20), door.GetOrigin());
 		}
+
+		// A 3 x 3 background grid spread over a 20 x 20 box centred on the origin: a point in the
+		// top-left cell next to its top-left corner is nearest to point (0, 0).
+		[Fact]
+		public void TheGridFindsTheNearestPointInItsFirstCell()
+		{
+			var grid = new Grids.Grid(3, 3);
+			grid.InterpolateCells(new Geometry.Quad(20f, 20f));
+			Assert.True(grid.FindNearest(new Vector22(-9f, -9f), out int row, out int column));
+			Assert.Equal(0, row);
+			Assert.Equal(0, column);
+			Assert.True(grid.FindNearest(new Vector22(2f, 9f), out row, out column));
+			Assert.Equal(2, row);
+			Assert.Equal(1, column);
+		}
 	}
 }
