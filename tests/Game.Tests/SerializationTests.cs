@@ -166,5 +166,42 @@ namespace Game.Tests
 			Assert.Null(App.FileSystem.ResourceRegistry.Instance.FindHandlersForUri("nowhere://a"));
 			Assert.False(App.FileSystem.FileSystemHelper.CreateDirectory("nowhere://a"));
 		}
+
+		// Loading children with a filter: an entry the filter refuses is skipped with its own
+		// children, and the entries after it are still read. A load that never ends fails here
+		// instead of stopping the run.
+		[Fact]
+		public async System.Threading.Tasks.Task LoadingChildrenSkipsARefusedEntryAndItsChildren()
+		{
+			var folder = new VariableFolder();
+			folder.SetName("audio");
+			folder.Add(MakeVariable("muted", new DataValue(true)));
+			var stream = new MemoryStream();
+			Assert.True(FormatRegistry.SaveChildren(stream, BinarySerializer.FileExtension, null, null,
+				MakeVariable("speed", new DataValue(42)), folder, MakeVariable("title", new DataValue("hello world"))));
+
+			var loaded = new VariableCollection();
+			ElementFilter noFolder = (parent, child) => !(child is VariableFolder);
+			var load = System.Threading.Tasks.Task.Run(() => FormatRegistry.LoadInto(new MemoryStream(stream.ToArray()), BinarySerializer.FileExtension, loaded, noFolder, null));
+			Assert.Same(load, await System.Threading.Tasks.Task.WhenAny(load, System.Threading.Tasks.Task.Delay(10000)));
+			Assert.True(await load);
+			Assert.Equal(2, loaded.Count);
+			Assert.NotNull(loaded.FindVariable("title"));
+			Assert.Null(loaded.FindVariable("muted"));
+		}
+
+		// The resource catalogue finds a renamed resource by its new name only, and removes it
+		// under that name.
+		[Fact]
+		public void ARenamedResourceIsFoundByItsNewNameOnly()
+		{
+			var manager = new Resources.ResourceManager();
+			var sound = manager.CreateResource<Resources.SoundResource>("click", "sounds", "sounds/click.wav");
+			Assert.True(manager.RenameResource("click", "tap"));
+			Assert.Same(sound, manager.FindResource("tap"));
+			Assert.Null(manager.FindResource("click"));
+			Assert.True(manager.RemoveResource("tap"));
+			Assert.Null(manager.FindResource("tap"));
+		}
 	}
 }
