@@ -87,7 +87,7 @@ namespace Components
 			return theRadians * 57.29578f;
 		}
 
-		public static float InvSqrtFast(float value)
+		public static float SqrtFast(float value)
 		{
 			ValueUnion union = MathUtil.UnionPool.Take();
 			union.SingleValue = value;

@@ -93,7 +93,7 @@ namespace Geometry
 				{
 					//数据转换提速
 					@as = 1f / o;
-					y = Components.MathUtil.InvSqrtFast( y );
+					y = Components.MathUtil.SqrtFast( y );
 					x = ( -g + y ) * @as;
 					// If the '+' root is negative, the '-' root is tried; the result is not
 					// checked again.

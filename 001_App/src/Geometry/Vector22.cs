@@ -144,7 +144,7 @@ namespace Geometry {
 
         public float FastLength()
         {
-            return Components.MathUtil.InvSqrtFast(X * X + Y * Y);
+            return Components.MathUtil.SqrtFast(X * X + Y * Y);
         }
 
         public float LengthSquared()

@@ -686,7 +686,7 @@ namespace App.Drawing
                             quad.GetVertex1().SetExtent(uv1);
                             quad.GetVertex2().SetExtent(uv2);
                         }
-                        // This reads as a squared length. Its inverse square root is taken below,
+                        // This reads as a squared length. Its square root is taken below,
                         // and the partial tile's UV is cut down in proportion to the gap that
                         // remains.
                         lengthA = (this.RenderItems.GetAt(1).GetVertex0().AsPoint() - pointA).LengthSquared();
@@ -696,7 +696,7 @@ namespace App.Drawing
                         // width is produced.
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
-                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            longest = Components.MathUtil.SqrtFast(longest);
                             tileSize = longest * tileSize / span;
                             uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                             uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
@@ -750,7 +750,7 @@ namespace App.Drawing
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
-                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            longest = Components.MathUtil.SqrtFast(longest);
                             tileSize = longest * tileSize / span;
                             uv1 = uv0 + new Geometry.Vector22(tileSize, 0f);
                             uv2 = uv3 + new Geometry.Vector22(tileSize, 0f);
@@ -803,7 +803,7 @@ namespace App.Drawing
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
-                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            longest = Components.MathUtil.SqrtFast(longest);
                             tileSize = longest * tileSize / span;
                             uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                             uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
@@ -853,7 +853,7 @@ namespace App.Drawing
                         longest = Math.Max(lengthA, lengthB);
                         if (!Components.MathUtil.Approximately(longest, 0f, 1E-05f))
                         {
-                            longest = Components.MathUtil.InvSqrtFast(longest);
+                            longest = Components.MathUtil.SqrtFast(longest);
                             tileSize = longest * tileSize / span;
                             uv3 = uv0 + new Geometry.Vector22(0f, tileSize);
                             uv2 = uv1 + new Geometry.Vector22(0f, tileSize);
