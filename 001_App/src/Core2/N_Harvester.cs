@@ -346,7 +346,7 @@ namespace Core2
                     Rows = ReaderExtensions.ReadUInt32(saver);
                     return true;
                 case TileAttribute.SetTags:
-                    ReaderExtensions.ReadAkvCollection(saver, Tags);
+                    ReaderExtensions.ReadCollection(saver, Tags);
                     Tags.Sort();
                     return true;
             }
@@ -372,7 +372,7 @@ namespace Core2
                     saver.Write(Rows);
                     return true;
                 case TileAttribute.SetTags:
-                    WriterExtensions.WriteBoolCollection(saver, Tags);
+                    WriterExtensions.WriteCollection(saver, Tags);
                     return true;
             }
             return false;

@@ -364,12 +364,12 @@ namespace Enumerators
 
 		public static bool SerializeItems(AttributeWriter theSerializer, ResizableArray<TItem> theArray)
 		{
-			return WriterExtensions.WriteBoolCollection<TItem>(theSerializer, theArray);
+			return WriterExtensions.WriteCollection<TItem>(theSerializer, theArray);
 		}
 
 		public static bool DeserializeItems(AttributeReader theSerializer, ResizableArray<TItem> theArray)
 		{
-			return ReaderExtensions.ReadAkvCollection<TItem>(theSerializer, theArray);
+			return ReaderExtensions.ReadCollection<TItem>(theSerializer, theArray);
 		}
 
 		protected TItem[] items;

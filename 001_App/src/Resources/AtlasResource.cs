@@ -183,7 +183,7 @@ namespace Resources
             {
                 case AtlasAttribute.Atlas:
                     // The tags are sorted after reading so binary search in HasTag2 stays valid.
-                    theValue.ReadAkvCollection(TagsValue);
+                    theValue.ReadCollection(TagsValue);
                     TagsValue.Sort();
                     return true;
             }
@@ -197,7 +197,7 @@ namespace Resources
             switch (aAttr)
             {
                 case AtlasAttribute.Atlas:
-                    theValue.WriteBoolCollection(TagsValue);
+                    theValue.WriteCollection(TagsValue);
                     return true;
             }
 

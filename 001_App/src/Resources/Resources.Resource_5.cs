@@ -420,7 +420,7 @@ namespace Resources
                 this.group = ReaderExtensions.ReadString( theValue );
                 return true;
             case AttributeId2.Tags:
-                ReaderExtensions.ReadAkvCollection( theValue, this.tags );
+                ReaderExtensions.ReadCollection( theValue, this.tags );
                 // Tags are sorted after reading so BinarySearch works.
                 this.tags.Sort( );
                 return true;
@@ -443,7 +443,7 @@ namespace Resources
                 theValue.Write( this.group );
                 return true;
             case AttributeId2.Tags:
-                WriterExtensions.WriteBoolCollection( theValue, this.tags );
+                WriterExtensions.WriteCollection( theValue, this.tags );
                 return true;
             default:
                 return base.GetAttribute( theIndex, theValue );

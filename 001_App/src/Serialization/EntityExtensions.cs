@@ -152,53 +152,53 @@ namespace Serialization
         /// null for a non-null collection, because TItem was just matched to that type. Any other
         /// item type, Distance included, throws.
         /// </summary>
-        public static Boolean ReadAkvCollection<TItem>(this AttributeReader reader, ICollection<TItem> theCollection)
+        public static Boolean ReadCollection<TItem>(this AttributeReader reader, ICollection<TItem> theCollection)
         {
             var itemType = typeof(TItem);
             if (itemType == typeof(bool))
-                return ReadAkvCollection(reader, theCollection as ICollection<bool>);
+                return ReadCollection(reader, theCollection as ICollection<bool>);
             else
             if (itemType == typeof(byte))
-                return ReadAkvCollection(reader, theCollection as ICollection<byte>);
+                return ReadCollection(reader, theCollection as ICollection<byte>);
             else
             if (itemType == typeof(sbyte))
-                return ReadAkvCollection(reader, theCollection as ICollection<sbyte>);
+                return ReadCollection(reader, theCollection as ICollection<sbyte>);
             else
             if (itemType == typeof(short))
-                return ReadAkvCollection(reader, theCollection as ICollection<short>);
+                return ReadCollection(reader, theCollection as ICollection<short>);
             else
             if (itemType == typeof(ushort))
-                return ReadAkvCollection(reader, theCollection as ICollection<ushort>);
+                return ReadCollection(reader, theCollection as ICollection<ushort>);
             else
             if (itemType == typeof(int))
-                return ReadAkvCollection(reader, theCollection as ICollection<int>);
+                return ReadCollection(reader, theCollection as ICollection<int>);
             else
             if (itemType == typeof(uint))
-                return ReadAkvCollection(reader, theCollection as ICollection<uint>);
+                return ReadCollection(reader, theCollection as ICollection<uint>);
             else
             if (itemType == typeof(long))
-                return ReadAkvCollection(reader, theCollection as ICollection<long>);
+                return ReadCollection(reader, theCollection as ICollection<long>);
             else
             if (itemType == typeof(ulong))
-                return ReadAkvCollection(reader, theCollection as ICollection<ulong>);
+                return ReadCollection(reader, theCollection as ICollection<ulong>);
             else
             if (itemType == typeof(char))
-                return ReadAkvCollection(reader, theCollection as ICollection<char>);
+                return ReadCollection(reader, theCollection as ICollection<char>);
             else
             if (itemType == typeof(float))
-                return ReadAkvCollection(reader, theCollection as ICollection<float>);
+                return ReadCollection(reader, theCollection as ICollection<float>);
             else
             if (itemType == typeof(double))
-                return ReadAkvCollection(reader, theCollection as ICollection<double>);
+                return ReadCollection(reader, theCollection as ICollection<double>);
             else
             if (itemType == typeof(string))
-                return ReadAkvCollection(reader, theCollection as ICollection<string>);
+                return ReadCollection(reader, theCollection as ICollection<string>);
             else
             if (itemType == typeof(DateTime))
-                return ReadAkvCollection(reader, theCollection as ICollection<DateTime>);
+                return ReadCollection(reader, theCollection as ICollection<DateTime>);
             else
             if (itemType == typeof(Color2))
-                return ReadAkvCollection(reader, theCollection as ICollection<Color2>);
+                return ReadCollection(reader, theCollection as ICollection<Color2>);
             throw new Exception("No /Read support for ICollection<" + itemType.ToString() + ">");
         }
 
@@ -207,7 +207,7 @@ namespace Serialization
         /// Otherwise the collection is cleared first, so it ends up holding only what was read.
         /// Reading stops at the first item that is missing or fails to parse.
         /// </summary>
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<bool> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<bool> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -218,7 +218,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<byte> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<byte> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -229,7 +229,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<sbyte> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<sbyte> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -240,7 +240,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<short> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<short> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -251,7 +251,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<ushort> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<ushort> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -262,7 +262,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<int> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<int> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -273,7 +273,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<uint> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<uint> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -284,7 +284,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<long> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<long> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -295,7 +295,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<ulong> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<ulong> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -306,7 +306,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<char> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<char> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -317,7 +317,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<float> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<float> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -328,7 +328,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<double> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<double> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -339,7 +339,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<string> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<string> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -350,7 +350,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<DateTime> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<DateTime> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -361,7 +361,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean ReadAkvCollection(this AttributeReader reader, ICollection<Color2> theCollection)
+        public static Boolean ReadCollection(this AttributeReader reader, ICollection<Color2> theCollection)
         {
             if (theCollection == null || reader == null)
                 return false;
@@ -1116,26 +1116,26 @@ namespace Serialization
         /// Dispatches to a typed overload for bool, string, byte, int and float. Any other item
         /// type must be a collection of IPersistable items, or the call throws.
         /// </summary>
-        public static Boolean WriteBoolCollection<TItem>(this AttributeWriter writer, ICollection<TItem> theCollection)
+        public static Boolean WriteCollection<TItem>(this AttributeWriter writer, ICollection<TItem> theCollection)
         {
             var itemType = typeof(TItem);
             if (itemType == typeof(bool))
-                return WriteBoolCollection(writer, theCollection as ICollection<bool>);
+                return WriteCollection(writer, theCollection as ICollection<bool>);
             else
             if (itemType == typeof(string))
-                return WriteBoolCollection(writer, theCollection as ICollection<string>);
+                return WriteCollection(writer, theCollection as ICollection<string>);
             else
             if (itemType == typeof(byte))
-                return WriteBoolCollection(writer, theCollection as ICollection<byte>);
+                return WriteCollection(writer, theCollection as ICollection<byte>);
             else
             if (itemType == typeof(int))
-                return WriteBoolCollection(writer, theCollection as ICollection<int>);
+                return WriteCollection(writer, theCollection as ICollection<int>);
             else
             if (itemType == typeof(float))
-                return WriteBoolCollection(writer, theCollection as ICollection<float>);
+                return WriteCollection(writer, theCollection as ICollection<float>);
             var persistables = theCollection as IEnumerable<IPersistable>;
             if (persistables != null)
-                return WriteBoolCollection(writer, new List<IPersistable>(persistables));
+                return WriteCollection(writer, new List<IPersistable>(persistables));
             else
                 throw new NotImplementedException("No /Write support for ICollection<" + itemType + ">");
         }
@@ -1144,7 +1144,7 @@ namespace Serialization
         /// Returns false if either argument is null. Each element becomes one Write call, in
         /// enumeration order.
         /// </summary>
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<bool> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<bool> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1153,7 +1153,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<char> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<char> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1162,7 +1162,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<string> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<string> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1171,7 +1171,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<byte> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<byte> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1180,7 +1180,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<int> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<int> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1189,7 +1189,7 @@ namespace Serialization
             return true;
         }
 
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<float> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<float> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;
@@ -1202,7 +1202,7 @@ namespace Serialization
         /// Each item serializes itself into the same writer, so the items' outputs follow one
         /// another in enumeration order.
         /// </summary>
-        public static Boolean WriteBoolCollection(this AttributeWriter writer, ICollection<IPersistable> theCollection)
+        public static Boolean WriteCollection(this AttributeWriter writer, ICollection<IPersistable> theCollection)
         {
             if (theCollection == null || writer == null)
                 return false;

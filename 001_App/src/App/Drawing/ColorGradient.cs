@@ -134,7 +134,7 @@ namespace App.Drawing
 			if (name == StringTable.pae(39360))
             {
                 ResizableArray<string> data = new ResizableArray<string>();
-                ReaderExtensions.ReadAkvCollection(reader, data);
+                ReaderExtensions.ReadCollection(reader, data);
 
 				// The collected text is parsed with the invariant culture, so decimal points do
 				// not depend on the machine locale.

@@ -337,7 +337,7 @@ namespace App.Drawing
             if (name == db.StringTable.Get(8632))
             {
                 Enumerators.ResizableArray<string> temp = new Enumerators.ResizableArray<string>();
-                Serialization.ReaderExtensions.ReadAkvCollection(reader, temp);
+                Serialization.ReaderExtensions.ReadCollection(reader, temp);
                 Grids.Grid source = Grids.Grid.Parse(temp.ToString(), CultureInfo.InvariantCulture);
                 if (source != null)
                 {
