@@ -1,5 +1,5 @@
 namespace Appearance
 {
 	/// <summary>StyleState's attribute.</summary>
-	public enum bhf { Value = 6 }
+	public enum StyleStateAttribute { Value = 6 }
 }

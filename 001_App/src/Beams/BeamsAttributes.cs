@@ -29,13 +29,13 @@ namespace Beams
 	public enum ValveAttribute { Open = 9, OpenAction, CloseAction }
 	public enum ValveStatesAttribute { States = 8 }
 	/// <summary>SlideElement's attributes.</summary>
-	public enum bgx { IsPaused = 17, Order, Caption }
+	public enum SlideElementAttribute { IsPaused = 17, Order, Caption }
 	/// <summary>SlideCell's attributes.</summary>
-	public enum bha { ElementName = 10, Index }
+	public enum SlideCellAttribute { ElementName = 10, Index }
 	/// <summary>Slide's attributes.</summary>
-	public enum bhd { ScriptName = 10 }
+	public enum SlideAttribute { ScriptName = 10 }
 	/// <summary>SpotLight's attributes.</summary>
-	public enum bhi { OverlayImageName = 9, BaseImageName, IsVisible }
+	public enum SpotLightAttribute { OverlayImageName = 9, BaseImageName, IsVisible }
 
 	/// <summary>
 	/// Kind of a neuron link: a neutral link passes the signal both ways; an excitatory or

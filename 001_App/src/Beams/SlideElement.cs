@@ -55,7 +55,7 @@ namespace Beams
 		/// </summary>
 		protected SlideCell PendingCell;
 		/// <summary>
-		/// Names for attribute indices 17 to 19, in the bgx order IsPaused, Order, Caption.
+		/// Names for attribute indices 17 to 19, in the SlideElementAttribute order IsPaused, Order, Caption.
 		/// </summary>
 		private static readonly AttributeNameTable AttributeNames=new AttributeNameTable(new String[]{StringTable.pae(76324),StringTable.pae(76342),StringTable.pae(76356)});
 
@@ -279,20 +279,20 @@ namespace Beams
 
 		public override bool SetAttribute(int index,AttributeReader reader)
 		{
-			bgx attribute=(bgx)index;
+			SlideElementAttribute attribute=(SlideElementAttribute)index;
 			switch(attribute)
 			{
-			case bgx.IsPaused:
+			case SlideElementAttribute.IsPaused:
 			{
 				SetIsPaused(ReaderExtensions.ReadBool(reader));
 				return true;
 			}
-			case bgx.Order:
+			case SlideElementAttribute.Order:
 			{
 				SetOrder(ReaderExtensions.ReadInt32(reader));
 				return true;
 			}
-			case bgx.Caption:
+			case SlideElementAttribute.Caption:
 			{
 				SetCaption(ReaderExtensions.ReadString(reader));
 				return true;
@@ -303,20 +303,20 @@ namespace Beams
 
 		public override bool GetAttribute(int index,AttributeWriter writer)
 		{
-			bgx attribute=(bgx)index;
+			SlideElementAttribute attribute=(SlideElementAttribute)index;
 			switch(attribute)
 			{
-			case bgx.IsPaused:
+			case SlideElementAttribute.IsPaused:
 			{
 				writer.Write(GetIsPaused());
 				return true;
 			}
-			case bgx.Order:
+			case SlideElementAttribute.Order:
 			{
 				writer.Write(Order);
 				return true;
 			}
-			case bgx.Caption:
+			case SlideElementAttribute.Caption:
 			{
 				writer.Write(Caption);
 				return true;
@@ -327,18 +327,18 @@ namespace Beams
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			bgx attribute=(bgx)index;
+			SlideElementAttribute attribute=(SlideElementAttribute)index;
 			switch(attribute)
 			{
-			case bgx.IsPaused:
+			case SlideElementAttribute.IsPaused:
 			{
 				return !isPaused;
 			}
-			case bgx.Order:
+			case SlideElementAttribute.Order:
 			{
 				return Order==int.MinValue;
 			}
-			case bgx.Caption:
+			case SlideElementAttribute.Caption:
 			{
 				return String.IsNullOrEmpty(Caption);
 			}
@@ -454,7 +454,7 @@ namespace Beams
 		/// </summary>
 		protected int Index=int.MinValue;
 		/// <summary>
-		/// Names for attribute indices 10 and 11, in the bha order ElementName, Index.
+		/// Names for attribute indices 10 and 11, in the SlideCellAttribute order ElementName, Index.
 		/// </summary>
 		private static readonly AttributeNameTable AttributeNames=new AttributeNameTable(new String[]{StringTable.pae(76424),StringTable.pae(76442)});
 
@@ -592,15 +592,15 @@ namespace Beams
 
 		public override bool SetAttribute(int index,AttributeReader reader)
 		{
-			bha attribute=(bha)index;
+			SlideCellAttribute attribute=(SlideCellAttribute)index;
 			switch(attribute)
 			{
-			case bha.ElementName:
+			case SlideCellAttribute.ElementName:
 			{
 				SetElementName(ReaderExtensions.ReadString(reader));
 				return true;
 			}
-			case bha.Index:
+			case SlideCellAttribute.Index:
 			{
 				// Writes the field directly without marking dirty, so a loaded Index takes effect
 				// at the next name lookup.
@@ -613,15 +613,15 @@ namespace Beams
 
 		public override bool GetAttribute(int index,AttributeWriter writer)
 		{
-			bha attribute=(bha)index;
+			SlideCellAttribute attribute=(SlideCellAttribute)index;
 			switch(attribute)
 			{
-			case bha.ElementName:
+			case SlideCellAttribute.ElementName:
 			{
 				writer.Write(ElementName);
 				return true;
 			}
-			case bha.Index:
+			case SlideCellAttribute.Index:
 			{
 				writer.Write(Index);
 				return true;
@@ -632,14 +632,14 @@ namespace Beams
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			bha attribute=(bha)index;
+			SlideCellAttribute attribute=(SlideCellAttribute)index;
 			switch(attribute)
 			{
-			case bha.ElementName:
+			case SlideCellAttribute.ElementName:
 			{
 				return String.IsNullOrEmpty(ElementName);
 			}
-			case bha.Index:
+			case SlideCellAttribute.Index:
 			{
 				return Index==int.MinValue;
 			}
@@ -818,10 +818,10 @@ namespace Beams
 
 		public override bool SetAttribute(int index,AttributeReader reader)
 		{
-			bhd attribute=(bhd)index;
+			SlideAttribute attribute=(SlideAttribute)index;
 			switch(attribute)
 			{
-			case bhd.ScriptName:
+			case SlideAttribute.ScriptName:
 			{
 				ScriptName=ReaderExtensions.ReadString(reader);
 				return true;
@@ -832,10 +832,10 @@ namespace Beams
 
 		public override bool GetAttribute(int index,AttributeWriter writer)
 		{
-			bhd attribute=(bhd)index;
+			SlideAttribute attribute=(SlideAttribute)index;
 			switch(attribute)
 			{
-			case bhd.ScriptName:
+			case SlideAttribute.ScriptName:
 			{
 				writer.Write(ScriptName);
 				return true;
@@ -846,10 +846,10 @@ namespace Beams
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			bhd attribute=(bhd)index;
+			SlideAttribute attribute=(SlideAttribute)index;
 			switch(attribute)
 			{
-			case bhd.ScriptName:
+			case SlideAttribute.ScriptName:
 			{
 				return String.IsNullOrEmpty(ScriptName);
 			}
@@ -1031,10 +1031,10 @@ namespace Appearance
 
 		public override bool SetAttribute(int index,AttributeReader reader)
 		{
-			bhf attribute=(bhf)index;
+			StyleStateAttribute attribute=(StyleStateAttribute)index;
 			switch(attribute)
 			{
-			case bhf.Value:
+			case StyleStateAttribute.Value:
 			{
 				Value=Vector22.Read(reader);
 				return true;
@@ -1045,10 +1045,10 @@ namespace Appearance
 
 		public override bool GetAttribute(int index,AttributeWriter writer)
 		{
-			bhf attribute=(bhf)index;
+			StyleStateAttribute attribute=(StyleStateAttribute)index;
 			switch(attribute)
 			{
-			case bhf.Value:
+			case StyleStateAttribute.Value:
 			{
 				Vector22.Write(writer,Value);
 				return true;
@@ -1059,10 +1059,10 @@ namespace Appearance
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			bhf attribute=(bhf)index;
+			StyleStateAttribute attribute=(StyleStateAttribute)index;
 			switch(attribute)
 			{
-			case bhf.Value:
+			case StyleStateAttribute.Value:
 			{
 				return Value==Vector22.Zero;
 			}

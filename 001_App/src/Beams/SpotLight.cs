@@ -250,20 +250,20 @@ namespace Beams
 
 		public override bool SetAttribute(int index,AttributeReader reader)
 		{
-			bhi attribute=(bhi)index;
+			SpotLightAttribute attribute=(SpotLightAttribute)index;
 			switch(attribute)
 			{
-			case bhi.OverlayImageName:
+			case SpotLightAttribute.OverlayImageName:
 			{
 				SetOverlayImageName(ReaderExtensions.ReadString(reader));
 				return true;
 			}
-			case bhi.BaseImageName:
+			case SpotLightAttribute.BaseImageName:
 			{
 				SetBaseImageName(ReaderExtensions.ReadString(reader));
 				return true;
 			}
-			case bhi.IsVisible:
+			case SpotLightAttribute.IsVisible:
 			{
 				SetVisible(ReaderExtensions.ReadBool(reader));
 				return true;
@@ -274,20 +274,20 @@ namespace Beams
 
 		public override bool GetAttribute(int index,AttributeWriter writer)
 		{
-			bhi attribute=(bhi)index;
+			SpotLightAttribute attribute=(SpotLightAttribute)index;
 			switch(attribute)
 			{
-			case bhi.OverlayImageName:
+			case SpotLightAttribute.OverlayImageName:
 			{
 				writer.Write(OverlayImageName);
 				return true;
 			}
-			case bhi.BaseImageName:
+			case SpotLightAttribute.BaseImageName:
 			{
 				writer.Write(BaseImageName);
 				return true;
 			}
-			case bhi.IsVisible:
+			case SpotLightAttribute.IsVisible:
 			{
 				writer.Write(IsVisible);
 				return true;
@@ -298,18 +298,18 @@ namespace Beams
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			bhi attribute=(bhi)index;
+			SpotLightAttribute attribute=(SpotLightAttribute)index;
 			switch(attribute)
 			{
-			case bhi.OverlayImageName:
+			case SpotLightAttribute.OverlayImageName:
 			{
 				return OverlayImageName==String.Empty;
 			}
-			case bhi.BaseImageName:
+			case SpotLightAttribute.BaseImageName:
 			{
 				return BaseImageName==String.Empty;
 			}
-			case bhi.IsVisible:
+			case SpotLightAttribute.IsVisible:
 			{
 				return IsVisible;
 			}
