@@ -200,7 +200,7 @@ namespace Components
         /// 0.0001.
         /// </summary>
         const int FX_FLOAT_DECIMAL = 4;
-        private Int64 INNER_SCELTON;
+        private Int64 rawValue;
 
         private static readonly Int64 FX_FLOAT_SCALE;
 
@@ -210,33 +210,33 @@ namespace Components
 
         public Int64 GetRawValue()
         {
-            return INNER_SCELTON;
+            return rawValue;
         }
 
         public Distance(float fx)
         {
-            INNER_SCELTON = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
+            rawValue = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
         }
         public Distance(double fx)
         {
-            INNER_SCELTON = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
+            rawValue = (Int64)Math.Round(FX_FLOAT_SCALE * fx);
         }
         public Distance(Int32 ix)
         {
-            INNER_SCELTON = ix * FX_FLOAT_SCALE;
+            rawValue = ix * FX_FLOAT_SCALE;
         }
         public Distance(Int64 ix)
         {
-            INNER_SCELTON = ix * FX_FLOAT_SCALE;
+            rawValue = ix * FX_FLOAT_SCALE;
         }
         public Distance(Int32 ix, params int[] theFractions)
         {
             // Each extra argument is the next decimal digit. Distance(3, 1, 2, 5) gives 30000 +
             // 1000 + 200 + 50 = 31250, which is 3.125.
-            INNER_SCELTON = ix * FX_FLOAT_SCALE;
+            rawValue = ix * FX_FLOAT_SCALE;
             for (int i = 0; i < theFractions.Length; i++)
             {
-                INNER_SCELTON += theFractions[i] * MathUtil.Pow(10L, (uint)(FX_FLOAT_DECIMAL - i - 1));
+                rawValue += theFractions[i] * MathUtil.Pow(10L, (uint)(FX_FLOAT_DECIMAL - i - 1));
             }
         }
 
@@ -246,7 +246,7 @@ namespace Components
         }
         public override int GetHashCode()
         {
-            return INNER_SCELTON.GetHashCode();
+            return rawValue.GetHashCode();
         }
 
         public override string ToString()
@@ -255,7 +255,7 @@ namespace Components
         }
         public bool Equals(Distance rhs)
         {
-            return rhs.INNER_SCELTON == INNER_SCELTON;
+            return rhs.rawValue == rawValue;
         }
 
         // Converting.
@@ -264,7 +264,7 @@ namespace Components
             StringBuilder sb = new StringBuilder();
             // Values between -1 and 0 truncate to an integer part of 0, which prints without a
             // sign, so the minus is added here. Raw -5000 prints as -0.5.
-            if (INNER_SCELTON < 0 && ToInt64() == 0)
+            if (rawValue < 0 && ToInt64() == 0)
             {
                 sb.Append('-');
             }
@@ -289,7 +289,7 @@ namespace Components
                 int power = MathUtil.Pow(10, (uint)i);
                 // Remainders of negative values are negative, and Abs turns them back into plain
                 // digits.
-                long digit = Math.Abs(INNER_SCELTON % (power * 10) / power);
+                long digit = Math.Abs(rawValue % (power * 10) / power);
                 if (digit != 0 || hasDigits || i == FX_FLOAT_DECIMAL - 1)
                 {
                     hasDigits = true;
@@ -308,103 +308,103 @@ namespace Components
 
         public float ToSingle()
         {
-            return (float)INNER_SCELTON / (float)FX_FLOAT_SCALE;
+            return (float)rawValue / (float)FX_FLOAT_SCALE;
         }
         public double ToDouble()
         {
-            return (double)INNER_SCELTON / (double)FX_FLOAT_SCALE;
+            return (double)rawValue / (double)FX_FLOAT_SCALE;
         }
         public Int32 ToInt32()
         {
             // Truncates toward zero, so -1.5 becomes -1.
-            return (Int32)(INNER_SCELTON / FX_FLOAT_SCALE);
+            return (Int32)(rawValue / FX_FLOAT_SCALE);
         }
         public Int64 ToInt64()
         {
-            return INNER_SCELTON / FX_FLOAT_SCALE;
+            return rawValue / FX_FLOAT_SCALE;
         }
 
         public static Distance FromRaw(Int64 rawValue)
         {
             Distance result;
-            result.INNER_SCELTON = rawValue;
+            result.rawValue = rawValue;
             return result;
         }
 
         public static bool operator ==(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON == rhs.INNER_SCELTON;
+            return lhs.rawValue == rhs.rawValue;
         }
         public static bool operator !=(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON != rhs.INNER_SCELTON;
+            return lhs.rawValue != rhs.rawValue;
         }
 
         public static Distance operator +(Distance lhs, Distance rhs)
         {
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON + rhs.INNER_SCELTON;
+            lhs.rawValue = lhs.rawValue + rhs.rawValue;
             return lhs;
         }
         public static Distance operator -(Distance lhs, Distance rhs)
         {
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON - rhs.INNER_SCELTON;
+            lhs.rawValue = lhs.rawValue - rhs.rawValue;
             return lhs;
         }
         public static Distance operator *(Distance lhs, Distance rhs)
         {
             // Computes a × b / 10^4. For example, 1.5 × 2 is 15000 × 20000 / 10000 = 30000. The
             // raw product wraps once it exceeds the Int64 range.
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON * rhs.INNER_SCELTON / FX_FLOAT_SCALE;
+            lhs.rawValue = lhs.rawValue * rhs.rawValue / FX_FLOAT_SCALE;
             return lhs;
         }
         public static Distance operator *(Distance lhs, int rhs)
         {
             // An int factor needs no rescaling.
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON * rhs;
+            lhs.rawValue = lhs.rawValue * rhs;
             return lhs;
         }
         public static Distance operator *(int lhs, Distance rhs)
         {
-            rhs.INNER_SCELTON = lhs * rhs.INNER_SCELTON;
+            rhs.rawValue = lhs * rhs.rawValue;
             return rhs;
         }
         public static Distance operator /(Distance lhs, Distance rhs)
         {
             // The dividend is scaled up first. For example, 1.5 / 2 is 15000 × 10000 / 20000 =
             // 7500, which is 0.75. A zero divisor throws.
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON * FX_FLOAT_SCALE / rhs.INNER_SCELTON;
+            lhs.rawValue = lhs.rawValue * FX_FLOAT_SCALE / rhs.rawValue;
             return lhs;
         }
         public static Distance operator /(Distance lhs, int rhs)
         {
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON / rhs;
+            lhs.rawValue = lhs.rawValue / rhs;
             return lhs;
         }
         public static Distance operator %(Distance lhs, Distance rhs)
         {
-            lhs.INNER_SCELTON = lhs.INNER_SCELTON % rhs.INNER_SCELTON;
+            lhs.rawValue = lhs.rawValue % rhs.rawValue;
             return lhs;
         }
 
         public static bool operator >(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON > rhs.INNER_SCELTON;
+            return lhs.rawValue > rhs.rawValue;
         }
         public static bool operator <(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON < rhs.INNER_SCELTON;
+            return lhs.rawValue < rhs.rawValue;
         }
         public static bool operator >=(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON >= rhs.INNER_SCELTON;
+            return lhs.rawValue >= rhs.rawValue;
         }
         public static bool operator <=(Distance lhs, Distance rhs)
         {
-            return lhs.INNER_SCELTON <= rhs.INNER_SCELTON;
+            return lhs.rawValue <= rhs.rawValue;
         }
         public static Distance operator -(Distance theFixd)
         {
-            theFixd.INNER_SCELTON = -theFixd.INNER_SCELTON;
+            theFixd.rawValue = -theFixd.rawValue;
             return theFixd;
         }
 
@@ -467,7 +467,7 @@ namespace Components
             // then subtracted, so "-0.5" gives -5000 rather than 5000.
             bool isNegative = integerText.TrimStart().StartsWith(negativeSign, StringComparison.InvariantCulture);
 
-            result.INNER_SCELTON = parsed * FX_FLOAT_SCALE;
+            result.rawValue = parsed * FX_FLOAT_SCALE;
             if (index >= 0)
             {
                 strValue = strValue.Substring(index + 1);
@@ -481,7 +481,7 @@ namespace Components
                         return false;
                     }
                     long fraction = parsed * MathUtil.Pow(10L, (uint)(FX_FLOAT_DECIMAL - index - 1));
-                    result.INNER_SCELTON = isNegative ? result.INNER_SCELTON - fraction : result.INNER_SCELTON + fraction;
+                    result.rawValue = isNegative ? result.rawValue - fraction : result.rawValue + fraction;
                 }
             }
 
