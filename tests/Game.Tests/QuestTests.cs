@@ -40,7 +40,7 @@ namespace Game.Tests
 		// The quest screen, opened by Session.LoadScene, with the children its layout would hold
 		// built in code (the layout is not part of this source): the scene view, the hidden
 		// close-up view and one bar slot. A pressed scene view takes the pointer only while its
-		// Clickable flag is off, as a layout sets it.
+		// click-through flag is off, as a layout sets it.
 		sealed class Quest : IDisposable
 		{
 			public QuestScreen Screen;
@@ -100,7 +100,7 @@ namespace Game.Tests
 				var view = new SceneWidget();
 				view.SetKey(key);
 				view.SetBounds(bounds);
-				view.SetClickable(false);
+				view.SetClickThrough(false);
 				return Play.Add(Screen, view);
 			}
 

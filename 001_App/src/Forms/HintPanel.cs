@@ -341,7 +341,7 @@ namespace Forms {
       }
       if (SecondaryButton != null) {
         SecondaryButton.SetEnabled(true);
-        SecondaryButton.SetClickable(false);
+        SecondaryButton.SetClickThrough(false);
       }
       if (FadeAnimation != null)
         FadeAnimation.SetProgress(0f);
@@ -387,7 +387,7 @@ namespace Forms {
           HiddenButton.Visible = true;
         if (SecondaryButton != null) {
           SecondaryButton.SetEnabled(false);
-          SecondaryButton.SetClickable(true);
+          SecondaryButton.SetClickThrough(true);
         }
         if (Gauge != null)
           Gauge.Visible = true;

@@ -185,8 +185,8 @@ namespace Guidance
 			// element inside its scene is.
 			if (string.IsNullOrEmpty(effect.SceneName) || string.IsNullOrEmpty(effect.GetHint()))
 			{
-				// Clickable, disabled or hidden widgets are not pointed at.
-				if (widget.Clickable() || !widget.Enabled() || !widget.WorldVisible)
+				// Click-through, disabled or hidden widgets are not pointed at.
+				if (widget.IsClickThrough() || !widget.Enabled() || !widget.WorldVisible)
 				{
 					return null;
 				}

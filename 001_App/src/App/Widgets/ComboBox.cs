@@ -105,7 +105,7 @@ namespace App.Widgets
             // attributes
             solid = true;
             // Expose restores serialized defaults; items and the pool are not touched here.
-            clickable = false;
+            clickThrough = false;
             targetName = string.Empty;
             selectedIndex = -1;
             horizontalAlign = Core2.Alignment.H_UNDEFINED;

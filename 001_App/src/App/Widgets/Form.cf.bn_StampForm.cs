@@ -309,7 +309,7 @@ namespace App.Widgets
             }
 
             this.SetBounds(a.Form.Bounds());
-            this.SetClickable(a.Form.Clickable());
+            this.SetClickThrough(a.Form.IsClickThrough());
             // The texture takes the size of the page's form bounds, which were applied by
             // SetBounds just above.
             this.StampTexture = Core2.ResourceManager2.Instance.LoadAt(this.Width(), this.Height());

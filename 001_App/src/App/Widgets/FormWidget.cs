@@ -59,10 +59,10 @@ namespace App.Widgets {
         
         public override void Expose() {
             base.Expose();
-            // A form defaults to solid and not clickable, which is the opposite of Widget.
+            // A form defaults to solid and not click-through, which is the opposite of Widget.
             // IsDefaultAttribute below inverts those two checks to match.
             this.solid = true;
-            this.clickable = false;
+            this.clickThrough = false;
             this.caption = string.Empty;
             this.opacity = 0.5F;
         }
@@ -268,7 +268,7 @@ namespace App.Widgets {
                 case FormAttribute.Opacity:
                     return this.opacity.Equals(0.5F);
                 default:
-                    // Clickable and Solid defaults are reversed here to match the values Expose
+                    // Click-through and Solid defaults are reversed here to match the values Expose
                     // sets. All other indices fall through to the base checks.
                     CommonAttribute common = ((CommonAttribute)(index));
                     if ((common != CommonAttribute.Clickable)) {
@@ -277,7 +277,7 @@ namespace App.Widgets {
                         }
                     }
                     else {
-                        return !(this.clickable);
+                        return !(this.clickThrough);
                     }
                     return base.IsDefaultAttribute(index);
             }

@@ -173,7 +173,7 @@ namespace App.Widgets
                 this.Presentation.Dispose();
             }
             base.SetBounds(a.Form.Bounds());
-            base.SetClickable(a.Form.Clickable());
+            base.SetClickThrough(a.Form.IsClickThrough());
             this.Presentation = ResourceManager2.Instance.LoadAt(base.Width(), base.Height());
             if (this.Presentation == null || !this.Presentation.IsValid)
             {

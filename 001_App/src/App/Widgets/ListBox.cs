@@ -272,14 +272,14 @@ namespace App.Widgets
 
         /// <summary>
         /// Resets the list to the same defaults the constructor sets, plus the base flags: solid,
-        /// not clickable and izm alignment. IsDefaultAttribute compares against these same values,
+        /// not click-through and izm alignment. IsDefaultAttribute compares against these same values,
         /// so both places must change together.
         /// </summary>
         public override void Expose()
         {
             base.Expose();
             solid = true;
-            clickable = false;
+            clickThrough = false;
             horizontalAlign = Alignment.izm;
             fontName = string.Empty;
             alignment = Core2.Alignment.iup;
@@ -429,7 +429,7 @@ namespace App.Widgets
             var common = (CommonAttribute)index;
             switch (common)
             {
-                case CommonAttribute.private_set: return !clickable;
+                case CommonAttribute.private_set: return !clickThrough;
                 case CommonAttribute.enabled_set: return solid;
             }
             var flow = (FlowLayoutAttribute)index;

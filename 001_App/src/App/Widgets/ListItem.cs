@@ -48,7 +48,7 @@ namespace App.Widgets
         {
             base.Expose();
 
-            clickable = false;
+            clickThrough = false;
             SetHorizontalAlign(Core2.Alignment.H_CENTER);
             SetVerticalAlign(VerticalAlignment.CENTER);
             state = ListItemState.NORMAL;
@@ -172,7 +172,7 @@ namespace App.Widgets
                     if (common != CommonAttribute.Clickable)
                         return base.IsDefaultAttribute(attIdx);
                     else
-                        return !clickable;
+                        return !clickThrough;
             }
         }
 

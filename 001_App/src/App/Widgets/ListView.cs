@@ -95,14 +95,14 @@ public class ListView : FlowLayout
     }
     
     /// <summary>
-    /// These values must stay in step with IsDefaultAttribute, which reports solid, non-clickable,
+    /// These values must stay in step with IsDefaultAttribute, which reports solid, not click-through,
     /// center-aligned and selectable as the defaults.
     /// </summary>
     public    override     void                                                 Expose()
     {
         base.Expose();
         solid = true;
-        clickable = false;
+        clickThrough = false;
         HorizontalAlign = Alignment.Center;
         Selectable2 = true;
     }
@@ -222,7 +222,7 @@ public class ListView : FlowLayout
     }
     
     /// <summary>
-    /// The Selectable case, and the clickable, solid and horizontal-align checks, must match the
+    /// The Selectable case, and the click-through, solid and horizontal-align checks, must match the
     /// values Expose sets; a value that differs from them is treated as not default.
     /// </summary>
     public    override     bool                                                 IsDefaultAttribute(int a)
@@ -240,7 +240,7 @@ public class ListView : FlowLayout
             switch((CommonAttribute)a)
             {
             case CommonAttribute.Clickable:
-                return (!clickable);
+                return (!clickThrough);
             case CommonAttribute.Solid:
                 return (solid);
             default:

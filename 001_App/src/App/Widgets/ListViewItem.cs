@@ -45,7 +45,7 @@ namespace App.Widgets
         public override void Expose()
         {
             base.Expose();
-            clickable = false;
+            clickThrough = false;
             itemState = ItemState.NONE;
             selected = false;
         }
@@ -139,10 +139,10 @@ namespace App.Widgets
                     return false;
             }
             CommonAttribute commonAttribute = (CommonAttribute)a;
-            // The VISIBLE slot counts as default when the item is not clickable, to match
-            // clickable = false in Expose.
+            // The VISIBLE slot counts as default when the item is not click-through, to match
+            // clickThrough = false in Expose.
             if (commonAttribute == CommonAttribute.VISIBLE)
-                return !clickable;
+                return !clickThrough;
             return base.IsDefaultAttribute(a);
         }
 

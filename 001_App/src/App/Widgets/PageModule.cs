@@ -55,7 +55,7 @@ namespace App.Widgets
 		protected Widget ClickedWidget;
 		protected Widget CachedWidget;
 		/// <summary>
-		/// This list holds the bounds of visible widgets whose Clickable() is false. FindWidgetAt
+		/// This list holds the bounds of visible widgets whose IsClickThrough() is false. FindWidgetAt
 		/// returns null unless the point lies inside one of them.
 		/// </summary>
 		protected Enumerators.ResizableArray<Geometry.Rect2> OccupiedRects;
@@ -1185,8 +1185,8 @@ namespace App.Widgets
 					DirtyRect.Include(a.ContentBounds());
 				}
 
-				// 检测可点击
-				if (!a.Clickable())
+				// 检测点击穿透
+				if (!a.IsClickThrough())
 				{
 					// 检测数量
 					if (OccupiedRects.Count == 0)

@@ -590,14 +590,14 @@ namespace App.Widgets
 
 			// Disable interaction.
 			this.solid = true;
-			// The bar itself does not take clicks. Input reaches it through the three child
-			// buttons, whose handlers are wired below.
-			this.clickable = false;
+			// The bar itself is not click-through, so a click on it between the buttons stops at
+			// the bar. The three child buttons' handlers are wired below.
+			this.clickThrough = false;
 
 			// Initialize the decrease button.
 			this.DecreaseButton.Expose();
 			this.DecreaseButton.SetLocked(true);
-			this.DecreaseButton.SetClickable(false);
+			this.DecreaseButton.SetClickThrough(false);
 			this.DecreaseButton.SetKey(db.StringTable.pae(44100));
 
 			// Expose can run more than once on the same instance, so each button is added as a
@@ -615,7 +615,7 @@ namespace App.Widgets
 			// Initialize the increase button.
 			this.IncreaseButton.Expose();
 			this.IncreaseButton.SetLocked(true);
-			this.IncreaseButton.SetClickable(false);
+			this.IncreaseButton.SetClickThrough(false);
 			this.IncreaseButton.SetKey(db.StringTable.pae(44110));
 
 			if (!this.children2.Contains(this.IncreaseButton))
@@ -631,7 +631,7 @@ namespace App.Widgets
 			// Initialize the thumb.
 			this.ThumbButton.Expose();
 			this.ThumbButton.SetLocked(true);
-			this.ThumbButton.SetClickable(false);
+			this.ThumbButton.SetClickThrough(false);
 			this.ThumbButton.SetKey(db.StringTable.pae(44120));
 
 			if (!this.children2.Contains(this.ThumbButton))
@@ -1081,7 +1081,7 @@ namespace App.Widgets
 				case CommonAttribute.Clickable:
 				{
 					// Check the control state.
-					return this.clickable == false;
+					return this.clickThrough == false;
 				}
 
 				case CommonAttribute.Solid:

@@ -136,8 +136,9 @@ namespace App.Widgets
 
 			// Disable interaction.
 			this.solid = true;
-			// The slider body does not take clicks; only the thumb handles pointer input.
-			this.clickable = false;
+			// The slider body is not click-through, so a click on it stops at the slider; only the
+			// thumb handles pointer input.
+			this.clickThrough = false;
 
 			// Check the object.
 			if (!this.children2.Contains(this.Thumb))
@@ -148,10 +149,10 @@ namespace App.Widgets
 
 			// Initialize the thumb.
 			this.Thumb.Expose();
-			// The thumb is locked and has SetClickable(false) after Expose, because Expose resets it
+			// The thumb is locked and has SetClickThrough(false) after Expose, because Expose resets it
 			// first.
 			this.Thumb.SetLocked(true);
-			this.Thumb.SetClickable(false);
+			this.Thumb.SetClickThrough(false);
 
 			// Add the event handlers.
 			this.Thumb.StateChanged += this.OnThumbPointer;
@@ -367,7 +368,7 @@ namespace App.Widgets
 				case CommonAttribute.Clickable:
 				{
 					// Check the control state.
-					return this.clickable == false;
+					return this.clickThrough == false;
 				}
 
 				case CommonAttribute.Solid:

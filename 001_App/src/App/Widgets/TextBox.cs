@@ -237,7 +237,7 @@ namespace App.Widgets
 
             // attributes
             solid = true;
-            clickable = false;
+            clickThrough = false;
             fontKey = string.Empty;
             localizationKey = string.Empty;
             text = string.Empty;
@@ -511,13 +511,13 @@ namespace App.Widgets
 
                 default:
                     CommonAttribute common = (CommonAttribute) attIdx;
-                    // For this widget the defaults are solid set and clickable cleared, matching
+                    // For this widget the defaults are solid set and click-through cleared, matching
                     // Expose.
                     if (common != CommonAttribute.Clickable) {
                         if (common == CommonAttribute.Solid)
                             return solid;
                     } else {
-                        return !clickable;
+                        return !clickThrough;
                     }
 
                     return base.IsDefaultAttribute(attIdx);

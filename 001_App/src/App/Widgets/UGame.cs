@@ -422,9 +422,9 @@ namespace App.Widgets
         {
             base.Expose();
             solid = true;
-            // Expose sets solid to true and clickable to false. IsDefaultAttribute below treats
+            // Expose sets solid to true and click-through to false. IsDefaultAttribute below treats
             // these two values as the defaults for this widget.
-            clickable = false;
+            clickThrough = false;
             state = 0u;
             // The press offset resets to (1,1), which IsDefaultAttribute treats as the default.
             Offset2.SetXY(1, 1);
@@ -656,7 +656,7 @@ namespace App.Widgets
             }
 
             // The index is also read as a common attribute, because this class treats solid = true
-            // and clickable = false as its defaults, not the base values.
+            // and clickThrough = false as its defaults, not the base values.
             CommonAttribute g = (CommonAttribute)a;
             if (g != CommonAttribute.Clickable)
             {
@@ -667,7 +667,7 @@ namespace App.Widgets
             }
             else
             {
-                return !clickable;
+                return !clickThrough;
             }
 
             return base.IsDefaultAttribute(a);
@@ -1002,7 +1002,7 @@ namespace App.Widgets
         {
             base.Expose();
             solid = true;
-            clickable = false;
+            clickThrough = false;
             // The icon starts on the left, which IsDefaultAttribute treats as the default
             // placement.
             horizontalPlacement = Core2.Alignment.Left;
@@ -1354,7 +1354,7 @@ namespace App.Widgets
 
             // Unmatched indices are checked as common attributes and then as icon attributes
             // before falling back to the base class, because this class has its own defaults for
-            // solid, clickable and horizontal placement.
+            // solid, click-through and horizontal placement.
             CommonAttribute o = (CommonAttribute)a;
             if (o != CommonAttribute.Clickable)
             {
@@ -1365,7 +1365,7 @@ namespace App.Widgets
             }
             else
             {
-                return !clickable;
+                return !clickThrough;
             }
 
             IconAttribute r = (IconAttribute)a;

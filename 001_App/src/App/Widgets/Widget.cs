@@ -14,7 +14,7 @@ namespace App.Widgets {
         
         protected Geometry.Point offset;
         
-        protected bool clickable;
+        protected bool clickThrough;
         
         protected bool visible;
         
@@ -208,14 +208,14 @@ namespace App.Widgets {
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        public bool Clickable() {
-            return this.clickable;
+        public bool IsClickThrough() {
+            return this.clickThrough;
         }
         
         [System.Runtime.CompilerServices.SpecialName()]
-        public void SetClickable(bool value) {
-            if ((this.clickable != value)) {
-                this.clickable = value;
+        public void SetClickThrough(bool value) {
+            if ((this.clickThrough != value)) {
+                this.clickThrough = value;
                 this.MarkDirty(32u);
                 this.MarkRedrawDirty();
             }
@@ -378,7 +378,7 @@ namespace App.Widgets {
             base.Expose();
             this.SetBounds(Geometry.Rect2.Empty);
             this.SetOffset(Geometry.Point.Zero);
-            this.SetClickable(true);
+            this.SetClickThrough(true);
             this.SetEnabled(true);
             this.SetSelectable(true);
             this.SetSolid(false);
@@ -405,7 +405,7 @@ namespace App.Widgets {
             if ((other != null)) {
                 this.SetBounds(other.placement2);
                 this.SetEnabled(other.enabled);
-                this.SetClickable(other.clickable);
+                this.SetClickThrough(other.clickThrough);
                 this.SetName(other.name2);
                 this.SetMargin(other.margin);
                 this.SetWireColor(other.wireColor);
@@ -604,7 +604,7 @@ namespace App.Widgets {
                     this.SetEnabled(Serialization.ReaderExtensions.ReadBool(reader));
                     return true;
                 case CommonAttribute.Clickable:
-                    this.SetClickable(Serialization.ReaderExtensions.ReadBool(reader));
+                    this.SetClickThrough(Serialization.ReaderExtensions.ReadBool(reader));
                     return true;
                 case CommonAttribute.Selectable:
                     this.SetSelectable(Serialization.ReaderExtensions.ReadBool(reader));
@@ -636,7 +636,7 @@ namespace App.Widgets {
                     writer.Write(this.enabled);
                     return true;
                 case CommonAttribute.Clickable:
-                    writer.Write(this.clickable);
+                    writer.Write(this.clickThrough);
                     return true;
                 case CommonAttribute.Selectable:
                     writer.Write(this.selectable);
@@ -660,7 +660,7 @@ namespace App.Widgets {
         
         /// <summary>
         /// For the boolean settings this returns the flag itself, so true counts as the default,
-        /// matching what Expose sets (clickable, enabled and selectable all true). Solid defaults
+        /// matching what Expose sets (click-through, enabled and selectable all true). Solid defaults
         /// to false.
         /// </summary>
         public override bool IsDefaultAttribute(int index) {
@@ -669,7 +669,7 @@ namespace App.Widgets {
                 case CommonAttribute.Bounds:
                     return (this.placement2 == Geometry.Rect2.Empty);
                 case CommonAttribute.Clickable:
-                    return this.clickable;
+                    return this.clickThrough;
                 case CommonAttribute.Enabled:
                     return this.enabled;
                 case CommonAttribute.Selectable:
@@ -819,11 +819,11 @@ namespace App.Widgets {
                     }
                 }
             }
-            // The widget only counts as a hit when its clickable flag is false. Hits are tested
+            // The widget only counts as a hit when its click-through flag is false. Hits are tested
             // against the clipped content bounds, not the raw placement.
             if ((this.ContentBounds().Contains(point) 
                         && (this.WorldVisible 
-                        && (this.clickable == false)) 
+                        && (this.clickThrough == false)) 
                         && this.CanHitAt(point))) {
                 return this;
             }

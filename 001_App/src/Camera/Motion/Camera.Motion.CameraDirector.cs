@@ -213,8 +213,8 @@ namespace Camera.Motion {
 		
 		public bool QueueMove(Widget widget, PlaybackMode mode)
 		{
-			// Disabled, hidden or Clickable widgets are skipped and false is returned.
-			if (widget == null || !widget.EffectiveEnabled() || !widget.WorldVisible || widget.Clickable()) {
+			// Disabled, hidden or click-through widgets are skipped and false is returned.
+			if (widget == null || !widget.EffectiveEnabled() || !widget.WorldVisible || widget.IsClickThrough()) {
                 return false;
             }
             return this.QueueMove((Vector22) widget.AbsoluteBounds().GetCenter(), mode);
