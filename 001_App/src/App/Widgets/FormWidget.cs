@@ -271,7 +271,7 @@ namespace App.Widgets {
                     // Click-through and Solid defaults are reversed here to match the values Expose
                     // sets. All other indices fall through to the base checks.
                     CommonAttribute common = ((CommonAttribute)(index));
-                    if ((common != CommonAttribute.Clickable)) {
+                    if ((common != CommonAttribute.ClickThrough)) {
                         if ((common == CommonAttribute.Solid)) {
                             return this.solid;
                         }

@@ -169,7 +169,7 @@ namespace App.Widgets
 
                 default:
                     CommonAttribute common = (CommonAttribute) attIdx;
-                    if (common != CommonAttribute.Clickable)
+                    if (common != CommonAttribute.ClickThrough)
                         return base.IsDefaultAttribute(attIdx);
                     else
                         return !clickThrough;

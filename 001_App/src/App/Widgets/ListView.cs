@@ -239,7 +239,7 @@ public class ListView : FlowLayout
             // set; an index that matches neither falls through to the base check.
             switch((CommonAttribute)a)
             {
-            case CommonAttribute.Clickable:
+            case CommonAttribute.ClickThrough:
                 return (!clickThrough);
             case CommonAttribute.Solid:
                 return (solid);

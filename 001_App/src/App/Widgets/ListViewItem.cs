@@ -139,9 +139,9 @@ namespace App.Widgets
                     return false;
             }
             CommonAttribute commonAttribute = (CommonAttribute)a;
-            // The VISIBLE slot counts as default when the item is not click-through, to match
+            // The CLICK_THROUGH slot counts as default when the item is not click-through, to match
             // clickThrough = false in Expose.
-            if (commonAttribute == CommonAttribute.VISIBLE)
+            if (commonAttribute == CommonAttribute.CLICK_THROUGH)
                 return !clickThrough;
             return base.IsDefaultAttribute(a);
         }

@@ -1078,7 +1078,7 @@ namespace App.Widgets
 			// Inherited.
 			switch ((CommonAttribute)a)
 			{
-				case CommonAttribute.Clickable:
+				case CommonAttribute.ClickThrough:
 				{
 					// Check the control state.
 					return this.clickThrough == false;

@@ -365,7 +365,7 @@ namespace App.Widgets
 			// Inherited.
 			switch ((CommonAttribute)a)
 			{
-				case CommonAttribute.Clickable:
+				case CommonAttribute.ClickThrough:
 				{
 					// Check the control state.
 					return this.clickThrough == false;

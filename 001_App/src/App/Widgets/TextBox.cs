@@ -513,7 +513,7 @@ namespace App.Widgets
                     CommonAttribute common = (CommonAttribute) attIdx;
                     // For this widget the defaults are solid set and click-through cleared, matching
                     // Expose.
-                    if (common != CommonAttribute.Clickable) {
+                    if (common != CommonAttribute.ClickThrough) {
                         if (common == CommonAttribute.Solid)
                             return solid;
                     } else {

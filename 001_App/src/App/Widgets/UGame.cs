@@ -658,7 +658,7 @@ namespace App.Widgets
             // The index is also read as a common attribute, because this class treats solid = true
             // and clickThrough = false as its defaults, not the base values.
             CommonAttribute g = (CommonAttribute)a;
-            if (g != CommonAttribute.Clickable)
+            if (g != CommonAttribute.ClickThrough)
             {
                 if (g == CommonAttribute.Solid)
                 {
@@ -1356,7 +1356,7 @@ namespace App.Widgets
             // before falling back to the base class, because this class has its own defaults for
             // solid, click-through and horizontal placement.
             CommonAttribute o = (CommonAttribute)a;
-            if (o != CommonAttribute.Clickable)
+            if (o != CommonAttribute.ClickThrough)
             {
                 if (o == CommonAttribute.Solid)
                 {

@@ -603,7 +603,7 @@ namespace App.Widgets {
                 case CommonAttribute.Enabled:
                     this.SetEnabled(Serialization.ReaderExtensions.ReadBool(reader));
                     return true;
-                case CommonAttribute.Clickable:
+                case CommonAttribute.ClickThrough:
                     this.SetClickThrough(Serialization.ReaderExtensions.ReadBool(reader));
                     return true;
                 case CommonAttribute.Selectable:
@@ -635,7 +635,7 @@ namespace App.Widgets {
                 case CommonAttribute.Enabled:
                     writer.Write(this.enabled);
                     return true;
-                case CommonAttribute.Clickable:
+                case CommonAttribute.ClickThrough:
                     writer.Write(this.clickThrough);
                     return true;
                 case CommonAttribute.Selectable:
@@ -668,7 +668,7 @@ namespace App.Widgets {
             switch (attribute) {
                 case CommonAttribute.Bounds:
                     return (this.placement2 == Geometry.Rect2.Empty);
-                case CommonAttribute.Clickable:
+                case CommonAttribute.ClickThrough:
                     return this.clickThrough;
                 case CommonAttribute.Enabled:
                     return this.enabled;

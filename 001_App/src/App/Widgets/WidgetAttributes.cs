@@ -7,14 +7,14 @@ namespace App.Widgets
     {
         Bounds = 3,
         Enabled,
-        Clickable,
+        ClickThrough,
         Selectable,
         Name,
         Solid,
         Margin,
         WireColor,
 
-        VISIBLE = Clickable, private_set = Clickable, enabled_set = Solid,
+        CLICK_THROUGH = ClickThrough, private_set = ClickThrough, enabled_set = Solid,
     }
 
     public enum AnchorAttribute
