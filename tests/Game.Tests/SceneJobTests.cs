@@ -87,7 +87,7 @@ namespace Game.Tests
 			for (int i = 0; i < 2; i++)
 			{
 				var cup = Keyed(new ListedLever(), "cup" + i);
-				cup.SetOnPressed("cup");
+				cup.SetGroupKey("cup");
 				view.Scene.GetRoot().AddChild(cup);
 			}
 			Enter(page, view, layer, S.pae(59886));

@@ -18,40 +18,40 @@ namespace Beams
 		/// </summary>
 		protected ScriptContainer Script = new ScriptContainer();
 		
-		protected string OnPressed = string.Empty;
-		protected string OnHeld = string.Empty;
-		protected string OnReleased = string.Empty;
+		protected string GroupKey = string.Empty;
+		protected string HintTarget = string.Empty;
+		protected string PressScript = string.Empty;
 		
 		public ScriptContainer ScriptModule { get { return Script; } }
 		
-		public string GetOnPressed()
+		public string GetGroupKey()
 		{
-			return OnPressed;
+			return GroupKey;
 		}
 		
-		public void SetOnPressed(string a)
+		public void SetGroupKey(string a)
 		{
-			OnPressed = a;
+			GroupKey = a;
 		}
 		
-		public string GetOnHeld()
+		public string GetHintTarget()
 		{
-			return OnHeld;
+			return HintTarget;
 		}
 		
-		public void SetOnHeld(string a)
+		public void SetHintTarget(string a)
 		{
-			OnHeld = a;
+			HintTarget = a;
 		}
 		
-		public string GetOnReleased()
+		public string GetPressScript()
 		{
-			return OnReleased;
+			return PressScript;
 		}
 		
-		public void SetOnReleased(string a)
+		public void SetPressScript(string a)
 		{
-			OnReleased = a;
+			PressScript = a;
 		}
 		
 		public override string GetTypeName()
@@ -68,10 +68,10 @@ namespace Beams
 			LockedFlag.Base = false;
 			SelectableFlag.Base = false;
 			
-			SetOnPressed(string.Empty);
+			SetGroupKey(string.Empty);
 			
-			SetOnHeld(string.Empty);
-			SetOnReleased(string.Empty);
+			SetHintTarget(string.Empty);
+			SetPressScript(string.Empty);
 		}
 		
 		public override ICopyable Copy(ICopyable src)
@@ -79,9 +79,9 @@ namespace Beams
 			var lever = src as Lever;
 			if (lever != null)
 			{
-				SetOnPressed(lever.OnPressed);
-				SetOnHeld(lever.OnHeld);
-				SetOnReleased(lever.OnReleased);
+				SetGroupKey(lever.GroupKey);
+				SetHintTarget(lever.HintTarget);
+				SetPressScript(lever.PressScript);
 			}
 			
 			return base.Copy(src);
@@ -107,12 +107,12 @@ namespace Beams
 		{
 			base.OnEngaged(meta, point);
 			
-			// On press the lever hides itself and runs its release script, and only while it is
+			// On press the lever hides itself and runs its press script, and only while it is
 			// enabled in the world.
 			if (WorldEnabled)
 			{
 				SetSelfVisible(false);
-				Script.RunScript(this, OnReleased, new object[0]);
+				Script.RunScript(this, PressScript, new object[0]);
 			}
 		}
 		
@@ -148,15 +148,15 @@ namespace Beams
 			switch ((LeverAttribute)id)
 			{
 				case LeverAttribute.onPressed:
-					OnPressed = r.ReadString();
+					GroupKey = r.ReadString();
 					return true;
 					
 				case LeverAttribute.onHeld:
-					OnHeld = r.ReadString();
+					HintTarget = r.ReadString();
 					return true;
 					
 				case LeverAttribute.onReleased:
-					OnReleased = r.ReadString();
+					PressScript = r.ReadString();
 					return true;
 					
 			}
@@ -168,15 +168,15 @@ namespace Beams
 			switch ((LeverAttribute)id)
 			{
 				case LeverAttribute.onPressed:
-					w.Write(OnPressed);
+					w.Write(GroupKey);
 					return true;
 					
 				case LeverAttribute.onHeld:
-					w.Write(OnHeld);
+					w.Write(HintTarget);
 					return true;
 					
 				case LeverAttribute.onReleased:
-					w.Write(OnReleased);
+					w.Write(PressScript);
 					return true;
 					
 			}
@@ -188,13 +188,13 @@ namespace Beams
 			switch ((LeverAttribute)id)
 			{
 				case LeverAttribute.onPressed:
-					return OnPressed == string.Empty;
+					return GroupKey == string.Empty;
 					
 				case LeverAttribute.onHeld:
-					return string.IsNullOrEmpty(OnHeld);
+					return string.IsNullOrEmpty(HintTarget);
 					
 				case LeverAttribute.onReleased:
-					return string.IsNullOrEmpty(OnReleased);
+					return string.IsNullOrEmpty(PressScript);
 					
 			}
 			switch ((AttributeKind)id)

@@ -29,7 +29,7 @@ namespace Forms
 
     /// <summary>
     /// Controller for the hidden-object screen. Items are grouped by the key each Lever returns
-    /// from GetOnPressed, and each group gets a cloned text block that shows how many remain.
+    /// from GetGroupKey, and each group gets a cloned text block that shows how many remain.
     /// </summary>
     public class HoGameController : MainGameScreen
     {
@@ -494,7 +494,7 @@ namespace Forms
         {
             NamedItemList aGroup = null;
             // Levers whose key has no group are ignored and stay enabled.
-            if (GroupsByKey.TryGetValue(a.GetOnPressed(), out aGroup) == true)
+            if (GroupsByKey.TryGetValue(a.GetGroupKey(), out aGroup) == true)
             {
                 // Disabled at once, so a second click cannot start a second flight while the first
                 // is still running.
@@ -565,10 +565,10 @@ namespace Forms
             }
             Lever aLever = a as Lever;
             NamedItemList aGroup = null;
-            if (GroupsByKey.TryGetValue(aLever.GetOnPressed(), out aGroup) == false)
+            if (GroupsByKey.TryGetValue(aLever.GetGroupKey(), out aGroup) == false)
             {
-                aGroup = new NamedItemList(aLever.GetOnPressed());
-                GroupsByKey.Add(aLever.GetOnPressed(), aGroup);
+                aGroup = new NamedItemList(aLever.GetGroupKey());
+                GroupsByKey.Add(aLever.GetGroupKey(), aGroup);
             }
             // Hidden levers still create their group, so a counter shows 0, but they do not count
             // toward completion.
@@ -723,11 +723,11 @@ namespace Forms
                 // range.
                 Lever aEntity = aHoEntities[RandomUtil.NextIntBetween(0, aHoEntities.Count - 1)];
                 SceneObject aFounded = null;
-                if (!string.IsNullOrEmpty(aEntity.GetOnHeld()))
+                if (!string.IsNullOrEmpty(aEntity.GetHintTarget()))
                 {
-                    // When the lever names a held target, the hint points at that target instead
+                    // When the lever names a hint target, the hint points at that target instead
                     // of at the lever.
-                    aFounded = aEntity.Root.FindDescendantByName<SceneObject>(aEntity.GetOnHeld());
+                    aFounded = aEntity.Root.FindDescendantByName<SceneObject>(aEntity.GetHintTarget());
                 }
                 if (aFounded == null)
                 {
@@ -833,9 +833,9 @@ namespace Forms
             {
                 Lever aEntity = aHoEntities[RandomUtil.NextIntBetween(0, aHoEntities.Count - 1)];
                 SceneObject aFounded = null;
-                if (!string.IsNullOrEmpty(aEntity.GetOnHeld()))
+                if (!string.IsNullOrEmpty(aEntity.GetHintTarget()))
                 {
-                    aFounded = aEntity.Root.FindDescendantByName<SceneObject>(aEntity.GetOnHeld());
+                    aFounded = aEntity.Root.FindDescendantByName<SceneObject>(aEntity.GetHintTarget());
                 }
                 if (aFounded == null)
                 {
