@@ -382,18 +382,18 @@ namespace Beams
 			return false;
 		}
 		
-		protected override void OnResourceRename(ResourceKind a, string b, string g)
+		protected override void OnResourceRename(ResourceKind kind, string newName, string oldName)
 		{
-			base.OnResourceRename(a, b, g);
-			if (a != ResourceKind.Image)
+			base.OnResourceRename(kind, newName, oldName);
+			if (kind != ResourceKind.Image)
 			{
 				return;
 			}
-			if (MaterialName != g)
+			if (MaterialName != oldName)
 			{
 				return;
 			}
-			SetMaterialName(b);
+			SetMaterialName(newName);
 		}
 		
 		Vector22 ICornerPoints.GetElementAt(int a)

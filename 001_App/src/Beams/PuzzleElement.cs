@@ -931,19 +931,19 @@ namespace Beams
 				return base.IsDefaultAttribute(idx);
 			}
 		}
-		protected override void OnResourceRename(ResourceKind type, string oldName, string newName)
+		protected override void OnResourceRename(ResourceKind kind, string newName, string oldName)
 		{
-			base.OnResourceRename(type, oldName, newName);
-			if (type != ResourceKind.Image)
+			base.OnResourceRename(kind, newName, oldName);
+			if (kind != ResourceKind.Image)
 			{
 				return;
 			}
-			if (imageName != newName)
+			if (imageName != oldName)
 			{
 				return;
 			}
-			// When the renamed image is the one in use, the board reloads it by the old name.
-			SetImageName(oldName);
+			// When the renamed image is the one in use, the board reloads it by the new name.
+			SetImageName(newName);
 		}
 		public override bool AcceptsPoint(Vector22 pos)
 		{

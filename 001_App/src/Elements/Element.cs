@@ -559,13 +559,13 @@ namespace Elements
         /// <summary>
         /// Forwards a resource change to the node tree.
         /// </summary>
-        /// <param name="from">Sender</param>
-        /// <param name="param">Data</param>
-        /// <param name="reciever">Reciever</param>
-        public void NotifyChange(Resources.ResourceKind from, string param, string reciever)
+        /// <param name="kind">Resource kind</param>
+        /// <param name="newName">New name</param>
+        /// <param name="oldName">Old name</param>
+        public void NotifyChange(Resources.ResourceKind kind, string newName, string oldName)
         {
             if(this.rootNode != null)
-                this.rootNode.RenameResource(from, param, reciever);
+                this.rootNode.RenameResource(kind, newName, oldName);
         }
 
         /// <summary>

@@ -351,7 +351,7 @@ namespace Elements
 		{
 		}
 
-		protected virtual void OnResourceRename(Resources.ResourceKind kind, string oldName, string newName)
+		protected virtual void OnResourceRename(Resources.ResourceKind kind, string newName, string oldName)
 		{
 		}
 
@@ -984,16 +984,16 @@ namespace Elements
 		/// <summary>
 		/// Children are handled before this node, last to first.
 		/// </summary>
-		public void RenameResource(Resources.ResourceKind kind, string oldName, string newName)
+		public void RenameResource(Resources.ResourceKind kind, string newName, string oldName)
 		{
 		    System.Collections.Generic.LinkedListNode<Elements.SceneNode> node;
 			node = this.children2.GetLastNode();
 			while(node != null)
 			{
-				node.Value.RenameResource(kind, oldName, newName);
+				node.Value.RenameResource(kind, newName, oldName);
 				node = node.Previous;
 			}
-			this.OnResourceRename(kind, oldName, newName);
+			this.OnResourceRename(kind, newName, oldName);
 		}
 
 		static SceneNode()

@@ -562,20 +562,20 @@ namespace App.Drawing
 		/// <summary>
 		/// 资源被重命名时触发。
 		/// </summary>
-		/// <param name="Type">类型。</param>
-		/// <param name="OldName">旧名字。</param>
+		/// <param name="Kind">类型。</param>
 		/// <param name="NewName">新名字。</param>
-		protected override void OnResourceRename(ResourceKind Type, string OldName, string NewName)
+		/// <param name="OldName">旧名字。</param>
+		protected override void OnResourceRename(ResourceKind Kind, string NewName, string OldName)
 		{
-			base.OnResourceRename(Type, OldName, NewName);
+			base.OnResourceRename(Kind, NewName, OldName);
 
-			if (Type == ResourceKind.Sound)
+			if (Kind == ResourceKind.Sound)
 			{
-				if (SoundName != NewName)
+				if (SoundName != OldName)
 				{
 					return;
 				}
-				SetSoundName(OldName);
+				SetSoundName(NewName);
 			}
 		}
 

@@ -272,20 +272,19 @@ namespace App.Drawing
                     return base.IsDefaultAttribute(index);
             }
         }
-        protected override void OnResourceRename(ResourceKind type, string oldName, string newName)
+        protected override void OnResourceRename(ResourceKind kind, string newName, string oldName)
         {
-            base.OnResourceRename(type, oldName, newName);
-            if (type != ResourceKind.Image)
+            base.OnResourceRename(kind, newName, oldName);
+            if (kind != ResourceKind.Image)
             {
                 return;
             }
-            if (TextureName != newName)
+            if (TextureName != oldName)
             {
                 return;
             }
-            // A rename sets the name back to oldName only if the current name already equals
-            // newName.
-            SetTextureName(oldName);
+            // A rename moves the texture to newName only if the current name equals oldName.
+            SetTextureName(newName);
         }
         /// <summary>
         /// Updates the state of the conductor line.
