@@ -11,7 +11,7 @@ namespace Beams
 	public enum GearAttribute { radius = 10, isDriver, axisName, isFixed, homePosition, onEngaged, onReleased, onStarted, onStopped, onMeshed, onUnmeshed }
 	public enum GearBoxAttribute { bounds = 10, anchorName }
 	public enum GearBindingAttribute { Axis = 10 }
-	public enum LeverAttribute { onPressed = 10, onHeld, onReleased }
+	public enum LeverAttribute { groupKey = 10, hintTarget, pressScript }
 	public enum MazeAttribute { ActivationScript = 10, Speed, FirstHandler, SecondHandler }
 	public enum NeuroNetAttribute { Script = 10, Last }
 	public enum NeuronAttribute { NeuronValue = 17, ModuleName, Last }

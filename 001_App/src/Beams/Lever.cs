@@ -147,15 +147,15 @@ namespace Beams
 		{
 			switch ((LeverAttribute)id)
 			{
-				case LeverAttribute.onPressed:
+				case LeverAttribute.groupKey:
 					GroupKey = r.ReadString();
 					return true;
 					
-				case LeverAttribute.onHeld:
+				case LeverAttribute.hintTarget:
 					HintTarget = r.ReadString();
 					return true;
 					
-				case LeverAttribute.onReleased:
+				case LeverAttribute.pressScript:
 					PressScript = r.ReadString();
 					return true;
 					
@@ -167,15 +167,15 @@ namespace Beams
 		{
 			switch ((LeverAttribute)id)
 			{
-				case LeverAttribute.onPressed:
+				case LeverAttribute.groupKey:
 					w.Write(GroupKey);
 					return true;
 					
-				case LeverAttribute.onHeld:
+				case LeverAttribute.hintTarget:
 					w.Write(HintTarget);
 					return true;
 					
-				case LeverAttribute.onReleased:
+				case LeverAttribute.pressScript:
 					w.Write(PressScript);
 					return true;
 					
@@ -187,13 +187,13 @@ namespace Beams
 		{
 			switch ((LeverAttribute)id)
 			{
-				case LeverAttribute.onPressed:
+				case LeverAttribute.groupKey:
 					return GroupKey == string.Empty;
 					
-				case LeverAttribute.onHeld:
+				case LeverAttribute.hintTarget:
 					return string.IsNullOrEmpty(HintTarget);
 					
-				case LeverAttribute.onReleased:
+				case LeverAttribute.pressScript:
 					return string.IsNullOrEmpty(PressScript);
 					
 			}

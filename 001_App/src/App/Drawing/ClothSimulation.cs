@@ -276,18 +276,18 @@ namespace App.Drawing
 			return base.IsDefaultAttribute(a);
 		}
 
-		protected override void OnResourceRename(ResourceKind a, string b, string g)
+		protected override void OnResourceRename(ResourceKind kind, string newName, string oldName)
 		{
-			base.OnResourceRename(a, b, g);
-			if (a != ResourceKind.Image)
+			base.OnResourceRename(kind, newName, oldName);
+			if (kind != ResourceKind.Image)
 			{
 				return;
 			}
-			if (TextureName != g)
+			if (TextureName != oldName)
 			{
 				return;
 			}
-			SetTextureName(b);
+			SetTextureName(newName);
 		}
 
 		Vector22 ICornerPoints.GetElementAt(int a)
