@@ -482,7 +482,7 @@ namespace Sessions
 			return true;
 		}
 
-		public bool HasSavedSession()
+		public bool SaveSession()
 		{
 			var
 				profile = SaveManager.Instance.GetCurrentProfile();
@@ -495,7 +495,7 @@ namespace Sessions
 			return FormatRegistry.Save(indexPath, this);
 		}
 
-		public bool HasAutoSave()
+		public bool LoadSession()
 		{
 			var
 				profile = SaveManager.Instance.GetCurrentProfile();

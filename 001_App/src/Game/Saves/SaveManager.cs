@@ -110,7 +110,7 @@ namespace Game.Saves
                 p.SaveToFile();
             }
 
-            Session.Instance.HasSavedSession();
+            Session.Instance.SaveSession();
 
             SaveSettings();
             return (true);
@@ -124,7 +124,7 @@ namespace Game.Saves
 
             currentProfile.SaveToFile();
 
-            Session.Instance.HasSavedSession();
+            Session.Instance.SaveSession();
 
             GameScene worldPlugIn = WindowManager.Instance.FindForm<GameScene>();
             if (worldPlugIn != null)
@@ -171,7 +171,7 @@ namespace Game.Saves
             this.currentProfile.RestoreSlot(aLevel.ReadIndex());
 
             Session.Instance.Reset();
-            Session.Instance.HasAutoSave();
+            Session.Instance.LoadSession();
             Session.Instance.LoadCurrentScene();
 
             return (true);
@@ -336,13 +336,13 @@ namespace Game.Saves
             if (currentProfile != null)
             {
                 currentProfile.SaveToFile();
-                Session.Instance.HasSavedSession();
+                Session.Instance.SaveSession();
             }
 
             currentProfile = location;
 
             Session.Instance.Reset();
-            Session.Instance.HasAutoSave();
+            Session.Instance.LoadSession();
             SaveSettings();
 
             ApplyProfile(currentProfile);
