@@ -725,7 +725,7 @@ namespace App.Widgets
                 return false;
             }
             PageModule module = theNode.Value;
-            bool wasFocused = (FocusedWindow != null && theNode.Value.GetIsInactive());
+            bool wasFocused = (FocusedWindow != null && theNode.Value.GetIsFocused());
             ReleaseWindow(theNode.Value);
             // Read before Remove, so when the closed node is the front one this is the window that
             // will be in front next. The list must not be empty here.

@@ -48,7 +48,7 @@ namespace App.Widgets
 		protected WindowManager Scene;
 		protected bool IsLocked;
 		protected bool IsDisabled;
-		protected bool IsInactive;
+		protected bool IsFocused;
 		protected Widget FocusedWidget;
 		protected Widget PressedWidget;
 		protected Widget HoverWidget;
@@ -259,10 +259,10 @@ namespace App.Widgets
 			}
 		}
 
-		// 是否非激活
-		public bool GetIsInactive()
+		// 是否获得焦点
+		public bool GetIsFocused()
 		{
-			return IsInactive;
+			return IsFocused;
 		}
 
 		// 是否有焦点控件
@@ -393,7 +393,7 @@ namespace App.Widgets
 			FormName = "<script />";
 			IsLocked = false;
 			IsDisabled = false;
-			IsInactive = false;
+			IsFocused = false;
 			Position = Geometry.Point.Zero;
 
 			// 设置属性
@@ -508,14 +508,14 @@ namespace App.Widgets
 		public virtual void OnFocusEnter()
 		{
 			// 设置状态
-			IsInactive = true;
+			IsFocused = true;
 		}
 
 		// 卸载完毕
 		public virtual void OnPointerLeave()
 		{
 			// 设置状态
-			IsInactive = false;
+			IsFocused = false;
 
 			// 检测控件
 			if (PressedWidget != null)
