@@ -195,7 +195,7 @@ namespace Beams
 			if (Director.IsPlay && Director.CurrentKey().Frame != currentFrame)
 			{
 				currentFrame		= Director.CurrentKey().Frame;
-				ApplyPosition();
+				Halt();
 			}
 		}
 		protected override void OnHostResumed(SequencePlayer evtTick)

@@ -689,7 +689,7 @@ namespace Beams
 				{
 					// Snaps the element onto the cell: it takes the cell's origin and loses its
 					// offset, shift and rotation from earlier animation.
-					Element.ApplyPosition();
+					Element.Halt();
 					Element.SetOrigin(Origin);
 					Element.SetTint(Vector22.Zero);
 					Element.SetShift(Vector22.Zero);

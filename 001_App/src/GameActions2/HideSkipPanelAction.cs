@@ -19,7 +19,7 @@ namespace GameActions2
 		}
 
 		/// <summary>
-		/// The named child of the current entity must exist. Its position is applied before the
+		/// The named child of the current entity must exist. Its playback is halted before the
 		/// panel is hidden.
 		/// </summary>
 		protected override bool OnExecute(ScriptContext context)
@@ -34,7 +34,7 @@ namespace GameActions2
 			{
 				return false;
 			}
-			entity.ApplyPosition();
+			entity.Halt();
 			SkipPanel.HidePanel();
 			return true;
 		}

@@ -491,7 +491,7 @@ namespace App.Drawing
             if (frmToGo != null)
             {
                 ApplyLayout(frmToGo.Frame);
-                ApplyPosition();
+                Halt();
             }
             // State is updated even when nothing snapped.
             UpdateState();

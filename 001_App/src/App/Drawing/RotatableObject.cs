@@ -450,7 +450,7 @@ namespace App.Drawing
             if (vFrmToGo != null)
             {
                 ApplyLayout(vFrmToGo.Frame);
-                ApplyPosition();
+                Halt();
             }
             UpdateState();
 

@@ -95,7 +95,7 @@ namespace App.Drawing
                 this.SetLabel(other.GetLabel());
             }
             base.Copy(source);
-            this.ApplySize();
+            this.GoToStart();
             return this;
         }
 
@@ -210,9 +210,9 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each Apply* and Offset* method below follows the same order: first the children whose
-        /// effective selectable flag is set, then this node. A non-selectable child, and its whole
-        /// subtree, is skipped by the recursive pass.
+        /// Each Apply*, Offset*, Halt and GoToStart method below follows the same order: first the
+        /// children whose effective selectable flag is set, then this node. A non-selectable child,
+        /// and its whole subtree, is skipped by the recursive pass.
         /// </summary>
         public void ApplyLayout(bool recursive)
         {
@@ -273,7 +273,7 @@ namespace App.Drawing
             this.ApplyLayout(time, true);
         }
 
-        public void ApplyPosition(bool recursive)
+        public void Halt(bool recursive)
         {
             if(recursive)
             {
@@ -282,7 +282,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyPosition(recursive);
+                        child.Halt(recursive);
                     }
                 }
             }
@@ -290,9 +290,9 @@ namespace App.Drawing
             this.GetPlayback().Halt();
         }
 
-        public void ApplyPosition()
+        public void Halt()
         {
-            this.ApplyPosition(true);
+            this.Halt(true);
         }
 
         public void ApplyFlow(bool recursive)
@@ -393,7 +393,7 @@ namespace App.Drawing
             this.ApplyRotation(true);
         }
 
-        public void ApplySize(bool recursive)
+        public void GoToStart(bool recursive)
         {
             if(recursive)
             {
@@ -402,7 +402,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplySize(recursive);
+                        child.GoToStart(recursive);
                     }
                 }
             }
@@ -416,9 +416,9 @@ namespace App.Drawing
             }
         }
 
-        public void ApplySize()
+        public void GoToStart()
         {
-            this.ApplySize(true);
+            this.GoToStart(true);
         }
 
         public void ApplyPivot(bool recursive)
@@ -539,7 +539,7 @@ namespace App.Drawing
 
         // The controller commands of ControllerTrack: play from a frame, stop, and show a frame.
         public void GotoAndPlay(uint frame) => this.ApplyLayout(frame);
-        public void Stop() => this.ApplyPosition();
+        public void Stop() => this.Halt();
         public void GotoAndStop(uint frame) => this.MoveChildren(frame);
 
         public Core2.Color2 GetTint()
@@ -682,7 +682,7 @@ namespace App.Drawing
 
         /// <summary>
         /// Selectable changes mark nothing dirty and notify no one. They only matter to the
-        /// recursive Apply* passes and to child lookups that read the flag later.
+        /// recursive Apply*, Halt and GoToStart passes and to child lookups that read it later.
         /// </summary>
         public void SetSelectable(bool value)
         {
@@ -1409,7 +1409,7 @@ namespace App.Drawing
             this.IsAttached = false;
             // Rewinds the player to the start and raises LayoutChanged, which has no subscribers
             // yet at this point.
-            this.ApplySize();
+            this.GoToStart();
         }
 
         /// <summary>

@@ -534,7 +534,7 @@ namespace App.Drawing
             SceneObject z1 = arg as SceneObject;
             if (z1 != null)
             {
-                z1.ApplySize(false);
+                z1.GoToStart(false);
             }
 
             return base.AcceptAnyNode(a, arg);
@@ -821,7 +821,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyPosition();
+                z1.Halt();
             }
         }
 
@@ -830,7 +830,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplySize();
+                z1.GoToStart();
             }
         }
 

@@ -193,10 +193,10 @@ namespace App.Drawing
                 {
                     LastFrame = Director.CurrentKey().Frame;
 
-                    // The position is applied now. The child move waits until playback stops.
+                    // Playback is halted now. The child move waits until playback stops.
                     PendingFrameChange = true;
 
-                    ApplyPosition();
+                    Halt();
                     NotifyArrived();
                 }
                 else
@@ -339,7 +339,7 @@ namespace App.Drawing
 
                     if (key != null)
                     {
-                        ApplyPosition();
+                        Halt();
                         ApplyLayout(key.Frame);
                     }
                 }

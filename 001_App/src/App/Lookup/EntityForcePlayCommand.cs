@@ -38,10 +38,10 @@ namespace App.Lookup
                 // A negative int wraps on the cast to uint, for example -1 becomes 4294967295.
                 frame = (uint)argumentList.GetArgument(1).AsInt();
             }
-            // Pausing first keeps Play from acting on an animation that is still running.
+            // Halting first keeps Play from acting on an animation that is still running.
             if (entity.IsPlay)
             {
-                entity.ApplyPosition();
+                entity.Halt();
             }
             entity.ApplyLayout(frame);
             return true;

@@ -871,10 +871,10 @@ namespace App.Lookup
                 ent = entity.FindDescendantByName<App.Drawing.SceneObject>(runtime.GetArgument(i).ToString());
                 if (ent != null)
                 {
-                    // An element that is already playing has ApplyPosition called before the
+                    // An element that is already playing is halted before the
                     // layout is applied again, so that playback restarts from the beginning.
                     if (ent.IsPlay)
-                        ent.ApplyPosition();
+                        ent.Halt();
 
                     ent.ApplyLayout(playIndex);
                 }

@@ -114,9 +114,9 @@ namespace App.Lookup
                 entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                 if (entity2 != null)
                 {
-                    // Each named child gets ApplyPosition. Missing names are skipped, and the call
+                    // Each named child is halted. Missing names are skipped, and the call
                     // succeeds whenever the context entity exists, even with no arguments.
-                    entity2.ApplyPosition();
+                    entity2.Halt();
                 }
             }
             return true;
@@ -473,9 +473,9 @@ namespace App.Lookup
                         entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                         if (entity2 != null)
                         {
-                            // Position is applied before the child is made unselectable and
+                            // The child is halted before it is made unselectable and
                             // hidden, and the child is then redrawn once.
-                            entity2.ApplyPosition();
+                            entity2.Halt();
                             entity2.SetSelectableOverride(false);
                             entity2.SetSelfVisible(false);
                             entity2.UpdateState(false);
@@ -604,7 +604,7 @@ namespace App.Lookup
                 {
                     break;
                 }
-                entity.ApplyPosition();
+                entity.Halt();
                 entity.SetSelectableOverride(false);
                 entity.SetSelfVisible(false);
                 entity.UpdateState(false);

@@ -28,7 +28,7 @@ namespace App.Lookup
             {
                 return false;
             }
-            entity.ApplyPosition();
+            entity.Halt();
             return true;
         }
 
