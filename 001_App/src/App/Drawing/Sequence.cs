@@ -816,7 +816,7 @@ namespace App.Drawing
             }
         }
 
-        public void Reset2()
+        public void Halt()
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)

@@ -723,7 +723,7 @@ public class SceneWidget : AnchoredWidget
     
     public                 void                                                 Resume()
     {
-        SceneRuntime.Reset2();
+        SceneRuntime.Halt();
     }
     
     public                 void                                                 Stop()
