@@ -550,7 +550,7 @@ namespace Forms
             }
             if (CompletePanel != null)
             {
-                CompletePanel.Resume();
+                CompletePanel.Halt();
                 CompletePanel.Visible = false;
             }
         }

@@ -538,7 +538,7 @@ public class MaskGameLevel : MainGameScreen
         if (exhausted != ProgressEventType.Completed) return;
         if (LoadingPanel != null)
         {
-            LoadingPanel.Resume();
+            LoadingPanel.Halt();
             LoadingPanel.Visible = false;
         }
     }

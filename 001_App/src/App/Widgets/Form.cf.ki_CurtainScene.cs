@@ -154,7 +154,7 @@ namespace App.Widgets
             // a frame that is skipped never matches.
             if (this.GetState() == CurtainState.Opening && a.GetPlayback().CurrentKey().Frame == this.OpenEndFrame)
             {
-                this.CurtainNode.Resume();
+                this.CurtainNode.Halt();
                 this.CloseCurtain();
             }
 
@@ -162,7 +162,7 @@ namespace App.Widgets
             // fire in the same call.
             if (this.GetState() == CurtainState.Closing && a.GetPlayback().CurrentKey().Frame == this.CloseEndFrame)
             {
-                this.CurtainNode.Resume();
+                this.CurtainNode.Halt();
                 this.ResetCurtain();
             }
         }

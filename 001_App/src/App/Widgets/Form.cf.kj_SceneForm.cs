@@ -454,8 +454,8 @@ namespace App.Widgets
                 return false;
             }
 
-            // Stopping resumes the scene rather than halting it.
-            this.Scene.Resume();
+            // Stopping halts the scene where it is rather than rewinding it.
+            this.Scene.Halt();
             return true;
         }
 

@@ -721,7 +721,7 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Stop();
     }
     
-    public                 void                                                 Resume()
+    public                 void                                                 Halt()
     {
         SceneRuntime.Halt();
     }
