@@ -371,7 +371,7 @@ namespace App.Drawing
             this.ApplyScale(true);
         }
 
-        public void ApplyRotation(bool recursive)
+        public void Resume(bool recursive)
         {
             if(recursive)
             {
@@ -380,7 +380,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyRotation(recursive);
+                        child.Resume(recursive);
                     }
                 }
             }
@@ -388,9 +388,9 @@ namespace App.Drawing
             this.GetPlayback().Resume();
         }
 
-        public void ApplyRotation()
+        public void Resume()
         {
-            this.ApplyRotation(true);
+            this.Resume(true);
         }
 
         public void GoToStart(bool recursive)

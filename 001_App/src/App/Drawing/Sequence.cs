@@ -807,12 +807,12 @@ namespace App.Drawing
             }
         }
 
-        public void Stop()
+        public void Resume()
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyRotation();
+                z1.Resume();
             }
         }
 

@@ -716,9 +716,9 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Pause();
     }
     
-    public                 void                                                 Pause()
+    public                 void                                                 Resume()
     {
-        SceneRuntime.Stop();
+        SceneRuntime.Resume();
     }
     
     public                 void                                                 Halt()
