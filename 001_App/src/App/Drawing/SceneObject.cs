@@ -349,7 +349,7 @@ namespace App.Drawing
             this.ApplyFlow(time, true);
         }
 
-        public void ApplyScale(bool recursive)
+        public void Pause(bool recursive)
         {
             if(recursive)
             {
@@ -358,7 +358,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyScale(recursive);
+                        child.Pause(recursive);
                     }
                 }
             }
@@ -366,9 +366,9 @@ namespace App.Drawing
             this.GetPlayback().Pause();
         }
 
-        public void ApplyScale()
+        public void Pause()
         {
-            this.ApplyScale(true);
+            this.Pause(true);
         }
 
         public void Resume(bool recursive)

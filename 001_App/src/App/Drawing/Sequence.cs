@@ -803,7 +803,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyScale();
+                z1.Pause();
             }
         }
 

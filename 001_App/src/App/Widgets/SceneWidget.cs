@@ -711,7 +711,7 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Start(a);
     }
     
-    public                 void                                                 Play()
+    public                 void                                                 Pause()
     {
         SceneRuntime.Pause();
     }
