@@ -222,14 +222,14 @@ namespace Beams {
 						a.Flipped = a.Kind == CellPhase.Both || a.Kind == CellPhase.Phase1;
 						if (!a.GetValue().Equals(1f)) {
 							a.SetMode((App.Widgets.SliderOrientation)2);
-							a.ApplyLayout();
+							a.PlayForward();
 						}
 						break;
 					case Direction.Input1:
 						a.Flipped = a.Kind == CellPhase.Both || a.Kind == CellPhase.Phase0;
 						if (!a.GetValue().Equals(1f)) {
 							a.SetMode((App.Widgets.SliderOrientation)0);
-							a.ApplyLayout();
+							a.PlayForward();
 						}
 						break;
 				}

@@ -433,7 +433,7 @@ namespace Beams
 			{
 				return false;
 			}
-			ApplyLayout(Director.Frame);
+			PlayForward(Director.Frame);
 			return true;
 		}
 		private void SnapKey(Keyframe theKey)

@@ -434,7 +434,7 @@ namespace Forms
 
             if (IsFindOuttro == true)
             {
-                aTargetObject.ApplyLayout();
+                aTargetObject.PlayForward();
             }
             else if (theHintAnchors.Count > 0)
             {
@@ -665,7 +665,7 @@ namespace Forms
             SceneObject aNode = Scene.FindElement(StringTable.pae(60286));
             if (aNode != null)
             {
-                aNode.ApplyLayout();
+                aNode.PlayForward();
             }
 
             DelimitedRecord lRecord = new DelimitedRecord();

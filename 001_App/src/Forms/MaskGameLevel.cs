@@ -391,11 +391,11 @@ public class MaskGameLevel : MainGameScreen
         {
             return false;
         }
-        // A key item found by name has its layout applied instead of playing an effect, and it
+        // A key item found by name is played forward instead of playing an effect, and it
         // gets no anchor arrows.
         if (flag)
         {
-            theDrag.ApplyLayout();
+            theDrag.PlayForward();
         }
         else if (theHintAnchors.Count > 0)
         {
@@ -633,7 +633,7 @@ public class MaskGameLevel : MainGameScreen
         SceneObject exhausted = Scene.FindElement(StringTable.pae(55134));
         if (exhausted != null)
         {
-            exhausted.ApplyLayout();
+            exhausted.PlayForward();
         }
         DelimitedRecord exhausted2 = new DelimitedRecord();
         if (Scene.GetRootObject().GetAttribute(StringTable.pae(55148), exhausted2))

@@ -287,7 +287,7 @@ namespace Forms
             }
 
             if (theCoverPack == true)
-            {   thePick.ApplyLayout ();
+            {   thePick.PlayForward ();
             }
             else if (thePack == true && theHintAnchors.Count > 1)
             {   for (int m = theHintAnchors.Count, n = 1; n < m; n ++)

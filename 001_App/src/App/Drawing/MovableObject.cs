@@ -490,7 +490,7 @@ namespace App.Drawing
             }
             if (frmToGo != null)
             {
-                ApplyLayout(frmToGo.Frame);
+                PlayForward(frmToGo.Frame);
                 Halt();
             }
             // State is updated even when nothing snapped.

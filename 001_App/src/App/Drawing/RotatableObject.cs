@@ -449,7 +449,7 @@ namespace App.Drawing
 
             if (vFrmToGo != null)
             {
-                ApplyLayout(vFrmToGo.Frame);
+                PlayForward(vFrmToGo.Frame);
                 Halt();
             }
             UpdateState();

@@ -210,11 +210,11 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each Apply*, Offset*, Halt and GoToStart method below follows the same order: first the
-        /// children whose effective selectable flag is set, then this node. A non-selectable child,
-        /// and its whole subtree, is skipped by the recursive pass.
+        /// Each PlayForward, Apply*, Pause, Resume, Offset*, Halt and GoToStart method below follows
+        /// the same order: first the children whose effective selectable flag is set, then this
+        /// node. A non-selectable child, and its whole subtree, is skipped by the recursive pass.
         /// </summary>
-        public void ApplyLayout(bool recursive)
+        public void PlayForward(bool recursive)
         {
             if(recursive)
             {
@@ -223,7 +223,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyLayout(recursive);
+                        child.PlayForward(recursive);
                     }
                 }
             }
@@ -233,20 +233,20 @@ namespace App.Drawing
             this.GetPlayback().PlayForward();
         }
 
-        public void ApplyLayout(uint frame, bool recursive)
+        public void PlayForward(uint frame, bool recursive)
         {
             // Converts a frame number to time as frame duration times frame. For example, frame 25
             // at a duration of 0.04 gives 1.0. The cast to int means a frame above int.MaxValue
             // wraps negative.
-            this.ApplyLayout(this.GetChildSet().GetFrameDuration() * (int) frame, recursive);
+            this.PlayForward(this.GetChildSet().GetFrameDuration() * (int) frame, recursive);
         }
 
-        public void ApplyLayout()
+        public void PlayForward()
         {
-            this.ApplyLayout(true);
+            this.PlayForward(true);
         }
 
-        public void ApplyLayout(Distance time, bool recursive)
+        public void PlayForward(Distance time, bool recursive)
         {
             if(recursive)
             {
@@ -255,7 +255,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyLayout(time, recursive);
+                        child.PlayForward(time, recursive);
                     }
                 }
             }
@@ -263,14 +263,14 @@ namespace App.Drawing
             this.GetPlayback().SeekTo(time);
         }
 
-        public void ApplyLayout(uint frame)
+        public void PlayForward(uint frame)
         {
-            this.ApplyLayout(this.GetChildSet().GetFrameDuration() * (int) frame, true);
+            this.PlayForward(this.GetChildSet().GetFrameDuration() * (int) frame, true);
         }
 
-        public void ApplyLayout(Distance time)
+        public void PlayForward(Distance time)
         {
-            this.ApplyLayout(time, true);
+            this.PlayForward(time, true);
         }
 
         public void Halt(bool recursive)
@@ -538,7 +538,7 @@ namespace App.Drawing
         protected Animation.SequencePlayer Director { get { return this.player; } }
 
         // The controller commands of ControllerTrack: play from a frame, stop, and show a frame.
-        public void GotoAndPlay(uint frame) => this.ApplyLayout(frame);
+        public void GotoAndPlay(uint frame) => this.PlayForward(frame);
         public void Stop() => this.Halt();
         public void GotoAndStop(uint frame) => this.MoveChildren(frame);
 
@@ -682,7 +682,8 @@ namespace App.Drawing
 
         /// <summary>
         /// Selectable changes mark nothing dirty and notify no one. They only matter to the
-        /// recursive Apply*, Halt and GoToStart passes and to child lookups that read it later.
+        /// recursive playback passes (PlayForward, Halt, GoToStart and the others) and to child
+        /// lookups that read it later.
         /// </summary>
         public void SetSelectable(bool value)
         {

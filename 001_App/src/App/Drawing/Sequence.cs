@@ -776,7 +776,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyLayout();
+                z1.PlayForward();
             }
         }
 
@@ -785,7 +785,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyLayout(a);
+                z1.PlayForward(a);
             }
         }
 
@@ -794,7 +794,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyLayout(a);
+                z1.PlayForward(a);
             }
         }
 

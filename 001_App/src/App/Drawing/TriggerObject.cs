@@ -340,7 +340,7 @@ namespace App.Drawing
                     if (key != null)
                     {
                         Halt();
-                        ApplyLayout(key.Frame);
+                        PlayForward(key.Frame);
                     }
                 }
             }
@@ -348,7 +348,7 @@ namespace App.Drawing
             {
                 if (ChildSet.GetLastKey().Frame != Director.CurrentKey().Frame)
                 {
-                    ApplyLayout(Director.CurrentKey().Frame);
+                    PlayForward(Director.CurrentKey().Frame);
                 }
             }
 

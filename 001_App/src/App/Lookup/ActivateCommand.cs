@@ -59,11 +59,11 @@ namespace App.Lookup
                         entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                         if (entity2 != null)
                         {
-                            // Makes the child selectable and visible before its layout is applied,
+                            // Makes the child selectable and visible before it is played forward,
                             // then redraws it.
                             entity2.SetSelectableOverride(true);
                             entity2.SetSelfVisible(true);
-                            entity2.ApplyLayout();
+                            entity2.PlayForward();
                             entity2.UpdateState(false);
                         }
                     }
@@ -130,10 +130,10 @@ namespace App.Lookup
                         entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                         if (entity2 != null)
                         {
-                            // Re-applies the layout at the child's current playback frame, so
+                            // Plays forward again from the child's current playback frame, so
                             // playback resumes from that frame rather than restarting.
                             uint frame = entity2.GetPlayback().Frame;
-                            entity2.ApplyLayout(frame);
+                            entity2.PlayForward(frame);
                         }
                     }
                 }

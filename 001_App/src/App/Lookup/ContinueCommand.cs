@@ -36,7 +36,7 @@ namespace App.Lookup
                 {
                     break;
                 }
-                entity.ApplyLayout(entity.GetPlayback().Frame);
+                entity.PlayForward(entity.GetPlayback().Frame);
             }
             return true;
         }

@@ -43,7 +43,7 @@ namespace App.Lookup
             {
                 entity.Halt();
             }
-            entity.ApplyLayout(frame);
+            entity.PlayForward(frame);
             return true;
         }
     }

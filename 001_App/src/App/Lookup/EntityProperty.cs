@@ -871,12 +871,12 @@ namespace App.Lookup
                 ent = entity.FindDescendantByName<App.Drawing.SceneObject>(runtime.GetArgument(i).ToString());
                 if (ent != null)
                 {
-                    // An element that is already playing is halted before the
-                    // layout is applied again, so that playback restarts from the beginning.
+                    // An element that is already playing is halted before it is played
+                    // forward again from frame playIndex, so that playback restarts there.
                     if (ent.IsPlay)
                         ent.Halt();
 
-                    ent.ApplyLayout(playIndex);
+                    ent.PlayForward(playIndex);
                 }
             }
 

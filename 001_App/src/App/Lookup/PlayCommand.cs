@@ -27,7 +27,7 @@ namespace App.Lookup
                 // No clamp is applied here, so a negative int becomes a large uint through the
                 // unchecked cast.
                 uint frame = (uint) context.GetArgument(1).AsInt();
-                entity.ApplyLayout(frame);
+                entity.PlayForward(frame);
                 return true;
             }
             return false;

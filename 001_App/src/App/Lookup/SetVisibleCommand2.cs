@@ -415,7 +415,7 @@ namespace App.Lookup
                 entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                 if (entity2 != null)
                 {
-                    entity2.ApplyLayout(frame);
+                    entity2.PlayForward(frame);
                 }
             }
             return true;
@@ -546,7 +546,7 @@ namespace App.Lookup
                     }
                     entity.SetSelectableOverride(true);
                     entity.SetSelfVisible(true);
-                    entity.ApplyLayout();
+                    entity.PlayForward();
                     entity.UpdateState(false);
                 }
             }
