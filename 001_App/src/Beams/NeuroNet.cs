@@ -214,7 +214,7 @@ namespace Beams {
 
 		protected void ApplySignal(NeuronLink a, int b, int g) {
 			// Links reached at depth 0 or 1 are shown and flipped according to their phase; deeper
-			// links only switch mode and apply flow.
+			// links only switch mode and play backward.
 			if (g <= 1) {
 				a.Visible = true;
 				switch ((Direction)(short)b) {
@@ -239,13 +239,13 @@ namespace Beams {
 				case Direction.Input0:
 					if (!a.GetValue().Equals(0f)) {
 						a.SetMode((App.Widgets.SliderOrientation)2);
-						a.ApplyFlow();
+						a.PlayBackward();
 					}
 					break;
 				case Direction.Input1:
 					if (!a.GetValue().Equals(0f)) {
 						a.SetMode((App.Widgets.SliderOrientation)0);
-						a.ApplyFlow();
+						a.PlayBackward();
 					}
 					break;
 			}

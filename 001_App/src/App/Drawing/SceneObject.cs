@@ -210,9 +210,10 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each PlayForward, Apply*, Pause, Resume, Offset*, Halt and GoToStart method below follows
-        /// the same order: first the children whose effective selectable flag is set, then this
-        /// node. A non-selectable child, and its whole subtree, is skipped by the recursive pass.
+        /// Each PlayForward, PlayBackward, Apply*, Pause, Resume, Offset*, Halt and GoToStart method
+        /// below follows the same order: first the children whose effective selectable flag is set,
+        /// then this node. A non-selectable child, and its whole subtree, is skipped by the
+        /// recursive pass.
         /// </summary>
         public void PlayForward(bool recursive)
         {
@@ -295,7 +296,7 @@ namespace App.Drawing
             this.Halt(true);
         }
 
-        public void ApplyFlow(bool recursive)
+        public void PlayBackward(bool recursive)
         {
             if(recursive)
             {
@@ -304,7 +305,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyFlow(recursive);
+                        child.PlayBackward(recursive);
                     }
                 }
             }
@@ -312,17 +313,17 @@ namespace App.Drawing
             this.GetPlayback().PlayBackward();
         }
 
-        public void ApplyFlow(uint frame, bool recursive)
+        public void PlayBackward(uint frame, bool recursive)
         {
-            this.ApplyFlow(this.GetChildSet().GetFrameDuration() * (int) frame, recursive);
+            this.PlayBackward(this.GetChildSet().GetFrameDuration() * (int) frame, recursive);
         }
 
-        public void ApplyFlow()
+        public void PlayBackward()
         {
-            this.ApplyFlow(true);
+            this.PlayBackward(true);
         }
 
-        public void ApplyFlow(Distance time, bool recursive)
+        public void PlayBackward(Distance time, bool recursive)
         {
             if(recursive)
             {
@@ -331,7 +332,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyFlow(time, recursive);
+                        child.PlayBackward(time, recursive);
                     }
                 }
             }
@@ -339,14 +340,14 @@ namespace App.Drawing
             this.GetPlayback().SeekBackTo(time);
         }
 
-        public void ApplyFlow(uint frame)
+        public void PlayBackward(uint frame)
         {
-            this.ApplyFlow(this.GetChildSet().GetFrameDuration() * (int) frame, true);
+            this.PlayBackward(this.GetChildSet().GetFrameDuration() * (int) frame, true);
         }
 
-        public void ApplyFlow(Distance time)
+        public void PlayBackward(Distance time)
         {
-            this.ApplyFlow(time, true);
+            this.PlayBackward(time, true);
         }
 
         public void Pause(bool recursive)

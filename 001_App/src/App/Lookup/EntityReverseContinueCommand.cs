@@ -33,7 +33,7 @@ namespace App.Lookup
                     {
                         return false;
                     }
-                    entity.ApplyFlow(entity.GetPlayback().Frame);
+                    entity.PlayBackward(entity.GetPlayback().Frame);
                 }
                 return true;
             }

@@ -29,7 +29,7 @@ namespace App.Lookup
             // A negative frame argument wraps on the cast to uint, for example -2 becomes
             // 4294967294.
             uint frame = (uint)argumentList.GetArgument(1).AsInt();
-            entity.ApplyFlow(frame);
+            entity.PlayBackward(frame);
             return true;
         }
     }

@@ -37,7 +37,7 @@ namespace App.Lookup
                 child = entity.FindDescendantByName<SceneObject>(argumentList.GetArgument(i).ToString());
                 if (child != null)
                 {
-                    child.ApplyFlow(child.GetPlayback().Frame);
+                    child.PlayBackward(child.GetPlayback().Frame);
                 }
             }
             return true;

@@ -37,7 +37,7 @@ namespace App.Lookup
                 child = entity.FindDescendantByName<SceneObject>(argumentList.GetArgument(i).ToString());
                 if (child != null)
                 {
-                    child.ApplyFlow(frame);
+                    child.PlayBackward(frame);
                 }
             }
             return true;
