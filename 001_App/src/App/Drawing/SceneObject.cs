@@ -210,9 +210,9 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each PlayForward, PlayBackward, Apply*, Pause, Resume, Offset*, Halt and GoToStart method
-        /// below follows the same order: first the children whose effective selectable flag is set,
-        /// then this node. A non-selectable child, and its whole subtree, is skipped by the
+        /// Each PlayForward, PlayBackward, Pause, Resume, Offset*, Halt, GoToStart and GoToEnd
+        /// method below follows the same order: first the children whose effective selectable flag
+        /// is set, then this node. A non-selectable child, and its whole subtree, is skipped by the
         /// recursive pass.
         /// </summary>
         public void PlayForward(bool recursive)
@@ -422,7 +422,7 @@ namespace App.Drawing
             this.GoToStart(true);
         }
 
-        public void ApplyPivot(bool recursive)
+        public void GoToEnd(bool recursive)
         {
             if(recursive)
             {
@@ -431,7 +431,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.ApplyPivot(recursive);
+                        child.GoToEnd(recursive);
                     }
                 }
             }
@@ -444,9 +444,9 @@ namespace App.Drawing
             }
         }
 
-        public void ApplyPivot()
+        public void GoToEnd()
         {
-            this.ApplyPivot(true);
+            this.GoToEnd(true);
         }
 
         /// <summary>

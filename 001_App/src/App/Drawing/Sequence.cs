@@ -839,7 +839,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.ApplyPivot();
+                z1.GoToEnd();
             }
         }
 
