@@ -214,7 +214,7 @@ namespace Beams
 		}
 		protected override void OnHostStopped(SequencePlayer evtTick)
 		{
-			MoveChildren(currentFrame);
+			GoToFrame(currentFrame);
 		}
 		public override void OnEngaged(PointerEvent mevtDispatch, Vector22 evtScreenPosition)
 		{
@@ -1144,11 +1144,11 @@ namespace Beams
 			// exclusive, so the last key is never picked.
 			if (theEntity.GetChildSet().Count > 2)
 			{
-				theEntity.MoveChildren(theEntity.GetChildSet().GetKeyAtIndex(random.Next(0, theEntity.GetChildSet().Count - 1)).Frame);
+				theEntity.GoToFrame(theEntity.GetChildSet().GetKeyAtIndex(random.Next(0, theEntity.GetChildSet().Count - 1)).Frame);
 			}
 			else
 			{
-				theEntity.MoveChildren(0u);
+				theEntity.GoToFrame(0u);
 			}
 		}
 		private sealed class CellInit

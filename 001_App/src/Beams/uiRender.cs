@@ -333,14 +333,14 @@ namespace Beams
             // for example frames 3 and 7 become 7 and 3 even if both are disabled.
             if (enabled)
                 SetText(hover.GetSpriteName());
-            MoveChildren(hover.Frame);
+            GoToFrame(hover.Frame);
 
             SwapTrigger theInvoker = sender.GetNavigator() as SwapTrigger;
             if (theInvoker != null)
             {
                 if (enabled)
                     theInvoker.SetText(localString);
-                theInvoker.MoveChildren(localInt);
+                theInvoker.GoToFrame(localInt);
             }
 
             // The swap script receives the other trigger as its only argument. That argument is

@@ -210,10 +210,10 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each PlayForward, PlayBackward, Pause, Resume, Offset*, Halt, GoToStart and GoToEnd
-        /// method below follows the same order: first the children whose effective selectable flag
-        /// is set, then this node. A non-selectable child, and its whole subtree, is skipped by the
-        /// recursive pass.
+        /// Each PlayForward, PlayBackward, Pause, Resume, Offset*, Halt, GoToStart, GoToEnd and
+        /// GoToFrame method below follows the same order: first the children whose effective
+        /// selectable flag is set, then this node. A non-selectable child, and its whole subtree,
+        /// is skipped by the recursive pass.
         /// </summary>
         public void PlayForward(bool recursive)
         {
@@ -453,7 +453,7 @@ namespace App.Drawing
         /// Children receive the frame converted to time through OffsetChildren. This node alone
         /// seeks by frame number through SetFrame. The time is only computed when recursing.
         /// </summary>
-        public void MoveChildren(uint frame, bool recursive)
+        public void GoToFrame(uint frame, bool recursive)
         {
             if(recursive)
             {
@@ -471,9 +471,9 @@ namespace App.Drawing
             this.GetPlayback().SetFrame(frame);
         }
 
-        public void MoveChildren(uint frame)
+        public void GoToFrame(uint frame)
         {
-            this.MoveChildren(frame, true);
+            this.GoToFrame(frame, true);
         }
 
         public void OffsetChildren(Distance time, bool recursive)
@@ -541,7 +541,7 @@ namespace App.Drawing
         // The controller commands of ControllerTrack: play from a frame, stop, and show a frame.
         public void GotoAndPlay(uint frame) => this.PlayForward(frame);
         public void Stop() => this.Halt();
-        public void GotoAndStop(uint frame) => this.MoveChildren(frame);
+        public void GotoAndStop(uint frame) => this.GoToFrame(frame);
 
         public Core2.Color2 GetTint()
         {

@@ -848,7 +848,7 @@ namespace App.Drawing
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
             {
-                z1.MoveChildren(a);
+                z1.GoToFrame(a);
             }
         }
     }

@@ -234,7 +234,7 @@ namespace App.Drawing
 
             if (PendingFrameChange)
             {
-                MoveChildren(LastFrame);
+                GoToFrame(LastFrame);
 
                 PendingFrameChange = false;
             }

@@ -27,7 +27,7 @@ namespace App.Lookup
                 return false;
             }
             // Negative frames are clamped to 0 before the cast to uint.
-            entity.MoveChildren((uint) System.Math.Max(context.GetArgument(1).AsInt(), 0));
+            entity.GoToFrame((uint) System.Math.Max(context.GetArgument(1).AsInt(), 0));
             entity.UpdateState(false);
             return true;
         }

@@ -293,8 +293,8 @@ namespace App.Lookup
                 entity2 = entity.FindChild<SceneObject>(stack.GetArgument(i).ToString());
                 if (entity2 != null)
                 {
-                    // MoveChildren receives the clamped frame, and then the child is redrawn.
-                    entity2.MoveChildren(num);
+                    // GoToFrame receives the clamped frame, and then the child is redrawn.
+                    entity2.GoToFrame(num);
                     entity2.UpdateState(false);
                 }
             }
