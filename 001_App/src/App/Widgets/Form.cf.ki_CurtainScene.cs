@@ -169,9 +169,9 @@ namespace App.Widgets
 
         protected virtual void HandleHostStopped(App.Drawing.SceneObject a)
         {
-            // The stop frame is passed to SetSceneSpeed, the same call used with a frame number
+            // The stop frame is passed to GoToFrame, the same call used with a frame number
             // when the curtain opens or pauses.
-            this.CurtainNode.SetSceneSpeed(a.GetPlayback().CurrentKey().Frame);
+            this.CurtainNode.GoToFrame(a.GetPlayback().CurrentKey().Frame);
         }
 
         public override int GetAttributeIndex(string a)
@@ -245,7 +245,7 @@ namespace App.Widgets
         {
             // CurtainNode must be set by OnChildAdded before this runs, because there is no null
             // check here.
-            this.CurtainNode.SetSceneSpeed(this.StartFrame);
+            this.CurtainNode.GoToFrame(this.StartFrame);
             this.CurtainNode.UpdateState();
             this.CurtainNode.Restart(this.StartFrame);
             return base.TryOpenCurtain();
@@ -255,7 +255,7 @@ namespace App.Widgets
         {
             // Pausing restarts the scene from CloseStartFrame and runs until HandleFrameReached
             // sees CloseEndFrame.
-            this.CurtainNode.SetSceneSpeed(this.CloseStartFrame);
+            this.CurtainNode.GoToFrame(this.CloseStartFrame);
             this.CurtainNode.UpdateState();
             this.CurtainNode.Restart(this.CloseStartFrame);
             return base.TryPauseCurtain();

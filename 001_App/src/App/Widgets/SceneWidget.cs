@@ -736,7 +736,7 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Skip();
     }
     
-    public                 void                                                 SetSceneSpeed(uint a)
+    public                 void                                                 GoToFrame(uint a)
     {
         SceneRuntime.Seek(a);
     }
