@@ -38,7 +38,7 @@ namespace App.Drawing
         protected ChangeHandler hostSynced;
         protected ChangeHandler hostEnded;
         protected ChangeHandler hostRateChanged;
-        protected ChangeHandler layoutChanged;
+        protected ChangeHandler rewound;
         protected ChangeHandler refreshRequested;
         protected ObjectChangeHandler attachedHandler;
         protected ObjectChangeHandler detachedHandler;
@@ -407,13 +407,13 @@ namespace App.Drawing
                     }
                 }
             }
-            // Rewinds to the start and then raises LayoutChanged once per node. In a recursive
+            // Rewinds to the start and then raises Rewound once per node. In a recursive
             // call, children raise theirs before the parent does.
             this.GetPlayback().Track(this.ChildSet);
             this.GetPlayback().GoToStart();
-            if(this.layoutChanged != null)
+            if(this.rewound != null)
             {
-                this.layoutChanged(this);
+                this.rewound(this);
             }
         }
 
@@ -910,16 +910,16 @@ namespace App.Drawing
             }
         }
 
-        public event ChangeHandler LayoutChanged
+        public event ChangeHandler Rewound
         {
             add
             {
-                this.layoutChanged = (ChangeHandler) Delegate.Remove(this.layoutChanged, value);
-                this.layoutChanged = (ChangeHandler) Delegate.Combine(this.layoutChanged, value);
+                this.rewound = (ChangeHandler) Delegate.Remove(this.rewound, value);
+                this.rewound = (ChangeHandler) Delegate.Combine(this.rewound, value);
             }
             remove
             {
-                this.layoutChanged = (ChangeHandler) Delegate.Remove(this.layoutChanged, value);
+                this.rewound = (ChangeHandler) Delegate.Remove(this.rewound, value);
             }
         }
 
@@ -1360,7 +1360,7 @@ namespace App.Drawing
             this.hostSynced = null;
             this.hostEnded = null;
             this.hostRateChanged = null;
-            this.layoutChanged = null;
+            this.rewound = null;
             this.refreshRequested = null;
             this.attachedHandler = null;
             this.detachedHandler = null;
@@ -1409,7 +1409,7 @@ namespace App.Drawing
             this.WorldEnabled = true;
             this.IsEngaged = false;
             this.IsAttached = false;
-            // Rewinds the player to the start and raises LayoutChanged, which has no subscribers
+            // Rewinds the player to the start and raises Rewound, which has no subscribers
             // yet at this point.
             this.GoToStart();
         }
