@@ -1,7 +1,7 @@
 namespace Resources
 {
 	// Attribute indices of the resource classes, from each class's name table and offset.
-	public enum AttributeId2 { ShortName = 0, File, Tags }
+	public enum ResourceAttribute { ShortName = 0, File, Tags }
 	public enum ResourceGroupAttribute { Name = 0 }
 	public enum ImageAttribute { Format = 3, Height, Width, SourceName }
 	public enum SoundAttribute { Volume = 3, Pan, Streaming }

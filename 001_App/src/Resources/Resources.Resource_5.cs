@@ -107,7 +107,7 @@ namespace Resources
             {
                 // The key maps to the ShortName attribute, so serialized keys go through the
                 // indexed setter.
-                return (int)AttributeId2.ShortName;
+                return (int)ResourceAttribute.ShortName;
             }
         }
 
@@ -409,17 +409,17 @@ namespace Resources
         /// </summary>
         public override bool SetAttribute( int theIndex, AttributeReader theValue )
         {
-            switch ( (AttributeId2)theIndex )
+            switch ( (ResourceAttribute)theIndex )
             {
-            case AttributeId2.ShortName:
+            case ResourceAttribute.ShortName:
                 // Writes the field directly and skips SetKey, so a parent group is not updated
                 // here.
                 this.key = ReaderExtensions.ReadString( theValue );
                 return true;
-            case AttributeId2.File:
+            case ResourceAttribute.File:
                 this.group = ReaderExtensions.ReadString( theValue );
                 return true;
-            case AttributeId2.Tags:
+            case ResourceAttribute.Tags:
                 ReaderExtensions.ReadCollection( theValue, this.tags );
                 // Tags are sorted after reading so BinarySearch works.
                 this.tags.Sort( );
@@ -434,15 +434,15 @@ namespace Resources
         /// </summary>
         public override bool GetAttribute( int theIndex, AttributeWriter theValue )
         {
-            switch ( (AttributeId2)theIndex )
+            switch ( (ResourceAttribute)theIndex )
             {
-            case AttributeId2.ShortName:
+            case ResourceAttribute.ShortName:
                 theValue.Write( this.key );
                 return true;
-            case AttributeId2.File:
+            case ResourceAttribute.File:
                 theValue.Write( this.group );
                 return true;
-            case AttributeId2.Tags:
+            case ResourceAttribute.Tags:
                 WriterExtensions.WriteCollection( theValue, this.tags );
                 return true;
             default:
@@ -455,14 +455,14 @@ namespace Resources
         /// </summary>
         public override bool IsDefaultAttribute( int theIndex )
         {
-            switch ( (AttributeId2)theIndex )
+            switch ( (ResourceAttribute)theIndex )
             {
-            case AttributeId2.ShortName:
+            case ResourceAttribute.ShortName:
                 // Key and group are never treated as default, so they are always written out.
                 return false;
-            case AttributeId2.File:
+            case ResourceAttribute.File:
                 return false;
-            case AttributeId2.Tags:
+            case ResourceAttribute.Tags:
                 return this.tags.Count == 0;
             default:
                 return base.IsDefaultAttribute( theIndex );
