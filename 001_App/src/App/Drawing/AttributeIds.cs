@@ -21,7 +21,7 @@ namespace App.Drawing
 	public enum ClothAttribute { Texture = 9 }
 	public enum LinkAttribute { Entries = 9 }
 	public enum ElementAttribute { Transform = 9 }
-	public enum AttributeId4 { TextureName = 9, Scale }
+	public enum TileElementAttribute { TextureName = 9, Scale }
 	public enum EmitterAttribute { Texture = 9, Count, InheritVelocity, Origin, Length, Mode }
 	public enum TextLabelAttribute { Text = 9 }
 	public enum ProgressBarAttribute { ResourceName = 10, FromIndex, ToIndex, Mode, Value, LeadRatio, TailRatio }

@@ -290,11 +290,11 @@ namespace App.Drawing
 
 		public override bool SetAttribute(int i, AttributeReader reader)
 		{
-			switch ((AttributeId4)i)
+			switch ((TileElementAttribute)i)
 			{
-				case AttributeId4.TextureName:	SetTextureName(reader.ReadString()); return true;
+				case TileElementAttribute.TextureName:	SetTextureName(reader.ReadString()); return true;
 				// The scale goes through its setter, so a changed value raises flag 512.
-				case AttributeId4.Scale:	SetScale((Size2)Vector22.Read(reader)); return true;
+				case TileElementAttribute.Scale:	SetScale((Size2)Vector22.Read(reader)); return true;
 
 				default:		return base.SetAttribute(i, reader);
 			}
@@ -302,10 +302,10 @@ namespace App.Drawing
 
 		public override bool GetAttribute(int i, AttributeWriter writer)
 		{
-			switch ((AttributeId4)i)
+			switch ((TileElementAttribute)i)
 			{
-				case AttributeId4.TextureName:	writer.Write(textureName); return true;
-				case AttributeId4.Scale:	Size2.WriteCoords(writer, scale); return true;
+				case TileElementAttribute.TextureName:	writer.Write(textureName); return true;
+				case TileElementAttribute.Scale:	Size2.WriteCoords(writer, scale); return true;
 
 				default:		return base.GetAttribute(i, writer);
 			}
@@ -313,10 +313,10 @@ namespace App.Drawing
 
 		public override bool IsDefaultAttribute(int name) 
 		{
-			switch ((AttributeId4)name)
+			switch ((TileElementAttribute)name)
 			{
-				case AttributeId4.TextureName:	return textureName == string.Empty;
-				case AttributeId4.Scale:	return scale == new Size2(1, 1);
+				case TileElementAttribute.TextureName:	return textureName == string.Empty;
+				case TileElementAttribute.Scale:	return scale == new Size2(1, 1);
 
 				default:		return base.IsDefaultAttribute(name);
 			}
