@@ -55,7 +55,7 @@ namespace App.Logic
 		Operator = 1,
 	}
 
-	public enum AttributeId5
+	public enum LogicNodeAttribute
 	{
 		type = 1,
 	}

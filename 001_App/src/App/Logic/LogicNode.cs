@@ -162,8 +162,8 @@ namespace App.Logic
 
 		public override bool SetAttribute(int fnum, AttributeReader reader)
 		{
-			AttributeId5 id = (AttributeId5)fnum;
-			if (id == AttributeId5.type)
+			LogicNodeAttribute id = (LogicNodeAttribute)fnum;
+			if (id == LogicNodeAttribute.type)
 			{
 				// Mode is stored as its int value, so reordering NodeMode members would change
 				// what saved data reads back as.
@@ -175,8 +175,8 @@ namespace App.Logic
 
 		public override bool GetAttribute(int fnum, AttributeWriter writer)
 		{
-			AttributeId5 id = (AttributeId5)fnum;
-			if (id == AttributeId5.type)
+			LogicNodeAttribute id = (LogicNodeAttribute)fnum;
+			if (id == LogicNodeAttribute.type)
 			{
 				writer.Write((int)Mode);
 				return true;
@@ -186,10 +186,10 @@ namespace App.Logic
 
 		public override bool IsDefaultAttribute(int fnum)
 		{
-			AttributeId5 id = (AttributeId5)fnum;
+			LogicNodeAttribute id = (LogicNodeAttribute)fnum;
 			// Mode none counts as the default, so the type attribute can be left out when it holds
 			// none.
-			return id == AttributeId5.type && Mode == NodeMode.none;
+			return id == LogicNodeAttribute.type && Mode == NodeMode.none;
 		}
 
 		public override int GetAttributeCount()
