@@ -852,9 +852,9 @@ namespace Calls
         }
         public override bool SetAttribute(int a, Serialization.AttributeReader b)
         {
-            switch ((CaseAttribute3)a)
+            switch ((CaseNodeAttribute)a)
             {
-                case CaseAttribute3.Value:
+                case CaseNodeAttribute.Value:
                     {
                         Components.DataValue.ReadValue(b, ValueCell);
                         return true;
@@ -867,9 +867,9 @@ namespace Calls
         }
         public override bool GetAttribute(int a, Serialization.AttributeWriter b)
         {
-            switch ((CaseAttribute3)a)
+            switch ((CaseNodeAttribute)a)
             {
-                case CaseAttribute3.Value:
+                case CaseNodeAttribute.Value:
                     {
                         Components.DataValue.WriteValue(b, ValueCell);
                         return true;
@@ -882,9 +882,9 @@ namespace Calls
         }
         public override bool IsDefaultAttribute(int a)
         {
-            switch ((CaseAttribute3)a)
+            switch ((CaseNodeAttribute)a)
             {
-                case CaseAttribute3.Value:
+                case CaseNodeAttribute.Value:
                     {
                         // An empty value counts as default, so it is not serialized.
                         return ((ValueCell.IsEmpty()));

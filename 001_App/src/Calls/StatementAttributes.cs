@@ -50,7 +50,7 @@ namespace Calls
 		Name = 0,
 	}
 
-	public enum CaseAttribute3
+	public enum CaseNodeAttribute
 	{
 		Value = 0,
 	}
