@@ -25,7 +25,7 @@ namespace Core2
     }
 
     /// <summary>Attribute index of TextureAtlas.</summary>
-    public enum AtlasAttribute2
+    public enum TextureAtlasAttribute
     {
         AtlasPath
     }

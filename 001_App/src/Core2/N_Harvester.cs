@@ -98,9 +98,9 @@ namespace Core2
         }
         public override bool SetAttribute(int index, AttributeReader saver)
         {
-            switch ((AtlasAttribute2)index)
+            switch ((TextureAtlasAttribute)index)
             {
-                case AtlasAttribute2.AtlasPath:
+                case TextureAtlasAttribute.AtlasPath:
                     Source = ReaderExtensions.ReadString(saver);
                     return true;
             }
@@ -108,9 +108,9 @@ namespace Core2
         }
         public override bool GetAttribute(int index, AttributeWriter saver)
         {
-            switch ((AtlasAttribute2)index)
+            switch ((TextureAtlasAttribute)index)
             {
-                case AtlasAttribute2.AtlasPath:
+                case TextureAtlasAttribute.AtlasPath:
                     saver.Write(Source);
                     return true;
             }
@@ -118,9 +118,9 @@ namespace Core2
         }
         public override bool IsDefaultAttribute(int index)
         {
-            switch ((AtlasAttribute2)index)
+            switch ((TextureAtlasAttribute)index)
             {
-                case AtlasAttribute2.AtlasPath: return Source == string.Empty;
+                case TextureAtlasAttribute.AtlasPath: return Source == string.Empty;
             }
             return false;
         }
