@@ -31,7 +31,7 @@ namespace App.Drawing
 	public enum ConductorAttribute { Texture = 11, Width, Segments }
 	public enum SensorAttributeId { BindScript = 11, Enter, Exit, BeginContact, EndContact, Contact }
 	public enum CircleEmitterAttribute { Radius = 13, Shape }
-	public enum EmitterAttribute2 { Polygon = 13, Mode }
+	public enum PolygonEmitterAttribute { Polygon = 13, Mode }
 	public enum LabelAttributeId { Label = 13 }
 	public enum SoundAttribute { Magnification = 14 }
 	public enum MovableAttribute { Bounds = 16, SnapToFrame, SnapRadius, Smoothing, GrabCallback, ReleaseCallback }

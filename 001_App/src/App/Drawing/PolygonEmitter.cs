@@ -186,12 +186,12 @@ namespace App.Drawing
         /// </summary>
         public override bool SetAttribute(int attribIndex, AttributeReader reader)
         {
-            switch ((EmitterAttribute2)attribIndex)
+            switch ((PolygonEmitterAttribute)attribIndex)
             {
-                case EmitterAttribute2.Polygon: PointList.ReadInto(reader, Polygon); return true;
+                case PolygonEmitterAttribute.Polygon: PointList.ReadInto(reader, Polygon); return true;
                 // The mode is read as a raw int and not checked; a value outside EmitterMode makes
                 // ComputeEmission return false.
-                case EmitterAttribute2.Mode: Mode = (EmitterMode)ReaderExtensions.ReadInt32(reader); return true;
+                case PolygonEmitterAttribute.Mode: Mode = (EmitterMode)ReaderExtensions.ReadInt32(reader); return true;
             }
             return base.SetAttribute(attribIndex, reader);
         }
@@ -201,10 +201,10 @@ namespace App.Drawing
         /// </summary>
         public override bool GetAttribute(int attribIndex, AttributeWriter writer)
         {
-            switch ((EmitterAttribute2)attribIndex)
+            switch ((PolygonEmitterAttribute)attribIndex)
             {
-                case EmitterAttribute2.Polygon: PointList.WriteTo(writer, Polygon); return true;
-                case EmitterAttribute2.Mode: writer.Write((int)Mode); return true;
+                case PolygonEmitterAttribute.Polygon: PointList.WriteTo(writer, Polygon); return true;
+                case PolygonEmitterAttribute.Mode: writer.Write((int)Mode); return true;
             }
             return base.GetAttribute(attribIndex, writer);
         }
@@ -214,10 +214,10 @@ namespace App.Drawing
         /// </summary>
         public override bool IsDefaultAttribute(int attribIndex)
         {
-            switch ((EmitterAttribute2)attribIndex)
+            switch ((PolygonEmitterAttribute)attribIndex)
             {
-                case EmitterAttribute2.Polygon: return Polygon.Count == 0;
-                case EmitterAttribute2.Mode: return Mode == EmitterMode.INSIDE;
+                case PolygonEmitterAttribute.Polygon: return Polygon.Count == 0;
+                case PolygonEmitterAttribute.Mode: return Mode == EmitterMode.INSIDE;
             }
             return base.IsDefaultAttribute(attribIndex);
         }
