@@ -56,7 +56,7 @@ namespace App.Widgets
         public override bool GetAttribute(int index, AttributeWriter writer)
         {
             // The "class" attribute reads as handled but writes no data.
-            if (((EmitterAttribute3) index) == EmitterAttribute3.Class)
+            if (((EffectGroupAttribute) index) == EffectGroupAttribute.Class)
             {
                 return true;
             }
@@ -128,7 +128,7 @@ namespace App.Widgets
 
         public override bool SetAttribute(int index, AttributeReader reader)
         {
-            if (((EmitterAttribute3) index) == EmitterAttribute3.Class)
+            if (((EffectGroupAttribute) index) == EffectGroupAttribute.Class)
             {
                 return true;
             }
@@ -150,7 +150,7 @@ namespace App.Widgets
 
         public override bool IsDefaultAttribute(int index)
         {
-            if (((EmitterAttribute3) index) == EmitterAttribute3.Class)
+            if (((EffectGroupAttribute) index) == EffectGroupAttribute.Class)
             {
                 return true;
             }

@@ -190,7 +190,7 @@ namespace App.Widgets
         ATTRIBUTE_MARGIN_OR_PADDING = 14,
     }
 
-    public enum EmitterAttribute3
+    public enum EffectGroupAttribute
     {
         Class = 14,
     }
