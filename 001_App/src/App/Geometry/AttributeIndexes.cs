@@ -25,7 +25,7 @@ namespace App.Geometry
 	}
 
 	/// <summary>Attribute indices of VertexGrid.</summary>
-	public enum GridAttribute2
+	public enum VertexGridAttribute
 	{
 		RowCount, ColumnCount
 	}

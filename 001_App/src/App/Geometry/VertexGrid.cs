@@ -272,16 +272,16 @@ namespace App.Geometry
 
 		public override bool SetAttribute(int attributeIndex, AttributeReader attributeValue)
 		{
-			GridAttribute2 enum1 = (GridAttribute2)attributeIndex;
+			VertexGridAttribute enum1 = (VertexGridAttribute)attributeIndex;
 			switch (enum1)
 			{
-				case GridAttribute2.RowCount: 
+				case VertexGridAttribute.RowCount: 
 				{
 					this.SetRowCount(ReaderExtensions.ReadInt32(attributeValue));
 					return true;
 				}
 				
-				case GridAttribute2.ColumnCount: 
+				case VertexGridAttribute.ColumnCount: 
 				{
 					this.SetColumnCount(ReaderExtensions.ReadInt32(attributeValue));
 					return true;
@@ -292,16 +292,16 @@ namespace App.Geometry
 
 		public override bool GetAttribute(int attributeIndex, AttributeWriter attributeValue)
 		{
-			GridAttribute2 enum1 = (GridAttribute2)attributeIndex;
+			VertexGridAttribute enum1 = (VertexGridAttribute)attributeIndex;
 			switch (enum1)
 			{
-				case GridAttribute2.RowCount: 
+				case VertexGridAttribute.RowCount: 
 				{
 					attributeValue.Write(rows);
 					return true;
 				}
 				
-				case GridAttribute2.ColumnCount: 
+				case VertexGridAttribute.ColumnCount: 
 				{
 					attributeValue.Write(columns);
 					return true;
@@ -312,15 +312,15 @@ namespace App.Geometry
 
 		public override bool IsDefaultAttribute(int attributeIndex)
 		{
-			GridAttribute2 enum1 = (GridAttribute2)attributeIndex;
+			VertexGridAttribute enum1 = (VertexGridAttribute)attributeIndex;
 			switch (enum1)
 			{
-				case GridAttribute2.RowCount: 
+				case VertexGridAttribute.RowCount: 
 				{
 					return rows == 0;
 				}
 				
-				case GridAttribute2.ColumnCount: 
+				case VertexGridAttribute.ColumnCount: 
 				{
 					return columns == 0;
 				}
