@@ -137,19 +137,19 @@ namespace Lessons2 {
         /// </summary>
         public override bool SetAttribute(int index, AttributeReader reader) {
             switch (index) {
-                case ((int)(ItemAttribute2.Title)):
+                case ((int)(ItemSettingsAttribute.Title)):
                     this.Title = ReaderExtensions.ReadString(reader);
                     return true;
-                case ((int)(ItemAttribute2.Summary)):
+                case ((int)(ItemSettingsAttribute.Summary)):
                     this.Summary = ReaderExtensions.ReadString(reader);
                     return true;
-                case ((int)(ItemAttribute2.SceneLabel)):
+                case ((int)(ItemSettingsAttribute.SceneLabel)):
                     this.SceneLabel = ReaderExtensions.ReadString(reader);
                     return true;
-                case ((int)(ItemAttribute2.Hint)):
+                case ((int)(ItemSettingsAttribute.Hint)):
                     this.Hint = ReaderExtensions.ReadString(reader);
                     return true;
-                case ((int)(ItemAttribute2.Kind)):
+                case ((int)(ItemSettingsAttribute.Kind)):
                     // Kind is stored as its int value and cast back without a range check, so any
                     // int read becomes a SceneKind value.
                     this.Kind = ((SceneKind)(ReaderExtensions.ReadInt32(reader)));
@@ -164,19 +164,19 @@ namespace Lessons2 {
         /// </summary>
         public override bool GetAttribute(int index, AttributeWriter writer) {
             switch (index) {
-                case ((int)(ItemAttribute2.Title)):
+                case ((int)(ItemSettingsAttribute.Title)):
                     writer.Write(this.Title);
                     return true;
-                case ((int)(ItemAttribute2.Summary)):
+                case ((int)(ItemSettingsAttribute.Summary)):
                     writer.Write(this.Summary);
                     return true;
-                case ((int)(ItemAttribute2.SceneLabel)):
+                case ((int)(ItemSettingsAttribute.SceneLabel)):
                     writer.Write(this.SceneLabel);
                     return true;
-                case ((int)(ItemAttribute2.Hint)):
+                case ((int)(ItemSettingsAttribute.Hint)):
                     writer.Write(this.Hint);
                     return true;
-                case ((int)(ItemAttribute2.Kind)):
+                case ((int)(ItemSettingsAttribute.Kind)):
                     writer.Write(((int)(this.Kind)));
                     return true;
             }
@@ -188,15 +188,15 @@ namespace Lessons2 {
         /// </summary>
         public override bool IsDefaultAttribute(int index) {
             switch (index) {
-                case ((int)(ItemAttribute2.Title)):
+                case ((int)(ItemSettingsAttribute.Title)):
                     return string.IsNullOrEmpty(this.Title);
-                case ((int)(ItemAttribute2.Summary)):
+                case ((int)(ItemSettingsAttribute.Summary)):
                     return string.IsNullOrEmpty(this.Summary);
-                case ((int)(ItemAttribute2.SceneLabel)):
+                case ((int)(ItemSettingsAttribute.SceneLabel)):
                     return string.IsNullOrEmpty(this.SceneLabel);
-                case ((int)(ItemAttribute2.Hint)):
+                case ((int)(ItemSettingsAttribute.Hint)):
                     return string.IsNullOrEmpty(this.Hint);
-                case ((int)(ItemAttribute2.Kind)):
+                case ((int)(ItemSettingsAttribute.Kind)):
                     return (this.Kind == SceneKind.None);
             }
             return false;

@@ -12,7 +12,7 @@ namespace Lessons2
 	/// <summary>
 	/// ItemSettings' attributes, indexes 0 to 4.
 	/// </summary>
-	public enum ItemAttribute2
+	public enum ItemSettingsAttribute
 	{
 		Title,
 		Summary,
