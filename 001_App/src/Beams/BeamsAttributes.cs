@@ -22,7 +22,7 @@ namespace Beams
 	public enum RotatorCellAttribute { ModuleName = 10, Step, Last }
 	public enum RotatorElementAttribute { Step = 10, Last }
 	public enum RotatorHandleAttribute { Circular = 10, Last }
-	public enum SliderAttribute2 { Range = 17, Position }
+	public enum MazeSliderAttribute { Range = 17, Position }
 	public enum SummandAttribute { Value = 22 }
 	public enum SummerAttribute { Event = 18 }
 	public enum SwapTriggerAttribute { TargetFrame = 10, Enabled, StartScript, StopScript, HitScript, SwapScript }

@@ -233,11 +233,11 @@ namespace Beams
 
     public override bool SetAttribute(int a, AttributeReader b)
     {
-      switch ((SliderAttribute2) a) {
-        case SliderAttribute2.Range:
+      switch ((MazeSliderAttribute) a) {
+        case MazeSliderAttribute.Range:
           this.SetRange(IndexPair.ReadRange(b));
           return true;
-        case SliderAttribute2.Position:
+        case MazeSliderAttribute.Position:
           this.SetPosition(ReaderExtensions.ReadSingle(b));
           return true;
         default:
@@ -247,11 +247,11 @@ namespace Beams
 
     public override bool GetAttribute(int a, AttributeWriter b)
     {
-      switch ((SliderAttribute2) a) {
-        case SliderAttribute2.Range:
+      switch ((MazeSliderAttribute) a) {
+        case MazeSliderAttribute.Range:
           IndexPair.WriteRange(b, this.Range);
           return true;
-        case SliderAttribute2.Position:
+        case MazeSliderAttribute.Position:
           b.Write(this.Position);
           return true;
         default:
@@ -261,10 +261,10 @@ namespace Beams
 
     public override bool IsDefaultAttribute(int a)
     {
-      switch ((SliderAttribute2) a) {
-        case SliderAttribute2.Range:
+      switch ((MazeSliderAttribute) a) {
+        case MazeSliderAttribute.Range:
           return this.Range == IndexPair.Empty;
-        case SliderAttribute2.Position:
+        case MazeSliderAttribute.Position:
           return this.Position.Equals(0f);
         default:
           return base.IsDefaultAttribute(a);
