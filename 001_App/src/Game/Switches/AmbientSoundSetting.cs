@@ -80,8 +80,8 @@ namespace Game.Switches
 		/// </summary>
 		public override bool SetAttribute(int index, AttributeReader reader)
 		{
-			AmbientEntity_AttributeIndex attributeIndex = (AmbientEntity_AttributeIndex)index;
-			if (attributeIndex == AmbientEntity_AttributeIndex.amtm_processed)
+			AmbientSoundSettingAttribute attributeIndex = (AmbientSoundSettingAttribute)index;
+			if (attributeIndex == AmbientSoundSettingAttribute.amtm_processed)
 			{
 				return true;
 			}
@@ -90,8 +90,8 @@ namespace Game.Switches
 
 		public override bool GetAttribute(int index, AttributeWriter writer)
 		{
-			AmbientEntity_AttributeIndex attributeIndex = (AmbientEntity_AttributeIndex)index;
-			if (attributeIndex == AmbientEntity_AttributeIndex.amtm_processed)
+			AmbientSoundSettingAttribute attributeIndex = (AmbientSoundSettingAttribute)index;
+			if (attributeIndex == AmbientSoundSettingAttribute.amtm_processed)
 			{
 				return true;
 			}
@@ -103,8 +103,8 @@ namespace Game.Switches
 		/// </summary>
 		public override bool IsDefaultAttribute(int index)
 		{
-			AmbientEntity_AttributeIndex attributeIndex = (AmbientEntity_AttributeIndex)index;
-			if (attributeIndex == AmbientEntity_AttributeIndex.amtm_processed)
+			AmbientSoundSettingAttribute attributeIndex = (AmbientSoundSettingAttribute)index;
+			if (attributeIndex == AmbientSoundSettingAttribute.amtm_processed)
 			{
 				return true;
 			}

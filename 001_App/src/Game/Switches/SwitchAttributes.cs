@@ -12,7 +12,7 @@ namespace Game.Switches
 	/// <summary>
 	/// VoiceSoundSetting's attribute follows AudioTrack's 14.
 	/// </summary>
-	public enum VoiceEntity_AttributeIndex
+	public enum VoiceSoundSettingAttribute
 	{
 		vtm_processed = 14,
 	}
@@ -20,7 +20,7 @@ namespace Game.Switches
 	/// <summary>
 	/// AmbientSoundSetting's attribute follows AudioTrack's 14.
 	/// </summary>
-	public enum AmbientEntity_AttributeIndex
+	public enum AmbientSoundSettingAttribute
 	{
 		amtm_processed = 14,
 	}

@@ -75,8 +75,8 @@ namespace Game.Switches
 		/// </summary>
 		public override bool SetAttribute(int index, AttributeReader reader)
 		{
-			VoiceEntity_AttributeIndex voiceEntity_AttributeIndex = (VoiceEntity_AttributeIndex)index;
-			if (voiceEntity_AttributeIndex == VoiceEntity_AttributeIndex.vtm_processed)
+			VoiceSoundSettingAttribute attributeIndex = (VoiceSoundSettingAttribute)index;
+			if (attributeIndex == VoiceSoundSettingAttribute.vtm_processed)
 			{
 				return true;
 			}
@@ -85,8 +85,8 @@ namespace Game.Switches
 
 		public override bool GetAttribute(int index, AttributeWriter writer)
 		{
-			VoiceEntity_AttributeIndex voiceEntity_AttributeIndex = (VoiceEntity_AttributeIndex)index;
-			if (voiceEntity_AttributeIndex == VoiceEntity_AttributeIndex.vtm_processed)
+			VoiceSoundSettingAttribute attributeIndex = (VoiceSoundSettingAttribute)index;
+			if (attributeIndex == VoiceSoundSettingAttribute.vtm_processed)
 			{
 				return true;
 			}
@@ -95,8 +95,8 @@ namespace Game.Switches
 
 		public override bool IsDefaultAttribute(int index)
 		{
-			VoiceEntity_AttributeIndex voiceEntity_AttributeIndex = (VoiceEntity_AttributeIndex)index;
-			if (voiceEntity_AttributeIndex == VoiceEntity_AttributeIndex.vtm_processed)
+			VoiceSoundSettingAttribute attributeIndex = (VoiceSoundSettingAttribute)index;
+			if (attributeIndex == VoiceSoundSettingAttribute.vtm_processed)
 			{
 				return true;
 			}
