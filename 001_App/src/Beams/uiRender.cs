@@ -732,17 +732,17 @@ namespace Inventory2
         public override bool SetAttribute(int index,
                                           Serialization.AttributeReader varSrc)
         {
-            switch ((ControlGroup_AttrList)index)
+            switch ((SlotPackAttribute)index)
             {
-                case ControlGroup_AttrList.index: return true;
+                case SlotPackAttribute.index: return true;
                 default: return base.SetAttribute(index, varSrc);
             }
         }
         public override bool GetAttribute(int index, Serialization.AttributeWriter varDst)
         {
-            switch ((ControlGroup_AttrList)index)
+            switch ((SlotPackAttribute)index)
             {
-                case ControlGroup_AttrList.index:
+                case SlotPackAttribute.index:
                     varDst.Write(packId);
                     return true;
                 default: return base.GetAttribute(index, varDst);
@@ -753,9 +753,9 @@ namespace Inventory2
         /// </summary>
         public override bool IsDefaultAttribute(int index)
         {
-            switch ((ControlGroup_AttrList)index)
+            switch ((SlotPackAttribute)index)
             {
-                case ControlGroup_AttrList.index: return false;
+                case SlotPackAttribute.index: return false;
                 default: return base.IsDefaultAttribute(index);
             }
         }
@@ -1066,29 +1066,29 @@ namespace Inventory2
         public override bool SetAttribute(int index,
                                           Serialization.AttributeReader varSrc)
         {
-            switch ((Slot_AttrList)index)
+            switch ((SlotAttribute)index)
             {
-                case Slot_AttrList.index: return true;
-                case Slot_AttrList.itemid: itemId = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
-                case Slot_AttrList.itemnum: amount = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
-                case Slot_AttrList.itemnumratio: maxAmount = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
+                case SlotAttribute.index: return true;
+                case SlotAttribute.itemid: itemId = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
+                case SlotAttribute.itemnum: amount = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
+                case SlotAttribute.itemnumratio: maxAmount = Serialization.ReaderExtensions.ReadUInt32(varSrc); return true;
                 default: return base.SetAttribute(index, varSrc);
             }
         }
         public override bool GetAttribute(int index, Serialization.AttributeWriter varDst)
         {
-            switch ((Slot_AttrList)index)
+            switch ((SlotAttribute)index)
             {
-                case Slot_AttrList.index:
+                case SlotAttribute.index:
                     varDst.Write(slotIndex);
                     return true;
-                case Slot_AttrList.itemid:
+                case SlotAttribute.itemid:
                     varDst.Write(itemId);
                     return true;
-                case Slot_AttrList.itemnum:
+                case SlotAttribute.itemnum:
                     varDst.Write(amount);
                     return true;
-                case Slot_AttrList.itemnumratio:
+                case SlotAttribute.itemnumratio:
                     varDst.Write(maxAmount);
                     return true;
                 default: return base.GetAttribute(index, varDst);
@@ -1096,13 +1096,13 @@ namespace Inventory2
         }
         public override bool IsDefaultAttribute(int index)
         {
-            switch ((Slot_AttrList)index)
+            switch ((SlotAttribute)index)
             {
                 // The slot index is never treated as default, so it is always written.
-                case Slot_AttrList.index: return false;
-                case Slot_AttrList.itemid: return itemId == System.UInt32.MaxValue;
-                case Slot_AttrList.itemnum: return amount == 0;
-                case Slot_AttrList.itemnumratio: return maxAmount == System.UInt32.MaxValue;
+                case SlotAttribute.index: return false;
+                case SlotAttribute.itemid: return itemId == System.UInt32.MaxValue;
+                case SlotAttribute.itemnum: return amount == 0;
+                case SlotAttribute.itemnumratio: return maxAmount == System.UInt32.MaxValue;
                 default: return base.IsDefaultAttribute(index);
             }
         }

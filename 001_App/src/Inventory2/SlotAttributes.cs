@@ -1,7 +1,7 @@
 namespace Inventory2
 {
 	/// <summary>Slot's attributes.</summary>
-	public enum Slot_AttrList { index, itemid, itemnum, itemnumratio }
+	public enum SlotAttribute { index, itemid, itemnum, itemnumratio }
 	/// <summary>SlotPack's attribute.</summary>
-	public enum ControlGroup_AttrList { index }
+	public enum SlotPackAttribute { index }
 }
