@@ -8,7 +8,7 @@ namespace Data2
 	/// </summary>
 	public static class AttributeCopier
 	{
-		public static void CopyUserAttributes(AttributeHolder2 source, AttributeHolder2 destination)
+		public static void CopyUserAttributes(IUserAttributeHolder source, IUserAttributeHolder destination)
 		{
 			destination.RemoveAllUserAttributes();
 			System.Collections.Generic.IEnumerator<string> keys = source.GetUserAttributeEnumerator();

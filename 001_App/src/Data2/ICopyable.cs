@@ -49,7 +49,7 @@ namespace Data2
 	/// <summary>
 	/// Holds the free-form name/value pairs that an element carries beside its indexed attributes.
 	/// </summary>
-	public interface AttributeHolder2
+	public interface IUserAttributeHolder
 	{
 		bool TryGetUserAttribute(string name, out string value);
 		void SetUserAttribute(string name, string value);

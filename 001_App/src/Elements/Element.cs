@@ -8,7 +8,7 @@ namespace Elements
     /// <summary>
     /// Element
     /// </summary>
-    public class Element : Containers.EntityGroup, Data2.AttributeHolder2
+    public class Element : Containers.EntityGroup, Data2.IUserAttributeHolder
     {
         /// <summary>
         /// Exposed attribute names, with index 0 for Text. GetAttributeCount and GetAttributeName

@@ -8,7 +8,7 @@ namespace Elements
 	/// A tree node whose children live in children2, a linked list, kept apart from the typed child
 	/// list of the base group; children2 is itself added to that list by Expose.
 	/// </summary>
-	public class SceneNode : Containers.EntityGroup, Data2.ICopyable, Data2.IKeyed<string>, Data2.AttributeHolder2, Data2.IAttributed, Components.IResettable, Data2.IChildNode, System.IDisposable
+	public class SceneNode : Containers.EntityGroup, Data2.ICopyable, Data2.IKeyed<string>, Data2.IUserAttributeHolder, Data2.IAttributed, Components.IResettable, Data2.IChildNode, System.IDisposable
 	{
 		public const string DefaultName = "entity";
 		protected Element module;

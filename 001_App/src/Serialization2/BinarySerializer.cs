@@ -146,7 +146,7 @@ namespace Serialization2
 			}
 			return true;
 		}
-		public static bool ReadUserAttributes(BinaryRecordReader binaryReader, AttributeHolder2 serializable)
+		public static bool ReadUserAttributes(BinaryRecordReader binaryReader, IUserAttributeHolder serializable)
 		{
 			if (serializable == null)
 				return false;
@@ -281,7 +281,7 @@ namespace Serialization2
 				return false;
 			binaryReader.SeekEntryData();
 			ReadAttributes(binaryReader, serializable);
-			ReadUserAttributes(binaryReader, serializable as AttributeHolder2);
+			ReadUserAttributes(binaryReader, serializable as IUserAttributeHolder);
 			if (filterAction != null)
 			{
 				if (!filterAction(parent, serializable))
@@ -331,7 +331,7 @@ namespace Serialization2
 			}
 			return true;
 		}
-		public static bool WriteUserAttributes(BinaryRecordWriter binaryWriter, AttributeHolder2 serializable)
+		public static bool WriteUserAttributes(BinaryRecordWriter binaryWriter, IUserAttributeHolder serializable)
 		{
 			if (serializable == null)
 				return false;
@@ -386,7 +386,7 @@ namespace Serialization2
 			binaryWriter.IncrementEntryType();
 			binaryWriter.BeginEntry(serializable.GetTypeName());
 			WriteAttributes(binaryWriter, serializable);
-			WriteUserAttributes(binaryWriter, serializable as AttributeHolder2);
+			WriteUserAttributes(binaryWriter, serializable as IUserAttributeHolder);
 			binaryWriter.EndEntry();
 			if (!WriteElementList(binaryWriter, serializable as IContainer, filterAction))
 				WriteElementMap(binaryWriter, serializable as IElementMap, filterAction);

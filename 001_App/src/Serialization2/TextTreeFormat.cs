@@ -127,12 +127,12 @@ namespace Serialization2
 
 		/// <summary>
 		/// Attributes known to the target are parsed into fields and set by index; unknown keys are
-		/// kept as user attributes only when the target is an AttributeHolder2, and are dropped
+		/// kept as user attributes only when the target is an IUserAttributeHolder, and are dropped
 		/// otherwise.
 		/// </summary>
 		public static bool ReadAttributes(JsonTokenReader reader, IAttributed target)
 		{
-			AttributeHolder2 holder = target as AttributeHolder2;
+			IUserAttributeHolder holder = target as IUserAttributeHolder;
 			Serialization.TextBuffer buffer = new Serialization.TextBuffer();
 			foreach (KeyValuePair<string, string> tuple in reader.GetProperties()) {
 				string key = tuple.Key;
@@ -385,7 +385,7 @@ namespace Serialization2
 					writer.Write2(buffer.ToString());
 				}
 			}
-			AttributeHolder2 holder = target as AttributeHolder2;
+			IUserAttributeHolder holder = target as IUserAttributeHolder;
 			if (holder != null) {
 				System.Collections.Generic.IEnumerator<string> keys = holder.GetUserAttributeEnumerator();
 				while (keys.MoveNext()) {
@@ -445,7 +445,7 @@ namespace Serialization2
 			if (node == null || (filter != null && !filter(parent, node))) {
 				return false;
 			}
-			AttributeHolder2 holder = node as AttributeHolder2;
+			IUserAttributeHolder holder = node as IUserAttributeHolder;
 			IContainer container = node as IContainer;
 			IElementMap map = node as IElementMap;
 			int total = node.GetAttributeCount();
@@ -462,7 +462,7 @@ namespace Serialization2
 			if (filter != null && !filter(parent, node)) {
 				return false;
 			}
-			AttributeHolder2 holder = node as AttributeHolder2;
+			IUserAttributeHolder holder = node as IUserAttributeHolder;
 			IContainer container = node as IContainer;
 			// A node with no attributes, user attributes or children is omitted entirely, yet
 			// still reports success.

@@ -275,7 +275,7 @@ namespace Serialization3
         /// </returns>
         public static bool ReadAttributes(System.Xml.XmlReader reader, IAttributed theSignature)
         {
-            var holder = theSignature as AttributeHolder2;
+            var holder = theSignature as IUserAttributeHolder;
             // An element without attributes returns false, but ReadElement ignores this result.
             if (!reader.MoveToFirstAttribute())
             {
@@ -541,7 +541,7 @@ namespace Serialization3
                 if (v.Count != 0)
                     writer.WriteAttributeString(theSignature.GetAttributeName(i), v.ToString());
 			}
-			var holder = theSignature as AttributeHolder2;
+			var holder = theSignature as IUserAttributeHolder;
 			if (holder != null)
 			{
 				string v2;
@@ -620,7 +620,7 @@ namespace Serialization3
 			if (theWriterCase != null && !theWriterCase(theObject, signature))
 				return false;
 
-			var holder = signature as AttributeHolder2;
+			var holder = signature as IUserAttributeHolder;
 			var list = signature as IContainer;
 			if (list != null)
 			{

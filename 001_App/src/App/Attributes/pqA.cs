@@ -32,7 +32,7 @@ namespace App.Attributes
 
             if (count > 1)
             {
-                AttributeHolder2 holder = context.GetArgument(0).AsObject() as AttributeHolder2;
+                IUserAttributeHolder holder = context.GetArgument(0).AsObject() as IUserAttributeHolder;
                 if (holder != null)
                 {
                     for (int index = 1; index < count; index++)
@@ -85,7 +85,7 @@ namespace App.Attributes
                 return true;
             }
 
-            AttributeHolder2 holder = context.GetArgument(0).AsObject() as AttributeHolder2;
+            IUserAttributeHolder holder = context.GetArgument(0).AsObject() as IUserAttributeHolder;
             if (holder == null)
             {
                 return false;
@@ -124,7 +124,7 @@ namespace App.Attributes
 
             if (count > 1)
             {
-                AttributeHolder2 holder = context.GetArgument(0).AsObject() as AttributeHolder2;
+                IUserAttributeHolder holder = context.GetArgument(0).AsObject() as IUserAttributeHolder;
                 if (holder != null)
                 {
                     for (int index = 1; index < count; index++)
@@ -176,7 +176,7 @@ namespace App.Attributes
                 return true;
             }
 
-            AttributeHolder2 holder = context.GetArgument(0).AsObject() as AttributeHolder2;
+            IUserAttributeHolder holder = context.GetArgument(0).AsObject() as IUserAttributeHolder;
             if (holder == null)
             {
                 return false;

@@ -279,7 +279,7 @@ namespace App.Attributes
             // and the command fails.
             if (paramCount > 1)
             {
-                Data2.AttributeHolder2 obj = runtime.GetArgument(0).AsObject() as Data2.AttributeHolder2;
+                Data2.IUserAttributeHolder obj = runtime.GetArgument(0).AsObject() as Data2.IUserAttributeHolder;
                 if (obj != null)
                 {
                     string queryResult = string.Empty;
@@ -345,7 +345,7 @@ namespace App.Attributes
             if (Core.ApplicationManager.Instance.IsPaused())
                 return true;
 
-            Data2.AttributeHolder2 obj = runtime.GetArgument(0).AsObject() as Data2.AttributeHolder2;
+            Data2.IUserAttributeHolder obj = runtime.GetArgument(0).AsObject() as Data2.IUserAttributeHolder;
 
             if (obj != null)
                 obj.SetUserAttribute(runtime.GetArgument(1).ToString(), runtime.GetArgument(2).ToString());
