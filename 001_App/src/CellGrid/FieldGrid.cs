@@ -143,7 +143,7 @@ namespace CellGrid
         /// <summary>
         /// List of animations currently running on this field.
         /// </summary>
-        protected List<Animation2> Overlays;
+        protected List<Effect> Overlays;
 
         protected SettledHandler SettledHandlers;
 
@@ -688,7 +688,7 @@ namespace CellGrid
             ScoreSound = new AutoAsset<Sound>(); GameOverSound = new AutoAsset<Sound>();
             PendingCells = new List<Cell>();
             DropQueue = new Queue<CellAddress>();
-            Overlays = new List<Animation2>();
+            Overlays = new List<Effect>();
             PiecePool = new ObjectPool<BoardElement>();
         }
 
@@ -1059,7 +1059,7 @@ namespace CellGrid
         /// <summary>
         /// Tracks an animation while it runs and returns it to the pool when it finishes.
         /// </summary>
-        protected virtual void OnOverlayChanged(Animation2 a, ActionState b)
+        protected virtual void OnOverlayChanged(Effect a, ActionState b)
         {
             switch (b)
             {
@@ -1148,7 +1148,7 @@ namespace CellGrid
         {
             Cells.PrepareCells(a);
             OnDraw(a);
-            foreach (Animation2 overlay in Overlays)
+            foreach (Effect overlay in Overlays)
             {
                 overlay.Draw(a);
             }
@@ -1187,7 +1187,7 @@ namespace CellGrid
             // TickUpdate.
             for (int i = Overlays.Count - 1; i >= 0; i--)
             {
-                Animation2 overlay = Overlays[i];
+                Effect overlay = Overlays[i];
                 overlay.TickUpdate(a);
                 overlay.Flush();
             }
@@ -1830,12 +1830,12 @@ namespace CellGrid
         /// <summary>
         /// Start some animation and add it to be tracked by this field.
         /// </summary>
-        protected Animation2 ShowOverlay(Vector22 a, string b)
+        protected Effect ShowOverlay(Vector22 a, string b)
         {
             // A null or empty overlay name, or a name the pool cannot supply, yields null and no
             // overlay.
             if (string.IsNullOrEmpty(b)) { return null; }
-            Animation2 overlay = ResourcePool.Instance.Acquire(b);
+            Effect overlay = ResourcePool.Instance.Acquire(b);
             if (overlay == null) { return null; }
             overlay.SetOrientation(a);
             overlay.SetStateChanged(

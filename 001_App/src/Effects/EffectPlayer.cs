@@ -26,7 +26,7 @@ namespace Effects
 		protected Vector22 StartPosition;
 		protected Vector22 EndPosition;
 		protected Vector22 ControlPosition;
-		protected Animation2 Target;
+		protected Effect Target;
 		protected Vector22 CurrentPosition;
 		protected Vector22 Offset;
 		protected float Scale;
@@ -61,12 +61,12 @@ namespace Effects
 			InitializeState();
 		}
 
-		public Animation2 GetTarget()
+		public Effect GetTarget()
 		{
 			return Target;
 		}
 
-		public void SetTarget(Animation2 a)
+		public void SetTarget(Effect a)
 		{
 			Target = a;
 		}

@@ -690,11 +690,11 @@ namespace Effects2
 
     public class ResourcePool
     {
-        protected Dictionary<string, Stack<Animation2>> pools;
+        protected Dictionary<string, Stack<Effect>> pools;
         public static readonly ResourcePool Instance;
         protected ResourcePool()
         {
-            this.pools = new Dictionary<string, Stack<Animation2>>();
+            this.pools = new Dictionary<string, Stack<Effect>>();
         }
 
         public bool LoadDirectory( string a )
@@ -721,7 +721,7 @@ namespace Effects2
         }
         protected bool LoadFile( string a )
         {
-            Animation2 animation = new Animation2();
+            Effect animation = new Effect();
             if ( !animation.Load( a ) )
             {
                 return false;
@@ -730,21 +730,21 @@ namespace Effects2
             // because Acquire and the tag use the same lower-casing.
             string key = PathUtil.GetBaseName( a ).ToLower();
             animation.SetTag( key );
-            Stack<Animation2> stack = new Stack<Animation2>();
+            Stack<Effect> stack = new Stack<Effect>();
             stack.Push( animation );
             // Two files whose base names differ only by case or extension share a key, and the
             // later one replaces the earlier entry.
             this.pools[ key ] = stack;
             return true;
         }
-        public Animation2 Acquire( string a )
+        public Effect Acquire( string a )
         {
-            Stack<Animation2> stack = null;
+            Stack<Effect> stack = null;
             if ( !this.pools.TryGetValue( a.ToLower(), out stack ) )
             {
                 return null;
             }
-            Animation2 animation = null;
+            Effect animation = null;
             // A pooled instance is popped only while more than one entry remains. The last entry
             // is the prototype, which is cloned instead, so the source definition is never mutated
             // by a caller.
@@ -756,15 +756,15 @@ namespace Effects2
             }
             else
             {
-                animation = ( stack.Peek().Clone() as Animation2 );
+                animation = ( stack.Peek().Clone() as Effect );
             }
             // The tag is what Release uses to find the stack, so it must match the pool key.
             animation.SetTag( a.ToLower() );
             return animation;
         }
-        public bool Release( Animation2 a )
+        public bool Release( Effect a )
         {
-            Stack<Animation2> stack = null;
+            Stack<Effect> stack = null;
             // An instance whose tag is missing or names no pool is refused and not pooled.
             if ( a.GetTag() == null || !this.pools.TryGetValue( a.GetTag().ToString(), out stack ) )
             {
@@ -782,7 +782,7 @@ namespace Effects2
         }
     }
 
-    public class Animation2 : Elements.Element
+    public class Effect : Elements.Element
     {
         public const string BodyName = "body";
         protected Vector22 orientation; protected float scale; protected Matrix3x3 pose = new Matrix3x3( true ); protected int playCount; protected int pauseDepth; protected ActionCallback stateChanged; private static readonly AttributeNameTable attributeNames;
@@ -883,7 +883,7 @@ namespace Effects2
         }
         public override ICopyable Copy( ICopyable a )
         {
-            Animation2 animation = a as Animation2;
+            Effect animation = a as Effect;
             if ( animation != null )
             {
                 this.orientation = animation.orientation;
@@ -898,7 +898,7 @@ namespace Effects2
         }
         public override ICopyable Clone()
         {
-            return new Animation2().Copy( this ) as Animation2;
+            return new Effect().Copy( this ) as Effect;
         }
         public override RenderHandle __n356e0e7bbe58dcee242169c5()
         {
@@ -1004,7 +1004,7 @@ namespace Effects2
 
         public override int GetAttributeIndex( string a )
         {
-            int num = Animation2.attributeNames.IndexOf( a );
+            int num = Effect.attributeNames.IndexOf( a );
             if ( num >= 0 )
             {
                 return num + 1;
@@ -1015,7 +1015,7 @@ namespace Effects2
         {
             if ( a >= 1 && a < 2 )
             {
-                return Animation2.attributeNames.GetName( a - 1 );
+                return Effect.attributeNames.GetName( a - 1 );
             }
             return base.GetAttributeName( a );
         }
@@ -1117,9 +1117,9 @@ namespace Effects2
                 node.Finish();
             }
         }
-        static Animation2()
+        static Effect()
         {
-            Animation2.attributeNames = new AttributeNameTable( new string[] { "Body" } );
+            Effect.attributeNames = new AttributeNameTable( new string[] { "Body" } );
         }
     }
 

@@ -69,7 +69,7 @@ namespace Effects2
 	}
 
 	/// <summary>
-	/// Animation2's notifications; Stopped means every node and emitter has finished.
+	/// Effect's notifications; Stopped means every node and emitter has finished.
 	/// </summary>
 	public enum ActionState
 	{
@@ -83,5 +83,5 @@ namespace Effects2
 
 	public delegate void NotifyHandler(ParticleEmitter emitter, NotifyKind kind);
 
-	public delegate void ActionCallback(Animation2 effect, ActionState state);
+	public delegate void ActionCallback(Effect effect, ActionState state);
 }

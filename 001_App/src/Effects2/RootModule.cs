@@ -152,7 +152,7 @@ namespace Effects2
         {
             if (IsDirty(49u))
             {
-                Animation2 anAnimation = Module as Animation2;
+                Effect anAnimation = Module as Effect;
                 // The old matrix is copied into a rented matrix so it can be compared after
                 // WorldMatrix is overwritten; it goes back to the pool at the end.
                 Matrix3x3 aPreviousWorldMatrix = AffineSolver.RentMatrix().CopyFrom(WorldMatrix);

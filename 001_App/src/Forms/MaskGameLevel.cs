@@ -257,7 +257,7 @@ public class MaskGameLevel : MainGameScreen
         // starts. A second effect for the same pair then returns early, because the tags are null.
         exhausted2.SetTag(null);
         exhausted.SetTag(null);
-        Animation2 exhausted3;
+        Effect exhausted3;
         if (dispatcher != null)
         {
             exhausted3 = dispatcher.AddEffect(exhausted.AbsoluteBounds().GetCenter(), StringTable.pae(54818));
@@ -474,7 +474,7 @@ public class MaskGameLevel : MainGameScreen
     }
 
     /// <summary>掩盖动画结束</summary>
-    protected void OnPlaced(Animation2 animation, ActionState state)
+    protected void OnPlaced(Effect animation, ActionState state)
     {
         ActionState exhausted = state;
         if (exhausted != ActionState.Finished) return;

@@ -19,13 +19,13 @@ namespace App.Widgets
         /// Holds only effects that are currently running. Entries are added and removed by
         /// HandleEffectEvent.
         /// </summary>
-        protected List<Animation2> Effects;
+        protected List<Effect> Effects;
         public const string Key = "emitter";
         private static readonly AttributeNameTable AttributeNames;
 
         public EffectGroup()
         {
-            this.Effects = new List<Animation2>();
+            this.Effects = new List<Effect>();
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace App.Widgets
         /// Finished is the only point where the effect is unsubscribed and returned to the pool.
         /// Without that step the pooled object would keep calling back into this widget.
         /// </summary>
-        protected virtual void HandleEffectEvent(Animation2 effect, ActionState state)
+        protected virtual void HandleEffectEvent(Effect effect, ActionState state)
         {
             switch (state)
             {
@@ -100,7 +100,7 @@ namespace App.Widgets
             // widget.
             if (base.IsDirty(2))
             {
-                foreach (Animation2 effect in this.Effects)
+                foreach (Effect effect in this.Effects)
                 {
                     effect.InvalidateDescendants(2);
                 }
@@ -111,9 +111,9 @@ namespace App.Widgets
         /// Returns null when the pool has no effect with that name. The effect is added to Effects
         /// through its Started callback, not directly here.
         /// </summary>
-        public Animation2 AddEffect(Point position, string name)
+        public Effect AddEffect(Point position, string name)
         {
-            Animation2 effect = ResourcePool.Instance.Acquire(name);
+            Effect effect = ResourcePool.Instance.Acquire(name);
             if (effect == null)
             {
                 return null;
@@ -142,7 +142,7 @@ namespace App.Widgets
             // removes it from Effects during iteration.
             for (int i = this.Effects.Count - 1; i >= 0; i--)
             {
-                Animation2 effect = this.Effects[i];
+                Effect effect = this.Effects[i];
                 effect.TickUpdate(elapsed);
                 effect.Flush();
             }
@@ -160,7 +160,7 @@ namespace App.Widgets
         protected override void OnDraw(ShapeRenderer renderer)
         {
             base.OnDraw(renderer);
-            foreach (Animation2 effect in this.Effects)
+            foreach (Effect effect in this.Effects)
             {
                 effect.Draw(renderer);
             }

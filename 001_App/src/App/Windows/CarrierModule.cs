@@ -33,7 +33,7 @@ namespace App.Windows
 		private const int AttributeCount = 19;
 		protected LinkedList<EffectPlayer> ActiveItems;
 		protected Stack<EffectPlayer> ItemPool;
-		protected LinkedList<Animation2> Overlays;
+		protected LinkedList<Effect> Overlays;
 		// The array holds one slot per name in the table; entries stay null until Expose fills
 		// them, so the slot accessors need Expose first.
 		protected NamedValueSlot[] Slots = new NamedValueSlot[SlotAttributeNames.NameCount];
@@ -51,7 +51,7 @@ namespace App.Windows
 		{
 			ActiveItems = new LinkedList<EffectPlayer>();
 			ItemPool = new Stack<EffectPlayer>();
-			Overlays = new LinkedList<Animation2>();
+			Overlays = new LinkedList<Effect>();
 		}
 
 		public string GetSlot0Name()
@@ -248,7 +248,7 @@ namespace App.Windows
 		{
 			base.OnDraw(a);
 			// Overlays draw before items, so items appear on top.
-			foreach (Animation2 overlay in Overlays)
+			foreach (Effect overlay in Overlays)
 			{
 				overlay.Draw(a);
 			}
@@ -264,10 +264,10 @@ namespace App.Windows
 			base.OnUpdate(a);
 			// The next node is taken before ticking, since a tick can stop an overlay or item and
 			// remove it from its list.
-			LinkedListNode<Animation2> overlayNode = Overlays.First;
+			LinkedListNode<Effect> overlayNode = Overlays.First;
 			while (overlayNode != null)
 			{
-				Animation2 overlay = overlayNode.Value;
+				Effect overlay = overlayNode.Value;
 				overlayNode = overlayNode.Next;
 				overlay.TickUpdate(a);
 			}
@@ -382,7 +382,7 @@ namespace App.Windows
 			}
 		}
 
-		protected virtual void OnOverlayStateChanged(Animation2 a, ActionState b)
+		protected virtual void OnOverlayStateChanged(Effect a, ActionState b)
 		{
 			switch (b)
 			{
@@ -467,9 +467,9 @@ namespace App.Windows
 			ItemPool.Push(a);
 		}
 
-		protected Animation2 LoadOverlay(string a)
+		protected Effect LoadOverlay(string a)
 		{
-			Animation2 overlay = ResourcePool.Instance.Acquire(a);
+			Effect overlay = ResourcePool.Instance.Acquire(a);
 			if (overlay == null)
 			{
 				return null;
@@ -479,7 +479,7 @@ namespace App.Windows
 			return overlay;
 		}
 
-		protected bool RemoveOverlay(Animation2 a)
+		protected bool RemoveOverlay(Effect a)
 		{
 			a.SetStateChanged(null);
 			return ResourcePool.Instance.Release(a);
