@@ -331,7 +331,7 @@ namespace Core2
             // Resolved against the font file's directory, so a font and its image can move
             // together.
             string imagePath = PathUtil.CombineNormalized(PathUtil.GetDirectory(path), ImagePath);
-            ImageSource = ResourceManager2.Instance.Load(imagePath);
+            ImageSource = SurfaceManager.Instance.Load(imagePath);
             return true;
         }
 

@@ -174,7 +174,7 @@ namespace Core2
             if (!FormatRegistry.Load(param, this))
                 return false;
 
-            Image = ResourceManager2.Instance.Load(Source);
+            Image = SurfaceManager.Instance.Load(Source);
             return Image != null && Image.IsValid;
         }
 
@@ -691,7 +691,7 @@ namespace Core2
 			if (string.IsNullOrEmpty(Path))
 				return false;
 			string fileName = PathUtil.CombineNormalized(folderPath, Path);
-			this.Image = ResourceManager2.Instance.Load(fileName);
+			this.Image = SurfaceManager.Instance.Load(fileName);
 			return true;
 		}
 

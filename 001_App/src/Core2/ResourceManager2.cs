@@ -3,12 +3,12 @@ using UnityEngine;
 
 namespace Core2
 {
-	public class ResourceManager2
+	public class SurfaceManager
 	{
 		protected ResourceLoader loader;
-		public static ResourceManager2 Instance;
+		public static SurfaceManager Instance;
 
-		protected ResourceManager2()
+		protected SurfaceManager()
 		{
 		}
 
@@ -58,9 +58,9 @@ namespace Core2
 		/// <summary>
 		/// The shared instance is created once, when the type is first used.
 		/// </summary>
-		static ResourceManager2()
+		static SurfaceManager()
 		{
-			ResourceManager2.Instance = new ResourceManager2();
+			SurfaceManager.Instance = new SurfaceManager();
 		}
 	}
 }

@@ -151,7 +151,7 @@ public class ImageResource : Resource
 		{
 			return true;
 		}
-		Core2.Element element = Core2.ResourceManager2.Instance.Load(this.group);
+		Core2.Element element = Core2.SurfaceManager.Instance.Load(this.group);
 		if (element == null)
 		{
 			return false;

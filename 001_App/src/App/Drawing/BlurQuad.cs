@@ -203,7 +203,7 @@ namespace App.Drawing
             // 0.2 scale below matches this one fifth.
             size.X = size.X / 5;
             size.Y = size.Y / 5;
-            Core2.ContextBase surface = Core2.ResourceManager2.Instance.LoadAt(size.X, size.Y);
+            Core2.ContextBase surface = Core2.SurfaceManager.Instance.LoadAt(size.X, size.Y);
             if (surface == null || !surface.IsValid)
             {
                 return false;

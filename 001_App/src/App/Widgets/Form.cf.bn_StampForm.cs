@@ -312,7 +312,7 @@ namespace App.Widgets
             this.SetClickThrough(a.Form.IsClickThrough());
             // The texture takes the size of the page's form bounds, which were applied by
             // SetBounds just above.
-            this.StampTexture = Core2.ResourceManager2.Instance.LoadAt(this.Width(), this.Height());
+            this.StampTexture = Core2.SurfaceManager.Instance.LoadAt(this.Width(), this.Height());
             if (this.StampTexture == null || !this.StampTexture.IsValid)
             {
                 // If loading fails the field is cleared, so Dispose and OnDraw do not see a

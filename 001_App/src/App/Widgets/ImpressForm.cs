@@ -174,7 +174,7 @@ namespace App.Widgets
             }
             base.SetBounds(a.Form.Bounds());
             base.SetClickThrough(a.Form.IsClickThrough());
-            this.Presentation = ResourceManager2.Instance.LoadAt(base.Width(), base.Height());
+            this.Presentation = SurfaceManager.Instance.LoadAt(base.Width(), base.Height());
             if (this.Presentation == null || !this.Presentation.IsValid)
             {
                 this.Presentation = null;

@@ -40,7 +40,7 @@ namespace Game.Startup {
 			AnimationPlayer.Instance.SetOwner(new CursorVisibility());
 			ApplicationManager.Instance.SetRenderer(new QuadBatchRenderer(DisplayViewport.Instance));
 			AssetManager.Instance.SetResolver(new AudioClipLoader());
-			ResourceManager2.Instance.SetLoader(new Texture2DLoader());
+			SurfaceManager.Instance.SetLoader(new Texture2DLoader());
 			ResourceManager.Instance.SetProvider(new VideoLoader());
 		}
 	}
