@@ -33,7 +33,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(Root);
 			// The profile folders are hidden strings without a scheme, so they resolve to the
 			// default scheme, itself a hidden id; it gets a temporary folder here.
-			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new FileSystem2(), Root));
+			ResourceRegistry.Instance.RegisterHandler(ResourceRegistry.Instance.GetScheme("profile"), new SubDirectoryFileSystem(new LocalFileSystem(), Root));
 			// The profile file's name is a hidden string without an extension, so it takes the
 			// default format, a hidden id that names no serializer; the JSON one stands in for it.
 			FormatRegistry.Instance.Register(new TextTreeFormat(FormatRegistry.Instance.DefaultPath));

@@ -75,7 +75,7 @@ namespace Game.Tests
 				// (id 44402) and the default format (id 47152); in the game these are words of a
 				// registered file system and serializer. Here the default scheme gets a folder and
 				// the JSON serializer stands in for the default format.
-				files = new SubDirectoryFileSystem(new Storage.FileSystem2(), root);
+				files = new SubDirectoryFileSystem(new Storage.LocalFileSystem(), root);
 				ResourceRegistry.Instance.RegisterHandler(scheme, files);
 				format = FormatRegistry.Instance.Register(new TextTreeFormat(FormatRegistry.Instance.DefaultPath));
 				var entry = new Game.Items.ItemEntry();

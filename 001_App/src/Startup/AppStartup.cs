@@ -19,7 +19,7 @@ public class AppStartup : ModuleBase
 	/// </summary>
 	public const string ProductTitle = "Game";
 
-	private readonly FileSystem2 fileSystem;
+	private readonly LocalFileSystem fileSystem;
 	private readonly ResourceFileSystem resourceFileSystem;
 	private readonly SubDirectoryFileSystem persistentFileSystem;
 	private readonly SubDirectoryFileSystem dataFileSystem;
@@ -29,7 +29,7 @@ public class AppStartup : ModuleBase
 	/// </summary>
 	public AppStartup()
 	{
-		fileSystem = new FileSystem2();
+		fileSystem = new LocalFileSystem();
 		resourceFileSystem = new ResourceFileSystem();
 		persistentFileSystem = new SubDirectoryFileSystem(fileSystem);
 		dataFileSystem = new SubDirectoryFileSystem(fileSystem);

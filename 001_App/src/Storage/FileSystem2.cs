@@ -8,7 +8,7 @@ namespace Storage
     /// <summary>
     /// The file system on the local disk.
     /// </summary>
-    public class FileSystem2 : IFileSystem, IDisposable
+    public class LocalFileSystem : IFileSystem, IDisposable
     {
         /// <summary>
         /// Opens the read stream.
