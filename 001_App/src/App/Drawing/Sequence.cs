@@ -825,7 +825,7 @@ namespace App.Drawing
             }
         }
 
-        public void Rewind()
+        public void GoToStart()
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)

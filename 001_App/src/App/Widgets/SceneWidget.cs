@@ -726,9 +726,9 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.Halt();
     }
     
-    public                 void                                                 Stop()
+    public                 void                                                 GoToStart()
     {
-        SceneRuntime.Rewind();
+        SceneRuntime.GoToStart();
     }
     
     public                 void                                                 Step()
