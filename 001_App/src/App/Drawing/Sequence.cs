@@ -834,7 +834,7 @@ namespace App.Drawing
             }
         }
 
-        public void Skip()
+        public void GoToEnd()
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)

@@ -731,9 +731,9 @@ public class SceneWidget : AnchoredWidget
         SceneRuntime.GoToStart();
     }
     
-    public                 void                                                 Step()
+    public                 void                                                 GoToEnd()
     {
-        SceneRuntime.Skip();
+        SceneRuntime.GoToEnd();
     }
     
     public                 void                                                 GoToFrame(uint a)
