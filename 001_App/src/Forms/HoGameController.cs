@@ -263,7 +263,7 @@ namespace Forms
                     if (CompletePanel != null)
                     {
                         CompletePanel.Visible = true;
-                        CompletePanel.Restart();
+                        CompletePanel.PlayForward();
                     }
                     AssetManager.Instance.GetAsset(StringTable.pae(59832), StringTable.pae(59842));
                 }

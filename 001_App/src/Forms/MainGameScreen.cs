@@ -958,7 +958,7 @@ namespace Forms
 		private void ShowSubSceneNow()
 		{
 			SubSceneView.Visible = true;
-			SubSceneView.Restart();
+			SubSceneView.PlayForward();
 			OnShown();
 		}
 		

@@ -217,13 +217,13 @@ public class MaskGameLevel : MainGameScreen
             // 设置地图掩盖参数
             LoadingProgress.AddValue(SaveManager.Instance.GetCurrentProfile().GetDamageScale());
             // The tween value is treated as a fraction. Once it reaches 1, the panel is shown and
-            // restarted; its hiding is handled by OnProgressComplete.
+            // played forward; its hiding is handled by OnProgressComplete.
             if (LoadingProgress.GetValue() >= 1f)
             {
                 if (LoadingPanel != null)
                 {
                     LoadingPanel.Visible = true;
-                    LoadingPanel.Restart();
+                    LoadingPanel.PlayForward();
                 }
                 AssetManager.Instance.GetAsset(StringTable.pae(54752), StringTable.pae(54762));
             }

@@ -771,7 +771,7 @@ namespace App.Drawing
             this.FlushPending(2u);
         }
 
-        public void Start()
+        public void PlayForward()
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
@@ -780,7 +780,7 @@ namespace App.Drawing
             }
         }
 
-        public void Start(Distance a)
+        public void PlayForward(Distance a)
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)
@@ -789,7 +789,7 @@ namespace App.Drawing
             }
         }
 
-        public void Start(uint a)
+        public void PlayForward(uint a)
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)

@@ -247,17 +247,17 @@ namespace App.Widgets
             // check here.
             this.CurtainNode.GoToFrame(this.StartFrame);
             this.CurtainNode.UpdateState();
-            this.CurtainNode.Restart(this.StartFrame);
+            this.CurtainNode.PlayForward(this.StartFrame);
             return base.TryOpenCurtain();
         }
 
         public override bool TryPauseCurtain()
         {
-            // Pausing restarts the scene from CloseStartFrame and runs until HandleFrameReached
+            // Pausing plays the scene forward from CloseStartFrame until HandleFrameReached
             // sees CloseEndFrame.
             this.CurtainNode.GoToFrame(this.CloseStartFrame);
             this.CurtainNode.UpdateState();
-            this.CurtainNode.Restart(this.CloseStartFrame);
+            this.CurtainNode.PlayForward(this.CloseStartFrame);
             return base.TryPauseCurtain();
         }
     }

@@ -443,7 +443,7 @@ namespace App.Widgets
                 return false;
             }
 
-            this.Scene.Restart();
+            this.Scene.PlayForward();
             return true;
         }
 
@@ -464,7 +464,7 @@ namespace App.Widgets
         /// </summary>
         private static void RestartScene(object a)
         {
-            (a as SceneWidget).Restart();
+            (a as SceneWidget).PlayForward();
         }
     }
 }

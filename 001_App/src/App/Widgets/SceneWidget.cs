@@ -525,14 +525,14 @@ public class SceneWidget : AnchoredWidget
         {
             LoadedDelegate(this, b);
         }
-        // The restart is scheduled rather than called here, so it runs after this load
+        // Playing forward is scheduled rather than called here, so it runs after this load
         // notification has finished.
         if(PlayOnLoad)
         {
             UpdateState();
             ActionScheduler.Instance.Schedule(this, (object theTarget)=>
             {
-                (theTarget as SceneWidget).Restart();
+                (theTarget as SceneWidget).PlayForward();
             }
             );
         }
@@ -696,19 +696,19 @@ public class SceneWidget : AnchoredWidget
         Tooltips.ShowHint(a as ITextOwner);
     }
     
-    public                 void                                                 Restart()
+    public                 void                                                 PlayForward()
     {
-        SceneRuntime.Start();
+        SceneRuntime.PlayForward();
     }
     
-    public                 void                                                 Restart(Components.Distance a)
+    public                 void                                                 PlayForward(Components.Distance a)
     {
-        SceneRuntime.Start(a);
+        SceneRuntime.PlayForward(a);
     }
     
-    public                 void                                                 Restart(uint a)
+    public                 void                                                 PlayForward(uint a)
     {
-        SceneRuntime.Start(a);
+        SceneRuntime.PlayForward(a);
     }
     
     public                 void                                                 Pause()
