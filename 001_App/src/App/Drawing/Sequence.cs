@@ -843,7 +843,7 @@ namespace App.Drawing
             }
         }
 
-        public void Seek(uint a)
+        public void GoToFrame(uint a)
         {
             SceneObject z1 = this.rootNode as SceneObject;
             if (z1 != null)

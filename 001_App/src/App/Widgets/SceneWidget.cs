@@ -738,7 +738,7 @@ public class SceneWidget : AnchoredWidget
     
     public                 void                                                 GoToFrame(uint a)
     {
-        SceneRuntime.Seek(a);
+        SceneRuntime.GoToFrame(a);
     }
 
     static SceneWidget()
