@@ -210,7 +210,7 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Each PlayForward, PlayBackward, Pause, Resume, Offset*, Halt, GoToStart, GoToEnd and
+        /// Each PlayForward, PlayBackward, Pause, Resume, GoToTime, Halt, GoToStart, GoToEnd and
         /// GoToFrame method below follows the same order: first the children whose effective
         /// selectable flag is set, then this node. A non-selectable child, and its whole subtree,
         /// is skipped by the recursive pass.
@@ -450,7 +450,7 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// Children receive the frame converted to time through OffsetChildren. This node alone
+        /// Children receive the frame converted to time through GoToTime. This node alone
         /// seeks by frame number through SetFrame. The time is only computed when recursing.
         /// </summary>
         public void GoToFrame(uint frame, bool recursive)
@@ -463,7 +463,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.OffsetChildren(time, recursive);
+                        child.GoToTime(time, recursive);
                     }
                 }
             }
@@ -476,7 +476,7 @@ namespace App.Drawing
             this.GoToFrame(frame, true);
         }
 
-        public void OffsetChildren(Distance time, bool recursive)
+        public void GoToTime(Distance time, bool recursive)
         {
             if(recursive)
             {
@@ -485,7 +485,7 @@ namespace App.Drawing
                     SceneObject child = node.Value as SceneObject;
                     if((child != null) && child.GetSelectableOverride())
                     {
-                        child.OffsetChildren(time, recursive);
+                        child.GoToTime(time, recursive);
                     }
                 }
             }
@@ -493,22 +493,22 @@ namespace App.Drawing
             this.GetPlayback().SetTime(time);
         }
 
-        public void OffsetChildren(Distance time)
+        public void GoToTime(Distance time)
         {
-            this.OffsetChildren(time, true);
+            this.GoToTime(time, true);
         }
 
         /// <summary>
         /// A float time is wrapped in a Distance and handled like the Distance overload.
         /// </summary>
-        public void OffsetChildren(float time, bool recursive)
+        public void GoToTime(float time, bool recursive)
         {
-            this.OffsetChildren(new Distance(time), recursive);
+            this.GoToTime(new Distance(time), recursive);
         }
 
-        public void OffsetChildren(float time)
+        public void GoToTime(float time)
         {
-            this.OffsetChildren(new Distance(time), true);
+            this.GoToTime(new Distance(time), true);
         }
 
         /// <summary>

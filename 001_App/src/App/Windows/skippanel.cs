@@ -193,9 +193,9 @@ namespace App.Windows
                 SkipButton.Visible = true;
             }
             
-            // The character is offset only when a ScriptNode is attached through AttachActor.
+            // The character's time is set only when a ScriptNode is attached through AttachActor.
             if (null != Actor)
-                Actor.OffsetChildren(1f, false);
+                Actor.GoToTime(1f, false);
         }
         
         protected void OnSkipClicked(ButtonControl button, ButtonEventKind kind, DragArgs args)
@@ -229,9 +229,9 @@ namespace App.Windows
                 Background.AssignValue(progress);
             }
             
-            // The character, when attached, is offset by the same progress the bar shows.
+            // The character, when attached, goes to the time given by the progress the bar shows.
             if (null != Actor)
-                Actor.OffsetChildren(progress, false);
+                Actor.GoToTime(progress, false);
         }
         
         protected void OnFadeFinished(Fader fader)
