@@ -39,7 +39,7 @@ namespace App.Drawing
         protected ChangeHandler hostEnded;
         protected ChangeHandler hostRateChanged;
         protected ChangeHandler rewound;
-        protected ChangeHandler refreshRequested;
+        protected ChangeHandler jumpedToEnd;
         protected ObjectChangeHandler attachedHandler;
         protected ObjectChangeHandler detachedHandler;
         protected ObjectPointHandler directedHandler;
@@ -436,11 +436,11 @@ namespace App.Drawing
                 }
             }
             this.GetPlayback().Track(this.ChildSet);
-            // Jumps to the end and then raises RefreshRequested, again with children first.
+            // Jumps to the end and then raises JumpedToEnd, again with children first.
             this.GetPlayback().GoToEnd();
-            if(this.refreshRequested != null)
+            if(this.jumpedToEnd != null)
             {
-                this.refreshRequested(this);
+                this.jumpedToEnd(this);
             }
         }
 
@@ -923,16 +923,16 @@ namespace App.Drawing
             }
         }
 
-        public event ChangeHandler RefreshRequested
+        public event ChangeHandler JumpedToEnd
         {
             add
             {
-                this.refreshRequested = (ChangeHandler) Delegate.Remove(this.refreshRequested, value);
-                this.refreshRequested = (ChangeHandler) Delegate.Combine(this.refreshRequested, value);
+                this.jumpedToEnd = (ChangeHandler) Delegate.Remove(this.jumpedToEnd, value);
+                this.jumpedToEnd = (ChangeHandler) Delegate.Combine(this.jumpedToEnd, value);
             }
             remove
             {
-                this.refreshRequested = (ChangeHandler) Delegate.Remove(this.refreshRequested, value);
+                this.jumpedToEnd = (ChangeHandler) Delegate.Remove(this.jumpedToEnd, value);
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace App.Drawing
             this.hostEnded = null;
             this.hostRateChanged = null;
             this.rewound = null;
-            this.refreshRequested = null;
+            this.jumpedToEnd = null;
             this.attachedHandler = null;
             this.detachedHandler = null;
             this.directedHandler = null;
