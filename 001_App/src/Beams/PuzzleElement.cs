@@ -46,8 +46,8 @@ namespace Beams
 		///////////////////////////////////////////////////////////////////////////
 		public			PuzzleElement()
 		{
-			// The maximum value means no frame has been recorded yet, so the first seek during
-			// play always applies a position.
+			// The maximum value means no frame has been recorded yet, so the first Finished event
+			// during play always applies a position.
 			currentFrame		= uint.MaxValue;
 		}
 		[SpecialName]
@@ -189,18 +189,18 @@ namespace Beams
 			base.OnHostStarted(evtTick);
 			currentFrame			= evtTick.Frame;
 		}
-		protected override void OnHostSeeked(SequencePlayer evtTick)
+		protected override void OnHostFinished(SequencePlayer evtTick)
 		{
-			base.OnHostSeeked(evtTick);
+			base.OnHostFinished(evtTick);
 			if (Director.IsPlay && Director.CurrentKey().Frame != currentFrame)
 			{
 				currentFrame		= Director.CurrentKey().Frame;
 				Halt();
 			}
 		}
-		protected override void OnHostResumed(SequencePlayer evtTick)
+		protected override void OnHostEnded(SequencePlayer evtTick)
 		{
-			base.OnHostResumed(evtTick);
+			base.OnHostEnded(evtTick);
 			switch (ChildSet.GetWrapMode())
 			{
 			case TrackMode.First:

@@ -167,13 +167,13 @@ namespace Beams
 		}
 		
 		/// <summary>
-		/// Link states are restored from the current keyframe after a seek. Only links whose state
-		/// actually changed mark their neighbours dirty, which stops unchanged seeks from
-		/// triggering recomputes across the whole network.
+		/// Link states are restored from the current keyframe on each Finished event. Only links
+		/// whose state actually changed mark their neighbours dirty, which stops unchanged keys
+		/// from triggering recomputes across the whole network.
 		/// </summary>
-		protected override void OnHostSeeked(SequencePlayer a)
+		protected override void OnHostFinished(SequencePlayer a)
 		{
-			base.OnHostSeeked(a);
+			base.OnHostFinished(a);
 			bool flag = false;
 			ValveStates states = Director.CurrentKey() as ValveStates;
 			if (states != null)

@@ -84,7 +84,7 @@ namespace App.Drawing {
                 return base.SetAttribute(index, reader);
             }
             // The raw int is cast with no range check, so an unknown value becomes an undefined
-            // PlayMode and is ignored by the switch in OnHostSeeked.
+            // PlayMode and is ignored by the switch in OnHostFinished.
             this.SetMode((PlayMode)ReaderExtensions.ReadInt32(reader));
             return true;
         }

@@ -61,9 +61,9 @@ namespace App.Drawing
 			base.WriteState(key);
 		}
 
-		protected override void OnHostSeeked(Animation.SequencePlayer player)
+		protected override void OnHostFinished(Animation.SequencePlayer player)
 		{
-			base.OnHostSeeked(player);
+			base.OnHostFinished(player);
 			// Scripts run only while the node is enabled in the world and the player is playing,
 			// so seeking in the editor does not start them.
 			if (this.WorldEnabled && player.IsPlay)

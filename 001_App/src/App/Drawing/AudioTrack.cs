@@ -321,7 +321,7 @@ namespace App.Drawing
 		/// 定位到帧时触发。
 		/// </summary>
 		/// <param name="Player">序列播放器。</param>
-		protected override void OnHostSeeked(SequencePlayer Player)
+		protected override void OnHostFinished(SequencePlayer Player)
 		{
 			// Commands act only while the director is playing; seeking outside playback changes no
 			// sound.
@@ -399,27 +399,27 @@ namespace App.Drawing
 		}
 
 		/// <summary>
-		/// 序列结束时触发。
+		/// 序列暂停时触发。
 		/// </summary>
 		/// <param name="Player">序列播放器。</param>
-		protected override void OnHostEnded(SequencePlayer Player)
+		protected override void OnHostPaused(SequencePlayer Player)
 		{
-			base.OnHostEnded(Player);
+			base.OnHostPaused(Player);
 
-			// Reaching the end stops the sound but keeps the player, so a later Play command can
-			// reuse it.
+			// Pausing the sequence stops the sound but keeps the player, so a later Play
+			// command can reuse it.
 			StopPlayback();
 		}
 
 		/// <summary>
-		/// 序列速率改变时触发。
+		/// 序列恢复时触发。
 		/// </summary>
 		/// <param name="Player">序列播放器。</param>
-		protected override void OnHostRateChanged(SequencePlayer Player)
+		protected override void OnHostResumed(SequencePlayer Player)
 		{
-			base.OnHostRateChanged(Player);
+			base.OnHostResumed(Player);
 
-			// Any rate change pauses the sound; the sound is not adjusted to the new rate.
+			// Resuming the sequence pauses the sound; the sound is not started again here.
 			PausePlayback();
 		}
 

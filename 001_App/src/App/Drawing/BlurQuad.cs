@@ -6,7 +6,7 @@ namespace App.Drawing
     using Animation = global::Animation;
     /// <summary>
     /// Quad that draws a snapshot of the scene tree rendered at one fifth of screen size. The
-    /// snapshot is rebuilt whenever the hosting sequence pauses.
+    /// snapshot is rebuilt whenever the hosting sequence's player raises Began.
     /// </summary>
     public class BlurQuad : Quad, Elements.IClothAnchor
     {
@@ -140,9 +140,9 @@ namespace App.Drawing
             }
         }
 
-        protected override void OnHostPaused(Animation.SequencePlayer player)
+        protected override void OnHostBegan(Animation.SequencePlayer player)
         {
-            base.OnHostPaused(player);
+            base.OnHostBegan(player);
             RebuildImage();
         }
 

@@ -57,9 +57,9 @@ namespace App.Drawing
 			}
 			base.WriteState(state);
 		}
-		protected override void OnHostSeeked(SequencePlayer player)
+		protected override void OnHostFinished(SequencePlayer player)
 		{
-			base.OnHostSeeked(player);
+			base.OnHostFinished(player);
 			// Commands fire only while the player is playing; seeking while stopped only does the
 			// base work.
 			if (!player.IsPlay)

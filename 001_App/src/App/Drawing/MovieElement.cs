@@ -116,7 +116,7 @@ namespace App.Drawing {
             return new MovieElement().Copy(this);
         }
         public override AnimationTrack CreateState() {
-            // Keyframes of this element are AnchorElement. OnHostSeeked casts to it and would
+            // Keyframes of this element are AnchorElement. OnHostFinished casts to it and would
             // throw on any other key type.
             return new TypedAnimationTrack<AnchorElement>();
         }
@@ -141,8 +141,8 @@ namespace App.Drawing {
             base.OnStateUpdate();
             this.ApplyChanges();
         }
-        protected override void OnHostSeeked(SequencePlayer player) {
-            base.OnHostSeeked(player);
+        protected override void OnHostFinished(SequencePlayer player) {
+            base.OnHostFinished(player);
             // Keyframe play modes act only while the director is playing. Scrubbing in edit mode
             // leaves the clip alone. PlayMode.None falls through with no action.
             if (Director.IsPlay) {
@@ -171,14 +171,14 @@ namespace App.Drawing {
                 this.TryStopFrame();
             }
         }
-        protected override void OnHostEnded(SequencePlayer player) {
-            base.OnHostEnded(player);
-            // The clip is paused, not stopped, when the sequence ends, so it stays on its last
-            // frame.
+        protected override void OnHostPaused(SequencePlayer player) {
+            base.OnHostPaused(player);
+            // The clip is paused, not stopped, when the sequence pauses, so it keeps its
+            // current frame.
             this.TryPauseFrame();
         }
-        protected override void OnHostRateChanged(SequencePlayer player) {
-            base.OnHostRateChanged(player);
+        protected override void OnHostResumed(SequencePlayer player) {
+            base.OnHostResumed(player);
             this.TryAdvanceFrame();
         }
         public override int GetAttributeIndex(string name) {

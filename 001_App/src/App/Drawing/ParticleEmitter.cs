@@ -333,9 +333,9 @@ namespace App.Drawing
 			ApplyTexture();
 		}
 
-		protected override void OnHostSeeked(SequencePlayer a)
+		protected override void OnHostFinished(SequencePlayer a)
 		{
-			base.OnHostSeeked(a);
+			base.OnHostFinished(a);
 			// Start and stop keys are only acted on while the host is playing, so seeking in a
 			// paused sequence does not start emission.
 			if (!a.IsPlay)
@@ -377,15 +377,15 @@ namespace App.Drawing
 			Timer.Stop();
 		}
 
-		protected override void OnHostEnded(SequencePlayer a)
+		protected override void OnHostPaused(SequencePlayer a)
 		{
-			base.OnHostEnded(a);
+			base.OnHostPaused(a);
 			Timer.Pause();
 		}
 
-		protected override void OnHostRateChanged(SequencePlayer a)
+		protected override void OnHostResumed(SequencePlayer a)
 		{
-			base.OnHostRateChanged(a);
+			base.OnHostResumed(a);
 			Timer.Continue();
 		}
 

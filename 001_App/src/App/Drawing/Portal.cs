@@ -137,12 +137,12 @@ namespace App.Drawing
 
         #endregion
 
-        protected override void OnHostResumed(SequencePlayer player)
+        protected override void OnHostEnded(SequencePlayer player)
         {
-            base.OnHostResumed(player);
+            base.OnHostEnded(player);
             if (Triggered != null)
             {
-                // Resuming the host player also fires the trigger, not only touching the portal.
+                // Reaching the track's end also fires the trigger, not only touching the portal.
                 Triggered.Invoke(this, PortalEvent.Default);
             }
         }

@@ -31,13 +31,13 @@ namespace App.Drawing
         protected ChangeHandler stateUpdated;
         protected ChangeHandler hostStarted;
         protected ChangeHandler hostStopped;
+        protected ChangeHandler hostBegan;
+        protected ChangeHandler hostEnded;
+        protected ChangeHandler hostLooped;
+        protected ChangeHandler hostFinished;
+        protected ChangeHandler hostSynced;
         protected ChangeHandler hostPaused;
         protected ChangeHandler hostResumed;
-        protected ChangeHandler hostLooped;
-        protected ChangeHandler hostSeeked;
-        protected ChangeHandler hostSynced;
-        protected ChangeHandler hostEnded;
-        protected ChangeHandler hostRateChanged;
         protected ChangeHandler rewound;
         protected ChangeHandler jumpedToEnd;
         protected ObjectChangeHandler attachedHandler;
@@ -819,6 +819,71 @@ namespace App.Drawing
             }
         }
 
+        public event ChangeHandler HostBegan
+        {
+            add
+            {
+                this.hostBegan = (ChangeHandler) Delegate.Remove(this.hostBegan, value);
+                this.hostBegan = (ChangeHandler) Delegate.Combine(this.hostBegan, value);
+            }
+            remove
+            {
+                this.hostBegan = (ChangeHandler) Delegate.Remove(this.hostBegan, value);
+            }
+        }
+
+        public event ChangeHandler HostEnded
+        {
+            add
+            {
+                this.hostEnded = (ChangeHandler) Delegate.Remove(this.hostEnded, value);
+                this.hostEnded = (ChangeHandler) Delegate.Combine(this.hostEnded, value);
+            }
+            remove
+            {
+                this.hostEnded = (ChangeHandler) Delegate.Remove(this.hostEnded, value);
+            }
+        }
+
+        public event ChangeHandler HostLooped
+        {
+            add
+            {
+                this.hostLooped = (ChangeHandler) Delegate.Remove(this.hostLooped, value);
+                this.hostLooped = (ChangeHandler) Delegate.Combine(this.hostLooped, value);
+            }
+            remove
+            {
+                this.hostLooped = (ChangeHandler) Delegate.Remove(this.hostLooped, value);
+            }
+        }
+
+        public event ChangeHandler HostFinished
+        {
+            add
+            {
+                this.hostFinished = (ChangeHandler) Delegate.Remove(this.hostFinished, value);
+                this.hostFinished = (ChangeHandler) Delegate.Combine(this.hostFinished, value);
+            }
+            remove
+            {
+                this.hostFinished = (ChangeHandler) Delegate.Remove(this.hostFinished, value);
+            }
+        }
+
+        public event ChangeHandler HostSynced
+        {
+            add
+            {
+                this.hostSynced = (ChangeHandler) Delegate.Remove(this.hostSynced, value);
+                this.hostSynced = (ChangeHandler) Delegate.Combine(this.hostSynced, value);
+            }
+            remove
+            {
+                this.hostSynced = (ChangeHandler) Delegate.Remove(this.hostSynced, value);
+            }
+        }
+
         public event ChangeHandler HostPaused
         {
             add
@@ -842,71 +907,6 @@ namespace App.Drawing
             remove
             {
                 this.hostResumed = (ChangeHandler) Delegate.Remove(this.hostResumed, value);
-            }
-        }
-
-        public event ChangeHandler HostLooped
-        {
-            add
-            {
-                this.hostLooped = (ChangeHandler) Delegate.Remove(this.hostLooped, value);
-                this.hostLooped = (ChangeHandler) Delegate.Combine(this.hostLooped, value);
-            }
-            remove
-            {
-                this.hostLooped = (ChangeHandler) Delegate.Remove(this.hostLooped, value);
-            }
-        }
-
-        public event ChangeHandler HostSeeked
-        {
-            add
-            {
-                this.hostSeeked = (ChangeHandler) Delegate.Remove(this.hostSeeked, value);
-                this.hostSeeked = (ChangeHandler) Delegate.Combine(this.hostSeeked, value);
-            }
-            remove
-            {
-                this.hostSeeked = (ChangeHandler) Delegate.Remove(this.hostSeeked, value);
-            }
-        }
-
-        public event ChangeHandler HostSynced
-        {
-            add
-            {
-                this.hostSynced = (ChangeHandler) Delegate.Remove(this.hostSynced, value);
-                this.hostSynced = (ChangeHandler) Delegate.Combine(this.hostSynced, value);
-            }
-            remove
-            {
-                this.hostSynced = (ChangeHandler) Delegate.Remove(this.hostSynced, value);
-            }
-        }
-
-        public event ChangeHandler HostEnded
-        {
-            add
-            {
-                this.hostEnded = (ChangeHandler) Delegate.Remove(this.hostEnded, value);
-                this.hostEnded = (ChangeHandler) Delegate.Combine(this.hostEnded, value);
-            }
-            remove
-            {
-                this.hostEnded = (ChangeHandler) Delegate.Remove(this.hostEnded, value);
-            }
-        }
-
-        public event ChangeHandler HostRateChanged
-        {
-            add
-            {
-                this.hostRateChanged = (ChangeHandler) Delegate.Remove(this.hostRateChanged, value);
-                this.hostRateChanged = (ChangeHandler) Delegate.Combine(this.hostRateChanged, value);
-            }
-            remove
-            {
-                this.hostRateChanged = (ChangeHandler) Delegate.Remove(this.hostRateChanged, value);
             }
         }
 
@@ -1220,19 +1220,19 @@ namespace App.Drawing
             }
         }
 
-        protected virtual void OnHostPaused(Animation.SequencePlayer sender)
+        protected virtual void OnHostBegan(Animation.SequencePlayer sender)
         {
-            if(this.hostPaused != null)
+            if(this.hostBegan != null)
             {
-                this.hostPaused(this);
+                this.hostBegan(this);
             }
         }
 
-        protected virtual void OnHostResumed(Animation.SequencePlayer sender)
+        protected virtual void OnHostEnded(Animation.SequencePlayer sender)
         {
-            if(this.hostResumed != null)
+            if(this.hostEnded != null)
             {
-                this.hostResumed(this);
+                this.hostEnded(this);
             }
         }
 
@@ -1249,27 +1249,27 @@ namespace App.Drawing
             this.ApplyState(this.player.CurrentKey());
         }
 
-        protected virtual void OnHostSeeked(Animation.SequencePlayer sender)
+        protected virtual void OnHostFinished(Animation.SequencePlayer sender)
         {
-            if(this.hostSeeked != null)
+            if(this.hostFinished != null)
             {
-                this.hostSeeked(this);
+                this.hostFinished(this);
             }
         }
 
-        protected virtual void OnHostEnded(Animation.SequencePlayer sender)
+        protected virtual void OnHostPaused(Animation.SequencePlayer sender)
         {
-            if(this.hostEnded != null)
+            if(this.hostPaused != null)
             {
-                this.hostEnded(this);
+                this.hostPaused(this);
             }
         }
 
-        protected virtual void OnHostRateChanged(Animation.SequencePlayer sender)
+        protected virtual void OnHostResumed(Animation.SequencePlayer sender)
         {
-            if(this.hostRateChanged != null)
+            if(this.hostResumed != null)
             {
-                this.hostRateChanged(this);
+                this.hostResumed(this);
             }
         }
 
@@ -1353,13 +1353,13 @@ namespace App.Drawing
             this.stateUpdated = null;
             this.hostStarted = null;
             this.hostStopped = null;
+            this.hostBegan = null;
+            this.hostEnded = null;
+            this.hostLooped = null;
+            this.hostFinished = null;
+            this.hostSynced = null;
             this.hostPaused = null;
             this.hostResumed = null;
-            this.hostLooped = null;
-            this.hostSeeked = null;
-            this.hostSynced = null;
-            this.hostEnded = null;
-            this.hostRateChanged = null;
             this.rewound = null;
             this.jumpedToEnd = null;
             this.attachedHandler = null;
@@ -1386,13 +1386,13 @@ namespace App.Drawing
             this.player.Initialize();
             this.player.Started += new Animation.HostEventHandler(this.OnHostStarted);
             this.player.Stopped += new Animation.HostEventHandler(this.OnHostStopped);
-            this.player.Began += new Animation.HostEventHandler(this.OnHostPaused);
-            this.player.Ended += new Animation.HostEventHandler(this.OnHostResumed);
+            this.player.Began += new Animation.HostEventHandler(this.OnHostBegan);
+            this.player.Ended += new Animation.HostEventHandler(this.OnHostEnded);
             this.player.Changed += new Animation.HostEventHandler(this.OnHostSynced);
             this.player.Looped += new Animation.HostEventHandler(this.OnHostLooped);
-            this.player.Finished += new Animation.HostEventHandler(this.OnHostSeeked);
-            this.player.Paused += new Animation.HostEventHandler(this.OnHostEnded);
-            this.player.Resumed += new Animation.HostEventHandler(this.OnHostRateChanged);
+            this.player.Finished += new Animation.HostEventHandler(this.OnHostFinished);
+            this.player.Paused += new Animation.HostEventHandler(this.OnHostPaused);
+            this.player.Resumed += new Animation.HostEventHandler(this.OnHostResumed);
             // Defaults go through the setters so the matching dirty bits are marked. The world
             // values are assigned directly to their resting values, so the first update sees no
             // change and does not cascade.

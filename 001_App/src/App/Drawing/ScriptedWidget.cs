@@ -194,9 +194,9 @@ namespace App.Drawing
         /// Runs the script named by the current key while the sequence plays.
         /// </summary>
         /// <param name="player">Sequence player.</param>
-        protected override void OnHostSeeked(Animation.SequencePlayer player)
+        protected override void OnHostFinished(Animation.SequencePlayer player)
         {
-            base.OnHostSeeked(player);
+            base.OnHostFinished(player);
             // Scripts run only while the sequence is playing, so seeking while stopped runs no key
             // script.
             if (player.IsPlay)

@@ -176,9 +176,9 @@ namespace App.Drawing
         /// During playback, the label of the current LabeledMorphingShape key is run as a script
         /// name. Keys without a label type run nothing.
         /// </summary>
-        protected override void OnHostSeeked(SequencePlayer inkdata)
+        protected override void OnHostFinished(SequencePlayer inkdata)
         {
-            base.OnHostSeeked(inkdata);
+            base.OnHostFinished(inkdata);
 
             if (inkdata.IsPlay)
             {

@@ -305,7 +305,7 @@ namespace App.Drawing
                         // that is no longer linked does not trigger this node.
                         if (z2.LinkedEntity() != null)
                         {
-                            z2.LinkedEntity().HostSeeked -= OnPinChanged;
+                            z2.LinkedEntity().HostFinished -= OnPinChanged;
                         }
 
                         // Targets are looked up by name under the root; a name that is not found
@@ -313,7 +313,7 @@ namespace App.Drawing
                         z2.LinkedEntity(this.Root.FindDescendantByName<SceneObject>(z2.TargetName()));
                         if (z2.LinkedEntity() != null)
                         {
-                            z2.LinkedEntity().HostSeeked += OnPinChanged;
+                            z2.LinkedEntity().HostFinished += OnPinChanged;
                         }
                     }
                 }

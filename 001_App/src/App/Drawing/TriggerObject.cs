@@ -24,8 +24,8 @@ namespace App.Drawing
         protected string ArrivalScript;
 
         /// <summary>
-        /// uint.MaxValue means no frame has been seen yet, so the first seek during playback always
-        /// counts as an arrival.
+        /// uint.MaxValue means no frame has been seen yet, so the first Finished event during
+        /// playback always counts as an arrival.
         /// </summary>
         protected uint LastFrame;
 
@@ -132,7 +132,7 @@ namespace App.Drawing
             SetArrivalScript(string.Empty);
 
             SetEnabled2(true);
-            // Also cleared on start and pause, so a move queued earlier is not replayed when
+            // Also cleared on Started and Began, so a move queued earlier is not replayed when
             // playback stops later.
             PendingFrameChange = false;
         }
@@ -168,22 +168,22 @@ namespace App.Drawing
         {
             base.OnHostStarted(inkdata);
 
-            // Starting from the current key means the first seek on that same frame counts as a
-            // frame change, not an arrival.
+            // Starting from the current key means the first Finished event on that same frame
+            // counts as a frame change, not an arrival.
             LastFrame = inkdata.CurrentKey().Frame;
             PendingFrameChange = false;
         }
 
-        protected override void OnHostPaused(SequencePlayer inkdata)
+        protected override void OnHostBegan(SequencePlayer inkdata)
         {
-            base.OnHostPaused(inkdata);
+            base.OnHostBegan(inkdata);
 
             PendingFrameChange = false;
         }
 
-        protected override void OnHostSeeked(SequencePlayer inkdata)
+        protected override void OnHostFinished(SequencePlayer inkdata)
         {
-            base.OnHostSeeked(inkdata);
+            base.OnHostFinished(inkdata);
 
             // Unlike the base, this reads Director rather than the inkdata argument for both play
             // state and key.
@@ -206,11 +206,11 @@ namespace App.Drawing
             }
         }
 
-        protected override void OnHostResumed(SequencePlayer inkdata)
+        protected override void OnHostEnded(SequencePlayer inkdata)
         {
-            base.OnHostResumed(inkdata);
+            base.OnHostEnded(inkdata);
 
-            // Under clamp modes the stored frame snaps to the clamped end key, so resuming there
+            // Under clamp modes the stored frame snaps to the clamped end key, so ending there
             // is not treated as a new arrival.
             switch (ChildSet.GetWrapMode())
             {

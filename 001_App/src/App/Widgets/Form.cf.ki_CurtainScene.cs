@@ -139,11 +139,11 @@ namespace App.Widgets
 
         protected virtual void HandleNodeAdded(SceneWidget a, App.Drawing.SceneObject b)
         {
-            // Only the scene root's seek and stop events are watched, not those of its other
+            // Only the scene root's finished and stop events are watched, not those of its other
             // nodes.
             if (object.ReferenceEquals(b, a.Scene.Root))
             {
-                b.HostSeeked += this.HandleFrameReached;
+                b.HostFinished += this.HandleFrameReached;
                 b.HostStopped += this.HandleHostStopped;
             }
         }
