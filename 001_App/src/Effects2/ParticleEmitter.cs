@@ -494,9 +494,9 @@ namespace Effects2
 		/// On a Start key, emission becomes active and the timer is scheduled for a later step
 		/// unless it is already running. On a Stop key, emission stops at once.
 		/// </summary>
-		protected override void OnFrameTick(SequencePlayer player)
+		protected override void OnFinished(SequencePlayer player)
 		{
-			base.OnFrameTick(player);
+			base.OnFinished(player);
 
 			if (player.IsPlay)
 			{
@@ -551,16 +551,16 @@ namespace Effects2
 			}
 		}
 
-		protected override void OnFrameAdvanced(SequencePlayer player)
+		protected override void OnPaused(SequencePlayer player)
 		{
-			base.OnFrameAdvanced(player);
+			base.OnPaused(player);
 
 			EmitTimer.Pause();
 		}
 
-		protected override void OnFrameEnded(SequencePlayer player)
+		protected override void OnResumed(SequencePlayer player)
 		{
-			base.OnFrameEnded(player);
+			base.OnResumed(player);
 
 			EmitTimer.Continue();
 		}

@@ -350,13 +350,13 @@ namespace Effects2
 
 			Timeline.Started += OnPlayed;
 			Timeline.Stopped += OnStopped;
-			Timeline.Began += OnPaused;
-			Timeline.Ended += OnResumed;
+			Timeline.Began += OnBegan;
+			Timeline.Ended += OnEnded;
 			Timeline.Changed += OnKeyChanged;
 			Timeline.Looped += OnReset;
-			Timeline.Finished += OnFrameTick;
-			Timeline.Paused += OnFrameAdvanced;
-			Timeline.Resumed += OnFrameEnded;
+			Timeline.Finished += OnFinished;
+			Timeline.Paused += OnPaused;
+			Timeline.Resumed += OnResumed;
 
 			SetTint(Color2.White);
 
@@ -513,11 +513,11 @@ namespace Effects2
 			}
 		}
 
-		protected virtual void OnPaused(SequencePlayer player)
+		protected virtual void OnBegan(SequencePlayer player)
 		{
 		}
 
-		protected virtual void OnResumed(SequencePlayer player)
+		protected virtual void OnEnded(SequencePlayer player)
 		{
 		}
 
@@ -542,15 +542,15 @@ namespace Effects2
 			}
 		}
 
-		protected virtual void OnFrameTick(SequencePlayer player)
+		protected virtual void OnFinished(SequencePlayer player)
 		{
 		}
 
-		protected virtual void OnFrameAdvanced(SequencePlayer player)
+		protected virtual void OnPaused(SequencePlayer player)
 		{
 		}
 
-		protected virtual void OnFrameEnded(SequencePlayer player)
+		protected virtual void OnResumed(SequencePlayer player)
 		{
 		}
 
