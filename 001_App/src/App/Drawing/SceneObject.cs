@@ -1284,7 +1284,7 @@ namespace App.Drawing
         /// <summary>
         /// This reports the player's reversed state.
         /// </summary>
-        public bool IsHostActive()
+        public bool IsReversed()
         {
             return this.player.IsReversed();
         }
