@@ -53,7 +53,7 @@ namespace App.Drawing
         protected ItemAttachedHandler ItemAttached;
         protected ItemReplacedHandler ItemReplaced;
 
-        protected bool Forward;
+        protected bool Picking;
 
         protected string StartHandler;
         protected string LoadHandler;
@@ -239,7 +239,7 @@ namespace App.Drawing
             this.ActiveCount = 0;
             this.SuspendCount = 0;
             this.CurrentPosition = (Point)Vector22.Zero;
-            this.Forward = false;
+            this.Picking = false;
 
             this.StartHandler = string.Empty;
             this.LoadHandler = string.Empty;
@@ -326,7 +326,7 @@ namespace App.Drawing
             {
                 SceneObject z1 = null;
 
-                if (this.Forward)
+                if (this.Picking)
                 {
                     // The most recently added item is tested first; the root is used only when the
                     // item list is empty.
@@ -348,7 +348,7 @@ namespace App.Drawing
         {
             if (this.CurrentPosition != b)
             {
-                this.Forward = true;
+                this.Picking = true;
                 this.CurrentPosition = b;
 
                 this.AddPendingFlags(4u);
@@ -753,21 +753,21 @@ namespace App.Drawing
             return this.Items.Remove(a);
         }
 
-        public void PlayForward(Vector22 a)
+        public void PickAt(Vector22 a)
         {
             // The position is stored without marking bit 4; FlushPending with bit 2 then does the
             // hit test.
             this.CurrentPosition = (Point)a;
 
-            this.Forward = true;
+            this.Picking = true;
             this.FlushPending(2u);
         }
 
-        public void PlayBackward(Vector22 a)
+        public void MoveWithoutPick(Vector22 a)
         {
             this.CurrentPosition = (Point)a;
 
-            this.Forward = false;
+            this.Picking = false;
             this.FlushPending(2u);
         }
 

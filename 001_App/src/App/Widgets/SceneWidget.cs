@@ -326,8 +326,9 @@ public class SceneWidget : AnchoredWidget
     }
 
     /// <summary>
-    /// Starting an edit plays the scene forward from the page module's position, and ending an edit
-    /// plays it backward; nothing happens when the module is not a PageModule.
+    /// Starting an edit picks the scene object at the page module's position, and ending an edit
+    /// moves there without picking, which clears the current object; nothing happens when the
+    /// module is not a PageModule.
     /// </summary>
     public    override     void                                                 OnEditStarted(Widget a)
     {
@@ -335,7 +336,7 @@ public class SceneWidget : AnchoredWidget
         PageModule b=Module as PageModule;
         if(b != null)
         {
-            SceneRuntime.PlayForward((Vector22)b.GetPosition());
+            SceneRuntime.PickAt((Vector22)b.GetPosition());
         }
     }
     
@@ -345,7 +346,7 @@ public class SceneWidget : AnchoredWidget
         PageModule b=Module as PageModule;
         if(b != null)
         {
-            SceneRuntime.PlayBackward((Vector22)b.GetPosition());
+            SceneRuntime.MoveWithoutPick((Vector22)b.GetPosition());
         }
     }
 
