@@ -794,7 +794,7 @@ namespace Forms
 					Point target;
 					// A stored offset relative to the panel sets where the effect spawns; if it is
 					// missing or does not parse, the panel centre is used.
-					if (a.TryGetUserAttribute(StringTable.Get(54198), out text) && Point.TryParse4(text, CultureInfo.InvariantCulture, out offset))
+					if (a.TryGetUserAttribute(StringTable.Get(54198), out text) && Point.TryParse(text, CultureInfo.InvariantCulture, out offset))
 					{
 						target = offset + a.AbsolutePosition();
 					}

@@ -192,7 +192,7 @@ namespace Geometry {
         {
             // Parses into this instance. On failure the fields read before the bad part keep their
             // values, and the failing one is 0.
-            return TryParse6(text, provider, out this);
+            return TryParse(text, provider, out this);
         }
 
         public bool Serialize(Serialization.AttributeWriter writer)
@@ -354,7 +354,7 @@ namespace Geometry {
         /// Needs at least four parts, and any parts after the fourth are ignored. Starting from
         /// Empty keeps every false return defined.
         /// </summary>
-        public static bool TryParse6(string text, System.IFormatProvider provider, out Alignment result)
+        public static bool TryParse(string text, System.IFormatProvider provider, out Alignment result)
         {
             result = Empty;
             var parts = text.Split(Components.Separators.Separators2, System.StringSplitOptions.RemoveEmptyEntries);

@@ -631,10 +631,10 @@ namespace Geometry
             Vector22.Lerp(out result.Max, ref from.Max, ref to.Max, amount);
         }
         /// <summary>
-        /// Same layout and rules as Rect2.TryParse2. On failure result may hold the values parsed
+        /// Same layout and rules as Rect2.TryParse. On failure result may hold the values parsed
         /// before the bad part.
         /// </summary>
-        public static bool TryParse3(string text, IFormatProvider provider, out Bounds result)
+        public static bool TryParse(string text, IFormatProvider provider, out Bounds result)
         {
             result = Empty;
             string[] parts = text.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);

@@ -101,7 +101,7 @@ namespace Geometry {
         {
             // Parses into this instance. On failure X may already hold the first number while Y is
             // 0.
-            return TryParse4(text, provider, out this);
+            return TryParse(text, provider, out this);
         }
 
         public bool Serialize(Serialization.AttributeWriter writer)
@@ -347,7 +347,7 @@ namespace Geometry {
             return (to - from).Length();
         }
 
-        public static bool TryParse4(string text, System.IFormatProvider provider, out Point result)
+        public static bool TryParse(string text, System.IFormatProvider provider, out Point result)
         {
             // Starting from Zero gives result a defined value on every false return. Parts after
             // the second are ignored.

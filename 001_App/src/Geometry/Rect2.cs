@@ -267,7 +267,7 @@ namespace Geometry
             return this.ToString(CultureInfo.InvariantCulture);
         }
         /// <summary>
-        /// Arguments are left, top, width and height, the order TryParse2 and Parse read back, plus
+        /// Arguments are left, top, width and height, the order TryParse and Parse read back, plus
         /// ';' as a separator argument.
         /// </summary>
         public string ToString(IFormatProvider provider)
@@ -280,7 +280,7 @@ namespace Geometry
         /// </summary>
         public bool TryParse(string text, IFormatProvider provider)
         {
-            return TryParse2(text, provider, out this);
+            return TryParse(text, provider, out this);
         }
         public bool Serialize(AttributeWriter writer)
         {
@@ -600,7 +600,7 @@ namespace Geometry
         /// dropped and parts after the fourth are ignored. On failure result may hold the values
         /// parsed before the bad part.
         /// </summary>
-        public static bool TryParse2(string text, IFormatProvider provider, out Rect2 result)
+        public static bool TryParse(string text, IFormatProvider provider, out Rect2 result)
         {
             result = Empty;
             string[] parts = text.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);

@@ -101,7 +101,7 @@ namespace Geometry {
         public bool TryParse(string text, System.IFormatProvider provider)
         {
             // Parses into this instance. On failure X may already be set while Y is 0.
-            return TryParse5(text, provider, out this);
+            return TryParse(text, provider, out this);
         }
 
         public bool Serialize(Serialization.AttributeWriter writer)
@@ -355,7 +355,7 @@ namespace Geometry {
             return new Size2(vector.X, vector.Y);
         }
 
-        public static bool TryParse5(string text, System.IFormatProvider provider, out Vector22 result)
+        public static bool TryParse(string text, System.IFormatProvider provider, out Vector22 result)
         {
             result = Zero;
             // If the provider's decimal separator is one of the split characters, one number

@@ -86,7 +86,7 @@ namespace Ranges
 		}
 		public bool TryParse(string s, IFormatProvider provider)
 		{
-			return FloatRange.TryParse7(s, provider, out this);
+			return FloatRange.TryParse(s, provider, out this);
 		}
 		public bool Serialize(AttributeWriter writer)
 		{
@@ -191,7 +191,7 @@ namespace Ranges
 		/// At least two parts are needed after the split; any extra parts are ignored. If parsing
 		/// max fails, result keeps the min already parsed. A null s throws.
 		/// </summary>
-		public static bool TryParse7(string s, IFormatProvider provider, out FloatRange result)
+		public static bool TryParse(string s, IFormatProvider provider, out FloatRange result)
 		{
 			result = Empty;
 			string[] parts = s.Split(Separators.Separators2, StringSplitOptions.RemoveEmptyEntries);
