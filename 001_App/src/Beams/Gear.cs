@@ -927,7 +927,7 @@ namespace Beams
 			switch ((GearBoxAttribute)id)
 			{
 				case GearBoxAttribute.bounds:
-					BoundsRect = Bounds.Deserialize5(r);
+					BoundsRect = Bounds.Read(r);
 					return true;
 
 				case GearBoxAttribute.anchorName:
@@ -943,7 +943,7 @@ namespace Beams
 			switch ((GearBoxAttribute)id)
 			{
 				case GearBoxAttribute.bounds:
-					Bounds.Serialize3(w, BoundsRect);
+					Bounds.Write(w, BoundsRect);
 					return true;
 					
 				case GearBoxAttribute.anchorName:

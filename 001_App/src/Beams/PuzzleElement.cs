@@ -819,7 +819,7 @@ namespace Beams
 				SetImageName(ReaderExtensions.ReadString(val));
 				return true;
 			case PuzzleBoardAttribute.Descriptor:
-				SetArea(Geometry.Bounds.Deserialize5(val));
+				SetArea(Geometry.Bounds.Read(val));
 				return true;
 			case PuzzleBoardAttribute.GridCountX:
 				SetRows(ReaderExtensions.ReadUInt32(val));
@@ -863,7 +863,7 @@ namespace Beams
 				val.Write(imageName);
 				return true;
 			case PuzzleBoardAttribute.Descriptor:
-				Geometry.Bounds.Serialize3(val, area);
+				Geometry.Bounds.Write(val, area);
 				return true;
 			case PuzzleBoardAttribute.GridCountX:
 				val.Write(rows);

@@ -176,7 +176,7 @@ namespace Core2
                 KeyValue = ReaderExtensions.ReadChar(reader);
                 return true;
             case CharAttribute.Bounds:
-                Bounds = Geometry.Bounds.Deserialize5(reader);
+                Bounds = Geometry.Bounds.Read(reader);
                 return true;
             case CharAttribute.Fill:
                 Fill = Size.ReadCoords(reader);
@@ -200,7 +200,7 @@ namespace Core2
                 writer.Write(KeyValue);
                 return true;
             case CharAttribute.Bounds:
-                Geometry.Bounds.Serialize3(writer, Bounds);
+                Geometry.Bounds.Write(writer, Bounds);
                 return true;
             case CharAttribute.Fill:
                 Size.WriteCoords(writer, Fill);

@@ -334,7 +334,7 @@ namespace Core2
                     Id = ReaderExtensions.ReadString(saver);
                     return true;
                 case TileAttribute.SetUvs:
-                    Region = Geometry.Bounds.Deserialize5(saver);
+                    Region = Geometry.Bounds.Read(saver);
                     return true;
                 case TileAttribute.SetDescription:
                     Caption = ReaderExtensions.ReadString(saver);
@@ -360,7 +360,7 @@ namespace Core2
                     saver.Write(Id);
                     return true;
                 case TileAttribute.SetUvs:
-                    Geometry.Bounds.Serialize3(saver, Region);
+                    Geometry.Bounds.Write(saver, Region);
                     return true;
                 case TileAttribute.SetDescription:
                     saver.Write(Caption);

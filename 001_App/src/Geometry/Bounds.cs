@@ -306,11 +306,11 @@ namespace Geometry
         }
         public bool Serialize(AttributeWriter writer)
         {
-            return Serialize3(writer, this);
+            return Write(writer, this);
         }
         public bool Deserialize(AttributeReader reader)
         {
-            return Deserialize4(reader, out this);
+            return Read(reader, out this);
         }
         public void Assign(Vector22 min, Size2 size)
         {
@@ -682,7 +682,7 @@ namespace Geometry
         /// Stores width and height rather than Max, so on load Max is rebuilt by addition and may
         /// differ from the saved Max in the last bits. Stops at the first failed write.
         /// </summary>
-        public static bool Serialize3(AttributeWriter writer, Bounds bounds)
+        public static bool Write(AttributeWriter writer, Bounds bounds)
         {
             if (!writer.Write(bounds.Min.X))
             {
@@ -703,9 +703,9 @@ namespace Geometry
             return true;
         }
         /// <summary>
-        /// Reads in Serialize3's order; any failed read resets bounds to default.
+        /// Reads in Write's order; any failed read resets bounds to default.
         /// </summary>
-        public static bool Deserialize4(AttributeReader reader, out Bounds bounds)
+        public static bool Read(AttributeReader reader, out Bounds bounds)
         {
             if (!reader.Read(out bounds.Min.X))
             {
@@ -736,10 +736,10 @@ namespace Geometry
         /// <summary>
         /// Ignores the success flag, so a failed read yields default(Bounds).
         /// </summary>
-        public static Bounds Deserialize5(AttributeReader reader)
+        public static Bounds Read(AttributeReader reader)
         {
             Bounds bounds;
-            Deserialize4(reader, out bounds);
+            Read(reader, out bounds);
             return bounds;
         }
         /// <summary>

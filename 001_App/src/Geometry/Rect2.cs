@@ -284,11 +284,11 @@ namespace Geometry
         }
         public bool Serialize(AttributeWriter writer)
         {
-            return Serialize2(writer, this);
+            return Write(writer, this);
         }
         public bool Deserialize(AttributeReader reader)
         {
-            return Deserialize2(reader, out this);
+            return Read(reader, out this);
         }
         public void Assign(Point min, Size size)
         {
@@ -648,7 +648,7 @@ namespace Geometry
         /// Writes left, top, width and height in that order and stops at the first failed write,
         /// which can leave part of the record written.
         /// </summary>
-        public static bool Serialize2(AttributeWriter writer, Rect2 rect)
+        public static bool Write(AttributeWriter writer, Rect2 rect)
         {
             if (!writer.Write(rect.Min.X))
             {
@@ -669,10 +669,10 @@ namespace Geometry
             return true;
         }
         /// <summary>
-        /// Reads the four values in Serialize2's order and rebuilds Max as Min plus size. Any
+        /// Reads the four values in Write's order and rebuilds Max as Min plus size. Any
         /// failed read resets rect to default.
         /// </summary>
-        public static bool Deserialize2(AttributeReader reader, out Rect2 rect)
+        public static bool Read(AttributeReader reader, out Rect2 rect)
         {
             if (!reader.Read(out rect.Min.X))
             {
@@ -703,10 +703,10 @@ namespace Geometry
         /// <summary>
         /// Ignores the success flag, so a failed read yields default(Rect2).
         /// </summary>
-        public static Rect2 Deserialize3(AttributeReader reader)
+        public static Rect2 Read(AttributeReader reader)
         {
             Rect2 rect;
-            Deserialize2(reader, out rect);
+            Read(reader, out rect);
             return rect;
         }
         /// <summary>

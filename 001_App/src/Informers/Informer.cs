@@ -933,7 +933,7 @@ namespace Beams
 		public override bool SetAttribute (int a, AttributeReader b)
 		{
 			if (a == AreaAttribute) {
-				SetArea (Geometry.Bounds.Deserialize5 (b));
+				SetArea (Geometry.Bounds.Read (b));
 				return true;
 			}
 			return base.SetAttribute (a, b);
@@ -941,7 +941,7 @@ namespace Beams
 		public override bool GetAttribute (int a, AttributeWriter b)
 		{
 			if (a == AreaAttribute) {
-				Geometry.Bounds.Serialize3 (b, Area);
+				Geometry.Bounds.Write (b, Area);
 				return true;
 			}
 			return base.GetAttribute (a, b);

@@ -90,11 +90,11 @@ namespace Ranges
 		}
 		public bool Serialize(AttributeWriter writer)
 		{
-			return Serialize4(writer, this);
+			return Write(writer, this);
 		}
 		public bool Deserialize(AttributeReader reader)
 		{
-			return Deserialize6(reader, out this);
+			return Read(reader, out this);
 		}
 		public void SetBounds(float minValue, float maxValue)
 		{
@@ -226,9 +226,9 @@ namespace Ranges
 			return ret;
 		}
 		/// <summary>
-		/// Writes min and then max, the order Deserialize6 reads them back in.
+		/// Writes min and then max, the order Read reads them back in.
 		/// </summary>
-		public static bool Serialize4(AttributeWriter writer, FloatRange value)
+		public static bool Write(AttributeWriter writer, FloatRange value)
 		{
 			if (!writer.Write(value.min))
 			{
@@ -240,7 +240,7 @@ namespace Ranges
 			}
 			return true;
 		}
-		public static bool Deserialize6(AttributeReader reader, out FloatRange value)
+		public static bool Read(AttributeReader reader, out FloatRange value)
 		{
 			if (!reader.Read(out value.min))
 			{
@@ -257,10 +257,10 @@ namespace Ranges
 		/// <summary>
 		/// Any read failure is ignored, and the result is then default (0, 0).
 		/// </summary>
-		public static FloatRange Deserialize7(AttributeReader reader)
+		public static FloatRange Read(AttributeReader reader)
 		{
 			FloatRange rid;
-			Deserialize6(reader, out rid);
+			Read(reader, out rid);
 			return rid;
 		}
 	}

@@ -98,7 +98,7 @@ namespace App.Drawing
         {
             switch (index)
             {
-                case 12: SetMatrix(Rect2.Deserialize3(reader)); return true;
+                case 12: SetMatrix(Rect2.Read(reader)); return true;
             }
 
             return base.SetAttribute(index, reader);
@@ -108,7 +108,7 @@ namespace App.Drawing
         {
             switch (index)
             {
-                case 12: Rect2.Serialize2(writer, Matrix); return true;
+                case 12: Rect2.Write(writer, Matrix); return true;
             }
 
             return base.GetAttribute(index, writer);

@@ -249,7 +249,7 @@ namespace App.Drawing
         {
             switch ((MovableAttribute)attribIndex)
             {
-                case MovableAttribute.Bounds: SetBounds(Bounds.Deserialize5(reader)); return true;
+                case MovableAttribute.Bounds: SetBounds(Bounds.Read(reader)); return true;
                 case MovableAttribute.SnapToFrame: SetSnapToFrame(ReaderExtensions.ReadBool(reader)); return true;
                 case MovableAttribute.SnapRadius: SetSnapRadius(ReaderExtensions.ReadSingle(reader)); return true;
                 case MovableAttribute.Smoothing: SetSmoothing(ReaderExtensions.ReadSingle(reader)); return true;
@@ -266,7 +266,7 @@ namespace App.Drawing
         {
             switch ((MovableAttribute)attribIndex)
             {
-                case MovableAttribute.Bounds: Bounds.Serialize3(writer, Bounds2); return true;
+                case MovableAttribute.Bounds: Bounds.Write(writer, Bounds2); return true;
                 case MovableAttribute.SnapToFrame: writer.Write(SnapToFrame); return true;
                 case MovableAttribute.SnapRadius: writer.Write(SnapRadius); return true;
                 case MovableAttribute.Smoothing: writer.Write(Smoothing); return true;

@@ -156,7 +156,7 @@ namespace App.Drawing
                     SetTint(Serialization.ReaderExtensions.ReadUInt32(b));
                     return true;
                 case 14:
-                    Shadow = Geometry.Bounds.Deserialize5(b);
+                    Shadow = Geometry.Bounds.Read(b);
                     return true;
                 default:
                     return base.SetAttribute(a, b);
@@ -171,7 +171,7 @@ namespace App.Drawing
                     b.Write(Tint);
                     return true;
                 case 14:
-                    Geometry.Bounds.Serialize3(b, Shadow); 
+                    Geometry.Bounds.Write(b, Shadow); 
                     return true;
                 default:
                     return base.GetAttribute(a, b);

@@ -598,7 +598,7 @@ namespace App.Widgets {
             CommonAttribute attribute = ((CommonAttribute)(index));
             switch (attribute) {
                 case CommonAttribute.Bounds:
-                    this.SetBounds(Geometry.Rect2.Deserialize3(reader));
+                    this.SetBounds(Geometry.Rect2.Read(reader));
                     return true;
                 case CommonAttribute.Enabled:
                     this.SetEnabled(Serialization.ReaderExtensions.ReadBool(reader));
@@ -630,7 +630,7 @@ namespace App.Widgets {
             CommonAttribute attribute = ((CommonAttribute)(index));
             switch (attribute) {
                 case CommonAttribute.Bounds:
-                    Geometry.Rect2.Serialize2(writer, this.placement2);
+                    Geometry.Rect2.Write(writer, this.placement2);
                     return true;
                 case CommonAttribute.Enabled:
                     writer.Write(this.enabled);

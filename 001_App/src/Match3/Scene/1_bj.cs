@@ -269,7 +269,7 @@ namespace Match3.Scene
 			switch((BoardAttribute)a)
 			{
 			case BoardAttribute.Position:
-				SetTint(Geometry.Rect2.Deserialize3(b));
+				SetTint(Geometry.Rect2.Read(b));
 				return true;
 			case BoardAttribute.Scale:
 				SetStartEventName(Serialization.ReaderExtensions.ReadString(b));
@@ -290,7 +290,7 @@ namespace Match3.Scene
 			switch((BoardAttribute)a)
 			{
 			case BoardAttribute.Position:
-				Geometry.Rect2.Serialize2(b, tint);
+				Geometry.Rect2.Write(b, tint);
 				return true;
 			case BoardAttribute.Scale:
 				b.Write(startEventName);
