@@ -369,20 +369,20 @@ namespace Serialization2
 					Components.DataValue value = buffer.GetField(0);
 					switch (value.GetKind()) {
 					case Components.ValueKind.Bool:
-						writer.Write5(value.AsBool());
+						writer.Write(value.AsBool());
 						continue;
 					case Components.ValueKind.Int:
-						writer.Write3(value.AsInt());
+						writer.Write(value.AsInt());
 						continue;
 					case Components.ValueKind.Float:
-						writer.Write4(value.AsFloat());
+						writer.Write(value.AsFloat());
 						continue;
 					case Components.ValueKind.String:
-						writer.Write2(value.ToString());
+						writer.Write(value.ToString());
 						continue;
 					}
 				} else {
-					writer.Write2(buffer.ToString());
+					writer.Write(buffer.ToString());
 				}
 			}
 			IUserAttributeHolder holder = target as IUserAttributeHolder;
@@ -394,7 +394,7 @@ namespace Serialization2
 					// a null value.
 					holder.TryGetUserAttribute(keys.Current, out userValue);
 					writer.BeginMember(keys.Current);
-					writer.Write2(userValue);
+					writer.Write(userValue);
 				}
 			}
 			buffer.DisposeFields();
@@ -476,7 +476,7 @@ namespace Serialization2
 			}
 			writer.BeginObject();
 			writer.BeginMember(StringTable.Get(47132));
-			writer.Write2(node.GetTypeName());
+			writer.Write(node.GetTypeName());
 			WriteAttributes(writer, node);
 			// A node is written either as a list or as a map, never both; the map is tried only
 			// when the node is not an IContainer.

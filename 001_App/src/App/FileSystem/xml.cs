@@ -77,12 +77,12 @@ namespace App.FileSystem {
             ++MemberCount;
             Writer.Write('\n');
             WriteIndent();
-            Write2(member);
+            Write(member);
             Writer.Write(':');
             return true;
         }
 
-        public bool Write2(string attr) {
+        public bool Write(string attr) {
             if (Writer == null) { return false; }
             Writer.Write('"');
             Writer.Write(Escape(attr));
@@ -90,19 +90,19 @@ namespace App.FileSystem {
             return true;
         }
 
-        public bool Write4(float attr) {
+        public bool Write(float attr) {
             if (Writer == null) { return false; }
             Writer.Write(attr);
             return true;
         }
 
-        public bool Write3(int attr) {
+        public bool Write(int attr) {
             if (Writer == null) { return false; }
             Writer.Write(attr);
             return true;
         }
 
-        public bool Write5(bool attr) {
+        public bool Write(bool attr) {
             if (Writer == null) { return false; }
             Writer.Write(attr ? "true" : "false");
             return true;
