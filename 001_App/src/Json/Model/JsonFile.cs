@@ -69,7 +69,7 @@ public class JsonFile
     /// </summary>
     /// <param name="stream">The stream.</param>
     /// <param name="rootObject">The root of the tree.</param>
-    public static bool Write6(Stream stream, JsonNode rootObject)
+    public static bool Write(Stream stream, JsonNode rootObject)
     {
         StreamWriter writer = null;
         try
@@ -102,7 +102,7 @@ public class JsonFile
         Stream stream = App.FileSystem.FileOperations.OpenWrite(fileName);
         if (stream == null) return(false);
 
-        return(Write6(stream, rootObject));
+        return(Write(stream, rootObject));
     }
     #endregion // Stream
 
