@@ -457,7 +457,7 @@ namespace Beams
         {
             // Order matters: state and geometry are refreshed before the trace, and render points
             // and the conductor are rebuilt from the points the trace produced.
-            UpdateState2();
+            UpdateWorldState();
             RefreshGeometry();
             TraceBeam();
             UpdateRenderPoints();

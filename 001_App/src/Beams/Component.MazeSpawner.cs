@@ -114,7 +114,7 @@ namespace Beams
     {
       // The order matters: position and shape are updated before frames are chosen and vertices
       // rebuilt from them.
-      this.UpdateState2();
+      this.UpdateWorldState();
       this.UpdateLinkPosition();
       this.RefreshGeometry();
       this.UpdateTransformedShape();

@@ -98,10 +98,10 @@ namespace Beams {
 			// Enabled state before this update; the script runs only when the steps below change
 			// it, not on every update.
 			bool eyeOpen = WorldEnabled;
-			UpdateState2();
+			UpdateWorldState();
 			RefreshGeometry();
 			UpdateTransformedShape();
-			UpdateState3();
+			UpdatePressState();
 			RefreshFromSources();
 			// Relinking runs last so links resolve against the geometry and sources refreshed
 			// above.

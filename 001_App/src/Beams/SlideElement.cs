@@ -180,7 +180,7 @@ namespace Beams
 
 		protected override void OnStateUpdate()
 		{
-			UpdateState2();
+			UpdateWorldState();
 			RefreshGeometry();
 			UpdateTransformedShape();
 			RefreshFlags();

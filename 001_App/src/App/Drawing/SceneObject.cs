@@ -111,7 +111,7 @@ namespace App.Drawing
         /// marked dirty only when a world value actually changes, so an unchanged result stops the
         /// cascade at this node.
         /// </summary>
-        public void UpdateState2()
+        public void UpdateWorldState()
         {
             // 0x1d is 0x10|8|4|1: the union of every bit that the three branches below test.
             if(this.IsDirty(0x1d))
@@ -634,7 +634,7 @@ namespace App.Drawing
 
         /// <summary>
         /// Locking changes do not affect world state here, so they mark bit 0x20, which
-        /// UpdateState2 never tests. They also notify the root Sequence, because hit testing
+        /// UpdateWorldState never tests. They also notify the root Sequence, because hit testing
         /// depends on the lock.
         /// </summary>
         public void SetLocked2(bool value)
@@ -709,7 +709,7 @@ namespace App.Drawing
         public void SetInheritState(bool value)
         {
             // Toggling inheritance can change all three world values, so 0x1c (0x10|8|4) re-runs
-            // every branch of UpdateState2.
+            // every branch of UpdateWorldState.
             if((this.InheritStateFlag.Base != value) || this.InheritStateFlag.GetInverted())
             {
                 this.InheritStateFlag.Base = value;
@@ -1324,7 +1324,7 @@ namespace App.Drawing
 
         protected override void OnStateUpdate()
         {
-            this.UpdateState2();
+            this.UpdateWorldState();
         }
 
         protected override void OnStateUpdated()
@@ -1575,7 +1575,7 @@ namespace App.Drawing
         }
 
         /// <summary>
-        /// This returns the cached result of the last UpdateState2 run, so it can lag until dirty
+        /// This returns the cached result of the last UpdateWorldState run, so it can lag until dirty
         /// state is processed.
         /// </summary>
         public override bool WorldVisible

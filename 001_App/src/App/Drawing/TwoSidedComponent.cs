@@ -118,7 +118,7 @@ namespace App.Drawing
 		{
 			// Facing is taken from the transformed shape, so the transform must be updated before
 			// ApplyTwoSided, and sources refreshed after.
-			UpdateState2();
+			UpdateWorldState();
 			RefreshGeometry();
 			UpdateTransformedShape();
 			ApplyTwoSided();

@@ -56,7 +56,7 @@ namespace App.Drawing
             if (this.PressedFlag != value)
             {
                 this.PressedFlag = value;
-                // Flag 2048 is part of mask 2064 in UpdateState3, so changing the pressed state
+                // Flag 2048 is part of mask 2064 in UpdatePressState, so changing the pressed state
                 // recomputes the item index.
                 this.MarkDirty(2048u);
             }
@@ -171,12 +171,12 @@ namespace App.Drawing
         protected override void OnStateUpdate()
         {
             // The steps replace the base update and run in order: the shape and transform are
-            // refreshed before UpdateState3 picks the item index, and RefreshFromSources must run
+            // refreshed before UpdatePressState picks the item index, and RefreshFromSources must run
             // last so it applies the new index and texture in the same pass.
-            this.UpdateState2();
+            this.UpdateWorldState();
             this.RefreshGeometry();
             this.UpdateTransformedShape();
-            this.UpdateState3();
+            this.UpdatePressState();
             this.RefreshFromSources();
         }
         /// <summary>
@@ -363,7 +363,7 @@ namespace App.Drawing
         /// <summary>
         /// Update the item index from the button state.
         /// </summary>
-        protected void UpdateState3()
+        protected void UpdatePressState()
         {
             // Mask 2064 covers the pressed-state flag 2048 and flag 16.
             if (IsDirty(2064u))

@@ -107,9 +107,9 @@ namespace App.Widgets {
         
         protected override void OnStateUpdate() {
             // This replaces the anchored update entirely, so ApplyAnchor is not run for forms.
-            // Bounds come from UpdateFormLayout first, then UpdateState4.
+            // Bounds come from UpdateFormLayout first, then UpdateWorldState.
             this.UpdateFormLayout();
-            this.UpdateState4();
+            this.UpdateWorldState();
         }
 
         protected virtual void WireChildEvents(Widget child) {
@@ -285,7 +285,7 @@ namespace App.Widgets {
         
         protected void UpdateFormLayout() {
             PageModule page = (this.Module as PageModule);
-            // 9600 leaves out bit 1, which UpdateState4 does check. Only moves, resizes and anchor
+            // 9600 leaves out bit 1, which UpdateWorldState does check. Only moves, resizes and anchor
             // changes re-fit the form to the page.
             if (((page != null) 
                         && this.IsDirty(9600u))) {

@@ -90,7 +90,7 @@ namespace App.Widgets
         {
             //更新锚点
             ApplyAnchor();
-            UpdateState4();
+            UpdateWorldState();
             //布局图标
             LayoutIcon();
         }

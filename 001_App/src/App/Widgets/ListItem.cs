@@ -31,7 +31,7 @@ namespace App.Widgets
                 if (isSelected != value)
                 {
                     isSelected = value;
-                    // This dirty flag makes UpdateState6 recompute the draw state.
+                    // This dirty flag makes UpdateDrawState recompute the draw state.
                     MarkDirty(1048576u);
                 }
             }
@@ -77,9 +77,9 @@ namespace App.Widgets
         protected override void OnStateUpdate()
         {
             ApplyAnchor();
-            UpdateState4();
+            UpdateWorldState();
 
-            UpdateState6();
+            UpdateDrawState();
             RefreshItems();
             ApplyContentState();
         }
@@ -192,7 +192,7 @@ namespace App.Widgets
             return ListItemState.NORMAL;
         }
 
-        protected void UpdateState6()
+        protected void UpdateDrawState()
         {
             if (IsDirty(16u))
             {

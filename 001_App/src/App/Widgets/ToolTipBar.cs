@@ -85,10 +85,10 @@ namespace App.Widgets
 
         protected override void OnStateUpdate()
         {
-            // The source text is synced before UpdateState4 so that update already sees the new
+            // The source text is synced before UpdateWorldState so that update already sees the new
             // size and extent.
             SyncContentText();
-            UpdateState4();
+            UpdateWorldState();
         }
 
         public override Size GetPreferredSize()

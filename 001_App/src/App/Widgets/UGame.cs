@@ -471,8 +471,8 @@ namespace App.Widgets
             // Order matters: anchor and the base state come first, then the button state (which
             // may move the content), then items and content state.
             ApplyAnchor();
-            UpdateState4();
-            UpdateState5();
+            UpdateWorldState();
+            UpdateVisualState();
             RefreshItems();
             ApplyContentState();
         }
@@ -494,7 +494,7 @@ namespace App.Widgets
         public override void OnEditStarted(Widget a)
         {
             base.OnEditStarted(a);
-            // Edit and drag changes set the same dirty bit that UpdateState5 checks, so the visual
+            // Edit and drag changes set the same dirty bit that UpdateVisualState checks, so the visual
             // state is recomputed on the next state update.
             MarkDirty(1048576u);
         }
@@ -715,7 +715,7 @@ namespace App.Widgets
             return b;
         }
 
-        protected void UpdateState5()
+        protected void UpdateVisualState()
         {
             if (IsDirty(1048592u))
             {
@@ -1047,7 +1047,7 @@ namespace App.Widgets
         protected override void OnStateUpdate()
         {
             ApplyAnchor();
-            UpdateState4();
+            UpdateWorldState();
             UpdateLayout();
             LayoutIcon();
         }

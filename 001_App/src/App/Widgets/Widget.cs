@@ -445,7 +445,7 @@ namespace App.Widgets {
         }
         
         protected override void OnStateUpdate() {
-            this.UpdateState4();
+            this.UpdateWorldState();
         }
         
         protected override void OnStateUpdated() {
@@ -733,7 +733,7 @@ namespace App.Widgets {
             }
         }
         
-        protected void UpdateState4() {
+        protected void UpdateWorldState() {
             Widget parent = (this.GetParent() as Widget);
             // 3969 is the sum of bits 1, 128, 256, 512, 1024 and 2048, so a position, size or
             // selectable change, among others, recomputes both bounds rectangles here.
