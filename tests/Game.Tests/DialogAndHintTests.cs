@@ -53,7 +53,7 @@ namespace Game.Tests
 			{
 				var glyph = new Core2.Glyph();
 				glyph.Key(c);
-				glyph.Advance2(8);
+				glyph.SetAdvance(8);
 				font.AddItem(glyph);
 			}
 			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("reply", "fonts", "reply.fnt").SetFontAsset(font);
@@ -121,7 +121,7 @@ namespace Game.Tests
 			{
 				var glyph = new Core2.Glyph();
 				glyph.Key(c);
-				glyph.Advance2(8);
+				glyph.SetAdvance(8);
 				font.AddItem(glyph);
 			}
 			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("answer", "fonts", "answer.fnt").SetFontAsset(font);

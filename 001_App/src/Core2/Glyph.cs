@@ -64,49 +64,49 @@ namespace Core2
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Bounds Bounds2()
+        public Bounds GetBounds()
         {
             return Bounds;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void Bounds2(Bounds bounds)
+        public void SetBounds(Bounds bounds)
         {
             Bounds = bounds;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Size Fill2()
+        public Size GetFill()
         {
             return Fill;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void Fill2(Size fill)
+        public void SetFill(Size fill)
         {
             Fill = fill;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Point Offset2()
+        public Point GetOffset()
         {
             return Offset;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void Offset2(Point offset)
+        public void SetOffset(Point offset)
         {
             Offset = offset;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public int Advance2()
+        public int GetAdvance()
         {
             return Advance;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void Advance2(int advance)
+        public void SetAdvance(int advance)
         {
             Advance = advance;
         }

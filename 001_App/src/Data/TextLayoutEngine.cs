@@ -352,7 +352,7 @@ namespace Data
 					glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.Advance2() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetAdvance() + spacing > rect.GetWidth() && !char.IsWhiteSpace(current) && wrap)
 						{
 							// If the first word overflows while the line is still empty, it is
 							// committed to this line before the break, so an over-long word
@@ -384,7 +384,7 @@ namespace Data
 							// Runs of whitespace add up as pending spacing and are only placed
 							// before the next word. Trailing spaces at a line break are therefore
 							// dropped from the line width.
-							spacing += glyph.Advance2();
+							spacing += glyph.GetAdvance();
 						}
 						else
 						{
@@ -393,17 +393,17 @@ namespace Data
 							mesh.SetBlendMode(color);
 							// Glyph y is word.y minus the glyph's vertical offset, so a positive
 							// offset raises the glyph relative to the word baseline.
-							mesh.GetStartState().PixelX = word.X + glyph.Offset2().X;
-							mesh.GetStartState().PixelY = word.Y - glyph.Offset2().Y;
-							mesh.GetStartState().ExactX = glyph.Bounds2().Min.X;
-							mesh.GetStartState().ExactY = glyph.Bounds2().Min.Y;
-							mesh.GetEndState().PixelX = mesh.GetStartState().PixelX + glyph.Fill2().GetX();
-							mesh.GetEndState().PixelY = mesh.GetStartState().PixelY + glyph.Fill2().GetY();
-							mesh.GetEndState().ExactX = glyph.Bounds2().Max.X;
-							mesh.GetEndState().ExactY = glyph.Bounds2().Max.Y;
+							mesh.GetStartState().PixelX = word.X + glyph.GetOffset().X;
+							mesh.GetStartState().PixelY = word.Y - glyph.GetOffset().Y;
+							mesh.GetStartState().ExactX = glyph.GetBounds().Min.X;
+							mesh.GetStartState().ExactY = glyph.GetBounds().Min.Y;
+							mesh.GetEndState().PixelX = mesh.GetStartState().PixelX + glyph.GetFill().GetX();
+							mesh.GetEndState().PixelY = mesh.GetStartState().PixelY + glyph.GetFill().GetY();
+							mesh.GetEndState().ExactX = glyph.GetBounds().Max.X;
+							mesh.GetEndState().ExactY = glyph.GetBounds().Max.Y;
 							// The pen advances by XAdvance, not by glyph width, so kerning space
 							// and side bearings come from the font.
-							word.X = word.X + glyph.Advance2();
+							word.X = word.X + glyph.GetAdvance();
 						}
 					}
 				}
@@ -502,7 +502,7 @@ namespace Data
 					Glyph glyph = font.FindEntry(current);
 					if (glyph != null)
 					{
-						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.Advance2() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
+						if ((cursor.X > 0 || word.X > 0) && cursor.X + word.X + glyph.GetAdvance() + spacing > maxWidth && !char.IsWhiteSpace(current) && wrap)
 						{
 							// This mirrors the layout rule: an over-long first word is counted on
 							// its own line before the break.
@@ -532,11 +532,11 @@ namespace Data
 						}
 						if (char.IsWhiteSpace(current))
 						{
-							spacing += glyph.Advance2();
+							spacing += glyph.GetAdvance();
 						}
 						else
 						{
-							word.X = word.X + glyph.Advance2();
+							word.X = word.X + glyph.GetAdvance();
 						}
 					}
 				}
@@ -821,17 +821,17 @@ namespace Data
 				ClipRegion glyphMesh = cursor.GetBuffer();
 				glyphMesh.SetViewport(state.GetFrame());
 				glyphMesh.SetBlendMode(state.GetWeight());
-				glyphMesh.GetStartState().PixelX = glyph.Offset2().X;
-				glyphMesh.GetStartState().PixelY = -glyph.Offset2().Y;
-				glyphMesh.GetStartState().ExactX = glyph.Bounds2().Min.X;
-				glyphMesh.GetStartState().ExactY = glyph.Bounds2().Min.Y;
-				glyphMesh.GetEndState().PixelX = glyphMesh.GetStartState().PixelX + glyph.Fill2().GetX();
-				glyphMesh.GetEndState().PixelY = glyphMesh.GetStartState().PixelY + glyph.Fill2().GetY();
-				glyphMesh.GetEndState().ExactX = glyph.Bounds2().Max.X;
-				glyphMesh.GetEndState().ExactY = glyph.Bounds2().Max.Y;
+				glyphMesh.GetStartState().PixelX = glyph.GetOffset().X;
+				glyphMesh.GetStartState().PixelY = -glyph.GetOffset().Y;
+				glyphMesh.GetStartState().ExactX = glyph.GetBounds().Min.X;
+				glyphMesh.GetStartState().ExactY = glyph.GetBounds().Min.Y;
+				glyphMesh.GetEndState().PixelX = glyphMesh.GetStartState().PixelX + glyph.GetFill().GetX();
+				glyphMesh.GetEndState().PixelY = glyphMesh.GetStartState().PixelY + glyph.GetFill().GetY();
+				glyphMesh.GetEndState().ExactX = glyph.GetBounds().Max.X;
+				glyphMesh.GetEndState().ExactY = glyph.GetBounds().Max.Y;
 				// Glyphs report advance and font line height. Unknown characters report nothing,
 				// so the caller skips them.
-				cursor.SetKind(new Size(glyph.Advance2(), state.GetFrame().Size()));
+				cursor.SetKind(new Size(glyph.GetAdvance(), state.GetFrame().Size()));
 			}
 			return 1;
 		}

@@ -641,7 +641,7 @@ namespace App.Widgets
                 // Caret pixel offset is the sum of the advances of the characters before it; e.g.
                 // three 8-px glyphs give 24.
                 for (int i = 0; i < caretPosition; i++) {
-                    caretOffset += font.FindEntry(text[i]).Advance2();
+                    caretOffset += font.FindEntry(text[i]).GetAdvance();
                 }
             }
         }
@@ -746,7 +746,7 @@ namespace App.Widgets
             int prev = 0;
             int strLen = text.Length;
             for (int i = 0; i < strLen; i++) {
-                prev = font.FindEntry(text[i]).Advance2();
+                prev = font.FindEntry(text[i]).GetAdvance();
                 result += prev;
                 if (result >= vec.X) {
                     // A click in the left half of a glyph puts the caret before it, the right half
