@@ -51,7 +51,7 @@ public class ImageResource : Resource
 		this.resourceType = ResourceKind.Image;
 	}
 
-	public Core2.Holder Format2()
+	public Core2.Holder GetFormat()
 	{
 		return this.Format;
 	}
@@ -59,7 +59,7 @@ public class ImageResource : Resource
 	/// <summary>
 	/// The format is stored always, but reaches the loaded texture only when HasImage() holds.
 	/// </summary>
-	public void Format2(Core2.Holder format)
+	public void SetFormat(Core2.Holder format)
 	{
 		this.Format = format;
 		if (this.LoadedImage != null)
@@ -71,17 +71,17 @@ public class ImageResource : Resource
 		}
 	}
 
-	public Core2.Texture2 LoadedImage2()
+	public Core2.Texture2 GetLoadedImage()
 	{
 		return this.LoadedImage;
 	}
 
-	public void LoadedImage2(Core2.Texture2 image)
+	public void SetLoadedImage(Core2.Texture2 image)
 	{
 		this.LoadedImage = image;
 	}
 
-	public uint Width2()
+	public uint GetWidth()
 	{
 		return this.Width;
 	}
@@ -90,7 +90,7 @@ public class ImageResource : Resource
 	/// The loaded texture is resized at once; with nothing loaded, the width is only used at the
 	/// next Load.
 	/// </summary>
-	public void Width2(uint width)
+	public void SetWidth(uint width)
 	{
 		this.Width = width;
 		if (this.LoadedImage != null)
@@ -99,12 +99,12 @@ public class ImageResource : Resource
 		}
 	}
 
-	public uint Height2()
+	public uint GetHeight()
 	{
 		return this.Height;
 	}
 
-	public void Height2(uint height)
+	public void SetHeight(uint height)
 	{
 		this.Height = height;
 		if (this.LoadedImage != null)
@@ -131,12 +131,12 @@ public class ImageResource : Resource
 		return 0;
 	}
 
-	public string SourceName2()
+	public string GetSourceName()
 	{
 		return this.SourceName;
 	}
 
-	public void SourceName2(string sourceName)
+	public void SetSourceName(string sourceName)
 	{
 		this.SourceName = sourceName;
 	}
@@ -200,10 +200,10 @@ public class ImageResource : Resource
 	{
 		ImageResource imageResource = source as ImageResource;
 		if (imageResource != null) {
-			this.Format2(imageResource.Format);
-			this.Height2(imageResource.Height);
-			this.Width2(imageResource.Width);
-			this.SourceName2(imageResource.SourceName);
+			this.SetFormat(imageResource.Format);
+			this.SetHeight(imageResource.Height);
+			this.SetWidth(imageResource.Width);
+			this.SetSourceName(imageResource.SourceName);
 		}
 		return base.Copy(source);
 	}
@@ -251,22 +251,22 @@ public class ImageResource : Resource
 		{
 		case ImageAttribute.Format:
 		{
-			this.Format2((Core2.Holder)Serialization.ReaderExtensions.ReadUInt16(reader));
+			this.SetFormat((Core2.Holder)Serialization.ReaderExtensions.ReadUInt16(reader));
 			return true;
 		}
 		case ImageAttribute.Height:
 		{
-			this.Height2(Serialization.ReaderExtensions.ReadUInt32(reader));
+			this.SetHeight(Serialization.ReaderExtensions.ReadUInt32(reader));
 			return true;
 		}
 		case ImageAttribute.Width:
 		{
-			this.Width2(Serialization.ReaderExtensions.ReadUInt32(reader));
+			this.SetWidth(Serialization.ReaderExtensions.ReadUInt32(reader));
 			return true;
 		}
 		case ImageAttribute.SourceName:
 		{
-			this.SourceName2(Serialization.ReaderExtensions.ReadString(reader));
+			this.SetSourceName(Serialization.ReaderExtensions.ReadString(reader));
 			return true;
 		}
 		}

@@ -193,7 +193,7 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 		if (!imageResource.Load()) {
 			return null;
 		}
-		return imageResource.LoadedImage2();
+		return imageResource.GetLoadedImage();
 	}
 
 	public FontAsset LoadSprite(string name)
