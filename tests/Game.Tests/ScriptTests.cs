@@ -437,10 +437,10 @@ namespace Game.Tests
 				var sound = Resources.ResourceManager.Instance.CreateResource<Resources.SoundResource>("beep", "script", "beep.wav");
 
 				Assert.True(Act("Audio", "PlaySound", bundle, "beep", 1f, 0f));
-				Assert.Equal(1, sound.LoadedSound2().GetPlayerCount());
+				Assert.Equal(1, sound.GetLoadedSound().GetPlayerCount());
 				// An unknown bundle plays nothing, and the command still succeeds.
 				Assert.True(Act("Audio", "PlaySound", "nobundle", "beep", 1f, 0f));
-				Assert.Equal(1, sound.LoadedSound2().GetPlayerCount());
+				Assert.Equal(1, sound.GetLoadedSound().GetPlayerCount());
 			});
 		}
 

@@ -462,7 +462,7 @@ namespace Assets
             {
                 // Only loaded sounds with no players left are unloaded; ones still in use are
                 // kept.
-                if (g.IsLoaded() && g.LoadedSound2().GetPlayerCount() == 0)
+                if (g.IsLoaded() && g.GetLoadedSound().GetPlayerCount() == 0)
                     g.Unload();
             }));
         }

@@ -290,7 +290,7 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 		if (!soundResource.Load()) {
 			return null;
 		}
-		return soundResource.LoadedSound2();
+		return soundResource.GetLoadedSound();
 	}
 
 	public MovieClip LoadMovie(string name)

@@ -45,12 +45,12 @@ public class SoundResource : Resource
 		this.resourceType = ResourceKind.Sound;
 	}
 
-	public float Volume2()
+	public float GetVolume()
 	{
 		return this.Volume;
 	}
 
-	public void Volume2(float volume)
+	public void SetVolume(float volume)
 	{
 		this.Volume = volume;
 		if (this.LoadedSound != null) {
@@ -58,12 +58,12 @@ public class SoundResource : Resource
 		}
 	}
 
-	public float Pan2()
+	public float GetPan()
 	{
 		return this.Pan;
 	}
 
-	public void Pan2(float pan)
+	public void SetPan(float pan)
 	{
 		this.Pan = pan;
 		if (this.LoadedSound != null) {
@@ -71,7 +71,7 @@ public class SoundResource : Resource
 		}
 	}
 
-	public bool Streaming2()
+	public bool IsStreaming()
 	{
 		return this.Streaming;
 	}
@@ -79,17 +79,17 @@ public class SoundResource : Resource
 	/// <summary>
 	/// Takes effect only at the next Load, since streaming is chosen when the sound is read.
 	/// </summary>
-	public void Streaming2(bool streaming)
+	public void SetStreaming(bool streaming)
 	{
 		this.Streaming = streaming;
 	}
 
-	public Assets.Sound LoadedSound2()
+	public Assets.Sound GetLoadedSound()
 	{
 		return this.LoadedSound;
 	}
 
-	public void LoadedSound2(Assets.Sound sound)
+	public void SetLoadedSound(Assets.Sound sound)
 	{
 		this.LoadedSound = sound;
 	}
@@ -191,17 +191,17 @@ public class SoundResource : Resource
 		{
 		case SoundAttribute.Volume:
 		{
-			this.Volume2(Serialization.ReaderExtensions.ReadSingle(reader));
+			this.SetVolume(Serialization.ReaderExtensions.ReadSingle(reader));
 			return true;
 		}
 		case SoundAttribute.Pan:
 		{
-			this.Pan2(Serialization.ReaderExtensions.ReadSingle(reader));
+			this.SetPan(Serialization.ReaderExtensions.ReadSingle(reader));
 			return true;
 		}
 		case SoundAttribute.Streaming:
 		{
-			this.Streaming2(Serialization.ReaderExtensions.ReadBool(reader));
+			this.SetStreaming(Serialization.ReaderExtensions.ReadBool(reader));
 			return true;
 		}
 		}
