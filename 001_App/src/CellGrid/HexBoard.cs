@@ -25,32 +25,32 @@ namespace CellGrid {
 			layout.SetHeight(size);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public int Size() { return layout.Height2(); }
+		public int Size() { return layout.GetHeight(); }
 		[System.Runtime.CompilerServices.SpecialName]
 		public void SetSize(int size) { layout.SetHeight(size); }
 		public override void SetHalfSize(int halfSize) { SetSize(halfSize); }
 
-		public Geometry.Size ScreenSize() { return layout.DoubleOffset2(); }
+		public Geometry.Size ScreenSize() { return layout.GetDoubleOffset(); }
 		/// <summary>
-		/// Divides the pixel into a coarse block of MidOffset2, then compares the remainder against
+		/// Divides the pixel into a coarse block of MidOffset, then compares the remainder against
 		/// the diagonal hex edges to pick the block's cell or the one up or left. The remainder is
 		/// written back into the passed pixel, so the caller's value is changed.
 		/// </summary>
 		public override Geometry.Point PixelToCell(Geometry.Point pixel) {
 			Geometry.Point cell = new Geometry.Point();
-			cell.SetX(pixel.GetX()/layout.MidOffset2().GetX());
-			cell.SetY(pixel.GetY()/layout.MidOffset2().GetY());
-			pixel.SetX(pixel.GetX()-cell.GetX()*layout.MidOffset2().GetX());
-			pixel.SetY(pixel.GetY()-cell.GetY()*layout.MidOffset2().GetY());
+			cell.SetX(pixel.GetX()/layout.GetMidOffset().GetX());
+			cell.SetY(pixel.GetY()/layout.GetMidOffset().GetY());
+			pixel.SetX(pixel.GetX()-cell.GetX()*layout.GetMidOffset().GetX());
+			pixel.SetY(pixel.GetY()-cell.GetY()*layout.GetMidOffset().GetY());
 			// The edge tests compare cross products instead of dividing slopes, which keeps them
 			// in integers; the products can overflow for very large sizes.
-			System.Int32 widthTerm = layout.HalfOffset2().GetX()*pixel.GetY();
-			System.Int32 heightTerm = layout.HalfOffset2().GetY()*pixel.GetX();
-			System.Int32 area = layout.HalfOffset2().GetX()*layout.HalfOffset2().GetY();
+			System.Int32 widthTerm = layout.GetHalfOffset().GetX()*pixel.GetY();
+			System.Int32 heightTerm = layout.GetHalfOffset().GetY()*pixel.GetX();
+			System.Int32 area = layout.GetHalfOffset().GetX()*layout.GetHalfOffset().GetY();
 			// Odd block columns cut the block with edges that differ from even ones, because those
 			// columns are shifted half a row.
 			if((cell.GetX()&1)==1) {
-				if(pixel.GetY()<layout.HalfOffset2().GetY()) {
+				if(pixel.GetY()<layout.GetHalfOffset().GetY()) {
 					if(widthTerm-heightTerm>0) {
 						cell.SetX(cell.GetX()-1);
 					} else {
@@ -73,11 +73,11 @@ namespace CellGrid {
 		}
 		public override Geometry.Point CellToPixel(Geometry.Point cell) {
 			Geometry.Point pixel = new Geometry.Point();
-			pixel.SetX(layout.DoubleOffset2().GetX()>>1) /* Half the cell width. */;
-			pixel.SetX(pixel.GetX()+cell.GetX()*layout.MidOffset2().GetX());
-			// Y steps half a block per unit of (parity + 2*row). For example, with MidOffset2
+			pixel.SetX(layout.GetDoubleOffset().GetX()>>1) /* Half the cell width. */;
+			pixel.SetX(pixel.GetX()+cell.GetX()*layout.GetMidOffset().GetX());
+			// Y steps half a block per unit of (parity + 2*row). For example, with MidOffset
 			// height 20, cell (1, 2) gives (1 + 4) * 10 plus half the double-offset height.
-			pixel.SetY(((cell.GetX()&1)+2*cell.GetY())*(layout.MidOffset2().GetY()>>1)+(layout.DoubleOffset2().GetY()>>1));
+			pixel.SetY(((cell.GetX()&1)+2*cell.GetY())*(layout.GetMidOffset().GetY()>>1)+(layout.GetDoubleOffset().GetY()>>1));
 			return pixel;
 		}
 		/// <summary>

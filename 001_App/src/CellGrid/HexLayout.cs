@@ -6,7 +6,7 @@ namespace CellGrid
 	public class HexLayout
 	{
 		[System.Runtime.CompilerServices.SpecialName]
-		public int Side2() {
+		public int GetSide() {
 			return Side;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
@@ -23,7 +23,7 @@ namespace CellGrid
 			MidOffset.SetY(DoubleOffset.GetY());
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public int Height2() {
+		public int GetHeight() {
 			return Height;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
@@ -33,22 +33,22 @@ namespace CellGrid
 			// height 17 gives side 20.
 			Side = (int)(Height * 1.1547005383792515 + 0.5);
 			HalfOffset.SetX(Side >> 1);
-			HalfOffset.SetY(Height2());
+			HalfOffset.SetY(GetHeight());
 			DoubleOffset.SetX(Side + (HalfOffset.GetX() << 1));
-			DoubleOffset.SetY(Height2() << 1);
+			DoubleOffset.SetY(GetHeight() << 1);
 			MidOffset.SetX(Side + HalfOffset.GetX());
 			MidOffset.SetY(DoubleOffset.GetY());
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public Geometry.Size HalfOffset2() {
+		public Geometry.Size GetHalfOffset() {
 			return HalfOffset;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public Geometry.Size DoubleOffset2() {
+		public Geometry.Size GetDoubleOffset() {
 			return DoubleOffset;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public Geometry.Size MidOffset2() {
+		public Geometry.Size GetMidOffset() {
 			return MidOffset;
 		}
 
