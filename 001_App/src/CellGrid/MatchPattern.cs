@@ -19,7 +19,7 @@ namespace CellGrid
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public byte Mask2() {
+		public byte GetMask() {
 			return Mask;
 		}
 
@@ -29,7 +29,7 @@ namespace CellGrid
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public byte StartIndex2() {
+		public byte GetStartIndex() {
 			return StartIndex;
 		}
 
@@ -39,7 +39,7 @@ namespace CellGrid
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public byte EndIndex2() {
+		public byte GetEndIndex() {
 			return EndIndex;
 		}
 

@@ -712,7 +712,7 @@ namespace CellGrid
 			if (!pattern.HasCell(bit)) {
 				// An empty bit is ignored unless it is the end cell, which must only hold a
 				// movable piece.
-				if (pattern.EndIndex2() != bit) {
+				if (pattern.GetEndIndex() != bit) {
 					return true;
 				}
 				return cell != null && cell.IsEnabled() && !cell.HasNoVisual()
@@ -722,7 +722,7 @@ namespace CellGrid
 				return false;
 			}
 			// The start cell is the one that moves, so it may not hold stock three.
-			if (pattern.StartIndex2() == bit && cell.HasStockThree()) {
+			if (pattern.GetStartIndex() == bit && cell.HasStockThree()) {
 				return false;
 			}
 			BoardElement element = cell.Visual();
@@ -742,16 +742,16 @@ namespace CellGrid
 		protected void ApplyPatternMatch(Point position, MatchPattern pattern, int direction) {
 			Point current = position;
 			current = Mover.Step(current,
-				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.StartIndex2()));
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.GetStartIndex()));
 			current = Mover.Step(current,
-				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.StartIndex2()));
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.GetStartIndex()));
 			ActivePair.SetFirst(Cells[current.Y, current.X]);
 
 			current = position;
 			current = Mover.Step(current,
-				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.EndIndex2()));
+				Mover.GetDirection(direction), MatchPattern.CellColumn(pattern.GetEndIndex()));
 			current = Mover.Step(current,
-				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.EndIndex2()));
+				Mover.GetDirection(direction + 1), MatchPattern.CellRow(pattern.GetEndIndex()));
 			ActivePair.SetSecond(Cells[current.Y, current.X]);
 
 			// Bit 64 makes OnStateUpdate recompute the highlight transform.
