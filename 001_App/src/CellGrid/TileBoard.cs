@@ -409,7 +409,7 @@ namespace CellGrid
 				if (!pair.First().Visual().IsHighlighted()
 					&& !pair.Second().Visual().IsHighlighted()) {
 					PendingPairs.RemoveAt(pairNo);
-					ReleasePair(pair.First(), pair.Second(), pair.IsReversed2());
+					ReleasePair(pair.First(), pair.Second(), pair.GetIsReversed());
 					PairPool.Return(pair);
 				}
 			}

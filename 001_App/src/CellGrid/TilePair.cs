@@ -26,7 +26,7 @@ namespace CellGrid
 			SecondField = a;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public bool IsReversed2() {
+		public bool GetIsReversed() {
 			return IsReversed;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
