@@ -58,13 +58,13 @@ namespace Core2
             StringTable.pae(42182)
         });
         [System.Runtime.CompilerServices.SpecialName]
-        public string Name4()
+        public string GetName()
         {
             return NameText;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public void Name3(string name)
+        public void SetName(string name)
         {
             NameText = name;
         }

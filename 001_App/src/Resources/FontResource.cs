@@ -49,7 +49,7 @@ namespace Resources
 				return false;
 			}
 			this.fontAsset = asset;
-			asset.Name3(this.key);
+			asset.SetName(this.key);
 			return true;
 		}
 
