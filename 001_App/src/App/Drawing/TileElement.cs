@@ -87,7 +87,7 @@ namespace App.Drawing
 		/// <summary>
 		/// Gets the origin of the texture.
 		/// </summary>
-		public Vector22 GetOrigin3()
+		public Vector22 GetTextureOrigin()
 		{
 			return origin;
 		}
@@ -95,7 +95,7 @@ namespace App.Drawing
 		/// <summary>
 		/// Sets the origin of the texture.
 		/// </summary>
-		public void SetOrigin3(Vector22 value)
+		public void SetTextureOrigin(Vector22 value)
 		{
 			if (origin != value)
 			{
@@ -150,7 +150,7 @@ namespace App.Drawing
 			renderer.ResetVertices();
 			// These defaults match IsDefaultAttribute: an empty name and a scale of (1, 1).
 			SetTextureName(string.Empty);
-			SetOrigin3(Vector22.Zero);
+			SetTextureOrigin(Vector22.Zero);
 			SetScale(Size2.One);
 		}
 
@@ -160,7 +160,7 @@ namespace App.Drawing
 			TileElement element = source as TileElement;
 			if (element != null)
 			{
-				SetOrigin3(element.GetOrigin3());
+				SetTextureOrigin(element.GetTextureOrigin());
 				SetScale(element.GetScale2());
 				SetTextureName(element.GetTextureName());
 			}
@@ -186,7 +186,7 @@ namespace App.Drawing
 			OriginState state = keyframe as OriginState;
 			if (state != null)
 			{
-				SetOrigin3(state.GetOrigin4());
+				SetTextureOrigin(state.GetTextureOrigin());
 			}
 			base.ApplyState(keyframe);
 		}
@@ -196,7 +196,7 @@ namespace App.Drawing
 			OriginState state = keyframe as OriginState;
 			if (state != null)
 			{
-				state.SetOrigin4(origin);
+				state.SetTextureOrigin(origin);
 			}
 			base.WriteState(keyframe);
 		}
@@ -381,8 +381,8 @@ namespace App.Drawing
                 origin = Vector22.Zero;
             }
 
-            public Vector22 GetOrigin4() { return origin; }
-            public void SetOrigin4(Vector22 value) { origin = value; }
+            public Vector22 GetTextureOrigin() { return origin; }
+            public void SetTextureOrigin(Vector22 value) { origin = value; }
 
             public override void Expose()
             {
