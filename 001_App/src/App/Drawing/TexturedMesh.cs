@@ -262,7 +262,7 @@ namespace App.Drawing
 
         public override bool AcceptsPoint(global::Geometry.Vector22 point)
         {
-            return CellGrid.Contains2(point);
+            return CellGrid.ContainsPoint(point);
         }
 
         public override int GetAttributeIndex(string name)

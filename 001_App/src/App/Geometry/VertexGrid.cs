@@ -559,7 +559,7 @@ namespace App.Geometry
 			return points;
 		}
 
-		public bool Contains2(Vector22 thePoint)
+		public bool ContainsPoint(Vector22 thePoint)
 		{
 			int rowCount = this.LastRowIndex();
 			int columnCount = this.LastColumnIndex();
