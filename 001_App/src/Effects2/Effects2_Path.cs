@@ -752,7 +752,7 @@ namespace Effects2
             {
                 animation = stack.Pop();
                 // Released instances are rewound on reuse, not on release.
-                animation.Reset4();
+                animation.Rewind();
             }
             else
             {
@@ -1100,7 +1100,7 @@ namespace Effects2
             }
         }
 
-        public void Reset4()
+        public void Rewind()
         {
             SceneNode node = this.rootNode as SceneNode;
             if ( node != null )
