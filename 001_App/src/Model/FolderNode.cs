@@ -394,12 +394,12 @@ namespace Model
         /// Walks items in reverse and visits subfolders depth-first, so the action may remove the
         /// current procedure from this folder without skipping items.
         /// </summary>
-        public void ForEachItem2(Action<Procedure> theAction){
+        public void ForEachItem(Action<Procedure> theAction){
             for (int i = this.Items.Count - 1; i >= 0; i--){
                 IKeyed<string> current = this.Items[i];
                 FolderNode folder = current as FolderNode;
                 if (folder != null) {
-                    folder.ForEachItem2(theAction);
+                    folder.ForEachItem(theAction);
                 }
                 Procedure procedure = current as Procedure;
                 if (procedure != null) {
