@@ -349,7 +349,7 @@ namespace Rendering
 		/// </summary>
 		/// <param name="a">区域格式器</param>
 		/// <returns>字符串</returns>
-		public string ToString2( System.IFormatProvider a )
+		public string ToString( System.IFormatProvider a )
 		{
 			return string.Format( a, db.StringTable.pae( 1268 ), vertices[0].ToFormattedString( a ), vertices[1].ToFormattedString( a ), vertices[2].ToFormattedString( a ), vertices[3].ToFormattedString( a ) );
 		}
