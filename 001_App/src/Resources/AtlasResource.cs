@@ -124,7 +124,7 @@ namespace Resources
         #region Clone & Copy
 
         /// <summary>
-        /// Tags are replaced, not merged, and then sorted again because HasTag2 relies on binary
+        /// Tags are replaced, not merged, and then sorted again because HasAtlasTag relies on binary
         /// search.
         /// </summary>
         public override ICopyable Copy(ICopyable theIInstance)
@@ -182,7 +182,7 @@ namespace Resources
             switch (aAttr)
             {
                 case AtlasAttribute.Atlas:
-                    // The tags are sorted after reading so binary search in HasTag2 stays valid.
+                    // The tags are sorted after reading so binary search in HasAtlasTag stays valid.
                     theValue.ReadCollection(TagsValue);
                     TagsValue.Sort();
                     return true;
@@ -226,7 +226,7 @@ namespace Resources
         /// </summary>
         /// <param name="theAtlasTag">Atlas tag</param>
         /// <returns>If contains atlas tag, then true; Otherwise, false</returns>
-        public bool HasTag2(string theAtlasTag)
+        public bool HasAtlasTag(string theAtlasTag)
         {
             // BinarySearch is correct only while TagsValue is sorted; every writer above sorts it.
             return TagsValue.BinarySearch(theAtlasTag) >= 0;

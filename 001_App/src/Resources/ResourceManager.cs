@@ -253,7 +253,7 @@ public class ResourceManager : Containers.NamedItemCollection<string, ResourceGr
 				AtlasResource atlasResource = this.ResourcesByName[current.Key] as AtlasResource;
 				if (atlasResource != null) {
 					if (!atlasResource.IsLoaded()) {
-						if (!atlasResource.HasTag2(name)) {
+						if (!atlasResource.HasAtlasTag(name)) {
 							continue;
 						}
 						atlasResource.Load();
