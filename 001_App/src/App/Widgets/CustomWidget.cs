@@ -43,7 +43,7 @@ namespace App.Widgets
 
         #region properties
 
-        public string Name2 { get { return customName; } }
+        public string CustomTypeName { get { return customName; } }
 
         #endregion properties
 
