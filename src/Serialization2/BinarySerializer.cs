@@ -269,12 +269,6 @@ namespace Serialization2
 			}
 			return true;
 		}
-		private static void DisposeUnlessMapped(ICopyable parent, ICopyable serializable)
-		{
-			IElementMap owner = parent as IElementMap;
-			if (owner == null || owner.Get(serializable.GetTypeName()) != serializable)
-				serializable.Dispose();
-		}
 		public static bool ReadElement(BinaryRecordReader binaryReader, ICopyable parent, ICopyable serializable, ElementFilter filterAction, ElementFilter rootPostFilterAction)
 		{
 			if (serializable == null || binaryReader.GetEntryName() != serializable.GetTypeName())

@@ -21,5 +21,15 @@ namespace Serialization2
 		{
 			return Name;
 		}
+
+		/// <summary>
+		/// Disposes a node that a filter refused, unless its parent map holds it.
+		/// </summary>
+		protected static void DisposeUnlessMapped(ICopyable parent, ICopyable node)
+		{
+			IElementMap owner = parent as IElementMap;
+			if (owner == null || owner.Get(node.GetTypeName()) != node)
+				node.Dispose();
+		}
 	}
 }

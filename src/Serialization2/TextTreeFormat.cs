@@ -218,13 +218,6 @@ namespace Serialization2
 			} while (reader.ReadNext());
 			return true;
 		}
-		private static void DisposeUnlessMapped(ICopyable parent, ICopyable node)
-		{
-			IElementMap owner = parent as IElementMap;
-			if (owner == null || owner.Get(node.GetTypeName()) != node) {
-				node.Dispose();
-			}
-		}
 		/// <summary>
 		/// The node must be an object whose type-name property matches the node's own type,
 		/// compared without regard to case; otherwise nothing is read.
