@@ -24,8 +24,9 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Draws two filled rectangles and a line, then ends the frame; returns the GL counts.</summary>
-		private static int[] DrawFrame(bool withShaders)
+		/// <summary>Draws two filled rectangles and a line, then ends the frame; returns the GL counts.
+		/// With a target, the drawing switches to it after the first rectangle.</summary>
+		private static int[] DrawFrame(bool withShaders, Core2.ContextBase target = null)
 		{
 			string root = Path.Combine(Path.GetTempPath(), "rendering-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(root);
@@ -44,6 +45,8 @@ namespace Game.Tests
 				renderer.Attach();
 				UnityEngine.GL.ResetCounters();
 				renderer.DrawFilledRect(new Geometry.Rect2(0, 0, 10, 10), Core2.Color2.White);
+				if (target != null)
+					renderer.ApplySurface(target);
 				renderer.DrawFilledRect(new Geometry.Rect2(20, 0, 10, 10), Core2.Color2.Red);
 				renderer.DrawSegment(new Geometry.Vector22(0, 0), new Geometry.Vector22(5, 5), Core2.Color2.Blue);
 				renderer.OnBeginDraw();
@@ -63,6 +66,14 @@ namespace Game.Tests
 		{
 			// Both rectangles share one QUADS batch; the line switches primitive and flushes it.
 			Assert.Equal(new[] { 2, 10 }, DrawFrame(true));
+		}
+
+		[Fact]
+		public void SwitchingToAnOffScreenSurfaceDrawsWhatWasQueuedForTheScreenFirst()
+		{
+			// The first rectangle is drawn on the screen before the switch, so the rectangles no
+			// longer share a batch.
+			Assert.Equal(new[] { 3, 10 }, DrawFrame(true, new App.Rendering.RenderTargetSurface(16, 16)));
 		}
 
 		[Fact]

@@ -113,6 +113,9 @@ namespace App.Rendering {
 
 		public override bool ApplySurface( Core2.ContextBase surface )
 		{
+			// Vertices queued for the previous target are drawn there before the switch.
+			Flush( );
+
 			// Paired with the PopMatrix in OnBeginDraw. The pixel matrix loaded for the target
 			// must not leak into screen drawing.
 			GL.PushMatrix( );
