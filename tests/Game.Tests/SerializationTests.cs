@@ -203,5 +203,15 @@ namespace Game.Tests
 			Assert.True(manager.RemoveResource("tap"));
 			Assert.Null(manager.FindResource("tap"));
 		}
+
+		// A text whose font is renamed names the font by its new name.
+		[Fact]
+		public void ATextFollowsItsRenamedFont()
+		{
+			var text = new App.Drawing.TextElement();
+			text.SetResourceKey("serif");
+			text.RenameResource(Resources.ResourceKind.Font, "sans", "serif");
+			Assert.Equal("sans", text.GetResourceKey());
+		}
 	}
 }

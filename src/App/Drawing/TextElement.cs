@@ -925,10 +925,9 @@ namespace App.Drawing
             return 19; 
         }
 
-        protected override void OnResourceRename(Resources.ResourceKind a, string b, string g)
+        protected override void OnResourceRename(Resources.ResourceKind a, string g, string b)
         {
-            // The base receives the two names in swapped order compared with this method's own use
-            // of them.
+            // g is the new name and b the old one, in the order the caller passes them.
             base.OnResourceRename(a, g, b);
             switch (a)
             {
