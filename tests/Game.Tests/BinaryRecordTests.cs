@@ -1,5 +1,6 @@
 using System.IO;
 using App.FileSystem;
+using Json.Model;
 using Xunit;
 
 // The game's registries and managers are process-wide singletons, so tests run one at a time.
@@ -38,6 +39,17 @@ namespace Game.Tests
 			Assert.Equal((short)7, reader.ReadShort());
 			Assert.True(reader.IsEndOfStream());
 			Assert.False(reader.ReadEntryHeader());
+		}
+
+		// A JSON tree's clone is a deep copy: each entry keeps its value, in nested arrays too.
+		[Fact]
+		public void AClonedJsonTreeKeepsTheValuesOfItsEntries()
+		{
+			JsonNode root = JsonFile.Parse("{\"a\": 1, \"b\": [{\"c\": \"x\"}]}");
+			var copy = (JsonNode)root.Clone();
+			Assert.Equal(1, ((JsonInt)copy["a"]).GetValue());
+			Assert.Equal("x", copy["b"][0]["c"].ToString());
+			Assert.NotSame(root["b"], copy["b"]);
 		}
 	}
 }

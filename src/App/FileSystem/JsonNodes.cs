@@ -1238,14 +1238,15 @@ namespace Json.Model {
 
         /// <summary>
         /// The name is taken from the source only when this entry has no owner, because renaming an
-        /// owned entry would have to go through the owner's dictionary.
+        /// owned entry would have to go through the owner's dictionary. The base copy then fills
+        /// the content that Get creates for the source content's type.
         /// </summary>
         public override ICopyable Copy(ICopyable sourceNode) {
             JsonProperty entry = sourceNode as JsonProperty;
             if (entry != null) {
                 if (Owner == null) { Name = entry.GetName(); }
             }
-            return this;
+            return base.Copy(sourceNode);
         }
 
         public override ICopyable Clone() {
@@ -1427,8 +1428,8 @@ namespace Json.Model {
 
         /// <summary>
         /// Copy rebuilds entries from the source. Each child is a JsonProperty, and
-        /// JsonProperty.Copy takes only the name, so entry contents are not carried over by this
-        /// path.
+        /// JsonProperty.Copy takes the name and then, through the base copy and Get, a copy of the
+        /// content.
         /// </summary>
         public override ICopyable Copy(ICopyable sourceNode) {
             JsonObject map = sourceNode as JsonObject;
