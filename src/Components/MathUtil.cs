@@ -106,7 +106,7 @@ namespace Components
 			ValueUnion union = MathUtil.UnionPool.Take();
 			union.SingleValue = value;
 			union.Int32Value = 1597463007 - (union.Int32Value >> 1);
-			float result = value * (1.5f - 0.5f * value * union.SingleValue * union.SingleValue);
+			float result = union.SingleValue * (1.5f - 0.5f * value * union.SingleValue * union.SingleValue);
 			MathUtil.UnionPool.Return(union);
 			return result;
 		}

@@ -296,6 +296,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, false }, RunCall("Log", "IsDragOver", slot, new object()).ConvertAll(v => v.AsBool()).ToArray());
 		}
 
+		// The fast inverse square root: one bit-trick estimate and one Newton step.
+		[Fact]
+		public void FastInverseSquareRootOfFourIsAboutAHalf()
+		{
+			Assert.Equal(0.5f, MathUtil.InvSqrtFastAlt(4f), 2);
+		}
+
 		[Fact]
 		public void StringCommands()
 		{
