@@ -671,7 +671,7 @@ namespace Forms
 			{
 				return false;
 			}
-			string text = a;
+			string text = a + StringTable.Get(54062);
 			string text2 = PathUtil.CombineNormalized(profile.SlotPath, GetSubsceneFolder());
 			if (!FileSystemHelper.DirectoryExists(text2))
 			{

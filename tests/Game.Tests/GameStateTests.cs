@@ -163,6 +163,61 @@ namespace Game.Tests
 			Assert.True(SaveManager.Instance.DeleteProfile("Dana"));
 		}
 
+		// The text format writes each type key under one id (47132) and reads it under others
+		// (46988, 47008, 47028), and the scene keeps those it finds on itself as attributes that it
+		// writes back: the written scene file gets the keys read, once.
+		static void GiveReadKeys(string path)
+		{
+			string file = FormatRegistry.Instance.ResolveFullPath(Path.Combine(Root, path));
+			string text = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), "\\s*\"(46988|47008|47028)\":\"[^\"]*\",", "");
+			File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(text, "\"47132\":(\"[^\"]*\")", "\"46988\":$1,\"47008\":$1,\"47028\":$1"));
+		}
+
+		// A close-up the player changed is saved into the profile as it is hidden, under the name
+		// its next opening reads: the seal taken out of the letter stays out.
+		[Fact]
+		public void AChangedCloseUpIsKeptInTheProfile()
+		{
+			Profile fay = SaveManager.Instance.CreateProfile("Fay");
+			Assert.True(SaveManager.Instance.ActivateProfile(fay));
+			Sessions.Session.Instance.LoadScene(Forms.MainGameScreen.MainGameName, "hall");
+			App.Widgets.PageModule page = Play.Until(Forms.MainGameScreen.MainGameName);
+			var screen = (Forms.MainGameScreen)page.Form;
+			try
+			{
+				// The close-up view of the screen's layout (not part of this source), and the
+				// shared letter with its seal, written by the scene's own save.
+				var view = new App.Widgets.SceneWidget();
+				view.SetKey(db.StringTable.Get(53176));
+				view.Visible = false;
+				Play.Add(screen, view);
+				var seal = new Game.Switches.ScriptObject();
+				seal.SetKey("seal");
+				view.Scene.GetRoot().AddChild(seal);
+				string name = "letter" + db.StringTable.Get(54062);
+				FileSystemHelper.CreateDirectory(screen.GetSubsceneFolder());
+				Assert.True(view.Scene.Save(PathUtil.CombineNormalized(screen.GetSubsceneFolder(), name)));
+				GiveReadKeys(PathUtil.CombineNormalized(screen.GetSubsceneFolder(), name));
+
+				// The screen shows and hides the close-up on the next frame.
+				Assert.True(screen.TryOpenSubScene("Letter"));
+				Play.Frames(1);
+				App.Drawing.SceneObject taken = view.FindElement("seal");
+				taken.GetParent().RemoveChild(taken);
+				screen.HideSubScene();
+				Play.Frames(1);
+				Assert.False(view.Visible);
+				GiveReadKeys(PathUtil.CombineNormalized(PathUtil.CombineNormalized(fay.SlotPath, screen.GetSubsceneFolder()), name));
+				Assert.True(screen.TryOpenSubScene("Letter"));
+				Assert.Null(view.FindElement("seal"));
+			}
+			finally
+			{
+				App.Widgets.WindowManager.Instance.CloseWindow(page);
+				Assert.True(SaveManager.Instance.DeleteProfile("Fay"));
+			}
+		}
+
 		[Fact]
 		public void AddingRemovingAndTakingInventoryItems()
 		{
