@@ -93,6 +93,7 @@ namespace Display {
 						{
 							if (resolutions[index].width == size.X && resolutions[index].height == size.Y)
 							{
+								chosen = resolutions[index];
 								break;
 							}
 						}

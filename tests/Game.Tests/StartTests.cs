@@ -32,6 +32,38 @@ namespace Game.Tests
 			Assert.Empty((List<ModuleBase>)field.GetValue(ModuleCollection.Instance));
 		}
 
+		// Full screen asked for, as the options dialog's toggles ask, with neither the aspect kept
+		// nor the full-screen size chosen, takes the display's listed mode of the window's size
+		// (the stand-in lists 640x480 up to a native 1920x1080).
+		[Fact]
+		public void FullScreenAtAListedWindowSizeTakesThatMode()
+		{
+			Play.Boot();
+			Viewport2.DisplayViewport viewport = Viewport2.DisplayViewport.Instance;
+			Geometry.Size window = viewport.GetWindowSize();
+			bool fullscreen = viewport.GetFullscreen(), keepAspect = viewport.GetKeepAspect();
+			int width = UnityEngine.Screen.width, height = UnityEngine.Screen.height;
+			try
+			{
+				viewport.SetWindowSize(new Geometry.Size(800, 600));
+				viewport.SetFullscreen(false);
+				viewport.SetKeepAspect(false);
+				viewport.SetQuality(Viewport2.ControlScheme.FullScreen);
+				Play.Frames(1);
+				Assert.Equal("800x600 True", UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + " " + UnityEngine.Screen.fullScreen);
+			}
+			finally
+			{
+				viewport.SetQuality(Viewport2.ControlScheme.Windowed);
+				viewport.SetWindowSize(window);
+				viewport.SetFullscreen(fullscreen);
+				viewport.SetKeepAspect(keepAspect);
+				Play.Frames(1);
+				UnityEngine.Screen.SetResolution(width, height, false);
+				Play.Frames(1);
+			}
+		}
+
 		// The trace file is opened on the first write; when its folder is missing that write fails,
 		// and once the folder exists the next message reaches the file.
 		[Fact]
