@@ -292,6 +292,30 @@ namespace Game.Tests
 			}
 		}
 
+		// A wheel turned up over a combo box whose list is still empty selects nothing. The first
+		// press opens its (empty) picker, the second closes it and leaves the wheel with the box.
+		[Fact]
+		public void TheWheelOverAnEmptyComboBoxSelectsNothing()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_wheel");
+			try
+			{
+				page.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				ComboBox combo = Play.Add(page.Form, new ComboBox());
+				combo.SetBounds(new Rect2(100, 100, 150, 30));
+				Play.Click(combo);
+				Play.Click(combo);
+				Play.Scroll(1f);
+				Assert.Equal(-1, combo.SelectedIndex);
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(PickerForm.PickerFormName);
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		// A window that closes behind the one in front (a panel whose time is up, say) leaves the
 		// keyboard with the front window: typing still reaches the text box clicked there.
 		[Fact]

@@ -154,6 +154,12 @@ namespace Game.Tests
 			Frames(10);
 		}
 
+		// A frame in which the host reports the scroll wheel turned by the value.
+		public static void Scroll(float value)
+		{
+			Frame(() => UnityEngine.Input.SetScroll(value));
+		}
+
 		public static void Type(string text)
 		{
 			foreach (char c in text)

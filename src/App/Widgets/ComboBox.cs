@@ -208,7 +208,7 @@ namespace App.Widgets
                 return;
 
             // A negative delta moves to the next item and a positive one to the previous, clamped
-            // to the ends; with no items and delta < 0 this yields -1.
+            // to the ends; with no items either direction yields -1.
             int dst = selectedIndex;
             if (delta < 0) {
                 dst++;
@@ -217,7 +217,7 @@ namespace App.Widgets
             } else {
                 dst--;
                 if (dst < 0)
-                    dst = 0;
+                    dst = items.Count > 0 ? 0 : -1;
             }
 
             SelectItem(dst);
