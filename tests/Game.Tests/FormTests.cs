@@ -224,7 +224,8 @@ namespace Game.Tests
 		}
 
 		// A flow panel in an open window lays its children out from the corner its direction
-		// names: from the bottom left, side by side along the panel's bottom edge.
+		// names: from the bottom left, side by side along the panel's bottom edge. A first child
+		// that is not a widget (a scene node of the layout) is skipped.
 		[Fact]
 		public void AFlowLayoutStartedFromABottomCornerKeepsItsChildrenInThePanel()
 		{
@@ -235,6 +236,7 @@ namespace Game.Tests
 				FlowLayout flow = Play.Add(page.Form, new FlowLayout());
 				flow.SetBounds(new Rect2(0, 0, 300, 200));
 				flow.Direction = FlowDirection.BottomLeft;
+				flow.AddChild(new Elements.SceneNode());
 				Widget first = new Widget(), second = new Widget();
 				first.SetBounds(new Rect2(0, 0, 50, 20));
 				second.SetBounds(new Rect2(0, 0, 50, 20));

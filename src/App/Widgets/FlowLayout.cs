@@ -451,7 +451,7 @@ namespace App.Widgets
                     break;
             }
             //设置绑定锚点
-            if (GetChildren().Count > 0) mBindingAnchors = ((Widget)GetChildren().GetFirstNode().Value).GetMarginBounds();
+            if (FindChild<Widget>() != null) mBindingAnchors = FindChild<Widget>().GetMarginBounds();
             else mBindingAnchors = (Geometry.Rect2)Geometry.Bounds.Empty;
             this.ForEachChild<Widget>(delegate (Widget theWidget) { mBindingAnchors.Include(theWidget.GetMarginBounds()); });
         }
