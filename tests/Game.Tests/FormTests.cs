@@ -374,6 +374,8 @@ namespace Game.Tests
 			Slider slider = new Slider();
 			form.AddChild(slider);
 			form.OnAttached();
+			// Attached again, as a dialog's AttachTo wires the whole form again for each reply.
+			form.OnAttached();
 			slider.SetValue(0.5f);
 			slider.SetValue(0.5f);
 			Assert.Equal(new[] { "slider:0.5" }, form.Events);

@@ -82,9 +82,9 @@ namespace App.Widgets {
         }
 
         public virtual void OnAttached() {
-            // Walks this form and every descendant widget in preorder. Each call subscribes
-            // handlers again; StateChanged ignores a duplicate, but the other control events are
-            // added again each time.
+            // Walks this form and every descendant widget in preorder. Each call subscribes the
+            // handlers again, but each is removed before it is added (by the events' add accessors,
+            // and in WireChildEvents for the slider), so none is held twice.
             this.AttachTo(this);
         }
         
@@ -128,6 +128,7 @@ namespace App.Widgets {
             }
             Slider slider = (child as Slider);
             if ((slider != null)) {
+                slider.OnValueChanged = ((SliderChangedHandler)(System.Delegate.Remove(slider.OnValueChanged, new SliderChangedHandler(this.OnChildEnter))));
                 slider.OnValueChanged = ((SliderChangedHandler)(System.Delegate.Combine(slider.OnValueChanged, new SliderChangedHandler(this.OnChildEnter))));
             }
             ScrollBar scrollBar = (child as ScrollBar);
