@@ -251,6 +251,33 @@ namespace Game.Tests
 			}
 		}
 
+		// A widget stretched across one axis of its panel keeps its margin on that axis: it starts
+		// after the top (or left) margin and ends before the bottom (or right) one.
+		[Fact]
+		public void AWidgetStretchedAcrossItsPanelKeepsItsMargin()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_anchor");
+			try
+			{
+				Widget panel = Play.Add(page.Form, new Widget());
+				panel.SetBounds(new Rect2(0, 0, 300, 200));
+				AnchoredWidget tall = new AnchoredWidget(), wide = new AnchoredWidget();
+				panel.AddChild(tall);
+				panel.AddChild(wide);
+				tall.SetMargin(new Defaults(10));
+				tall.SetAnchorMode(App.Widgets.Anchoring.StretchMode.Vertical);
+				wide.SetMargin(new Defaults(10));
+				wide.SetAnchorMode(App.Widgets.Anchoring.StretchMode.Horizontal);
+				Play.Frames(1);
+				Assert.Equal(new[] { 10, 190, 10, 290 }, new[] { tall.Y(), tall.Y() + tall.Height(), wide.X(), wide.X() + wide.Width() });
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		// A press on a combo box of plain items opens its picker below it, listing the items keyed
 		// by their index. The picker's list (its layout's, whose view is not part of this source)
 		// is added as the window opens.

@@ -172,15 +172,14 @@ namespace App.Widgets {
                     // area (10, 10, 180, 80).
                     Geometry.Rect2 area = (parent.LocalBounds() - this.margin);
                     switch (this.anchorMode) {
-                        // Vertical and horizontal stretching set the position to 0 rather than to
-                        // the area's origin. An alignment applied below may then move it to the
-                        // area.
+                        // Vertical and horizontal stretching set the position to the area's
+                        // origin on that axis. An alignment applied below may then move it.
                         case StretchMode.Vertical:
-                            this.SetY(0);
+                            this.SetY(area.GetTop());
                             this.SetHeight(area.GetHeight());
                             break;
                         case StretchMode.Horizontal:
-                            this.SetX(0);
+                            this.SetX(area.GetLeft());
                             this.SetWidth(area.GetWidth());
                             break;
                         case StretchMode.Both:

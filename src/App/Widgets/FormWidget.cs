@@ -290,8 +290,8 @@ namespace App.Widgets {
             // changes re-fit the form to the page.
             if (((page != null) 
                         && this.IsDirty(9600u))) {
-                // The area is the page rectangle minus the margin. Unlike AnchoredWidget,
-                // stretching here uses the area's X and Y rather than 0.
+                // The area is the page rectangle minus the margin. As in AnchoredWidget,
+                // stretching uses the area's X and Y.
                 Geometry.Rect2 area = (page.GetRectangle() - this.margin);
                 switch (this.anchorMode) {
                     case StretchMode.Vertical:
