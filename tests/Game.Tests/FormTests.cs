@@ -278,6 +278,32 @@ namespace Game.Tests
 			}
 		}
 
+		// A tool-tip bar spans the screen: when the screen's size changes, its text block is
+		// re-measured and takes the new width, though the text stays the same.
+		[Fact]
+		public void AToolTipBarFollowsTheScreensWidth()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<ToolTipBar>(ToolTipBar.ToolTipBarName);
+			Geometry.Size size = WindowManager.Instance.GetCurrentSize();
+			try
+			{
+				RichTextBlock content = Play.Add(page.Form, new RichTextBlock());
+				ButtonControl owner = new ButtonControl();
+				owner.GetCaption().Text = "A hint";
+				((ToolTipBar)page.Form).SetModule(owner);
+				Play.Frames(1);
+				WindowManager.Instance.SetCurrentSize(new Geometry.Size(800, 600));
+				Play.Frames(1);
+				Assert.Equal(new[] { 800, 800 }, new[] { page.Form.Width(), content.Width() });
+			}
+			finally
+			{
+				WindowManager.Instance.SetCurrentSize(size);
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		// A press on a combo box of plain items opens its picker below it, listing the items keyed
 		// by their index. The picker's list (its layout's, whose view is not part of this source)
 		// is added as the window opens.

@@ -183,9 +183,9 @@ namespace App.Widgets
             {
                 SetPosition(Point.Zero);
                 SetWidth(element.GetDisplayMode().GetX());
-                // The text is copied only when it differs, so the resize and the preorder extent
-                // pass below run only on a real change, not on every dirty update.
-                if (Content != null && Content.Text != Source.GetCaption().Text)
+                // The text is re-measured on every such update, not only when it differs, since a
+                // new width (a display-mode change) changes its height and the children's extent.
+                if (Content != null)
                 {
                     Content.Text = Source.GetCaption().Text;
                     Content.UpdateState();
