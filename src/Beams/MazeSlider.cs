@@ -126,7 +126,7 @@ namespace Beams
         } else if (this.Position.Equals(0f)) {
           this.ActiveIndex = this.Range.Start;
           if (neuronetMazeGraph != null)
-            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.Start);
+            neuronetMazeGraph.CallFirstHandler(this.ActiveIndex, this.Range.End);
           this.SnapToNearest();
         } else {
           if (this.ActiveIndex < 0)
@@ -155,7 +155,7 @@ namespace Beams
         if (this.ActiveIndex < 0 || this.Position.Equals(1f) || this.Position.Equals(0f))
           return;
         if (neuronetMazeGraph != null)
-          neuronetMazeGraph.CallSecondHandler(this.ActiveIndex, this.Range.End);
+          neuronetMazeGraph.CallSecondHandler(this.ActiveIndex, this.ActiveIndex == this.Range.Start ? this.Range.End : this.Range.Start);
         this.ActiveIndex = int.MinValue;
       }
     }

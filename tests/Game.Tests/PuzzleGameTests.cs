@@ -289,6 +289,40 @@ namespace Game.Tests
 			Assert.Equal(2, reached.Runs);
 		}
 
+		// Both handlers get the vertex the slider reached or left, then its link's other end; here
+		// a handler switches that other end off.
+		[Fact]
+		public void MazeSliderReportsTheOtherEndOfItsLinkOnLeavingAndReaching()
+		{
+			SceneObject root = Root();
+			MazeNetwork maze = Make<MazeNetwork>("maze", root);
+			AddVertex(maze, 0, 0, true, 1);
+			AddVertex(maze, 100, 0, true, 0);
+			var other = new App.Logic.ReferenceNode();
+			other.SetName("other");
+			ScriptTests.Proc(maze.ScriptModule, "off", new[] { "at", "other" }, new string[0],
+				ScriptTests.Do("GameKit.Scene", "Maze.Vertex.SetEnable", ScriptTests.C(maze), other, ScriptTests.C(false)));
+			maze.SetFirstHandlerName("off");
+			maze.SetSecondHandlerName("off");
+			MazeSlider slider = Make<MazeSlider>("slider", maze);
+			slider.SetRange(new Ranges.IndexPair(0, 1));
+			root.UpdateState();
+			slider.OnEngaged(Input.PointerEvent.MouseDown, Vector22.Zero);
+			Vertex start = maze.GetVertices().GetPoint(0), end = maze.GetVertices().GetPoint(1);
+
+			Slide(root, slider, new Vector22(100, 0));
+			Assert.False(start.GetIsActive());
+			start.SetIsActive(true);
+			Slide(root, slider, new Vector22(50, 0));
+			Assert.False(start.GetIsActive());
+			Assert.True(end.GetIsActive());
+			start.SetIsActive(true);
+			Slide(root, slider, new Vector22(0, 0));
+			Assert.Equal(0f, slider.GetPosition());
+			Assert.True(start.GetIsActive());
+			Assert.False(end.GetIsActive());
+		}
+
 		static Neuron MakeNeuron(string key, NeuroNet net, params object[] slots)
 		{
 			Neuron neuron = Make<Neuron>(key, net);
