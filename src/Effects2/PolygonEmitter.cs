@@ -138,8 +138,14 @@ namespace Effects2
 			case Effects2.EmitterMode.Default:
 			{
 				// Rejection sampling: random points in the bounding box are retried until one
-				// lands inside Border. If Border is empty or has no area, no point can pass and
-				// the loop never ends. Thin polygons need many tries.
+				// lands inside Border. An outline of fewer than 3 points (none before the first
+				// geometry update or after Dispose) or flat bounds have no area to emit into, so
+				// no particle is made; 3 or more points on one slanted line still never end the
+				// loop. Thin polygons need many tries.
+				if (Border.Count < 3 || Shape.IsDegenerate())
+				{
+					return false;
+				}
 				do
 				{
 					a.X = Components.EasingMath.Lerp(Shape.Min.X, Shape.Max.X, RandomUtil.NextFloatBetween(0f, 1f));

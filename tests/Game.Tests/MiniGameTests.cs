@@ -375,5 +375,26 @@ namespace Game.Tests
 			for (int c = 0; c < 8; c++)
 				Assert.Equal(colours[c] == 8, board.GetCells().ItemAt(c).Visual().IsBusy());
 		}
+
+		// A polygon emitter whose outline is flat, or that is disposed, has nothing inside to
+		// spawn in: in its default mode a spawn makes no particle at once.
+		[Fact]
+		public void FlatPolygonEmitterSpawnsNoParticle()
+		{
+			var emitter = (Effects2.PolygonEmitter)Pools.NodePool.Instance.Allocate(Effects2.PolygonEmitter.PolygonEmitterName);
+			emitter.SetPoints(new PointList(new[] { new Vector22(-16, 0), new Vector22(0, 0), new Vector22(16, 0) }));
+			emitter.UpdateState();
+			Vector22 position = Vector22.Zero, velocity = Vector22.Zero;
+			var spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeSpawn(ref position, ref velocity));
+			Assert.True(spawn.Wait(2000));
+			Assert.False(spawn.Result);
+
+			emitter.SetPoints(new PointList(new[] { new Vector22(-16, 0), new Vector22(0, 16), new Vector22(16, 0) }));
+			emitter.UpdateState();
+			emitter.Dispose();
+			spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeSpawn(ref position, ref velocity));
+			Assert.True(spawn.Wait(2000));
+			Assert.False(spawn.Result);
+		}
 	}
 }
