@@ -293,8 +293,8 @@ namespace Effects2
 
 		void Geometry.ICornerPoints.SetElementAt(int a, Geometry.Vector22 b)
 		{
-			// This writes the field directly and does not call MarkDirty, unlike SetRadius.
-			Radius = b.X;
+			// Through SetRadius, so a dragged handle marks the bounds dirty.
+			SetRadius(b.X);
 		}
 
 		int Geometry.ICornerPoints.GetCount()

@@ -80,8 +80,8 @@ namespace Effects2
 			Effects2.LineEmitter other = a as Effects2.LineEmitter;
 			if (other != null)
 			{
-				// Copy goes through the property so a changed length marks the emitter dirty.
-				// SetAttribute and the corner setters write the field directly and raise no flag.
+				// Copy goes through the property so a changed length marks the emitter dirty, as the
+				// corner setters do. SetAttribute writes the field directly and raises no flag.
 				Length = other.LineLength;
 				SetEmitMode(other.EmitMode);
 			}
@@ -276,11 +276,11 @@ namespace Effects2
 					// Each handle's x is half the length, so dragging the right end to x = 20
 					// gives a length of 40. The left end is negated, so x = -20 also gives 40. y
 					// is ignored. Other indices change nothing.
-					LineLength = 2f * b.X;
+					Length = 2f * b.X;
 				}
 				return;
 			}
-			LineLength = -2f * b.X;
+			Length = -2f * b.X;
 		}
 
 		int Geometry.ICornerPoints.GetCount()

@@ -105,5 +105,36 @@ namespace Game.Tests
 			Assert.Equal(Math.Atan2(20, 10), dial.GetAngle(), 3);
 			scene.Detach(PointerEvent.Mouse0, new Point(220, 120));
 		}
+
+		// Records the segments a wire drawing makes.
+		class Wire : Core2.ShapeRenderer
+		{
+			public Vector22 From, To;
+			public Wire() : base(null) { }
+			protected override void OnDrawSegment(Vector22 a, Vector22 b, Core2.Color2 g) { From = a; To = b; }
+		}
+
+		// A line emitter's end dragged as a corner, as the editor drags it, changes its length,
+		// and its wire is drawn between the new ends; the drawing side's line emitter likewise.
+		[Fact]
+		public void LineEmitterEndDraggedAsACornerDrawsTheNewLength()
+		{
+			var line = (Effects2.LineEmitter)Pools.NodePool.Instance.Allocate(Effects2.LineEmitter.LineEmitterName);
+			line.Length = 40;
+			line.UpdateState();
+			((ICornerPoints)line).SetElementAt(1, new Vector22(50, 0));
+			line.UpdateState();
+			var wire = new Wire();
+			line.DrawWire(wire, Core2.Color2.White);
+			Assert.Equal(new Vector22(-50, 0), wire.From);
+			Assert.Equal(new Vector22(50, 0), wire.To);
+
+			var drawn = new App.Drawing.LineEmitter { Length = 40 };
+			drawn.UpdateState();
+			((ICornerPoints)drawn).SetElementAt(0, new Vector22(-30, 0));
+			drawn.UpdateState();
+			drawn.DrawWire(wire, Core2.Color2.White);
+			Assert.Equal(new Vector22(30, 0), wire.To);
+		}
 	}
 }

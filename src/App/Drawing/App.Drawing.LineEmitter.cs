@@ -278,14 +278,13 @@ namespace App.Drawing
 				}
 				case 0:
 				{
-					// This assigns the field and skips the Length setter, so no dirty flag is
-					// raised.
-					this.LineLength = -2f * value.X;
+					// Through the Length setter, so a dragged end marks the endpoints dirty.
+					this.Length = -2f * value.X;
 					return;
 				}
 				case 1:
 				{
-					this.LineLength = 2f * value.X;
+					this.Length = 2f * value.X;
 					return;
 				}
 			}
