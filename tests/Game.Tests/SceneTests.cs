@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Text;
 using Animation;
+using App.Animation;
 using App.Drawing;
+using Core2;
 using Geometry;
 using Serialization2;
 using Xunit;
@@ -120,6 +122,50 @@ namespace Game.Tests
 			var door = (App.Drawing.Quad)scene.GetRoot().GetFirstChildNode().Value;
 			door.GotoAndStop(5);
 			Assert.Equal(new Vector22(60, 20), door.GetOrigin());
+		}
+
+		// The cursor player, whose drawn cell (its left edge, a quarter per cell here) the test reads.
+		private class CursorPlayer : AnimationPlayer
+		{
+			public float CellLeft { get { return frameLayout.GetBox().Min.X; } }
+		}
+
+		// A cursor of two four-cell clips picked by state: clip 0 (None) is still, clip 1 (Active)
+		// plays four cells a second. Turning the animation off mid-loop shows the still clip's first
+		// cell, and it stays there.
+		[Fact]
+		public void AStillClipPickedMidAnimationShowsItsFirstCell()
+		{
+			var asset = new CursorAsset();
+			foreach (float rate in new[] { 0f, 4f })
+			{
+				var clip = new TileSheet();
+				clip.SetColumns(4);
+				clip.SetSpacing(rate);
+				asset.Add(clip);
+			}
+			var resource = new Resources.CursorResource();
+			resource.SetKey("spinner");
+			resource.SetCursorAsset(asset);
+			Resources.ResourceManager.Instance.RegisterResource(resource);
+			try
+			{
+				var player = new CursorPlayer();
+				player.SetState(LanguageCode.Active);
+				player.PushName("spinner");
+				player.Refresh();
+				player.Update(0.6f);
+				Assert.Equal(0.5f, player.CellLeft);
+				player.SetState(LanguageCode.None);
+				player.Update(0.1f);
+				Assert.Equal(0f, player.CellLeft);
+				player.Update(0.2f);
+				Assert.Equal(0f, player.CellLeft);
+			}
+			finally
+			{
+				Resources.ResourceManager.Instance.UnregisterResource(resource);
+			}
 		}
 
 		// A 3 x 3 background grid spread over a 20 x 20 box centred on the origin: a point in the

@@ -142,8 +142,9 @@ namespace App.Animation
 				}
 				if (this.animationSet != null)
 				{
-					// The clip index is the state's numeric value.
+					// The clip index is the state's numeric value; the clip starts at its first cell.
 					this.currentFrame = this.animationSet.GetChild((int)this.state);
+					this.frameIndex = 0u;
 				}
 				if (this.currentFrame != null)
 				{
@@ -152,7 +153,7 @@ namespace App.Animation
 					this.frameLayout.SetBox(this.currentFrame.GetCellRegion(this.frameIndex));
 					this.frameLayout.SetBlendMode(Color2.White);
 					this.frameLayout.SetStartCorner(this.position - this.currentFrame.GetAnchor());
-					// A frame rate of 0 means a still frame, so the timer is not restarted.
+					// A frame rate of 0 means a still frame, so the timer is stopped, not restarted.
 					if (!this.currentFrame.GetSpacing().Equals(0f))
 					{
 						this.frameTimer.Restart();
@@ -160,6 +161,10 @@ namespace App.Animation
 						// One loop lasts all cells over the frame rate; for example 4 columns by 2
 						// rows at 8 fps gives 1 second.
 						this.frameTimer.SetDuration((float)(this.currentFrame.GetColumns() * this.currentFrame.GetRows()) / this.currentFrame.GetSpacing());
+					}
+					else
+					{
+						this.frameTimer.Stop();
 					}
 				}
 			}
