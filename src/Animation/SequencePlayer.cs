@@ -1229,8 +1229,8 @@ namespace Animation
 			switch (track.GetWrapMode())
 			{
 				case TrackMode.Once:
-					// As written this returns the smaller of zero and max(duration, time).
-					return MathUtil.Min(MathUtil.Max(duration, time), TimePoint.Zero);
+					// The time is clamped to the range from zero to duration.
+					return MathUtil.Max(MathUtil.Min(duration, time), TimePoint.Zero);
 
 				case TrackMode.Loop:
 					// Time is folded over twice the duration; the branches below map it into one

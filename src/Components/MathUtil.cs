@@ -114,7 +114,7 @@ namespace Components
 		public static Distance Max(Distance value1, Distance value2)
 		{
 			// On a tie the first argument is returned.
-			if (!(value1 > value2))
+			if (!(value1 < value2))
 			{
 				return value1;
 			}
@@ -123,7 +123,7 @@ namespace Components
 
 		public static Distance Min(Distance value1, Distance value2)
 		{
-			if (!(value1 < value2))
+			if (!(value1 > value2))
 			{
 				return value1;
 			}

@@ -124,6 +124,19 @@ namespace Game.Tests
 			Assert.Equal(new Vector22(60, 20), door.GetOrigin());
 		}
 
+		// A track that plays once seeks inside its keys, and a seek past its end stops on the last key.
+		[Fact]
+		public void SeekingATrackThatPlaysOnceStaysBetweenItsKeys()
+		{
+			Sequence scene = LoadText();
+			var door = (App.Drawing.Quad)scene.GetRoot().GetFirstChildNode().Value;
+			door.GetChildSet().SetWrapMode(TrackMode.Once);
+			door.GotoAndStop(5);
+			Assert.Equal(new Vector22(60, 20), door.GetOrigin());
+			door.GotoAndStop(20);
+			Assert.Equal(new Vector22(110, 20), door.GetOrigin());
+		}
+
 		// The cursor player, whose drawn cell (its left edge, a quarter per cell here) the test reads.
 		private class CursorPlayer : AnimationPlayer
 		{
