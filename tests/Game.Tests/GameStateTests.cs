@@ -163,6 +163,26 @@ namespace Game.Tests
 			Assert.True(SaveManager.Instance.DeleteProfile("Dana"));
 		}
 
+		// A profile saved on a device whose numbers use a decimal comma keeps a volume set apart
+		// from the default.
+		[Fact]
+		public void AProfileSavedWhereNumbersUseADecimalCommaKeepsItsVolume()
+		{
+			Profile eve = SaveManager.Instance.CreateProfile("Eve");
+			eve.MusicVolume = 0.5f;
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try { Assert.True(eve.SaveToFile()); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			string written = FormatRegistry.Instance.ResolveFullPath(Path.Combine(Root, eve.FolderPath2, db.StringTable.Get(68320)));
+			File.WriteAllText(written.Replace("68320", db.StringTable.Get(68294)), File.ReadAllText(written).Replace("\"47132\"", "\"47028\""));
+			var loaded = new Profile();
+			loaded.FolderPath2 = eve.FolderPath2;
+			Assert.True(loaded.LoadFromFile());
+			Assert.Equal(0.5f, loaded.MusicVolume);
+			Assert.True(SaveManager.Instance.DeleteProfile("Eve"));
+		}
+
 		// The text format writes each type key under one id (47132) and reads it under others
 		// (46988, 47008, 47028), and the scene keeps those it finds on itself as attributes that it
 		// writes back: the written scene file gets the keys read, once.

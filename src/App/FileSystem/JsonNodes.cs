@@ -92,7 +92,7 @@ namespace App.FileSystem {
 
         public bool Write(float attr) {
             if (Writer == null) { return false; }
-            Writer.Write(attr);
+            Writer.Write(attr.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return true;
         }
 
