@@ -347,8 +347,9 @@ namespace Game.Tests
 			}
 		}
 
-		// A wheel turned up over a combo box whose list is still empty selects nothing. The first
-		// press opens its (empty) picker, the second closes it and leaves the wheel with the box.
+		// A wheel turned up over a combo box whose list is empty, still or once cleared, selects
+		// nothing. The first press opens its (empty) picker, the second closes it and leaves the
+		// wheel with the box.
 		[Fact]
 		public void TheWheelOverAnEmptyComboBoxSelectsNothing()
 		{
@@ -361,6 +362,12 @@ namespace Game.Tests
 				combo.SetBounds(new Rect2(100, 100, 150, 30));
 				Play.Click(combo);
 				Play.Click(combo);
+				Play.Scroll(1f);
+				Assert.Equal(-1, combo.SelectedIndex);
+
+				combo.AddItem("Apple"); combo.AddItem("Pear");
+				combo.SelectItem(1);
+				combo.ClearItems();
 				Play.Scroll(1f);
 				Assert.Equal(-1, combo.SelectedIndex);
 			}

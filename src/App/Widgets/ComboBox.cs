@@ -453,12 +453,13 @@ namespace App.Widgets
 
         public void ClearItems()
         {
-            // Unlike RemoveItem, these items go back to the pool without Reset, and selectedIndex
-            // is left as is.
+            // Unlike RemoveItem, these items go back to the pool without Reset. No item is left to
+            // be selected.
             foreach (var item in items)
                 itemPool.Return(item);
 
             items.Clear();
+            selectedIndex = -1;
         }
 
         public void SelectItemByText(string text)
