@@ -299,7 +299,7 @@ namespace App.Widgets
             }
 
             path = App.FileSystem.PathUtil.CombineNormalized(path, text);
-            // The result reports only whether the scene already has an element at this path.
+            // HasElement saves the scene to this path; the result reports whether it was written.
             if (!this.Scene.HasElement(path))
             {
                 return false;
