@@ -451,7 +451,8 @@ namespace App.Widgets
                     break;
             }
             //设置绑定锚点
-            if (FindChild<Widget>() != null) mBindingAnchors = FindChild<Widget>().GetMarginBounds();
+            Widget first = FindChild<Widget>();
+            if (first != null) mBindingAnchors = first.GetMarginBounds();
             else mBindingAnchors = (Geometry.Rect2)Geometry.Bounds.Empty;
             this.ForEachChild<Widget>(delegate (Widget theWidget) { mBindingAnchors.Include(theWidget.GetMarginBounds()); });
         }
