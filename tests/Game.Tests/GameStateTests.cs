@@ -143,21 +143,28 @@ namespace Game.Tests
 			Assert.True(saves.DeleteProfile("Erin"));
 		}
 
+		// The profile file is written under one hidden name and read under another, and the text
+		// format writes the type key under one id (47132) and matches it under another (47028):
+		// the written file is copied to the name read, with the key it matches, and read back.
+		static Profile LoadWritten(Profile saved)
+		{
+			string written = FormatRegistry.Instance.ResolveFullPath(Path.Combine(Root, saved.FolderPath2, db.StringTable.Get(68320)));
+			File.WriteAllText(written.Replace("68320", db.StringTable.Get(68294)), File.ReadAllText(written).Replace("\"47132\"", "\"47028\""));
+			var loaded = new Profile();
+			loaded.FolderPath2 = saved.FolderPath2;
+			Assert.True(loaded.LoadFromFile());
+			return loaded;
+		}
+
 		// The writer skips a volume at its default, so a profile read back must start from the
-		// defaults. The profile file is written under one hidden name and read under another, and
-		// the text format writes the type key under one id (47132) and matches it under another
-		// (47028): the written file is copied to the name read, with the key it matches.
+		// defaults.
 		[Fact]
 		public void AProfileSavedAtTheDefaultVolumesKeepsThem()
 		{
 			Profile dana = SaveManager.Instance.CreateProfile("Dana");
 			dana.SoundVolume = 0.7f; dana.MusicVolume = 0.2f; dana.EffectsVolume = 0.7f; dana.AmbientVolume = 0.7f;
 			Assert.True(dana.SaveToFile());
-			string written = FormatRegistry.Instance.ResolveFullPath(Path.Combine(Root, dana.FolderPath2, db.StringTable.Get(68320)));
-			File.WriteAllText(written.Replace("68320", db.StringTable.Get(68294)), File.ReadAllText(written).Replace("\"47132\"", "\"47028\""));
-			var loaded = new Profile();
-			loaded.FolderPath2 = dana.FolderPath2;
-			Assert.True(loaded.LoadFromFile());
+			Profile loaded = LoadWritten(dana);
 			Assert.Equal("Dana", loaded.Name);
 			Assert.Equal("0.7 0.2 0.7 0.7", string.Join(" ", loaded.SoundVolume, loaded.MusicVolume, loaded.EffectsVolume, loaded.AmbientVolume));
 			Assert.True(SaveManager.Instance.DeleteProfile("Dana"));
@@ -174,11 +181,7 @@ namespace Game.Tests
 			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 			try { Assert.True(eve.SaveToFile()); }
 			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
-			string written = FormatRegistry.Instance.ResolveFullPath(Path.Combine(Root, eve.FolderPath2, db.StringTable.Get(68320)));
-			File.WriteAllText(written.Replace("68320", db.StringTable.Get(68294)), File.ReadAllText(written).Replace("\"47132\"", "\"47028\""));
-			var loaded = new Profile();
-			loaded.FolderPath2 = eve.FolderPath2;
-			Assert.True(loaded.LoadFromFile());
+			Profile loaded = LoadWritten(eve);
 			Assert.Equal(0.5f, loaded.MusicVolume);
 			Assert.True(SaveManager.Instance.DeleteProfile("Eve"));
 		}

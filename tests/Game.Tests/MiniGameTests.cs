@@ -384,17 +384,19 @@ namespace Game.Tests
 			var emitter = (Effects2.PolygonEmitter)Pools.NodePool.Instance.Allocate(Effects2.PolygonEmitter.PolygonEmitterName);
 			emitter.SetPoints(new PointList(new[] { new Vector22(-16, 0), new Vector22(0, 0), new Vector22(16, 0) }));
 			emitter.UpdateState();
-			Vector22 position = Vector22.Zero, velocity = Vector22.Zero;
-			var spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeSpawn(ref position, ref velocity));
-			Assert.True(spawn.Wait(2000));
-			Assert.False(spawn.Result);
+			void SpawnsNothingAtOnce()
+			{
+				Vector22 position = Vector22.Zero, velocity = Vector22.Zero;
+				var spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeSpawn(ref position, ref velocity));
+				Assert.True(spawn.Wait(2000));
+				Assert.False(spawn.Result);
+			}
+			SpawnsNothingAtOnce();
 
 			emitter.SetPoints(new PointList(new[] { new Vector22(-16, 0), new Vector22(0, 16), new Vector22(16, 0) }));
 			emitter.UpdateState();
 			emitter.Dispose();
-			spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeSpawn(ref position, ref velocity));
-			Assert.True(spawn.Wait(2000));
-			Assert.False(spawn.Result);
+			SpawnsNothingAtOnce();
 		}
 	}
 }
