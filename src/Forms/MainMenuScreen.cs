@@ -88,9 +88,10 @@ namespace Forms
         {
             base.OnDetached();
             Game.Saves.SaveManager saves = Game.Saves.SaveManager.Instance;
-            // If no profile exists when the menu detaches, the new-player window opens with a
-            // placeholder name and the confirm button disabled. OnPlayerNameFormClosed handles the
-            // result.
+            // This is the form's update event, raised as the menu is shown once the curtain over it
+            // closes; closing the menu does not raise it. If no profile exists then, the new-player
+            // window opens with a placeholder name and the confirm button disabled.
+            // OnPlayerNameFormClosed handles the result.
             if ( saves.GetProfileCount() == 0)
             {   App.Widgets.PageModule comPop = App.Widgets.WindowManager.Instance.OpenWindow<ProfileForm>("frm_newplayer", true);
                 if ( comPop != null)
