@@ -277,10 +277,11 @@ namespace Viewport2
             {
                 Size fitted = Size.Zero;
 
-                // When the design ratio is at least the window ratio, height matches the design;
-                // otherwise width does. For example, a 1280x720 design in an 800x600 window: 1.78
-                // is at least 1.33, so height is 720 and width is 800*720/600 = 960, centred at x
-                // = 160.
+                // The canvas is the part of the screen, in screen pixels, that shows the current
+                // size. When the screen ratio is at least the size's ratio, its height is the
+                // screen's; otherwise its width is. For example, an 800x600 size on a 1280x720
+                // screen: 1.78 is at least 1.33, so height is 720 and width is 800*720/600 = 960,
+                // centred at x = 160.
                 float screenRatio = (float)(GetScaleMode().X / (float)GetScaleMode().Y);
                 float sizeRatio = (float)(CurrentSize.X / (float)CurrentSize.Y);
 
