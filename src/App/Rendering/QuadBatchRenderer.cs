@@ -340,8 +340,10 @@ namespace App.Rendering {
 				SecondaryTexture=a.GetSecondary( );
 			}
 
-			// The order here is TL, TR, BL, BR, unlike the other quad paths. With QUADS this order
-			// draws a crossed shape unless the corners are arranged to suit it.
+			// The corners go in slot order. Every filler (SetFromPointQuad, SetSize, the QuadAccess
+			// setters, TexturedMesh's cell corners) keeps them in outline order, the third slot BR
+			// and the fourth BL whatever their names, so QUADS draws a filled rectangle, as the
+			// other quad paths do.
 			Vertices.AddNew( ).Set(
 				a.GetTopLeft( ).PositionX,
 				a.GetTopLeft( ).PositionY,
