@@ -82,6 +82,23 @@ namespace Game.Tests
 			Assert.NotNull(loaded.FindVariable("volume"));
 		}
 
+		// A match-3 piece keeps its layer index, which GetAttribute writes as a ushort, through a
+		// binary save, also above 255.
+		[Fact]
+		public void ABoardPieceKeepsItsLayerIndexThroughABinarySave()
+		{
+			var piece = new CellGrid.BoardElement();
+			piece.SetKind(CellGrid.ElementKind.Onion);
+			piece.SetLayerIndex(300);
+			piece.SetElementId(7);
+
+			var loaded = new CellGrid.BoardElement();
+			Assert.True(FormatRegistry.Load(new MemoryStream(Save(BinarySerializer.FileExtension, piece)), BinarySerializer.FileExtension, loaded));
+			Assert.Equal(300, loaded.GetLayerIndex());
+			Assert.Equal(CellGrid.ElementKind.Onion, loaded.GetKind());
+			Assert.Equal(7U, loaded.GetElementId());
+		}
+
 		[Fact]
 		public void TextTreeRoundTripKeepsEveryNodeAndAttribute()
 		{

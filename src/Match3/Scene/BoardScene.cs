@@ -747,9 +747,7 @@ namespace CellGrid
 				SetKind((ElementKind)Serialization.ReaderExtensions.ReadUInt32(b));
 				return true;
 			case ElementAttribute.UniqueId:
-				// The value is read as a byte, so a layer index stored above 255 does not
-				// round-trip, while GetAttribute writes the full ushort.
-				SetLayerIndex(Serialization.ReaderExtensions.ReadByte(b));
+				SetLayerIndex(Serialization.ReaderExtensions.ReadUInt16(b));
 				return true;
 			case ElementAttribute.Group:
 				SetElementId(Serialization.ReaderExtensions.ReadUInt32(b));
