@@ -184,6 +184,29 @@ namespace Game.Tests
 			Assert.False(App.FileSystem.FileSystemHelper.CreateDirectory("nowhere://a"));
 		}
 
+		// A folder's file system keeps every path inside its folder: a leading slash names a path
+		// in the folder, and ".." that leads out of it is refused.
+		[Fact]
+		public void AFolderFileSystemKeepsPathsInsideItsFolder()
+		{
+			string parent = Path.Combine(Path.GetTempPath(), "folder-" + Path.GetRandomFileName());
+			string root = Path.Combine(parent, "root");
+			Directory.CreateDirectory(root);
+			File.WriteAllText(Path.Combine(parent, "outside.txt"), "x");
+			File.WriteAllText(Path.Combine(root, "inside.txt"), "x");
+			var files = new App.FileSystem.SubDirectoryFileSystem(new Storage.LocalFileSystem(), root);
+
+			Assert.False(files.FileExists(Path.Combine(parent, "outside.txt")));
+			Assert.False(files.FileExists("../outside.txt"));
+			Assert.True(files.FileExists("inside.txt"));
+			Assert.True(files.FileExists("/inside.txt"));
+			Assert.Null(files.OpenRead("../outside.txt"));
+			Assert.True(files.CreateDirectory("/a/b"));
+			Assert.True(Directory.Exists(Path.Combine(root, "a", "b")));
+			Assert.True(files.DirectoryExists("a/../a/b"));
+			Directory.Delete(parent, true);
+		}
+
 		// Loading children with a filter: an entry the filter refuses is skipped with its own
 		// children, and the entries after it are still read. A load that never ends fails here
 		// instead of stopping the run.

@@ -27,39 +27,39 @@ namespace App.FileSystem
 
         public Stream OpenRead(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return (this.BaseFileSystem == null) ? null : this.BaseFileSystem.OpenRead(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return (this.BaseFileSystem == null || path == null) ? null : this.BaseFileSystem.OpenRead(path);
         }
 
         public Stream OpenWrite(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return (this.BaseFileSystem == null) ? null : this.BaseFileSystem.OpenWrite(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return (this.BaseFileSystem == null || path == null) ? null : this.BaseFileSystem.OpenWrite(path);
         }
 
         public Stream OpenAppend(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return (this.BaseFileSystem == null) ? null : this.BaseFileSystem.OpenAppend(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return (this.BaseFileSystem == null || path == null) ? null : this.BaseFileSystem.OpenAppend(path);
         }
 
         public bool DeleteFile(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.DeleteFile(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return this.BaseFileSystem != null && path != null && this.BaseFileSystem.DeleteFile(path);
         }
 
         public bool FileExists(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.FileExists(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return this.BaseFileSystem != null && path != null && this.BaseFileSystem.FileExists(path);
         }
 
         public bool CopyFile(string src_path, string dest_path)
         {
-            src_path = PathUtil.StripRootPrefix(src_path);
-            dest_path = PathUtil.StripRootPrefix(dest_path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.CopyFile(PathUtil.CombineNormalized(this.RootPath, src_path), PathUtil.CombineNormalized(this.RootPath, dest_path));
+            src_path = this.MapPath(src_path);
+            dest_path = this.MapPath(dest_path);
+            return this.BaseFileSystem != null && src_path != null && dest_path != null && this.BaseFileSystem.CopyFile(src_path, dest_path);
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace App.FileSystem
         /// </summary>
         public string[] GetFiles(string path)
         {
-            string path2 = PathUtil.StripRootPrefix(path);
-            var array = (this.BaseFileSystem != null) ? this.BaseFileSystem.GetFiles(PathUtil.CombineNormalized(this.RootPath, path2)) : null;
+            string path2 = this.MapPath(path);
+            var array = (this.BaseFileSystem != null && path2 != null) ? this.BaseFileSystem.GetFiles(path2) : null;
             bool flag = array == null;
             string[] result;
             if (flag)
@@ -90,8 +90,8 @@ namespace App.FileSystem
 
         public string[] GetDirectories(string path)
         {
-            string path2 = PathUtil.StripRootPrefix(path);
-            var array = (this.BaseFileSystem != null) ? this.BaseFileSystem.GetDirectories(PathUtil.CombineNormalized(this.RootPath, path2)) : null;
+            string path2 = this.MapPath(path);
+            var array = (this.BaseFileSystem != null && path2 != null) ? this.BaseFileSystem.GetDirectories(path2) : null;
             bool flag = array == null;
             string[] result;
             if (flag)
@@ -112,24 +112,35 @@ namespace App.FileSystem
 
         public bool CreateDirectory(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.CreateDirectory(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return this.BaseFileSystem != null && path != null && this.BaseFileSystem.CreateDirectory(path);
         }
 
         public bool DeleteDirectory(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.DeleteDirectory(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return this.BaseFileSystem != null && path != null && this.BaseFileSystem.DeleteDirectory(path);
         }
 
         public bool DirectoryExists(string path)
         {
-            path = PathUtil.StripRootPrefix(path);
-            return this.BaseFileSystem != null && this.BaseFileSystem.DirectoryExists(PathUtil.CombineNormalized(this.RootPath, path));
+            path = this.MapPath(path);
+            return this.BaseFileSystem != null && path != null && this.BaseFileSystem.DirectoryExists(path);
         }
 
         public void Dispose()
         {
+        }
+
+        /// <summary>
+        /// The path in the base system: the root prefix and any leading slashes are dropped and
+        /// RootPath is put in front. A path that ".." leads out of RootPath gives null.
+        /// </summary>
+        private string MapPath(string path)
+        {
+            path = PathUtil.CombineNormalized(this.RootPath, PathUtil.StripRootPrefix(path).TrimStart('/', '\\'));
+            string root = Path.GetFullPath(PathUtil.CombineNormalized(this.RootPath, ".")).TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
+            return (Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.Ordinal) ? path : null;
         }
 
         public string GetRootPath()
