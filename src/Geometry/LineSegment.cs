@@ -301,7 +301,7 @@ namespace Geometry
 
         public static Vector22 UnitDirection(LineSegment segment)
         {
-            return Vector22.Normalized(segment.End - segment.Start);
+            return Vector22.Perpendicular(segment.End - segment.Start);
         }
 
         /// <summary>

@@ -195,5 +195,32 @@ namespace Game.Tests
 			Assert.Equal(2, row);
 			Assert.Equal(1, column);
 		}
+
+		// A conductor, whose drawn quads (world space, here its local space) the tests read.
+		private class Conductor : ConductorElement
+		{
+			public Enumerators.ReusableList<Geometry2.Quad> Drawn { get { return Nodes; } }
+		}
+
+		static Conductor Wire(params Vector22[] points)
+		{
+			var conductor = new Conductor();
+			conductor.Expose();
+			conductor.SetPoints(new Matrix(points));
+			conductor.UpdateState();
+			return conductor;
+		}
+
+		// A straight conductor of the default width 8 from (0, 0) to (100, 0) is one quad 4 to
+		// each side of its line.
+		[Fact]
+		public void AStraightConductorIsAsWideAsItsWidth()
+		{
+			Geometry.Quad quad = Wire(new Vector22(0, 0), new Vector22(100, 0)).Drawn.GetAt(0).GetFirstPoints();
+			Assert.Equal(new Vector22(0, 4), quad.GetCorner0());
+			Assert.Equal(new Vector22(100, 4), quad.GetCorner1());
+			Assert.Equal(new Vector22(100, -4), quad.GetCorner2());
+			Assert.Equal(new Vector22(0, -4), quad.GetCorner3());
+		}
 	}
 }
