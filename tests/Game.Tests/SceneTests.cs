@@ -222,5 +222,19 @@ namespace Game.Tests
 			Assert.Equal(new Vector22(100, -4), quad.GetCorner2());
 			Assert.Equal(new Vector22(0, -4), quad.GetCorner3());
 		}
+
+		// A conductor cut back to one point, or to none, has no segment left to draw.
+		[Fact]
+		public void AConductorCutBackToOnePointDrawsNoQuad()
+		{
+			foreach (Vector22[] points in new[] { new[] { new Vector22(5, 5) }, new Vector22[0] })
+			{
+				Conductor conductor = Wire(new Vector22(0, 0), new Vector22(100, 0), new Vector22(100, 100));
+				Assert.Equal(4, conductor.Drawn.GetCount());
+				conductor.SetPoints(new Matrix(points));
+				conductor.UpdateState();
+				Assert.Equal(0, conductor.Drawn.GetCount());
+			}
+		}
 	}
 }

@@ -308,7 +308,7 @@ namespace App.Drawing
                 int jointTotal = segmentTotal - 1;
                 // Room for one straight quad per segment plus SegmentCount curve quads per joint;
                 // for example 4 points and SegmentCount 2 give 3 + 2 * 2 = 7 quads.
-                Quads.Resize(segmentTotal + jointTotal * SegmentCount);
+                Quads.Resize(System.Math.Max(segmentTotal + jointTotal * SegmentCount, 0));
                 // Each segment owns one block of stride slots: its straight quad at (i * stride),
                 // followed by the curve quads of the joint that comes after it.
                 int stride = SegmentCount + 1;
