@@ -236,5 +236,21 @@ namespace Game.Tests
 				Assert.Equal(0, conductor.Drawn.GetCount());
 			}
 		}
+
+		// A point given twice in a row is a segment of no length: every corner stays a number.
+		[Fact]
+		public void AConductorWithARepeatedPointDrawsFiniteQuads()
+		{
+			Conductor conductor = Wire(new Vector22(0, 0), new Vector22(100, 0), new Vector22(100, 0), new Vector22(100, 100));
+			Assert.Equal(7, conductor.Drawn.GetCount());
+			for (int i = 0; i < conductor.Drawn.GetCount(); i++)
+			{
+				Geometry.Quad quad = conductor.Drawn.GetAt(i).GetFirstPoints();
+				foreach (Vector22 corner in new[] { quad.GetCorner0(), quad.GetCorner1(), quad.GetCorner2(), quad.GetCorner3() })
+				{
+					Assert.True(float.IsFinite(corner.X) && float.IsFinite(corner.Y), "quad " + i);
+				}
+			}
+		}
 	}
 }

@@ -332,9 +332,9 @@ namespace App.Drawing
                 {
                     LineSegment segment = Points.GetSegment(i);
                     float length = segment.Length;
-                    // A zero-length segment makes inverseLength infinite, which turns normal,
-                    // direction and offset into non-finite values.
-                    float inverseLength = 1f / length;
+                    // A zero-length segment takes an inverseLength of zero, so its normal,
+                    // direction and offset are zero rather than non-finite values.
+                    float inverseLength = length > 0f ? 1f / length : 0f;
                     Vector22 normal = LineSegment.UnitDirection(segment) * inverseLength;
                     Vector22 direction = segment.Direction() * inverseLength;
                     Vector22 offset = normal * halfWidth;
