@@ -441,6 +441,40 @@ namespace Game.Tests
 			Assert.Equal(new[] { "slider:0.5" }, form.Events);
 		}
 
+		// A slider's thumb grabbed off its centre keeps that grab as it is dragged, whichever way
+		// the slider runs. The press lands on the slider's centre, 6 pixels short of the thumb's
+		// centre along the 180-pixel track (200 less the thumb's 20); dragged 45 pixels back, the
+		// thumb's centre stands at 51 pixels from the track's start (61 less the thumb's half),
+		// that is 129 from its end. A frame first lays the new slider out.
+		[Fact]
+		public void ASliderThumbGrabbedOffItsCentreKeepsTheGrabInEachDirection()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_slider");
+			try
+			{
+				page.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				Slider slider = Play.Add(page.Form, new Slider());
+				slider.SetBounds(new Rect2(100, 100, 200, 200));
+				slider.ThumbStyle.SetBounds(new Rect2(0, 0, 20, 20));
+				Play.Frames(1);
+				var steps = new List<int>();
+				foreach (SliderOrientation direction in new[] { SliderOrientation.LeftToRight, SliderOrientation.TopToBottom, SliderOrientation.RightToLeft, SliderOrientation.BottomToTop })
+				{
+					bool reversed = direction == SliderOrientation.RightToLeft || direction == SliderOrientation.BottomToTop;
+					slider.SetFillDirection(direction);
+					slider.SetValue((reversed ? 84 : 96) / 180f);
+					Play.Drag(slider, slider.AbsoluteBounds().GetCenter() - new Point(45, 45));
+					steps.Add((int)System.Math.Round(slider.GetValue() * 180));
+				}
+				Assert.Equal(new[] { 51, 51, 129, 129 }, steps);
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		[Fact]
 		public void ListBoxSelectionIsReportedAndAForeignItemClearsIt()
 		{

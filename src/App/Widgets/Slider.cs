@@ -547,14 +547,14 @@ namespace App.Widgets
 				case SliderOrientation.BottomToTop:
 				{
 					// Calculate the value.
-					value = (float)(this.Height() - a.Y - this.DragOrigin.Y - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
+					value = (float)(this.Height() - a.Y + this.DragOrigin.Y - (this.Thumb.Height() >> 1)) / (this.Height() - this.Thumb.Height());
 					break;
 				}
 
 				case SliderOrientation.RightToLeft:
 				{
 					// Calculate the value.
-					value = (float)(this.Width() - a.X - this.DragOrigin.X - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
+					value = (float)(this.Width() - a.X + this.DragOrigin.X - (this.Thumb.Width() >> 1)) / (this.Width() - this.Thumb.Width());
 					break;
 				}
 
