@@ -378,6 +378,21 @@ namespace Game.Tests
 			}
 		}
 
+		// Removing an item of a combo box keeps the selection on the item it was: an item before it
+		// moves it up by one, and removing the selected item itself leaves none selected.
+		[Fact]
+		public void RemovingAComboBoxItemKeepsTheSelectionOnItsItem()
+		{
+			ComboBox combo = new ComboBox();
+			combo.AddItem("Apple"); combo.AddItem("Pear"); combo.AddItem("Plum");
+			combo.SelectItem(2);
+			combo.RemoveItem(0);
+			Assert.Equal(1, combo.SelectedIndex);
+			Assert.Equal("Plum", combo.GetSelectedItem().Text);
+			combo.RemoveItem(1);
+			Assert.Equal(-1, combo.SelectedIndex);
+		}
+
 		// A window that closes behind the one in front (a panel whose time is up, say) leaves the
 		// keyboard with the front window: typing still reaches the text box clicked there.
 		[Fact]

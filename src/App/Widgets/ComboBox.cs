@@ -420,6 +420,11 @@ namespace App.Widgets
 
             var item = items[index];
             items.RemoveAt(index);
+            // The selection follows its item, and none is left when that item goes.
+            if (index < selectedIndex)
+                selectedIndex--;
+            else if (index == selectedIndex)
+                selectedIndex = -1;
 
             // Reset before returning to the pool so a reused item carries no old text, key or
             // value.
