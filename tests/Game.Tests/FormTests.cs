@@ -490,6 +490,44 @@ namespace Game.Tests
 			}
 		}
 
+		// A scroll bar's thumb grabbed off its centre keeps that grab as it is dragged, on every
+		// side. The bar is 200 pixels with step buttons and thumb of 20, so a value of the range
+		// 0 to 140 is a pixel of the free track; the thumb's centre starts 6 pixels past the
+		// bar's centre, where the press lands, and dragged 45 pixels back it stands at 61, give
+		// or take the pixel that the bar's rounding of the half pixel may cost.
+		[Fact]
+		public void AScrollBarThumbGrabbedOffItsCentreKeepsTheGrabOnEachSide()
+		{
+			Play.Boot();
+			PageModule page = WindowManager.Instance.OpenWindow<FormWidget>("job_scroll");
+			try
+			{
+				page.Form.SetBounds(new Rect2(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height));
+				ScrollBar bar = Play.Add(page.Form, new ScrollBar());
+				bar.SetBounds(new Rect2(100, 100, 200, 200));
+				bar.DecreaseControl.SetBounds(new Rect2(0, 0, 20, 20));
+				bar.IncreaseControl.SetBounds(new Rect2(0, 0, 20, 20));
+				bar.Thumb.SetBounds(new Rect2(0, 0, 20, 20));
+				bar.SetRange(0, 140);
+				Play.Frames(1);
+				var centres = new List<int>();
+				foreach (Side side in new[] { Side.Left, Side.Top, Side.Right, Side.Bottom })
+				{
+					bool horizontal = side == Side.Left || side == Side.Right;
+					bar.Side = side;
+					bar.Value = side == Side.Left || side == Side.Top ? 76 : 64;
+					Play.Drag(bar, bar.AbsoluteBounds().GetCenter() - new Point(45, 45));
+					Point centre = bar.Thumb.AbsoluteBounds().GetCenter() - bar.AbsolutePosition();
+					centres.Add(horizontal ? centre.X : centre.Y);
+				}
+				Assert.All(centres, centre => Assert.InRange(centre, 60, 62));
+			}
+			finally
+			{
+				WindowManager.Instance.CloseWindow(page);
+			}
+		}
+
 		[Fact]
 		public void ListBoxSelectionIsReportedAndAForeignItemClearsIt()
 		{

@@ -1569,7 +1569,7 @@ namespace App.Widgets
 				case Side.Bottom:
 				{
 					// Calculate the value.
-					value = ((this.Height() - a.Y - this.DragOffset.Y - (this.ThumbButton.Height() >> 1) - this.IncreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
+					value = ((this.Height() - a.Y + this.DragOffset.Y - (this.ThumbButton.Height() >> 1) - this.IncreaseButton.Height()) + 0.5f) / (this.Height() - this.ThumbButton.Height() - this.DecreaseButton.Height() - this.IncreaseButton.Height());
 
 					break;
 				}
@@ -1577,7 +1577,7 @@ namespace App.Widgets
 				case Side.Right:
 				{
 					// Calculate the value.
-					value = ((this.Width() - a.X - this.DragOffset.X - (this.ThumbButton.Width() >> 1) - this.IncreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
+					value = ((this.Width() - a.X + this.DragOffset.X - (this.ThumbButton.Width() >> 1) - this.IncreaseButton.Width()) + 0.5f) / (this.Width() - this.ThumbButton.Width() - this.DecreaseButton.Width() - this.IncreaseButton.Width());
 
 					break;
 				}
