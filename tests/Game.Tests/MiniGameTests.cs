@@ -398,5 +398,32 @@ namespace Game.Tests
 			emitter.Dispose();
 			SpawnsNothingAtOnce();
 		}
+
+		// The drawing side's polygon emitter, spawning inside its outline: three points on one
+		// slanted line have bounds with width and height but no inside, so it makes no particle
+		// at once, also where it is placed and turned in its scene; a triangle still spawns a
+		// particle inside it.
+		[Fact]
+		public void SlantedFlatDrawingPolygonEmitterSpawnsNoParticle()
+		{
+			PolygonEmitter emitter = Make<PolygonEmitter>("sparks");
+			emitter.SetMode(Effects2.EmitterMode.INSIDE);
+			emitter.SetPolygon(new PointList(new[] { new Vector22(-16, -16), new Vector22(0, 0), new Vector22(16, 16) }));
+			Vector22 position = Vector22.Zero, velocity = Vector22.Zero;
+			for (int placed = 0; placed < 2; placed++)
+			{
+				emitter.UpdateState();
+				var spawn = System.Threading.Tasks.Task.Run(() => emitter.ComputeEmission(ref position, ref velocity));
+				Assert.True(spawn.Wait(2000));
+				Assert.False(spawn.Result);
+				emitter.SetOrigin(new Vector22(100.1f, 50.3f));
+				emitter.SetAngle(0.7f);
+			}
+
+			emitter.SetPolygon(new PointList(new[] { new Vector22(-16, -16), new Vector22(16, -16), new Vector22(16, 16) }));
+			emitter.UpdateState();
+			Assert.True(emitter.ComputeEmission(ref position, ref velocity));
+			Assert.True(emitter.GetWorldPolygon().Contains(position));
+		}
 	}
 }

@@ -288,8 +288,21 @@ namespace App.Drawing
             {
             //EMMISION_INSIDE
             case EmitterMode.INSIDE:
+                    // Points that all lie on one line, slanted or not, have no inner area either:
+                    // every triangle from the first point is flat, so no particle is made. The
+                    // outline is tested as written, where placing the emitter adds no rounding.
+                    float fanArea = 0f;
+                    for (int i = 2; i < Polygon.Count; i++)
+                    {
+                        fanArea += Math.Abs(Vector22.Cross(Polygon[i - 1] - Polygon[0], Polygon[i] - Polygon[0]));
+                    }
+                    if (fanArea == 0f)
+                    {
+                        return false;
+                    }
                     // Rejection sampling: random points are drawn in the bounding box until one
-                    // falls inside the polygon. A polygon with no inner area never ends this loop.
+                    // falls inside the polygon. An outline folded back on itself, with no inner
+                    // area but not flat, still never ends this loop.
                     do
                     {
                         l.X = EasingMath.Lerp(Bounds.Min.X, Bounds.Max.X, RandomUtil.NextFloatBetween(0f, 1f));
