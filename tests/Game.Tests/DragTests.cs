@@ -136,5 +136,30 @@ namespace Game.Tests
 			drawn.DrawWire(wire, Core2.Color2.White);
 			Assert.Equal(new Vector22(30, 0), wire.To);
 		}
+
+		// A text element resized through its rectangle, its width, its height or its size, as the
+		// editor resizes it, takes a point where its rectangle now is, and its bounds follow.
+		[Fact]
+		public void ResizedTextElementTakesPointsWhereItsRectangleNowIs()
+		{
+			SceneObject root = NodeFactory.Instance.Allocate(new SceneObject().GetTypeName());
+			var text = (TextElement)NodeFactory.Instance.Allocate(new TextElement().GetTypeName());
+			Assert.True(root.AddChild(text));
+			root.UpdateState();
+
+			text.SetRect(new Rect2(0, 0, 100, 20));
+			root.UpdateState();
+			Assert.Equal((100f, 20f), (text.GetBounds().GetWidth(), text.GetBounds().GetHeight()));
+			Assert.True(text.AcceptsPoint(new Vector22(90, 10)));
+			text.SetLeft(200);
+			text.SetTop(40);
+			root.UpdateState();
+			Assert.Equal((200f, 40f), (text.GetBounds().GetWidth(), text.GetBounds().GetHeight()));
+			Assert.True(text.AcceptsPoint(new Vector22(190, 30)));
+			text.SetPosition(new Size(50, 50));
+			root.UpdateState();
+			Assert.Equal((50f, 50f), (text.GetBounds().GetWidth(), text.GetBounds().GetHeight()));
+			Assert.False(text.AcceptsPoint(new Vector22(190, 30)));
+		}
 	}
 }

@@ -368,9 +368,9 @@ namespace App.Drawing
             if (Rect != a)
             {
                 Rect = a;
-                // Text overrides use bit 512 instead of 256 so a rectangle change also forces text
+                // Text overrides mark bit 512 with 256 so a rectangle change also forces text
                 // layout, not only a bounds update.
-                MarkDirty(512u);
+                MarkDirty(768u);
             }
         }
 
@@ -392,7 +392,7 @@ namespace App.Drawing
             if (Rect.GetSize() != a)
             {
                 Rect.SetSize(a); 
-                MarkDirty(512u);
+                MarkDirty(768u);
             }
         }
 
@@ -414,7 +414,7 @@ namespace App.Drawing
             if (Rect.GetWidth() != a)
             {
                 Rect.SetWidth(a); 
-                MarkDirty(512u);
+                MarkDirty(768u);
             }
         }
 
@@ -436,7 +436,7 @@ namespace App.Drawing
             if (Rect.GetHeight() != a)
             {
                 Rect.SetHeight(a); 
-                MarkDirty(512u);
+                MarkDirty(768u);
             }
         }
 
