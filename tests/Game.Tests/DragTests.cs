@@ -161,5 +161,39 @@ namespace Game.Tests
 			Assert.Equal((50f, 50f), (text.GetBounds().GetWidth(), text.GetBounds().GetHeight()));
 			Assert.False(text.AcceptsPoint(new Vector22(190, 30)));
 		}
+
+		// A document that gives a braced token's text.
+		class Lines : Hierarchy.FormatSpec
+		{
+			public bool TryTranslate(string key, ref string text) { text = "1\n2\n3"; return key == "lines"; }
+		}
+
+		// A rich text element whose text is a token that its document expands to three lines
+		// measures as the three lines it lays out, not as the one line of the token.
+		[Fact]
+		public void RichTextElementMeasuresItsExpandedText()
+		{
+			var font = new Core2.FontAsset();
+			font.Size(40);
+			for (char c = '0'; c <= '9'; c++)
+			{
+				var glyph = new Core2.Glyph();
+				glyph.Key(c);
+				glyph.SetAdvance(8);
+				font.AddItem(glyph);
+			}
+			RichTextElement Make(string content)
+			{
+				var text = (RichTextElement)NodeFactory.Instance.Allocate(new RichTextElement().GetTypeName());
+				text.SetFont(font);
+				text.SetDocument(new Lines());
+				text.Text = content;
+				return text;
+			}
+			RichTextElement token = Make("{lines}"), written = Make("1\n2\n3");
+			Assert.Equal(written.MeasureSize(200).Y, token.MeasureSize(200).Y);
+			Assert.Equal(written.GetPointAt(200).Y, token.GetPointAt(200).Y);
+			Assert.NotEqual(Make("1").MeasureSize(200).Y, token.MeasureSize(200).Y);
+		}
 	}
 }

@@ -1242,9 +1242,9 @@ namespace App.Drawing
         public override Geometry.Size GetPointAt(int a)
         {
             UpdateState();
-            // Measurement uses the raw content, not the expanded text that is laid out, so sizes
-            // can differ when tokens expand.
-            return Data.TextLayoutEngine.MeasureRichText(Content, Font, LineSpacing, a, AutoSize); 
+            // Measurement uses the expanded text that is laid out, which the state update has just
+            // rebuilt, not the raw content with its tokens.
+            return Data.TextLayoutEngine.MeasureRichText(RenderedText, Font, LineSpacing, a, AutoSize); 
         }
 
         /// <summary>
@@ -1254,7 +1254,7 @@ namespace App.Drawing
         public override Geometry.Size MeasureSize(int a)
         {
             UpdateState();
-            Geometry.Size b = Data.TextLayoutEngine.MeasureRichText(Content, Font, LineSpacing, a - Insets.X1 - Insets.X2, AutoSize);
+            Geometry.Size b = Data.TextLayoutEngine.MeasureRichText(RenderedText, Font, LineSpacing, a - Insets.X1 - Insets.X2, AutoSize);
             b.X += Insets.X1 + Insets.X2;
             b.Y += Insets.Y1 + Insets.Y2;
             return b; 
