@@ -139,10 +139,16 @@ namespace Effects2
 			{
 				// Rejection sampling: random points in the bounding box are retried until one
 				// lands inside Border. An outline of fewer than 3 points (none before the first
-				// geometry update or after Dispose) or flat bounds have no area to emit into, so
-				// no particle is made; 3 or more points on one slanted line still never end the
-				// loop. Thin polygons need many tries.
-				if (Border.Count < 3 || Shape.IsDegenerate())
+				// geometry update or after Dispose), flat bounds, or points that all lie on one
+				// slanted line (every triangle from the first point is flat, tested on Points,
+				// where placing the emitter adds no rounding) have no area to emit into, so no
+				// particle is made. Thin polygons need many tries.
+				float fanArea = 0f;
+				for (int i = 2; i < Points.Count; i++)
+				{
+					fanArea += System.Math.Abs(Geometry.Vector22.Cross(Points[i - 1] - Points[0], Points[i] - Points[0]));
+				}
+				if (Border.Count < 3 || Shape.IsDegenerate() || fanArea == 0f)
 				{
 					return false;
 				}

@@ -376,8 +376,8 @@ namespace Game.Tests
 				Assert.Equal(colours[c] == 8, board.GetCells().ItemAt(c).Visual().IsBusy());
 		}
 
-		// A polygon emitter whose outline is flat, or that is disposed, has nothing inside to
-		// spawn in: in its default mode a spawn makes no particle at once.
+		// A polygon emitter whose outline is flat, level or slanted, or that is disposed, has
+		// nothing inside to spawn in: in its default mode a spawn makes no particle at once.
 		[Fact]
 		public void FlatPolygonEmitterSpawnsNoParticle()
 		{
@@ -391,6 +391,10 @@ namespace Game.Tests
 				Assert.True(spawn.Wait(2000));
 				Assert.False(spawn.Result);
 			}
+			SpawnsNothingAtOnce();
+
+			emitter.SetPoints(new PointList(new[] { new Vector22(-16, -16), new Vector22(0, 0), new Vector22(16, 16) }));
+			emitter.UpdateState();
 			SpawnsNothingAtOnce();
 
 			emitter.SetPoints(new PointList(new[] { new Vector22(-16, 0), new Vector22(0, 16), new Vector22(16, 0) }));
