@@ -47,15 +47,7 @@ namespace Game.Tests
 			// The form's layout is not part of this source: its reply list and its reply template,
 			// with the font the layout names, are added here. The replies' texts are hidden ids,
 			// which read as digits.
-			var font = new Core2.FontAsset();
-			font.Size(40);
-			for (char c = '0'; c <= '9'; c++)
-			{
-				var glyph = new Core2.Glyph();
-				glyph.Key(c);
-				glyph.SetAdvance(8);
-				font.AddItem(glyph);
-			}
+			var font = Play.DigitFont();
 			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("reply", "fonts", "reply.fnt").SetFontAsset(font);
 			var list = new FlowLayout();
 			list.SetKey(db.StringTable.pae(74064));
@@ -115,15 +107,7 @@ namespace Game.Tests
 			PageModule page = WindowManager.Instance.FindWindow(db.StringTable.pae(66294));
 			var form = (CoreDialogForm)page.Form;
 			// The form's reply list and reply template, with their font, as its layout gives them.
-			var font = new Core2.FontAsset();
-			font.Size(40);
-			for (char c = '0'; c <= '9'; c++)
-			{
-				var glyph = new Core2.Glyph();
-				glyph.Key(c);
-				glyph.SetAdvance(8);
-				font.AddItem(glyph);
-			}
+			var font = Play.DigitFont();
 			Resources.ResourceManager.Instance.CreateResource<Resources.FontResource>("answer", "fonts", "answer.fnt").SetFontAsset(font);
 			var list = new FlowLayout();
 			list.SetKey(db.StringTable.pae(74064));

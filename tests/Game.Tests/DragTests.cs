@@ -173,15 +173,7 @@ namespace Game.Tests
 		[Fact]
 		public void RichTextElementMeasuresItsExpandedText()
 		{
-			var font = new Core2.FontAsset();
-			font.Size(40);
-			for (char c = '0'; c <= '9'; c++)
-			{
-				var glyph = new Core2.Glyph();
-				glyph.Key(c);
-				glyph.SetAdvance(8);
-				font.AddItem(glyph);
-			}
+			var font = Play.DigitFont();
 			RichTextElement Make(string content)
 			{
 				var text = (RichTextElement)NodeFactory.Instance.Allocate(new RichTextElement().GetTypeName());

@@ -204,5 +204,20 @@ namespace Game.Tests
 			typeof(FormWidget).GetMethod("WireChildEvents", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { widget });
 			return widget;
 		}
+
+		// A 40-pixel font of the digits, each 8 pixels wide: hidden ids read as digits.
+		public static Core2.FontAsset DigitFont()
+		{
+			var font = new Core2.FontAsset();
+			font.Size(40);
+			for (char c = '0'; c <= '9'; c++)
+			{
+				var glyph = new Core2.Glyph();
+				glyph.Key(c);
+				glyph.SetAdvance(8);
+				font.AddItem(glyph);
+			}
+			return font;
+		}
 	}
 }
