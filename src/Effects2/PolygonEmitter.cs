@@ -143,12 +143,7 @@ namespace Effects2
 				// slanted line (every triangle from the first point is flat, tested on Points,
 				// where placing the emitter adds no rounding) have no area to emit into, so no
 				// particle is made. Thin polygons need many tries.
-				float fanArea = 0f;
-				for (int i = 2; i < Points.Count; i++)
-				{
-					fanArea += System.Math.Abs(Geometry.Vector22.Cross(Points[i - 1] - Points[0], Points[i] - Points[0]));
-				}
-				if (Border.Count < 3 || Shape.IsDegenerate() || fanArea == 0f)
+				if (Border.Count < 3 || Shape.IsDegenerate() || Points.IsFlat())
 				{
 					return false;
 				}

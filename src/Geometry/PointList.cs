@@ -457,6 +457,20 @@ namespace Geometry
         }
 
         /// <summary>
+        /// True when every triangle from the first point is flat: the points lie on one line,
+        /// slanted or not, or there are fewer than three, so the outline has no inside.
+        /// </summary>
+        public bool IsFlat()
+        {
+            float area = 0f;
+            for(int i = 2; i < count; i++)
+            {
+                area += System.Math.Abs(Vector22.Cross(points[i - 1] - points[0], points[i] - points[0]));
+            }
+            return area == 0f;
+        }
+
+        /// <summary>
         /// Segment from point edgeId to point edgeId+1, where the indexer wraps the last segment
         /// back to point 0. An empty list causes a division by zero, and a negative id with a
         /// remainder that is still negative recurses with no end.

@@ -291,12 +291,7 @@ namespace App.Drawing
                     // Points that all lie on one line, slanted or not, have no inner area either:
                     // every triangle from the first point is flat, so no particle is made. The
                     // outline is tested as written, where placing the emitter adds no rounding.
-                    float fanArea = 0f;
-                    for (int i = 2; i < Polygon.Count; i++)
-                    {
-                        fanArea += Math.Abs(Vector22.Cross(Polygon[i - 1] - Polygon[0], Polygon[i] - Polygon[0]));
-                    }
-                    if (fanArea == 0f)
+                    if (Polygon.IsFlat())
                     {
                         return false;
                     }
