@@ -2627,7 +2627,8 @@ namespace Components
             }
         }
         /// <summary>
-        /// The kind of a wins. A Null a is left alone and the call returns true. For String, the
+        /// The kind of a wins. A Null a is left alone and the call returns true. For Bool,
+        /// "subtract" clears a where b is true, so true - true gives false. For String, the
         /// first occurrence of b's text is removed, and a is left unchanged when that text is not
         /// found. For example, "abcb" minus "b" gives "acb".
         /// </summary>
@@ -2638,7 +2639,7 @@ namespace Components
                 case ValueKind.Null:
                     return true;
                 case ValueKind.Bool:
-                    a.SetBool(a.AsBool() || b.AsBool());
+                    a.SetBool(a.AsBool() && !b.AsBool());
                     return true;
                 case ValueKind.Int:
                     a.SetInt(a.AsInt() - b.AsInt());

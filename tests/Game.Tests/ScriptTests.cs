@@ -429,6 +429,15 @@ namespace Game.Tests
 			Assert.Equal(5, RunCall("Variable", "GetValue", "score")[0].AsInt());
 			Assert.True(Act("Variable", "DecValue", "score", 1));
 			Assert.Equal(4, RunCall("Variable", "GetValue", "score")[0].AsInt());
+			// A flag is raised by IncValue and cleared again by DecValue.
+			var flag = new VariableTree.Variable();
+			flag.SetName("flag");
+			flag.SetDataKind(Components.ValueKind.Bool);
+			Services.Singleton.Instance.GetScopeStore().Add(flag);
+			Assert.True(Act("Variable", "IncValue", "flag", true));
+			Assert.True(RunCall("Variable", "GetValue", "flag")[0].AsBool());
+			Assert.True(Act("Variable", "DecValue", "flag", true));
+			Assert.False(RunCall("Variable", "GetValue", "flag")[0].AsBool());
 			// An undeclared variable has no kind to take a value: setting it is ignored.
 			Assert.True(Act("Variable", "SetValue", "undeclared", 3));
 			Assert.Equal(0, RunCall("Variable", "GetValue", "undeclared")[0].AsInt());
