@@ -546,8 +546,12 @@ namespace Game.Tests
 			element.SetPosition(new Geometry.Vector22(3, 4));
 			element.Refresh();
 			Assert.Equal(new[] { 3f, 4f }, RunCall("Match3.Elements", "Get world position", element).ConvertAll(v => v.AsFloat()).ToArray());
-			// An element on no board has no image.
+			// An element on no board has no image, nor has a piece of a kind the board has no skin for.
 			Assert.Null(RunCall("Match3.Elements", "Get image", element));
+			field.GetCells().Resize(1, 1);
+			field.RefreshCellMap();
+			field.GetCells().ItemAt(0).SetEnabled(true);
+			Assert.Null(RunCall("Match3.Elements", "Get image", field.AssignPiece(field.GetCells().ItemAt(0))));
 		}
 
 		[Fact]

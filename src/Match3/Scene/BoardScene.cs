@@ -1226,7 +1226,10 @@ namespace Match3.ElementActions
 				return false;
 			}
 			Core2.Texture2 s = field.GetSkinByFacing(target.GetKind());
-			// GetSkinByFacing's result is not checked for null before Slice is called.
+			if(s == null)
+			{
+				return false;
+			}
 			a.PushResult().SetObject(s.Slice(target.GetLayerIndex()));
 			return true;
 		}
