@@ -853,7 +853,7 @@ namespace Effects2
 
 			Timeline.Track(Slots);
 
-			Timeline.Halt();
+			Timeline.Pause();
 		}
 
 		public void Stop()
@@ -870,7 +870,7 @@ namespace Effects2
 
 			Timeline.Track(Slots);
 
-			Timeline.Pause();
+			Timeline.Halt();
 		}
 
 		/// <summary>

@@ -1078,7 +1078,7 @@ namespace Effects2
             SceneNode node = this.rootNode as SceneNode;
             if ( node != null )
             {
-                node.Stop();
+                node.Pause();
             }
         }
 
@@ -1096,7 +1096,7 @@ namespace Effects2
             SceneNode node = this.rootNode as SceneNode;
             if ( node != null )
             {
-                node.Pause();
+                node.Stop();
             }
         }
 

@@ -137,6 +137,25 @@ namespace Game.Tests
 			Assert.Equal(new Vector22(110, 20), door.GetOrigin());
 		}
 
+		// An effect node playing its two keys: Pause holds it, still playing, and Stop ends it
+		// with its Stopped event.
+		[Fact]
+		public void AnEffectNodeStoppedMidPlayEndsWithItsStoppedEvent()
+		{
+			var node = new Effects2.SceneNode();
+			node.GetSlots().AddKeyAtFrame(0);
+			node.GetSlots().AddKeyAtFrame(10);
+			int stops = 0;
+			node.Stopped += n => stops++;
+			node.Advance();
+			node.Pause();
+			Assert.True(node.IsPlay);
+			Assert.Equal(0, stops);
+			node.Stop();
+			Assert.False(node.IsPlay);
+			Assert.Equal(1, stops);
+		}
+
 		// The cursor player, whose drawn cell (its left edge, a quarter per cell here) the test reads.
 		private class CursorPlayer : AnimationPlayer
 		{
