@@ -520,10 +520,13 @@ namespace Forms
 				}
 				Vector22 start = g;
 				// The effect path ends level with the start point at the hint panel's horizontal
-				// centre, passing through the panel's centre.
-				Vector22 end = new Vector22((float)SceneView.AbsoluteBounds().GetCenter().X, start.Y);
-				EffectPlayer effect = layer.StartItem(1, start, (Vector22)SceneView.AbsoluteBounds().GetCenter(), end, o, StringTable.Get(53962));
-				effect.SetLabel(StringTable.Get(53974));
+				// centre, passing through the panel's centre; with no hint panel nothing flies.
+				if (SceneView != null)
+				{
+					Vector22 end = new Vector22((float)SceneView.AbsoluteBounds().GetCenter().X, start.Y);
+					EffectPlayer effect = layer.StartItem(1, start, (Vector22)SceneView.AbsoluteBounds().GetCenter(), end, o, StringTable.Get(53962));
+					effect.SetLabel(StringTable.Get(53974));
+				}
 				if (dispatcher != null)
 				{
 					dispatcher.AddEffect((Point)start, StringTable.Get(53986));

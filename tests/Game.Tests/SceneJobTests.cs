@@ -116,6 +116,8 @@ namespace Game.Tests
 			{
 				Assert.IsType<MainGameScreen>(scene.Form);
 				Assert.Null(WindowManager.Instance.FindWindow(S.Get(69422)));
+				// A hint taken on a screen whose layout binds no hint panel is still taken.
+				Assert.True(((MainGameScreen)scene.Form).TryEnterGame(1, S.Get(53912), Vector22.Zero, null));
 			}
 			finally
 			{
