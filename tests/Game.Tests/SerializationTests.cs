@@ -115,6 +115,24 @@ namespace Game.Tests
 			AssertSameTree(original, loaded);
 		}
 
+		// An array that holds an empty array and then a number is written as valid JSON.
+		[Fact]
+		public void TheJsonWriterSeparatesTheElementAfterANestedEmptyArray()
+		{
+			var stream = new MemoryStream();
+			var writer = new App.FileSystem.JsonWriter(stream);
+			writer.BeginArray();
+			writer.BeginElement();
+			writer.BeginArray();
+			writer.EndArray();
+			writer.BeginElement();
+			writer.Write(1);
+			writer.EndArray();
+			((StreamWriter)writer).Flush();
+			var parsed = System.Text.Json.JsonDocument.Parse(new MemoryStream(stream.ToArray()));
+			Assert.Equal(2, parsed.RootElement.GetArrayLength());
+		}
+
 		[Fact]
 		public void AVariableUnderATakenNameIsRefusedAndTheTreeStillRoundTrips()
 		{

@@ -8,7 +8,7 @@ using System.Linq;
 namespace App.FileSystem {
     /// <summary>
     /// Writes the tree as indented text. Begin and End calls must be properly nested, because
-    /// EndObject restores state pushed by BeginObject.
+    /// EndObject and EndArray restore state pushed by BeginObject and BeginArray.
     /// </summary>
     public class JsonWriter {
         protected StreamWriter Writer = null;
@@ -112,9 +112,10 @@ namespace App.FileSystem {
             if (Writer == null) { return false; }
             ++Depth;
             Writer.Write('[');
-            // Only the value counter is reset here, and nothing is pushed. A nested array
-            // therefore leaves its parent array's element counter at whatever the inner array
-            // reached.
+            // Like an object, an array saves the enclosing counters and starts its element
+            // counter fresh at -1; EndArray restores them, so a parent array's next element still
+            // gets its comma after a nested empty array.
+            Scopes.Push(new TextPosition(MemberCount, ValueCount));
             ValueCount = -1;
             return true;
         }
@@ -134,6 +135,9 @@ namespace App.FileSystem {
             Writer.Write('\n');
             WriteIndent();
             Writer.Write(']');
+            TextPosition theDepth = Scopes.Pop();
+            MemberCount = theDepth.Line;
+            ValueCount = theDepth.Column;
             return true;
         }
 
