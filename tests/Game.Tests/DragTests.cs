@@ -33,7 +33,7 @@ namespace Game.Tests
 		}
 
 		// A 4 x 4 PNG whose top two rows are opaque red and bottom two rows clear.
-		const string HalfOpaquePng = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAYAAACp8Z5+AAAAE0lEQVR42mP4z8DwHxkzYAgQBAAtQQ/xPkfGEgAAAABJRU5ErkJggg==";
+		internal const string HalfOpaquePng = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAYAAACp8Z5+AAAAE0lEQVR42mP4z8DwHxkzYAgQBAAtQQ/xPkfGEgAAAABJRU5ErkJggg==";
 
 		// A handle takes a press only where its image is opaque: the image is a PNG in the
 		// resources folder, loaded by name as the game loads it, and sizes the handle.

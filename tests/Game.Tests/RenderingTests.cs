@@ -10,6 +10,7 @@ namespace Game.Tests
 		{
 			public Renderer() : base(Viewport2.DisplayViewport.Instance) { }
 			public static string[][] Shaders { get { return ShaderNames; } }
+			public Core2.Element Texture { get { return MainTexture; } }
 
 			// The batched vertices in order, each as its position and texture coordinate.
 			public string Batched()
@@ -83,13 +84,45 @@ namespace Game.Tests
 		}
 
 		/// <summary>Draws a 100 x 50 element as the scene draws it; returns the vertices it batched.</summary>
-		private static string Draw(App.Drawing.Quad element)
+		private static string Draw(App.Drawing.Quad element, Renderer renderer = null)
 		{
 			element.SetShape(new Geometry.Quad(100f, 50f));
 			element.UpdateState();
-			var renderer = new Renderer();
+			renderer = renderer ?? new Renderer();
 			element.DrawTree(renderer);
 			return renderer.Batched();
+		}
+
+		// A frame whose edges stretch with no margins is one quad, drawn with the frame's image.
+		[Fact]
+		public void AStretchedFrameIsDrawnWithItsImage()
+		{
+			var picture = new Core2.Texture2(new App.Rendering.Texture2DSurface(4, 4), Geometry.Bounds.Unit, 1, 1, false);
+			var frame = new App.Drawing.FrameNode();
+			Draw(frame);
+			frame.Target = picture;
+			var renderer = new Renderer();
+			Draw(frame, renderer);
+			Assert.Same((Core2.Element)picture, renderer.Texture);
+		}
+
+		// An icon asked to reload its texture (dirty bit 2) takes the image its path names again,
+		// in place of one set since.
+		[Fact]
+		public void AnIconReloadsTheImageItsPathNames()
+		{
+			Play.Boot();
+			Play.WithResourceFile("half.png", Convert.FromBase64String(DragTests.HalfOpaquePng), () =>
+			{
+				Resources.ResourceManager.Instance.CreateResource<Resources.ImageResource>("half", "icon", "half.png");
+				var icon = new App.Widgets.IconWidget();
+				icon.ImagePath = "half";
+				Core2.Texture2 loaded = icon.ImageSource;
+				Assert.NotNull(loaded);
+				icon.ImageSource = new Core2.Texture2(new App.Rendering.Texture2DSurface(4, 4), Geometry.Bounds.Unit, 1, 1, false);
+				icon.UpdateState(2u, false);
+				Assert.Same(loaded, icon.ImageSource);
+			});
 		}
 
 		[Fact]

@@ -442,6 +442,7 @@ namespace App.Drawing
                     if (!this.Flipped && this.margins.IsEmpty())
                     {
                         Geometry2.Quad quad = this.RenderItems.AddNew();
+                        quad.SetContext((Core2.Element)this.target);
                         quad.SetFirstPoints(this.Shape);
                         quad.SetStyle(this.Tint);
                         quad.SetSecondPointsFromRect((this.target != null) ? this.target.CellBounds(this.itemIndex) : Geometry.Bounds.Unit);

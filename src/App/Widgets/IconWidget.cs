@@ -158,6 +158,17 @@ namespace App.Widgets
 
         protected void LayoutIcon()
         {
+            //检查纹理是否重载
+            if (IsDirty(2u))
+            {
+                if (!string.IsNullOrEmpty(imagePath))
+                {
+                    string name = imagePath;
+                    imagePath = string.Empty;
+                    ImagePath = name;
+                }
+            }
+
             //更新背景组件几何信息
             if (IsDirty(82176u))
             {
